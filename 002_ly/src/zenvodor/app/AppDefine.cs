@@ -1,0 +1,27 @@
+namespace zenvodor.app
+{
+  internal enum EDef
+  {
+    LIMIT_ACCOUNT_STR_LENGTH = 32,
+    LIMIT_PASSWORD_STR_LENGTH = 24,
+    LIMIT_PASSWORD_MD5_STR_LENGTH = 32,
+    LIMIT_ACCOUNT_MD5_STR_LENGTH = 32,
+    LIMIT_AUTHENTICATION_STRING_LENGTH = 32,
+    LIMIT_IP_ADDRESS_LENGTH = 15,
+    LIMIT_LOGIN_DATA_LENGTH = 300,
+    LIMIT_KEY_LENGTH = 32,
+  }
+
+  internal enum GoalRewardStat
+  {
+    GOAL_REWARD_STAT_NOT_ACTIVE = 0,
+    GOAL_REWARD_STAT_CAN_DRAW = 1,
+    GOAL_REWARD_STAT_FINISH_DRAW = 2,
+  }
+
+  internal enum GoalStat
+  {
+    GOAL_STAT_NOT_FINISH = 0,
+    GOAL_STAT_FINISH = 1,
+  }
+}

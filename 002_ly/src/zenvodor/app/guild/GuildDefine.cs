@@ -1,0 +1,59 @@
+namespace zenvodor.app.guild
+{
+  public enum GuildContributeType
+  {
+    GUILD_CONTRIBUTE_TYPE_SILVER = 1,
+    GUILD_CONTRIBUTE_TYPE_GOLD = 2,
+    GUILD_CONTRIBUTE_TYPE_VP = 3,
+  }
+
+  internal enum GuildEventType
+  {
+    GUILD_EVENT_JOIN = 1,
+    GUILD_EVENT_LEAVE = 2,
+    GUILD_EVENT_CONTRIBUTE_GOLD = 3,
+    GUILD_EVENT_CONTRIBUTE_SILVER = 4,
+    GUILD_EVENT_LEADER_CHANGE = 5,
+    GUILD_EVENT_KICK_OUT = 6,
+    GUILD_EVENT_POST_UP = 7,
+    GUILD_EVENT_POST_DOWN = 8,
+    GUILD_EVENT_GUILD_SKILL_LEVELUP = 9,
+    GUILD_EVENT_GUILD_LEVELUP = 10,
+  }
+
+  internal enum GuildStatus
+  {
+    GUILD_STATUS_INVALID = 0,
+    GUILD_STATUS_VALIDATE = 1,
+    GUILD_STATUS_ESTABLISHED = 2,
+    GUILD_STATUS_DISBANDING = 3,
+    GUILD_STAIUS_DELETED = 4,
+  }
+
+  internal enum MemberRankType
+  {
+    MEMBER_RANK_TYPE_INVALID = 0,
+    MEMBER_RANK_TYPE_LEADER = 1,
+    MEMBER_RANK_TYPE_VICE_LEADER = 2,
+    MEMBER_RANK_TYPE_SEC_VICE_LEADER = 3,
+    MEMBER_RANK_TYPE_NORMAL_MEMBER = 4,
+    MEMBER_RANK_TYPE_APPLY_MEMBER = 5,
+  }
+
+  /// <summary>
+  /// Each right is its own bit, so a rank's rights are OR-ed together and tested with a mask, e.g.
+  /// REMOVE | MODIFY_NOTICE = 6.
+  /// </summary>
+  public enum RankRightsFlags
+  {
+    RANK_RIGHTS_FLAG_EMPTY = 0,
+    RANK_RIGHTS_FLAG_AUDITING_APPLYMENT = 1,
+    RANK_RIGHTS_FLAG_REMOVE = 2,
+    RANK_RIGHTS_FLAG_MODIFY_NOTICE = 4,
+    RANK_RIGHTS_FLAG_APPORREMOVAL = 8,
+    RANK_RIGHTS_FLAG_CANBE_REMOVE = 16,
+    RANK_RIGHTS_FLAG_RESEARCH_SKILL = 32,
+    RANK_RIGHTS_FLAG_LEVELUP_GUILD = 64,
+    RANK_RIGHTS_FLAG_START_GUILD_WAR = 128,
+  }
+}

@@ -1,0 +1,231 @@
+namespace zenvodor.app.item
+{
+  public enum CompareType
+  {
+    COMPARE_TYPE_GREATER = 0,
+    COMPARE_TYPE_GREATER_EQUAL = 1,
+    COMPARE_TYPE_EQUAL = 2,
+    COMPARE_TYPE_LESS = 3,
+    COMPARE_TYPE_LESS_EQUAL = 4,
+    COMPARE_TYPE_NOT_EQUAL = 5,
+  }
+
+  public enum DropType
+  {
+    NULL = 0,
+    EXP = 1,
+    SILVER = 2,
+    HONOR = 3,
+    TEAM_EXP = 4,
+    TEAM_StarStone = 5,
+    TEAM_HONOR = 6,
+  }
+
+  public enum EquipTargetSlot
+  {
+    /// <summary>
+    /// END values are exclusive; the character range 0..7 gives 7 slots, one per equipment subtype.
+    /// The bag begins at 7, right after the equipment slots, and holds 96 slots up to 103. Pet
+    /// slots reuse indices 0..5, so the storage type is needed to tell the two apart.
+    /// </summary>
+    CHAR_EQUIP_SLOT_START = 0,
+    CHAR_EQUIP_SLOT_END = 7,
+    INVENTORY_SLOT_BAG_ITEM_START = 7,
+    INVENTORY_SLOT_BAG_ITEM_END = 103,
+    PET_EQUIP_SLOT_START = 0,
+    PET_EQUIP_SLOT_END = 6,
+  }
+
+  /// <summary>
+  /// Server error codes. Apart from NULL they run from 2209, with gaps at 2251, 2253 and 2258; keep
+  /// values unchanged so they still match the server.
+  /// </summary>
+  internal enum InventoryError
+  {
+    INVENTORY_ERROR_NULL = 0,
+    INVENTORY_ERROR_ITEM_NOT_EMOUGH = 2209,
+    INVENTORY_ERROR_INTERNALERR = 2210,
+    INVENTORY_ERROR_NOT_ENOUGH_STAR_OR_BIND = 2211,
+    INVENTORY_ERROR_NOT_ENOUGH_GOLD_OR_BIND = 2212,
+    INVENTORY_ERROR_NOT_ENOUGH_SILVER = 2213,
+    INVENTORY_ERROR_NOT_ENOUGH_GOLD = 2214,
+    INVENTORY_ERROR_NOT_ENOUGH_LOTTERY = 2215,
+    INVENTORY_ERROR_NOT_ENOUGH_FREESLOT = 2216,
+    INVENTORY_ERROR_CANT_CARRY_MORE_OF_THIS = 2217,
+    INVENTORY_ERROR_LOCKED = 2218,
+    INVENTORY_ERROR_BAD_ARGUMENT = 2219,
+    INVENTORY_ERROR_SLOT_EMPTY = 2220,
+    INVENTORY_ERROR_SLOT_NOTEMPTY = 2221,
+    INVENTORY_ERROR_CANT_USE = 2222,
+    INVENTORY_ERROR_CANT_DELETE = 2223,
+    INVENTORY_NOT_ALLOWED = 2224,
+    INVENTORY_CANT_DESTROY = 2225,
+    INVENTORY_NOT_ENOUGH_ITEM = 2226,
+    BAG_SLOT_ALL_UNLOCKED = 2227,
+    INVENTORY_NOT_CD_LIMIT = 2228,
+    INVENTORY_ERROR_STARGAZE_NOT_NOUGH_FREESLOT = 2229,
+    INVENTORY_ERROR_CANT_CARRY_MORE_OF_THIS_COPPER = 2230,
+    INVENTORY_ERROR_INSUFFICIENT_RIGHTS = 2231,
+    INVENTORY_NOT_ALLOWED_SELL = 2232,
+    INVENTORY_ERROR_CANT_SELL = 2233,
+    INVENTORY_ERROR_CANT_PICK = 2234,
+    INVENTORY_ERROR_PWD_ERROR = 2235,
+    INVENTORY_FAILED_EQUIP_NEEDED = 2236,
+    INVENTORY_FAILED_SHOW_ITEM = 2237,
+    INVENTORY_FAILED_GEM_HIGH = 2238,
+    INVENTORY_FAILED_ENCHASE_NEEDED = 2239,
+    INVENTORY_ERROR_NOT_ENOUGH_METAL = 2240,
+    INVENTORY_ERROR_USE_ONLY_IN_BAG = 2241,
+    INVENTORY_ERROR_CANT_USE_TO_TARGE = 2242,
+    INVENTORY_FAILED_EQUIP_THIS_SLOT = 2243,
+    INVENTORY_FAILED_EQUIP_THIS_PET = 2244,
+    INVENTORY_FAILED_REFRESH_PAPER_LEVEL_LIMIT = 2245,
+    INVENTORY_FAILED_EQUIPU_PAPER_LEVEL_LIMIT = 2246,
+    INVENTORY_FAILED_HOLE_PAPER_LEVEL_LIMIT = 2247,
+    INVENTORY_FAILED_COMPOUND_ITEM_TYPE_LIMIT = 2248,
+    INVENTORY_FAILED_COMPOUND_DEMAND_LIMIT = 2249,
+    INVENTORY_FAILED_ENCHANSE_TYPE_LIMIT = 2250,
+    INVENTORY_FAILED_PET_USE_EXP_BOOK_LEVEL_LIMIT = 2252,
+    INVENTORY_FAILED_COMPOUND_RESULT_SLOT_NOT_EMPTY = 2254,
+    INVENTORY_FAILED_COMPOUND_MAIN_GEM_LEVEL_HIGHEST = 2255,
+    INVENTORY_FAILED_COMPOUND = 2256,
+    INVENTORY_FAILED_COMPOUND_SAME_EQUIP_LIMIT = 2257,
+    INVENTORY_FAILED_USE_ITEM_VP = 2259,
+  }
+
+  public enum ItemBindType
+  {
+    BIND_TYPE_NO = 0,
+    BIND_TYPE_BOA = 1,
+    BIND_TYPE_BOE = 2,
+    BIND_TYPE_BOU = 3,
+    BIND_TYPE_BOQ = 4,
+  }
+
+  public enum ItemCarrierType
+  {
+    ITEM_CARRIER_TYPE_INVALID = 0,
+    ITEM_CARRIER_TYPE_CHARACTER = 1,
+    ITEM_CARRIER_TYPE_PET = 2,
+  }
+
+  public enum ItemMainType
+  {
+    ITEM_MAIN_TYPE_INVALID = 0,
+    ITEM_MAIN_TYPE_CHAR_EQUIPMENT = 1,
+    ITEM_MAIN_TYPE_PET_EQUIPMENT = 2,
+    ITEM_MAIN_TYPE_EXPENDABLE = 3,
+    ITEM_MAIN_TYPE_STUFF = 4,
+    ITEM_MAIN_TYPE_GEM = 5,
+    ITEM_MAIN_TYPE_MISSION_ITEM = 6,
+    ITEM_MAIN_TYPE_BADGE = 7,
+  }
+
+  internal enum ItemOperationType
+  {
+    ITEM_OPERATION_TYPE_MOVE_ITEM = 0,
+    ITEM_OPERATION_TYPE_EXCHANGE_ITEM = 1,
+    ITEM_OPERATION_TYPE_ERASE_ITEM = 2,
+    ITEM_OPERATION_TYPE_ADD_ITEM = 3,
+    ITEM_OPERATION_TYPE_REPAIR_EQUIP = 4,
+    ITEM_OPERATION_TYPE_EQUIP_OPERATION = 5,
+    ITEM_OPERATION_TYPE_REFRESH_ATTRIBUTE = 6,
+    ITEM_OPERATION_TYPE_REMEMBER_ATTRIBUTE = 7,
+    ITEM_OPERATION_TYPE_LOCK_ATTRIBUTE = 8,
+    ITEM_OPERATION_TYPE_EQUIP_HOLE = 9,
+    ITEM_OPERATION_TYPE_EQUIP_ENCHASE = 10,
+    ITEM_OPERATION_TYPE_EQUIP_INHERIT = 11,
+    ITEM_OPERATION_TYPE_GEM_COMPOUND = 12,
+  }
+
+  public enum ItemQualityType
+  {
+    ITEM_QUALITY_TYPE_INVALID = 0,
+    ITEM_QUALITY_TYPE_WHITE = 1,
+    ITEM_QUALITY_TYPE_GREEN = 2,
+    ITEM_QUALITY_TYPE_BLUE = 3,
+    ITEM_QUALITY_TYPE_PURPLE = 4,
+    ITEM_QUALITY_TYPE_ORANGE = 5,
+    MAX_COLOR_COUNT = 6,
+  }
+
+  public enum ItemRequirementType
+  {
+    ITEM_REQ_TYPE_UNIT_VOCATION_TYPE = 0,
+    ITEM_REQ_TYPE_UNIT_LEVEL = 1,
+    ITEM_REQ_TYPE_UNIT_VITALITY = 2,
+    ITEM_REQ_TYPE_UNIT_STRENGTH = 3,
+    ITEM_REQ_TYPE_UNIT_SPIRIT = 4,
+    ITEM_REQ_TYPE_UNIT_DEXTERITY = 5,
+    ITEM_REQ_TYPE_EQUIP_SUBTYPE = 6,
+    ITEM_REQ_TYPE_EQUIP_LEVEL = 7,
+    ITEM_REQ_TYPE_IN_BATTLE = 8,
+    /// <summary>
+    /// MAX_ITEM_REQ_TYPE counts the real requirement kinds; INVALID is placed at 255, outside that
+    /// range.
+    /// </summary>
+    MAX_ITEM_REQ_TYPE = 9,
+    ITEM_REQ_TYPE_INVALID = 255,
+  }
+
+  public enum ItemSlotType
+  {
+    /// <summary>
+    /// Sentinels sized to byte and 16-bit fields: 255 for the storage type, 65535 for the slot
+    /// index.
+    /// </summary>
+    INVALID_ITEM_STORAGE_TYPE = 255,
+    INVALID_ITEM_SLOT_INDEX = 65535,
+  }
+
+  public enum ItemStorageType
+  {
+    ITEM_STORAGE_TYPE_ANY = 0,
+    ITEM_STORAGE_TYPE_CHAR_EQUIPMENT = 1,
+    ITEM_STORAGE_TYPE_PET_EQUIPMENT = 2,
+    ITEM_STORAGE_TYPE_INVENTORY_ITEM = 3,
+    /// <summary>
+    /// The values below 4 are character storage types; 100 and above lie outside that range and are
+    /// not counted in MAX_CHARACTER_ITEM_STORAGE_TYPE.
+    /// </summary>
+    MAX_CHARACTER_ITEM_STORAGE_TYPE = 4,
+    ITEM_STORAGE_TYPE_BADGE_ITEM = 100,
+    ITEM_STORAGE_TYPE_FRIEND_ITEM = 101,
+  }
+
+  public enum ItemSubType_Badge
+  {
+    Heroic = 1,
+    Unity = 2,
+    Loyal = 3,
+    Just = 4,
+    Honor = 5,
+    Trust = 6,
+  }
+
+  public enum ItemSubType_Equipment
+  {
+    ITEM_SUBTYPE_EQUIPMENT_WEAPON = 0,
+    ITEM_SUBTYPE_EQUIPMENT_LORICAE = 1,
+    ITEM_SUBTYPE_EQUIPMENT_ARMET = 2,
+    ITEM_SUBTYPE_EQUIPMENT_SHOES = 3,
+    ITEM_SUBTYPE_EQUIPMENT_NECKLACE = 4,
+    ITEM_SUBTYPE_EQUIPMENT_RING = 5,
+    ITEM_SUBTYPE_EQUIPMENT_CLOTHING = 6,
+    /// <summary>
+    /// COUNT is 7, equal to the number of character equipment slots.
+    /// </summary>
+    ITEM_SUBTYPE_EQUIPMENT_COUNT = 7,
+  }
+
+  public enum ItemSubType_Expendable
+  {
+    ITEM_SUNTYPE_EXPENDABLE_SKILL_BOOK = 1,
+    ITEM_SUBTYPE_EXPENDABLE_RAFFLE = 2,
+    /// <summary>
+    /// COUNT is 1 even though two subtypes are listed, so code that loops up to COUNT covers only
+    /// the skill book.
+    /// </summary>
+    ITEM_SUBTYPE_EXPENDABLE_COUNT = 1,
+  }
+}
