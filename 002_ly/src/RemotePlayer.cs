@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Skill = veltalix.Skill;
+using Skill = ly.Skill;
 
 public class RemotePlayer : Player
 {

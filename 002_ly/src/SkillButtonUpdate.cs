@@ -1,4 +1,4 @@
-using veltalix;
+using ly;
 using System.Collections.Generic;
 using zenvodor.app.unit;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using veltalix;
+using ly;
 using UnityEngine;
 
 /// <summary>

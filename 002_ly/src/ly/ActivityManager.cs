@@ -5,9 +5,9 @@ namespace ly
 {
 	using Net;
 	using zenvodor.app.activity;
-	using zenvodor.protocol.ws2c;
+	using static zenvodor.protocol.ws2c;
 	using zenvodor.app.unit;
-	using zenvodor.protocol.c2ss;
+	using static zenvodor.protocol.c2ss;
 	
 	/// <summary>
 	/// 活动管理器

@@ -7,8 +7,8 @@ using zenvodor.protocol;
 using ly.Maths;
 using fsm;
 using Skill;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 using zenvodor.app.unit;
 
 namespace ly

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using zenvodor.app.unit;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.ss2c;
 using fsm;
 using ly.Maths;
 

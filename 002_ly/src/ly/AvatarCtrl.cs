@@ -2,7 +2,7 @@ using Net;
 using zenvodor.app.item;
 using zenvodor.data;
 using zenvodor.protocol;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.ss2c;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -3,8 +3,8 @@ using UnityEngine;
 using ly;
 using fsm;
 using zenvodor.protocol;
-using zenvodor.protocol.ss2c;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
 using zenvodor.app.unit;
 using ly.ui;
 

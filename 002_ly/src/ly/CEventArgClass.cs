@@ -9,7 +9,7 @@ using zenvodor.app.unit;
 
 using System;
 
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.ss2c;
 
 namespace ly
 {

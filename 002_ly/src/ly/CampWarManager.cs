@@ -5,8 +5,8 @@ using Net;
 using Config;
 using zenvodor.protocol;
 using zenvodor.app.activity;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 
 namespace ly
 {

@@ -1,4 +1,4 @@
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.ss2c;
 using Net;
 using System.Collections.Generic;
 

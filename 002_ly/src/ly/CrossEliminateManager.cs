@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.ss2c;
 using ly.ui;
 using Net;
 namespace ly

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text;
 using csv;
 using Net;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.ss2c;
 using ly.ui;
 using zenvodor.app.unit;
 

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Net;
 using zenvodor.app.godhood;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 using zenvodor.QMDataTable.QMDataTable;
 
 namespace ly

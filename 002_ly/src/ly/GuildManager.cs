@@ -1,9 +1,9 @@
 using System;
 using zenvodor.protocol;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.c2ws;
-using zenvodor.protocol.ss2c;
-using zenvodor.protocol.ws2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.c2ws;
+using static zenvodor.protocol.ss2c;
+using static zenvodor.protocol.ws2c;
 using System.Text;
 using zenvodor.app.guild;
 using System.Collections.Generic;

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 using zenvodor.app.activity;
 using zenvodor.protocol.s2c;
 using Net;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.c2ss;
 using GamePackage.Core.network;
 using zenvodor.enumdef.b2s;
 using zenvodor.protocol.s2cb;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.ss2c;
 namespace ly
 {
     /// <summary>

@@ -2,12 +2,12 @@ using System.Collections.Generic;
 using Net;
 using zenvodor.common;
 using zenvodor.protocol;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.ss2c;
 using zenvodor.app;
 using zenvodor.app.unit;
 using cs_common;
 using UnityEngine;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.c2ss;
 
 namespace ly
 {

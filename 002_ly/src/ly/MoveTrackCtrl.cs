@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using zenvodor.protocol;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.ss2c;
 using System.Collections.Generic;
 namespace ly
 {

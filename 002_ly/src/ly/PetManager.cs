@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Net;
-using zenvodor.protocol.ss2c;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
 using zenvodor.app.unit;
 using UnityEngine;
 using ly.ui;

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using zenvodor.app.unit;
 using Net;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 
 namespace ly
 {

@@ -2,8 +2,8 @@ using System;
 using fsm;
 using zenvodor.data;
 using zenvodor.logic;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 using zenvodor.elem;
 using zenvodor.levent;
 

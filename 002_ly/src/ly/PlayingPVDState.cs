@@ -8,8 +8,8 @@ using DBUtils;
 using Quabeto;
 using zenvodor.app.unit;
 using zenvodor.protocol;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 using ly.ui;
 using UnityEngine;
 

@@ -2,8 +2,8 @@ using ly.ui;
 using Net;
 using System;
 using zenvodor.app.polis;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 using zenvodor.app.unit;
 using UnityEngine;
 

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 
 using zenvodor.app.shop;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 
 namespace ly
 {

@@ -3,8 +3,8 @@ using ly;
 using System;
 using Net;
 using zenvodor.protocol;
-using zenvodor.protocol.ss2c;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
 
 namespace ly
 {

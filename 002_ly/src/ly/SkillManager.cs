@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Net;
 using zenvodor.app.unit;
-using zenvodor.protocol.ss2c;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
 
 namespace ly
 {

@@ -5,8 +5,8 @@ namespace ly
     using zenvodor.app;
     using zenvodor.app.unit;
     using zenvodor.protocol;
-    using zenvodor.protocol.c2ss;
-    using zenvodor.protocol.ss2c;
+    using static zenvodor.protocol.c2ss;
+    using static zenvodor.protocol.ss2c;
     using UnityEngine;
 
     /// <summary>

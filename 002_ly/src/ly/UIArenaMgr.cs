@@ -2,7 +2,7 @@ namespace ly
 {
     using zenvodor.app.arena;
     using zenvodor.app.unit;
-    using zenvodor.protocol.ss2c;
+    using static zenvodor.protocol.ss2c;
     using UnityEngine;
 
     public class UIArenaMgr

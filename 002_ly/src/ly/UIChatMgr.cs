@@ -8,8 +8,8 @@ namespace ly
     using Net;
     using zenvodor.app.chat;
     using zenvodor.protocol;
-    using zenvodor.protocol.c2ss;
-    using zenvodor.protocol.ss2c;
+    using static zenvodor.protocol.c2ss;
+    using static zenvodor.protocol.ss2c;
     using UnityEngine;
 
     public class UIChatMgr

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Runtime.CompilerServices;
 
-namespace veltalix
+namespace ly
 {
 	/// <summary>
 	///  光环触发效果

@@ -3,7 +3,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 
-namespace veltalix
+namespace ly
 {
 	/// <summary>
 	/// Shows up to three titles in Title0..Title2 slots and rotates through them when there are

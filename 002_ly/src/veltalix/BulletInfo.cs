@@ -2,7 +2,7 @@ using System.IO;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace veltalix
+namespace ly
 {       
     /// <summary>
     /// Table of projectile definitions keyed by id, filled either from a text table through

@@ -5,7 +5,7 @@ using System.IO;
 using System.Xml;
 
 // 技能数据文本对象
-namespace veltalix
+namespace ly
 {
 	public class DBSkill : DBTextResource
 	{

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using csv;
-using veltalix;
+using ly;
 
-namespace veltalix
+namespace ly
 {
     /// <summary>
     /// 窗口引导项定义表

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using Net;
 using UnityEngine;
 
-using GuideType = veltalix.GuideManager.TrigerType;
-using IconDirType = veltalix.GuideManager.IconDir;
+using GuideType = ly.GuideManager.TrigerType;
+using IconDirType = ly.GuideManager.IconDir;
 
-namespace veltalix
+namespace ly
 {
     public class GuideManager
     {

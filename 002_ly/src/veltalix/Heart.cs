@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace veltalix
+namespace ly
 {
     /// <summary>
     /// Drives the game loop from Unity's frame callbacks.

@@ -1,8 +1,8 @@
 using zenvodor.protocol;
 using UnityEngine;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.c2ss;
 
-namespace veltalix
+namespace ly
 {
     public class PlayerSettingInSeverCfg
     {

@@ -5,11 +5,11 @@ using Net;
 using fsm;
 using zenvodor.app.unit;
 using zenvodor.app.puzzle;
-using veltalix.ui;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using ly.ui;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 
-namespace veltalix
+namespace ly
 {
     public class PlayingGVGState : Machine.State
     {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace veltalix
+namespace ly
 {
 	/// <summary>
 	/// 所有角色都可以加这个脚本，随机播放待机动作。

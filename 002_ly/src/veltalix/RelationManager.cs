@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using veltalix.ui;
+using ly.ui;
 
-namespace veltalix
+namespace ly
 {
     /// <summary>
     /// Client-side mirror of the friend list, keyed by object id, filled and patched only from

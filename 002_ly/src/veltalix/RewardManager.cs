@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using zenvodor.app.unit;
 using zenvodor.app.item;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 using zenvodor.app.define;
 using Net;
 
-namespace veltalix
+namespace ly
 {
     /// <summary>
     /// Client copy of the gift packages, keyed by type_idx, kept in step through notifies

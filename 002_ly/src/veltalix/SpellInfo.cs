@@ -1,7 +1,7 @@
 using System.IO;
 using System.Collections.Generic;
 
-namespace veltalix
+namespace ly
 {
     /// <summary>
     /// Table of skill definitions keyed by id. In ParseData each skill links to shared Aura and

@@ -1,4 +1,4 @@
-namespace veltalix
+namespace ly
 {
     /// <summary>
     /// Single shared instance. It turns client events into step table lookups and sends the

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using zenvodor.protocol.ws2c;
+using static zenvodor.protocol.ws2c;
 using zenvodor.app.activity;
 using UnityEngine;
 

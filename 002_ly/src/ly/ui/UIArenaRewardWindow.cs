@@ -4,8 +4,8 @@ namespace ly.ui
     using System.Collections.Generic;
     using Net;
     using zenvodor.app.item;
-    using zenvodor.protocol.c2ss;
-    using zenvodor.protocol.ss2c;
+    using static zenvodor.protocol.c2ss;
+    using static zenvodor.protocol.ss2c;
     using UnityEngine;
 
     public class UIArenaRewardWindow : UIBaseWindow

@@ -1,8 +1,8 @@
 namespace ly.ui
 {
     using UnityEngine;
-    using zenvodor.protocol.ss2c;
-    using zenvodor.protocol.c2ss;
+    using static zenvodor.protocol.ss2c;
+    using static zenvodor.protocol.c2ss;
 
     public class UIBuyPetWindow : UIGuideWindow
     {

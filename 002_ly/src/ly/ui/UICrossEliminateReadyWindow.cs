@@ -3,7 +3,7 @@ using System;
 using TextEncode;
 using Net;
 using zenvodor.protocol;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.ss2c;
 using zenvodor.app.item;
 using zenvodor.app.cross_war;
 

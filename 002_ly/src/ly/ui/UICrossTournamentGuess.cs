@@ -4,8 +4,8 @@ namespace ly.ui
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;
     using zenvodor.app.cross_war;
-    using zenvodor.protocol.c2ss;
-    using zenvodor.protocol.ss2c;
+    using static zenvodor.protocol.c2ss;
+    using static zenvodor.protocol.ss2c;
     using UnityEngine;
 
     /// <summary>

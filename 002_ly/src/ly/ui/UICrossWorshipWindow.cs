@@ -1,8 +1,8 @@
 using GamePackage.Core;
 using System;
 using ly;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 
 namespace ly.ui
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using ly;
 using zenvodor.app.item;
 using zenvodor.protocol;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.c2ss;
 
 namespace ly.ui
 {

@@ -1,9 +1,9 @@
 using System.Runtime.CompilerServices;
 using ly;
 using zenvodor.app.groupdef;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.ss2c;
 using Net;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.c2ss;
 using UnityEngine;
 
 namespace ly.ui

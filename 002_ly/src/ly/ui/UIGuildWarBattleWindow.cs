@@ -4,8 +4,8 @@ namespace ly.ui
 	using Quabeto;
 	using UnityEngine;
 	using zenvodor.app.activity;
-	using zenvodor.protocol.c2ss;
-	using zenvodor.protocol.ss2c;
+	using static zenvodor.protocol.c2ss;
+	using static zenvodor.protocol.ss2c;
 	
 	public class UIGuildWarBattleWindow : UIGuildWarOperationWindow
 	{	

@@ -5,7 +5,7 @@ using ly;
 using zenvodor.app.groupdef;
 using zenvodor.app.fam;
 using zenvodor.app.unit;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.c2ss;
 using zenvodor.protocol.types;
 
 namespace ly.ui

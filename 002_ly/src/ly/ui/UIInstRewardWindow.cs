@@ -7,8 +7,8 @@ using zenvodor.app.item;
 using zenvodor.app.peak;
 using zenvodor.app.team;
 using zenvodor.app.scene;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 using ly;
 
 

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using zenvodor.app.common;
 using zenvodor.app.scene;
 using zenvodor.protocol;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.c2ss;
 using UIManager;
 using UnityEngine;
 

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using ly;
 using zenvodor.app.item;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 
 namespace ly.ui
 {

@@ -3,8 +3,8 @@ using zenvodor.data;
 using Net;
 using zenvodor;
 using UnityEngine;
-using zenvodor.protocol.ss2c;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
 namespace ly.ui
 {
     public class UIMoneyTreeWindow : UIBaseWindow

@@ -6,7 +6,7 @@ namespace ly.ui
     using System.Text;
     using ly;
     using zenvodor.app.chat;
-    using zenvodor.protocol.ss2c;
+    using static zenvodor.protocol.ss2c;
     using UnityEngine;
 
     /// <summary>

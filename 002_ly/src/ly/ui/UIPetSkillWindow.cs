@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using ly;
 using zenvodor.app.unit;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.ss2c;
 using System;
 
 namespace ly.ui

@@ -4,8 +4,8 @@ using UnityEngine;
 using Net;
 using zenvodor.data;
 using zenvodor.protocol;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 using zenvodor.protocol.clidata;
 
 namespace ly.ui

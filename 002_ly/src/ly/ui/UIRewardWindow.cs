@@ -8,8 +8,8 @@ namespace ly.ui
     using zenvodor.app.mail;
     using zenvodor.app.polis;
     using zenvodor.app.unit;
-    using zenvodor.protocol.c2ss;
-    using zenvodor.protocol.ss2c;
+    using static zenvodor.protocol.c2ss;
+    using static zenvodor.protocol.ss2c;
     using UnityEngine;
 
     public class UIRewardWindow : UIBaseWindow

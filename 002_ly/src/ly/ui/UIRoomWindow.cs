@@ -2,7 +2,7 @@ using UnityEngine;
 using ly;
 using Net;
 using zenvodor.app.groupdef;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.c2ss;
 
 namespace ly.ui
 {

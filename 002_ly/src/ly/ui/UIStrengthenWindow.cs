@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using zenvodor.app.item;
 using zenvodor.app.unit;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.c2ss;
 using System.Collections.Generic;
 
 

@@ -3,7 +3,7 @@ using Net;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using zenvodor.app.item;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.c2ss;
 using UnityEngine;
 
 namespace ly.ui

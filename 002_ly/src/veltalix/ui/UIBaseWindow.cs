@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-using veltalix;
+using ly;
 
-namespace veltalix.ui
+namespace ly.ui
 {
     /// <summary>
     /// 相对稳定的UI基类，封装了一些常用的函数

@@ -1,7 +1,7 @@
 using UnityEngine;
-using veltalix;
+using ly;
 
-namespace veltalix.ui
+namespace ly.ui
 {
 	//绑定账号提示界面
     public  class UIBindAccountNoticeWindow : UIBaseWindow

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using Net;
 using zenvodor.app.arena;
 using zenvodor.app.unit;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 using UnityEngine;
 
-namespace veltalix.ui
+namespace ly.ui
 {
 	public class UIChallengeWindow : UIBaseWindow
 	{

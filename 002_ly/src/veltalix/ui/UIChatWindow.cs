@@ -5,17 +5,17 @@ using System;
 using System.Text;
 using fsm;
 using Mono.Xml;
-using veltalix;
+using ly;
 using zenvodor.data;
-using zenvodor.protocol.c2ss;
-using zenvodor.protocol.ss2c;
+using static zenvodor.protocol.c2ss;
+using static zenvodor.protocol.ss2c;
 using zenvodor.app.chat;
 using zenvodor.app.common;
 using zenvodor.app.relation;
 using zenvodor.app.guild;
 using zenvodor.app.team;
 
-namespace veltalix.ui
+namespace ly.ui
 {
 
 #region "聊天窗口"

@@ -1,9 +1,9 @@
 using UnityEngine;
 using zenvodor.app;
 using zenvodor.app.item;
-using veltalix;
+using ly;
 
-namespace veltalix.ui
+namespace ly.ui
 {
     public class UICompoundWindow : UIBaseWindow
     {

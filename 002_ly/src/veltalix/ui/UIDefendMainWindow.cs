@@ -1,7 +1,7 @@
 using GameFramework;
 using UnityEngine;
 
-namespace veltalix.ui
+namespace ly.ui
 {
     /// <summary>
     /// Main map window for defense mode: strips menu buttons that do not apply, shows the exit

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using zenvodor.app.relation;
 
-namespace veltalix.ui
+namespace ly.ui
 {
     /// <summary>
     /// Friends list window. It keeps one row per friend, keyed by the friend's object id, and

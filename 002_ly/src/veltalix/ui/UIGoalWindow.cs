@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-namespace veltalix.ui
+namespace ly.ui
 {
 	/// <summary>
 	/// Goals are grouped by level. An assign id is level * 1000 + n, and the id with n == 0 is that

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace veltalix.ui
+namespace ly.ui
 {
     /// <summary>
     /// Level-up suggestion window showing up to Num helper entries.

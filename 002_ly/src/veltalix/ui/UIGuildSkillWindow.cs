@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using zenvodor.app.guild;
 
-namespace veltalix.ui
+namespace ly.ui
 {		
 	/// <summary>
 	/// Guild skills window with two modes picked by the CheckboxLearn/CheckboxStudy pair. Learn

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Reflection;
-using veltalix;
+using ly;
 using veltalix.CooldownCtrl;
 using zenvodor.app.item;
 using zenvodor.app.sundry;
@@ -8,7 +8,7 @@ using zenvodor.app.channel;
 using zenvodor.app.unit;
 using zenvodor.packet;
 
-namespace veltalix.ui
+namespace ly.ui
 {
     public class UIPetFeedWindow : UIBaseWindow
     {

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace veltalix.ui
+namespace ly.ui
 {
     /// <summary>
     /// Loads a model prefab and hands a stripped-down instance to the preview texture.

@@ -1,10 +1,10 @@
 using UnityEngine;
 using Net;
-using veltalix;
+using ly;
 using UniShare;
 
 
-namespace veltalix.ui
+namespace ly.ui
 {
     /// <summary>
     /// Share window: sign in to a service, write a message with an optional screenshot, share it,

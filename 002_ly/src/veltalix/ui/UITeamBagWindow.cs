@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using veltalix;
+using ly;
 using zenvodor.app;
 using zenvodor.app.item;
 using zenvodor.app.faction;
 using zenvodor.app.team;
 
-namespace veltalix.ui
+namespace ly.ui
 {
     public class UITeamBagWindow : UIBaseWindow
     {

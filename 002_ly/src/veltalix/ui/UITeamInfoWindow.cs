@@ -1,9 +1,9 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using veltalix;
+using ly;
 
-namespace veltalix.ui{
+namespace ly.ui{
 	public class UITeamInfoWindow:UIBaseWindow {
 		
 		//////////////////////////////////////////////////////////////////////////

@@ -1,10 +1,10 @@
 using System;
 using UnityEngine;
-using veltalix;
+using ly;
 using System.Collections.Generic;
 using System.Reflection;
 
-namespace veltalix.ui
+namespace ly.ui
 {
     public class UITeamWindow : UIBaseWindow
     {

@@ -2,7 +2,7 @@ using System.Collections;
 using System.IO;
 using UnityEngine;
 
-namespace veltalix.ui
+namespace ly.ui
 {
     /// <summary>
     /// Window that sends the player to the client download page.

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace veltalix.ui
+namespace ly.ui
 {
     /// <summary>
     /// 可拖拽交换物件

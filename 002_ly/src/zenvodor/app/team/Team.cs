@@ -1,6 +1,6 @@
 using System;
 using zenvodor.protocol;
-using zenvodor.protocol.c2ss;
+using static zenvodor.protocol.c2ss;
 using zenvodor.errno;
 using zenvodor.proc;
 using zenvodor.local;
