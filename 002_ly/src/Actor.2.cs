@@ -1,5 +1,4 @@
 using UnityEngine;
-using BaseComponent;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -122,7 +121,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
 	}
 	
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	public virtual void DoDamage(int iDamageValue, float fShowDelayTime, bool bCritic)
+	public virtual void DoDamage(int iDamageValue, float fShowDelayTime, bool bCritic = false)
 	{
 		DoDamage(iDamageValue, fShowDelayTime, GetActorDir(), bCritic);
 	}
@@ -164,6 +163,15 @@ public partial class Actor : MonoBehaviour, IControlDelegate
 		}
 	}
 
+    public delegate void HurtHandler(Actor kActor, int iHPChange, int iMPChange);
+    public event HurtHandler Hurt;
+
+    // Hits are forbidden while the battle state holds FORBID_HITED.
+    public bool IsInvincible
+    {
+        get { return zenvodor.app.unit.FlagOperate.HasFlag(ActorAttribute.battle_state, (int)zenvodor.app.unit.BattleStatusType.FORBID_HITED); }
+    }
+
     [MethodImpl(MethodImplOptions.NoInlining)]
     private IEnumerator WaitToShow(float fTime, int iDamageValue, sbyte sbDir, bool bCritic, Vector3 kPos)
     {
@@ -185,7 +193,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
             {
                 Skill.Damage dam = new Skill.Damage();
                 dam.Clear();
-                dam.Dir = sbDir;
+                dam.BeatDir = sbDir;
                 // The damage value carried here is the negated dynamic HP, not the hit amount;
                 // with 40 HP left it is -40.
                 dam.DamageValue = (int)-mActorAttrDynamic.hp;
@@ -193,10 +201,17 @@ public partial class Actor : MonoBehaviour, IControlDelegate
                 {
                     Hurt(this, 0, dam.MPDamageValue);
                 }
-                Beattacked(this, dam);
+                Beattacked(dam);
             }   
             
-			UIManager.GetInstance().ShowDamageEffect(kPos, strEffect, iDamageValue, bCritic);
+			if (bCritic)
+			{
+				UIManager.GetInstance().ShowDamageValue_Critic(kPos, sbDir, iDamageValue);
+			}
+			else
+			{
+				UIManager.GetInstance().ShowDamageValue(kPos, sbDir, iDamageValue);
+			}
 		}
     }
 	
@@ -878,7 +893,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
 		
 		if (kAudios.Count > 0)
 		{
-			AssetManager.GetInstance().LoadBatchAsset(kAudios, delegate(string strName, List<string> kAnimations2, List<string> kEffects2)
+			AssetManager.GetInstance().LoadBatchAsset(kAudios, delegate(string strName, object kUserData)
 			{
 				// The callback uses the outer lists, and kAudios now holds only the loaded names,
 				// so only their bundles are released afterwards.

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Quabeto;
-using zenvodor.app.skill;
 using zenvodor.app.unit;
 using UnityEngine;
 using ly;

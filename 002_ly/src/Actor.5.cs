@@ -3,12 +3,8 @@ using System;
 using System.Runtime.CompilerServices;
 using fsm;
 using Quabeto;
-using zenvodor.logger;
-using zenvodor.core;
 using ly;
 using System.Collections.Generic;
-using ExitGames.Client.Photon;
-using LyJson;
 using zenvodor.app.unit;
 
 public partial class Actor : MonoBehaviour, IControlDelegate
@@ -494,7 +490,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
 
         // Subscribers are told about destruction before the shader backup is cleared and before
         // the subclass hook runs.
-        mkEventCtrl.FireEvent((uint)ActorEvent.OnDestroy, new CEventActorArgs(this));
+        mkEventCtrl.FireEvent((uint)ActorEvent.AE_Destroy, new CEventActorArgs(this));
 
         mBackupShaders.Clear();
         OnActorDestroy();
@@ -521,13 +517,13 @@ public partial class Actor : MonoBehaviour, IControlDelegate
     void OnDisable()
     {
         ShadowEnable = false;
-        mkEventCtrl.FireEvent((uint)ActorEvent.OnDisable, null);
+        mkEventCtrl.FireEvent((uint)ActorEvent.AE_Disable, null);
     }
     [MethodImpl(MethodImplOptions.NoInlining)]
     void OnEnable()
     {
         Game.SetGameObjectGL(gameObject, GlobalSettings.GetInstance().GraphicLevel);
-        mkEventCtrl.FireEvent((uint)ActorEvent.OnEnable, null);
+        mkEventCtrl.FireEvent((uint)ActorEvent.AE_Enable, null);
     }
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void SwitchModel( string prefabName, string exceptBoneName)

@@ -21,7 +21,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
         if ((this != null) && (kActorRootGameObject != null))
         {
             GameObject model = UnityEngine.Object.Instantiate(kPrefab) as GameObject;
-            this.SwitchModel(base.gameObject, model, text3);
+            SwitchModel(base.gameObject, model, text3);
             // The list is emptied before the backup so that only the new model's shaders are
             // saved.
             this.mBackupShaders.Clear();
@@ -59,7 +59,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
         if ((this != null) && (kRootGameObject != null))
         {
             GameObject model = UnityEngine.Object.Instantiate(kPrefab) as GameObject;
-            this.SwitchWeapon(kRootGameObject, model, text4);
+            SwitchWeapon(kRootGameObject, model, text4);
             this.mBackupShaders.Clear();
             this.BackupShaders();
             // Applied after the weapon swap so that the new weapon follows the current graphic
@@ -351,35 +351,35 @@ public partial class Actor : MonoBehaviour, IControlDelegate
             if (this.mkLastBattleState != this.ActorAttribute.battle_state)
             {
                 localPlayer = (Game.GetInstance().GetLocalPlayer() as LocalPlayer);
-                if (FlagOperate.HasFlag(this.ActorAttribute.battle_state, BattleStatusType.BATTLE_STATUS_TYPE_DIZZY))
+                if (FlagOperate.HasFlag(this.ActorAttribute.battle_state, (int)BattleStatusType.BATTLE_STATUS_TYPE_DIZZY))
                 {
-                    if (!FlagOperate.HasFlag(this.mkLastBattleState, BattleStatusType.BATTLE_STATUS_TYPE_DIZZY))
+                    if (!FlagOperate.HasFlag(this.mkLastBattleState, (int)BattleStatusType.BATTLE_STATUS_TYPE_DIZZY))
                     {
                         this.EnterDizzyState();
                     }
                 }
                 else
                 {
-                    if (FlagOperate.HasFlag(this.mkLastBattleState, BattleStatusType.BATTLE_STATUS_TYPE_DIZZY))
+                    if (FlagOperate.HasFlag(this.mkLastBattleState, (int)BattleStatusType.BATTLE_STATUS_TYPE_DIZZY))
                     {
                         this.ExitDizzyState();
                     }
                 }
-                if (FlagOperate.HasFlag(this.ActorAttribute.battle_state, BattleStatusType.BATTLE_STATUS_TYPE_TRANSPARENCE))
+                if (FlagOperate.HasFlag(this.ActorAttribute.battle_state, (int)BattleStatusType.BATTLE_STATUS_TYPE_TRANSPARENCE))
                 {
-                    if (!FlagOperate.HasFlag(this.mkLastBattleState, BattleStatusType.BATTLE_STATUS_TYPE_TRANSPARENCE))
+                    if (!FlagOperate.HasFlag(this.mkLastBattleState, (int)BattleStatusType.BATTLE_STATUS_TYPE_TRANSPARENCE))
                     {
                         this.EnterTransparenceState();
                     }
                 }
                 else
                 {
-                    if (FlagOperate.HasFlag(this.mkLastBattleState, BattleStatusType.BATTLE_STATUS_TYPE_TRANSPARENCE))
+                    if (FlagOperate.HasFlag(this.mkLastBattleState, (int)BattleStatusType.BATTLE_STATUS_TYPE_TRANSPARENCE))
                     {
                         this.ExitTranparenceState();
                     }
                 }
-                if (FlagOperate.HasFlag(this.ActorAttribute.battle_state, BattleStatusType.BATTLE_STATUS_TYPE_INVISABLE))
+                if (FlagOperate.HasFlag(this.ActorAttribute.battle_state, (int)BattleStatusType.BATTLE_STATUS_TYPE_INVISABLE))
                 {
                     // Stealth hides the actor only from the local player's enemies; allies see it
                     // half transparent instead. With no local player, the actor stays fully shown.
@@ -387,7 +387,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
                     {
                         if (this.Group != localPlayer.Group)
                         {
-                            if (!FlagOperate.HasFlag(this.mkLastBattleState, BattleStatusType.BATTLE_STATUS_TYPE_INVISABLE))
+                            if (!FlagOperate.HasFlag(this.mkLastBattleState, (int)BattleStatusType.BATTLE_STATUS_TYPE_INVISABLE))
                             {
                                 // Hidden only when stealth first begins, so an enemy that has been
                                 // shown again by other code is not hidden every frame.
@@ -411,7 +411,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
                     {
                         if (this.Group != localPlayer.Group)
                         {
-                            if (FlagOperate.HasFlag(this.mkLastBattleState, BattleStatusType.BATTLE_STATUS_TYPE_INVISABLE))
+                            if (FlagOperate.HasFlag(this.mkLastBattleState, (int)BattleStatusType.BATTLE_STATUS_TYPE_INVISABLE))
                             {
                                 this.ActorVisible(true);
                             }
@@ -427,29 +427,29 @@ public partial class Actor : MonoBehaviour, IControlDelegate
                         this.Alpha = 1f;
                     }
                 }
-                if (FlagOperate.HasFlag(this.ActorAttribute.battle_state, BattleStatusType.BATTLE_STATUS_TYPE_SILENT))
+                if (FlagOperate.HasFlag(this.ActorAttribute.battle_state, (int)BattleStatusType.BATTLE_STATUS_TYPE_SILENT))
                 {
-                    if (!FlagOperate.HasFlag(this.mkLastBattleState, BattleStatusType.BATTLE_STATUS_TYPE_SILENT))
+                    if (!FlagOperate.HasFlag(this.mkLastBattleState, (int)BattleStatusType.BATTLE_STATUS_TYPE_SILENT))
                     {
                         this.mkSilentEffect.CreateInstance();
                     }
                 }
                 else
                 {
-                    if (FlagOperate.HasFlag(this.mkLastBattleState, BattleStatusType.BATTLE_STATUS_TYPE_SILENT))
+                    if (FlagOperate.HasFlag(this.mkLastBattleState, (int)BattleStatusType.BATTLE_STATUS_TYPE_SILENT))
                     {
                         this.mkSilentEffect.DestroyInstance();
                     }
                 }
 
-                if (FlagOperate.HasFlag(this.ActorAttribute.battle_state, BattleStatusType.BATTLE_STATUS_TYPE_DEFENCE))
+                if (FlagOperate.HasFlag(this.ActorAttribute.battle_state, (int)BattleStatusType.BATTLE_STATUS_TYPE_DEFENCE))
                 {
-                    if (!FlagOperate.HasFlag(this.mkLastBattleState, BattleStatusType.BATTLE_STATUS_TYPE_DEFENCE))
+                    if (!FlagOperate.HasFlag(this.mkLastBattleState, (int)BattleStatusType.BATTLE_STATUS_TYPE_DEFENCE))
                     {
                         this.AttackCtrl.EnterDefencePose();
                     }
                 }
-                else if (FlagOperate.HasFlag(this.mkLastBattleState, BattleStatusType.BATTLE_STATUS_TYPE_DEFENCE))
+                else if (FlagOperate.HasFlag(this.mkLastBattleState, (int)BattleStatusType.BATTLE_STATUS_TYPE_DEFENCE))
                 {
                     this.AttackCtrl.ExitDefencePose();
                 }
@@ -465,7 +465,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
             if (this.IsGrounded())
             {
                 // Either the freeze flag or the weak flag counts as frozen.
-                if (FlagOperate.HasFlag(this.ActorAttribute.battle_state, BattleStatusType.BATTLE_STATUS_TYPE_FREEZE | BattleStatusType.BATTLE_STATUS_TYPE_WEAK))
+                if (FlagOperate.HasFlag(this.ActorAttribute.battle_state, (int)(BattleStatusType.BATTLE_STATUS_TYPE_FREEZE | BattleStatusType.BATTLE_STATUS_TYPE_WEAK)))
                 {
                     if (!this.mbIsInFreeze)
                     {
@@ -486,26 +486,26 @@ public partial class Actor : MonoBehaviour, IControlDelegate
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool IsActorInvisiable()
     {
-        return FlagOperate.HasFlag(this.ActorAttribute.battle_state, BattleStatusType.BATTLE_STATUS_TYPE_INVISABLE);
+        return FlagOperate.HasFlag(this.ActorAttribute.battle_state, (int)BattleStatusType.BATTLE_STATUS_TYPE_INVISABLE);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool IsActorBeattackDisable(bool bAttackFallDown)
     {
         // A fallen actor can be hit only when the attack is allowed to strike a fallen target.
-        return (FlagOperate.HasFlag(this.ActorAttribute.battle_state, BattleStatusType.BATTLE_STATUS_TYPE_ATTACK_DISABLE) || (this.IsFallDown() && (!bAttackFallDown)));
+        return (FlagOperate.HasFlag(this.ActorAttribute.battle_state, (int)BattleStatusType.BATTLE_STATUS_TYPE_ATTACK_DISABLE) || (this.IsFallDown() && (!bAttackFallDown)));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool IsFreezeState()
     {
-        return FlagOperate.HasFlag(this.ActorAttribute.battle_state, BattleStatusType.BATTLE_STATUS_TYPE_FREEZE);
+        return FlagOperate.HasFlag(this.ActorAttribute.battle_state, (int)BattleStatusType.BATTLE_STATUS_TYPE_FREEZE);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private bool IsStunState()
     {
-        return FlagOperate.HasFlag(this.ActorAttribute.battle_state, BattleStatusType.BATTLE_STATUS_TYPE_DIZZY);
+        return FlagOperate.HasFlag(this.ActorAttribute.battle_state, (int)BattleStatusType.BATTLE_STATUS_TYPE_DIZZY);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -635,7 +635,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
             // Particle renderers and children named "2" keep their colours.
             if (r.GetType() != typeof(ParticleSystemRenderer) && !r.gameObject.name.Equals("2"))
             {
-                foreach (string strName in this.colorNames4WeaponEffect)
+                foreach (string strName in colorNames4WeaponEffect)
                 {
                     if (r.material.HasProperty(strName))
                     {
@@ -679,7 +679,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
                 {
                     byte vSubType;
                     DBTeamBadgeEffect.EffectInfo info;
-                    ItemInfo itemInfo = ItemManager.GetInstance().GetItemInfoByID(itemID);
+                    zenvodor.app.item.ItemTypeInfo itemInfo = ItemManager.GetInstance().GetItemInfoByID(itemID);
                     if (itemInfo != null)
                     {
                         vSubType = itemInfo.sub_type;
@@ -701,6 +701,13 @@ public partial class Actor : MonoBehaviour, IControlDelegate
                 this.team_bagdes[i] = itemID;
             }
         }
+    }
+
+    // The load callback of the team-star effects, made once. A star effect is used as loaded:
+    // unlike a badge it takes no colour.
+    static EffectEmitter.InitFunc ct;
+    static void cu(GameObject kObject)
+    {
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -876,7 +883,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
     {
         // Fades to half only if neither stealth nor transparency was on last time, so an actor
         // that was already faded is not faded again.
-        if (!FlagOperate.HasFlag(this.mkLastBattleState, BattleStatusType.BATTLE_STATUS_TYPE_INVISABLE | BattleStatusType.BATTLE_STATUS_TYPE_TRANSPARENCE))
+        if (!FlagOperate.HasFlag(this.mkLastBattleState, (int)(BattleStatusType.BATTLE_STATUS_TYPE_INVISABLE | BattleStatusType.BATTLE_STATUS_TYPE_TRANSPARENCE)))
         {
             this.Alpha = 0.5f;
         }
@@ -887,7 +894,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
     {
         // Returns to full opacity only when one of these two flags was on before and both are now
         // off.
-        if (FlagOperate.HasFlag(this.mkLastBattleState, BattleStatusType.BATTLE_STATUS_TYPE_INVISABLE | BattleStatusType.BATTLE_STATUS_TYPE_TRANSPARENCE) && !FlagOperate.HasFlag(this.ActorAttribute.battle_state, BattleStatusType.BATTLE_STATUS_TYPE_INVISABLE | BattleStatusType.BATTLE_STATUS_TYPE_TRANSPARENCE))
+        if (FlagOperate.HasFlag(this.mkLastBattleState, (int)(BattleStatusType.BATTLE_STATUS_TYPE_INVISABLE | BattleStatusType.BATTLE_STATUS_TYPE_TRANSPARENCE)) && !FlagOperate.HasFlag(this.ActorAttribute.battle_state, (int)(BattleStatusType.BATTLE_STATUS_TYPE_INVISABLE | BattleStatusType.BATTLE_STATUS_TYPE_TRANSPARENCE)))
         {
             this.Alpha = 1f;
         }

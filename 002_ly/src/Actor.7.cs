@@ -4,9 +4,7 @@ using zenvodor.app;
 using zenvodor.app.unit;
 using zenvodor.app.item;
 using ly;
-using ly.fsm;
 using ly.ui;
-using ly.world;
 
 public partial class Actor : MonoBehaviour, IControlDelegate
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using ly;
 using zenvodor.app.unit;
-using zenvodor.app.pvp;
 
 public partial class Actor : MonoBehaviour, IControlDelegate
 {
@@ -271,7 +270,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
     protected AI mAI = null;
     public bool NoUpdate = false;
 
-    protected EWalkMode mWalkMode = EWalkMode.EWM_Wander;
+    protected EWalkMode mWalkMode = EWalkMode.EWM_Uninit;
 
     protected Transform mTarget;
     protected Vector3 mDst = new Vector3();
@@ -433,7 +432,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
     float mVipPosFactor = 0.95f;
     float mTitlePosFactor = 0.18f;
 
-    EActorGroup mGroup = EActorGroup.EAG_ACTOR;
+    EActorGroup mGroup = EActorGroup.EAG_GroupNone;
     uint mTypeIdx = 0;
 
     string mUserName;
@@ -653,7 +652,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
         List<DBAuraSev.DBAuraInfo> kAuraList = mbSelfAura ? kSkillInfo.mkSpellInfo.mkSelfAuras : kSkillInfo.mkSpellInfo.mkTargetAuras;
         if (kAuraList != null)
         {
-            foreach (DBAuraSev.DBAuraInfo kAuraInfo in kAuraList)
+            foreach (Aura.AuraInfo kAuraInfo in kAuraList)
             {
                 // Only auras whose trigger type matches the requested trigger are added; the rest
                 // of the list is ignored for this call.

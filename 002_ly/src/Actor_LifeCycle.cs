@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using zenvodor.app.model;
 using zenvodor.app.unit;
 
 public partial class Actor : MonoBehaviour, ly.IControlDelegate

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GamePackage;
 using ly;
 
 //  攻击button控制事件

@@ -1,7 +1,7 @@
 using UnityEngine;
 using ly;
 using System.Collections.Generic;
-using ly.DBBulletSev;
+using static ly.DBBulletSev;
 using System;
 using Object = UnityEngine.Object;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using ly;
-using ly.DBBulletSev;
+using static ly.DBBulletSev;
 
 /// <summary>
 /// Sphere attack that sweeps its travel path so fast movement cannot pass through targets between

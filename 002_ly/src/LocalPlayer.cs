@@ -1,6 +1,5 @@
 using UnityEngine;
 using ly;
-using ly.NetAction;
 public class LocalPlayer : Player
 {
     public ComboCtrl mkComboCtrl;

@@ -5,7 +5,6 @@ using UnityEngine;
 using ly;
 using Net;
 using ly.ui; 
-using ly.AppData;
 using Quabeto;
 
 public class Main : MonoBehaviour
@@ -1286,7 +1285,7 @@ public class Main : MonoBehaviour
                 unit_id.serial_idx = uint.Parse(cmd.paramArray[1]);
                 unit_id.obj_idx = uint.Parse(cmd.paramArray[2]);
 
-                ly.Actor actor = this.GetActor(unit_id);
+                Actor actor = this.GetActor(unit_id);
                 if (actor != null)
                 {
                     actor.FSM.bIsDebug = !actor.FSM.bIsDebug;
@@ -1303,7 +1302,7 @@ public class Main : MonoBehaviour
                 unit_id.serial_idx = uint.Parse(cmd.paramArray[1]);
                 unit_id.obj_idx = uint.Parse(cmd.paramArray[2]);
 
-                ly.Actor actor = this.GetActor(unit_id);
+                Actor actor = this.GetActor(unit_id);
                 if (actor != null)
                 {
                     string curState = actor.FSM.GetCurState().Name;
@@ -1695,7 +1694,7 @@ public class Main : MonoBehaviour
         else if (cmd.main.ToLower() == "cross")
         {
             string ui = "";
-            zenvodor.protocol.ws2c.NotifyActivityStat stat = ly.ActivityManager.GetInstance().GetActivityState((uint)zenvodor.app.activity.ActivityType.ACTIVITY_TYPE_CROSS_SERVER_TOURNAMENT);
+            zenvodor.protocol.ws2c.NotifyActivityStat stat = ly.ActivityManager.GetInstance().GetActivityState((ushort)zenvodor.app.activity.ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);
             if(stat != null && stat.activity_stat == (int)zenvodor.app.activity.ActivityState.ACTIVITY_STATE_OPEN)
             {
                 ui = "UICrossTournament";
@@ -1733,7 +1732,7 @@ public class Main : MonoBehaviour
         ////////////////////////////////
         else if (cmd.main.ToLower() == "camp")
         {
-            ly.ActivityInfo actInfo = ly.ActivityManager.GetInstance().GetActivityInfo((uint)zenvodor.app.activity.ActivityType.ACTIVITY_TYPE_CAMP_WAR);
+            ly.ActivityInfo actInfo = ly.ActivityManager.GetInstance().GetActivityInfo((ushort)zenvodor.app.activity.ActivityType.ACTIVITY_TYPE_CAMP_WAR);
             if(actInfo != null)
             {
                 Game.GetInstance().EnterFakeSceneForActivity(zenvodor.app.activity.ActivityType.ACTIVITY_TYPE_CAMP_WAR, actInfo.UI);
@@ -1985,8 +1984,8 @@ public class Main : MonoBehaviour
 
     void SetActorRender(bool bRender)
     {
-        Actor[] objs = UnityEngine.Object.FindObjectsOfType(typeof(ly.Actor)) as ly.Actor[];
-        foreach (ly.Actor g in objs)
+        Actor[] objs = UnityEngine.Object.FindObjectsOfType(typeof(Actor)) as Actor[];
+        foreach (Actor g in objs)
         {
             if(null != g)
             {
@@ -2250,7 +2249,7 @@ public class Main : MonoBehaviour
         monster.SetTag("Monster");
         monster.HoleIndex = info.HoleIndex;
         // The monster's type depends on whether this client is the main machine.
-        monster.SetMonsterType(Game.GetInstance().IsMainMachine ? Monster.MonsterType.RemoteMonsterMain : Monster.MonsterType.RemoteMonster);
+        monster.SetMonsterType(Game.GetInstance().IsMainMachine ? Monster.MonsterType.GVELocalMonster : Monster.MonsterType.RemoterMonster);
         monster.TurnDir(1);
 
         this.mActorSet.Add(monster.UID, monster);
@@ -2415,7 +2414,7 @@ public class Main : MonoBehaviour
     private void OnActorModelLoaded(CEventBaseArgs kArgs)
     {
         CEventActorArgs vArgs = kArgs as CEventActorArgs;
-        ly.Actor vAct = vArgs.Act;
+        Actor vAct = vArgs.Act;
 
         if (vAct != null)
         {
@@ -2430,7 +2429,7 @@ public class Main : MonoBehaviour
     private void OnActorWeaponLoaded(CEventBaseArgs kArgs)
     { 
         CEventActorArgs vArgs = kArgs as CEventActorArgs;
-        ly.Actor vAct = vArgs.Act;
+        Actor vAct = vArgs.Act;
         if (vAct != null)
         {
             if (vAct.gameObject != null)

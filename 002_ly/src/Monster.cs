@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using ly;
-using ly.Skill;
+using static ly.Skill;
 using System.Runtime.CompilerServices;
 
 /// <summary>
@@ -243,7 +243,7 @@ public class Monster : Actor {
         }
         // Only positive damage taken in a dungeon is kept for the battle report. A zero SkillID is
         // logged but still kept.
-        if ((dam.DamageValue > 0) && (game.CurInstanceType == Game.EGameInstance.Dungeon))
+        if ((dam.DamageValue > 0) && (game.CurInstanceType == (byte)zenvodor.app.scene.InstanceRuleType.IRT_GENERAL))
         {
             if (0 == dam.SkillID)
             {

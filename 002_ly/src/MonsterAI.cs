@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using ly;
 using ly.ui;
 using ly.Maths;
-using zenvodor.app.zone.sector;
-using SimpleTimer = GameUtils.SimpleTimer;
-using PlayerManager = ly.PlayerManager;
 using zenvodor.app.unit;
-using EHeadIcon = GameFramework.TheGame.EHeadIcon;
 
 /// <summary>
 /// Drives one monster through a state machine. Active must be called every frame, and BeAttack on
@@ -790,7 +786,7 @@ public class MonsterAI : ly.AI
         // and otherwise the x extent of the level rect does.
         Vector2 clampXValue = new Vector2(float.MinValue, float.MaxValue);
         fsm.Machine.State state = Game.GetInstance().GetFSM().GetCurState();
-        if(( uint ) PlayerManager.EGameState.GS_PLAYINGINSTANCE == state.GetID())
+        if(( uint ) Game.EGameState.GS_Playing_Instance == state.GetID())
         {
             PlayingInstanceState playingState = ( state as PlayingInstanceState );
             clampXValue = playingState.SectionClamp;
@@ -881,7 +877,7 @@ public class MonsterAI : ly.AI
         fsm.Machine.State state = Game.GetInstance().GetFSM().GetCurState();
         // In a playing instance, the section clamp replaces only the x limits. z is always limited
         // by the level rect's y range.
-        if(( uint ) PlayerManager.EGameState.GS_PLAYINGINSTANCE == state.GetID())
+        if(( uint ) Game.EGameState.GS_Playing_Instance == state.GetID())
         {
             PlayingInstanceState playingState = ( state as PlayingInstanceState );
             Vector2 clampXValue = playingState.SectionClamp;

@@ -110,13 +110,13 @@ public class Npc : MonoBehaviour
                 string texname = "";
                 switch (task.status)
                 {
-                    case TaskInfoStatus.CanAccept:
+                    case (byte)TaskStatus.TS_UNACCEPTABLE:
                         texname = "TaskNoticeCanAccept";
                     break;
-                    case TaskInfoStatus.CanFinish:
+                    case (byte)TaskStatus.TS_COMPLETABLE:
                         texname = "TaskNocticeCanFinish";
                     break;
-                    case TaskInfoStatus.Active:
+                    case (byte)TaskStatus.TS_ACCEPTED:
                         texname = "TaskNoticeActive";
                         break;
                 }

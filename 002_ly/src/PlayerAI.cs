@@ -73,13 +73,13 @@ public class PlayerAI : ly.AI
 		mRobot		= mon;
 		mTransform	= mRobot.transform;
 		
-		ushort skillCount = mRobot.GetSkillCount();
+		int skillCount = mRobot.GetSkillCount();
 		mNormalSkillIDs = new List<uint>();
 		mComSkillIDs = new List<uint>();
 		mkCDToSkillIDs = new Dictionary<uint, List<uint>>();
 		Dictionary<uint, ly.Skill>.ValueCollection mSkillValue = ly.SkillManager.GetInstance().GetSelfAllInitiSkill();
 		ly.DBCommandList mDBCommandList = ly.DBManager.GetInstance().GetDB<ly.DBCommandList>();
-		uint kJumpAttackID = mDBCommandList.GetSkillID(mRobot.TypeIdx, ly.DBCommandList.Command.CmdType.CT_JumpAtk);
+		uint kJumpAttackID = mDBCommandList.GetSkillID((int)mRobot.TypeIdx, ly.DBCommandList.Command.CmdType.CT_JumpAtk);
 		foreach (ly.Skill skill in mSkillValue)
 		{
 			if(skill == null)
@@ -318,7 +318,7 @@ public class PlayerAI : ly.AI
 			PickBlood = false;
 			mCrossObj = null;
 			Machine.State curState = ly.Game.GetInstance().GetFSM().GetCurState();
-			if((ly.Game.GameState)curState.GetID() == ly.Game.GameState.PLAYING_INSTANCE)
+			if((ly.Game.EGameState)curState.GetID() == ly.Game.EGameState.GS_Playing_Instance)
 			{
 				ly.PlayingInstanceState playInst = curState as ly.PlayingInstanceState;
 				mCrossObj = playInst.CrossObj;
@@ -334,7 +334,7 @@ public class PlayerAI : ly.AI
 			// Outside an instance there is no section limit, so every x passes.
 			Vector2 kSectionClamp = new Vector2(float.MinValue, float.MaxValue);
 			Machine.State curState = ly.Game.GetInstance().GetFSM().GetCurState();
-			if((ly.Game.GameState)curState.GetID() == ly.Game.GameState.PLAYING_INSTANCE)
+			if((ly.Game.EGameState)curState.GetID() == ly.Game.EGameState.GS_Playing_Instance)
 			{
 				ly.PlayingInstanceState playInst = curState as ly.PlayingInstanceState;
 				kSectionClamp = playInst.SectionClamp;
@@ -391,7 +391,7 @@ public class PlayerAI : ly.AI
 			
 			mCrossObj = null;
 			Machine.State curState = ly.Game.GetInstance().GetFSM().GetCurState();
-			if((ly.Game.GameState)curState.GetID() == ly.Game.GameState.PLAYING_INSTANCE)
+			if((ly.Game.EGameState)curState.GetID() == ly.Game.EGameState.GS_Playing_Instance)
 			{
 				ly.PlayingInstanceState playInst = curState as ly.PlayingInstanceState;
 				mCrossObj = playInst.CrossObj;
@@ -937,7 +937,7 @@ public class PlayerAI : ly.AI
 		
 		Vector2 kSectionClamp = new Vector2(float.MinValue, float.MaxValue);
 		Machine.State curState = ly.Game.GetInstance().GetFSM().GetCurState();
-		if((ly.Game.GameState)curState.GetID() == ly.Game.GameState.PLAYING_INSTANCE)
+		if((ly.Game.EGameState)curState.GetID() == ly.Game.EGameState.GS_Playing_Instance)
 		{
 			ly.PlayingInstanceState playInst = curState as ly.PlayingInstanceState;
 			kSectionClamp = playInst.SectionClamp;

@@ -1,4 +1,3 @@
-using ly.Attack.AttackSubscibe;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,3 @@
-using Config;
-using ly.DBAttr;
 using UnityEngine;
 
 public class RollSprite : MonoBehaviour

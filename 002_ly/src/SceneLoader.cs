@@ -26,7 +26,7 @@ public class SceneLoader : UnityEngine.MonoBehaviour
 		// With no tips DB or an empty set, the current tip is left unchanged.
 		if (mTips != null && mTips.Data != null && mTips.Data.Length > 0) {
 			int tmp = mTips.Data.Length-1;
-			int idx = Maths.Random_.Range(0, tmp);
+			int idx = ly.Maths.Random_.Range(0, tmp);
 			string txt = mTips.Data[idx];
 			ly.ui.UIManager.GetInstance().UIMain.SetLoadingTip(txt);
 			

@@ -610,7 +610,7 @@ public class UIMain : MonoBehaviour
     }
 
     #region coroutine
-    public void ShowBlackScreen(bool isShow, float delayHideTime)
+    public void ShowBlackScreen(bool isShow, float delayHideTime = 0f)
     {
         GameObject blackScreenObj = mBlackScreen.gameObject;
 
@@ -665,7 +665,7 @@ public class UIMain : MonoBehaviour
     /// negative time applies at once, and a call that would not change the active state does
     /// nothing.
     /// </summary>
-    public void ShowUIObjEx(GameObject obj, bool isShow, float time)
+    public void ShowUIObjEx(GameObject obj, bool isShow, float time = 0f)
     {
         ShowWindowComponent showWindowComponent = GetComponent<ShowWindowComponent>();
 

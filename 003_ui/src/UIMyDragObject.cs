@@ -30,6 +30,12 @@ public class ItemParam
 /// </summary>
 public class UIMyDragObject : UIDragObject
 {
+    // The group an item belongs to (Param.group).
+    public enum dragGroup
+    {
+        E_BAG,
+    }
+
     public delegate void deleOnPress(UIMyDragObject caller,bool press);
     public delegate void deleOnClick(UIMyDragObject caller);
     public delegate void deleOnDrag(UIMyDragObject caller, Vector2 delta);

@@ -14,6 +14,20 @@ namespace ly
 	/// </summary>
 	public class ActivityManager
 	{
+		/// <summary>Which list the activity window shows: the entries of style 1 or of style 2.</summary>
+		public enum EClickStyle
+		{
+			ActivityBtn = 1,
+			CompetitiveBtn = 2,
+		}
+
+		/// <summary>NotifyActivityStat.activity_stat.</summary>
+		public enum EActStat
+		{
+			ING = ActivityStat.ACTIVITY_STAT_START,
+			FINISHED = ActivityStat.ACTIVITY_STAT_STOP,
+		}
+
 		public delegate void	deleOnActivityChange(ushort id);
 		public delegate void	deleOnRewardWinVPButton(ushort activityid, bool start_end);
 
@@ -186,7 +200,7 @@ namespace ly
 
 			// GLCK and HBYR are not stored in mItems. Instead they add or remove a reward package
 			// under key 32001, so GetActivityState returns null for them.
-			if(msg.activity_type == (ushort)ActivityType.GLCK)
+			if(msg.activity_type == (ushort)ActivityType.ACTIVITY_TYPE_DRINK_VP_FIRST)
 			{
 				if(msg.activity_stat == 1)
 				{
@@ -226,7 +240,7 @@ namespace ly
 					RewardManager.GetInstance().OnNotifyGiftChangeCallback();
 				}
 			} 
-			else if(msg.activity_type == (ushort)ActivityType.HBYR)
+			else if(msg.activity_type == (ushort)ActivityType.ACTIVITY_TYPE_DRINK_VP_SECOND)
 			{
 				if(msg.activity_stat == 1)
 				{

@@ -101,7 +101,7 @@ namespace ly
 		private bool mbIsInited;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public AnimationEffect(InitData kData, GameObject kTarget, DestroyByTimeComponent.EndCallBack kEnd)
+		public AnimationEffect(InitData kData, GameObject kTarget = null, DestroyByTimeComponent.EndCallBack kEnd = null)
 		{
 			mkData = kData;
 			mkTarget = kTarget;

@@ -6,7 +6,7 @@ using Net;
 using zenvodor.protocol;
 using ly.Maths;
 using fsm;
-using Skill;
+using static ly.Skill;
 using static zenvodor.protocol.c2ss;
 using static zenvodor.protocol.ss2c;
 using zenvodor.app.unit;
@@ -216,9 +216,9 @@ namespace ly
 				return false;
 			}
 
-			Skill.Skill kCurSkill = mOwner.GetCurSkill();
+			Skill kCurSkill = mOwner.GetCurSkill();
 		
-			Skill.Skill kNewSkill = mOwner.GetSelfSkill(uiSkillID);
+			Skill kNewSkill = mOwner.GetSelfSkill(uiSkillID);
 			if (!CheckSkillCast(kNewSkill, 0, bAttackByKey))
 			{
 				return false;
@@ -275,10 +275,10 @@ namespace ly
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private void AttackAction(int skillIndex, bool bUseByKey)
 		{	
-			Skill.Skill kCurSkill = mOwner.GetCurSkill();
+			Skill kCurSkill = mOwner.GetCurSkill();
 			if (kCurSkill != null)
 			{
-				Skill.Skill.SkillAction kSkillAction = kCurSkill.GetAction(skillIndex);
+				Skill.SkillAction kSkillAction = kCurSkill.GetAction(skillIndex);
 
                 if (mIsSendMsg)
                 {
@@ -349,7 +349,7 @@ namespace ly
 			// uint.MaxValue marks "nothing queued". It is also rejected by Attack.
 			if (muiNextSkill != uint.MaxValue)
 			{
-				Skill.Skill kCurSkill = mOwner.GetCurSkill();
+				Skill kCurSkill = mOwner.GetCurSkill();
 				// Combo chaining: when the queued skill is the one already running, the next
 				// action index is used, wrapping to 0 after the last. For example, with 3 actions,
 				// index 2 goes to 0.
@@ -381,7 +381,7 @@ namespace ly
 				}
 				else
 				{
-					Skill.Skill kNewSkill = mOwner.GetSelfSkill(muiNextSkill);
+					Skill kNewSkill = mOwner.GetSelfSkill(muiNextSkill);
 					if (kNewSkill != null && CheckSkillCast(kNewSkill, 0, mbNextSkillUseByKey))
 					{
 						// The current skill is interrupted before Attack so that Attack sees no
@@ -420,7 +420,7 @@ namespace ly
 		}
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-		private void ShowMpNotEnough(Skill.Skill.SkillAction kAction)
+		private void ShowMpNotEnough(Skill.SkillAction kAction)
 		{
             mkEventCtrl.FireEvent((uint)AttackEvent.AE_SkillCostMpNotEnough, kAction);
 		}
@@ -436,20 +436,20 @@ namespace ly
 		}
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-		public bool IsSkillCanCast(Skill.Skill kSkill, int iActionIndex)
+		public bool IsSkillCanCast(Skill kSkill, int iActionIndex)
 		{
             return IsSkillCanCast(kSkill, iActionIndex, true);
 		}
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool IsSkillCanCast(Skill.Skill kSkill, int iActionIndex, bool bAttackByKey)
+        public bool IsSkillCanCast(Skill kSkill, int iActionIndex, bool bAttackByKey)
 		{
 			if (kSkill == null)
 			{
 				return false;
 			}
 			
-			Skill.Skill.SkillAction kSkillAction = kSkill.GetAction(iActionIndex);
+			Skill.SkillAction kSkillAction = kSkill.GetAction(iActionIndex);
 			if (IsInAttackDisableState(kSkillAction)) 
 			{
 				return false;
@@ -459,7 +459,7 @@ namespace ly
 		}
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool CheckSkillCast(Skill.Skill kSkill, int iActionIndex, bool bAttackByKey)
+        public bool CheckSkillCast(Skill kSkill, int iActionIndex, bool bAttackByKey)
 		{
 			bool bMessageOk = false;
 			
@@ -468,7 +468,7 @@ namespace ly
 				return false;
 			}
 			
-			Skill.Skill.SkillAction kSkillAction = kSkill.GetAction(iActionIndex);
+			Skill.SkillAction kSkillAction = kSkill.GetAction(iActionIndex);
 			if (kSkillAction == null)
 			{
 				return false;
@@ -489,7 +489,7 @@ namespace ly
 		}
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool IsInAttackDisableState(Skill.Skill.SkillAction kAction)
+        public bool IsInAttackDisableState(Skill.SkillAction kAction)
 		{
             // Always blocked by any flag in the mask. Flag bit 1 blocks only skills without
             // SKILL_FLAG_NORMAL_SKILL.
@@ -502,7 +502,7 @@ namespace ly
 		}
 		
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool IsMPEnough(Skill.Skill.SkillAction kAction, bool bAttackByKey)
+        public bool IsMPEnough(Skill.SkillAction kAction, bool bAttackByKey)
 		{
             // Key and manual casts may cost different MP. AttackAction spends the matching cost.
             uint uiCostMP = bAttackByKey ? kAction.mkActionData.mkSkillInfo.muiCostMPKey : kAction.mkActionData.mkSkillInfo.muiCostMPHand;
@@ -779,7 +779,7 @@ namespace ly
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnAttack(object kArgs)
         {
-            mOwner.AuraCtrl.DelAuras((uint)AuraState.Singing);
+            mOwner.AuraCtrl.DelAuras((ushort)AuraState.Singing);
             // Offline or in a local instance, only battle state is refreshed and the pose is kept.
             // Online, any attack or move leaves the defence pose.
             if (!Game.GetInstance().IsNetMode() || Game.GetInstance().IsLocalInstance())
@@ -792,7 +792,7 @@ namespace ly
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnActorMove()
         {
-            mOwner.AuraCtrl.DelAuras((uint)AuraState.Singing);
+            mOwner.AuraCtrl.DelAuras((ushort)AuraState.Singing);
             if (!Game.GetInstance().IsNetMode() || Game.GetInstance().IsLocalInstance())
             {
                 mOwner.UpdateBattleState();

@@ -70,7 +70,7 @@ namespace ly
         private AuraInfo mkAuraInfo = null;
         private bool mbEffective = false;
         private bool mbNeedDel = false;
-        private UnitID mkCasterID = 0;
+        private UnitID mkCasterID = new UnitID();
         private UpdateFunc mkUpdateFunc = null;
         public OnAuraEnd mkOnAuraEnd = null;
 

@@ -322,7 +322,7 @@ namespace ly
 
         public bool DelAurasOnDead()
         {
-            // Locally run auras are removed by the AF_DEL_ON_DEAD flag; in server-driven mode only
+            // Locally run auras are removed by the AF_RECOVERY_AFTER_DIE flag; in server-driven mode only
             // the attached visual effects are destroyed and the server removes the states.
             if (!mIsRecvMsg)
             {
@@ -331,7 +331,7 @@ namespace ly
                 {
                     var kAura = kE.Current.Value;
                     if (kAura.NeedDel == false && kAura.AuraInfo_P != null &&
-                        FlagOperate.HasFlag((int)kAura.AuraInfo_P.aura_flags, (int)Aura.AuraFlags.AF_DEL_ON_DEAD))
+                        FlagOperate.HasFlag((int)kAura.AuraInfo_P.aura_flags, (int)Aura.AuraFlags.AF_RECOVERY_AFTER_DIE))
                     {//该光环带有死亡会被删除的符号
                         kAura.DelAura();
                     }
@@ -364,7 +364,7 @@ namespace ly
             {
                 if (kAura.NeedDel == false && 
                     kAura.AuraInfo_P != null &&
-                    FlagOperate.HasFlag((int)kAura.AuraInfo_P.aura_flags, (int)Aura.AuraFlags.AF_DEL_ON_BATTLEEND))
+                    FlagOperate.HasFlag((int)kAura.AuraInfo_P.aura_flags, (int)Aura.AuraFlags.AF_RECOVERY_AFTER_BATTLE))
                 {//该光环带战斗结束被删除的符号
                     kAura.DelAura();
                 }
@@ -433,7 +433,7 @@ namespace ly
                 Aura.AuraInfo kInfo = av.AuraInfo_P;
                 // effect_type is compared after casting the raw ushort to the effect type enum, so
                 // every live aura of that effect type is ended.
-                if (kInfo.effect_type == (DBEnumEffect.EffectType)(effect_type))
+                if (kInfo.effect_type == (EffectType)(effect_type))
                 {
                     av.DelAura();
                 }

@@ -1,6 +1,5 @@
 using Net;
 using zenvodor.app.item;
-using zenvodor.data;
 using zenvodor.protocol;
 using static zenvodor.protocol.ss2c;
 using UnityEngine;
@@ -10,6 +9,12 @@ namespace ly
 {
     public class AvatarCtrl : BaseCtrl
     {
+        // The avatar counts as enabled while its actor is shown.
+        public bool IsEnabled
+        {
+            get { return mOwner.Visible; }
+        }
+
         public string DefaultWeapon
         {
             get

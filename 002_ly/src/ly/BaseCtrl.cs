@@ -1,6 +1,5 @@
 using UnityEngine;
 using ly.ui;
-using math = textAsset.math;
 
 using csv;
 

@@ -168,7 +168,7 @@ namespace ly
 		{
 			// A miss shows only the miss text: no combo, block, critical or damage handling
 			// follows.
-			if( (dmg.EffectType & (ushort)UnderAttackerInfo.AE_MISS) != 0 )
+			if( (dmg.EffectType & (ushort)Skill.Damage.EDamageEffect.DE_DODGE) != 0 )
 			{
 				mOwner.ShowDamageMiss();
 				return;
@@ -185,12 +185,12 @@ namespace ly
 				AddBeattackCount( dmg.BulletInfo.DamageCount );
 			}
 			
-			if( (dmg.EffectType & (ushort)UnderAttackerInfo.AE_DEFEND) != 0 )
+			if( (dmg.EffectType & (ushort)Skill.Damage.EDamageEffect.DE_BLOCK) != 0 )
 			{
 				mOwner.ShowDamageBlock();
 			}
 			
-			bool critic = (dmg.EffectType & (ushort)UnderAttackerInfo.AE_CRTICAL) != 0;
+			bool critic = (dmg.EffectType & (ushort)Skill.Damage.EDamageEffect.DE_CRITIC) != 0;
 			if( critic )
 			{
 				dmg.src.ShowDamageCritical();
@@ -202,8 +202,8 @@ namespace ly
 			}
 			
 			// && binds tighter than ||, so a walking owner always sends a walk end, while a
-			// running owner only does so when the hit state is not BS_Normal.
-			if( dmg.BeattackState != Skill.Damage.EBeattackState.BS_Normal 
+			// running owner only does so when the hit state is not BS_None.
+			if( dmg.BeattackState != Skill.Damage.EBeattackState.BS_None 
 				&& mOwner.IsRunning() 
 				|| mOwner.IsWalking() )
 			{
@@ -306,7 +306,7 @@ namespace ly
 						ReqDeathNotify msg = ReqDeathNotify.SInstance;
 						msg.src_attack = unitID;
 						msg.dst_attack = mOwner.UID;
-						msg.attack_dir = (byte)mOwner.GetActorDir();
+						msg.attack_dir = mOwner.GetActorDir();
 						msg.dead_type_id = mOwner.TypeIdx;
 						// Positions are sent as world x and z times 100, truncated toward zero by
 						// the int cast.
@@ -349,7 +349,7 @@ namespace ly
 			UnderAttackerInfo psInfo = beattackMsg.under_attack_infos[iIndex];
 			Actor attacker = Game.GetInstance().MainInterface.GetActor( beattackMsg.src_attack ); 
 				
-			bool critic = (psInfo.attack_effect & (ushort)UnderAttackerInfo.AE_CRTICAL) != 0;
+			bool critic = (psInfo.attack_effect & (ushort)Skill.Damage.EDamageEffect.DE_CRITIC) != 0;
 			// The local player's own hits, and on the main machine hits from type 1 sources or
 			// sources with IsCreaterOnline 0, only show numbers; the hit reaction is not replayed
 			// for them.
@@ -363,7 +363,7 @@ namespace ly
 					mOwner.DoDamage( (int)psInfo.damage, SShowDamageDelayStep * (iIndex * kBulletInfo.DamageCount + i), (sbyte)(-psInfo.dir), critic );
 				}
 			}
-			else if( (psInfo.attack_effect & (ushort)UnderAttackerInfo.AE_MISS) == 0 )
+			else if( (psInfo.attack_effect & (ushort)Skill.Damage.EDamageEffect.DE_DODGE) == 0 )
 			{
 				Skill.Damage dmg = new Skill.Damage();
 				dmg.src = kSrc;
@@ -376,7 +376,7 @@ namespace ly
 				dmg.DamageValue = (int)psInfo.damage;
 				
 				//校正位置				
-				if( dmg.BeattackState != Skill.Damage.EBeattackState.BS_Normal )
+				if( dmg.BeattackState != Skill.Damage.EBeattackState.BS_None )
 				{
 					if( mOwner.IsWalking() || mOwner.IsRunning() )
 					{
@@ -434,7 +434,7 @@ namespace ly
 				}
 			}
 			
-			if( (psInfo.attack_effect & (ushort)UnderAttackerInfo.AE_DEFEND) != 0 )
+			if( (psInfo.attack_effect & (ushort)Skill.Damage.EDamageEffect.DE_BLOCK) != 0 )
 			{
 				mOwner.ShowDamageBlock();
 			}

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Net;
-using Config;
 using zenvodor.protocol;
 using zenvodor.app.activity;
 using static zenvodor.protocol.c2ss;

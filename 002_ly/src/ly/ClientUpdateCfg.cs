@@ -27,7 +27,7 @@ namespace ly
                 return (miClientUpdateEnable == 1) ? true : false;
             }
         } 
-        public ClientUpdateCfg(string strName, string strPath)
+        public ClientUpdateCfg(string strName, string strPath = null)
             : base(strName, strPath)
         {
             miClientUpdateEnable = -1;

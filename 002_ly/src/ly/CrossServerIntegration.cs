@@ -4,13 +4,11 @@ using zenvodor.protocol;
 using zenvodor.protocol.c2ls;
 using zenvodor.app.unit;
 using UnityEngine;
-using ICSharpCode.SharpZipLib.Zip;
 using static zenvodor.protocol.c2ws;
 using static zenvodor.protocol.ls2c;
 using zenvodor.protocol.c2fep;
 using UnityEngine.Networking;
 using zenvodor.protocol.fep2c;
-using zenvodor.protocol.zoneserver2client;
 using ly.ui;
 
 namespace ly

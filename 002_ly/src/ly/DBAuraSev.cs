@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using csv;
 using zenvodor.app.unit;
-using zenvodor.app.delegates;
-using BaseComponents.LogSys;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 

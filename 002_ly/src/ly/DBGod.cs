@@ -2,11 +2,9 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
-using ICSharpCode.SharpZipLib.Zip;
 
 using zenvodor.app;
 using zenvodor.app.godhood;
-using zenvodor.app.talent;
 using zenvodor.app.unit;
 namespace ly
 {   

@@ -2,12 +2,10 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
-using ICSharpCode.SharpZipLib.Zip;
 
 using zenvodor;
 using zenvodor.app;
 using zenvodor.app.godhood;
-using zenvodor.app.talent;
 using zenvodor.app.unit;
 namespace ly
 {      

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
-using ICSharpCode.SharpZipLib.Zip;
 
 namespace ly
 {
@@ -11,6 +10,15 @@ namespace ly
     /// </summary>
     public class DBGuide : DBTextResource
     {
+        /// <summary>
+        /// Trigger kinds named from the instance's side: a guide that opens when an instance's
+        /// story ends (GuideManager.TrigerType.TYPE_STORYEND, with the story id as parameter).
+        /// </summary>
+        public enum TrigeType : byte
+        {
+            TT_INSTANCE = (byte)GuideManager.TrigerType.TYPE_STORYEND,
+        }
+
         //引导信息类
         public class Guide
         {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using logTools;
 
 using zenvodor.app;
 using zenvodor.app.guild;

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
 
-using zenvodor.framework;
-using zenvodor.framework.ObjectPool;
-using CGLib;
 using zenvodor.app;
 using zenvodor.app.scene;
 

@@ -176,7 +176,7 @@ namespace ly {
 	/// <summary>
 	/// Base for attributes that turn one text value into a typed field value by reflection.
 	/// </summary>
-	public abstract class Data2StringParseAttribute:Attribute{
+	public abstract class Data2StringParseAttribute:System.Attribute{
 		public abstract void Parse(object kTarget,FieldInfo kInfo,string strValue);
 	}
 

@@ -4,7 +4,6 @@ namespace ly {
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;
     using System.Xml;
-    using zenvodor.data;
 
     /// <summary>
     /// Version history read from XML; it keeps the highest value seen for each version part and two

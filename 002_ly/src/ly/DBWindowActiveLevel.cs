@@ -2,7 +2,6 @@ namespace ly {
 	using System.Collections.Generic;
 	using System.Runtime.CompilerServices;
 	using ly.ui;
-	using zenvodor.data;
 	using zenvodor.app.unit;
 
 	/// <summary>

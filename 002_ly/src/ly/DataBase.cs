@@ -202,7 +202,7 @@ public class DBItem : DBTextResource
 
             // Mirrors the scroll filter in InitItems, so the binary and CSV load paths fill
             // mReelItems with the same items.
-            if (itemInfo.main_type == (byte)ItemMainType.MaterialType)
+            if (itemInfo.main_type == (byte)ItemMainType.ITEM_MAIN_TYPE_STUFF)
             {
                 if (itemInfo.sub_type == (byte)MaterialSubType.MaterialType_1 || itemInfo.sub_type == (byte)MaterialSubType.MaterialType_3)
                 {
@@ -280,7 +280,7 @@ public class DBItem : DBTextResource
 			item.sort_index							= ParseUI_s(mTable.Select (i, "sort_index"), 0);
             // Material items of sub type 1 or 3 are the scroll items listed by
             // GetReelItemsByLevelAndSubType.
-            if (item.main_type == (byte)ItemMainType.MaterialType)
+            if (item.main_type == (byte)ItemMainType.ITEM_MAIN_TYPE_STUFF)
             {
                 if (item.sub_type == (byte)MaterialSubType.MaterialType_1 || item.sub_type == (byte)MaterialSubType.MaterialType_3)
                 {

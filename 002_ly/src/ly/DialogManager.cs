@@ -1,7 +1,5 @@
 using System;
 using System.Runtime;
-using ly.Collections;
-using ly.File;
 using ly.Maths;
 
 namespace ly

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using com.game.manager;
 
 namespace ly
 {
@@ -60,6 +59,12 @@ namespace ly
             // The index is not checked against T. A value outside 0..n-1 throws
             // IndexOutOfRangeException.
             this.mkFunctionList[uiEvent].Call(kArgs);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void FireEvent(T kEvent, object kArgs)
+        {
+            this.FireEvent((uint)(int)((object)kEvent), kArgs);
         }
     }
 }

@@ -9,7 +9,6 @@ using UnityEngine;
 using fsm;
 
 using Net;
-using org.vxwo.csharp.json;
 using zenvodor.protocol;
 using static zenvodor.protocol.ss2c;
 using zenvodor.protocol.c2fep;
@@ -20,12 +19,10 @@ using static zenvodor.protocol.ws2c;
 using zenvodor.app;
 using zenvodor.app.scene;
 using zenvodor.app.item;
-using BillPlatform;
 using ly;
 using ly.ui;
 using cfg;
 
-using weapon;
 using Quabeto;
 
 using Debug = UnityEngine.Debug;
@@ -2734,6 +2731,7 @@ namespace ly
             EP_91_ANDROID = 6,
             EP_MI = 7,
             EP_UC = 8,
+            EP_PC = 9,
 
             // KEEP BEG! android
 			EP_BELRAVEL_Android_1 = 11,

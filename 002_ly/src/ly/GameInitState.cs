@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System;
 using System.IO;
 using System.Threading;
-using Constants;
 using ly.ui;
-using package;
 using Quabeto;
 using fsm;
 
@@ -554,7 +552,7 @@ namespace ly
                 {
                     // Only the first pass asks the player to confirm the download size. Later
                     // passes start downloading without a dialog.
-                    UIManager.GetInstance().ShowNoticeDlg(OnUpdateOK, AssetManager.GetUpdateMsg(length));
+                    UIManager.GetInstance().ShowNoticeDlg(OnUpdateOK, AssetManager.GetUpdateMsg(length), null);
                 }
                 else
                 {
@@ -1855,7 +1853,7 @@ namespace ly
                     if (kUIMain != null)
                     {
                         kUIMain.SetLoadingTip("请更新最新客户端");
-                        kUIMgr.ShowNoticeDlg(OnClickClientUpdate, "您的游戏版本过低，需要更新游戏");
+                        kUIMgr.ShowNoticeDlg(OnClickClientUpdate, "您的游戏版本过低，需要更新游戏", null);
                     }
                     // The event is raised even when there is no UIMain to show the update dialog,
                     // so the machine still moves to the client-update state.
@@ -1887,7 +1885,7 @@ namespace ly
 
             // Each OK on this dialog retries the download. There is no limit on the number of
             // retries.
-            UIManager.GetInstance().ShowNoticeDlg(OnDownloadClientUPdateOKClick, SDownloadClientUpdateCfgFailed);
+            UIManager.GetInstance().ShowNoticeDlg(OnDownloadClientUPdateOKClick, SDownloadClientUpdateCfgFailed, null);
         }
 
         private void OnDownloadClientUPdateOKClick(object kArgs)

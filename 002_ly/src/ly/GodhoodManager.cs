@@ -4,7 +4,6 @@ using Net;
 using zenvodor.app.godhood;
 using static zenvodor.protocol.c2ss;
 using static zenvodor.protocol.ss2c;
-using zenvodor.QMDataTable.QMDataTable;
 
 namespace ly
 {

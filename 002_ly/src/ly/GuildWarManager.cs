@@ -2,12 +2,8 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using zenvodor.app.activity;
-using zenvodor.protocol.s2c;
 using Net;
 using static zenvodor.protocol.c2ss;
-using GamePackage.Core.network;
-using zenvodor.enumdef.b2s;
-using zenvodor.protocol.s2cb;
 using static zenvodor.protocol.ss2c;
 namespace ly
 {

@@ -570,9 +570,9 @@ namespace ly
 				auth = auth.Replace("\n", "");
 				string verifyString = AssetManager.GetMD5(auth + timeStamp + "<LOGIN_VERIFY_KEY>");
 				url = string.Format("{0}/login?req=dologin&auth={1}&verify={2}&gameName={3}&time={4}" +
-					"&operator={5}&serverRealmID={6}&hash={7}platform={8}",
+					"&operator={5}&serverRealmID={6}&hash={7}&platform={8}",
 					mPortalURL, auth, verifyString, 
-					Game.GetInstance().GameName, timeStamp, serverType, serverId, hash, uid);
+					Game.GetInstance().GameName, timeStamp, serverType, serverId, hash, platformString);
 			}else if(Game.GetInstance().Platform == Game.EPlatform.EP_91_ANDROID){
                 url = BuildBaiduMobileLoginUrl(hash, timeStamp, serverId, serverType, user, password);
             }else if(Game.GetInstance().Platform == Game.EPlatform.EP_360){

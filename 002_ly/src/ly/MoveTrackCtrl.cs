@@ -232,7 +232,7 @@ namespace ly
                     // from the head step's direction.
                     mOwner.TurnDir(mCurStep.dir);
                     //移动指令 继续朝前走
-                    if (EActorStepType.AT_WALK == step.type)
+                    if (EActorStepType.AT_WALK_BEGIN == step.type)
                     {
                         mOwner.WalkAlong(step.dir);
                         RemoveFirstStep();
@@ -248,7 +248,7 @@ namespace ly
                 else
                 {
                     //移动指令 继续朝前走
-                    if (EActorStepType.AT_WALK == step.type)
+                    if (EActorStepType.AT_WALK_BEGIN == step.type)
                     {
                         // If the actor would overshoot or is facing off course, it is snapped onto
                         // the step point rather than left to drift.

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using zenvodor.common;
 using zenvodor.protocol;
-using zenvodor.protocol.ul2c;
-using cs_ul2c;
 using zenvodor.app;
+using zenvodor.app.unit;
 using UnityEngine;
 
 namespace ly

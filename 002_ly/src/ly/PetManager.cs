@@ -360,7 +360,7 @@ namespace ly
                 mkSelfActor = kLocalPlayer;
                 if (mkSelfActor != null)
                 {
-                    mkSelfActor.SubscribeActorEvent(ly.Actor.ActorEvent.AE_PetChange, FirePetDisplayChange);
+                    mkSelfActor.SubscribeActorEvent(Actor.ActorEvent.AE_PetChange, FirePetDisplayChange);
                 }
             }
 

@@ -1,32 +1,17 @@
 using System;
 using fsm;
 using zenvodor.data;
-using zenvodor.logic;
 using static zenvodor.protocol.c2ss;
 using static zenvodor.protocol.ss2c;
-using zenvodor.elem;
-using zenvodor.levent;
 
 using Net;
-using zenvodor.app.skill;
-using zenvodor.app.skein;
 using zenvodor.app.unit;
 using zenvodor.app.quest;
-using zenvodor.logic.player;
-using zenvodor.logic.skill;
-using zenvodor.helper;
-using zenvodor.logic.category_skill;
 using zenvodor.app.item;
-using zenvodor.logic.item;
-using zenvodor.protocol.ss2gac;
 using zenvodor.app.team;
 
-using zenvodor.app.map;
-using zenvodor.protocol.c2s;
-using ly.tutorial;
 using zenvodor.app.shop;
 using UnityEngine;
-using zenvodor.app.pack;
 using zenvodor.app.relation;
 
 namespace ly
@@ -135,21 +120,21 @@ namespace ly
             {
                 return;
             }
-            Game.GetInstance().LocalPlayerID.type = (uint)UNIT_TYPE.UNIT_TYPE_SELF;
-            Game.GetInstance().GetLocalPlayer().mUintID.type = (uint)UNIT_TYPE.UNIT_TYPE_SELF;
+            Game.GetInstance().LocalPlayerID.type = (byte)UNIT_TYPE.UNIT_TYPE_SELF;
+            Game.GetInstance().GetLocalPlayer().mUintID.type = (byte)UNIT_TYPE.UNIT_TYPE_SELF;
 
             foreach (Actor actor in Game.GetInstance().MainInterface.PlayerSet.Values)
             {
                 if (actor.mUintID.obj_idx == Game.GetInstance().LocalPlayerID.obj_idx)
                 {
-                    actor.mUintID.type = (uint)UNIT_TYPE.UNIT_TYPE_SELF;
+                    actor.mUintID.type = (byte)UNIT_TYPE.UNIT_TYPE_SELF;
                 }
             }
             foreach (Actor actor in Game.GetInstance().MainInterface.ActorSet.Values)
             {
                 if (actor.mUintID.obj_idx == Game.GetInstance().LocalPlayerID.obj_idx)
                 {
-                    actor.mUintID.type = (uint)UNIT_TYPE.UNIT_TYPE_SELF;
+                    actor.mUintID.type = (byte)UNIT_TYPE.UNIT_TYPE_SELF;
                 }
             }
             //服务端把左上角的那几个自己给发过来了，妈蛋

@@ -2429,7 +2429,7 @@ namespace ly
 
                         // A relive replaces the remaining time with the server's added time rather
                         // than adding to it.
-                        mRemainTime = new Timer(kReliveRep.add_time * 1000, false);
+                        mRemainTime = new Timer((int)(kReliveRep.add_time * 1000), false);
                         ClientEventMgr.GetInstance().FireEvent(ClientEvent.CE_PVEINST_RESUME, new CEventBaseArgs(kReliveRep.add_time * 1000));
 
                         ui.UIBaseWindow kReliveWnd = ui.UIManager.GetInstance().GetWindow("UIInstRewardWindow");
@@ -2497,7 +2497,7 @@ namespace ly
                         mBuyTimeCount = 0;
                     }
 
-                    __resume(kBuyTimeRep.add_time * 1000);
+                    __resume((int)(kBuyTimeRep.add_time * 1000));
                     break;
 
                 case (ushort)MsgIDSceneSC.kMSGIDX_NOTIFY_TIME_OVER:

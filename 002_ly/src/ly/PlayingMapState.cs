@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using GameUtils;
 using UnityEngine;
-using SG;
 using Quabeto;
 using ly.ui;
-using Logic;
 using Net;
 
 namespace ly
@@ -233,7 +230,7 @@ namespace ly
             if (kCamera != null
                 )
             {
-                Game.GetInstance().UpdateUnitCache();
+                Game.GetInstance().UpdateUnitCache(false);
 
                 if (!mCreatePortal)
                 {

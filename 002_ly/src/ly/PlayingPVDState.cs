@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using fsm;
-using DBDataType;
-using DBCFData;
-using DBXMLCFGProcesser;
-using DBUtils;
 using Quabeto;
 using zenvodor.app.unit;
 using zenvodor.protocol;

@@ -255,7 +255,7 @@ namespace ly {
 			bool actionTriggered = false;
 			if (item.mType == DBCommandList.Command.CmdType.CT_NormalAtk) { 
 				// In always-run mode the player must also not be running before a normal attack.
-				if (Game.GetInstance().ControlMode != Game.EControlMode.EC_ALWAYSRUN) {
+				if (Game.GetInstance().ControlMode != Game.EControlMode.EC_ALWAYSRUN_CANJUMP) {
 					if (!Game.GetInstance().MainInterface.GetLocalPlayer().IsJumping()
 						&& Game.GetInstance().MainInterface.GetLocalPlayer().IsGrounded()
 						&& !Game.GetInstance().MainInterface.GetLocalPlayer().IsPlayingGrounded()
@@ -271,7 +271,7 @@ namespace ly {
 					}
 				}
 			} else if (item.mType == DBCommandList.Command.CmdType.CT_Skill || item.mType == DBCommandList.Command.CmdType.CT_Defance) { 
-				if (Game.GetInstance().ControlMode != Game.EControlMode.EC_ALWAYSRUN) {
+				if (Game.GetInstance().ControlMode != Game.EControlMode.EC_ALWAYSRUN_CANJUMP) {
 					if (!Game.GetInstance().MainInterface.GetLocalPlayer().IsJumping() 
 						&& Game.GetInstance().MainInterface.GetLocalPlayer().IsGrounded()) {
 						// The player faces the stored forward direction before the skill starts,
@@ -289,7 +289,7 @@ namespace ly {
 						actionTriggered = true;
 					}
 				}
-			} else if (Game.GetInstance().ControlMode == Game.EControlMode.EC_ALWAYSRUN && item.mType == DBCommandList.Command.CmdType.CT_RunningAtk) { 
+			} else if (Game.GetInstance().ControlMode == Game.EControlMode.EC_ALWAYSRUN_CANJUMP && item.mType == DBCommandList.Command.CmdType.CT_RunningAtk) { 
 				if (Game.GetInstance().MainInterface.GetLocalPlayer().IsRunning() 
 				    && Game.GetInstance().MainInterface.GetLocalPlayer().AttackCtrl.Attack(skillID)) {
 					actionTriggered = true;
@@ -314,7 +314,7 @@ namespace ly {
 					Game.GetInstance().MainInterface.GetLocalPlayer().AttackCtrl.Attack(skillID);
 					actionTriggered = true;
 				}
-			} else if (Game.GetInstance().ControlMode == Game.EControlMode.EC_ALWAYSRUN && item.mType == DBCommandList.Command.CmdType.CT_Run) { 
+			} else if (Game.GetInstance().ControlMode == Game.EControlMode.EC_ALWAYSRUN_CANJUMP && item.mType == DBCommandList.Command.CmdType.CT_Run) { 
 				actionTriggered = true;
 			} else if (Game.GetInstance().ControlMode != Game.EControlMode.EC_ALWAYSRUN_NOJUMP && item.mType == DBCommandList.Command.CmdType.CT_Jump) { 
 				actionTriggered = true;
@@ -433,7 +433,7 @@ namespace ly {
 				ResetAllCmd();
 				mStartAtk = false;
 				// In modes other than always-run, a frame where nothing fires reports CT_Run.
-				if (Game.GetInstance().ControlMode != Game.EControlMode.EC_ALWAYSRUN) {
+				if (Game.GetInstance().ControlMode != Game.EControlMode.EC_ALWAYSRUN_CANJUMP) {
 					if (mTriggerdCmdType == DBCommandList.Command.CmdType.CT_Null) {
 						mTriggerdCmdType = DBCommandList.Command.CmdType.CT_Run;
 					}
@@ -476,7 +476,7 @@ namespace ly {
 			if (mStartAtk && !bActing) {
 				mStartAtk = false;
 			}
-			if (Game.GetInstance().ControlMode != Game.EControlMode.EC_ALWAYSRUN) {
+			if (Game.GetInstance().ControlMode != Game.EControlMode.EC_ALWAYSRUN_CANJUMP) {
 				if (mTriggerdCmdType == DBCommandList.Command.CmdType.CT_Null) {
 					mTriggerdCmdType = DBCommandList.Command.CmdType.CT_Run;
 				}

@@ -457,11 +457,26 @@ namespace ly
             public sbyte BeatDir;
 
             public int DamageValue;
+            public int MPDamageValue;
             public ushort EffectType;
             private const float CORRECT_FACTOR = 1f;
             private const float SKILL_FACTOR = 1f;
             public DBBulletSev.BulletInfo BulletInfo;
             public uint SkillID;
+
+            public void Clear()
+            {
+                src = null;
+                target = null;
+                BeattackState = EBeattackState.BS_None;
+                BeatDir = 0;
+                DamageValue = 0;
+                MPDamageValue = 0;
+                EffectType = 0;
+                BulletInfo = null;
+                SkillID = 0;
+            }
+
             public bool CalcHitState()
             {
                 if (!this.IsHit(this.target))
@@ -924,7 +939,7 @@ namespace ly
 
                 if (Game.GetInstance().IsLocalInstance())
                 {
-                    foreach (var kAura in kSpell.mkSelfAuras)
+                    foreach (Aura.AuraInfo kAura in kSpell.mkSelfAuras)
                     {
                         this.mkSkillParent.SrcActor.AuraCtrl.AddAura(this.mkSkillParent.SrcActor.UID, kAura);
                     }
@@ -986,7 +1001,7 @@ namespace ly
             public void AttachAuraToTarget(Actor kTarget)
             {
                 var kSpell = this.mkActionParent.mkActionData.mkSkillInfo.mkSpellInfo;
-                foreach (var kAura in kSpell.mkTargetAuras)
+                foreach (Aura.AuraInfo kAura in kSpell.mkTargetAuras)
                 {
                     kTarget.AuraCtrl.AddAura(this.mkSkillParent.SrcActor.UID, kAura);
                 }

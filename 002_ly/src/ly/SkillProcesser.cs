@@ -100,9 +100,9 @@ namespace ly
                     if (canAttack)
                     {
                         bool isPlayer = target is LocalPlayer;
-                        // The inherent-aura trigger depends on who was hit: TRIGGER_ATTACK when
-                        // the target is the LocalPlayer, TRIGGER_ATTACK_MONSTER otherwise.
-                        Aura.AuraTriggerType kInherenceTrigger = isPlayer ? Aura.AuraTriggerType.TRIGGER_ATTACK : Aura.AuraTriggerType.TRIGGER_ATTACK_MONSTER;
+                        // The inherent-aura trigger depends on who was hit: AFTER_UNDER_ATTACK when
+                        // the target is the LocalPlayer, AFTER_ATTACK otherwise.
+                        Aura.AuraTriggerType kInherenceTrigger = isPlayer ? Aura.AuraTriggerType.AURA_TRIGGER_TYPE_AFTER_UNDER_ATTACK : Aura.AuraTriggerType.AURA_TRIGGER_TYPE_AFTER_ATTACK;
 
                         //检测自己是否有被动技能可触发 没有或者不可触发就判断固有buff触发
                         var kSkillsSev = SkillManager.GetInstance().GetInhesionSkills();
@@ -115,7 +115,7 @@ namespace ly
                     //只有目标硬直结束才能够再次触发硬直结束
                     if (target.IsDead() || kInfo.CalcHitState())
                     {
-                        if (zenvodor.app.unit.FlagOperate.HasFlag(target.ChangeStateFlags, (int)kBulletInfo.ChangeStateMask)
+                        if (zenvodor.app.unit.FlagOperate.HasFlag(target.ChangeStateFlags, kBulletInfo.ChangeStateMask)
                             && !zenvodor.app.unit.FlagOperate.HasFlag((int)target.ActorAttribute.battle_state, (int)(zenvodor.app.unit.ActorState.ActorState_Dodge | zenvodor.app.unit.ActorState.ActorState_BeattackRight | zenvodor.app.unit.ActorState.ActorState_BeattackLeft))
                             && !target.IsFallDown())
                         {
@@ -145,8 +145,8 @@ namespace ly
                                 else
                                 {
                                     // An airborne target keeps floating until the limit is
-                                    // reached, then falls back to BS_Default.
-                                    kInfo.BeattackState = onCountLimit ? Skill.Damage.EBeattackState.BS_Default : Skill.Damage.EBeattackState.BS_Floatage;
+                                    // reached, then falls back to BS_None.
+                                    kInfo.BeattackState = onCountLimit ? Skill.Damage.EBeattackState.BS_None : Skill.Damage.EBeattackState.BS_Floatage;
                                 }
 
                             }

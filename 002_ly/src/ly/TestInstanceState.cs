@@ -2,8 +2,7 @@ using UnityEngine;
 using System;
 using System.Runtime.CompilerServices;
 using zenvodor.app.unit;
-using MobileDataTable;
-using Game;
+using static ly.Game;
 using ly.ui;
 using ly.Maths;
 using System.Collections.Generic;
@@ -116,11 +115,11 @@ namespace ly {
             sCache2.AOIMonster.type_idx = 10001u;
             sCache2.PosBorn = monsterPos;
             sCache2.HoleIndex = (byte)monsterID;
-            bool bSuccess = Game.Game.GetInstance().MainInterface.CreateLocalMonster(sCache2, Quaternion.identity, createAI);
+            bool bSuccess = Game.GetInstance().MainInterface.CreateLocalMonster(sCache2, Quaternion.identity, createAI);
             if (bSuccess == false)
                 return;
             // The cast assumes GetActor returns a Monster for the unit just created.
-            Monster monster = (Monster)Game.Game.GetInstance().MainInterface.GetActor(sCache2.UnitID);
+            Monster monster = (Monster)Game.GetInstance().MainInterface.GetActor(sCache2.UnitID);
             // Spawned monsters get a fixed life of 10.
             monster.CurLife = 10;
             mMonsterList.Add(monster.gameObject);
@@ -268,9 +267,9 @@ namespace ly {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Update() {
             base.Update();
-            if (Game.Game.GetInstance().MainInterface.GetComponent<global::CameraControl>() != null)
+            if (Game.GetInstance().MainInterface.GetComponent<global::CameraControl>() != null)
             {
-                Game.Game.GetInstance().UpdateUnitCache(false);
+                Game.GetInstance().UpdateUnitCache(false);
             }
             // Logs the live monster count only when it changes.
             if (sLastMonsterNum != mCurSectionData.monsterCurNum)
@@ -294,7 +293,7 @@ namespace ly {
                 Debug.LogError("TestInstanceState's Child State is null.");
             }
             base.Enter();
-            mInstanceID = Game.Game.GetInstance().PendingSceneID;
+            mInstanceID = Game.GetInstance().PendingSceneID;
             // InitVar runs after base.Enter and replaces the section data, brush and monster list,
             // so it must come before the table data below is filled in.
             InitVar();
@@ -304,7 +303,7 @@ namespace ly {
 
             mPlayersData = new Dictionary<zenvodor.app.unit.UnitID, PlayerAttr>();
             zenvodor.app.unit.PlayerAttr unit1 = new zenvodor.app.unit.PlayerAttr();
-            unit1.UID.obj_idx = Game.Game.GetInstance().LocalPlayerID.obj_idx;
+            unit1.UID.obj_idx = Game.GetInstance().LocalPlayerID.obj_idx;
             mPlayersData[unit1.UID] = unit1;
             DBInstance.Instance instanceLevel;
             // Always starts at the first hard entry, level 0 and section 0 of the pending
@@ -357,10 +356,10 @@ namespace ly {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         void StateUpdate_Loadlevel(fsm.Machine.State s) {
-            if (Game.Game.GetInstance().GetLoadAsyncOp() == null)
+            if (Game.GetInstance().GetLoadAsyncOp() == null)
                 return;
 
-            if (Game.Game.GetInstance().GetLoadAsyncOp().isDone)
+            if (Game.GetInstance().GetLoadAsyncOp().isDone)
             {
                 mNeedResetStepPos = true;
                 mMachine.React((int)ETransition.TR_LoadRes);
@@ -370,13 +369,13 @@ namespace ly {
         [MethodImpl(MethodImplOptions.NoInlining)]
         void StateEnter_LoadRes(fsm.Machine.State s) {
             UnitCacheInfo sCache = new UnitCacheInfo();
-            sCache.UnitID = Game.Game.GetInstance().LocalPlayerID;
+            sCache.UnitID = Game.GetInstance().LocalPlayerID;
             sCache.CacheType = UnitCacheInfo.EType.ET_Create;
             sCache.PosBorn = new Vector3(5, 2, 3);
             sCache.IsMoving = false;
             sCache.UnitID.type = 0;
             sCache.AOIPlayer.type_idx = 0;
-            Game.Game.GetInstance().PushUnitCacheData(sCache);
+            Game.GetInstance().PushUnitCacheData(sCache);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -391,17 +390,17 @@ namespace ly {
             else
             {
                 List<Vector2> vecPosSet = mCurSectionData.section.mPosSet;
-                bool bSetSuccess = Game.Game.GetInstance().MainInterface.SetPlayerByConfig(vecPosSet, mPlayersData);
+                bool bSetSuccess = Game.GetInstance().MainInterface.SetPlayerByConfig(vecPosSet, mPlayersData);
                 if (bSetSuccess == false)
                     return;
                 SetCameraClamp(mCurSectionData.section.mRangeMin, mCurSectionData.section.mRangeMax);
-                Game.Game.GetInstance().MainInterface.GetCameraControl().Target =
-                    Game.Game.GetInstance().MainInterface.GetLocalPlayer().transform;
+                Game.GetInstance().MainInterface.GetCameraControl().Target =
+                    Game.GetInstance().MainInterface.GetLocalPlayer().transform;
             }
 
             if (mLocalPlayer == null)
             {
-                mLocalPlayer = Game.Game.GetInstance().MainInterface.GetLocalPlayer();
+                mLocalPlayer = Game.GetInstance().MainInterface.GetLocalPlayer();
             }
             mMonsterBrushData.ResetMonsterNum();
             DBInstance.Instance.Hard.Level.Section.Camp sectionCamp;
@@ -434,10 +433,10 @@ namespace ly {
                 Main.DestroyObjImmediate(mCurSectionData.rightPlane);
             }
             //创建左右屏障
-            mCurSectionData.leftPlane = Game.Game.GetInstance().MainInterface.CreateObject("CollidePlane", lPos, rot);
+            mCurSectionData.leftPlane = Game.GetInstance().MainInterface.CreateObject("CollidePlane", lPos, rot);
             mCurSectionData.leftPlane.layer = LayerMask.NameToLayer("AirWall");
             mCurSectionData.leftPlane.GetComponent<MeshRenderer>().enabled = true;
-            mCurSectionData.rightPlane = Game.Game.GetInstance().MainInterface.CreateObject("CollidePlane", rPos, rotR);
+            mCurSectionData.rightPlane = Game.GetInstance().MainInterface.CreateObject("CollidePlane", rPos, rotR);
             mCurSectionData.rightPlane.layer = LayerMask.NameToLayer("AirWall");
             mCurSectionData.rightPlane.GetComponent<MeshRenderer>().enabled = true;
 
@@ -447,7 +446,7 @@ namespace ly {
         [MethodImpl(MethodImplOptions.NoInlining)]
         void StateEnter_WalkingToNext(fsm.Machine.State s) {
             DBInstance.Instance.Hard.Level.Section section = GetNextSection();
-            CameraControl cameraControl = Game.Game.GetInstance().MainInterface.GetComponent<CameraControl>();
+            CameraControl cameraControl = Game.GetInstance().MainInterface.GetComponent<CameraControl>();
             if (section != null)
             {
                 // Only the right wall is removed, so the player can walk forward into the next
@@ -480,7 +479,7 @@ namespace ly {
                 GetNextLevel();
             }
             // Input is off while the player is walked automatically and comes back on arrival.
-            Game.Game.GetInstance().EnableInput(false);
+            Game.GetInstance().EnableInput(false);
             fWalkCurTime = Time.time;
             fWalkNextTime = 0;
         }
@@ -489,7 +488,7 @@ namespace ly {
         void StateUpdate_WalkingToNext(fsm.Machine.State s) {
             if (mLocalPlayer.MoveCtrl.HasReachedPos(mNextPos))
             {
-                Game.Game.GetInstance().EnableInput(true);
+                Game.GetInstance().EnableInput(true);
                 if (mHasNextSection)
                 {
                     mNeedResetStepPos = false;
@@ -517,10 +516,10 @@ namespace ly {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void StateEnter_InPlay(fsm.Machine.State s) {
-            mLocalPlayer = Game.Game.GetInstance().MainInterface.GetLocalPlayer();
+            mLocalPlayer = Game.GetInstance().MainInterface.GetLocalPlayer();
             // The local player's life is set very high for this stage.
             mLocalPlayer.CurLife = 1000000;
-            Game.Game.GetInstance().EnableInput(true);
+            Game.GetInstance().EnableInput(true);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -601,7 +600,7 @@ namespace ly {
         [MethodImpl(MethodImplOptions.NoInlining)]
         void SetCameraClamp(float fLeft, float fRight)
         {
-            CameraControl cameraControl = Game.Game.GetInstance().MainInterface.GetComponent<CameraControl>();
+            CameraControl cameraControl = Game.GetInstance().MainInterface.GetComponent<CameraControl>();
             // The limits are crossed on purpose: MinX takes the right edge plus 6.5 and MaxX takes
             // the left edge minus 6.5. Per the existing note, this keeps the walls closer to the
             // camera.
@@ -627,13 +626,13 @@ namespace ly {
             UnitID unitID = obj.UID;
             // Only actors that still exist are counted, so a repeated or late death event for a
             // destroyed unit does not lower the count twice.
-            Actor actor = (Actor)Game.Game.GetInstance().MainInterface.GetActor(unitID);
+            Actor actor = (Actor)Game.GetInstance().MainInterface.GetActor(unitID);
             if (actor != null)
             {
                 actor.SetAI(null);
                 // The AI is cleared first so the dying actor stops acting during the delay passed
                 // to DestroyActor.
-                Game.Game.GetInstance().MainInterface.DestroyActor(unitID, 5);
+                Game.GetInstance().MainInterface.DestroyActor(unitID, 5);
                 mCurSectionData.monsterCurNum--;
                 if(mCurSectionData.monsterCurNum < 0)
                 {

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ClientEvent_def;
 using zenvodor.app.title;
 using zenvodor.app.unit;
-using Actor_def;
-using Actor_data;
 
 // 称号管理器
 namespace ly

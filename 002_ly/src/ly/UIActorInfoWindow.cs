@@ -104,7 +104,7 @@ namespace ly
                 UIAutoAlignWindow kAutoAlginWin = UIAutoAlignWindowManager.GetInstance().GetAutoAlignWindow();
                 if (null != kAutoAlginWin)
                 {
-                    kAutoAlginWin.CreateSpringWindow<UIActorInfoWindow>(this);
+                    kAutoAlginWin.CreateSpringWindow(this);
                 }
             }
 

@@ -4,7 +4,6 @@ using Net;
 using static zenvodor.protocol.c2ss;
 using static zenvodor.protocol.ss2c;
 using zenvodor.app.groupdef;
-using zenvodor.app.commondef;
 
 namespace ly
 {
@@ -262,11 +261,11 @@ namespace ly
 						{
 							// slot_index is not range-checked here, so an index outside
 							// member_info throws.
-							mCurTeamInfo.member_info[msg.slot_index].slot_status = zenvodor.app.groupdef.SlotStatus.SS_SITTING;
+							mCurTeamInfo.member_info[msg.slot_index].slot_status = (byte)zenvodor.app.groupdef.SlotStatus.SS_SITTING;
 						}
 						else
 						{
-							mCurTeamInfo.member_info[msg.slot_index].slot_status = zenvodor.app.groupdef.SlotStatus.SS_GAMING;
+							mCurTeamInfo.member_info[msg.slot_index].slot_status = (byte)zenvodor.app.groupdef.SlotStatus.SS_GAMING;
 						}
 						ClientEventMgr.GetInstance().FireEvent(ClientEvent.CE_GVE_TEAM_SITESTATE_UPDATE, new CEventBaseArgs());
 					}

@@ -2,7 +2,6 @@ using UnityEngine;
 using ly;
 using Net;
 using zenvodor;
-using ly.event_define;
 
 namespace ly
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using libx;
 
 namespace ly
 {
@@ -84,7 +83,7 @@ namespace ly
             }
             // Every window set to unlock at the new level has its guide restarted from its first
             // element, or from step 0 when it has none.
-            string[] kAllWindow = kActiveLevelCfg.GetWindowByLevel((uint)player.ActorAttribute.level);
+            string[] kAllWindow = kActiveLevelCfg.GetWindowByLevel((uint)(int)player.ActorAttribute.level);
             if (null != kAllWindow && kAllWindow.Length > 0)
             {
                 bool bHasActiveWindow = false;

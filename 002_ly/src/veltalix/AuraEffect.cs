@@ -84,7 +84,7 @@ namespace ly
 			// Death is checked right after the change so the kill is credited to the caster.
 			if(aura_ptr.Target_P.ActorAttribute.hp == 0)
 			{
-				aura_ptr.Target_P.BeattackedCtrl.KillActor((uint)aura_ptr.CasterID);
+				aura_ptr.Target_P.BeattackedCtrl.KillActor(aura_ptr.CasterID);
 			}
 		}
 
@@ -178,7 +178,7 @@ namespace ly
 
 			aura_ptr.Target_P.DoDamage(value, 0);
 			if(aura_ptr.Target_P.ActorAttribute.hp == 0)
-				aura_ptr.Target_P.BeattackedCtrl.KillActor((uint)aura_ptr.CasterID);
+				aura_ptr.Target_P.BeattackedCtrl.KillActor(aura_ptr.CasterID);
 		}
 		
 		[MethodImpl (MethodImplOptions.NoInlining)]
@@ -404,7 +404,7 @@ namespace ly
 			// allowed.
 			if(Game.GetInstance().IsLocalInstance())//if it is web version, not check
 			{
-				if(kActor.IsBoss || kActor.UID.type!=zenvodor.app.unit.UnitType.UT_PLAYER)
+				if(kActor.IsBoss || kActor.UID.type!=(byte)zenvodor.app.unit.UnitType.UT_PLAYER)
 				{
 					return false;
 				}

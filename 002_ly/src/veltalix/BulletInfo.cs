@@ -502,7 +502,7 @@ namespace ly
             // throws from Add.
             mkBulletInfoMap = new Dictionary<uint, BulletInfo>();
 
-            veltalix.csv.Table kTable = new veltalix.csv.Table();
+            csv.Table kTable = new csv.Table();
             kTable.InitFromString(strData);
 
             for (int i = 0; i < kTable.Count; ++i)

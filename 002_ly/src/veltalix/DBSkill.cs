@@ -244,7 +244,7 @@ namespace ly
 										d += v * bullet.FlySpeed * bullet.LifeTime;
 										break;
 									case Skill.AttackInstance.InstanceMoveType.IMT_BindSelf:
-										if(Type == Skill.SkillAction.ActionType.AT_AttackInstance)
+										if(Type == Skill.SkillAction.ActionType.AT_NORMAL)
 										{
 											// For a self-bound bullet, d moves forward by the part
 											// of the cast phase the bullet is alive for, then by
@@ -255,7 +255,7 @@ namespace ly
 										break;
 								}
 
-								if (bullet.BulletType == DBBulletSev.BulletInfo.BulletType.BT_Ball)
+								if (bullet.BulletType == Skill.AttackInstanceType.AIT_FireBall)
 								{
 									bulletXMin = -bullet.BallRadius + startPos;
 									bulletXMax = d.x + bullet.BallRadius;

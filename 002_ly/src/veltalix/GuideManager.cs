@@ -1,4 +1,3 @@
-using ObbebexPackage;
 using System.Collections.Generic;
 using Net;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Net;
 using fsm;
 using zenvodor.app.unit;
-using zenvodor.app.puzzle;
 using ly.ui;
 using static zenvodor.protocol.c2ss;
 using static zenvodor.protocol.ss2c;

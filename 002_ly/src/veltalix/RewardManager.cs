@@ -3,7 +3,6 @@ using zenvodor.app.unit;
 using zenvodor.app.item;
 using static zenvodor.protocol.c2ss;
 using static zenvodor.protocol.ss2c;
-using zenvodor.app.define;
 using Net;
 
 namespace ly

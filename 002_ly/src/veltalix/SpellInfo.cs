@@ -217,7 +217,7 @@ namespace ly
 
         protected override void ParseData(string strData)
         {
-            veltalix.csv.Table kTable = new veltalix.csv.Table();
+            csv.Table kTable = new csv.Table();
             kTable.InitFromString(strData);
 
             mkSpellInfoMap = new Dictionary<uint, SpellInfo>(kTable.Count);

@@ -545,8 +545,8 @@ namespace ly.ui
                         {
                             case 0:
                                 wnd = "UICrossTournament";
-                                if(state.activity_section == (int)ESectionMode.E3V3 || 
-                                   state.activity_section == (int)ESectionMode.ESmash)
+                                if(state.activity_section == (int)UICrossTournament.EMode.E3V3 || 
+                                   state.activity_section == (int)UICrossTournament.EMode.E5V5)
                                     UICrossTournament.msMode = UICrossTournament.EMode.E3V3;
                                 else
                                     UICrossTournament.msMode = UICrossTournament.EMode.E1V1;

@@ -2,9 +2,7 @@ using System;
 using UnityEngine;
 using zenvodor.app.unit;
 using zenvodor.app.item;
-using zenvodor.math;
 using ly;
-using ag;
 
 namespace ly.ui
 {

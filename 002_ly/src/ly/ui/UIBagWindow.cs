@@ -2,7 +2,6 @@ namespace ly.ui{
 	using UnityEngine;
 	using System.Collections.Generic;
 	using System;
-	using ly.fs.stream;
 	using zenvodor.app;
 
 

@@ -616,7 +616,7 @@ namespace ly.ui
 
             byte msgState = CrossEliminateManager.GetInstance().RoomState;
             // Entry is refused once the group stage is over or every row already has a winner.
-            if (msgState == (byte)KClientCrossWarState.KCROSSWAR_STATE_GROUPOVER || mAllHavenResult)
+            if (msgState == (byte)zenvodor.app.cross_war.CrossWarRoomStatus.CROSS_WAR_RANK_ROOM_STAT_FINISH || mAllHavenResult)
             {
                 UINotifyMessageManager.GetInstance().ShowMessage("与对手的战斗已结束"); 
 

@@ -218,10 +218,10 @@ namespace ly.ui
                 {
                     // The equipment array is indexed by the ArmorType values, with the clothes and
                     // weapon slots read directly.
-                    ItemObjectInfo kItem = equips_items[(int)Equip.ArmorType.eARMOR_TYPE_CLOTHE];
+                    ItemObjectInfo kItem = equips_items[(int)eEquipSubType.EST_Armor];
                     if (kItem != null)
                         armor_id = kItem.type_idx;
-                    kItem = equips_items[(int)Equip.ArmorType.eARMOR_TYPE_WEAPON];
+                    kItem = equips_items[(int)eEquipSubType.EST_Weapon];
                     if (kItem != null)
                         weapon_id = kItem.type_idx;
                 }

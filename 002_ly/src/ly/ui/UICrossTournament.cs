@@ -1,5 +1,4 @@
 using System;
-using ly.CEGUI;
 using UnityEngine;
 
 namespace ly.ui
@@ -15,7 +14,8 @@ namespace ly.ui
         public enum EMode
         {
             E1V1,
-            E3V3
+            E3V3,
+            E5V5
         }
 
         private enum EGroup
@@ -399,7 +399,7 @@ namespace ly.ui
             // 0.
             packet.match_flag = 1;
             Net.NetClient.GetInstance().SendData(packet.ToBin());
-            UIManager.GetInstance().ShowNoticeDlg("匹配中，请稍后...", UINoticeDlg.Cate.OKCANCEL, null, OnCancelRandomOpponent);
+            UIManager.GetInstance().ShowNoticeDlg("匹配中，请稍后...", UINoticeDialog.FLAG_OKCANCEL, null, OnCancelRandomOpponent);
         }
         void OnCancelRandomOpponent(object param)
         {

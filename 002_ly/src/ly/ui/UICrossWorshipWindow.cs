@@ -1,4 +1,3 @@
-using GamePackage.Core;
 using System;
 using ly;
 using static zenvodor.protocol.c2ss;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Engine;
 using System.Collections.Generic;
 using ly;
 using zenvodor.app.item;
@@ -359,7 +358,7 @@ namespace ly.ui
 					ItemTypeInfo type_info = ItemManager.GetInstance().GetItemInfoByID(iteminfo_tmp[i].type_idx);
 					if (null != type_info)
 					{
-						if (type_info.main_type == (byte)STORAGE_ITEM_TYPE.ITEM_TYPE_DIAMOND)
+						if (type_info.main_type == (byte)zenvodor.app.item.ItemMainType.ITEM_MAIN_TYPE_GEM)
 						{
 							// Each gem is cloned so that combine previews can change amounts or
 							// null out entries without touching ItemManager's own data.

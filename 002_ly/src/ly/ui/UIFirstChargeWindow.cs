@@ -2,15 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using System;
 using zenvodor.data;
-using zenvodor.data.exchange;
-using zenvodor.data.google.vending_validation;
-using enums.id;
-using zenvodor.app.exchange;
 using ly;
-using ly.tools;
-using ly.UI;
-using ly.sound;
-using ly.resource;
  
 
 namespace ly.ui {

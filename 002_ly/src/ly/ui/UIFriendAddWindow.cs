@@ -1,12 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using zenvodor.data;
-using zenvodor.data.exchange;
-using zenvodor.data.google.vending_validation;
-using enums.id;
-using zenvodor.app.exchange;
-using ly.tools;
-using ly.UI;
 namespace ly.ui {
     //好友系统加好友界面
     public class UIFriendAddWindow : UIBaseWindow {

@@ -1,14 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using zenvodor.data;
-using zenvodor.data.exchange;
-using zenvodor.data.google.vending_validation;
-using enums.id;
-using zenvodor.app.exchange;
-using ly.tools;
 using zenvodor.app.relation;
-using ly.UI;
-using ly.UI.UTILS;
 namespace ly.ui {
     /// <summary>
     /// Pop-up menu for one friend. It sizes its background and collider to fit its buttons and is

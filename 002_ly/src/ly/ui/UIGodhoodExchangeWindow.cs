@@ -1,6 +1,6 @@
 namespace ly.ui
 {
-    using ly.DBShopItem;
+    using static ly.DBShopItem;
     using System;
     using System.Collections.Generic;
     using zenvodor.app.godhood;

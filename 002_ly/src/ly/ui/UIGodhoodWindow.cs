@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using ly;
-using ly.Network;
-using zenvodor.protocol.cg;
-using zenvodor.protocol.gc;
 using zenvodor.app.godhood;
 using ly.Maths;
 
@@ -589,7 +586,7 @@ namespace ly.ui
 
         protected void QuickPray()
         {
-            uint u = GodhoodManager.GetInstance().GetGodhoodCountInPrayZone();
+            uint u = (uint)GodhoodManager.GetInstance().GetGodhoodCountInPrayZone();
             // The pray zone holds 16 slots (the size of mGodhoods); once all 16 are filled,
             // praying stops and the quick-pray state is cleared.
             if (u >= 0x10)

@@ -1,11 +1,9 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using zenvodor.support;
 using zenvodor.app;
 using zenvodor.app.guild;
 using ly;
-using ly.common;
 
 namespace ly.ui {
 	public class UIGuildListWindow : UIBaseWindow{

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GameCommon;
 using zenvodor;
 using zenvodor.app;
 using zenvodor.app.guild;

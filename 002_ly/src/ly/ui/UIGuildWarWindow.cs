@@ -106,7 +106,7 @@ namespace ly.ui
             this.mkDomainScrollPanel = kScrollPanelTrans.GetComponent<UIMyScrollPanel>();
             // The page count given to the scroll panel must match mkAllDomainPanel's length. The
             // children must be named DomainPanel0 to DomainPanel2.
-            this.mkDomainScrollPanel.PageNum = SDomainPanelCount;
+            this.mkDomainScrollPanel.PageNum = (int)SDomainPanelCount;
             for (int i = 0; i < SDomainPanelCount; ++i)
             {
                 this.mkAllDomainPanel[i] = kScrollPanelTrans.Find("DomainPanel" + i);

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using ly;
 using zenvodor.app.groupdef;
-using zenvodor.app.fam;
 using zenvodor.app.unit;
 using static zenvodor.protocol.c2ss;
-using zenvodor.protocol.types;
 
 namespace ly.ui
 {

@@ -1,7 +1,5 @@
-using DBDef;
-using DBUtils;
 using UnityEngine;
-using ly.DBGuide;
+using static ly.DBGuide;
 
 namespace ly.ui
 {

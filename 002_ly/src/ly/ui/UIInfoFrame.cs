@@ -1,6 +1,4 @@
 using UnityEngine;
-using DBUtils;
-using DBDef;
 
 namespace ly.ui
 {

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using DBUtils;
-using DBDef;
 
 namespace ly.ui
 {

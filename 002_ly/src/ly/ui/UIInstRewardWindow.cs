@@ -4,7 +4,6 @@ using Net;
 using zenvodor.data;
 using zenvodor.app;
 using zenvodor.app.item;
-using zenvodor.app.peak;
 using zenvodor.app.team;
 using zenvodor.app.scene;
 using static zenvodor.protocol.c2ss;

@@ -1,9 +1,7 @@
 using UnityEngine;
 using GamePackage;
-using GAME;
 using zenvodor.app.unit;
 using zenvodor.app.item;
-using zenvodor.app.player;
 
 
 namespace ly.ui

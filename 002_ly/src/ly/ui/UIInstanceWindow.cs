@@ -1,13 +1,10 @@
-using Actor;
+using static Actor;
 using Net;
-using Skill;
 using System;
 using System.Collections.Generic;
-using zenvodor.app.common;
 using zenvodor.app.scene;
 using zenvodor.protocol;
 using static zenvodor.protocol.c2ss;
-using UIManager;
 using UnityEngine;
 
 namespace ly.ui

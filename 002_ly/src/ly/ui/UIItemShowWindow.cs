@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using GamePackage;
-using GAME;
 using ly;
 using zenvodor.app.item;
 

@@ -538,7 +538,7 @@ namespace ly.ui
         protected override void ResetUI()
         {
             base.ResetUI();
-            LocalPlayer player = Game.GetInstance().GetLocalPlayer();
+            LocalPlayer player = Game.GetInstance().GetLocalPlayer() as LocalPlayer;
             if (player != null)
             {
                 SetPlayerInfoUI(player.ActorAttribute);
@@ -1576,11 +1576,11 @@ namespace ly.ui
             {
                 ClientEventMgr.GetInstance().FireEvent(ClientEvent.CE_GUIDETASKUPDATE, new CEventBaseArgs(mCurChaseTask));
                 uint iconId = uint.MaxValue;
-                if (mCurChaseTask.status == (byte)QStatus.QT_CANRECEIVE)
+                if (mCurChaseTask.status == (byte)TaskStatus.TS_UNACCEPTABLE)
                 {
                     iconId = mCurChaseTask.begin_npc_id;
                 }
-                else if (mCurChaseTask.status == (byte)QStatus.QT_COMPLETED)
+                else if (mCurChaseTask.status == (byte)TaskStatus.TS_COMPLETABLE)
                 {
                     iconId = mCurChaseTask.end_npc_id;
                 }
@@ -1771,7 +1771,7 @@ namespace ly.ui
 
         public void OnOpenTarotWindow()
         {
-            ActivityInfo kInfo = ActivityManager.GetInstance().GetActivityInfoByID((uint)ActorActivityID.TAROT);
+            ActivityInfo kInfo = ActivityManager.GetInstance().GetActivityInfoByID((uint)ActivityID.TAROT);
             // Tarot is refused when its activity is unknown or the player is below its required
             // level.
             if (null == kInfo || Game.GetInstance().GetLocalPlayer().ActorAttribute.level < kInfo.needLevel)
@@ -1850,7 +1850,7 @@ namespace ly.ui
                 }
                 ItemTypeInfo itemType = ItemManager.GetInstance().GetItemInfoByID(objInfo.type_idx);
                 // 玩家只能装备和自己职业相符合的装备
-                if (itemType != null && (int)ItemMainType.MT_CHAR_EQUIPMENT == itemType.main_type && itemType.need_vocation == DBActor.LocalActorInfo.vocation_type)
+                if (itemType != null && (int)ItemMainType.ITEM_MAIN_TYPE_CHAR_EQUIPMENT == itemType.main_type && itemType.need_vocation == DBActor.LocalActorInfo.vocation_type)
                 {
                     // The equipment array is indexed by sub_type. An empty slot always counts as
                     // an upgrade.
@@ -1859,7 +1859,7 @@ namespace ly.ui
                     {
                         // The notice parameter is filled in but not passed on.
                         LevelNoticeParam param = new LevelNoticeParam();
-                        param.Type = (int)LevelNoticeParam.ParamType.EquipNotice;
+                        param.Type = (int)LevelNoticeManager.NoticeType.ENT_ITEM;
                         param.ID = objInfo.index;
                         param.param = objInfo.type_idx;
                         ItemManager.SendReqItemEquip(objInfo.index, ItemStorageType.ITEM_STORAGE_TYPE_CHAR_EQUIPMENT, itemType.equip_slot);
@@ -1873,13 +1873,13 @@ namespace ly.ui
             {
                 ItemTypeInfo itemType = ItemManager.GetInstance().GetItemInfoByID(objInfo.type_idx);
                 // Pet items have no vocation check, unlike character items.
-                if (itemType != null && (int)ItemMainType.MT_PET_EQUIPMENT == itemType.main_type)
+                if (itemType != null && (int)ItemMainType.ITEM_MAIN_TYPE_PET_EQUIPMENT == itemType.main_type)
                 {
                     ItemObjectInfo curObjInfo = curPetItems[itemType.sub_type];
                     if (curObjInfo == null || (curObjInfo != null && ItemManager.GetInstance().IsItemBetter(objInfo.unit_idx, curObjInfo.unit_idx)))
                     {
                         LevelNoticeParam param = new LevelNoticeParam();
-                        param.Type = (int)LevelNoticeParam.ParamType.EquipNotice;
+                        param.Type = (int)LevelNoticeManager.NoticeType.ENT_ITEM;
                         param.ID = objInfo.index;
                         param.param = objInfo.type_idx;
                         ItemManager.SendReqItemEquip(objInfo.index, ItemStorageType.ITEM_STORAGE_TYPE_PET_EQUIPMENT, itemType.equip_slot);

@@ -237,7 +237,9 @@ namespace ly.ui
                     return result;
             }
 
-            return null;
+            // Find looks only at the direct children, which the loop has seen, so for a loaded
+            // object it finds nothing more; a placeholder of a missing prefab grows the child.
+            return parent.Find(name);
         }
 
         public static Transform FindChildInHierarchy(UIBaseWindow wnd, string name)
@@ -267,7 +269,7 @@ namespace ly.ui
             GetInstance().UIMain.HideDuraBar();
         }
 
-        public void ShowTextNoticeDlg(string content, string okStr, string cancelStr, UITextNoticeDlg.deleOnOk onOk, object param, UITextNoticeDlg.EButtonType buttonType)
+        public void ShowTextNoticeDlg(string content, string okStr, string cancelStr, UITextNoticeDlg.deleOnOk onOk, object param, UITextNoticeDlg.EButtonType buttonType = UITextNoticeDlg.EButtonType.EButtonTypeOK)
         {
             if (null == mTextNoticeDlg)
             {
@@ -329,6 +331,11 @@ namespace ly.ui
         public void ShowNoticeDlg(string text, OnNoticeDlgOK onOk, OnNoticeDlgCancel onCancel)
         {
             ShowNoticeDlg(text, onOk, onCancel, null);
+        }
+
+        public void ShowNoticeDlg(string text, OnNoticeDlgOK onOk)
+        {
+            ShowNoticeDlg(text, onOk, null, null);
         }
         
         public void ShowNoticeDlg(string text)

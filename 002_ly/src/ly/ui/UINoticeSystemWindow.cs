@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using ly;
+using zenvodor.app.mail;
 
 namespace ly.ui
 {

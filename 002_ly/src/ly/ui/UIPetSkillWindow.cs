@@ -2,6 +2,7 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 using System.Collections.Generic;
 using ly;
+using zenvodor.app.item;
 using zenvodor.app.unit;
 using static zenvodor.protocol.ss2c;
 using System;
@@ -73,7 +74,7 @@ namespace ly.ui
                     return;
                 }
 
-                string name = pet_inhesion_info.name((int)inhesion.star_level);
+                string name = pet_inhesion_info.name(inhesion.star_level);
                 string name_color = ItemManager.GetInstance().GetItemNameColorByQuality(inhesion.star_level);
                 string end = "[-]";
                 // The name is wrapped in an NGUI color tag chosen by star level. "[-]" ends the

@@ -6,7 +6,6 @@ using zenvodor.data;
 using zenvodor.protocol;
 using static zenvodor.protocol.c2ss;
 using static zenvodor.protocol.ss2c;
-using zenvodor.protocol.clidata;
 
 namespace ly.ui
 {

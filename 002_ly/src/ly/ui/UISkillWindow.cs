@@ -205,7 +205,7 @@ namespace ly.ui
 						}
 						else
 						{
-							usLv = kActor.ActorAttribute.level;
+							usLv = (ushort)kActor.ActorAttribute.level;
 						}
 
 						// Level is cast to byte before comparing with the byte requirement.

@@ -2419,6 +2419,16 @@ namespace ly.ui
 		public static byte ComWeapenState = 1;
 
 		/// <summary>
+		/// The ComWeapenState values that OnOpenCompoundWindow opens the window with: the
+		/// player's compound page and the pet's.
+		/// </summary>
+		public enum DLGTYPE
+		{
+			COMPOUND = 1,
+			PETEATUP = 2,
+		}
+
+		/// <summary>
 		/// Compound selection 0..11, or -1 for none. Being static, it survives hiding the window.
 		/// </summary>
 		public static int preComIndex = -1;

@@ -3,6 +3,12 @@ namespace ly.ui
     public class UIStringDef
     {
         /// <summary>
+        /// Ids of texts in the notify-message table, for UINotifyMessageManager.ShowMessage(uint).
+        /// </summary>
+        public const uint EUS_MONEY_NOT_ENOUGH = 2;
+        public const uint EUS_CAMP_WAR_COMBAT_WHOLE = 126;
+
+        /// <summary>
         /// 领地战协议相关.
         /// </summary>
         public class GuildWar

@@ -263,7 +263,7 @@ namespace ly.ui
 					TarotInfo kData = TarotManager.GetInstance().GetCardData(miIndex);
 					ItemTypeInfo kItemType = ItemManager.GetInstance().GetItemInfoByID(kData.item_id);
 					
-					kTarotWindow.mPropPoUpDlg.Param.group = REQ.PROP_GROUP.ITEM_TYPE;
+					kTarotWindow.mPropPoUpDlg.Param.group = (int)ePopupType.POPUP_TYPE_ITEM;
 					kTarotWindow.mPropPoUpDlg.Param.id = kItemType.type_idx;
 					kTarotWindow.mPropPoUpDlg.Param.index = 0;
 					
@@ -285,7 +285,7 @@ namespace ly.ui
 				}
 				
 				TarotManager kManager = TarotManager.GetInstance();
-				PLAYER kLocalPlayer = Game.GetInstance().GetLocalPlayer();
+				Actor kLocalPlayer = Game.GetInstance().GetLocalPlayer();
 				if (!kLocalPlayer.IsBindGoldEnough(kManager.ShowCardGold))
 				{
 					UINotifyMessageManager.GetInstance().ShowMessage(2u);
@@ -419,7 +419,7 @@ namespace ly.ui
 			// with a single reposition at the end.
 			OnTarotInit(null);
 			TarotManager kTarotManager = TarotManager.GetInstance();
-			List<ItemTypeInfo> kRecords = kTarotManager.GetAllRecord();
+			ItemTypeInfo[] kRecords = kTarotManager.GetAllRecord();
 			foreach (ItemTypeInfo kInfo in kRecords)
 			{
 				AddRecord(kInfo);

@@ -551,7 +551,7 @@ namespace ly.ui
 
             if (PropPopUpDlg != null)
             {
-                PropPopUpDlg.Param.group = (int)(Item.EGroupID.LT_ItemType);
+                PropPopUpDlg.Param.group = (int)ePopupType.POPUP_TYPE_ITEM;
                 PropPopUpDlg.Param.id = itemInfo.type_idx;
                 PropPopUpDlg.Param.index = 65535;
                 PropPopUpDlg.CallerPos = btn.transform.position;

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using ly;
 using zenvodor.app.team;
+using zenvodor.app;
 
 namespace ly.ui
 {

@@ -26,6 +26,25 @@ namespace ly.ui
             }
         }
 
+        /// <summary>
+        /// Windows clone and destroy their widgets as components do; a window is no engine object,
+        /// so these hand on to UnityEngine.Object.
+        /// </summary>
+        protected static Object Instantiate(Object original)
+        {
+            return Object.Instantiate(original);
+        }
+
+        protected static void Destroy(Object obj)
+        {
+            Object.Destroy(obj);
+        }
+
+        protected static void DestroyObject(Object obj)
+        {
+            Object.Destroy(obj);
+        }
+
         protected void RestoreAlpha()
         {
             foreach (KeyValuePair<UIPanel, float> pair in mOriAlpha)

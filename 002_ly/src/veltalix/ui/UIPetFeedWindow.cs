@@ -1,12 +1,9 @@
 using UnityEngine;
 using System.Reflection;
 using ly;
-using veltalix.CooldownCtrl;
+using static ly.CooldownCtrl;
 using zenvodor.app.item;
-using zenvodor.app.sundry;
-using zenvodor.app.channel;
 using zenvodor.app.unit;
-using zenvodor.packet;
 
 namespace ly.ui
 {
@@ -282,7 +279,7 @@ namespace ly.ui
                 return;
             }
 
-            PetFeedInfo feedInfo = PetManager.GetFeedInfo(info.type_idx);
+            DBPetFeed.PetFeedInfo feedInfo = PetManager.GetFeedInfo(info.type_idx);
             if (feedInfo == null)
             {
                 return;

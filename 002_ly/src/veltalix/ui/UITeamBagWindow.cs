@@ -4,7 +4,6 @@ using UnityEngine;
 using ly;
 using zenvodor.app;
 using zenvodor.app.item;
-using zenvodor.app.faction;
 using zenvodor.app.team;
 
 namespace ly.ui
@@ -550,7 +549,7 @@ namespace ly.ui
                     ItemTypeInfo iti = veltalix.ItemManager.GetInstance().GetItemInfoByID( item.type_idx );
                     if ( iti != null )
                     {
-                        if ( ItemMainType.ITEM_MAIN_TYPE_BADGE_MERIDIAN == iti.main_type )
+                        if ( (byte)ItemMainType.ITEM_MAIN_TYPE_BADGE_MERIDIAN == iti.main_type )
                         {
                             // Slot objects are created lazily and appended in order by CreateItem.
                             // This relies on mBagItemIndex equalling the first missing slot index,
@@ -641,7 +640,7 @@ namespace ly.ui
             ie.udo = itemobj.GetComponent<UIMyDragObject>();
             ie.label = itemobj.GetComponentInChildren<UILabel>();
             ie.tex = itemobj.GetComponentInChildren<UITexture>();
-            ie.udo.Param.group = (ushort)UIMyDragObject.dragGroup.E_BAG;
+            ie.udo.Param.group = (byte)UIMyDragObject.dragGroup.E_BAG;
             ie.udo.Param.id = 0;
             ie.udo.OnClickCallBack += OnClickBagItem;
             ie.udo.Target = ScrollPanelBag.transform;
@@ -1265,7 +1264,7 @@ namespace ly.ui
                 cp.cost = tempcount;
                 cp.count = (ushort)needunlockcount;
                 string str = string.Format( "  消耗[c8c800]{0}[-]金币解锁[c8c800]{1}[-]个徽章格\n (优先使用绑定金币)", tempcount, needunlockcount );
-                veltalix.UIManager.GetInstance().ShowNoticeDlg( str, UnLock, null, cp );
+                UIManager.GetInstance().ShowNoticeDlg( str, UnLock, null, cp );
             }
             else
             {
@@ -1516,7 +1515,7 @@ namespace ly.ui
             }
         }
 
-        protected void PlayerModelChanged( global::veltalix.CEventBaseArgs arg )
+        protected void PlayerModelChanged( global::ly.CEventBaseArgs arg )
         {
             ReLoadPlayerModel();
         }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using zenvodor.app.item;
 using ly;
 
 namespace ly.ui{

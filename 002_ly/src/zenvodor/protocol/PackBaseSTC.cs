@@ -24,7 +24,7 @@ namespace zenvodor.protocol
         public ClientUID client_uid;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-public void FromBin(ByteArray bin)
+public override void FromBin(ByteArray bin)
         {
             // Field order must match ToBin: base fields, then fepsrv_uid, then fepsession_uid.
             base.FromBin(bin);

@@ -1,10 +1,7 @@
 using System;
 using System.Text;
 using Net;
-using zenvodor.CsvReader;
-using zenvodor.app.Aircraft;
 using zenvodor.app.unit;
-using zenvodor.app.Pet;
 using zenvodor.app.chat;
 using GamePackage;
 using zenvodor.data;
@@ -17,7 +14,7 @@ namespace zenvodor.protocol
     /// declaration order. The server reads fields by position, so reordering fields or changing
     /// their widths changes the wire format.
     /// </summary>
-    public class c2ss
+    public partial class c2ss
     {
         /////////////////////////////////////////////    
         public const ushort kMSGIDX_SCENE_RES_LOADED = 5001;
@@ -663,7 +660,7 @@ namespace zenvodor.protocol
                 
                 // Read at encoding time, not when the fields are set. The cast keeps only the low
                 // 16 bits, so a count of 70000 is sent as 4464.
-                owner_under_attack_count = (UInt16)zenvodor.ly.BeattackCounter.GetInstance().Count;
+                owner_under_attack_count = (UInt16)ly.BeattackCounter.GetInstance().Count;
                 arrayResult.Put(owner_under_attack_count );
                 // skill_idx and hurt follow the counter as two 32-bit values, in that order.
                 arrayResult.Put(skill_idx );

@@ -22,7 +22,7 @@ namespace zenvodor.protocol
             return BitConverter.GetBytes(header);
         }
 
-        public void FromBin(ByteArray bin)
+        public virtual void FromBin(ByteArray bin)
         {
             bin.Get_(out header);
         }
@@ -51,11 +51,9 @@ namespace zenvodor.protocol
         }
 
         /// <summary>
-        /// Reads the header and then both uid fields, in the same order ToBin writes them. These
-        /// methods hide the base methods rather than override them, so calls through a PacketBase
-        /// reference use only the header versions.
+        /// Reads the header and then both uid fields, in the same order ToBin writes them.
         /// </summary>
-        public void FromBin(ByteArray bin)
+        public override void FromBin(ByteArray bin)
         {
             base.FromBin(bin);
             bin.Get_(out client_uid.fepsrv_uid);

@@ -1,19 +1,8 @@
 using System;
 using zenvodor.app;
 using zenvodor.app.unit;
-using zenvodor.app.social;
-using zenvodor.app.development;
 using zenvodor.app.item;
-using zenvodor.app.lottery;
-using zenvodor.app.exchange;
 using zenvodor.app.team;
-using zenvodor.app.application;
-using zenvodor.app.battle_space;
-using zenvodor.app.weapon_face;
-using zenvodor.app.skill;
-using zenvodor.app.mining;
-using zenvodor.app.mining_space;
-using zenvodor.app.holy_space;
 using zenvodor.app.quest;
 using Net;
 
@@ -73,7 +62,7 @@ namespace zenvodor.protocol
             /// type-specific block, then the movement tail. Reordering any read shifts every later
             /// field.
             /// </summary>
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -142,7 +131,7 @@ namespace zenvodor.protocol
                 unit_idx = new UnitID();
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // The unit id is read field by field here rather than through UnitID.FromBin; the
@@ -172,7 +161,7 @@ namespace zenvodor.protocol
                 position = new Position();
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -198,7 +187,7 @@ namespace zenvodor.protocol
                 position = new Position();
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -222,7 +211,7 @@ namespace zenvodor.protocol
                 position = new Position();
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -246,7 +235,7 @@ namespace zenvodor.protocol
             public ushort under_attack_count;
             public UnderAttackerInfo[] under_attack_infos;
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 src_attack.FromBin(bin);
@@ -290,7 +279,7 @@ namespace zenvodor.protocol
                 bullet_id = 0;
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out bullet_id);
@@ -310,7 +299,7 @@ namespace zenvodor.protocol
                 skills = new uint[64];
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 dst_unit_idx.FromBin(bin);
@@ -336,7 +325,7 @@ namespace zenvodor.protocol
             public byte inhesion_count;
             public uint[] inhesions;
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out refresh_inhesion_count);
@@ -365,7 +354,7 @@ namespace zenvodor.protocol
             public byte inhesion_count;
             public uint[] inhesions;
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
 
@@ -400,7 +389,7 @@ namespace zenvodor.protocol
                 skill_slots = new uint[3];
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out skill_slot_count);
@@ -427,7 +416,7 @@ namespace zenvodor.protocol
             {
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // The unit id is created anew on each decode rather than in the constructor, so it
@@ -448,7 +437,7 @@ namespace zenvodor.protocol
             {
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // The unit id is created here, not in the constructor, so it stays null until
@@ -469,7 +458,7 @@ namespace zenvodor.protocol
             {
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out slot_index);
@@ -487,7 +476,7 @@ namespace zenvodor.protocol
             public uint old_skill_idx;
             public uint new_skill_idx;
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_id.FromBin(bin);
@@ -506,7 +495,7 @@ namespace zenvodor.protocol
         {
             public byte unlock_slot_count;
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out unlock_slot_count);
@@ -522,7 +511,7 @@ namespace zenvodor.protocol
         {
             public byte slot_index;
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out slot_index);
@@ -540,7 +529,7 @@ namespace zenvodor.protocol
             public uint change_flag;
             public byte is_effect;
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -575,7 +564,7 @@ namespace zenvodor.protocol
                 FromBin(bin);
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -600,7 +589,7 @@ namespace zenvodor.protocol
                 header = 19111;
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out level_idx);
@@ -634,7 +623,7 @@ namespace zenvodor.protocol
                 header = 19112;
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -654,7 +643,7 @@ namespace zenvodor.protocol
                 header = 19128;
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -678,7 +667,7 @@ namespace zenvodor.protocol
                 header = 19114;
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out level_idx);
@@ -714,7 +703,7 @@ namespace zenvodor.protocol
                 header = 19113;
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
             }
@@ -730,7 +719,7 @@ namespace zenvodor.protocol
                 header = 19116;
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out section_idx);
@@ -748,7 +737,7 @@ namespace zenvodor.protocol
                 header = 19117;
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out section_idx);
@@ -769,7 +758,7 @@ namespace zenvodor.protocol
                 header = 19118;
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out level_idx);
@@ -808,7 +797,7 @@ namespace zenvodor.protocol
                 drop_items = new DropItem[0];
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out is_team_level_result);
@@ -856,7 +845,7 @@ namespace zenvodor.protocol
                 header = 19121;
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_id.FromBin(bin);
@@ -877,7 +866,7 @@ namespace zenvodor.protocol
             {
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out cross_idx);
@@ -893,7 +882,7 @@ namespace zenvodor.protocol
             {
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out cross_idx);
@@ -912,7 +901,7 @@ namespace zenvodor.protocol
             {
             }
 
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // unit_idx and pos are created only while decoding, so both are null before the
@@ -941,7 +930,7 @@ namespace zenvodor.protocol
             /// <summary>
             /// is_success is read before add_time; both are always present whatever the outcome.
             /// </summary>
-            public void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out is_success);

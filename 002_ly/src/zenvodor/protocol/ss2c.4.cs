@@ -4,9 +4,10 @@ namespace zenvodor.protocol
     {
         public  class NotifyUpdateGodhoodTotalExp : PackBaseSTC
         {
+        	public const ushort PROTOCOL_ID = kMSGIDX_NOTIFY_UPDATE_GODHOOD_TOTAL_EXP;
 		     public uint godhood_total_exp;
 		     public NotifyUpdateGodhoodTotalExp () {}
-			 public void FromBin(Net.ByteArray bin){
+			 public override void FromBin(Net.ByteArray bin){
 			  base.FromBin(bin);
 		       bin.Get_(out godhood_total_exp);
 		    }
@@ -20,7 +21,7 @@ namespace zenvodor.protocol
 		     
 		     public byte change_type;
 		     
-			 public void FromBin(Net.ByteArray bin){
+			 public override void FromBin(Net.ByteArray bin){
 			   base.FromBin(bin);
 		       bin.Get_(out char_idx);
 		       bin.Get_(out equip_type_idx);
@@ -60,7 +61,7 @@ namespace zenvodor.protocol
 
 		     public NotifyItemRaffleList () {}
 
-            public void FromBin(Net.ByteArray bin)
+            public override void FromBin(Net.ByteArray bin)
             {
 		       // The header is read first, then a ushort count, then count pairs of item index and
 		       // amount; a count of 0 yields an empty list, not null.
@@ -85,7 +86,7 @@ namespace zenvodor.protocol
                 
             }
             public bool is_success;
-            public void FromBin(Net.ByteArray bin)
+            public override void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out is_success);
@@ -110,7 +111,7 @@ namespace zenvodor.protocol
 		     public ushort count;
 		     public RepCdListElem[] items;
 		     public RepCdTimeListBase () {}
-              public void FromBin(Net.ByteArray bin)
+              public override void FromBin(Net.ByteArray bin)
               {
                   base.FromBin(bin);
                   bin.Get_(out count);
@@ -131,7 +132,7 @@ namespace zenvodor.protocol
              public ushort cd_sort;
 		     public uint cd_remain_time;
 		     public NotifyUpdateCdTime () {}
-              public void FromBin(Net.ByteArray bin)
+              public override void FromBin(Net.ByteArray bin)
               {
                   base.FromBin(bin);
                   bin.Get_(out cd_sort);
@@ -143,7 +144,7 @@ namespace zenvodor.protocol
 		     public ushort cd_sort;
 		     public byte clear_result;
 		     public RepCleanCdTime () {}
-              public void FromBin(Net.ByteArray bin)
+              public override void FromBin(Net.ByteArray bin)
               {
                   base.FromBin(bin);
                   bin.Get_(out cd_sort);
@@ -163,7 +164,7 @@ namespace zenvodor.protocol
         {
 			public zenvodor.app.unit.PetInfoForClient base_info;
 			public NotifyPetBaseInfo(){base_info = new zenvodor.app.unit.PetInfoForClient ();}
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				base_info.FromBin(bin);
 			}
@@ -172,7 +173,7 @@ namespace zenvodor.protocol
 		{
 			public const int INHESIONS_INDEX_MAX_COUNT = 6;
 			private int[] foster_value ;
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				// A fixed count of six ints is read with no length prefix, so the server must
 				// always send exactly six values in this order.
@@ -198,7 +199,7 @@ namespace zenvodor.protocol
 		{
 			public zenvodor.app.unit.PetInhesion pet_hesion_info;
 			public NotifyPetStarLevelChange(){pet_hesion_info = new zenvodor.app.unit.PetInhesion();}
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				pet_hesion_info.FromBin(bin);
 			}
@@ -207,7 +208,7 @@ namespace zenvodor.protocol
         {
 			public uint char_idx;
 			public uint pet_avatar_idx;
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out char_idx);
 				bin.Get_(out pet_avatar_idx);
@@ -226,7 +227,7 @@ namespace zenvodor.protocol
             public NotifyPetFeedChange() { feed_info = new zenvodor.app.unit.PetFeedObjectInfo();
             header = 19256;
             }
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				feed_info.FromBin(bin);
 			}
@@ -239,7 +240,7 @@ namespace zenvodor.protocol
             public NotifyPetAvatarsList() { 
             header = 19257;
             }
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out count);
                 // Rebuilt each read and sized to count, so avatars.Length always matches the list
@@ -264,7 +265,7 @@ namespace zenvodor.protocol
              public byte lastPackage;
 		     public ushort amount;
 		     public zenvodor.app.guild.RepGuilListElem[] elems;
-            public void FromBin(Net.ByteArray bin)
+            public override void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out lastPackage);
@@ -291,7 +292,7 @@ namespace zenvodor.protocol
               
 		     public ushort amount;
 		     public zenvodor.app.guild.GuildMemberInfo[] elems;
-            public void FromBin(Net.ByteArray bin)
+            public override void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out amount);
@@ -315,7 +316,7 @@ namespace zenvodor.protocol
 		{
 		     public ushort amount;
 		     public uint[] elems;
-            public void FromBin(Net.ByteArray bin)
+            public override void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out amount);
@@ -338,7 +339,7 @@ namespace zenvodor.protocol
         {
              public zenvodor.app.guild.GuildInfo guild_info;
              public zenvodor.app.guild.GuildMemberInfo member_info;
-            public void FromBin(Net.ByteArray bin)
+            public override void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 // Guild data comes before member data in the stream; swapping these reads would
@@ -363,7 +364,7 @@ namespace zenvodor.protocol
             {
                 
             }
-		     public void FromBin(Net.ByteArray bin)
+		     public override void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out shop_idx);
@@ -388,7 +389,7 @@ namespace zenvodor.protocol
 		     public uint remain_time;
 		     public RepStartInstanceHook () {}
 
-              public void FromBin(Net.ByteArray bin)
+              public override void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out instance_type_idx);
@@ -399,7 +400,7 @@ namespace zenvodor.protocol
         public class NotifyStopInstanceHook : PackBaseSTC
         {
 		     public NotifyStopInstanceHook () {}
-              public void FromBin(Net.ByteArray bin)
+              public override void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
             }
@@ -417,7 +418,7 @@ namespace zenvodor.protocol
 		          drop_items = new zenvodor.app.item.DropItem[4];
 		     }
 
-              public void FromBin(Net.ByteArray bin)
+              public override void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out char_exp);
@@ -445,7 +446,7 @@ namespace zenvodor.protocol
 		     public ushort amount;
 		     public zenvodor.app.unit.GiftPackageInfo[] elems;
 
-              public void FromBin(Net.ByteArray bin)
+              public override void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out continue_online_days);
@@ -473,7 +474,7 @@ namespace zenvodor.protocol
 		{
 		     public uint type_idx;
 		     public byte gift_amount;
-            public void FromBin(Net.ByteArray bin)
+            public override void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out type_idx);
@@ -487,7 +488,7 @@ namespace zenvodor.protocol
         {
 		     public uint type_idx;
 
-            public void FromBin(Net.ByteArray bin)
+            public override void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out type_idx);
@@ -500,7 +501,7 @@ namespace zenvodor.protocol
 			public uint char_idx;
 			public byte vip_level;
 
-            public void FromBin(Net.ByteArray bin)
+            public override void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out char_idx);
@@ -515,7 +516,7 @@ namespace zenvodor.protocol
 			public ushort stat;
 			public uint remain_second;
 			public NotifyMonsterInvasionStat(){}
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out stat);
 				bin.Get_(out remain_second);
@@ -524,7 +525,7 @@ namespace zenvodor.protocol
 		public class NotifyMonsterInvasionTimes : PackBaseSTC
 		{
 			public uint time;
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out time);
 			}
@@ -552,7 +553,7 @@ namespace zenvodor.protocol
 			public NotifyMonsterInvasionAdd(){
 				elems = new NotifyMonsterInvasionAddElem[6];
 			}
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out amount);
 
@@ -570,7 +571,7 @@ namespace zenvodor.protocol
 		{
 			public uint obj_idx;
 			public NotifyMonsterInvasionRemove(){}
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out obj_idx);
 			}
@@ -578,7 +579,7 @@ namespace zenvodor.protocol
 		public class NotifyCampWarInfo : PackBaseSTC
 		{
 			public zenvodor.app.activity.CampWarPlayerActivityInfo camp_info;
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				camp_info.FromBin(bin);
 			}
@@ -591,7 +592,7 @@ namespace zenvodor.protocol
 		{
                 public ushort amount;
 			     public zenvodor.app.activity.CampWarReportCampInfo[] elems;
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out amount);
 
@@ -612,7 +613,7 @@ namespace zenvodor.protocol
 		public class NotifyCampWarPlayerLeaveCamp : PackBaseSTC
 		{
                 public uint char_id;
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out char_id);
 			}
@@ -623,7 +624,7 @@ namespace zenvodor.protocol
 		{
                 public ushort amount;
 			public zenvodor.app.activity.CampWarContinueWinInfoForClient[] elems;
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out amount);
 
@@ -644,7 +645,7 @@ namespace zenvodor.protocol
 		public class NotifyCampWarCombatStat : PackBaseSTC
 		{
 			public byte stat;
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out stat);
 			}
@@ -656,7 +657,7 @@ namespace zenvodor.protocol
                 public zenvodor.app.activity.CampWarReportCampInfo winner;
 			public zenvodor.app.activity.CampWarReportCampInfo loser;
 			public zenvodor.app.activity.CampWarBattleReportScoreInfo win_info;
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				// The stream order is winner, loser, then score info; the reads must keep that
 				// order.
@@ -673,7 +674,7 @@ namespace zenvodor.protocol
 		public partial class NotifyCampWarCureBlood : PackBaseSTC
 		{
 			public uint char_hp;
-			public void FromBin(Net.ByteArray bin){
+			public override void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out char_hp);
 			}

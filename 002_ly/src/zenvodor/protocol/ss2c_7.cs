@@ -58,7 +58,7 @@ namespace zenvodor.protocol
 			public RepNoticePVPReportListElem[] reportList;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out count);
@@ -88,7 +88,7 @@ namespace zenvodor.protocol
 			public RepNoticePVPReportListElem[] reportList;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out count);
@@ -146,7 +146,7 @@ namespace zenvodor.protocol
 			public NotifyActiveQuestListElem[] elements;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out listCount);
@@ -175,7 +175,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out is_clean_tach_quest);
@@ -203,7 +203,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out count);
@@ -238,7 +238,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out remove_reason);
@@ -261,7 +261,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out quest_idx);
@@ -286,7 +286,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out quest_idx);
@@ -322,7 +322,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out amount);
@@ -353,7 +353,7 @@ namespace zenvodor.protocol
 			public byte relation_type;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out obj_id);
@@ -372,7 +372,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				relation_info.FromBin(bin);
@@ -390,7 +390,7 @@ namespace zenvodor.protocol
 			public byte is_online;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out obj_idx);
@@ -454,7 +454,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out ranking_type);
@@ -484,7 +484,7 @@ namespace zenvodor.protocol
 			public zenvodor.app.unit.OtherPlayerEquipInfo[] elems;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				// The show data must be read first, because the equipment count and entries follow
@@ -517,7 +517,7 @@ namespace zenvodor.protocol
 			public byte left_income_count;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out left_income_count);
@@ -533,7 +533,7 @@ namespace zenvodor.protocol
 			public uint polis_level;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out old_building_idx);
@@ -560,7 +560,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out polis_level);
@@ -583,7 +583,7 @@ namespace zenvodor.protocol
 			public uint title_idx;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out char_idx);
@@ -598,7 +598,7 @@ namespace zenvodor.protocol
 			public uint title_idx;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out char_idx);
@@ -608,10 +608,11 @@ namespace zenvodor.protocol
 
 		public class NotifyCharGodhoodBaseInfo : PackBaseSTC
 		{
+			public const ushort PROTOCOL_ID = kMSGIDX_NOTIFY_CHAR_GODHOOD_BASE_INFO;
 			public zenvodor.app.godhood.GodhoodBaseInfo info;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				info.FromBin(bin);
@@ -626,10 +627,11 @@ namespace zenvodor.protocol
 
 		public class NotifyGodStatusList : PackBaseSTC
 		{
+			public const ushort PROTOCOL_ID = kMSGIDX_NOTIFY_GOD_STATUS_LIST;
 			public zenvodor.app.godhood.GodInfo[] gods_info;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				// The god list has a fixed length of 5 with no count on the wire, so the server
@@ -650,12 +652,13 @@ namespace zenvodor.protocol
 
 		public class NotifyPrayZoneGodhoodList : PackBaseSTC
 		{
+			public const ushort PROTOCOL_ID = kMSGIDX_NOTIFY_PRAY_ZONE_GODHOODS_LIST;
 			public byte godhood_count;
 
 			public uint[] pray_zone_godhoods;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out godhood_count);
@@ -698,6 +701,7 @@ namespace zenvodor.protocol
 
 		public class RepQueryGodhoodInfo : PackBaseSTC
 		{
+			public const ushort PROTOCOL_ID = kMSGIDX_REP_QUERY_GODHOOD_INFO;
 			public byte godhood_group;
 
 			public ushort amount;
@@ -705,7 +709,7 @@ namespace zenvodor.protocol
 			public RepQueryGodhoodInfoElem[] elems;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out godhood_group);
@@ -731,7 +735,7 @@ namespace zenvodor.protocol
 			public byte godhood_group;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out godhood_group);
@@ -740,10 +744,11 @@ namespace zenvodor.protocol
 
 		public class NotifyPrayGodhood : PackBaseSTC
 		{
+			public const ushort PROTOCOL_ID = kMSGIDX_NOTIFY_PRAY_GODHOOD;
 			public uint godhood_type_id;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out godhood_type_id);
@@ -752,10 +757,11 @@ namespace zenvodor.protocol
 
 		public class NotifyRemovePrayGodhood : PackBaseSTC
 		{
+			public const ushort PROTOCOL_ID = kMSGIDX_NOTIFY_REMOVE_PRAY_GODHOOD;
 			public byte index;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out index);
@@ -764,12 +770,13 @@ namespace zenvodor.protocol
 
 		public class NotifyRemoveGodhood : PackBaseSTC
 		{
+			public const ushort PROTOCOL_ID = kMSGIDX_NOTIFY_DELETE_GODHOOD;
 			public byte group;
 
 			public byte index;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out group);
@@ -779,6 +786,7 @@ namespace zenvodor.protocol
 
 		public class RepMoveGodhood : PackBaseSTC
 		{
+			public const ushort PROTOCOL_ID = kMSGIDX_NOTIFY_MOVE_GODHOOD;
 			public byte src_group;
 
 			public byte src_index;
@@ -788,7 +796,7 @@ namespace zenvodor.protocol
 			public byte dst_index;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out src_group);
@@ -800,12 +808,13 @@ namespace zenvodor.protocol
 
 		public class NotifyUpdateGodStatus : PackBaseSTC
 		{
+			public const ushort PROTOCOL_ID = kMSGIDX_NOTIFY_UPDATE_GOD_STATUS;
 			public byte god_index;
 
 			public byte active;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out god_index);
@@ -815,10 +824,11 @@ namespace zenvodor.protocol
 
 		public class NotifyUpdateGodhoodXp : PackBaseSTC
 		{
+			public const ushort PROTOCOL_ID = kMSGIDX_NOTIFY_UPDATE_GODHOOD_XP;
 			public ushort xp_count;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out xp_count);
@@ -827,10 +837,11 @@ namespace zenvodor.protocol
 
 		public class NotifyUpdateGodhoodChip : PackBaseSTC
 		{
+			public const ushort PROTOCOL_ID = kMSGIDX_NOTIFY_UPDATE_GODHOOD_CHIP;
 			public uint chip_count;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out chip_count);
@@ -839,12 +850,13 @@ namespace zenvodor.protocol
 
 		public class NotifyUnlockGodhoodBag : PackBaseSTC
 		{
+			public const ushort PROTOCOL_ID = kMSGIDX_NOTIFY_UNLOCK_GODHOOD_BAG;
 			public byte group;
 
 			public byte total_unlock_count;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void FromBin(ByteArray bin)
+			public override void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out group);

@@ -1,18 +1,8 @@
 using System;
-using Account;
 using Net;
 using TextEncode;
 using zenvodor;
 using zenvodor.app;
-using zenvodor.env;
-using zenvodor.flag;
-using zenvodor.protocol.data;
-using zenvodor.protocol.item;
-using zenvodor.protocol.map;
-using zenvodor.protocol.quest;
-using zenvodor.protocol.skill;
-using zenvodor.protocol.status;
-using zenvodor.protocol.target;
 
 namespace zenvodor.protocol
 {
@@ -117,7 +107,7 @@ namespace zenvodor.protocol
             /// through the derived type; a call through a PackBaseSTC reference reads only the base
             /// fields.
             /// </summary>
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.msg.FromBin(bin);
@@ -135,7 +125,7 @@ namespace zenvodor.protocol
                 this.header = 14293;
             }
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // The count comes first on the wire, followed by exactly that many entries.
@@ -165,7 +155,7 @@ namespace zenvodor.protocol
                 this.header = 14292;
             }
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.msg_idx);
@@ -179,7 +169,7 @@ namespace zenvodor.protocol
                 this.header = 14010;
             }
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 // Reads only the base part; this notification carries no body of its own.
                 base.FromBin(bin);
@@ -194,7 +184,7 @@ namespace zenvodor.protocol
         {
             public zenvodor.app.guild.GuildInfo guild_info;
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.guild_info.FromBin(bin);
@@ -210,7 +200,7 @@ namespace zenvodor.protocol
         {
             public zenvodor.app.guild.GuildInfoForUpdate base_info;
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.base_info.FromBin(bin);
@@ -226,7 +216,7 @@ namespace zenvodor.protocol
         {
             public zenvodor.app.guild.GuildInfoForList base_info;
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.base_info.FromBin(bin);
@@ -242,7 +232,7 @@ namespace zenvodor.protocol
         {
             public zenvodor.app.guild.GuildMemberInfo member_info;
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.member_info.FromBin(bin);
@@ -260,7 +250,7 @@ namespace zenvodor.protocol
 
             public string notice;
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // A 16-bit length comes before the text, so a notice holds at most 65535 units as
@@ -276,7 +266,7 @@ namespace zenvodor.protocol
         {
             public ulong guild_idx;
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.guild_idx);
@@ -287,7 +277,7 @@ namespace zenvodor.protocol
         {
             public uint char_idx;
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.char_idx);
@@ -300,7 +290,7 @@ namespace zenvodor.protocol
 
             public uint char_idx;
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.guild_idx);
@@ -312,7 +302,7 @@ namespace zenvodor.protocol
         {
             public ulong guild_idx;
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.guild_idx);
@@ -323,7 +313,7 @@ namespace zenvodor.protocol
         {
             public uint skill_idx;
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.skill_idx);
@@ -338,7 +328,7 @@ namespace zenvodor.protocol
 
             public ushort activity_section;
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.activity_type);
@@ -351,7 +341,7 @@ namespace zenvodor.protocol
         {
             public zenvodor.app.guild.GuildEventInfo event_info;
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.event_info.FromBin(bin);
@@ -393,7 +383,7 @@ namespace zenvodor.protocol
                 }
             }
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // The buffer sizes set in the constructor fix how many bytes are read, 33 for each
@@ -422,7 +412,7 @@ namespace zenvodor.protocol
                 this.header = 14270;
             }
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.team_info.FromBin(bin);
@@ -439,7 +429,7 @@ namespace zenvodor.protocol
                 this.header = 14268;
             }
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.member_info.FromBin(bin);
@@ -460,7 +450,7 @@ namespace zenvodor.protocol
                 this.header = 14266;
             }
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.notice_size);
@@ -477,7 +467,7 @@ namespace zenvodor.protocol
                 this.header = 14265;
             }
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.team_idx);
@@ -493,7 +483,7 @@ namespace zenvodor.protocol
                 this.header = 14267;
             }
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.char_idx);
@@ -511,7 +501,7 @@ namespace zenvodor.protocol
                 this.header = 14271;
             }
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // Team id is read before character id; swapping these two reads would misread both
@@ -530,7 +520,7 @@ namespace zenvodor.protocol
                 this.header = 14269;
             }
 
-            public new void FromBin(ByteArray bin)
+            public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.team_idx);

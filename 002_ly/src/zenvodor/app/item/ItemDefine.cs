@@ -119,6 +119,8 @@ namespace zenvodor.app.item
     ITEM_MAIN_TYPE_GEM = 5,
     ITEM_MAIN_TYPE_MISSION_ITEM = 6,
     ITEM_MAIN_TYPE_BADGE = 7,
+    ITEM_MAIN_TYPE_BADGE_MERIDIAN = 8,
+    ITEM_MAIN_TYPE_DRAWING = 9,
   }
 
   internal enum ItemOperationType

@@ -1,16 +1,6 @@
 using System;
 using zenvodor.protocol;
 using static zenvodor.protocol.c2ss;
-using zenvodor.errno;
-using zenvodor.proc;
-using zenvodor.local;
-using zenvodor.login;
-using zenvodor.logic;
-using zenvodor.utility;
-using zenvodor.logic.player;
-using zenvodor.levent;
-using zenvodor.extern_string_tbl_id;
-using zenvodor.common;
 using Net;
 using zenvodor.app.unit;
 

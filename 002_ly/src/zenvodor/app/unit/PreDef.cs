@@ -1,3 +1,5 @@
+using Net;
+
 namespace zenvodor.app.unit
 {
 	public class PreDef

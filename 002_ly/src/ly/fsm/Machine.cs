@@ -1,0 +1,276 @@
+using System.Collections.Generic;
+using ly;
+
+namespace fsm
+{
+    /// <summary>
+    /// A hierarchical state machine. The machine holds the current top-level state; a state with
+    /// sub-states holds its current child (SetChild), which is entered after the state itself and
+    /// exited before it. React hands an event to the deepest current state first and then to each
+    /// of its parents in turn: every level that has a transition for the event takes it. When a
+    /// level moves to a new state, the event is also handed down into the new state's current
+    /// child, so a parent and its sub-states can follow one event together.
+    /// </summary>
+    public class Machine
+    {
+        /// <summary>Events shared by the playing states' sub-machines.</summary>
+        public enum Event
+        {
+            PlayLoadRes = 100,
+            InPlay,
+            Back,
+            ExitInstanceYes,
+        }
+
+        /// <summary>Messages that other parts send to an actor's machine (codes of Actor.InitStateMachine).</summary>
+        public enum eMessID
+        {
+            MID_MOVE = 1,
+            MID_ATTACK = 6,
+        }
+
+        public class State
+        {
+            public enum StateEvent
+            {
+                SE_ENTER_BEGIN,
+                SE_ENTER_END,
+                SE_UPDATE_BEGIN,
+                SE_UPDATE_END,
+                SE_EXIT_BEGIN,
+                SE_EXIT_END,
+            }
+
+            public delegate void StateFunction(State s);
+
+            protected uint mID;
+            protected Machine mMachine;
+            protected State mOwner;
+            protected State mCurChild;
+            private bool mbActive;
+            private Dictionary<uint, State> mTransitions = new Dictionary<uint, State>();
+            private StateFunction mEnterFunc;
+            private StateFunction mUpdateFunc;
+            private StateFunction mExitFunc;
+
+            public State(uint id, Machine machine)
+                : this(id, machine, null)
+            {
+            }
+
+            public State(uint id, Machine machine, State owner)
+            {
+                mID = id;
+                mMachine = machine;
+                mOwner = owner;
+            }
+
+            public string Name
+            {
+                get { return GetType().Name + "(" + mID + ")"; }
+            }
+
+            public uint GetID()
+            {
+                return mID;
+            }
+
+            public State GetOwner()
+            {
+                return mOwner;
+            }
+
+            public State GetChild()
+            {
+                return mCurChild;
+            }
+
+            /// <summary>Makes s the current sub-state; it is entered whenever this state is entered.</summary>
+            public void SetChild(State s)
+            {
+                mCurChild = s;
+            }
+
+            public void AddTransition(uint eventID, State target)
+            {
+                mTransitions[eventID] = target;
+            }
+
+            public void SetEnterFunction(StateFunction f)
+            {
+                mEnterFunc = f;
+            }
+
+            public void SetUpdateFunction(StateFunction f)
+            {
+                mUpdateFunc = f;
+            }
+
+            public void SetExitFunction(StateFunction f)
+            {
+                mExitFunc = f;
+            }
+
+            public virtual void Enter()
+            {
+                _enter();
+            }
+
+            public virtual void Update()
+            {
+                _update();
+            }
+
+            public virtual void Exit()
+            {
+                _exit();
+            }
+
+            /// <summary>The state's own entry: the enter function, then the current child. Subclasses
+            /// that override Enter reach it through base.Enter, or here directly.</summary>
+            protected void _enter()
+            {
+                mbActive = true;
+                mMachine.FireStateEvent(mID, StateEvent.SE_ENTER_BEGIN, this);
+                if (mEnterFunc != null)
+                    mEnterFunc(this);
+                if (mCurChild != null && mbActive)
+                    mCurChild.Enter();
+                mMachine.FireStateEvent(mID, StateEvent.SE_ENTER_END, this);
+            }
+
+            protected void _update()
+            {
+                mMachine.FireStateEvent(mID, StateEvent.SE_UPDATE_BEGIN, this);
+                if (mUpdateFunc != null)
+                    mUpdateFunc(this);
+                if (mCurChild != null && mbActive)
+                    mCurChild.Update();
+                mMachine.FireStateEvent(mID, StateEvent.SE_UPDATE_END, this);
+            }
+
+            protected void _exit()
+            {
+                mMachine.FireStateEvent(mID, StateEvent.SE_EXIT_BEGIN, this);
+                if (mCurChild != null && mCurChild.mbActive)
+                    mCurChild.Exit();
+                if (mExitFunc != null)
+                    mExitFunc(this);
+                mbActive = false;
+                mMachine.FireStateEvent(mID, StateEvent.SE_EXIT_END, this);
+            }
+
+            internal bool CanReact(uint eventID)
+            {
+                return mTransitions.ContainsKey(eventID) || (mCurChild != null && mCurChild.CanReact(eventID));
+            }
+
+            internal bool React(uint eventID)
+            {
+                bool ret = mCurChild != null && mCurChild.React(eventID);
+                State target;
+                if (mbActive && mTransitions.TryGetValue(eventID, out target))
+                {
+                    mMachine.Transit(this, target);
+                    if (target.mCurChild != null && target.mbActive)
+                        target.mCurChild.React(eventID);
+                    ret = true;
+                }
+                return ret;
+            }
+
+            internal void SwitchChild(State s)
+            {
+                mCurChild = s;
+            }
+        }
+
+        /// <summary>When set, every state change is logged (console command fsm_trace).</summary>
+        public bool bIsDebug = false;
+        private State mCurState;
+        private State mLastState;
+        private Dictionary<uint, EventCtrl> mStateEvents = new Dictionary<uint, EventCtrl>();
+
+        public State GetCurState()
+        {
+            return mCurState;
+        }
+
+        /// <summary>The top-level state that was current before the last top-level change.</summary>
+        public State GetLastState()
+        {
+            return mLastState;
+        }
+
+        /// <summary>Leaves the current state and enters s (and its current sub-states).</summary>
+        public void SetCurState(State s)
+        {
+            if (mCurState != null)
+                mCurState.Exit();
+            mLastState = mCurState;
+            mCurState = s;
+            if (s != null)
+                s.Enter();
+        }
+
+        /// <summary>Returns true when some level of the current states took the event.</summary>
+        public bool React(uint eventID)
+        {
+            return mCurState != null && mCurState.React(eventID);
+        }
+
+        public bool CanReact(uint eventID)
+        {
+            return mCurState != null && mCurState.CanReact(eventID);
+        }
+
+        public void Update()
+        {
+            if (mCurState != null)
+                mCurState.Update();
+        }
+
+        public void SubscribeStateEvent(uint stateID, State.StateEvent e, EventCtrl.EventProcessFunc func)
+        {
+            EventCtrl ctrl;
+            if (!mStateEvents.TryGetValue(stateID, out ctrl))
+            {
+                ctrl = new EventCtrl();
+                mStateEvents[stateID] = ctrl;
+            }
+            ctrl.SubscribeEvent((uint)e, ref func);
+        }
+
+        public void UnsubscribeStateEvent(uint stateID, State.StateEvent e, EventCtrl.EventProcessFunc func)
+        {
+            EventCtrl ctrl;
+            if (mStateEvents.TryGetValue(stateID, out ctrl))
+                ctrl.UnSubscribeEvent((uint)e, ref func);
+        }
+
+        internal void FireStateEvent(uint stateID, State.StateEvent e, State s)
+        {
+            EventCtrl ctrl;
+            if (mStateEvents.TryGetValue(stateID, out ctrl))
+                ctrl.FireEvent((uint)e, new CEventBaseArgs(s));
+        }
+
+        internal void Transit(State from, State to)
+        {
+            if (bIsDebug)
+                UnityEngine.Debug.Log("fsm: " + from.Name + " -> " + to.Name);
+            from.Exit();
+            State owner = from.GetOwner();
+            if (owner == null)
+            {
+                mLastState = from;
+                mCurState = to;
+            }
+            else
+            {
+                owner.SwitchChild(to);
+            }
+            to.Enter();
+        }
+    }
+}

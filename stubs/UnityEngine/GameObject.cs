@@ -1,0 +1,269 @@
+// Stand-in for the Unity engine: a game object, its components, active flags, tags, layers and messages.
+// Partial: the old shortcut properties (.renderer, .animation ...) stand in another file.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed partial class GameObject : Object
+	{
+		internal static readonly List<GameObject> sAll = new List<GameObject>();
+		internal readonly List<Component> mComponents = new List<Component>();
+		internal bool mActiveSelf = true;
+		internal bool mKeepOnLoad;
+		/// <summary>A blank stand-in for a prefab that is not in the repo: grows what code looks up in it.</summary>
+		internal bool mPlaceholder;
+		/// <summary>A prefab asset: outside the scene, never active in the hierarchy.</summary>
+		internal bool mAsset;
+		Transform mTransform;
+		string mTag = "Untagged";
+
+		public GameObject() : this("New Game Object")
+		{
+		}
+
+		public GameObject(string name)
+		{
+			this.name = name;
+			mTransform = new Transform();
+			mTransform.mGameObject = this;
+			mComponents.Add(mTransform);
+			sAll.Add(this);
+		}
+
+		public Transform transform { get { return mTransform; } }
+		public GameObject gameObject { get { return this; } }
+		public int layer { get; set; }
+		public string tag
+		{
+			get { return mTag; }
+			set { mTag = value ?? "Untagged"; }
+		}
+
+		public bool activeSelf { get { return mActiveSelf; } }
+
+		public bool activeInHierarchy
+		{
+			get
+			{
+				if (!mActiveSelf || mDestroyed) return false;
+				Transform p = mTransform.parent;
+				return p == null ? !mAsset : p.gameObject.activeInHierarchy;
+			}
+		}
+
+		/// <summary>The old flag: reads activeInHierarchy, writes SetActive.</summary>
+		public bool active
+		{
+			get { return activeInHierarchy; }
+			set { SetActive(value); }
+		}
+
+		public void SetActive(bool value)
+		{
+			if (value == mActiveSelf || mDestroyed) return;
+			StandIn.ChangeTree(this, () => mActiveSelf = value);
+		}
+
+		// ---- components ----
+
+		public Component AddComponent(Type type)
+		{
+			if (type == typeof(Transform)) return mTransform;
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				Type need = r.mType;
+				if (need != null && !need.IsAbstract && GetComponents(need).Length == 0) AddComponent(need);
+			}
+			Component c = (Component)Activator.CreateInstance(type, true);
+			c.mGameObject = this;
+			mComponents.Add(c);
+			if (activeInHierarchy) c.BecameActive();
+			return c;
+		}
+
+		public T AddComponent<T>() where T : Component
+		{
+			return (T)AddComponent(typeof(T));
+		}
+
+		public Component AddComponent(string className)
+		{
+			Type t = StandIn.FindType(className);
+			return t == null ? null : AddComponent(t);
+		}
+
+		internal static bool Matches(Component c, Type type)
+		{
+			return Alive(c) && type.IsInstanceOfType(c);
+		}
+
+		/// <summary>On a placeholder a missing component of a concrete type is added on first use.</summary>
+		internal Component Grow(Type type)
+		{
+			if (!mPlaceholder || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface) return null;
+			return AddComponent(type);
+		}
+
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in mComponents)
+			{
+				if (Matches(c, type)) return c;
+			}
+			return Grow(type);
+		}
+
+		public T GetComponent<T>()
+		{
+			return (T)(object)GetComponent(typeof(T));
+		}
+
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in mComponents)
+			{
+				if (Alive(c) && c.GetType().Name == type) return c;
+			}
+			Type t = mPlaceholder ? StandIn.FindType(type) : null;
+			return t == null ? null : Grow(t);
+		}
+
+		internal Component[] GetComponents(Type type)
+		{
+			return mComponents.FindAll(c => Matches(c, type)).ToArray();
+		}
+
+		public T[] GetComponents<T>()
+		{
+			return Array.ConvertAll(GetComponents(typeof(T)), c => (T)(object)c);
+		}
+
+		internal void Collect(Type type, bool includeInactive, List<Component> into, bool first)
+		{
+			if (!includeInactive && !activeInHierarchy) return;
+			foreach (Component c in mComponents)
+			{
+				if (Matches(c, type))
+				{
+					into.Add(c);
+					if (first) return;
+				}
+			}
+			foreach (Transform child in mTransform.mChildren.ToArray())
+			{
+				child.gameObject.Collect(type, includeInactive, into, first);
+				if (first && into.Count > 0) return;
+			}
+		}
+
+		internal Component GetComponentInChildren(Type type, bool includeInactive)
+		{
+			List<Component> found = new List<Component>();
+			Collect(type, includeInactive, found, true);
+			return found.Count > 0 ? found[0] : Grow(type);
+		}
+
+		public T GetComponentInChildren<T>()
+		{
+			return (T)(object)GetComponentInChildren(typeof(T), false);
+		}
+
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+		}
+
+		internal Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			List<Component> found = new List<Component>();
+			Collect(type, includeInactive, found, false);
+			return found.ToArray();
+		}
+
+		public T[] GetComponentsInChildren<T>()
+		{
+			return GetComponentsInChildren<T>(false);
+		}
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)(object)c);
+		}
+
+		// ---- messages ----
+
+		public void SendMessage(string methodName)
+		{
+			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+		}
+
+		public void SendMessage(string methodName, object value)
+		{
+			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+		}
+
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			SendMessage(methodName, null, options);
+		}
+
+		/// <summary>Calls the method of that name (public or not) on every behaviour of this object, if it is active.</summary>
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			bool received = false;
+			if (activeInHierarchy)
+			{
+				foreach (Component c in mComponents.ToArray())
+				{
+					received |= StandIn.Message(c, methodName, value);
+				}
+			}
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+
+		// ---- finding ----
+
+		/// <summary>An active object by name, or by path from a root when the name holds '/'.</summary>
+		public static GameObject Find(string name)
+		{
+			if (name.Contains("/"))
+			{
+				bool rooted = name.StartsWith("/");
+				string path = name.TrimStart('/');
+				int cut = path.IndexOf('/');
+				string first = cut < 0 ? path : path.Substring(0, cut);
+				foreach (GameObject go in sAll.ToArray())
+				{
+					if (!Alive(go) || go.name != first || rooted && go.transform.parent != null) continue;
+					Transform t = cut < 0 ? go.transform : go.transform.Find(path.Substring(cut + 1));
+					if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+				}
+				return null;
+			}
+			foreach (GameObject go in sAll)
+			{
+				if (Alive(go) && go.name == name && go.activeInHierarchy) return go;
+			}
+			return null;
+		}
+
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			return sAll.FindAll(go => Alive(go) && go.mTag == tag && go.activeInHierarchy).ToArray();
+		}
+
+		internal override void DestroyNow()
+		{
+			if (mDestroyed) return;
+			StandIn.DestroyTree(this);
+		}
+	}
+
+	public enum SendMessageOptions
+	{
+		RequireReceiver = 0,
+		DontRequireReceiver = 1
+	}
+}
