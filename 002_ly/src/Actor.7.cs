@@ -20,6 +20,12 @@ public partial class Actor : MonoBehaviour, IControlDelegate
 		AE_EnterStunState, //进入/离开 眩晕状态
 	};
 
+	// UnitID.type of the actor kinds (a player is 0).
+	public enum ActorType
+	{
+		AT_MAINPLAYER = 0,
+	}
+
 	#region embed struction
 
 	public enum EWalkMode

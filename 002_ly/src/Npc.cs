@@ -110,13 +110,13 @@ public class Npc : MonoBehaviour
                 string texname = "";
                 switch (task.status)
                 {
-                    case (byte)TaskStatus.TS_UNACCEPTABLE:
+                    case (byte)TaskInfo.TaskStatus.TASK_UNACCEPT:
                         texname = "TaskNoticeCanAccept";
                     break;
-                    case (byte)TaskStatus.TS_COMPLETABLE:
+                    case (byte)TaskInfo.TaskStatus.TASK_COMPELETE:
                         texname = "TaskNocticeCanFinish";
                     break;
-                    case (byte)TaskStatus.TS_ACCEPTED:
+                    case (byte)TaskInfo.TaskStatus.TASK_ACCEPTED:
                         texname = "TaskNoticeActive";
                         break;
                 }

@@ -60,11 +60,16 @@ public class UISpriteAnimation : MonoBehaviour
 	void Update()
 	{
 		if (!mPlaying) return;
+		if (mIndex < 0)
+		{
+			Advance();
+			return;
+		}
 		mDelta += Time.deltaTime;
 		float rate = 1f / Mathf.Max(1, framesPerSecond);
-		while (mPlaying && (mIndex < 0 || mDelta >= rate))
+		while (mPlaying && mDelta >= rate)
 		{
-			if (mIndex >= 0) mDelta -= rate;
+			mDelta -= rate;
 			Advance();
 		}
 	}

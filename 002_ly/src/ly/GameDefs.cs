@@ -34,6 +34,13 @@ namespace ly
         public const uint SceneUID_Defend = 1005;
     }
 
+    /// <summary>Packet IDs that the map state names: the scene-loaded report and the enter-scene reply.</summary>
+    public static class GFPKG
+    {
+        public const ushort CS_CHARACTER_LOADED = zenvodor.protocol.c2ss.kMSGIDX_SCENE_RES_LOADED;
+        public const ushort SC_ENTER_BATTLE = zenvodor.protocol.ss2c.kMSGIDX_ENTER_SCENE;
+    }
+
     /// <summary>Process-wide holder, created on first use.</summary>
     public class Global
     {

@@ -99,7 +99,7 @@ namespace ly
                     {
                         Vector3 vpos = Game.GetInstance().MainInterface.GetPosition(it.pos_x, it.pos_y);
                         Game.UnitCacheInfo cacheData = new Game.UnitCacheInfo();
-                        cacheData.UnitID.type = (ushort)UnitType.UT_NPC;
+                        cacheData.UnitID.type = (byte)UnitType.UT_NPC;
                         cacheData.ClientNpc = it;
                         cacheData.CacheType = Game.UnitCacheInfo.EType.ET_Create;
                         cacheData.PosBorn = vpos;
@@ -274,17 +274,17 @@ namespace ly
                     string texPath = "";
                     switch (firstTask.status)
                     {
-                        case (byte)TaskStatus.TS_UNACCEPTABLE:  // 可接
+                        case (byte)TaskInfo.TaskStatus.TASK_UNACCEPT:  // 可接
                             {
                                 texPath = "TaskNoticeCanAccept";
                             }
                             break;
-                        case (byte)TaskStatus.TS_COMPLETABLE:   // 可完成
+                        case (byte)TaskInfo.TaskStatus.TASK_COMPELETE:   // 可完成
                             {
                                 texPath = "TaskNocticeCanFinish";
                             }
                             break;
-                        case (byte)TaskStatus.TS_ACCEPTED: // 进行中
+                        case (byte)TaskInfo.TaskStatus.TASK_ACCEPTED: // 进行中
                             {
                                 texPath = "TaskNoticeActive";
                             }

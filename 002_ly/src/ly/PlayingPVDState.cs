@@ -540,8 +540,8 @@ namespace ly
 			}
 
 			// 玩家系统类型ID
-			Game.GetInstance().LocalPlayerID.type = (uint)OBJ_TYPE.OBJ_TYPE_PLAYER;
-			Game.GetInstance().GetLocalPlayer().mUintID.type = (uint) OBJ_TYPE.OBJ_TYPE_PLAYER;
+			Game.GetInstance().LocalPlayerID.type = (byte)OBJ_TYPE.OBJ_TYPE_PLAYER;
+			Game.GetInstance().GetLocalPlayer().mUintID.type = (byte) OBJ_TYPE.OBJ_TYPE_PLAYER;
 
 			//服务器设为nouse，但客户端用到了接收数据后做修正
             int i = 0;
@@ -652,7 +652,7 @@ namespace ly
         public void OnPlayerDead(CEventBaseArgs arg)
         {
             CEventObjectArgs kArgs = (CEventObjectArgs)arg;
-            UID kUID = kArgs.UID;
+            UnitID kUID = kArgs.UID;
             //玩家死亡 不用备份不用回原来的地图
         }
 

@@ -437,6 +437,9 @@ namespace ly
             /// both bits are set.
             /// </summary>
             SKILL_FLAG_INTERUPT_NORMAL_SKILL = SKILL_FLAG_DEFENCE_SKILL | SKILL_FLAG_NORMAL_SKILL,//防御普攻，可以被打断的
+            // The skills that deal damage: the active (initiative) ones and the normal attacks.
+            SKILL_FLAG_HAS_ATTACK = SKILL_FLAG_INITIATIVE_SKILL,
+            SKILL_FLAG_MELEE = SKILL_FLAG_NORMAL_SKILL,
         }
 
         [System.Serializable]

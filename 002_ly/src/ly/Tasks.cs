@@ -21,6 +21,14 @@ namespace ly
     [Serializable]
     public class TaskInfo : QuestInfoDB
     {
+        /// <summary>status: 0 may be accepted at the begin NPC, 1 is in progress, 2 may be handed in at the end NPC.</summary>
+        public enum TaskStatus
+        {
+            TASK_UNACCEPT = 0,
+            TASK_ACCEPTED = 1,
+            TASK_COMPELETE = 2,
+        }
+
         public bool reward_check_vocation;                  // 奖励需要检查职业匹配
         public string quest_name;
         public uint begin_npc_id;

@@ -193,7 +193,7 @@ namespace ly
             // alone identifies the actor.
             UnitID char_id = new UnitID();
             char_id.obj_idx = Protocol.char_idx;
-            char_id.type = (ushort)Actor.ActorType.AT_MAINPLAYER;
+            char_id.type = (byte)Actor.ActorType.AT_MAINPLAYER;
             char_id.serial_idx = 0;
 
             // When char_idx equals the local actor's type_id, no actor icon is updated here.
@@ -230,7 +230,7 @@ namespace ly
 
 			UnitID char_id = new UnitID();
 			char_id.obj_idx = Protocol.char_idx;
-			char_id.type = (ushort)Actor.ActorType.AT_MAINPLAYER;
+			char_id.type = (byte)Actor.ActorType.AT_MAINPLAYER;
 			char_id.serial_idx = 0;
 
 			// 更新头顶的称号
@@ -262,7 +262,7 @@ namespace ly
 
 			UnitID char_id = new UnitID();
 			char_id.obj_idx = Protocol.char_idx;
-			char_id.type = (ushort)Actor.ActorType.AT_MAINPLAYER;
+			char_id.type = (byte)Actor.ActorType.AT_MAINPLAYER;
 			char_id.serial_idx = 0;
 
 			// 更新头顶的称号

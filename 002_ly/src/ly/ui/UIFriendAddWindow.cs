@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using zenvodor.data;
 namespace ly.ui {
     //好友系统加好友界面

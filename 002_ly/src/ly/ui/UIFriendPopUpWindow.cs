@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using zenvodor.data;
 using zenvodor.app.relation;
 namespace ly.ui {

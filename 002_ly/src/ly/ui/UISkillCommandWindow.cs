@@ -82,7 +82,8 @@ namespace ly.ui
         protected override void ResetUI()
         {
             base.ResetUI();
-            DBSkillSev.SkillInfoSev info = SkillManager.GetInstance().GetSkillInfiByID(mSkillId);
+            DBSkillSev db = DBSkillSev.GetInstance();
+            DBSkillSev.SkillInfoSev info = (db != null) ? db.GetSkillInfo(mSkillId) : null;
             mSkillNameLabel.text = (info != null) ? info.mstrName : "";
             string text = "";
             foreach (DBCommandList.Command.OPFlag op in mOps)

@@ -5,7 +5,6 @@ using zenvodor.protocol;
 using static zenvodor.protocol.c2ss;
 using static zenvodor.protocol.ss2c;
 using UnityEngine;
-using UnityEngine.Assertions;
 using ly;
 using ly.Maths;
 

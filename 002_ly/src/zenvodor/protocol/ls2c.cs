@@ -47,6 +47,21 @@ public override void FromBin(ByteArray bin)
                 return;
             }
 
+            // Writes count records from data, in the order FromBin reads them.
+            public new byte[] ToBin()
+            {
+                ByteArray bin = new ByteArray();
+                bin.Put(base.ToBin());
+                bin.Put(account_idx);
+                bin.Put(count);
+                bin.Put(last_sel_idx);
+                for (int i = 0; i < count; ++i)
+                {
+                    bin.Put(data[i].ToBin());
+                }
+                return bin.GetData();
+            }
+
             /// <summary>
             /// Unlike the other replies, this constructor sets no header.
             /// </summary>
@@ -75,6 +90,15 @@ public override void FromBin(ByteArray bin)
                 base.FromBin(bin);
                 bin.Get_(out e_result);
                 bin.Get_(out charidx_created);
+            }
+
+            public new byte[] ToBin()
+            {
+                ByteArray bin = new ByteArray();
+                bin.Put(base.ToBin());
+                bin.Put(e_result);
+                bin.Put(charidx_created);
+                return bin.GetData();
             }
 			/// <summary>
 			/// E_SUCCESS is 1, not 0; a zero e_result means the common failure.
@@ -105,6 +129,14 @@ public override void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out e_result);
+            }
+
+            public new byte[] ToBin()
+            {
+                ByteArray bin = new ByteArray();
+                bin.Put(base.ToBin());
+                bin.Put(e_result);
+                return bin.GetData();
             }
 			/// <summary>
 			/// As with character creation, 1 means success and 0 the common failure.

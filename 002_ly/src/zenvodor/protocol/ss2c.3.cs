@@ -151,6 +151,22 @@ namespace zenvodor.protocol {
                 chat_txt = bin.GetStringData(txt_size);
 			}            
 
+            public new byte[] ToBin() {
+                ByteArray bin = new ByteArray();
+                bin.Put(base.ToBin());
+                bin.Put((byte)chat_type);
+                bin.Put(sender_idx);
+                bin.Put(sender_name, 25);
+                bin.Put(sender_type_idx);
+                bin.Put(sender_level);
+                bin.Put(sender_chat_flag);
+                bin.Put(receiver_idx);
+                bin.Put(receiver_name, 25);
+                bin.Put(txt_size);
+                bin.Put(chat_txt, txt_size);
+                return bin.GetData();
+            }
+
             public RepChat() {
             }
         };
@@ -286,6 +302,15 @@ namespace zenvodor.protocol {
                  bin.Get_(out dst_index);
             }
             public RepItemMove() {
+            }
+            public new byte[] ToBin() {
+                ByteArray bin = new ByteArray();
+                bin.Put(base.ToBin());
+                bin.Put(src_group);
+                bin.Put(src_index);
+                bin.Put(dst_group);
+                bin.Put(dst_index);
+                return bin.GetData();
             }
          };
         public class RepItemExchangePos : PackBaseSTC {

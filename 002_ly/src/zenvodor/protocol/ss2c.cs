@@ -669,6 +669,15 @@ namespace zenvodor.protocol
 				this.location.FromBin(bin);
 				bin.Get_(out this.instance_rule_type);
 			}
+
+			public new byte[] ToBin()
+			{
+				ByteArray bin = new ByteArray();
+				bin.Put(base.ToBin());
+				bin.Put(this.location.ToBin());
+				bin.Put(this.instance_rule_type);
+				return bin.GetData();
+			}
 		}
 
 		/// <summary>

@@ -51,6 +51,7 @@ namespace zenvodor.app.activity
     ACTIVITY_TYPE_DRINK_VP_FIRST = 10,
     ACTIVITY_TYPE_DRINK_VP_SECOND = 11,
     MAX_ACTIVITY_TYPE_COUNT = 12,
+    GUILD_WAR_ACTIVITY = ACTIVITY_TYPE_GUILD_WAR,
   }
 
   internal enum CampWarInterval

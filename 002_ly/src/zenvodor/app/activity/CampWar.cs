@@ -9,6 +9,19 @@ public class CampWarDef
 	/// value.
 	/// </summary>
 	public static 	int	EC_CURE_MAX_TIMES = 3;
+
+	// The two camps' sides in the window.
+	public enum EC_GROUP_TYPE
+	{
+		ECGT_LEFT = 1,
+		ECGT_RIGHT = 2,
+	}
+
+	// camp_war_state of a room.
+	public enum EC_ACTIVITY_STATE
+	{
+		ECAS_ROOM_AUDITION = 1,
+	}
 }	
 
 public class CampWarMemberInfo

@@ -1,10 +1,10 @@
 // Enums of this data model, with the members that the callers name.
 namespace zenvodor.app.groupdef
 {
-    // 0 is an empty slot.
-    public enum SlotStatus
+    // RoomInfo.slot_status (a byte); 0 is an empty slot.
+    public static class SlotStatus
     {
-        SS_SITTING = 1,
-        SS_GAMING = 2,
+        public const byte SS_SITTING = 1;
+        public const byte SS_GAMING = 2;
     }
 }

@@ -42,6 +42,13 @@ namespace zenvodor.app.guild
         public const int MAX_GUILD_FUND_AMOUNT = 2000000000;
 
 
+        // Bits of GetGuildMemberRights (GuildMemberRights.GMR_APPOINT is 4).
+        public enum EGuildMemberRight : ushort
+        {
+            EGMR_PRIMARY = 1,
+            EGMR_NOTICE = 2,
+        }
+
         /// <summary>
         /// 定义所有公会成员各职位的权限
         /// </summary>

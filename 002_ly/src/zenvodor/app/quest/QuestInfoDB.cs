@@ -6,6 +6,29 @@ namespace zenvodor.app.quest
     [Serializable]
     public class QuestRequired
     {
+        // The kinds of requirement that req_idx names (Tasks).
+        public const byte eReq_KillMonster = 1;
+        public const byte eReq_CollectGoods = 2;
+        public const byte eReq_Arena = 3;
+        public const byte eReq_Task = 4;
+        public const byte EReq_StrengthAll = 5;
+        public const byte EReq_IncActiveSkillAll = 6;
+        public const byte eReq_UpgradeSkillAll = 7;
+        public const byte eReq_UpgradePetSkillAll = 8;
+        public const byte eReq_GemCompose = 9;
+        public const byte eReq_PvpMagic = 10;
+        public const byte eReq_PetHungry = 11;
+        public const byte eReq_OpenTreasure = 12;
+        public const byte eReq_GainGod = 13;
+        public const byte EReq_CountGold = 14;
+        public const byte EReq_CountBindGold = 15;
+        public const byte EReq_CountBindMoney = 16;
+        public const byte EReq_WearWeapon = 17;
+        public const byte EReq_Horoscope = 18;
+        public const byte EReq_Tarot = 19;
+        public const byte EReq_AnyInstance = 20;
+        public const byte EReq_AnyKill = 21;
+
         public byte req_idx;
 
         public byte cmpmode;

@@ -1,6 +1,5 @@
 using System;
 using zenvodor.protocol;
-using static zenvodor.protocol.c2ss;
 using Net;
 using zenvodor.app.unit;
 

@@ -23,6 +23,15 @@ namespace zenvodor.app.unit
 			name		= bin.GetStringData(25);
 			bin.Get_( out 	type_id );
         }
+
+        public byte[] ToBin()
+        {
+            ByteArray bin = new ByteArray();
+            bin.Put(obj_id);
+            bin.Put(name, 25);
+            bin.Put(type_id);
+            return bin.GetData();
+        }
     }
 
 	///玩家角色附加信息
@@ -45,6 +54,17 @@ namespace zenvodor.app.unit
 			bin.Get_(out weapon_idx);
 			bin.Get_(out loricae_idx);
 			bin.Get_(out clothing_idx);
+		}
+
+		public new byte[] ToBin()
+		{
+			ByteArray bin = new ByteArray();
+			bin.Put(base.ToBin());
+			bin.Put(level);
+			bin.Put(weapon_idx);
+			bin.Put(loricae_idx);
+			bin.Put(clothing_idx);
+			return bin.GetData();
 		}
 	}
 

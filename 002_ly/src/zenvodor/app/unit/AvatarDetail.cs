@@ -6,6 +6,12 @@ namespace zenvodor.app.unit
     /// 角色详细属性
     public class ActorInfo : CharacterBase
     {
+		// The kind of unit an icon is drawn for (UIManager.GetPlayerIcon); 0 is a player.
+		public enum TYPE
+		{
+			TYPE_MONSTER = 1,
+		}
+
 		public Location		loc;			//角色位置
 		public uint			vocation_type;			//职业类型
 		public short		level;					// 等级
