@@ -496,7 +496,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
         OnActorDestroy();
 
         // Only the local player's destruction raises the client-wide event.
-        if(mUintID.Equals(Game.GetInstance().LocalPlayerID))
+        if(Game.GetInstance().LocalPlayerID.Equals(mUintID))
             ClientEventMgr.GetInstance().FireEvent(ClientEvent.CE_LOCALPLAYER_DESTROY, null);
     }
 

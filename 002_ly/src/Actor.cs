@@ -9,7 +9,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
     static public readonly string STagTransparence = "Transparent";
     public byte weaponFaceLevel;
 
-    public uint[] team_bagdes;
+    public uint[] team_bagdes = new uint[6];
     static string[] colorNames4WeaponEffect = new string[] { "_TintColor", "_Color" };
 
     public const float SActorDestroyDelayTime = 3.0f;
@@ -42,7 +42,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
     public AvatarCtrl AvatarCtrl;
     public CooldownCtrl CDCtrl;
 
-    protected ly.EventCtrl mkEventCtrl = null;
+    protected ly.EventCtrl mkEventCtrl = new ly.EventCtrl();
     protected AnimationController mkAnimationCtrl = null;
     protected uint muiBeattackStateCount = 0;
     protected float mfBeattackStateTimeCount = 0;

@@ -98,11 +98,30 @@ namespace UnityEngine
 			return Alive(c) && type.IsInstanceOfType(c);
 		}
 
-		/// <summary>On a placeholder a missing component of a concrete type is added on first use.</summary>
+		/// <summary>On a placeholder a missing component is added on first use; of an abstract type, its first concrete
+		/// subclass by name (the prefab held one of them).</summary>
 		internal Component Grow(Type type)
 		{
-			if (!mPlaceholder || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface) return null;
-			return AddComponent(type);
+			if (!mPlaceholder || !typeof(Component).IsAssignableFrom(type) || type.IsInterface) return null;
+			if (type.IsAbstract)
+			{
+				Type[] all = type.Assembly.GetTypes();
+				Array.Sort(all, (a, b) => string.CompareOrdinal(a.Name, b.Name));
+				type = Array.Find(all, t => t.IsSubclassOf(type) && !t.IsAbstract);
+			}
+			if (type == null) return null;
+			Component grown = AddComponent(type);
+			// its inspector fields as the prefab held them: objects (templates ...) as blank children named as the fields,
+			// arrays and lists empty
+			foreach (System.Reflection.FieldInfo f in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+			{
+				Type ft = f.FieldType;
+				if (f.IsNotSerialized || f.GetValue(grown) != null) continue;
+				if (ft == typeof(GameObject)) f.SetValue(grown, mTransform.Find(f.Name).gameObject);
+				else if (ft.IsArray) f.SetValue(grown, Array.CreateInstance(ft.GetElementType(), 0));
+				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(grown, Activator.CreateInstance(ft));
+			}
+			return grown;
 		}
 
 		public Component GetComponent(Type type)

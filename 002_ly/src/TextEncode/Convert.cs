@@ -35,6 +35,17 @@ namespace TextEncode
             return Encoding.UTF8.GetString(kBytes);
         }
 
+        /// <summary>Decodes a fixed-size byte field of UTF-8 text up to its first zero byte.</summary>
+        public static string Utf82Unicode(byte[] kUtf8)
+        {
+            if (kUtf8 == null)
+            {
+                return "";
+            }
+            int iEnd = Array.IndexOf(kUtf8, (byte)0);
+            return Encoding.UTF8.GetString(kUtf8, 0, iEnd >= 0 ? iEnd : kUtf8.Length);
+        }
+
         /// <summary>The name=value pairs after the '?' of a URL (the whole line when it has none).</summary>
         public static NameValueCollection GetQueryString(string strUrl)
         {

@@ -53,6 +53,18 @@ namespace ly
             CDE_UpdateByServer
         }
 
+        // Cooldown ids the client looks up itself, unique beside the server's CooldownSort ids (102..2000) and 1005.
+        public enum CD_TYPE
+        {
+            CD_PET_FEED_TOOK_DOWN = 105,    // the pet's digestion after a feed
+        }
+
+        // Client operations held in the server cooldown list for a life time the caller gives.
+        public enum OperationType
+        {
+            OT_OrderItemBag = 3001,         // sorting the bag
+        }
+
         private const ushort S2C_REP_CD_TIME_LIST = 19271;
         private const ushort S2C_NOTIFY_UPDATE_CD_TIME = 19272;
 

@@ -49,6 +49,13 @@ namespace ly
         public int EliminateProcess { get { return mEliminateProcess; } }
         private FightTeam mLocalPlayerTeam;
         public FightTeam LocalPlayerTeam { get { return mLocalPlayerTeam; } }
+        // The room states of RoomState that the ready window tells apart (the values of CrossWarRoomStatus).
+        public enum KroomState
+        {
+            KROOM_STATE_NULL = zenvodor.app.cross_war.CrossWarRoomStatus.CROSS_WAR_RANK_ROOM_STAT_NOT_BEGIN,
+            KROOM_STATE_PREPARE = zenvodor.app.cross_war.CrossWarRoomStatus.CROSS_WAR_RANK_ROOM_STAT_WAIT_BATTLE,
+            KROOM_STATE_FIGHT = zenvodor.app.cross_war.CrossWarRoomStatus.CROSS_WAR_RANK_ROOM_STAT_IN_BATTLE,
+        }
         private byte mRoomState;
         public byte RoomState { get { return mRoomState; } }
         public CrossEliminateManager()

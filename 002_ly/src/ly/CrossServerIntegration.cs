@@ -7,7 +7,6 @@ using UnityEngine;
 using static zenvodor.protocol.c2ws;
 using static zenvodor.protocol.ls2c;
 using zenvodor.protocol.c2fep;
-using UnityEngine.Networking;
 using zenvodor.protocol.fep2c;
 using ly.ui;
 

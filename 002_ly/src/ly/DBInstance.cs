@@ -613,6 +613,14 @@ namespace ly
 
 		public class Instance : BaseInstance
 		{
+			// Instance kinds that PlayingInstanceState compares with the current instance type; numbered after InstanceRuleType.IRT_PREY so none is taken for another rule.
+			public enum Type
+			{
+				IT_ArenaProtect = 12,
+				IT_ArenaTransfer = 13,
+				IT_Tunnel = 14,
+			}
+
 			public List<Instance.Hard> mHards;
 
 			public class Hard
@@ -672,6 +680,12 @@ namespace ly
 
 						public class Camp
 						{
+							// Camp IDs of a section: the monsters stand in camp 1.
+							public enum CampType
+							{
+								Monster = 1,
+							}
+
 							public int mID;
 
 							public List<InitMonster> mInitMonsters;

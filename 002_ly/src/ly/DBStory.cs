@@ -18,6 +18,7 @@ namespace ly
             BOSS_CRERTE,       //boss出现
             BOSS_DIE,          //boss死亡
             INSTANCE_END,      //副本结束
+            OPEN_INSTANCE_GUIDE, // a dialog whose end opens the instance guide (PlayingInstanceState.OnStoryEnd)
         }
 
         [Serializable]

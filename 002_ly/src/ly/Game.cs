@@ -2882,6 +2882,15 @@ namespace ly
             ST_Instance        
         }
 
+        /// <summary>
+        /// The camp layers of the actors' be-attacked triggers are 28..31 (the camp masks of
+        /// Skill.CaculateCamp): a trigger layer up to VERTIFY_LIMIT is in the first camp.
+        /// </summary>
+        public enum BaseLayer
+        {
+            VERTIFY_LIMIT = 29,
+        }
+
         public enum EControlMode
         {
             /// <summary>

@@ -4,6 +4,12 @@ namespace ly
     // Game.EGameEvent values (0 and up); the sub-machines' values lie apart from them and from
     // each other, because an event is handed to every level of the current states.
 
+    /// <summary>Top-level state IDs as GetCurState().GetID() gives them: InView is the instance being played.</summary>
+    public static class EFSMStateID
+    {
+        public const uint InView = (uint)Game.EGameState.GS_Playing_Instance;
+    }
+
     /// <summary>Init state (GameInitState) and its steps.</summary>
     public enum EFsmStateDef
     {

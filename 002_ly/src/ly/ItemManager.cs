@@ -40,6 +40,11 @@ namespace ly
         public const uint BAG_VOLUME = PageCount * ItemCountPerPage;
         public const uint PLAYER_CARRY_VOLUME = 6;
         public const uint PET_CARRY_VOLUME = 6;
+        // Pages of a paged item list (the gem list of UIDiamondWindow) and the cells of each page.
+        public const int MAX_ITEM_GROUP_COUNT = (int)PageCount;
+        public const int MAX_ITEM_PER_GROUP = 20;
+        // The index GetPropIndex gives when the item is not in the group.
+        public const ushort PROPIDX_INVALID = ushort.MaxValue;
 
         public static string ItemLockName = "lock";
         public static string ItemUnLockName = "item_back";
@@ -445,7 +450,7 @@ namespace ly
                             {
                                 continue;
                             }
-                            if ((eVocationType)itemInfo.need_vocation != DBActor.LocalActorInfo.vocation_type)
+                            if (itemInfo.need_vocation != DBActor.LocalActorInfo.vocation_type)
                             {
                                 continue;
                             }

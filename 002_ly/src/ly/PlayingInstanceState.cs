@@ -11,6 +11,7 @@ using static zenvodor.protocol.c2ss;
 using zenvodor.app.unit;
 using ly.Maths;
 using zenvodor.app.item;
+using Instance = ly.DBInstance.Instance;
 
 namespace ly
 {
@@ -1564,7 +1565,7 @@ namespace ly
                 colComp.mkArgs = kArgs;
                 kArgs.Type = PortalType.PT_ResetLevel;
                 kArgs.PortalData = new DBMap.PortalData();
-                colComp.trigerType = PortalColliderComponent.TriggerType.TT_Enter;
+                colComp.trigerType = PortalColliderComponent.TriggerType.TRIGGER_ENTER;
                 colComp.mkTriggerCB = Main.OnPortalTrigger;
                 mHasNextSection = false;
 

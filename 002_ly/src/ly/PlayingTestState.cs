@@ -3,9 +3,10 @@ using UnityEngine;
 namespace ly
 {
     /// <summary>
-    /// The offline test map that Game.SwitchTest enters from the login window. Its load-level
+    /// The offline test scene that Game.SwitchTest enters from the login window. Its load-level
     /// child waits for the scene; its in-play child puts the local player in the scene and opens
-    /// the main map window. From here GE_SwitchInstance leads to the test instance.
+    /// the instance window, as Game.IsInInstance counts this state as a fight scene. From here
+    /// GE_SwitchInstance leads to the test instance.
     /// </summary>
     public class PlayingTestState : fsm.Machine.State
     {
@@ -47,7 +48,7 @@ namespace ly
 
         void StateEnter_InPlay(fsm.Machine.State s)
         {
-            ui.UIManager.GetInstance().SwitchUI("UIMainmapWindow");
+            ui.UIManager.GetInstance().SwitchUI("UIInstanceWindow");
 
             Game.UnitCacheInfo kUnitCache = new Game.UnitCacheInfo();
             kUnitCache.UnitID = Game.GetInstance().LocalPlayerID;

@@ -7,6 +7,14 @@ namespace ly
 public class TeamManager
 {
     public const int MAX_STAR_LEVEL = 100;
+    // Members who fight a team instance, and the statuses of TeamInstanceProcess.GetStatus that the team instance window acts on.
+    public const int MAX_MEMBER = zenvodor.app.team.TeamDef.MAX_TEAM_REAL_MEMBER_COUNT;
+    public const int INSTANCE_COMPLETE = zenvodor.app.team.TeamDef.TI_RESET;
+    public const int INSTANCE_FAILED = zenvodor.app.team.TeamDef.TI_FREEZE;
+    public const int INSTANCE_CLOSE = zenvodor.app.team.TeamDef.TI_DISABLE;
+    // Loot types of the team instance's reward boxes (ReqLotteryBoxUpdate.loot_type: 4 is team GVE; the gold box takes the next free number).
+    public const byte ITEM_LOOT_TYPE = 4;
+    public const byte GOLD_LOOT_TYPE = 6;
 
     // 单实例成员
     static TeamManager SInstance = null;

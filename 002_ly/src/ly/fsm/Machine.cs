@@ -5,11 +5,13 @@ namespace fsm
 {
     /// <summary>
     /// A hierarchical state machine. The machine holds the current top-level state; a state with
-    /// sub-states holds its current child (SetChild), which is entered after the state itself and
-    /// exited before it. React hands an event to the deepest current state first and then to each
-    /// of its parents in turn: every level that has a transition for the event takes it. When a
-    /// level moves to a new state, the event is also handed down into the new state's current
-    /// child, so a parent and its sub-states can follow one event together.
+    /// sub-states holds its current child (SetChild). Entering a state calls its Enter and then
+    /// enters its current child; leaving it leaves the child first. React hands an event to the
+    /// deepest current state first and then to each of its parents in turn: every level that has
+    /// a transition for the event takes it, and the event is then also handed into the new
+    /// state's current child, so a parent and its sub-states follow one event together. A state
+    /// that reacts while it is being entered (from its Enter) only moves its sub-states' pointers,
+    /// since they are entered after its Enter returns.
     /// </summary>
     public class Machine
     {
@@ -126,38 +128,41 @@ namespace fsm
                 _exit();
             }
 
-            /// <summary>The state's own entry: the enter function, then the current child. Subclasses
-            /// that override Enter reach it through base.Enter, or here directly.</summary>
+            /// <summary>The state's own entry (its enter function); the machine enters the current child
+            /// after it. Subclasses that override Enter reach it through base.Enter, or here directly.</summary>
             protected void _enter()
             {
                 mbActive = true;
                 mMachine.FireStateEvent(mID, StateEvent.SE_ENTER_BEGIN, this);
                 if (mEnterFunc != null)
                     mEnterFunc(this);
-                if (mCurChild != null && mbActive)
-                    mCurChild.Enter();
                 mMachine.FireStateEvent(mID, StateEvent.SE_ENTER_END, this);
             }
 
+            /// <summary>The update function, then the current child's update.</summary>
             protected void _update()
             {
                 mMachine.FireStateEvent(mID, StateEvent.SE_UPDATE_BEGIN, this);
                 if (mUpdateFunc != null)
                     mUpdateFunc(this);
-                if (mCurChild != null && mbActive)
+                if (mbActive && mCurChild != null && mCurChild.mbActive)
                     mCurChild.Update();
                 mMachine.FireStateEvent(mID, StateEvent.SE_UPDATE_END, this);
             }
 
+            /// <summary>The state's own exit (its exit function); the machine has left the child before.</summary>
             protected void _exit()
             {
                 mMachine.FireStateEvent(mID, StateEvent.SE_EXIT_BEGIN, this);
-                if (mCurChild != null && mCurChild.mbActive)
-                    mCurChild.Exit();
                 if (mExitFunc != null)
                     mExitFunc(this);
                 mbActive = false;
                 mMachine.FireStateEvent(mID, StateEvent.SE_EXIT_END, this);
+            }
+
+            internal bool IsActive
+            {
+                get { return mbActive; }
             }
 
             internal bool CanReact(uint eventID)
@@ -169,11 +174,18 @@ namespace fsm
             {
                 bool ret = mCurChild != null && mCurChild.React(eventID);
                 State target;
-                if (mbActive && mTransitions.TryGetValue(eventID, out target))
+                if (mTransitions.TryGetValue(eventID, out target))
                 {
-                    mMachine.Transit(this, target);
-                    if (target.mCurChild != null && target.mbActive)
-                        target.mCurChild.React(eventID);
+                    if (mbActive)
+                    {
+                        mMachine.Transit(this, target, eventID);
+                    }
+                    else if (mOwner != null)
+                    {
+                        mOwner.mCurChild = target;
+                        if (target.mCurChild != null)
+                            target.mCurChild.React(eventID);
+                    }
                     ret = true;
                 }
                 return ret;
@@ -206,11 +218,11 @@ namespace fsm
         public void SetCurState(State s)
         {
             if (mCurState != null)
-                mCurState.Exit();
+                ExitDeep(mCurState);
             mLastState = mCurState;
             mCurState = s;
             if (s != null)
-                s.Enter();
+                EnterDeep(s);
         }
 
         /// <summary>Returns true when some level of the current states took the event.</summary>
@@ -255,11 +267,11 @@ namespace fsm
                 ctrl.FireEvent((uint)e, new CEventBaseArgs(s));
         }
 
-        internal void Transit(State from, State to)
+        internal void Transit(State from, State to, uint eventID)
         {
             if (bIsDebug)
                 UnityEngine.Debug.Log("fsm: " + from.Name + " -> " + to.Name);
-            from.Exit();
+            ExitDeep(from);
             State owner = from.GetOwner();
             if (owner == null)
             {
@@ -271,6 +283,26 @@ namespace fsm
                 owner.SwitchChild(to);
             }
             to.Enter();
+            State child = to.GetChild();
+            if (to.IsActive && child != null)
+            {
+                child.React(eventID);
+                EnterDeep(to.GetChild());
+            }
+        }
+
+        private void EnterDeep(State s)
+        {
+            s.Enter();
+            if (s.IsActive && s.GetChild() != null)
+                EnterDeep(s.GetChild());
+        }
+
+        private void ExitDeep(State s)
+        {
+            if (s.GetChild() != null && s.GetChild().IsActive)
+                ExitDeep(s.GetChild());
+            s.Exit();
         }
     }
 }

@@ -12,6 +12,13 @@ namespace ly.ui
     /// </summary>
     public class UIActorMainWindow:UIBaseWindow
     {
+        // The values of Param.flag.
+        public enum PlayerType
+        {
+            Local = 0,
+            Friend = 1,
+        }
+
         public ItemManager.PlayerParam Param = new ItemManager.PlayerParam();
         
 

@@ -50,6 +50,20 @@ namespace ly.ui
     }
 
     /// <summary>
+    /// Notify-message ids (see TipType) for the building windows.
+    /// </summary>
+    public class Constant
+    {
+        public enum eNotifyID : uint
+        {
+            N_SILVER_NOT_ENOUGH = 121,
+            N_LEVEL_NOT_ENOUGH = 127,
+            N_POLIS_LEVEL_NOT_ENOUGH = 128,
+            N_STUFF_NOT_ENOUGH = 8,
+        }
+    }
+
+    /// <summary>
     /// Bits of DBActor.LocalActorInfo.account_charge_flag.
     /// </summary>
     public enum ActivityFlag : uint

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GamePackage;
 using zenvodor.app.unit;
 using zenvodor.app.item;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GamePackage;
 using ly;
 using zenvodor.app.item;
 

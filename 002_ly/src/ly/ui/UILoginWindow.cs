@@ -232,9 +232,13 @@ namespace ly.ui
                     return;
                 }
 
-                game.ServerIP = mServers[mSelectServerIndex].ip;
-                game.ServerPort = (int)mServers[mSelectServerIndex].port;
-                game.ServerID = mServers[mSelectServerIndex].serverId;
+                // The server that the start names (Main's ServerIP) goes before the list.
+                if (string.IsNullOrEmpty(game.ServerIP))
+                {
+                    game.ServerIP = mServers[mSelectServerIndex].ip;
+                    game.ServerPort = (int)mServers[mSelectServerIndex].port;
+                    game.ServerID = mServers[mSelectServerIndex].serverId;
+                }
                 GameInput.GetInstance().Record = false;
                 game.GameMode |= global::ly.Game.EGameMode.GM_Net;
                 game.Login();

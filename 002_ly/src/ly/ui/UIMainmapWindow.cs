@@ -1576,11 +1576,11 @@ namespace ly.ui
             {
                 ClientEventMgr.GetInstance().FireEvent(ClientEvent.CE_GUIDETASKUPDATE, new CEventBaseArgs(mCurChaseTask));
                 uint iconId = uint.MaxValue;
-                if (mCurChaseTask.status == (byte)TaskStatus.TS_UNACCEPTABLE)
+                if (mCurChaseTask.status == (byte)TaskInfo.TaskStatus.TASK_UNACCEPT)
                 {
                     iconId = mCurChaseTask.begin_npc_id;
                 }
-                else if (mCurChaseTask.status == (byte)TaskStatus.TS_COMPLETABLE)
+                else if (mCurChaseTask.status == (byte)TaskInfo.TaskStatus.TASK_COMPELETE)
                 {
                     iconId = mCurChaseTask.end_npc_id;
                 }

@@ -223,6 +223,14 @@ namespace ly.ui
         /// </summary>
         public static Transform FindChildInHierarchy(Transform parent, string name)
         {
+            // Find looks only at the direct children, which the search has seen, so for a loaded
+            // object it finds nothing more; a placeholder of a missing prefab grows the child.
+            Transform found = FindInHierarchy(parent, name);
+            return (null == found && null != parent) ? parent.Find(name) : found;
+        }
+
+        private static Transform FindInHierarchy(Transform parent, string name)
+        {
             if (null == parent)
                 return null;
 
@@ -232,14 +240,12 @@ namespace ly.ui
                 if (child.name == name)
                     return child;
 
-                var result = FindChildInHierarchy(child, name);
+                var result = FindInHierarchy(child, name);
                 if (null != result)
                     return result;
             }
 
-            // Find looks only at the direct children, which the loop has seen, so for a loaded
-            // object it finds nothing more; a placeholder of a missing prefab grows the child.
-            return parent.Find(name);
+            return null;
         }
 
         public static Transform FindChildInHierarchy(UIBaseWindow wnd, string name)

@@ -3,7 +3,6 @@ using System.Text;
 using Net;
 using zenvodor.app.unit;
 using zenvodor.app.chat;
-using GamePackage;
 using zenvodor.data;
 using zenvodor.app;
 namespace zenvodor.protocol

@@ -10,12 +10,14 @@ namespace zenvodor.app.guild
         GP_MEMBER = 4,
         GP_NEW = 5,
     }
+
     // Right bits of a rank.
     [System.Flags]
     public enum GuildMemberRights
     {
         GMR_APPOINT = 4,
     }
+
     // Kinds of entries in the guild event log.
     public enum GUILD_GAME_EVENT_TYPE
     {

@@ -88,7 +88,7 @@ namespace zenvodor.app.item
 	/// 物品基本信息
 	/// </summary>
 	
-	public class ItemTypeInfo
+	public class ItemTypeInfo : BaseItemInfo
 	{
 		public ItemTypeInfo()
 		{

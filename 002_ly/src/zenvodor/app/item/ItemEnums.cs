@@ -10,6 +10,7 @@ namespace zenvodor.app.item
         GEM = ItemMainType.ITEM_MAIN_TYPE_GEM,
         BADGE = ItemMainType.ITEM_MAIN_TYPE_BADGE,
     }
+
     // Sub types of an expendable item.
     public enum ConsumableType
     {
@@ -18,6 +19,7 @@ namespace zenvodor.app.item
         PET_CULTURE = 3,
         COMPOSE = 4,
     }
+
     // The character's equipment slots (EquipTargetSlot 0..7).
     public enum eEquipSubType
     {
@@ -29,11 +31,13 @@ namespace zenvodor.app.item
         EST_Ring_Right1 = 5,
         EST_Ring_Right2 = 6,
     }
+
     public enum MaterialSubType
     {
         MaterialType_1 = 1,
         MaterialType_3 = 3,
     }
+
     public enum CHAR_WEAR_ITEM
     {
         CHAR_WEAR_ITEM_MAX = EquipTargetSlot.CHAR_EQUIP_SLOT_END,

@@ -8,6 +8,7 @@ namespace zenvodor.app.mail
         EMAILFLAG_TOREAD = 1,
         EMAILFLAG_NONATTACH = 2,
     }
+
     public enum EMailContentType
     {
         EMAIL_CONTENT_TYPE_FRIEND = 1,
@@ -18,6 +19,7 @@ namespace zenvodor.app.mail
         EMAIL_CONTENT_TYPE_TEAM_INSTANCE_RESULT = 6,
         EMAIL_CONTENT_TYPE_TEAM_CHALLENGE_RESULT = 7,
     }
+
     // What a system mail carries.
     public enum ECHAR_MODULUS_E
     {

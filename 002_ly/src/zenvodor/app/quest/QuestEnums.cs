@@ -10,6 +10,7 @@ namespace zenvodor.app.quest
         eReward_exploit = 4,
         eReward_Item = 5,
     }
+
     public enum QuestStatus
     {
         eStatus_Undo = 0,

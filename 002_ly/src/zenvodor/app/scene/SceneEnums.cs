@@ -17,6 +17,7 @@ namespace zenvodor.app.scene
         IRT_MONSTER_INVASION = 10,
         IRT_PREY = 11,
     }
+
     // Scene ids of the fake (client-drawn) scenes, after camp war 1006, guild war 1007 and cross 1008 (Game, CrossServerState).
     public enum ESceneFakeType
     {

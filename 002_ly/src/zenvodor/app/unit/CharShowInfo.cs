@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using zenvodor.app;
 using zenvodor.app.item;
-using GamePackage;
 using zenvodor.app.arena;
 using zenvodor.app.unit;
 

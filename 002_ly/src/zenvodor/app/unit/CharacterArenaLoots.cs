@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 
-using GamePackage;
 
 namespace zenvodor.app.unit
 {

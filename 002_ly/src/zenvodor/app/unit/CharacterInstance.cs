@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 
-using GamePackage;
 
 namespace zenvodor.app.unit
 {

@@ -1,5 +1,5 @@
 // Enums of the unit data model, with the members that the callers name. Values given by the code
-// are kept (see the notes); the others count up from 0 in the order the server stand-in shares.
+// are kept (see the notes); the others count up from 0.
 namespace zenvodor.app.unit
 {
     // Which value a NotifyCharModification changes (DBActor).
@@ -62,6 +62,7 @@ namespace zenvodor.app.unit
         UMT_star_level = 54,
         UMT_increment_value = 55,
     }
+
     // The attribute an aura changes; AURA_MOD_END sizes Actor.mAura.
     public enum AuraMods
     {
@@ -88,6 +89,7 @@ namespace zenvodor.app.unit
         AURA_MOD_SUCK_BLOOD = 20,
         AURA_MOD_END = 21,
     }
+
     // How an aura value applies; TOTAL_VALUE is the last (Actor.mAura).
     public enum AuraModType
     {
@@ -96,6 +98,7 @@ namespace zenvodor.app.unit
         TOTAL_PCT = 2,
         TOTAL_VALUE = 3,
     }
+
     // Aura effect types (DBAuraSev); twelve state types from EFFECT_TYPE_STATE_BEGIN.
     public enum EffectType
     {
@@ -134,6 +137,7 @@ namespace zenvodor.app.unit
         EFFECT_TYPE_SUCK_BLOOD = 33,
         EFFECT_TYPE_VP_CHANGE = 34,
     }
+
     // Battle state bits; BST_Begin..BST_End is the range of state effect types (AuraCtrl).
     [System.Flags]
     public enum BattleStatusType
@@ -154,6 +158,7 @@ namespace zenvodor.app.unit
         BST_Begin = (int)EffectType.EFFECT_TYPE_STATE_BEGIN,
         BST_End = (int)EffectType.EFFECT_TYPE_STATE_BEGIN + 11,
     }
+
     // UnitID.type; a player is 0 (UICreateActor, Game AVATAR_EQUIP_MODEL).
     public enum EUnitType
     {
@@ -165,32 +170,38 @@ namespace zenvodor.app.unit
         UNITTYPE_USER = 5,
         UNITTYPE_SYSTEM = 6,
     }
+
     public enum UnitType
     {
         UT_PLAYER = EUnitType.UNITTYPE_PLAYER,
         UT_MONSTER = EUnitType.UNITTYPE_MONSTER,
         UT_NPC = EUnitType.UNITTYPE_NPC,
     }
+
     public enum UNIT_TYPE
     {
         UNIT_TYPE_SELF = EUnitType.UNITTYPE_PLAYER,
         UT_PLAYER = EUnitType.UNITTYPE_PLAYER,
         UT_MONSTER = EUnitType.UNITTYPE_MONSTER,
     }
+
     public enum OBJ_TYPE
     {
         OBJ_TYPE_PLAYER = EUnitType.UNITTYPE_PLAYER,
     }
+
     public enum COMMON_OBJ_TYPE
     {
         COT_PET = 7,
     }
+
     // UnitEnterAOI: players and diggers carry the player layout.
     public enum UNIT_TYPES
     {
         PLAYER = EUnitType.UNITTYPE_PLAYER,
         DIGGER = 8,
     }
+
     public class Unit
     {
         public enum UnitType
@@ -200,6 +211,7 @@ namespace zenvodor.app.unit
             UT_OtherPlayer = EUnitType.UNITTYPE_OFFLINEPLAYER,
         }
     }
+
     public enum ActorState
     {
         ActorState_Dodge = 0,
@@ -207,24 +219,28 @@ namespace zenvodor.app.unit
         ActorState_BeattackLeft = 2,
         ActorState_BeattackRight = 3,
     }
+
     public enum ESharePlatform
     {
         SHARE_PLATFORM_SINA_WEIBO = 0,
         SHARE_PLATFORM_QQ_WEIBO = 1,
         SHARE_PLATFORM_WECHAT = 2,
     }
+
     // 0 is a card not yet opened.
     public enum CardStatus
     {
         CS_OPEN = 1,
         CS_ACTIVATED = 2,
     }
+
     // A role from the server, and its local copy played on this client (PlayingGVGState).
     public enum PlayerType
     {
         Role = EUnitType.UNITTYPE_PLAYER,
         Local = EUnitType.UNITTYPE_OFFLINEPLAYER,
     }
+
     public enum PetFosterType
     {
         Nomarl = 0,

@@ -1,0 +1,104 @@
+// Stand-in of the world server's entry family (see Server.cs): entering the game with a character,
+// its details, the scene it stands in, its own unit once the scene is loaded, and transfers between
+// scenes. Not the real server's rules: any scene asked for is entered.
+using Net;
+using zenvodor.app;
+using zenvodor.app.unit;
+using zenvodor.protocol;
+
+namespace GameServer
+{
+	public static class World
+	{
+		public static void Register(Server server)
+		{
+			server.On(c2ws.kMSGIDX_REQ_ENTERGAME, OnEnterGame);
+			server.On(c2ws.kMSGIDX_ENTER_SCENE, OnEnterScene);
+			server.On(c2ss.kMSGIDX_SCENE_RES_LOADED, OnSceneLoaded);
+			server.On(c2ss.kMSGIDX_REQ_TRANSFER, OnTransfer);
+		}
+
+		// ENTER_GAME as Game reads it: id, version, status, and 1 when the character is online.
+		static void OnEnterGame(Session s, ByteArray bin)
+		{
+			if (s.Account == null)
+				return;
+			c2ws.ReqEnterGame req = new c2ws.ReqEnterGame();
+			req.FromBin(bin);
+			bin.Get_(out req.obj_idx);
+			s.Character = s.Account.Characters.Find(c => c.Id == req.obj_idx);
+			if (s.Character != null)
+				s.Account.LastSelected = (byte)s.Account.Characters.IndexOf(s.Character);
+			ByteArray reply = new ByteArray();
+			reply.Put(ReplyTypeDefine.ENTER_GAME);
+			reply.Put(0);
+			reply.Put((int)(s.Character != null ? ws2c.EEnterGameResult.E_SUCCESS : ws2c.EEnterGameResult.E_FAILED_CHARNOTEXIST));
+			reply.Put(s.Character != null ? 1 : 0);
+			s.Send(reply.GetData());
+		}
+
+		// The character's details, then the scene it stands in.
+		static void OnEnterScene(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			ss2c.RepCharacterInfo info = new ss2c.RepCharacterInfo();
+			info.header = ss2c.kMSGIDX_CHARACTER_INFO;
+			Fill(info.character_info, s.Character);
+			s.Send(Wire.ToBin(info));
+			SendScene(s);
+		}
+
+		static void SendScene(Session s)
+		{
+			ss2c.EnterScene scene = new ss2c.EnterScene();
+			scene.header = ReplyTypeDefine.CREATE_OR_RECONNECT;
+			scene.location.scene_type_idx = s.Character.Scene;
+			scene.instance_rule_type = (byte)zenvodor.app.scene.InstanceRuleType.IRT_GENERAL;
+			s.Send(scene.ToBin());
+		}
+
+		// Once a scene is loaded the character's own unit enters it (the client creates its local
+		// player from it). Before the first transfer the client is still on its way to the intro.
+		static void OnSceneLoaded(Session s, ByteArray bin)
+		{
+			if (s.Character == null || (s.Character.Flags & (uint)ActorMyFlags.NEWFLAG_HAVEN_PLAYER) == 0)
+				return;
+			ss2c.UnitEnterAOI aoi = new ss2c.UnitEnterAOI();
+			aoi.header = ReplyTypeDefine.UNIT_ENTER_AOI;
+			aoi.unit_idx = new UnitID((byte)EUnitType.UNITTYPE_PLAYER, 0, s.Character.Id);
+			aoi.player.type_idx = s.Character.TypeId;
+			aoi.player.name = s.Character.Name;
+			aoi.player.hp = aoi.player.hp_max = kHp;
+			aoi.player.level = s.Character.Level;
+			s.Send(Wire.ToBin(aoi));
+		}
+
+		static void OnTransfer(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			c2ss.ReqTransfer req = new c2ss.ReqTransfer();
+			req.FromBin(bin);
+			bin.Get_(out req.dst_scene_type_idx);
+			s.Character.Scene = req.dst_scene_type_idx;
+			s.Character.Flags |= (uint)ActorMyFlags.NEWFLAG_HAVEN_PLAYER;
+			SendScene(s);
+		}
+
+		const int kHp = 100;
+
+		static void Fill(ActorInfo info, Character c)
+		{
+			info.obj_id = c.Id;
+			info.name = c.Name;
+			info.type_id = c.TypeId;
+			info.loc.scene_type_idx = c.Scene;
+			info.vocation_type = c.Vocation;
+			info.level = c.Level;
+			info.hp = info.hp_max = kHp;
+			info.mp = info.mp_max = kHp;
+			info.flags = c.Flags;
+		}
+	}
+}
