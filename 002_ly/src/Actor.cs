@@ -367,7 +367,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
     bool mbInitData = false;
     public byte HoleIndex { get; set; }
 
-    private List<SkillCastInfo> mSkillIDList;
+    private List<SkillCastInfo> mSkillIDList = new List<SkillCastInfo>();
     public float AttackSpeed { get; set; }
     float mFreezeTime;
     float mMemFreezeTime;

@@ -39,7 +39,21 @@ public class PlayerStart
 		GameObject uiRoot = (GameObject)Resources.Load("UI/UIRoot");
 		uiRoot.GetComponent<UIMain>();
 		uiRoot.transform.Find("Camera").GetComponent<UICamera>().GetComponent<Camera>();
+		GameObject scenes = new GameObject("PlayerStart");
+		UnityEngine.Object.DontDestroyOnLoad(scenes);
+		scenes.AddComponent<Scenes>().mStart = this;
 		Open("");
+	}
+
+	/// <summary>Opens each scene as the engine loads it.</summary>
+	class Scenes : MonoBehaviour
+	{
+		internal PlayerStart mStart;
+
+		void OnLevelWasLoaded(int level)
+		{
+			mStart.Open(Application.loadedLevelName);
+		}
 	}
 
 	/// <summary>Builds what the scene held that the game's code needs (scenes are not in the repo): the loading scene
@@ -133,9 +147,7 @@ public class PlayerStart
 	{
 		for (int i = 0; i < n && !StandIn.QuitRequested; i++)
 		{
-			string level = Application.loadedLevelName;
 			StandIn.Step();
-			if (Application.loadedLevelName != level) Open(Application.loadedLevelName);
 			mFrames++;
 			long wait = (long)(mFrames * StandIn.FrameTime * 1000) - mClock.ElapsedMilliseconds;
 			if (Paced && wait > 0) Thread.Sleep((int)wait);

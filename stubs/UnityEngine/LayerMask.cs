@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: LayerMask and the project's layer names.
 // The layer table of the project settings is not in the repo; the engine's built-in layers keep
-// their numbers and the layers our code names by string get the free numbers from 8 up.
+// their numbers, the layers our code names by string get the free numbers from 8 up, and the camp
+// trigger layers sit at 28-31, where Skill.CaculateCamp's masks and Game.BaseLayer put them.
 using System;
 
 namespace UnityEngine
@@ -10,9 +11,9 @@ namespace UnityEngine
 		static readonly string[] sNames = new string[32]
 		{
 			"Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
-			"Player", "Monster", "Npc", "AirWall", "Invasion", "UIPreview", "PhysicsBone", "PlayerGroup0",
-			"PlayerGroup1", "MonsterGroup0", "MonsterGroup1", "", "", "", "", "",
+			"Player", "Monster", "Npc", "AirWall", "Invasion", "UIPreview", "PhysicsBone", "",
 			"", "", "", "", "", "", "", "",
+			"", "", "", "", "PlayerGroup0", "MonsterGroup0", "PlayerGroup1", "MonsterGroup1",
 		};
 
 		int mMask;

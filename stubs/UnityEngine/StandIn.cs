@@ -44,6 +44,8 @@ namespace UnityEngine
 		public static void Step()
 		{
 			sMainThread = System.Threading.Thread.CurrentThread;
+			// a level asked for between frames (a tap of the start or a test) loads before the frame, as the engine's does
+			Application.EndFrame();
 			float dt = FrameTime * Time.timeScale;
 			Time.sFrameCount++;
 			Time.sDeltaTime = dt;
@@ -126,7 +128,7 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour b in sBehaviours.ToArray())
 			{
-				if (b.mRunning && b.mStarted && !b.mDestroyed) Message(b, message, null);
+				if (b.mRunning && b.mStarted && !b.mDestroyed && !Doomed(b)) Message(b, message, null);
 			}
 		}
 
@@ -349,6 +351,12 @@ namespace UnityEngine
 			Transform p = go.transform.mParent;
 			if (p != null) p.mChildren.Remove(go.transform);
 			foreach (GameObject g in tree) GameObject.sAll.Remove(g);
+		}
+
+		/// <summary>Whether Destroy(b) or Destroy(its object) is due this frame: it gets no more frame messages.</summary>
+		static bool Doomed(MonoBehaviour b)
+		{
+			return sDestroys.Exists(d => d.Value <= Time.sTime && (ReferenceEquals(d.Key, b) || ReferenceEquals(d.Key, b.gameObject)));
 		}
 
 		internal static void ScheduleDestroy(Object obj, float t)

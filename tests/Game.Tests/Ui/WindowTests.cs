@@ -38,6 +38,9 @@ namespace Game.Tests.Ui
 		[InlineData("UIInstanceMapWindow", "CloseBtn")]
 		[InlineData("UISkillCommandWindow", "CloseBtn")]
 		[InlineData("UIBuyVpWindow", "CloseBtn")]
+		[InlineData("UIArenaWindow", "CloseBtn")]
+		[InlineData("UIFriendsWindow", "ButtonClose")]
+		[InlineData("UINoticeSystemWindow", "ButtonClose")]
 		public void AWindowOpensByNameAndItsCloseButtonClosesIt(string name, string closeButton)
 		{
 			UIBaseWindow wnd = UIManager.GetInstance().CreateWindow(name);
