@@ -412,7 +412,8 @@ public partial class Actor : MonoBehaviour, IControlDelegate
     bool mbIsMoveAttacking = false;
     bool mbIsAttacking = false;
 
-    UInt32 mUpdateFlag = 0;
+    // All parts run until a freeze limits them (as after UnFreeze).
+    UInt32 mUpdateFlag = uint.MaxValue;
 
     TextMesh mTm;
     Transform mTitleRoot;

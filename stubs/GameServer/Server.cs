@@ -33,6 +33,8 @@ namespace GameServer
 		{
 			Login.Register(this);
 			World.Register(this);
+			Items.Register(this);
+			Combat.Register(this);
 		}
 
 		// The dispatch table: a request id and the handler that answers it.

@@ -46,6 +46,7 @@ namespace GameServer
 			info.header = ss2c.kMSGIDX_CHARACTER_INFO;
 			Fill(info.character_info, s.Character);
 			s.Send(Wire.ToBin(info));
+			Items.OnEnterScene(s);
 			SendScene(s);
 		}
 
@@ -72,6 +73,7 @@ namespace GameServer
 			aoi.player.hp = aoi.player.hp_max = kHp;
 			aoi.player.level = s.Character.Level;
 			s.Send(Wire.ToBin(aoi));
+			Combat.EnterView(s);
 		}
 
 		static void OnTransfer(Session s, ByteArray bin)
@@ -81,6 +83,7 @@ namespace GameServer
 			c2ss.ReqTransfer req = new c2ss.ReqTransfer();
 			req.FromBin(bin);
 			bin.Get_(out req.dst_scene_type_idx);
+			Combat.LeaveView(s);
 			s.Character.Scene = req.dst_scene_type_idx;
 			s.Character.Flags |= (uint)ActorMyFlags.NEWFLAG_HAVEN_PLAYER;
 			SendScene(s);

@@ -8,7 +8,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using UnityEngine;
@@ -24,7 +23,7 @@ public class PlayerStart
 	public Main Main { get; private set; }
 
 	readonly Dictionary<string, string> mOptions = new Dictionary<string, string>();
-	readonly Stopwatch mClock = Stopwatch.StartNew();
+	readonly System.Diagnostics.Stopwatch mClock = System.Diagnostics.Stopwatch.StartNew();
 	long mFrames;
 
 	public PlayerStart(params string[] args)
@@ -138,6 +137,11 @@ public class PlayerStart
 		catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
 		{
 			Out.WriteLine("? " + e.Message);
+		}
+		catch (Exception e)
+		{
+			// the game's own fault in a tap's or a key's handler: logged, as the engine does
+			Debug.LogException(e);
 		}
 		return true;
 	}

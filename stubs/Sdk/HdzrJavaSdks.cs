@@ -8,20 +8,23 @@ namespace com.belravel.ent.hdzr
 		private static GameSDKBelravel sInstance = new GameSDKBelravel();
 		private bool mInit;
 		private bool mLogined;
+		private bool mLoginUIOpen;
 		private string mSessionID;
 
 		public static GameSDKBelravel getInstance() { return sInstance; }
 		public void initSDK(int orientation) { mInit = true; }
 		public bool isSDKInit() { return mInit; }
 		public bool isSDKInitializing() { return false; }
+		/// <summary>Opens the login page, which signs the account in at once or waits for one.</summary>
 		public void doLogin()
 		{
 			mLogined = mInit && VendorAccount.CanSignIn;
+			mLoginUIOpen = !mLogined;
 			mSessionID = mLogined ? System.Guid.NewGuid().ToString("N") : null;
 		}
-		public void doLogout(bool resetAutoLogin) { mLogined = false; mSessionID = null; }
+		public void doLogout(bool resetAutoLogin) { mLogined = false; mLoginUIOpen = false; mSessionID = null; }
 		public bool isLogined() { return mLogined; }
-		public bool isLoginUIClosed() { return true; }
+		public bool isLoginUIClosed() { return !mLoginUIOpen; }
 		public long getUID() { return mLogined ? VendorAccount.Uid : 0; }
 		public string getAccountName() { return mLogined ? VendorAccount.Name : null; }
 		public string getSessionID() { return mSessionID; }

@@ -73,7 +73,9 @@ public static unsafe class InternalNative
 				Send(SStoreObject, "U3D_ios_app_transaction_failed", a);
 				return null;
 			case "U3D_initSDK":
+				// The store's version check finds no newer client.
 				sPPObject = a;
+				Send(sPPObject, "U3D_ppVerifyingUpdatePassCallBack", null);
 				return null;
 			case "U3D_showLoginView":
 				if (VendorAccount.CanSignIn)

@@ -1,9 +1,16 @@
-// Stand-in for the account that a vendor's sign-in service would sign in: the start sets Name to
-// the account it was given. The vendor sign-in stand-ins answer with it; with no name given, no
-// sign-in completes. Payments through any vendor stand-in stay unpaid.
+// Stand-in for the account that a vendor's sign-in service would sign in: the account given to
+// the start (its --account option). The vendor sign-in stand-ins answer with it; with no account
+// given, no sign-in completes. Payments through any vendor stand-in stay unpaid.
 public static class VendorAccount
 {
-	public static string Name = "";
+	public static string Name = StartOption("--account");
+
+	private static string StartOption(string option)
+	{
+		string[] args = System.Environment.GetCommandLineArgs();
+		int i = System.Array.IndexOf(args, option);
+		return (i >= 0 && i + 1 < args.Length) ? args[i + 1] : "";
+	}
 
 	public static bool CanSignIn { get { return !string.IsNullOrEmpty(Name); } }
 

@@ -251,8 +251,11 @@ namespace ly
 		public void OnObjectDestroy(object kObj)
 		{
 			mbIsInited = false;
-			// The callback is invoked without a null check, so it must be set.
-			mkEndCallBack(kObj);
+			// Effects made without an end callback (the actors' own) have none to call.
+			if (mkEndCallBack != null)
+			{
+				mkEndCallBack(kObj);
+			}
 		}
 	}
 }

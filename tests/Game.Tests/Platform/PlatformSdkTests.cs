@@ -28,6 +28,7 @@ namespace Game.Tests.Platform
 		public void Dispose()
 		{
 			VendorAccount.Name = "";
+			ly.Game.GetInstance().Platform = ly.Game.EPlatform.EP_None;
 			StandIn.Reset();
 		}
 
@@ -129,11 +130,13 @@ namespace Game.Tests.Platform
 		}
 
 		[Fact]
-		public void ThePPStoreSignsInTheStartsAccountAndSignsOut()
+		public void ThePPStorePassesTheVersionCheckSignsInTheStartsAccountAndSignsOut()
 		{
 			Application.platform = RuntimePlatform.IPhonePlayer;
 			PPMain pp = new GameObject("Core").AddComponent<PPMain>();
 			StandIn.Step();
+			// Starting the store checks the client's version, which lets the loading go on.
+			Assert.True(pp.IsUpdated);
 
 			PPPlatform.showLoginView();
 			Assert.True(pp.IsLogin);

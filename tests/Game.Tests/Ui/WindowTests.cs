@@ -26,6 +26,8 @@ namespace Game.Tests.Ui
 
 		public void Dispose()
 		{
+			UIInstanceMapWindow.OnHideBuyVpWindowCallback = null;
+			UIInstDescWindow.OnHideBuyVpWindowCallback = null;
 			StandIn.Reset();
 		}
 

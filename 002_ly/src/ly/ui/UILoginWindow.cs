@@ -63,6 +63,11 @@ namespace ly.ui
 
         string LoadCrossServerIP()
         {
+            // As for the game server, the server that the start names goes before the stored one.
+            if (!string.IsNullOrEmpty(Game.GetInstance().ServerIP))
+            {
+                return Game.GetInstance().ServerIP;
+            }
             return PlayerPrefs.GetString("LastCrossServerIP", "192.168.16.36");
         }
 

@@ -1,0 +1,505 @@
+// Stand-in of the game server's item family (see Server.cs): what a character carries (bag, worn gear,
+// unlocked slots, money, gift packages), and the requests of the bag, the shop, stamina, the money
+// tree and gift packages. Not the real server's rules: a request moves, adds or takes what the client
+// names, at the price that the game's own tables or windows show; real money is never credited here.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using Net;
+using zenvodor.app.item;
+using zenvodor.app.unit;
+using zenvodor.protocol;
+
+namespace GameServer
+{
+	public class Item
+	{
+		public uint Type;
+		public uint Serial;
+		public ushort Amount = 1;
+		public byte Strengthen;
+		public bool[] Holes = new bool[ItemDefines.MAX_ENCHASE_AMOUNT];
+		public uint[] Gems = new uint[ItemDefines.MAX_ENCHASE_AMOUNT];
+	}
+
+	// What a character carries and owns, kept beside the Store's character.
+	public class Goods
+	{
+		public int Gold = 1000, BindGold = 100, Silver = 5000;
+		public byte VipLevel;
+		public short Vp = 100, VpBuyTimes, MoneyTreeTimes;
+		public ushort Unlocked = ItemDefines.INIT_INVENTORY_SLOT_COUNT;
+		public readonly Item[] Bag = new Item[ItemDefines.INVENTORY_SLOT_ITEM_SIZE];
+		public readonly Item[] Worn = new Item[ItemDefines.CHAR_EQUIP_SLOT_TOTALSIZE];
+		public readonly Dictionary<uint, byte> Gifts = new Dictionary<uint, byte>();   // pending gift packages
+		public readonly Dictionary<uint, ushort> Bought = new Dictionary<uint, ushort>(); // limited wares bought
+		public uint NextSerial = 1;
+
+		public Item[] Group(byte group)
+		{
+			return group == (byte)ItemStorageType.ITEM_STORAGE_TYPE_CHAR_EQUIPMENT ? Worn
+				: group == (byte)ItemStorageType.ITEM_STORAGE_TYPE_INVENTORY_ITEM ? Bag : null;
+		}
+
+		public int FreeSlot()
+		{
+			for (int i = 0; i < Unlocked && i < Bag.Length; i++)
+				if (Bag[i] == null)
+					return i;
+			return -1;
+		}
+	}
+
+	public static class Items
+	{
+		public const byte kInventory = (byte)ItemStorageType.ITEM_STORAGE_TYPE_INVENTORY_ITEM;
+		static readonly ConditionalWeakTable<Character, Goods> sGoods = new ConditionalWeakTable<Character, Goods>();
+		static readonly ConditionalWeakTable<Store, Dictionary<string, uint>> sCodes = new ConditionalWeakTable<Store, Dictionary<string, uint>>();
+		static readonly Dictionary<string, csv.Table> sTables = new Dictionary<string, csv.Table>();
+
+		public static void Register(Server server)
+		{
+			server.On(c2ss.kMSGIDX_REQ_ITEM_USE, OnUse);
+			server.On(c2ss.kMSGIDX_REQ_ITEM_MOVE, OnMove);
+			server.On(c2ss.kMSGIDX_REQ_ITEM_EQUIP, OnEquip);
+			server.On(c2ss.kMSGIDX_REQ_ITEM_UNEQUIP, OnUnEquip);
+			server.On(c2ss.kMSGIDX_REQ_ITEM_SELL_ITEM, OnSell);
+			server.On(c2ss.kMSGIDX_REQ_ITEM_UNLOCK_BAGSLOT, OnUnlock);
+			server.On(c2ss.kMSGIDX_REQ_BUY_WARE, OnBuyWare);
+			server.On(c2ss.kMSGIDX_REQ_BUY_VP, OnBuyVp);
+			server.On(c2ss.kMSGIDX_REQ_SHAKE_MONEY_TREE, OnShakeMoneyTree);
+			server.On(c2ss.kMSGIDX_REQ_DRAW_GIFT_PACKAGE, OnDrawGiftPackage);
+			server.On(c2ss.kMSGIDX_REQ_REDEEM_CODE, OnRedeemCode);
+		}
+
+		// A character's goods; a new character starts with its class's first gear and a few goods.
+		public static Goods Of(Character c)
+		{
+			return sGoods.GetValue(c, Start);
+		}
+
+		static Goods Start(Character c)
+		{
+			Goods g = new Goods();
+			csv.Table items = Table("item_template");
+			for (int row = 0; row < items.Count; row++)
+			{
+				if (items.Select(row, "main_type") == "1" && items.Select(row, "item_level") == "1" && items.Select(row, "need_vacation") == c.Vocation.ToString())
+					Add(g, uint.Parse(items.Select(row, "type_idx")), 1);
+			}
+			Add(g, 20001, 5);
+			Add(g, 30001, 10);
+			Add(g, 40001, 1);
+			return g;
+		}
+
+		// The gift codes that this server redeems, each for a gift package.
+		public static Dictionary<string, uint> Codes(Store store)
+		{
+			return sCodes.GetValue(store, s => new Dictionary<string, uint>());
+		}
+
+		// A table of the game's data, as the game ships it beside the program.
+		public static csv.Table Table(string name)
+		{
+			lock (sTables)
+			{
+				csv.Table t;
+				if (!sTables.TryGetValue(name, out t))
+				{
+					t = new csv.Table();
+					t.InitFromString(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "DB", name + ".csv")));
+					sTables[name] = t;
+				}
+				return t;
+			}
+		}
+
+		// Puts amount of type into the first free unlocked slot; the slot, or -1 when the bag is full.
+		public static int Add(Goods g, uint type, ushort amount)
+		{
+			int slot = g.FreeSlot();
+			if (slot >= 0)
+				g.Bag[slot] = new Item { Type = type, Amount = amount, Serial = g.NextSerial++ };
+			return slot;
+		}
+
+		// Once the character is in the world: its unlocked slots, money, bag, gear and gift packages.
+		public static void OnEnterScene(Session s)
+		{
+			Goods g = Of(s.Character);
+			ByteArray info = Header(ss2c.kMSGIDX_NOTIFY_BAG_UNLOCK_SLOT_INFO);
+			info.Put((byte)ItemDefines.CHAR_EQUIP_SLOT_TOTALSIZE);
+			info.Put((byte)ItemDefines.PET_EQUIP_SLOT_TOTALSIZE);
+			info.Put((byte)g.Unlocked);
+			s.Send(info.GetData());
+			SendMoney(s);
+			SendSlots(s, (byte)ItemStorageType.ITEM_STORAGE_TYPE_CHAR_EQUIPMENT, g.Worn, 1);
+			SendSlots(s, kInventory, g.Bag, 1);
+			ByteArray gifts = Header(ss2c.kMSGIDX_NOTIFY_GIFT_PACKAGE_LIST);
+			gifts.Put((byte)1);
+			gifts.Put(0u);
+			gifts.Put((ushort)g.Gifts.Count);
+			foreach (KeyValuePair<uint, byte> p in g.Gifts)
+			{
+				gifts.Put(p.Key);
+				gifts.Put(p.Value);
+			}
+			s.Send(gifts.GetData());
+		}
+
+		static ByteArray Header(ushort id)
+		{
+			ByteArray bin = new ByteArray();
+			bin.Put(new PackBaseSTC(id).ToBin());
+			return bin;
+		}
+
+		// The filled slots of a group, all at once (flag 1) or as news (flag 0, marked new in the bag).
+		static void SendSlots(Session s, byte group, Item[] slots, byte flag)
+		{
+			List<int> filled = new List<int>();
+			for (int i = 0; i < slots.Length; i++)
+				if (slots[i] != null)
+					filled.Add(i);
+			SendSlots(s, group, slots, flag, filled.ToArray());
+		}
+
+		static void SendSlots(Session s, byte group, Item[] slots, byte flag, params int[] indexes)
+		{
+			if (indexes.Length == 0)
+				return;
+			ByteArray bin = Header(ss2c.kMSGIDX_REP_ITEM_QUERYITEMINFO_BY_POS);
+			bin.Put(flag);
+			bin.Put(group);
+			bin.Put((ushort)indexes.Length);
+			foreach (int i in indexes)
+			{
+				Item it = slots[i];
+				bin.Put((ushort)i);
+				bin.Put(it.Type);
+				bin.Put(new UnitID(0, s.Character.Id, it.Serial).ToBin()); // the owner and the item's own number
+				bin.Put(it.Amount);
+				bin.Put(0u);
+				bin.Put(0u);
+				bin.Put(it.Strengthen);
+				for (int a = 0; a < ItemDefines.MAX_APPATTR_ATTRIBUTE_AMOUNT; a++)
+				{
+					bin.Put((byte)0);
+					bin.Put(0);
+					bin.Put((byte)0);
+				}
+				for (int e = 0; e < ItemDefines.MAX_ENCHASE_AMOUNT; e++)
+				{
+					bin.Put(it.Holes[e]);
+					bin.Put(it.Gems[e]);
+				}
+			}
+			s.Send(bin.GetData());
+		}
+
+		// The money and counters that the item requests change, as one modification of the character.
+		public static void SendMoney(Session s)
+		{
+			Goods g = Of(s.Character);
+			SendModification(s, new Dictionary<UnitModType, int> {
+				{ UnitModType.UMT_gold, g.Gold }, { UnitModType.UMT_bind_gold, g.BindGold }, { UnitModType.UMT_silver, g.Silver },
+				{ UnitModType.UMT_vip_level, g.VipLevel }, { UnitModType.UMT_vp, g.Vp }, { UnitModType.UMT_vp_buy_times, g.VpBuyTimes },
+				{ UnitModType.UMT_money_tree_times, g.MoneyTreeTimes } });
+		}
+
+		// NotifyCharModification: each change is its type, its size and its value (little-endian, so
+		// a reader of fewer bytes reads the same value).
+		static void SendModification(Session s, Dictionary<UnitModType, int> mods)
+		{
+			ByteArray buffer = new ByteArray();
+			foreach (KeyValuePair<UnitModType, int> m in mods)
+			{
+				buffer.Put((ushort)m.Key);
+				buffer.Put((byte)4);
+				buffer.Put(m.Value);
+			}
+			byte[] data = buffer.GetData();
+			ByteArray bin = Header(ss2c.kMSGIDX_NOTIFY_CHAR_MODIFICATION);
+			bin.Put((ushort)(23 + data.Length));
+			bin.Put(new UnitID((byte)EUnitType.UNITTYPE_PLAYER, 0, s.Character.Id).ToBin());
+			bin.Put((ushort)mods.Count);
+			bin.Put(data);
+			s.Send(bin.GetData());
+		}
+
+		static void SendMove(Session s, ushort id, byte srcGroup, ushort src, byte dstGroup, ushort dst)
+		{
+			ByteArray bin = Header(id);
+			bin.Put(srcGroup);
+			bin.Put(src);
+			bin.Put(dstGroup);
+			bin.Put(dst);
+			s.Send(bin.GetData());
+		}
+
+		static void SendDelete(Session s, byte group, ushort index)
+		{
+			ByteArray bin = Header(ss2c.kMSGIDX_REP_ITEM_DELETE);
+			bin.Put(group);
+			bin.Put(index);
+			s.Send(bin.GetData());
+		}
+
+		// Moves an item between two slots, or swaps it with what lies there.
+		static void MoveOrSwap(Session s, byte srcGroup, ushort src, byte dstGroup, ushort dst)
+		{
+			Goods g = Of(s.Character);
+			Item[] from = g.Group(srcGroup), to = g.Group(dstGroup);
+			if (from == null || to == null || src >= from.Length || dst >= to.Length || from[src] == null)
+				return;
+			Item there = to[dst];
+			to[dst] = from[src];
+			from[src] = there;
+			SendMove(s, there == null ? ss2c.kMSGIDX_REP_ITEM_MOVE : ss2c.kMSGIDX_REP_ITEM_EXCHANGE_POS, srcGroup, src, dstGroup, dst);
+		}
+
+		// Reads a request's header; the character it is for, or null before one entered the world.
+		static Goods Read(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return null;
+			new PackBaseCTS().FromBin(bin);
+			return Of(s.Character);
+		}
+
+		// Takes amount from a bag slot: the slot is emptied or shows what is left.
+		static void Take(Session s, ushort index, ushort amount)
+		{
+			Goods g = Of(s.Character);
+			Item it = g.Bag[index];
+			if (it.Amount > amount)
+			{
+				it.Amount -= amount;
+				SendSlots(s, kInventory, g.Bag, 1, index);
+			}
+			else
+			{
+				g.Bag[index] = null;
+				SendDelete(s, kInventory, index);
+			}
+		}
+
+		static void OnUse(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			ushort index, amount;
+			bin.Get_(out index);
+			bin.Get_(out amount);
+			if (g != null && index < g.Bag.Length && g.Bag[index] != null && amount > 0)
+				Take(s, index, Math.Min(amount, g.Bag[index].Amount));
+		}
+
+		// Puts a stack onto a part stack of its type, up to the stack limit; what is left stays.
+		static void Merge(Session s, ushort src, ushort dst)
+		{
+			Goods g = Of(s.Character);
+			int moved = Math.Min(g.Bag[src].Amount, ItemDefines.MAX_ITEM_STACK_NUM - g.Bag[dst].Amount);
+			g.Bag[dst].Amount += (ushort)moved;
+			SendSlots(s, kInventory, g.Bag, 1, dst);
+			Take(s, src, (ushort)moved);
+		}
+
+		// The bag's sort: pairs of bag slots, each a merge of stacks, a move or a swap.
+		static void OnMove(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			ushort amount, src, dst;
+			bin.Get_(out amount);
+			for (int i = 0; g != null && i < amount; i++)
+			{
+				bin.Get_(out src);
+				bin.Get_(out dst);
+				if (src < g.Bag.Length && dst < g.Bag.Length && src != dst && g.Bag[src] != null && g.Bag[dst] != null && g.Bag[src].Type == g.Bag[dst].Type)
+					Merge(s, src, dst);
+				else
+					MoveOrSwap(s, kInventory, src, kInventory, dst);
+			}
+		}
+
+		static void OnEquip(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			ushort src, dst;
+			byte group;
+			bin.Get_(out src);
+			bin.Get_(out group);
+			bin.Get_(out dst);
+			if (g != null)
+				MoveOrSwap(s, kInventory, src, group, dst);
+		}
+
+		static void OnUnEquip(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			byte group;
+			ushort src;
+			bin.Get_(out group);
+			bin.Get_(out src);
+			int free = g != null ? g.FreeSlot() : -1;
+			if (free >= 0)
+				MoveOrSwap(s, group, src, kInventory, (ushort)free);
+		}
+
+		// Selling pays the item's sell price from item_template in silver.
+		static void OnSell(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			ushort index;
+			bin.Get_(out index);
+			if (g == null || index >= g.Bag.Length || g.Bag[index] == null)
+				return;
+			int price;
+			int.TryParse(Table("item_template").Select(g.Bag[index].Type.ToString(), "sell_price"), out price);
+			g.Silver += price * g.Bag[index].Amount;
+			Take(s, index, g.Bag[index].Amount);
+			SendMoney(s);
+		}
+
+		static void OnUnlock(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			byte group;
+			ushort count;
+			bin.Get_(out group);
+			bin.Get_(out count);
+			if (g == null || group != kInventory)
+				return;
+			g.Unlocked = (ushort)Math.Min(g.Bag.Length, g.Unlocked + count);
+			ByteArray reply = Header(ss2c.kMSGIDX_NOTIFY_BAG_UNLOCK);
+			reply.Put(group);
+			reply.Put(g.Unlocked);
+			s.Send(reply.GetData());
+		}
+
+		// A ware of shop_item.csv, paid at its price in its pay type (1 gold, 2 bound gold, 3 silver).
+		static void OnBuyWare(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			uint code, count;
+			bin.Get_(out code);
+			bin.Get_(out count);
+			csv.Table wares = Table("shop_item");
+			string key = code.ToString();
+			if (g == null || !wares.RecordExist(key) || count == 0)
+				return;
+			int price = int.Parse(wares.Select(key, "price")) * (int)count;
+			string pay = wares.Select(key, "pay_type");
+			ushort limit = ushort.Parse(wares.Select(key, "limit_buy_amount"));
+			ushort bought;
+			g.Bought.TryGetValue(code, out bought);
+			int money = pay == "1" ? g.Gold : pay == "2" ? g.BindGold : g.Silver;
+			if (price > money || (limit != 0 && bought + count > limit))
+				return;
+			int slot = Add(g, uint.Parse(wares.Select(key, "ware_type_idx")), (ushort)count);
+			if (slot < 0)
+				return;
+			if (pay == "1")
+				g.Gold -= price;
+			else if (pay == "2")
+				g.BindGold -= price;
+			else
+				g.Silver -= price;
+			SendSlots(s, kInventory, g.Bag, 0, slot);
+			SendMoney(s);
+			if (limit != 0)
+			{
+				g.Bought[code] = (ushort)(bought + count);
+				ByteArray reply = Header(ss2c.kMSGIDX_UPDATE_SHOP_LIMIT_INFO);
+				reply.Put(code);
+				reply.Put(g.Bought[code]);
+				s.Send(reply.GetData());
+			}
+		}
+
+		// Stamina at the price UIBuyVpWindow shows: 40 for (times bought + 1) * 20 gold each.
+		static void OnBuyVp(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			ushort count;
+			bin.Get_(out count);
+			for (int i = 0; g != null && i < count && (g.VpBuyTimes + 1) * 20 <= g.Gold; i++)
+			{
+				g.Gold -= (g.VpBuyTimes + 1) * 20;
+				g.VpBuyTimes++;
+				g.Vp += 40;
+			}
+			if (g != null)
+				SendMoney(s);
+		}
+
+		// A shake at the price UIMoneyTreeWindow shows: (vip + 1) * 2 * (shakes today + 1) gold.
+		static void OnShakeMoneyTree(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			if (g == null)
+				return;
+			int cost = (g.VipLevel + 1) * 2 * (g.MoneyTreeTimes + 1);
+			bool paid = cost <= g.Gold;
+			if (paid)
+			{
+				g.Gold -= cost;
+				g.MoneyTreeTimes++;
+				SendMoney(s);
+			}
+			ByteArray reply = Header(ss2c.kMSGIDX_NOTIFY_MONEY_TREE_RESULT);
+			reply.Put((byte)(paid ? 0 : 1));
+			s.Send(reply.GetData());
+		}
+
+		// A pending gift package is opened: its goods of gift_package_template.csv go into the bag.
+		static void OnDrawGiftPackage(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			uint type;
+			bin.Get_(out type);
+			if (g == null || !g.Gifts.ContainsKey(type))
+				return;
+			csv.Table gifts = Table("gift_package_template");
+			List<int> slots = new List<int>();
+			for (int i = 0; i < 8; i++)
+			{
+				uint item;
+				ushort amount;
+				if (gifts.Select(type.ToString(), "gift_item_type_" + i) == "1"
+					&& uint.TryParse(gifts.Select(type.ToString(), "gift_item_idx_" + i), out item)
+					&& ushort.TryParse(gifts.Select(type.ToString(), "amount_value_" + i), out amount))
+					slots.Add(Add(g, item, amount));
+			}
+			slots.RemoveAll(i => i < 0);
+			if (--g.Gifts[type] == 0)
+			{
+				g.Gifts.Remove(type);
+				ByteArray reply = Header(ss2c.kMSGIDX_NOTIFY_DELETE_GIFT_PACKAGE);
+				reply.Put(type);
+				s.Send(reply.GetData());
+			}
+			SendSlots(s, kInventory, g.Bag, 0, slots.ToArray());
+		}
+
+		// A code that this server knows gives its gift package once.
+		static void OnRedeemCode(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			string code = bin.GetStringData(bin.Length - bin.Position);
+			Dictionary<string, uint> codes = Codes(s.Server.Store);
+			uint type;
+			if (g == null || !codes.TryGetValue(code, out type))
+				return;
+			codes.Remove(code);
+			byte held;
+			g.Gifts.TryGetValue(type, out held);
+			g.Gifts[type] = (byte)(held + 1);
+			ByteArray reply = Header(ss2c.kMSGIDX_NOTIFY_ADD_GIFT_PACKAGE);
+			reply.Put(type);
+			reply.Put((byte)1);
+			s.Send(reply.GetData());
+		}
+	}
+}
