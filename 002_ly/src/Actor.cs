@@ -823,8 +823,8 @@ public partial class Actor : MonoBehaviour, IControlDelegate
     SafeInteger mkLastBattleState;
 
     Color[] colors4TeamBadgeEffect;
-    Bind2SelfEffectInfo[] teamBadgesEffects;
-    public Bind2SelfEffectInfo[] mteamStarsEffects;
+    Bind2SelfEffectInfo[] teamBadgesEffects = new Bind2SelfEffectInfo[6];
+    public Bind2SelfEffectInfo[] mteamStarsEffects = new Bind2SelfEffectInfo[zenvodor.app.team.TeamDef.MAX_TEAM_STAR_LEVEL];
 
     Bind2SelfEffectInfo mkFreezeEffect;
     Bind2SelfEffectInfo mkStunEffect;

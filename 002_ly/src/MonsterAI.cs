@@ -786,7 +786,8 @@ public class MonsterAI : ly.AI
         // and otherwise the x extent of the level rect does.
         Vector2 clampXValue = new Vector2(float.MinValue, float.MaxValue);
         fsm.Machine.State state = Game.GetInstance().GetFSM().GetCurState();
-        if(( uint ) Game.EGameState.GS_Playing_Instance == state.GetID())
+        // The test instance (TestInstanceState) has the same ID and no section clamp.
+        if(( uint ) Game.EGameState.GS_Playing_Instance == state.GetID() && state is PlayingInstanceState)
         {
             PlayingInstanceState playingState = ( state as PlayingInstanceState );
             clampXValue = playingState.SectionClamp;
@@ -877,7 +878,8 @@ public class MonsterAI : ly.AI
         fsm.Machine.State state = Game.GetInstance().GetFSM().GetCurState();
         // In a playing instance, the section clamp replaces only the x limits. z is always limited
         // by the level rect's y range.
-        if(( uint ) Game.EGameState.GS_Playing_Instance == state.GetID())
+        // The test instance (TestInstanceState) has the same ID and no section clamp.
+        if(( uint ) Game.EGameState.GS_Playing_Instance == state.GetID() && state is PlayingInstanceState)
         {
             PlayingInstanceState playingState = ( state as PlayingInstanceState );
             Vector2 clampXValue = playingState.SectionClamp;

@@ -318,7 +318,7 @@ public class PlayerAI : ly.AI
 			PickBlood = false;
 			mCrossObj = null;
 			Machine.State curState = ly.Game.GetInstance().GetFSM().GetCurState();
-			if((ly.Game.EGameState)curState.GetID() == ly.Game.EGameState.GS_Playing_Instance)
+			if((ly.Game.EGameState)curState.GetID() == ly.Game.EGameState.GS_Playing_Instance && curState is ly.PlayingInstanceState)
 			{
 				ly.PlayingInstanceState playInst = curState as ly.PlayingInstanceState;
 				mCrossObj = playInst.CrossObj;
@@ -334,7 +334,7 @@ public class PlayerAI : ly.AI
 			// Outside an instance there is no section limit, so every x passes.
 			Vector2 kSectionClamp = new Vector2(float.MinValue, float.MaxValue);
 			Machine.State curState = ly.Game.GetInstance().GetFSM().GetCurState();
-			if((ly.Game.EGameState)curState.GetID() == ly.Game.EGameState.GS_Playing_Instance)
+			if((ly.Game.EGameState)curState.GetID() == ly.Game.EGameState.GS_Playing_Instance && curState is ly.PlayingInstanceState)
 			{
 				ly.PlayingInstanceState playInst = curState as ly.PlayingInstanceState;
 				kSectionClamp = playInst.SectionClamp;
@@ -391,7 +391,7 @@ public class PlayerAI : ly.AI
 			
 			mCrossObj = null;
 			Machine.State curState = ly.Game.GetInstance().GetFSM().GetCurState();
-			if((ly.Game.EGameState)curState.GetID() == ly.Game.EGameState.GS_Playing_Instance)
+			if((ly.Game.EGameState)curState.GetID() == ly.Game.EGameState.GS_Playing_Instance && curState is ly.PlayingInstanceState)
 			{
 				ly.PlayingInstanceState playInst = curState as ly.PlayingInstanceState;
 				mCrossObj = playInst.CrossObj;
@@ -937,7 +937,7 @@ public class PlayerAI : ly.AI
 		
 		Vector2 kSectionClamp = new Vector2(float.MinValue, float.MaxValue);
 		Machine.State curState = ly.Game.GetInstance().GetFSM().GetCurState();
-		if((ly.Game.EGameState)curState.GetID() == ly.Game.EGameState.GS_Playing_Instance)
+		if((ly.Game.EGameState)curState.GetID() == ly.Game.EGameState.GS_Playing_Instance && curState is ly.PlayingInstanceState)
 		{
 			ly.PlayingInstanceState playInst = curState as ly.PlayingInstanceState;
 			kSectionClamp = playInst.SectionClamp;

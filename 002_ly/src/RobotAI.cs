@@ -410,7 +410,7 @@ public class RobotAI : AI
             // Outside a playing instance, the bounds cover all floats, so every x passes.
             var height = new Vector2(float.MinValue, float.MaxValue);
             var state = Game.GetInstance().GetFSM().GetCurState();
-            if ((uint)Game.EGameState.GS_Playing_Instance == state.GetID())
+            if ((uint)Game.EGameState.GS_Playing_Instance == state.GetID() && state is PlayingInstanceState)
             {
                 PlayingInstanceState pis = state as PlayingInstanceState;
                 height = pis.SectionClamp;
@@ -552,7 +552,7 @@ public class RobotAI : AI
         }
         var height = new Vector2(float.MinValue, float.MaxValue);
         var state = Game.GetInstance().GetFSM().GetCurState();
-        if ((uint)Game.EGameState.GS_Playing_Instance == state.GetID())
+        if ((uint)Game.EGameState.GS_Playing_Instance == state.GetID() && state is PlayingInstanceState)
         {
             PlayingInstanceState pis = state as PlayingInstanceState;
             height = pis.SectionClamp;
@@ -926,7 +926,7 @@ public class RobotAI : AI
         float distance = roundRadius;
         var height = new Vector2(float.MinValue, float.MaxValue);
         var state = Game.GetInstance().GetFSM().GetCurState();
-        if ((uint)Game.EGameState.GS_Playing_Instance == state.GetID())
+        if ((uint)Game.EGameState.GS_Playing_Instance == state.GetID() && state is PlayingInstanceState)
         {
             PlayingInstanceState pis = state as PlayingInstanceState;
             height = pis.SectionClamp;

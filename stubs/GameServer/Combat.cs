@@ -36,6 +36,7 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_WALK, OnWalk);
 			server.On(c2ss.kMSGIDX_REQ_WALK_STOP, OnWalkStop);
 			server.On(c2ss.kMSGIDX_REQ_SKILL_START_NOTIFY, OnSkillStart);
+			server.On(c2ss.kMSGIDX_REQ_OTHER_PLAYER_INFO, OnOtherPlayerInfo);
 		}
 
 		public static UnitID IdOf(Character c)
@@ -88,6 +89,8 @@ namespace GameServer
 				o.Send(EnterOf(s.Character));
 			}
 			Of(s.Character).InScene = true;
+			if (s.Character.Scene >= Instance.kFirstInstance)
+				Instance.Start(s);
 		}
 
 		// s's unit leaves its scene: the others see it go.
@@ -205,6 +208,35 @@ namespace GameServer
 			rep.Put(req.dir);
 			rep.Put(req.position.ToBin());
 			ToOthers(s, rep.GetData());
+		}
+	
+		// Another player's panel: the character of that name as the stand-in holds it, with no equipment.
+		static void OnOtherPlayerInfo(Session s, ByteArray bin)
+		{
+			c2ss.ReqOtherPlayerInfo req = new c2ss.ReqOtherPlayerInfo();
+			req.FromBin(bin);
+			string name = bin.GetStringData(req.name.Length);
+			Character c = s.Server.Store.FindCharacter(name);
+			if (c == null)
+				return;
+			// RepOtherPlayerInfo: the show data, then the count of equipment entries
+			ByteArray rep = new ByteArray();
+			rep.Put(new PackBaseSTC(ws2c.kMSGIDX_REP_OTHER_PLAYER_INFO).ToBin());
+			rep.Put(c.Id);
+			rep.Put(c.Name, req.name.Length);
+			rep.Put(c.TypeId);
+			rep.Put(c.Vocation);
+			rep.Put(c.Level);
+			rep.Put(0);      // exp
+			rep.Put(0);      // power_value
+			for (int i = 0; i < 3; i++)
+				rep.Put(0);  // strength, intelligence, stunt
+			rep.Put(100);    // hp, as World gives every unit
+			rep.Put(100);    // hp_max
+			for (int i = 0; i < 12; i++)
+				rep.Put(0);  // critical .. stunt_defence
+			rep.Put((byte)0);
+			s.Send(rep.GetData());
 		}
 	}
 }

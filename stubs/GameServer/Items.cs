@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Net;
 using zenvodor.app.item;
@@ -71,6 +72,11 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_SHAKE_MONEY_TREE, OnShakeMoneyTree);
 			server.On(c2ss.kMSGIDX_REQ_DRAW_GIFT_PACKAGE, OnDrawGiftPackage);
 			server.On(c2ss.kMSGIDX_REQ_REDEEM_CODE, OnRedeemCode);
+			server.On(c2ss.kMSGIDX_REQ_ITEM_STRENGTHEN_UP, OnStrengthen);
+			server.On(c2ss.kMSGIDX_REQ_ITEM_COMPOUND, OnCompound);
+			server.On(c2ss.kMSGIDX_REQ_ITEM_EQUIP_HOLE, OnHole);
+			server.On(c2ss.kMSGIDX_REQ_ITEM_EQUIP_ENCHASE, OnEnchase);
+			server.On(c2ss.kMSGIDX_REQ_ITEM_EQUIP_UNENCHASE, OnUnEnchase);
 		}
 
 		// A character's goods; a new character starts with its class's first gear and a few goods.
@@ -91,6 +97,7 @@ namespace GameServer
 			Add(g, 20001, 5);
 			Add(g, 30001, 10);
 			Add(g, 40001, 1);
+			g.Gifts[1] = 1; // the new player's gift package of gift_package_template.csv
 			return g;
 		}
 
@@ -480,6 +487,145 @@ namespace GameServer
 				reply.Put(type);
 				s.Send(reply.GetData());
 			}
+			SendSlots(s, kInventory, g.Bag, 0, slots.ToArray());
+		}
+
+		static void SendResult(Session s, ushort id, byte result)
+		{
+			ByteArray reply = Header(id);
+			reply.Put(result);
+			s.Send(reply.GetData());
+		}
+
+		// One level up, at the silver that item_strengthen_template.csv asks for the class and level.
+		static void OnStrengthen(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			byte group;
+			ushort index;
+			bin.Get_(out group);
+			bin.Get_(out index);
+			Item[] slots = g != null ? g.Group(group) : null;
+			if (slots == null || index >= slots.Length || slots[index] == null)
+				return;
+			Item it = slots[index];
+			int cost;
+			string row = (s.Character.Vocation * 1000 + it.Strengthen + 1).ToString();
+			bool paid = int.TryParse(Table("item_strengthen_template").Select(row, "cost_silver_" + Table("item_template").Select(it.Type.ToString(), "sub_type")), out cost) && cost <= g.Silver;
+			if (paid)
+			{
+				g.Silver -= cost;
+				it.Strengthen++;
+				SendSlots(s, group, slots, 1, index);
+				SendMoney(s);
+			}
+			SendResult(s, ss2c.kMSGIDX_NOTIFY_STRENGTHEN_RESULT, (byte)(paid ? 0 : 1));
+		}
+
+		// A recipe of item_compound_template.csv: its stuff and silver taken, its product (the recipe's id) given.
+		static void OnCompound(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			uint recipe;
+			ushort times;
+			bin.Get_(out recipe);
+			bin.Get_(out times);
+			csv.Table recipes = Table("item_compound_template");
+			string key = recipe.ToString();
+			if (g == null || !recipes.RecordExist(key))
+				return;
+			int money = int.Parse(recipes.Select(key, "need_money")) * times;
+			Dictionary<uint, int> stuff = new Dictionary<uint, int>();
+			for (int k = 1; k <= ItemDefines.MAX_ITEM_COMPOUND_STUFF_COUNT; k++)
+			{
+				uint type;
+				if (uint.TryParse(recipes.Select(key, "item_idx_" + k), out type))
+					stuff[type] = int.Parse(recipes.Select(key, "item_amount_" + k)) * times;
+			}
+			bool enough = money <= g.Silver && g.FreeSlot() >= 0;
+			foreach (KeyValuePair<uint, int> p in stuff)
+				enough &= Array.FindAll(g.Bag, it => it != null && it.Type == p.Key).Sum(it => it.Amount) >= p.Value;
+			if (enough)
+			{
+				g.Silver -= money;
+				foreach (KeyValuePair<uint, int> p in stuff)
+				{
+					for (int left = p.Value, i = 0; left > 0; i++)
+					{
+						if (g.Bag[i] == null || g.Bag[i].Type != p.Key)
+							continue;
+						ushort taken = (ushort)Math.Min(left, g.Bag[i].Amount);
+						left -= taken;
+						Take(s, (ushort)i, taken);
+					}
+				}
+				SendSlots(s, kInventory, g.Bag, 0, Add(g, recipe, times));
+				SendMoney(s);
+			}
+			SendResult(s, ss2c.kMSGIDX_NOTIFY_ITEM_COMPOUND_RESULT, (byte)(enough ? 0 : 1));
+		}
+
+		// The gear that a gem request names (group, index), or null.
+		static Item Gear(Goods g, ByteArray bin, out byte group, out ushort index)
+		{
+			bin.Get_(out group);
+			bin.Get_(out index);
+			Item[] slots = g != null ? g.Group(group) : null;
+			return slots != null && index < slots.Length ? slots[index] : null;
+		}
+
+		static void OnHole(Session s, ByteArray bin)
+		{
+			byte group, hole;
+			ushort index;
+			Item it = Gear(Read(s, bin), bin, out group, out index);
+			bin.Get_(out hole);
+			Goods g = Of(s.Character);
+			int cost = 200 * hole; // the bound gold that UIDiamondWindow asks for the second and third hole
+			if (it == null || hole >= it.Holes.Length || cost > g.BindGold)
+				return;
+			g.BindGold -= cost;
+			it.Holes[hole] = true;
+			SendSlots(s, group, g.Group(group), 1, index);
+			SendMoney(s);
+		}
+
+		// A gem of the bag set into an open hole.
+		static void OnEnchase(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			byte group, hole;
+			ushort index, gem;
+			Item it = Gear(g, bin, out group, out index);
+			bin.Get_(out gem);
+			bin.Get_(out hole);
+			if (it == null || hole >= it.Holes.Length || !it.Holes[hole] || it.Gems[hole] != 0 || gem >= g.Bag.Length || g.Bag[gem] == null)
+				return;
+			it.Gems[hole] = g.Bag[gem].Type;
+			Take(s, gem, 1);
+			SendSlots(s, group, g.Group(group), 1, index);
+		}
+
+		// A set gem taken back into the bag; hole 3 takes them all.
+		static void OnUnEnchase(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			byte group, hole;
+			ushort index;
+			Item it = Gear(g, bin, out group, out index);
+			bin.Get_(out hole);
+			if (it == null)
+				return;
+			List<int> slots = new List<int>();
+			for (int i = 0; i < it.Gems.Length; i++)
+			{
+				if ((hole == i || hole == it.Gems.Length) && it.Gems[i] != 0 && g.FreeSlot() >= 0)
+				{
+					slots.Add(Add(g, it.Gems[i], 1));
+					it.Gems[i] = 0;
+				}
+			}
+			SendSlots(s, group, g.Group(group), 1, index);
 			SendSlots(s, kInventory, g.Bag, 0, slots.ToArray());
 		}
 

@@ -14,7 +14,7 @@ using System.Web;
 
 namespace GameServer
 {
-	public class Portal
+	public partial class Portal
 	{
 		public const uint kServerId = 50001;
 		// The codes that the client's windows name.
@@ -70,6 +70,8 @@ namespace GameServer
 				{
 					return;
 				}
+				if (ServeAsset(ctx))
+					continue;
 				NameValueCollection q = HttpUtility.ParseQueryString(ctx.Request.Url.Query);
 				string path = ctx.Request.Url.AbsolutePath;
 				string name = path == "/" ? "" : path.Substring(path.TrimEnd('/').LastIndexOf('/') + 1);
@@ -168,8 +170,12 @@ namespace GameServer
 			}
 			else if (a == null)
 				a = store.AddAccount(name, null, null);
-			a.Token = Token();
-			a.GameCheck = Token();
+			// one token for the account, so that sign-ins that overlap prove the same one
+			if (a.Token == "")
+			{
+				a.Token = Token();
+				a.GameCheck = Token();
+			}
 			return Reply("<state value=\"0\" gamecheck=\"" + a.GameCheck + "\" userName=\"" + Attr(a.Name) + "\"/>"
 				+ "<serverInfo ip=\"127.0.0.1\" port=\"" + mServer.Port + "\" token=\"" + a.Token + "\"/>");
 		}

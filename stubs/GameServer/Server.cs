@@ -35,6 +35,11 @@ namespace GameServer
 			World.Register(this);
 			Items.Register(this);
 			Combat.Register(this);
+			Instance.Register(this);
+			Social.Register(this);
+			Settings.Register(this);
+			Pets.Register(this);
+			Guild.Register(this);
 		}
 
 		// The dispatch table: a request id and the handler that answers it.

@@ -43,6 +43,8 @@ namespace Game.Tests.Ui
 		[InlineData("UIArenaWindow", "CloseBtn")]
 		[InlineData("UIFriendsWindow", "ButtonClose")]
 		[InlineData("UINoticeSystemWindow", "ButtonClose")]
+		[InlineData("UIGuildListWindow", "ButtonClose")]
+		[InlineData("UIGodhoodFosterWindow", "ButtonCancel")]
 		public void AWindowOpensByNameAndItsCloseButtonClosesIt(string name, string closeButton)
 		{
 			UIBaseWindow wnd = UIManager.GetInstance().CreateWindow(name);
