@@ -308,6 +308,16 @@ public class AssetManager : MonoBehaviour
 			mkAssetLoader.LoadAssets(new List<string> { strName }, kCallback, kAllCallback, kData, true);
 			return;
 		}
+		StartCoroutine(LoadFromResourcesNextFrame(strName, kCallback, kAllCallback, kData));
+	}
+
+	/// <summary>
+	/// Without packages the asset is in the player; like a bundle load, it arrives in the background
+	/// (on the next frame), after the caller has set up the object it waits on.
+	/// </summary>
+	IEnumerator LoadFromResourcesNextFrame(string strName, TnAssetLoader.LoadedCallback kCallback, TnAssetLoader.AllLoadedCallback kAllCallback, object kData)
+	{
+		yield return null;
 		UnityEngine.Object kObj = LoadFromResources(strName);
 		if (kCallback != null)
 		{

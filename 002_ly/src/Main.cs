@@ -610,11 +610,11 @@ public class Main : MonoBehaviour
             // With a background load, InitActorData runs on the placeholder now and
             // _ActorAssetLoaded finishes the model later. synLoaded = false tells the caller not
             // to call OnResLoaded, because the callback does that.
+            mAssetMgr.LoadAssetAndDepend(info.prefabName, new TnAssetLoader.LoadedCallback(_ActorAssetLoaded), null, info);
             if(desAct != null)
             {
                 desAct.InitActorData(unitCacheInfo);
             }
-            mAssetMgr.LoadAssetAndDepend(info.prefabName, new TnAssetLoader.LoadedCallback(_ActorAssetLoaded), null, info);
             synLoaded = false;
         }
         else

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Text;
 using Net;
+using zenvodor.app.unit;
 using zenvodor.protocol;
 
 namespace GameServer
@@ -21,6 +22,9 @@ namespace GameServer
 		public ulong Created;
 		public readonly List<Character> Members = new List<Character>();
 		public readonly List<Character> Applicants = new List<Character>();
+		public readonly Dictionary<Character, uint> Contributed = new Dictionary<Character, uint>();
+		public readonly Dictionary<Character, byte> Ranks = new Dictionary<Character, byte>();
+		public readonly List<uint> Skills = new List<uint>();  // the researched level of each guild skill
 	}
 
 	public static class Guild
@@ -33,6 +37,16 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_GUILD_CREATE, OnCreate);
 			server.On(c2ss.kMSGIDX_REQ_GUILD_APPLY, OnApply);
 			server.On(c2ws.kMSGIDX_REQ_GUILD_CANCEL_APPLY, OnCancelApply);
+			server.On(c2ss.kMSGIDX_REQ_GUILD_MEMBER_LIST, OnMemberList);
+			server.On(c2ws.kMSGIDX_REQ_GUILD_UPDATE_NOTICE, OnUpdateNotice);
+			server.On(c2ss.kMSGIDX_REQ_GUILD_CONTRIBUTE, OnContribute);
+			server.On(c2ws.kMSGIDX_REQ_GUILD_ADMIN_APPOINT, OnAppoint);
+			server.On(c2ws.kMSGIDX_REQ_GUILD_LEAVE, OnLeave);
+			server.On(c2ws.kMSGIDX_REQ_GUILD_DISBAND, OnDisband);
+			server.On(c2ws.kMSGIDX_REQ_GUILD_LEVELUP, OnLevelup);
+			server.On(c2ss.kMSGIDX_REQ_GUILD_SKILL_LIST, OnSkillList);
+			server.On(c2ws.kMSGIDX_REQ_GUILD_SKILL_RESEARCH, OnSkillResearch);
+			server.On(c2ss.kMSGIDX_REQ_GUILD_SKILL_UP, OnSkillLearn);
 		}
 
 		// The guilds of the server that holds store.
@@ -135,6 +149,241 @@ namespace GameServer
 			s.Send(rep.GetData());
 		}
 
+		static void OnMemberList(Session s, ByteArray bin)
+		{
+			GuildRecord g = MyGuild(s);
+			if (g == null)
+				return;
+			ByteArray rep = Header(ss2c.kMSGIDX_REP_GUILD_MEMBER_LIST);
+			rep.Put((ushort)g.Members.Count);
+			foreach (Character c in g.Members)
+				PutMember(rep, g, c);
+			s.Send(rep.GetData());
+		}
+
+		static void OnUpdateNotice(Session s, ByteArray bin)
+		{
+			GuildRecord g = MyGuild(s);
+			if (g == null)
+				return;
+			c2ws.ReqGuildUpdateNotice req = new c2ws.ReqGuildUpdateNotice();
+			req.FromBin(bin);
+			bin.Get_(out req.notice_size);
+			g.Notice = Encoding.UTF8.GetString(bin.GetByteArray_(req.notice_size));
+			ByteArray rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_NOTICE_UPDATED);
+			rep.Put(req.notice_size);
+			rep.Put(g.Notice, req.notice_size);
+			s.Send(rep.GetData());
+		}
+
+		// A donation of steps of silver (type 1, 10000 a step, one contribution each) or of gold (type 2, five
+		// contributions a gold), at the rates that the donate window shows; the guild's fund grows as much.
+		static void OnContribute(Session s, ByteArray bin)
+		{
+			GuildRecord g = MyGuild(s);
+			if (g == null)
+				return;
+			c2ss.ReqGuildContribute req = new c2ss.ReqGuildContribute();
+			req.FromBin(bin);
+			bin.Get_(out req.contribute_type);
+			bin.Get_(out req.contribute_count);
+			Goods goods = Items.Of(s.Character);
+			long cost = req.contribute_type == 1 ? req.contribute_count * 10000L : req.contribute_count;
+			if (req.contribute_type == 1 ? cost > goods.Silver : req.contribute_type != 2 || cost > goods.Gold)
+				return;
+			if (req.contribute_type == 1)
+				goods.Silver -= (int)cost;
+			else
+				goods.Gold -= (int)cost;
+			uint gained = req.contribute_type == 1 ? req.contribute_count : req.contribute_count * 5;
+			uint had;
+			g.Contributed.TryGetValue(s.Character, out had);
+			g.Contributed[s.Character] = had + gained;
+			g.Fund += gained;
+			Items.SendMoney(s);
+			ByteArray info = Header(ws2c.kMSGIDX_UPDATE_GUILD_INFO);
+			info.Put((long)g.Id);
+			info.Put(g.Exp);
+			info.Put(g.Fund);
+			s.Send(info.GetData());
+			ByteArray member = Header(ws2c.kMSGIDX_NOTIFY_GUILD_UPDATE_MEMBER);
+			PutMember(member, g, s.Character);
+			s.Send(member.GetData());
+		}
+
+		// A member given the rank that the leader picked.
+		static void OnAppoint(Session s, ByteArray bin)
+		{
+			GuildRecord g = MyGuild(s);
+			c2ws.ReqGuildAdminAppoint req = new c2ws.ReqGuildAdminAppoint();
+			req.FromBin(bin);
+			bin.Get_(out req.char_idx);
+			bin.Get_(out req.rank_idx);
+			Character c = g == null ? null : g.Members.Find(m => m.Id == req.char_idx);
+			if (c == null || g.Leader != s.Character)
+				return;
+			if (req.rank_idx == 1)
+			{
+				g.Ranks[g.Leader] = 4;
+				g.Leader = c;
+				PutUpdate(s, g, s.Character);
+			}
+			g.Ranks[c] = req.rank_idx;
+			PutUpdate(s, g, c);
+		}
+
+		static void PutUpdate(Session s, GuildRecord g, Character c)
+		{
+			ByteArray rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_UPDATE_MEMBER);
+			PutMember(rep, g, c);
+			s.Send(rep.GetData());
+		}
+
+		// The character leaves its guild (its own id), or the leader puts a member out.
+		static void OnLeave(Session s, ByteArray bin)
+		{
+			GuildRecord g = MyGuild(s);
+			c2ws.ReqGuildLeave req = new c2ws.ReqGuildLeave();
+			req.FromBin(bin);
+			bin.Get_(out req.char_idx);
+			Character c = g == null ? null : g.Members.Find(m => m.Id == req.char_idx);
+			if (c == null || c == g.Leader || (c != s.Character && g.Leader != s.Character))
+				return;
+			g.Members.Remove(c);
+			ByteArray rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_REMOVE_MEMBER);
+			rep.Put(c.Id);
+			s.Send(rep.GetData());
+		}
+
+		static void OnDisband(Session s, ByteArray bin)
+		{
+			GuildRecord g = MyGuild(s);
+			if (g == null || g.Leader != s.Character)
+				return;
+			Of(s.Server.Store).Remove(g);
+			ByteArray rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_DELETE);
+			rep.Put(g.Id);
+			s.Send(rep.GetData());
+		}
+
+		// The next level, for the fund that guild_info_template asks of the level the guild has.
+		static void OnLevelup(Session s, ByteArray bin)
+		{
+			GuildRecord g = MyGuild(s);
+			csv.Table levels = Items.Table("guild_info_template");
+			for (int row = 0; g != null && row + 1 < levels.Count; row++)
+			{
+				if (levels.Select(row, "level") != g.Level.ToString())
+					continue;
+				uint fund = uint.Parse(levels.Select(row, "require_fund"));
+				if (g.Fund < fund || g.Exp < uint.Parse(levels.Select(row, "require_exp")))
+					return;
+				g.Fund -= fund;
+				g.Level++;
+				ByteArray info = Header(ws2c.kMSGIDX_NOTIFY_CHAR_GUILD_INFO);
+				PutInfo(info, g);
+				s.Send(info.GetData());
+				return;
+			}
+		}
+
+		// Each guild skill type of guild_skill_template at the level researched, type * 1000 when none is.
+		static void OnSkillList(Session s, ByteArray bin)
+		{
+			GuildRecord g = MyGuild(s);
+			if (g == null)
+				return;
+			csv.Table table = Items.Table("guild_skill_template");
+			List<uint> types = new List<uint>();
+			for (int row = 0; row < table.Count; row++)
+			{
+				uint type = uint.Parse(table.Select(row, "skill_idx")) / 1000;
+				if (!types.Contains(type))
+					types.Add(type);
+			}
+			ByteArray rep = Header(ss2c.kMSGIDX_REP_GUILD_SKILL_LIST);
+			rep.Put((ushort)types.Count);
+			foreach (uint type in types)
+			{
+				uint researched = g.Skills.Find(k => k / 1000 == type);
+				rep.Put(researched != 0 ? researched : type * 1000);
+			}
+			s.Send(rep.GetData());
+		}
+
+		// A column of a guild skill's row in guild_skill_template, or null.
+		static string SkillColumn(uint skill, string column)
+		{
+			csv.Table skills = Items.Table("guild_skill_template");
+			for (int row = 0; row < skills.Count; row++)
+			{
+				if (skills.Select(row, "skill_idx") == skill.ToString())
+					return skills.Select(row, column);
+			}
+			return null;
+		}
+
+		// The next level of a guild skill type (its first, type * 1000 + 1, when none is researched), for the fund
+		// and at the guild level that guild_skill_template names.
+		static void OnSkillResearch(Session s, ByteArray bin)
+		{
+			GuildRecord g = MyGuild(s);
+			c2ws.ReqGuildSkillResearch req = new c2ws.ReqGuildSkillResearch();
+			req.FromBin(bin);
+			bin.Get_(out req.skill_type);
+			if (g == null || g.Leader != s.Character)
+				return;
+			uint now = g.Skills.Find(k => k / 1000 == req.skill_type);
+			uint next = now == 0 ? req.skill_type * 1000 + 1 : uint.Parse(SkillColumn(now, "next_skill_idx") ?? "0");
+			string fund = next == 0 ? null : SkillColumn(next, "research_require_fund");
+			if (fund == null || g.Fund < uint.Parse(fund) || g.Level < int.Parse(SkillColumn(next, "research_require_level")))
+				return;
+			g.Fund -= uint.Parse(fund);
+			g.Skills.Remove(now);
+			g.Skills.Add(next);
+			ByteArray info = Header(ws2c.kMSGIDX_UPDATE_GUILD_INFO);
+			info.Put((long)g.Id);
+			info.Put(g.Exp);
+			info.Put(g.Fund);
+			s.Send(info.GetData());
+			ByteArray rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_SKILL_UPDATE);
+			rep.Put(next);
+			s.Send(rep.GetData());
+		}
+
+		// The member learns the next level of a guild skill type, up to the level the guild has researched,
+		// for the contribution and silver that guild_skill_template names.
+		static void OnSkillLearn(Session s, ByteArray bin)
+		{
+			GuildRecord g = MyGuild(s);
+			c2ss.ReqGuildSkillUp req = new c2ss.ReqGuildSkillUp();
+			req.FromBin(bin);
+			bin.Get_(out req.skill_idx);
+			if (g == null)
+				return;
+			SkillBook book = GameServer.Skills.Of(s.Character);
+			uint researched = g.Skills.Find(k => k / 1000 == req.skill_idx);
+			uint now = book.Learnt.Find(k => k / 1000 == req.skill_idx);
+			uint next = now == 0 ? req.skill_idx * 1000 + 1 : uint.Parse(SkillColumn(now, "next_skill_idx") ?? "0");
+			uint contributed;
+			g.Contributed.TryGetValue(s.Character, out contributed);
+			Goods goods = Items.Of(s.Character);
+			if (researched == 0 || next == 0 || next > researched || contributed < uint.Parse(SkillColumn(next, "learn_require_contribute"))
+				|| goods.Silver < int.Parse(SkillColumn(next, "learn_require_silver")))
+				return;
+			g.Contributed[s.Character] = contributed - uint.Parse(SkillColumn(next, "learn_require_contribute"));
+			goods.Silver -= int.Parse(SkillColumn(next, "learn_require_silver"));
+			Items.SendMoney(s);
+			book.Learnt.Remove(now);
+			book.Learnt.Add(next);
+			PutUpdate(s, g, s.Character);
+			ByteArray rep = Header(ss2c.kMSGIDX_REP_SKILL_UP);
+			rep.Put(new UnitID((byte)EUnitType.UNITTYPE_PLAYER, 0, s.Character.Id).ToBin());
+			rep.Put(now == 0 ? next : now);
+			rep.Put(next);
+			s.Send(rep.GetData());
+		}
+
 		static GuildRecord MyGuild(Session s)
 		{
 			return Of(s.Server.Store).Find(g => g.Members.Contains(s.Character));
@@ -153,16 +402,19 @@ namespace GameServer
 			bin.Put(g.Notice, 61);
 		}
 
-		// GuildMemberInfo as the client reads it; the leader holds rank 1, the others rank 4 (a member).
+		// GuildMemberInfo as the client reads it; the leader holds rank 1, the others the rank given them or 4 (a member).
 		static void PutMember(ByteArray bin, GuildRecord g, Character c)
 		{
 			bin.Put(c.Id);
 			bin.Put(c.Name, 25);
 			bin.Put(c.Vocation);
 			bin.Put((ushort)c.Level);
-			bin.Put((byte)(c == g.Leader ? 1 : 4));
-			bin.Put(0u);
-			bin.Put(0u);
+			byte rank;
+			bin.Put(c == g.Leader ? (byte)1 : g.Ranks.TryGetValue(c, out rank) ? rank : (byte)4);
+			uint contributed;
+			g.Contributed.TryGetValue(c, out contributed);
+			bin.Put(contributed);
+			bin.Put(contributed);
 			bin.Put(0u);
 		}
 	}

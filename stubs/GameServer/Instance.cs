@@ -1,7 +1,11 @@
-// Stand-in of the game server's PvE instance family (see Server.cs): a character that enters an instance (a scene
-// id above 10000) gets the game start with its own unit, and the instance plays once the client has loaded it. Not
-// the real server's rules: no monsters, drops or rewards are worked out here.
+// Stand-in of the game server's PvE instance family (see Server.cs): the instance picked on the instance map is
+// entered (a scene id above 10000), the character gets the game start with its own unit, the instance plays once the
+// client has loaded it, and its exit leads back to the map it came from; an auto-clear is started and stopped. Not
+// the real server's rules: no monsters, drops, rewards or auto-clear results are worked out here.
+using System;
+using System.IO;
 using System.Text;
+using System.Xml;
 using Net;
 using zenvodor.app.unit;
 using zenvodor.protocol;
@@ -14,7 +18,104 @@ namespace GameServer
 
 		public static void Register(Server server)
 		{
+			server.On(c2ss.kMSGIDX_REQ_PVE_BESIDES_BATTLE, OnBattle);
 			server.On(c2ss.kMSGIDX_REQ_PVE_GAME_SCENE_LOADED, OnSceneLoaded);
+			server.On(c2ss.kMSGIDX_REQ_START_INSTANCE_HOOK, OnStartHook);
+			server.On(c2ss.kMSGIDX_REQ_STOP_INSTANCE_HOOK, OnStopHook);
+			server.On(c2ss.kMSGIDX_REQ_EXIT_INSTANCE, OnExit);
+		}
+
+		// What the stand-in holds of a character's instances: the map it came from, and the instance that it
+		// auto-clears (0 for none) with the runs asked for.
+		public class Hook
+		{
+			public uint City;
+			public uint Instance;
+			public uint Count;
+		}
+
+		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Character, Hook> sHooks =
+			new System.Runtime.CompilerServices.ConditionalWeakTable<Character, Hook>();
+
+		public static Hook HookOf(Character c)
+		{
+			return sHooks.GetOrCreateValue(c);
+		}
+
+		static void Transfer(Session s, uint scene, ushort hole)
+		{
+			c2ss.ReqTransfer transfer = new c2ss.ReqTransfer();
+			transfer.dst_scene_type_idx = scene;
+			transfer.src_hole_idx = hole;
+			s.Server.Dispatch(s, transfer.ToBin());
+		}
+
+		// UIInstanceWindow's exit: back to the map the character came from.
+		static void OnExit(Session s, ByteArray bin)
+		{
+			if (s.Character == null || s.Character.Scene < kFirstInstance)
+				return;
+			Hook hook = HookOf(s.Character);
+			Transfer(s, hook.City, 0);
+		}
+
+		const uint kSecondsPerRun = 60;
+
+		// UIInstanceHookWindow's start: the runs asked for are taken on, with their time.
+		static void OnStartHook(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			c2ss.ReqStartInstanceHook req = new c2ss.ReqStartInstanceHook();
+			req.FromBin(bin);
+			bin.Get_(out req.instance_type_idx);
+			bin.Get_(out req.hook_count);
+			Hook hook = HookOf(s.Character);
+			hook.Instance = req.instance_type_idx;
+			hook.Count = req.hook_count;
+			// RepStartInstanceHook: the instance, the runs left and their time
+			ByteArray rep = new ByteArray();
+			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_START_INSTANCE_HOOK).ToBin());
+			rep.Put(hook.Instance);
+			rep.Put(hook.Count);
+			rep.Put(hook.Count * kSecondsPerRun);
+			s.Send(rep.GetData());
+		}
+
+		static void OnStopHook(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			Hook hook = HookOf(s.Character);
+			hook.Instance = 0;
+			hook.Count = 0;
+			s.Send(new PackBaseSTC(ss2c.KMSGIDX_NOTIFY_STOP_INSTANCE_HOOK).ToBin());
+		}
+
+		// The instance at a slot of an instance map, as the game's map table lists it (maps/map/transport).
+		static uint InstanceAt(byte map, byte slot)
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "XML", "map.xml"));
+			XmlNode t = doc.SelectSingleNode(string.Format("/root/maps/map[@ID='{0}']/transport[@ID='{1}']", map, slot));
+			return t != null ? uint.Parse(t.Attributes["instance"].Value) : 0;
+		}
+
+		// UIInstDescWindow's enter: the character is taken into the instance of that slot, as a transfer does.
+		static void OnBattle(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			c2ss.ReqPveBesidesBattle req = new c2ss.ReqPveBesidesBattle();
+			req.FromBin(bin);
+			bin.Get_(out req.map_idx);
+			bin.Get_(out req.slot_idx);
+			bin.Get_(out req.src_hole_idx);
+			uint instance = InstanceAt(req.map_idx, req.slot_idx);
+			if (instance == 0)
+				return;
+			HookOf(s.Character).City = s.Character.Scene;
+			Transfer(s, instance, req.src_hole_idx);
 		}
 
 		// The instance's players as RepPVEGameStart carries them: here the character alone.

@@ -1,7 +1,8 @@
 // Stand-in of the game server's item family (see Server.cs): what a character carries (bag, worn gear,
-// unlocked slots, money, gift packages), and the requests of the bag, the shop, stamina, the money
-// tree and gift packages. Not the real server's rules: a request moves, adds or takes what the client
-// names, at the price that the game's own tables or windows show; real money is never credited here.
+// unlocked slots, money, gift packages), and the requests of the bag, strengthening, compounds, gems, the
+// shop, the raffle, stamina, the money tree and gift packages. Not the real server's rules: a request
+// moves, adds or takes what the client names, at the price that the game's own tables or windows show;
+// real money is never credited here.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,7 +30,7 @@ namespace GameServer
 	{
 		public int Gold = 1000, BindGold = 100, Silver = 5000;
 		public byte VipLevel;
-		public short Vp = 100, VpBuyTimes, MoneyTreeTimes;
+		public short Vp = 100, VpBuyTimes, MoneyTreeTimes, LuckRaffles, HighRaffles;
 		public ushort Unlocked = ItemDefines.INIT_INVENTORY_SLOT_COUNT;
 		public readonly Item[] Bag = new Item[ItemDefines.INVENTORY_SLOT_ITEM_SIZE];
 		public readonly Item[] Worn = new Item[ItemDefines.CHAR_EQUIP_SLOT_TOTALSIZE];
@@ -74,6 +75,7 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_REDEEM_CODE, OnRedeemCode);
 			server.On(c2ss.kMSGIDX_REQ_ITEM_STRENGTHEN_UP, OnStrengthen);
 			server.On(c2ss.kMSGIDX_REQ_ITEM_COMPOUND, OnCompound);
+			server.On(c2ss.kMSGIDX_REQ_ITEM_RAFFLE, OnRaffle);
 			server.On(c2ss.kMSGIDX_REQ_ITEM_EQUIP_HOLE, OnHole);
 			server.On(c2ss.kMSGIDX_REQ_ITEM_EQUIP_ENCHASE, OnEnchase);
 			server.On(c2ss.kMSGIDX_REQ_ITEM_EQUIP_UNENCHASE, OnUnEnchase);
@@ -213,7 +215,8 @@ namespace GameServer
 			SendModification(s, new Dictionary<UnitModType, int> {
 				{ UnitModType.UMT_gold, g.Gold }, { UnitModType.UMT_bind_gold, g.BindGold }, { UnitModType.UMT_silver, g.Silver },
 				{ UnitModType.UMT_vip_level, g.VipLevel }, { UnitModType.UMT_vp, g.Vp }, { UnitModType.UMT_vp_buy_times, g.VpBuyTimes },
-				{ UnitModType.UMT_money_tree_times, g.MoneyTreeTimes } });
+				{ UnitModType.UMT_money_tree_times, g.MoneyTreeTimes }, { UnitModType.UMT_lucly_raffle_times, g.LuckRaffles },
+				{ UnitModType.UMT_high_raffle_times, g.HighRaffles } });
 		}
 
 		// NotifyCharModification: each change is its type, its size and its value (little-endian, so
@@ -441,7 +444,8 @@ namespace GameServer
 				SendMoney(s);
 		}
 
-		// A shake at the price UIMoneyTreeWindow shows: (vip + 1) * 2 * (shakes today + 1) gold.
+		// A shake at the price and for the silver that UIMoneyTreeWindow shows: (vip + 1) * 2 * (shakes today + 1)
+		// gold for (20000 + (level - 1) * 40000 / 49) * (vip + 1)^0.678 silver, in tens.
 		static void OnShakeMoneyTree(Session s, ByteArray bin)
 		{
 			Goods g = Read(s, bin);
@@ -453,6 +457,7 @@ namespace GameServer
 			{
 				g.Gold -= cost;
 				g.MoneyTreeTimes++;
+				g.Silver += (int)((20000 + (s.Character.Level - 1) * 40000 / 49) * Math.Pow(g.VipLevel + 1, 0.678071952) / 10) * 10;
 				SendMoney(s);
 			}
 			ByteArray reply = Header(ss2c.kMSGIDX_NOTIFY_MONEY_TREE_RESULT);
@@ -563,6 +568,60 @@ namespace GameServer
 				SendMoney(s);
 			}
 			SendResult(s, ss2c.kMSGIDX_NOTIFY_ITEM_COMPOUND_RESULT, (byte)(enough ? 0 : 1));
+		}
+
+		static readonly Random sRandom = new Random();
+
+		// One, ten or fifty draws (raffle_index 0, 1, 2), each for a star chart of the kind (0 luck, 1 high),
+		// each a prize of raffle.csv's rows of that kind, picked at random.
+		static void OnRaffle(Session s, ByteArray bin)
+		{
+			Goods g = Read(s, bin);
+			byte type, index;
+			bin.Get_(out type);
+			bin.Get_(out index);
+			if (g == null || index > 2)
+				return;
+			int draws = new int[] { 1, 10, 50 }[index];
+			uint chart = type == 0 ? 300110u : 300111u;
+			List<uint> prizes = new List<uint>();
+			csv.Table raffle = Table("raffle");
+			for (int row = 0; row < raffle.Count; row++)
+			{
+				if (raffle.Select(row, "type") == type.ToString())
+					prizes.Add(uint.Parse(raffle.Select(row, "item_id")));
+			}
+			int charts = Array.FindAll(g.Bag, it => it != null && it.Type == chart).Sum(it => it.Amount);
+			if (prizes.Count > 0 && charts >= draws && g.FreeSlot() >= 0)
+			{
+				for (int left = draws, i = 0; left > 0; i++)
+				{
+					if (g.Bag[i] == null || g.Bag[i].Type != chart)
+						continue;
+					ushort taken = (ushort)Math.Min(left, g.Bag[i].Amount);
+					left -= taken;
+					Take(s, (ushort)i, taken);
+				}
+				ByteArray list = Header(ss2c.kMSGIDX_NOTIFY_ITEM_RAFFLE_LIST);
+				list.Put((ushort)draws);
+				List<int> slots = new List<int>();
+				for (int d = 0; d < draws; d++)
+				{
+					uint prize = prizes[sRandom.Next(prizes.Count)];
+					slots.Add(Add(g, prize, 1));
+					list.Put(prize);
+					list.Put((ushort)1);
+				}
+				if (type == 0)
+					g.LuckRaffles += (short)draws;
+				else
+					g.HighRaffles += (short)draws;
+				slots.RemoveAll(i => i < 0);
+				SendSlots(s, kInventory, g.Bag, 0, slots.ToArray());
+				SendMoney(s);
+				s.Send(list.GetData());
+			}
+			s.Send(Header(ss2c.kMSGIDX_NOTIFY_ITEM_RAFFLE_RESULT).GetData());
 		}
 
 		// The gear that a gem request names (group, index), or null.

@@ -70,7 +70,13 @@ namespace GameServer
 				proved = account.PasswordMD5 == data;
 			}
 			else
-				proved = data == login + account.Token + AssetManager.GetMD5(login + account.GameCheck + req.DeviceUuid);
+			{
+				// A token that no portal sign-in here issued (the web launcher's) is taken as given.
+				string token = account.Token;
+				if (token == "" && data.StartsWith(login) && data.Length >= login.Length + 32)
+					token = data.Substring(login.Length, data.Length - login.Length - 32);
+				proved = data == login + token + AssetManager.GetMD5(login + account.GameCheck + req.DeviceUuid);
+			}
 			if (!proved)
 				SendLoginResult(s, kLoginRefused);
 			else if (s.Server.Online(account) != null)

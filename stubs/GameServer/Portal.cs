@@ -45,6 +45,7 @@ namespace GameServer
 			mRoutes["userInfo"] = BindTempAccount;
 			mRoutes["chgPassword"] = ChangePassword;
 			mRoutes["device_status_register"] = q => Reply("<state value=\"0\"/>");
+			mRoutes["billno"] = q => Reply("<state value=\"0\" billno=\"" + Token() + "\"/>"); // a bill number only: nothing is ever paid or credited
 			mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			mListener.Start();
 			mThread = new Thread(Run);

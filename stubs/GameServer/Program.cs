@@ -1,6 +1,6 @@
 // The stand-in game server's command line (see Server.cs):
 //   GameServer --port 6101 [--portal-port 8080]
-// serves on 127.0.0.1 until standard input closes or reads "quit".
+// serves on 127.0.0.1 until it reads "quit" on standard input (or is ended; with no input, until then).
 using System;
 
 namespace GameServer
@@ -30,6 +30,8 @@ namespace GameServer
 			while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
 			{
 			}
+			if (line == null)
+				System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
 			server.Stop();
 			return 0;
 		}

@@ -40,6 +40,10 @@ namespace GameServer
 			Settings.Register(this);
 			Pets.Register(this);
 			Guild.Register(this);
+			Skills.Register(this);
+			Team.Register(this);
+			Hall.Register(this);
+			Arena.Register(this);
 		}
 
 		// The dispatch table: a request id and the handler that answers it.

@@ -187,15 +187,18 @@ namespace GameServer
 			}
 			foreach (Character c in told)
 			{
-				Session other = s.Server.Online(Owner(s, c));
+				Session other = Playing(s, c);
 				if (other != null)
 					other.Send(rep.GetData());
 			}
 		}
 
-		static Account Owner(Session s, Character c)
+		// The live session that plays c, if any.
+		internal static Session Playing(Session s, Character c)
 		{
-			return s.Server.Store.Accounts.Find(a => a.Characters.Contains(c));
+			Account a = s.Server.Store.Accounts.Find(x => x.Characters.Contains(c));
+			Session other = a == null ? null : s.Server.Online(a);
+			return other != null && other.Character == c ? other : null;
 		}
 
 		static void SendTeamData(Session s, TeamRecord t)
@@ -225,7 +228,7 @@ namespace GameServer
 			bin.Put(c.Vocation);
 			bin.Put((ushort)c.Level);
 			bin.Put(0);
-			bin.Put(s.Server.Online(Owner(s, c)) != null ? 1u : 0u);
+			bin.Put(Playing(s, c) != null ? 1u : 0u);
 			bin.Put(0u);
 			bin.Put(0u);
 			bin.Put(0u);

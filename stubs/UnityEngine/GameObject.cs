@@ -100,6 +100,12 @@ namespace UnityEngine
 
 		/// <summary>On a placeholder a missing component is added on first use; of an abstract type, its first concrete
 		/// subclass by name (the prefab held one of them).</summary>
+		/// <summary>A type of the engine or of the widget library, not of the game's own code.</summary>
+		static bool Library(Type type)
+		{
+			return type.Assembly == typeof(GameObject).Assembly || type.Assembly.GetName().Name == "NGUI";
+		}
+
 		internal Component Grow(Type type)
 		{
 			if (!mPlaceholder || !typeof(Component).IsAssignableFrom(type) || type.IsInterface) return null;
@@ -110,6 +116,9 @@ namespace UnityEngine
 				type = Array.Find(all, t => t.IsSubclassOf(type) && !t.IsAbstract);
 			}
 			if (type == null) return null;
+			// a placeholder that code has already given one of the game's own components (an actor
+			// body's loading stand-in given its Npc ...) held none other of the game's
+			if (!Library(type) && mComponents.Exists(c => !Library(c.GetType()))) return null;
 			Component grown = AddComponent(type);
 			// its inspector fields as the prefab held them: objects (templates ...) as blank children named as the fields,
 			// arrays and lists empty
@@ -118,6 +127,9 @@ namespace UnityEngine
 				Type ft = f.FieldType;
 				if (f.IsNotSerialized || f.GetValue(grown) != null) continue;
 				if (ft == typeof(GameObject)) f.SetValue(grown, mTransform.Find(f.Name).gameObject);
+				// an engine or widget component (a grid, a label ...) on that child; the game's own classes never grow
+				else if (typeof(Component).IsAssignableFrom(ft) && Library(ft))
+					f.SetValue(grown, mTransform.Find(f.Name).gameObject.GetComponent(ft));
 				else if (ft.IsArray) f.SetValue(grown, Array.CreateInstance(ft.GetElementType(), 0));
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(grown, Activator.CreateInstance(ft));
 			}

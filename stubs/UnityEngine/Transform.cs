@@ -161,8 +161,15 @@ namespace UnityEngine
 			return mChildren.Count;
 		}
 
+		/// <summary>On a placeholder the child just past the last one grows (a prefab's template row); on other objects it is out of range.</summary>
 		public Transform GetChild(int index)
 		{
+			if (index == mChildren.Count && gameObject.mPlaceholder)
+			{
+				GameObject grown = new GameObject(name + index);
+				grown.mPlaceholder = true;
+				grown.transform.SetParent(this, false);
+			}
 			return mChildren[index];
 		}
 

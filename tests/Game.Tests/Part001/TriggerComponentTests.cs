@@ -50,7 +50,7 @@ namespace Game.Tests.Part001
 			string gotName = null;
 			Object gotAsset = null;
 			object gotData = null;
-			ComponentHelper.LoadAsset("Resources/fx/box.prefab", (name, obj, data) =>
+			ComponentHelper.DefaultLoadAsset("Resources/fx/box.prefab", (name, obj, data) =>
 			{
 				gotName = name;
 				gotAsset = obj;

@@ -1,0 +1,175 @@
+// Stand-in of the game server's room hall family (see Server.cs): the rooms of the team-challenge
+// hall, each bound to the instance its creator picked, with up to four seats. Not the real server's
+// rules: any instance asked for gets a room, and a room is joined while a seat is free.
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Net;
+using zenvodor.app.groupdef;
+using zenvodor.protocol;
+
+namespace GameServer
+{
+	public class HallRoom
+	{
+		public ushort Table;
+		public uint Instance;
+		public readonly Character[] Seats = new Character[4];
+		public readonly byte[] Status = new byte[4];     // SlotStatus of each seat: 0 empty, sitting, or ready (gaming)
+		public Character Leader;
+	}
+
+	public static class Hall
+	{
+		static readonly ConditionalWeakTable<Store, List<HallRoom>> sRooms = new ConditionalWeakTable<Store, List<HallRoom>>();
+
+		public static void Register(Server server)
+		{
+			server.On(c2ss.kMSGIDX_REQ_GVE_ROOM_GROUP_LIST, OnList);
+			server.On(c2ss.kMSGIDX_REQ_GVE_GROUP_CREATE, OnCreate);
+			server.On(c2ss.kMSGIDX_REQ_GVE_GROUP_JOIN, OnJoin);
+			server.On(c2ss.kMSGIDX_REQ_GVE_GROUP_UPDATE_READY_STATUS, OnReady);
+		}
+
+		// The rooms of the server that holds store.
+		public static List<HallRoom> Of(Store store)
+		{
+			return sRooms.GetValue(store, s => new List<HallRoom>());
+		}
+
+		static ByteArray Header(ushort id)
+		{
+			ByteArray bin = new ByteArray();
+			bin.Put(new PackBaseSTC(id).ToBin());
+			return bin;
+		}
+
+		static int Count(HallRoom r)
+		{
+			return System.Array.FindAll(r.Seats, c => c != null).Length;
+		}
+
+		// RoomGVEGroupInfoForClient as the client reads it.
+		static void PutRoom(ByteArray bin, HallRoom r)
+		{
+			bin.Put(r.Table);
+			bin.Put(r.Instance);
+			bin.Put((byte)Count(r));
+			bin.Put((byte)r.Seats.Length);
+		}
+
+		static void OnList(Session s, ByteArray bin)
+		{
+			List<HallRoom> all = Of(s.Server.Store);
+			ByteArray rep = Header(19051);
+			rep.Put((ushort)all.Count);
+			foreach (HallRoom r in all)
+				PutRoom(rep, r);
+			s.Send(rep.GetData());
+		}
+
+		// A room for the instance the client sent, the creator in its first seat and leading it.
+		static void OnCreate(Session s, ByteArray bin)
+		{
+			if (s.Character == null || Mine(s) != null)
+				return;
+			c2ss.ReqGVEGroupCreate req = new c2ss.ReqGVEGroupCreate();
+			req.FromBin(bin);
+			bin.Get_(out req.bind_instance_scene_type_idx);
+			List<HallRoom> all = Of(s.Server.Store);
+			HallRoom r = new HallRoom { Instance = req.bind_instance_scene_type_idx, Leader = s.Character };
+			while (all.Exists(x => x.Table == r.Table))
+				r.Table++;
+			r.Seats[0] = s.Character;
+			r.Status[0] = SlotStatus.SS_SITTING;
+			all.Add(r);
+			SendMembers(s, r);
+		}
+
+		static void OnJoin(Session s, ByteArray bin)
+		{
+			c2ss.ReqGVEGroupJoin req = new c2ss.ReqGVEGroupJoin();
+			req.FromBin(bin);
+			bin.Get_(out req.table_number);
+			HallRoom r = Of(s.Server.Store).Find(x => x.Table == req.table_number);
+			int seat = r == null ? -1 : System.Array.IndexOf(r.Seats, null);
+			if (s.Character == null || Mine(s) != null || seat < 0)
+				return;
+			r.Seats[seat] = s.Character;
+			r.Status[seat] = SlotStatus.SS_SITTING;
+			SendMembers(s, r);
+		}
+
+		// A seated player is ready (or no longer): every seated player online hears of the seat's change.
+		static void OnReady(Session s, ByteArray bin)
+		{
+			c2ss.ReqGVEGroupUpdateReadyStatus req = new c2ss.ReqGVEGroupUpdateReadyStatus();
+			req.FromBin(bin);
+			bin.Get_(out req.is_ready);
+			HallRoom r = Mine(s);
+			if (r == null)
+				return;
+			byte seat = (byte)System.Array.IndexOf(r.Seats, s.Character);
+			r.Status[seat] = req.is_ready ? SlotStatus.SS_GAMING : SlotStatus.SS_SITTING;
+			ByteArray rep = Header(19054);
+			PutMember(rep, r, seat);
+			foreach (Character c in r.Seats)
+			{
+				Session other = c == null ? null : Team.Playing(s, c);
+				if (other != null)
+					other.Send(rep.GetData());
+			}
+		}
+
+		// The seat is freed and the others hear of it (NotifyGveGroupMemberLeave); the last one out closes the room.
+		public static void Leave(Session s)
+		{
+			HallRoom r = Mine(s);
+			if (r == null)
+				return;
+			int seat = System.Array.IndexOf(r.Seats, s.Character);
+			ByteArray rep = Header(19057);
+			rep.Put(s.Character.Id);
+			foreach (Character c in r.Seats)
+			{
+				Session other = c == null ? null : Team.Playing(s, c);
+				if (other != null)
+					other.Send(rep.GetData());
+			}
+			r.Seats[seat] = null;
+			r.Status[seat] = 0;
+			if (System.Array.TrueForAll(r.Seats, c => c == null))
+				Of(s.Server.Store).Remove(r);
+			else if (r.Leader == s.Character)
+				r.Leader = System.Array.Find(r.Seats, c => c != null);
+		}
+
+		static HallRoom Mine(Session s)
+		{
+			return Of(s.Server.Store).Find(r => System.Array.IndexOf(r.Seats, s.Character) >= 0);
+		}
+
+		// NotifyGveGroupMemberList: the room's table, its leader and its four seats (an empty seat reads as zeros).
+		static void SendMembers(Session s, HallRoom r)
+		{
+			ByteArray rep = Header(19055);
+			rep.Put(r.Table);
+			rep.Put(r.Leader.Id);
+			for (byte i = 0; i < r.Seats.Length; i++)
+				PutMember(rep, r, i);
+			s.Send(rep.GetData());
+		}
+
+		// MemberInfo of a seat as the client reads it.
+		static void PutMember(ByteArray bin, HallRoom r, byte seat)
+		{
+			Character c = r.Seats[seat];
+			bin.Put(c != null ? c.Id : 0u);
+			bin.Put(c != null ? c.Name : "", 25);
+			bin.Put(c != null ? c.TypeId : 0u);
+			bin.Put(r.Status[seat]);
+			bin.Put((ushort)(c != null ? c.Level : 0));
+			bin.Put(seat);
+			bin.Put((byte)0);
+		}
+	}
+}

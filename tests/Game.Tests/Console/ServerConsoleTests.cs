@@ -1,0 +1,49 @@
+using System.Text;
+using Xunit;
+using static zenvodor.protocol.c2ss;
+
+namespace Game.Tests.Console
+{
+	/// <summary>Jobs 74 and 83: console lines that need the server, typed against the stand-in once logged in.</summary>
+	[Collection("Engine")]
+	public class ServerConsoleTests : Game.Tests.Server.ServerTest
+	{
+		void EnterWorld()
+		{
+			Seed("tester", "Hero", 30);
+			LogIn("tester");
+			Until(() => Shown("UISelectActor"), "character selection");
+			Run("click Btn_Actor1");
+			Run("click Btn_Start");
+			Until(() => Shown("UIMainmapWindow") && ly.Game.GetInstance().GetLocalPlayer() != null, "the world");
+		}
+
+		[Fact]
+		public void ADotCommandGoesToTheServerWithoutTheDot()
+		{
+			string received = null;
+			Server.On(kMSGIDX_DEBUG_COMMAND, (s, request) =>
+			{
+				new zenvodor.protocol.PackBaseCTS().FromBin(request);
+				ushort len;
+				request.Get_(out len);
+				received = Encoding.UTF8.GetString(request.GetByteArray_(len));
+			});
+			Seed("tester", "Hero", 30);
+			LogIn("tester");
+			Until(() => Shown("UISelectActor"), "character selection");
+			Run("console .mail send hello world");
+			Until(() => received != null, "the command at the server");
+			Assert.Equal("mail send hello world ", received);
+		}
+
+		[Fact]
+		public void PetskillOpensThePetSkillWindowOnTheMainMap()
+		{
+			EnterWorld();
+			Assert.False(Shown("UIPetSkillWindow"));
+			Run("console petskill");
+			Assert.True(Shown("UIPetSkillWindow"));
+		}
+	}
+}

@@ -1,0 +1,50 @@
+using Xunit;
+
+namespace Game.Tests.Items
+{
+	/// <summary>Jobs 27 and 28: strengthening worn gear and setting a gem in it.</summary>
+	[Collection("Engine")]
+	public class ForgeTests : ItemsTest
+	{
+		void WearTheSword()
+		{
+			Run("click UIRoot(Clone)/Camera/UIMainmapWindow/BRAnchor/MenuPanelH/MenuBkH/ButtonPlayer");
+			Run("click UIRoot(Clone)/Camera/UIActorMainWindow/Panel/PanelBetter/Button0");
+			Until(() => ly.ItemManager.GetInstance().GetItemAt(zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_CHAR_EQUIPMENT, 0) != null, "the sword worn");
+		}
+
+		[Fact]
+		public void WornGearIsStrengthenedForSilver()
+		{
+			const string Right = "UIRoot(Clone)/Camera/UIStrengthenWindow/Panel/PanelStrengthen/PanelRight/";
+			EnterWorld(25);
+			WearTheSword();
+			Run("click UIRoot(Clone)/Camera/UIMainmapWindow/BRAnchor/MenuPanelH/MenuBkH/ButtonStrengthen");
+			Assert.Equal("物攻      [c8c800]+10[-]\n强化消耗:  [c8c800]100银币[-]", Label(Right + "LabelInfo"));
+			Run("click " + Right + "ButtonStrengthen");
+			Until(() => Label(Right + "LabelLevel") == "[75923c]青铜一级[-]" && ly.DBActor.LocalActorInfo.silver == 4900, "the first level for 100 silver");
+			Assert.Equal(1, Goods.Worn[0].Strengthen);
+		}
+
+		[Fact]
+		public void AGemIsSetInANewHole()
+		{
+			const string Window = "UIRoot(Clone)/Camera/UIDiamondWindow/";
+			EnterWorld(25);
+			WearTheSword();
+			Run("click DiamondBtn");
+			Run("click " + Window + "EquipItemPage/EquipItem0");
+			Run("click " + Window + "PanelPage0/Item0");
+			Assert.Equal("镶 嵌", Label(PopUp + "PanelButtons5/Button1"));
+			Run("click " + PopUp + "PanelButtons5/Button1");
+			Assert.Equal("当前镶嵌格数已满，是否消耗[ff9900]0[-]绑定金币开启新的镶嵌格", Notice());
+			Run("click OkBtn");
+			Until(() => ly.ItemManager.GetInstance().GetItemAt(zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_CHAR_EQUIPMENT, 0).enchase[0].has_hole, "the hole");
+
+			Run("click " + Window + "PanelPage0/Item0");
+			Run("click " + PopUp + "PanelButtons5/Button1");
+			Until(() => ly.ItemManager.GetInstance().GetItemAt(zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_CHAR_EQUIPMENT, 0).enchase[0].gem_type_id == 40001, "the ruby set");
+			Assert.Null(Goods.Bag[4]);
+		}
+	}
+}

@@ -1,0 +1,60 @@
+using Xunit;
+
+namespace Game.Tests.Items
+{
+	/// <summary>Jobs 33 and 34: buying stamina and shaking the money tree for gold.</summary>
+	[Collection("Engine")]
+	public class PerkTests : ItemsTest
+	{
+		[Fact]
+		public void StaminaIsBoughtAtTheRisingPrice()
+		{
+			const string Panel = "UIRoot(Clone)/Camera/UIBuyVpWindow/BuyPanel/";
+			EnterWorld(25);
+			Run("click AddPowerBtn");
+			// the window's prefab (art, not in the repo) shows a count of 1
+			PlayerStart.Find("UIRoot(Clone)/Camera/UIBuyVpWindow").transform.Find("BuyPanel/CountLabel").GetComponent<UILabel>().text = "1";
+			Run("click " + Panel + "IncreaseBtn");
+			Assert.Equal("[ffff00]60金币", Label(Panel + "TotalPriceLabel"));
+			Run("click " + Panel + "BuyConfirmBtn");
+			Until(() => ly.DBActor.LocalActorInfo.vp == 180, "80 stamina");
+			Assert.Equal(940, ly.DBActor.LocalActorInfo.gold);
+			Assert.Equal(2, ly.DBActor.LocalActorInfo.vp_buy_times);
+		}
+
+		[Fact]
+		public void TheMoneyTreeGivesTheSilverItShows()
+		{
+			const string Tree = "UIRoot(Clone)/Camera/UIMoneyTreeWindow/";
+			EnterWorld(25);
+			Run("click ActivityBtn");
+			Until(() => Shown("UIActivityWindow"), "the activities");
+			Assert.Equal("摇钱树", Label("UIRoot(Clone)/Camera/UIActivityWindow/ButtonGrid/Activity1/Name"));
+			Run("click UIRoot(Clone)/Camera/UIActivityWindow/ButtonGrid/Activity1");
+			Start.Frames(2);
+			Run("click EnterBtn");
+			Until(() => Shown("UIMoneyTreeWindow"), "the money tree");
+			Start.Frames(2);
+			Assert.Equal("2", Label(Tree + "Label_Use"));
+			Assert.Equal("39590", Label(Tree + "Label_CanGet"));
+			Run("click Button_OK");
+			Until(() => Label(Tree + "Label_Desc") == "今日剩余: [6e6e10]2[-]次", "one shake used");
+			Assert.Equal(998, ly.DBActor.LocalActorInfo.gold);
+			Assert.Equal(44590, ly.DBActor.LocalActorInfo.silver);
+		}
+
+		[Fact]
+		public void NoShakeIsLeftOnceTodaysAreUsed()
+		{
+			EnterWorld(25, g => g.MoneyTreeTimes = 3);
+			Run("click ActivityBtn");
+			Until(() => Shown("UIActivityWindow"), "the activities");
+			Run("click UIRoot(Clone)/Camera/UIActivityWindow/ButtonGrid/Activity1");
+			Start.Frames(2);
+			Run("click EnterBtn");
+			Until(() => Shown("UIMoneyTreeWindow"), "the money tree");
+			Run("click Button_OK");
+			Assert.Equal("剩余次数不够!\n提升vip等级可增加开启宝藏次数", Notice());
+		}
+	}
+}

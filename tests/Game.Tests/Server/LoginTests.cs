@@ -1,0 +1,122 @@
+using System.Linq;
+using ly;
+using ly.ui;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Server
+{
+	/// <summary>Jobs 7–10 and 12: the login window, character creation, selection, deletion and a dropped connection.</summary>
+	[Collection("Engine")]
+	public class LoginTests : ServerTest
+	{
+		static bool InWorld()
+		{
+			return ly.Game.GetInstance().GetFSM().GetCurState() is PlayingMapState && Shown("UIMainmapWindow")
+				&& ly.Game.GetInstance().GetLocalPlayer() != null;
+		}
+
+		static string Label(string name)
+		{
+			return PlayerStart.Find(name).GetComponent<UILabel>().text;
+		}
+
+		[Fact]
+		public void LoggingInWithNoCharacterOpensCharacterCreation()
+		{
+			LogIn("tester");
+			Until(() => Shown("UICreateActor"), "character creation");
+			Assert.Single(Server.Store.Accounts);
+		}
+
+		[Fact]
+		public void ACreatedCharacterIsKeptAndEntersTheWorld()
+		{
+			LogIn("tester");
+			Until(() => Shown("UICreateActor"), "character creation");
+			Run("click Btn_3Mage");
+			Run("type Input_Name ABCDEFGH");
+			Run("click Button_OK");
+			Until(() => Notice() == "名称过长，最多输入6个汉字或者6个英文字符！", "the name's refusal");
+			Run("click OkBtn");
+			Run("type Input_Name " + new string('\b', 8) + "Hero");
+			Run("click Button_OK");
+			Until(InWorld, "the world");
+
+			GameServer.Character kept = Server.Store.Accounts.Single().Characters.Single();
+			Assert.Equal("Hero", kept.Name);
+			Assert.Equal(301u, kept.TypeId);
+			Assert.Equal("Hero", DBActor.LocalActorInfo.name);
+		}
+
+		[Fact]
+		public void APickedCharacterIsListedAndEntersTheWorld()
+		{
+			GameServer.Character hero = Seed("tester", "Hero", 12);
+			LogIn("tester");
+			Until(() => Shown("UISelectActor"), "character selection");
+			Assert.Equal("Hero", Label("Label_Actor1_Name"));
+			Assert.Equal("12级", Label("Label_Actor1_Desc"));
+
+			Run("click Btn_Actor1");
+			Run("click Btn_Start");
+			Until(InWorld, "the world");
+			Assert.Equal(hero.Scene, ly.Game.GetInstance().CurSceneTypeID);
+			Assert.Equal(12, DBActor.LocalActorInfo.level);
+			Assert.Equal(12, (int)ly.Game.GetInstance().GetLocalPlayer().ActorAttribute.level);
+		}
+
+		[Fact]
+		public void ADeletedCharacterLeavesTheServerAndTheList()
+		{
+			Seed("tester", "Hero", 12);
+			LogIn("tester");
+			Until(() => Shown("UISelectActor"), "character selection");
+			Run("click Btn_Actor1");
+			Run("click Btn_Delete");
+			Run("click OkBtn");
+			Until(() => Server.Store.Accounts.Single().Characters.Count == 0, "the deletion");
+			Until(() => ly.Game.GetInstance().CharacterList.count == 0, "the list without it");
+		}
+
+		[Fact]
+		public void ADroppedConnectionShowsTheDisconnectNotice()
+		{
+			Seed("tester", "Hero", 12);
+			LogIn("tester");
+			Until(() => Shown("UISelectActor"), "character selection");
+			Server.Stop();
+			Until(() => Notice() == "网络已断开，请重新登录。", "the disconnect notice");
+		}
+
+		[Fact]
+		public void SettingsReturnToLoginAndChangeRole()
+		{
+			Seed("tester", "Hero", 12);
+			LogIn("tester");
+			Until(() => Shown("UISelectActor"), "character selection");
+			UIManager.GetInstance().CreateWindow("UISettingWindow").Show();
+			Run("click Btn_Relogin");
+			Run("click OkBtn");
+			Until(() => Shown("UILoginWindow"), "the login window");
+
+			Run("click Button_Enter");
+			Until(() => Shown("UISelectActor"), "character selection again");
+			UIManager.GetInstance().CreateWindow("UISettingWindow").Show();
+			Run("click Button_ChangePassword");
+			Until(() => !Shown("UISelectActor"), "leaving the character list");
+			Until(() => Shown("UISelectActor"), "the character list, logged in again");
+		}
+
+		[Fact]
+		public void AWrongPasswordIsRefused()
+		{
+			Server.Store.AddAccount("tester", null, AssetManager.GetMD5("right"));
+			Open("--mode", "Editor,Net", "--platform", "EP_None", "--account", "tester", "--password", "wrong");
+			Start.Frames(5);
+			ly.Game.GetInstance().Login();
+			Until(() => Notice() == "登录失败!", "the login failure");
+			Assert.Null(Server.Online(Server.Store.Accounts[0]));
+		}
+	}
+}

@@ -1,0 +1,151 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using ly;
+using ly.ui;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Server
+{
+	/// <summary>
+	/// Plays the start (PlayerStart, the scene that stubs/Player builds) against the game server stand-in,
+	/// which the test starts on free loopback ports. The game's singletons are made afresh for each test,
+	/// as each run of the program makes them.
+	/// </summary>
+	[Collection("Engine")]
+	public abstract class ServerTest : IDisposable
+	{
+		protected readonly GameServer.Server Server = new GameServer.Server();
+		protected PlayerStart Start;
+
+		readonly string mDevice = Application.persistentDataPath;
+		readonly string mVendorAccount = VendorAccount.Name;
+		readonly RuntimePlatform mPlatform = Application.platform;
+		// a device of its own: saved settings start empty
+		readonly string mOwnDevice = Path.Combine(Path.GetTempPath(), "server-test-" + Guid.NewGuid().ToString("N"));
+
+		protected ServerTest()
+		{
+			StandIn.Reset();
+			Application.persistentDataPath = mOwnDevice;
+			ResetSingletons();
+			Server.Start(0, FreePort());
+		}
+
+		public virtual void Dispose()
+		{
+			Server.Stop();
+			Net.NetClient.GetBaseClient().Stop();
+			StandIn.Reset();
+			Application.persistentDataPath = mDevice;
+			ResetSingletons();
+			Directory.Delete(mOwnDevice, true);
+			VendorAccount.Name = mVendorAccount;
+			Application.platform = mPlatform;
+		}
+
+		static int FreePort()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
+		// What one run of the program makes once: the game, its windows, the portal client and the connection.
+		static void ResetSingletons()
+		{
+			SetStatic(typeof(ly.Game), "msInstance");
+			SetStatic(typeof(UIManager), "mInstance");
+			SetStatic(typeof(IxvoNo), "msInstance");
+			SetStatic(typeof(Net.NetClient), "msBase");
+			SetStatic(typeof(Net.NetClient), "msCross");
+			SetStatic(typeof(GlobalSettings), "msInstance");
+			DBActor.LocalActorInfo = null;
+			SetStatic(typeof(PlayerPrefs), "sValues");
+		}
+
+		static void SetStatic(Type t, string field)
+		{
+			t.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		}
+
+		/// <summary>Builds the scene with the start's options, pointed at the stand-in (its portal too).</summary>
+		protected void Open(params string[] options)
+		{
+			string[] all = new string[options.Length + 4];
+			options.CopyTo(all, 0);
+			new[] { "--server", "127.0.0.1", "--port", Server.Port.ToString() }.CopyTo(all, options.Length);
+			Start = new PlayerStart(all);
+			IxvoNo.GetInstance().mPortalURL = "http://127.0.0.1:" + Server.PortalPort + "/scportal";
+		}
+
+		/// <summary>Plays frames until done holds (the server answers on its own threads).</summary>
+		protected void Until(Func<bool> done, string what)
+		{
+			for (int i = 0; i < 900; i++)
+			{
+				if (done())
+				{
+					// as a player does, look before tapping: the shown window settles for a frame
+					Start.Frames(1);
+					return;
+				}
+				Assert.False(StandIn.QuitRequested, "the game quit while waiting for " + what);
+				Start.Frames(1);
+				Thread.Sleep(2);
+			}
+			Assert.Fail("no " + what + "; notice: " + Notice());
+		}
+
+		/// <summary>A typed command of the start, which must find what it names.</summary>
+		protected void Run(string command)
+		{
+			StringWriter answer = new StringWriter();
+			Start.Out = answer;
+			Assert.True(Start.Run(command));
+			Assert.Equal("", answer.ToString());
+		}
+
+		protected static bool Shown(string window)
+		{
+			UIBaseWindow w = UIManager.GetInstance().GetWindow(window);
+			return w != null && w.UIObject != null && w.UIObject.activeInHierarchy;
+		}
+
+		/// <summary>The text of the notice dialog while it is shown.</summary>
+		protected static string Notice()
+		{
+			BindingFlags own = BindingFlags.Instance | BindingFlags.NonPublic;
+			UINoticeDialog w = (UINoticeDialog)typeof(UIManager).GetField("mNoticeDlg", own).GetValue(UIManager.GetInstance());
+			if (w == null || !w.IsShow)
+				return null;
+			return ((UILabel)typeof(UINoticeDialog).GetField("mNoticeLabel", own).GetValue(w)).text;
+		}
+
+		/// <summary>The login window's account typed and Enter clicked: the character list or creation follows.</summary>
+		protected void LogIn(string account)
+		{
+			Open();
+			Until(() => Shown("UILoginWindow"), "login window");
+			Run("type AccountLabel " + account);
+			Run("type PasswordLabel secret");
+			Run("click Button_Enter");
+		}
+
+		/// <summary>An account of the stand-in with one character, as a portal sign-up and an earlier creation leave it.</summary>
+		protected GameServer.Character Seed(string account, string character, short level)
+		{
+			GameServer.Account a = Server.Store.AddAccount(account, null, null);
+			GameServer.Character c = Server.Store.AddCharacter(a, character, 2);
+			c.Level = level;
+			c.Flags = 1;
+			return c;
+		}
+	}
+}

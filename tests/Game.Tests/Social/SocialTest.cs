@@ -1,0 +1,44 @@
+using System.Reflection;
+using ly;
+using ly.ui;
+using Xunit;
+
+namespace Game.Tests.Social
+{
+	/// <summary>A character of the server stand-in in the world, as the start reaches it: the ground of the social jobs.</summary>
+	[Collection("Engine")]
+	public abstract class SocialTest : Server.ServerTest
+	{
+		protected GameServer.Character Hero;
+
+		protected SocialTest()
+		{
+			// managers that one run of the program makes once, each subscribed to that run's game
+			typeof(UIChatMgr).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(UINotifyMessageManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(MailManager).GetField("sInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(RelationManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(RelationManager).GetField("mbSendReqList", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		}
+
+		protected void EnterWorld()
+		{
+			Hero = Seed("tester", "Hero", 12);
+			LogIn("tester");
+			Until(() => Shown("UISelectActor"), "character selection");
+			Run("click Btn_Actor1");
+			Run("click Btn_Start");
+			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingMapState && Shown("UIMainmapWindow")
+				&& ly.Game.GetInstance().GetLocalPlayer() != null, "the world");
+		}
+
+		/// <summary>What the start's show command prints: each shown label and input.</summary>
+		protected string Shown()
+		{
+			System.IO.StringWriter shown = new System.IO.StringWriter();
+			Start.Out = shown;
+			Assert.True(Start.Run("show"));
+			return shown.ToString();
+		}
+	}
+}
