@@ -70,6 +70,18 @@ namespace GameServer
 			return Of(s.Server.Store).Find(g => g.Id == id);
 		}
 
+		// Once the character is in the world: its guild and its place in it, when it has one.
+		public static void OnEnterScene(Session s)
+		{
+			GuildRecord g = MyGuild(s);
+			if (g == null)
+				return;
+			ByteArray data = Header(ss2c.kMSGIDX_NOTIFY_CHAR_GUILD_DATA);
+			PutInfo(data, g);
+			PutMember(data, g, s.Character);
+			s.Send(data.GetData());
+		}
+
 		static ByteArray Header(ushort id)
 		{
 			ByteArray bin = new ByteArray();
@@ -287,27 +299,15 @@ namespace GameServer
 			}
 		}
 
-		// Each guild skill type of guild_skill_template at the level researched, type * 1000 when none is.
 		static void OnSkillList(Session s, ByteArray bin)
 		{
 			GuildRecord g = MyGuild(s);
 			if (g == null)
 				return;
-			csv.Table table = Items.Table("guild_skill_template");
-			List<uint> types = new List<uint>();
-			for (int row = 0; row < table.Count; row++)
-			{
-				uint type = uint.Parse(table.Select(row, "skill_idx")) / 1000;
-				if (!types.Contains(type))
-					types.Add(type);
-			}
 			ByteArray rep = Header(ss2c.kMSGIDX_REP_GUILD_SKILL_LIST);
-			rep.Put((ushort)types.Count);
-			foreach (uint type in types)
-			{
-				uint researched = g.Skills.Find(k => k / 1000 == type);
-				rep.Put(researched != 0 ? researched : type * 1000);
-			}
+			rep.Put((ushort)g.Skills.Count);
+			foreach (uint skill in g.Skills)
+				rep.Put(skill);
 			s.Send(rep.GetData());
 		}
 

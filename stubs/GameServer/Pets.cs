@@ -28,6 +28,14 @@ namespace GameServer
 			return sPets.TryGetValue(c, out pet) ? pet : null;
 		}
 
+		// Once the character is in the world: its pet, when it has one.
+		public static void OnEnterScene(Session s)
+		{
+			PetInfoForClient pet = Of(s.Character);
+			if (pet != null)
+				SendBaseInfo(s, pet);
+		}
+
 		// The first pet the character picks, or a new avatar for the one it has.
 		static void OnAddPet(Session s, ByteArray bin)
 		{

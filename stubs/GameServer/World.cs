@@ -47,6 +47,9 @@ namespace GameServer
 			Fill(info.character_info, s.Character);
 			s.Send(Wire.ToBin(info));
 			Items.OnEnterScene(s);
+			Skills.OnEnterScene(s);
+			Pets.OnEnterScene(s);
+			Guild.OnEnterScene(s);
 			SendScene(s);
 		}
 

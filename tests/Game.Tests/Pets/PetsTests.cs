@@ -37,7 +37,7 @@ namespace Game.Tests.Pets
 		}
 	}
 
-	/// <summary>Jobs 37–42: pets and skills.</summary>
+	/// <summary>Jobs 37 and 40: getting a pet (and its level gate) and training its inner skills.</summary>
 	[Collection("Engine")]
 	public class PetsTests : MainMapTest
 	{

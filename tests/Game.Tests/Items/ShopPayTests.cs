@@ -1,0 +1,125 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Items
+{
+	/// <summary>Jobs 29–32 and 36: the shop, the raffle, real-money top-up, the VIP gift gate, the gift code.</summary>
+	[Collection("Engine")]
+	public class ShopPayTests : ItemsTest
+	{
+		const string Shop = "UIRoot(Clone)/Camera/UIShopWindow/Panel/PanelView/PanelTable/Page0/";
+
+		[Fact]
+		public void AWareIsBoughtOnceAndItsLimitHolds()
+		{
+			EnterWorld(25);
+			Run("click MallBtn");
+			Assert.Equal("[00FF00]旋风斩秘籍[-]", Label(Shop + "Item2/LabelName"));
+			Run("click " + Shop + "Item2");
+			Assert.Equal("购 买", Label(PopUp + "PanelButtons5/Button1"));
+			Run("click " + PopUp + "PanelButtons5/Button1");
+			Until(() => ly.DBActor.LocalActorInfo.gold == 980, "20 gold paid");
+			Until(() => Label(Shop + "Item2/LabelCount") == "剩余[c8c800]0[-]个", "none left");
+			Assert.Equal(20101u, Goods.Bag[5].Type);
+
+			Run("click " + Shop + "Item2");
+			Run("click " + PopUp + "PanelButtons5/Button1");
+			Until(() => Says("限购商品，今日不能再购买"), "the limit message");
+			Assert.Null(Goods.Bag[6]);
+		}
+
+		[Fact]
+		public void AStarChartIsDrawnForAPrizeOfTheRaffle()
+		{
+			EnterWorld(30, g => GameServer.Items.Add(g, 300110, 3));
+			Run("click ButtonBag");
+			Run("click " + Bag + "PanelProp/TableProp/PanelPage0/Item5");
+			Run("click " + PopUp + "PanelButtons5/Button1");
+			Until(() => Shown("UIRaffleWindow"), "the raffle");
+			Assert.Equal("您的占星图还剩 [ffff00]3张[-]", Label("UIRoot(Clone)/Camera/UIRaffleWindow/RemainCountLabel"));
+			Run("click RaffleBtn");
+			Until(() => Label("UIRoot(Clone)/Camera/UIRaffleWindow/TodayRemainCountLabel") == "今日幸运占星还剩 [ffff00]99次[-]", "a draw counted");
+			Assert.Equal(2, Goods.Bag[5].Amount);
+			Until(() => Label("UIRoot(Clone)/Camera/UIRaffleWindow/RecordList").StartsWith("获得  "), "the prize shown");
+			Assert.Contains(Goods.Bag[6].Type, new uint[] { 40001, 30002, 20001 });
+		}
+
+		[Fact]
+		public void TopUpOnThisPlatformIsRefusedAndCreditsNothing()
+		{
+			EnterWorld(25);
+			Run("click PayBtn");
+			Run("click UIRoot(Clone)/Camera/UIPayWindow/UIPayItem0");
+			Assert.Equal("使用[ffff00]6[-]人民币换取[ffff00]60金币[-]？\n(额外再赠送[ffff00]0[-]金币)", Notice());
+			Run("click OkBtn");
+			Assert.Equal("当前平台暂不支持充值。", Notice());
+			Start.Frames(10);
+			Assert.Equal(1000, ly.DBActor.LocalActorInfo.gold);
+			Assert.Equal(1000, Goods.Gold);
+		}
+
+		[Fact]
+		public void TopUpThroughTheVendorSdkGetsABillAndCreditsNothing()
+		{
+			VendorAccount.Name = "tester";
+			try
+			{
+				EnterWorld(25, null, "--platform", "EP_BELRAVEL_ANDROID", "--device", "Android", "--mode", "Game,Net");
+				Run("click PayBtn");
+				Run("click UIRoot(Clone)/Camera/UIPayWindow/UIPayItem0");
+				Run("click OkBtn");
+				// the buttons stay locked until the portal's bill number has come and gone to the SDK's pay
+				BoxCollider buy = PlayerStart.Find("UIRoot(Clone)/Camera/UIPayWindow/UIPayItem0").GetComponent<BoxCollider>();
+				Assert.False(buy.enabled);
+				Until(() => buy.enabled, "the bill handed to the vendor SDK");
+				Assert.Null(Notice());
+				Start.Frames(30);
+				Assert.Equal("0/100", Label("UIRoot(Clone)/Camera/UIPayWindow/LabelVipLevelInfo"));
+				Assert.Equal(1000, ly.DBActor.LocalActorInfo.gold);
+				Assert.Equal(1000, Goods.Gold);
+			}
+			finally
+			{
+				VendorAccount.Name = "";
+			}
+		}
+
+		[Fact]
+		public void TheVipGiftStaysShutBelowItsLevel()
+		{
+			EnterWorld(25);
+			Run("click VIPBtn");
+			Run("click UIRoot(Clone)/Camera/UIVIPWindow/Panel/PanelButton/ButtonDraw");
+			Start.Frames(10);
+			Assert.False(PlayerStart.Find("UIRoot(Clone)/Camera/UIVIPWindow/Panel/PanelButton/ButtonDraw").GetComponent<UIImageButton>().isEnabled);
+			Assert.Equal("VIP1礼包", Label("UIRoot(Clone)/Camera/UIVIPWindow/Panel/LabelVipGift"));
+			Assert.Equal(5, Goods.FreeSlot());
+		}
+
+		// The reward window's code label and package pages come from its prefab (art, not in the repo), so the
+		// code and the draw go in as its buttons send them.
+		[Fact]
+		public void ARedeemedCodeGivesItsPackageAndADrawnPackageFillsTheBag()
+		{
+			GameServer.Items.Codes(Server.Store)["ABCDEFGH12345678"] = 2;
+			EnterWorld(25);
+			ly.RewardManager.SendReqRedeemCode("ABCDEFGH12345678");
+			Until(() => ly.RewardManager.GetInstance().GetPackageInfo(2) != null, "the VIP1 package");
+			ly.RewardManager.SendReqDrawGiftPackage(1);
+			Until(() => ly.RewardManager.GetInstance().GetPackageInfo(1) == null, "the new player's package drawn");
+			Until(() => ly.ItemManager.GetInstance().GetItemAt(zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_INVENTORY_ITEM, 6) != null, "its goods in the bag");
+			Assert.Equal(30001u, ly.ItemManager.GetInstance().GetItemAt(zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_INVENTORY_ITEM, 6).type_idx);
+			Assert.Empty(GameServer.Items.Codes(Server.Store));
+		}
+
+		[Fact]
+		public void AGiftCodeOfTheWrongLengthIsRefused()
+		{
+			EnterWorld(25);
+			Run("click ButtonReward");
+			Run("type UIRoot(Clone)/Camera/UIRewardWindow/Root/ContentRoot/PageRoot/Page2/Item/Input ABC");
+			Run("click UIRoot(Clone)/Camera/UIRewardWindow/Root/ContentRoot/PageRoot/Page2/Item/UIRewardItem/ButtonDraw");
+			Until(() => Says("请输入16位的兑换码。"), "the message");
+		}
+	}
+}

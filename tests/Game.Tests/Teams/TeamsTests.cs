@@ -1,0 +1,201 @@
+using System.Linq;
+using System.Reflection;
+using GameServer;
+using ly;
+using zenvodor.app.groupdef;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Teams
+{
+	/// <summary>Jobs 48–60: teams, instances, arena and events from the main map, as the start builds it, against the server stand-in.</summary>
+	[Collection("Engine")]
+	public class TeamsTests : Pets.MainMapTest
+	{
+		[Fact]
+		public void ALowCharacterIsToldTheCityLevel()
+		{
+			EnterWorld(29);
+			Run("click CityBtn");
+			Until(() => Says("角色30级开放城市。"), "the city level message");
+			Assert.False(Shown("UIPolisWindow"));
+		}
+
+		[Fact]
+		public void TheCityOpensInItsFakeScene()
+		{
+			EnterWorld(30);
+			Run("click CityBtn");
+			Until(() => Shown("UIPolisWindow"), "the city window");
+			lock (Server.Store)
+				Assert.Equal(1010u, Hero.Scene);
+		}
+
+		const string UI = "UIRoot(Clone)/Camera/";
+
+		// The hall manager subscribes to the game that made it: one run of the program makes it once
+		// (the old one is dropped without its finaliser, which would unsubscribe from the new game),
+		public TeamsTests()
+		{
+			FieldInfo hall = typeof(UIHallMgr).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic);
+			if (hall.GetValue(null) != null)
+				System.GC.SuppressFinalize(hall.GetValue(null));
+			hall.SetValue(null, null);
+			// so are the listeners of the character's details (the city window of an earlier run)
+			typeof(DBActor).GetField("OnPlayerInfoCallback", BindingFlags.Static | BindingFlags.Public).SetValue(null, null);
+		}
+
+		TeamRecord MyTeam()
+		{
+			lock (Server.Store)
+				return Team.Of(Server.Store).FirstOrDefault(t => t.Members.Contains(Hero));
+		}
+
+		// The team list, its creation window and a team named name: the team window follows.
+		void CreateTeam(string name)
+		{
+			Run("click TeamButton");
+			Until(() => Shown("UITeamListWindow"), "the team list");
+			Run("click " + UI + "UITeamListWindow/Panel/ButtonCreate");
+			Until(() => Shown("UITeamCreateWindow"), "the team creation window");
+			Run("type Input_TeamName " + name);
+			Run("click " + UI + "UITeamCreateWindow/Panel/ButtonCreate");
+			Until(() => Shown("UITeamWindow"), "the team window");
+		}
+
+		// A function of the team window, by its row in team_function.csv (2: badges).
+		void TeamFunction(int row)
+		{
+			Run("click " + UI + "UITeamWindow/Panel/PanelMember/PanelView/PanelTable/Item" + row + "/ButtonEnter");
+		}
+
+		[Fact]
+		public void ACreatedTeamOpensTheTeamWindowAndItsLeaderDisbandsIt()
+		{
+			EnterWorld(25);
+			CreateTeam("Wolves");
+			Assert.Equal("Wolves", MyTeam().Name);
+			Assert.Equal("Wolves", TeamManager.GetInstance().GetMyTeamInformation().name);
+
+			Run("click ButtonExit");
+			Until(() => Notice() != null, "the leave confirmation");
+			Run("click OkBtn");
+			Until(() => TeamManager.GetInstance().GetMyTeamInformation() == null, "the team gone");
+			Assert.Null(MyTeam());
+		}
+
+		[Fact]
+		public void AStarWithoutStarStonesIsRefused()
+		{
+			EnterWorld(25);
+			CreateTeam("Wolves");
+			TeamFunction(2);
+			Until(() => Shown("UITeamBagWindow"), "the badge window");
+			Run("click ButtonLight");
+			Until(() => Says("星石不足。"), "the star stone message");
+		}
+
+		[Fact]
+		public void ALowCharacterIsToldTheTeamLevel()
+		{
+			EnterWorld(19);
+			Run("click TeamButton");
+			Until(() => Shown("UITeamListWindow"), "the team list");
+			Run("click " + UI + "UITeamListWindow/Panel/ButtonCreate");
+			Until(() => Shown("UITeamCreateWindow"), "the team creation window");
+			Run("type Input_TeamName Wolves");
+			Run("click " + UI + "UITeamCreateWindow/Panel/ButtonCreate");
+			Until(() => Says("角色20级才能创建战队。"), "the team level message");
+			Assert.Null(MyTeam());
+		}
+
+		[Fact]
+		public void AListedTeamIsAppliedToAndTheApplicationCancelled()
+		{
+			Character bear = Seed("other", "Bear", 30);
+			TeamRecord bears;
+			lock (Server.Store)
+				bears = Team.Add(Server.Store, "Bears", bear);
+			EnterWorld(25);
+			Run("click TeamButton");
+			Until(() => Says("Bears"), "the listed team");
+			string op = UI + "UITeamListWindow/Panel/PanelView/PanelTable/Item00001/ButtonOp";
+			Run("click " + op);
+			Until(() => TeamManager.GetInstance().GetTeamInfo(bears.Id).is_apply == 1, "the application");
+			lock (Server.Store)
+				Assert.Contains(Hero, bears.Applicants);
+
+			Run("click " + op);
+			Until(() => TeamManager.GetInstance().GetTeamInfo(bears.Id).is_apply == 0, "the cancelled application");
+			lock (Server.Store)
+				Assert.Empty(bears.Applicants);
+		}
+
+		// The competitive tab of the calendar, its activities by level: hall 20, invasion 25, tournament 30 (activity.csv).
+		void OpenCompetitive()
+		{
+			Run("click CompetitiveBtn");
+			Until(() => Shown("UIActivityWindow") && Says("怪物入侵"), "the competitive calendar");
+		}
+
+		[Fact]
+		public void TheCalendarKeepsALowCharacterOut()
+		{
+			EnterWorld(22);
+			OpenCompetitive();
+			Run("click Activity1");
+			Run("click EnterBtn");
+			Until(() => Says("等级不够，暂时不能进入"), "the activity level message");
+			Assert.True(Shown("UIActivityWindow"));
+		}
+
+		[Fact]
+		public void AHallRoomIsJoinedFromTheCalendar()
+		{
+			Character bear = Seed("other", "Bear", 30);
+			HallRoom room = new HallRoom { Instance = 20001, Leader = bear };
+			room.Seats[0] = bear;
+			room.Status[0] = SlotStatus.SS_SITTING;
+			lock (Server.Store)
+				Hall.Of(Server.Store).Add(room);
+			EnterWorld(22);
+			OpenCompetitive();
+			Run("click Activity0");
+			Run("click EnterBtn");
+			Until(() => Shown("UIHallWindow") && Says("等待中..."), "the hall and its room");
+
+			Run("click RoomGrid0(Clone)");
+			Until(() => Shown("UIRoomWindow"), "the room");
+			lock (Server.Store)
+				Assert.Same(Hero, room.Seats[1]);
+			Assert.Equal(Hero.Id, UIHallMgr.GetInstance().CurTeamInfo.member_info[1].char_idx);
+
+			Run("click ReadyBtn");
+			Until(() => UIHallMgr.GetInstance().CurTeamInfo.member_info[1].slot_status == SlotStatus.SS_GAMING, "the ready seat");
+			lock (Server.Store)
+				Assert.Equal(SlotStatus.SS_GAMING, room.Status[1]);
+		}
+
+		[Fact]
+		public void A1v1QueueIsJoinedAndCancelled()
+		{
+			EnterWorld(28);
+			OpenCompetitive();
+			Run("click Activity2");
+			Run("click EnterBtn");
+			Until(() => Shown("UIArenaWindow"), "the arena window");
+			Run("click GVGBtn");
+			Until(() => Shown("UIGVGWindow"), "the PvP window");
+			Run("click 1v1Btn");
+			Until(() => Queued(), "the 1v1 queue");
+			Run("click " + UI + "UIGVGWindow/Matching/Info/CancelMatchBtn");
+			Until(() => !Queued(), "the cancelled queue");
+		}
+
+		bool Queued()
+		{
+			lock (Server.Store)
+				return Arena.Queues(Server.Store)[0].Contains(Hero);
+		}
+	}
+}
