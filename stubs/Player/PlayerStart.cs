@@ -28,7 +28,8 @@ public class PlayerStart
 
 	public PlayerStart(params string[] args)
 	{
-		for (int i = 0; i + 1 < args.Length; i += 2)
+		// a leading argument that is no option is the web launcher's launch query, which the game reads itself
+		for (int i = args.Length > 0 && !args[0].StartsWith("--") ? 1 : 0; i + 1 < args.Length; i += 2)
 		{
 			mOptions[args[i].TrimStart('-')] = args[i + 1];
 		}

@@ -118,5 +118,31 @@ namespace Game.Tests.Server
 			Until(() => Notice() == "登录失败!", "the login failure");
 			Assert.Null(Server.Online(Server.Store.Accounts[0]));
 		}
+
+		[Fact]
+		public void TheWebLaunchersCommandLineLogsIn()
+		{
+			// The game reads the launch query from the program's own command line, so the start runs as a program.
+			string B64(string v) { return System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(v)); }
+			string query = "?ip=" + B64("127.0.0.1") + "&port=" + B64(Server.Port.ToString()) + "&userName=" + B64("webber") + "&serverRealmID=50001&token=t1";
+			System.Diagnostics.ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo("dotnet")
+			{
+				WorkingDirectory = System.AppContext.BaseDirectory,
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+			};
+			foreach (string a in new[] { "Player.dll", query, "--platform", "EP_BELRAVEL_WEB" })
+				info.ArgumentList.Add(a);
+			using (System.Diagnostics.Process player = System.Diagnostics.Process.Start(info))
+			{
+				player.StandardInput.Write("frames 90\nshow\nquit\n");
+				player.StandardInput.Close();
+				string output = player.StandardOutput.ReadToEnd();
+				player.WaitForExit();
+				Assert.Contains("Login success.", output);
+				Assert.Contains("/UICreateActor/", output);
+			}
+			Assert.Single(Server.Store.Accounts);
+		}
 	}
 }

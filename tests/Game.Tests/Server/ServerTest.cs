@@ -43,7 +43,8 @@ namespace Game.Tests.Server
 			StandIn.Reset();
 			Application.persistentDataPath = mDevice;
 			ResetSingletons();
-			Directory.Delete(mOwnDevice, true);
+			if (Directory.Exists(mOwnDevice))
+				Directory.Delete(mOwnDevice, true);
 			VendorAccount.Name = mVendorAccount;
 			Application.platform = mPlatform;
 		}
