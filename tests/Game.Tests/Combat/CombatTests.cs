@@ -18,15 +18,8 @@ namespace Game.Tests.Combat
 		void EnterWorld(short level)
 		{
 			mHero = Seed("tester", "Hero", level);
-			Open("--mode", "Editor,Net");
-			Until(() => Shown("UILoginWindow"), "login window");
-			Run("type AccountLabel tester");
-			Run("type PasswordLabel secret");
-			Run("click Button_Enter");
-			Until(() => Shown("UISelectActor"), "character selection");
-			Run("click Btn_Actor1");
-			Run("click Btn_Start");
-			Until(() => Game().GetLocalPlayer() != null && Shown("UIMainmapWindow"), "the world");
+			LogIn("tester", "--mode", "Editor,Net");
+			PickFirstCharacter();
 		}
 
 		static ly.Game Game()

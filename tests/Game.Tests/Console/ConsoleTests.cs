@@ -46,11 +46,7 @@ namespace Game.Tests.Console
 
 		static void Fresh()
 		{
-			typeof(ly.Game).GetField("msInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-			typeof(UIManager).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-			typeof(IxvoNo).GetField("msInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-			typeof(ClientEventMgr).GetField("sInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-			typeof(PlayerPrefs).GetField("sValues", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			Server.ServerTest.ResetSingletons();
 		}
 
 		void Run(string command)

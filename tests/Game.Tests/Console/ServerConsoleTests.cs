@@ -12,10 +12,7 @@ namespace Game.Tests.Console
 		{
 			Seed("tester", "Hero", 30);
 			LogIn("tester");
-			Until(() => Shown("UISelectActor"), "character selection");
-			Run("click Btn_Actor1");
-			Run("click Btn_Start");
-			Until(() => Shown("UIMainmapWindow") && ly.Game.GetInstance().GetLocalPlayer() != null, "the world");
+			PickFirstCharacter();
 		}
 
 		[Fact]

@@ -15,7 +15,7 @@ namespace Game.Tests.Items
 		/// <summary>The managers that these jobs fill are made afresh too, as each run of the program makes them.</summary>
 		protected ItemsTest()
 		{
-			foreach (System.Type t in new[] { typeof(ItemManager), typeof(ShopManager), typeof(RewardManager), typeof(ly.ui.UINotifyMessageManager) })
+			foreach (System.Type t in new[] { typeof(ItemManager), typeof(ShopManager), typeof(RewardManager) })
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 				{
@@ -37,11 +37,9 @@ namespace Game.Tests.Items
 				LogIn("tester");
 			else
 				Open(platform);
-			Until(() => Shown("UISelectActor"), "character selection");
-			Run("click Btn_Actor1");
-			Run("click Btn_Start");
-			Until(() => Shown("UIMainmapWindow") && ItemManager.GetInstance().GetItemAt(zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_INVENTORY_ITEM, 0) != null
-				&& DBActor.LocalActorInfo.gold == Goods.Gold && ly.Game.GetInstance().GetLocalPlayer() != null, "the main map with the bag and the local player");
+			PickFirstCharacter();
+			Until(() => ItemManager.GetInstance().GetItemAt(zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_INVENTORY_ITEM, 0) != null
+				&& DBActor.LocalActorInfo.gold == Goods.Gold, "the bag");
 		}
 
 		protected const string Bag = "UIRoot(Clone)/Camera/UIBagWindow/Panel/";
@@ -50,12 +48,6 @@ namespace Game.Tests.Items
 		protected static string Label(string path)
 		{
 			return PlayerStart.Find(path).GetComponentInChildren<UILabel>().text;
-		}
-
-		/// <summary>Whether a label of an open window or of the message roll reads text.</summary>
-		protected static bool Says(string text)
-		{
-			return Object.FindObjectsOfType<UILabel>().Any(l => l.gameObject.activeInHierarchy && l.text != null && l.text.Contains(text));
 		}
 
 		/// <summary>Plays frames until the stand-in's goods meet done (it answers on its own thread).</summary>

@@ -11,12 +11,6 @@ namespace Game.Tests.Pets
 	{
 		protected GameServer.Character Hero;
 
-		protected MainMapTest()
-		{
-			// made once in a run of the program, like the game's other singletons
-			typeof(UINotifyMessageManager).GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
-		}
-
 		/// <summary>Logs in with a character of that level (what setup gives it first) and waits on the main map.</summary>
 		protected void EnterWorld(short level, System.Action<GameServer.Character> setup = null)
 		{
@@ -24,16 +18,7 @@ namespace Game.Tests.Pets
 			if (setup != null)
 				setup(Hero);
 			LogIn("tester");
-			Until(() => Shown("UISelectActor"), "character selection");
-			Run("click Btn_Actor1");
-			Run("click Btn_Start");
-			Until(() => Shown("UIMainmapWindow") && ly.Game.GetInstance().GetLocalPlayer() != null, "the main map");
-		}
-
-		/// <summary>Whether a label of an open window or of the message roll reads text.</summary>
-		protected static bool Says(string text)
-		{
-			return Object.FindObjectsOfType<UILabel>().Any(l => l.gameObject.activeInHierarchy && l.text != null && l.text.Contains(text));
+			PickFirstCharacter();
 		}
 	}
 

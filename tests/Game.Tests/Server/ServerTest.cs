@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -58,8 +59,9 @@ namespace Game.Tests.Server
 			return port;
 		}
 
-		// What one run of the program makes once: the game, its windows, the portal client and the connection.
-		static void ResetSingletons()
+		// What one run of the program makes once: the game, its windows, its events and messages, the portal
+		// client and the connection.
+		internal static void ResetSingletons()
 		{
 			SetStatic(typeof(ly.Game), "msInstance");
 			SetStatic(typeof(UIManager), "mInstance");
@@ -67,6 +69,8 @@ namespace Game.Tests.Server
 			SetStatic(typeof(Net.NetClient), "msBase");
 			SetStatic(typeof(Net.NetClient), "msCross");
 			SetStatic(typeof(GlobalSettings), "msInstance");
+			SetStatic(typeof(ClientEventMgr), "sInstance");
+			SetStatic(typeof(UINotifyMessageManager), "instance");
 			DBActor.LocalActorInfo = null;
 			SetStatic(typeof(PlayerPrefs), "sValues");
 		}
@@ -130,13 +134,28 @@ namespace Game.Tests.Server
 		}
 
 		/// <summary>The login window's account typed and Enter clicked: the character list or creation follows.</summary>
-		protected void LogIn(string account)
+		protected void LogIn(string account, params string[] options)
 		{
-			Open();
+			Open(options);
 			Until(() => Shown("UILoginWindow"), "login window");
 			Run("type AccountLabel " + account);
 			Run("type PasswordLabel secret");
 			Run("click Button_Enter");
+		}
+
+		/// <summary>Picks the first character of the list and waits on the main map, with the local player.</summary>
+		protected void PickFirstCharacter()
+		{
+			Until(() => Shown("UISelectActor"), "character selection");
+			Run("click Btn_Actor1");
+			Run("click Btn_Start");
+			Until(() => Shown("UIMainmapWindow") && ly.Game.GetInstance().GetLocalPlayer() != null, "the main map");
+		}
+
+		/// <summary>Whether a label of an open window or of the message roll reads text.</summary>
+		protected static bool Says(string text)
+		{
+			return UnityEngine.Object.FindObjectsOfType<UILabel>().Any(l => l.gameObject.activeInHierarchy && l.text != null && l.text.Contains(text));
 		}
 
 		/// <summary>An account of the stand-in with one character, as a portal sign-up and an earlier creation leave it.</summary>

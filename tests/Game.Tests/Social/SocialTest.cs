@@ -15,7 +15,6 @@ namespace Game.Tests.Social
 		{
 			// managers that one run of the program makes once, each subscribed to that run's game
 			typeof(UIChatMgr).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-			typeof(UINotifyMessageManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(MailManager).GetField("sInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(RelationManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(RelationManager).GetField("mbSendReqList", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
@@ -25,11 +24,8 @@ namespace Game.Tests.Social
 		{
 			Hero = Seed("tester", "Hero", 12);
 			LogIn("tester");
-			Until(() => Shown("UISelectActor"), "character selection");
-			Run("click Btn_Actor1");
-			Run("click Btn_Start");
-			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingMapState && Shown("UIMainmapWindow")
-				&& ly.Game.GetInstance().GetLocalPlayer() != null, "the world");
+			PickFirstCharacter();
+			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingMapState, "the world");
 		}
 
 		/// <summary>What the start's show command prints: each shown label and input.</summary>
