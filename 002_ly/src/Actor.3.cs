@@ -164,6 +164,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
             return;
         }
         this.UID = info.UnitID;
+        this.BeattackTriggerEnable(true);
         this.weaponFaceLevel = info.AOIPlayer.weapon_face_level;
         // Copies exactly 6 badges, so both arrays must hold at least 6 entries.
         Array.Copy(info.AOIPlayer.team_bagdes, this.team_bagdes, 6);

@@ -84,7 +84,6 @@ public class DebugUI : MonoBehaviour
                 return true;
             }
         }
-        PushLog("Unknown command: " + cmd.main);
         return false;
     }
 

@@ -1,9 +1,14 @@
 // Stand-in of the game server's PvP matchmaking family (see Server.cs): the queue of each PvP mode
-// (1v1, 2v2, 3v3) and the group leave that takes a player out of a queue or a hall room. Not the real
+// (1v1, 2v2, 3v3), the group leave that takes a player out of a queue or a hall room, the arena
+// ladder's rivals and the rule of each scene entered. Not the real
 // server's rules: a queued player waits until enough others are queued, and this stand-in starts no match.
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.CompilerServices;
+using System.Xml;
 using Net;
+using zenvodor.app.scene;
 using zenvodor.protocol;
 
 namespace GameServer
@@ -16,6 +21,17 @@ namespace GameServer
 		{
 			server.On(c2ss.kMSGIDX_REQ_PVP_GROUP_JOIN, OnJoin);
 			server.On(c2ss.kMSGIDX_REQ_GROUP_LEAVE, OnLeave);
+			server.On(c2ss.kMSGIDX_REQ_ARENA_CHAR_LIST, OnLadder);
+		}
+
+		// The rule of a scene as EnterScene names it: an instance's type in the game's instance table
+		// (instance.xml), IRT_GENERAL for a map or a fake scene.
+		public static byte RuleOf(uint scene)
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "XML", "instance.xml"));
+			XmlNode n = doc.SelectSingleNode(string.Format("/instances/instance[@ID='{0}']/@type", scene));
+			return n != null ? byte.Parse(n.Value) : (byte)InstanceRuleType.IRT_GENERAL;
 		}
 
 		// The queues of the server that holds store, by pvp_type (0 is 1v1).
@@ -33,6 +49,33 @@ namespace GameServer
 			if (s.Character == null || req.pvp_type >= queues.Length || System.Array.Exists(queues, q => q.Contains(s.Character)))
 				return;
 			queues[req.pvp_type].Add(s.Character);
+		}
+
+		// CharacterArenaInfo: five rivals of the ladder, which ranks the server's characters in the order
+		// they were made; the first five others are shown, an empty record fills a slot without one.
+		static void OnLadder(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			List<Character> ladder = new List<Character>();
+			foreach (Account a in s.Server.Store.Accounts)
+				ladder.AddRange(a.Characters);
+			ladder.Sort((x, y) => x.Id.CompareTo(y.Id));
+			List<Character> rivals = ladder.FindAll(c => c != s.Character);
+			ByteArray rep = new ByteArray();
+			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_CHARACTER_ARENA_INFO).ToBin());
+			for (int i = 0; i < 5; i++)
+			{
+				Character c = i < rivals.Count ? rivals[i] : null;
+				rep.Put(false);
+				rep.Put(c != null ? c.Id : 0u);
+				rep.Put(c != null ? c.TypeId : 0u);
+				rep.Put(c != null ? c.Name : "", 25);
+				rep.Put(c != null ? c.Level : (short)0);
+				rep.Put(c != null ? (uint)(ladder.IndexOf(c) + 1) : 0u);
+				rep.Put(0);
+			}
+			s.Send(rep.GetData());
 		}
 
 		// Out of any queue, and out of the hall room the player sits in.

@@ -3,9 +3,11 @@
 // is made with the name that the client sent, and an application waits until it is cancelled.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using Net;
+using zenvodor.app.activity;
 using zenvodor.app.unit;
 using zenvodor.protocol;
 
@@ -25,11 +27,18 @@ namespace GameServer
 		public readonly Dictionary<Character, uint> Contributed = new Dictionary<Character, uint>();
 		public readonly Dictionary<Character, byte> Ranks = new Dictionary<Character, byte>();
 		public readonly List<uint> Skills = new List<uint>();  // the researched level of each guild skill
+		public readonly Dictionary<uint, uint> Bids = new Dictionary<uint, uint>();  // what the guild bid for each fief
+		public readonly List<uint> Fiefs = new List<uint>();  // the fiefs the guild holds
 	}
 
 	public static class Guild
 	{
 		static readonly ConditionalWeakTable<Store, List<GuildRecord>> sGuilds = new ConditionalWeakTable<Store, List<GuildRecord>>();
+		// the fief of the guild war window that each character looked at last (its bids go to it)
+		static readonly ConditionalWeakTable<Character, StrongBox<uint>> sFiefShown = new ConditionalWeakTable<Character, StrongBox<uint>>();
+		const uint kWarScene = 1007;  // the guild war's scene, which the client shows as its window
+		const byte kLives = 3;        // the lives of an invader
+		const int kHp = 100;          // his hp, full as World gives it
 
 		public static void Register(Server server)
 		{
@@ -47,6 +56,10 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_GUILD_SKILL_LIST, OnSkillList);
 			server.On(c2ws.kMSGIDX_REQ_GUILD_SKILL_RESEARCH, OnSkillResearch);
 			server.On(c2ss.kMSGIDX_REQ_GUILD_SKILL_UP, OnSkillLearn);
+			server.On(c2ss.kMSGIDX_REQ_JOIN_ACTIVITY, OnJoinActivity);
+			server.On(c2ss.kMSGIDX_REQ_GUILD_WAR_FIEF_INFO, OnFiefInfo);
+			server.On(c2ss.kMSGIDX_REQ_GUILD_WAR_BIDUP, OnBidup);
+			server.On(c2ss.kMSGIDX_REQ_GUILD_WAR_JOIN_INVASION, OnJoinInvasion);
 		}
 
 		// The guilds of the server that holds store.
@@ -100,16 +113,32 @@ namespace GameServer
 			rep.Put((ushort)all.Count);
 			foreach (GuildRecord g in all)
 			{
-				rep.Put(g.Id);
-				rep.Put(g.Name, 19);
-				rep.Put(g.Leader.Id);
-				rep.Put(g.Leader.Name, 25);
-				rep.Put(g.Level);
-				rep.Put((ushort)g.Members.Count);
-				rep.Put(g.Created);
+				PutListInfo(rep, g);
 				rep.Put((byte)(g.Applicants.Contains(s.Character) ? 1 : 0));
 			}
 			s.Send(rep.GetData());
+		}
+
+		// GuildInfoForList as the client reads it.
+		static void PutListInfo(ByteArray bin, GuildRecord g)
+		{
+			bin.Put(g.Id);
+			bin.Put(g.Name, 19);
+			bin.Put(g.Leader.Id);
+			bin.Put(g.Leader.Name, 25);
+			bin.Put(g.Level);
+			bin.Put((ushort)g.Members.Count);
+			bin.Put(g.Created);
+		}
+
+		// The guild's experience and fund.
+		static void SendFund(Session s, GuildRecord g)
+		{
+			ByteArray info = Header(ws2c.kMSGIDX_UPDATE_GUILD_INFO);
+			info.Put((long)g.Id);
+			info.Put(g.Exp);
+			info.Put(g.Fund);
+			s.Send(info.GetData());
 		}
 
 		// A new guild with the character as its leader, under the name the client sent.
@@ -161,14 +190,15 @@ namespace GameServer
 			s.Send(rep.GetData());
 		}
 
+		// The members and then the applicants, which the manager window lists apart.
 		static void OnMemberList(Session s, ByteArray bin)
 		{
 			GuildRecord g = MyGuild(s);
 			if (g == null)
 				return;
 			ByteArray rep = Header(ss2c.kMSGIDX_REP_GUILD_MEMBER_LIST);
-			rep.Put((ushort)g.Members.Count);
-			foreach (Character c in g.Members)
+			rep.Put((ushort)(g.Members.Count + g.Applicants.Count));
+			foreach (Character c in g.Members.Concat(g.Applicants))
 				PutMember(rep, g, c);
 			s.Send(rep.GetData());
 		}
@@ -213,17 +243,13 @@ namespace GameServer
 			g.Contributed[s.Character] = had + gained;
 			g.Fund += gained;
 			Items.SendMoney(s);
-			ByteArray info = Header(ws2c.kMSGIDX_UPDATE_GUILD_INFO);
-			info.Put((long)g.Id);
-			info.Put(g.Exp);
-			info.Put(g.Fund);
-			s.Send(info.GetData());
+			SendFund(s, g);
 			ByteArray member = Header(ws2c.kMSGIDX_NOTIFY_GUILD_UPDATE_MEMBER);
 			PutMember(member, g, s.Character);
 			s.Send(member.GetData());
 		}
 
-		// A member given the rank that the leader picked.
+		// A member (or an applicant, who so joins) given the rank that the leader picked.
 		static void OnAppoint(Session s, ByteArray bin)
 		{
 			GuildRecord g = MyGuild(s);
@@ -231,9 +257,15 @@ namespace GameServer
 			req.FromBin(bin);
 			bin.Get_(out req.char_idx);
 			bin.Get_(out req.rank_idx);
-			Character c = g == null ? null : g.Members.Find(m => m.Id == req.char_idx);
+			Character c = g == null ? null : g.Members.Concat(g.Applicants).FirstOrDefault(m => m.Id == req.char_idx);
 			if (c == null || g.Leader != s.Character)
 				return;
+			if (g.Applicants.Contains(c))
+			{
+				foreach (GuildRecord other in Of(s.Server.Store))
+					other.Applicants.Remove(c);
+				g.Members.Add(c);
+			}
 			if (req.rank_idx == 1)
 			{
 				g.Ranks[g.Leader] = 4;
@@ -251,18 +283,30 @@ namespace GameServer
 			s.Send(rep.GetData());
 		}
 
-		// The character leaves its guild (its own id), or the leader puts a member out.
+		// The character leaves its guild (its own id) and its contribution, or the leader puts a member out or
+		// refuses an applicant.
 		static void OnLeave(Session s, ByteArray bin)
 		{
 			GuildRecord g = MyGuild(s);
 			c2ws.ReqGuildLeave req = new c2ws.ReqGuildLeave();
 			req.FromBin(bin);
 			bin.Get_(out req.char_idx);
-			Character c = g == null ? null : g.Members.Find(m => m.Id == req.char_idx);
+			Character c = g == null ? null : g.Members.Concat(g.Applicants).FirstOrDefault(m => m.Id == req.char_idx);
 			if (c == null || c == g.Leader || (c != s.Character && g.Leader != s.Character))
 				return;
-			g.Members.Remove(c);
-			ByteArray rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_REMOVE_MEMBER);
+			ByteArray rep;
+			if (g.Applicants.Remove(c))
+			{
+				rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_REMOVE_APPLY_MEMBER);
+				rep.Put(g.Id);
+			}
+			else
+			{
+				g.Members.Remove(c);
+				g.Ranks.Remove(c);
+				g.Contributed.Remove(c);
+				rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_REMOVE_MEMBER);
+			}
 			rep.Put(c.Id);
 			s.Send(rep.GetData());
 		}
@@ -292,9 +336,10 @@ namespace GameServer
 					return;
 				g.Fund -= fund;
 				g.Level++;
-				ByteArray info = Header(ws2c.kMSGIDX_NOTIFY_CHAR_GUILD_INFO);
-				PutInfo(info, g);
+				ByteArray info = Header(ws2c.kMSGIDX_UPDATE_GUILD_LIST_INFO);
+				PutListInfo(info, g);
 				s.Send(info.GetData());
+				SendFund(s, g);
 				return;
 			}
 		}
@@ -341,11 +386,7 @@ namespace GameServer
 			g.Fund -= uint.Parse(fund);
 			g.Skills.Remove(now);
 			g.Skills.Add(next);
-			ByteArray info = Header(ws2c.kMSGIDX_UPDATE_GUILD_INFO);
-			info.Put((long)g.Id);
-			info.Put(g.Exp);
-			info.Put(g.Fund);
-			s.Send(info.GetData());
+			SendFund(s, g);
 			ByteArray rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_SKILL_UPDATE);
 			rep.Put(next);
 			s.Send(rep.GetData());
@@ -384,6 +425,151 @@ namespace GameServer
 			s.Send(rep.GetData());
 		}
 
+		// Joining the guild war takes the character to its scene, as a transfer there does.
+		static void OnJoinActivity(Session s, ByteArray bin)
+		{
+			c2ss.ReqJoinActivity req = new c2ss.ReqJoinActivity();
+			req.FromBin(bin);
+			bin.Get_(out req.activity_type);
+			if (req.activity_type != (ushort)ActivityType.ACTIVITY_TYPE_GUILD_WAR)
+				return;
+			c2ss.ReqTransfer transfer = new c2ss.ReqTransfer();
+			transfer.dst_scene_type_idx = kWarScene;
+			s.Server.Dispatch(s, transfer.ToBin());
+		}
+
+		static GuildRecord Holder(Session s, uint fief)
+		{
+			return Of(s.Server.Store).Find(g => g.Fiefs.Contains(fief));
+		}
+
+		// A fief of guild_war_template: open to invasion while a guild holds it, else to bids.
+		static void OnFiefInfo(Session s, ByteArray bin)
+		{
+			c2ss.ReqGuildWarFiefInfo req = new c2ss.ReqGuildWarFiefInfo(0);
+			req.FromBin(bin);
+			bin.Get_(out req.fief_idx);
+			csv.Table fiefs = Items.Table("guild_war_template");
+			for (int row = 0; s.Character != null && row < fiefs.Count; row++)
+			{
+				if (fiefs.Select(row, "fief_idx") != req.fief_idx.ToString())
+					continue;
+				sFiefShown.GetOrCreateValue(s.Character).Value = req.fief_idx;
+				GuildRecord holder = Holder(s, req.fief_idx);
+				if (holder == null)
+				{
+					SendBids(s, req.fief_idx);
+					return;
+				}
+				ByteArray rep = Header(ss2c.kMSGIDX_NOTIFY_GUILD_WAR_FIEF_INFO);
+				rep.Put(req.fief_idx);
+				rep.Put((byte)(holder == MyGuild(s) ? 1 : 0));
+				rep.Put(holder.Id);
+				rep.Put(holder.Name, 19);
+				rep.Put((byte)2);  // open to invasion
+				rep.Put(0);
+				rep.Put(0);
+				rep.Put("", 19);
+				rep.Put((byte)0);
+				s.Send(rep.GetData());
+				return;
+			}
+		}
+
+		// A bid of the leader or vice leader from the guild's fund, of another member from his gold, for the fief
+		// the character looks at.
+		static void OnBidup(Session s, ByteArray bin)
+		{
+			GuildRecord g = MyGuild(s);
+			c2ss.ReqGuildWarBidup req = new c2ss.ReqGuildWarBidup();
+			req.FromBin(bin);
+			bin.Get_(out req.bidup_fund);
+			StrongBox<uint> fief;
+			if (g == null || req.bidup_fund == 0 || !sFiefShown.TryGetValue(s.Character, out fief))
+				return;
+			bool fromFund = RankOf(g, s.Character) <= 2;
+			Goods goods = Items.Of(s.Character);
+			if (fromFund ? g.Fund < req.bidup_fund : goods.Gold < req.bidup_fund)
+				return;
+			if (fromFund)
+				g.Fund -= req.bidup_fund;
+			else
+				goods.Gold -= (int)req.bidup_fund;
+			uint had;
+			g.Bids.TryGetValue(fief.Value, out had);
+			g.Bids[fief.Value] = had + req.bidup_fund;
+			if (fromFund)
+				SendFund(s, g);
+			else
+				Items.SendMoney(s);
+			SendBids(s, fief.Value);
+		}
+
+		// An invader of another guild's fief meets its leader, its defender.
+		static void OnJoinInvasion(Session s, ByteArray bin)
+		{
+			c2ss.ReqGuildWarJoinInvasion req = new c2ss.ReqGuildWarJoinInvasion();
+			req.FromBin(bin);
+			bin.Get_(out req.fief_idx);
+			GuildRecord holder = Holder(s, req.fief_idx);
+			GuildRecord mine = MyGuild(s);
+			if (holder == null || mine == null || holder == mine)
+				return;
+			foreach (Character c in new[] { s.Character, holder.Leader })
+			{
+				ByteArray match = Header(ss2c.kMSGIDX_NOTIFY_GUILD_WAR_MATCH_RESULT);
+				match.Put(c.Id);
+				match.Put(c.Name, 25);
+				match.Put(c.TypeId);
+				match.Put(c.Vocation);
+				match.Put((ushort)c.Level);
+				match.Put(0);
+				match.Put(0u);
+				match.Put(0u);
+				match.Put(0u);
+				s.Send(match.GetData());
+			}
+			ByteArray info = Header(ss2c.kMSGIDX_NOTIFY_GUILD_WAR_BATTLE_INFO);
+			info.Put(s.Character.Id);
+			info.Put(0u);
+			info.Put(0u);
+			info.Put(kLives);
+			info.Put(0u);
+			info.Put(kHp);
+			s.Send(info.GetData());
+		}
+
+		// The three highest bids for the fief, then the place of the character's guild when it has bid.
+		static void SendBids(Session s, uint fief)
+		{
+			List<GuildRecord> ranked = Of(s.Server.Store).Where(g => g.Bids.ContainsKey(fief)).OrderByDescending(g => g.Bids[fief]).ToList();
+			ByteArray rep = Header(ss2c.kMSGIDX_NOTIFY_GUILD_WAR_BIDUP_LIST);
+			rep.Put(fief);
+			rep.Put((byte)1);
+			rep.Put((byte)Math.Min(3, ranked.Count));
+			for (int i = 0; i < ranked.Count && i < 3; i++)
+				PutBid(rep, ranked[i], i + 1, fief);
+			s.Send(rep.GetData());
+			GuildRecord mine = MyGuild(s);
+			if (!ranked.Contains(mine))
+				return;
+			ByteArray rank = Header(ss2c.kMSGIDX_NOTIFY_GUILD_WAR_CHAR_RANK_INFO);
+			rank.Put(fief);
+			PutBid(rank, mine, ranked.IndexOf(mine) + 1, fief);
+			s.Send(rank.GetData());
+		}
+
+		// GuildBidupInfoForClient as the client reads it.
+		static void PutBid(ByteArray bin, GuildRecord g, int rank, uint fief)
+		{
+			bin.Put(g.Id);
+			bin.Put(g.Name, 19);
+			bin.Put(g.Level);
+			bin.Put((uint)rank);
+			bin.Put(g.Bids[fief]);
+			bin.Put(0u);
+		}
+
 		static GuildRecord MyGuild(Session s)
 		{
 			return Of(s.Server.Store).Find(g => g.Members.Contains(s.Character));
@@ -402,15 +588,21 @@ namespace GameServer
 			bin.Put(g.Notice, 61);
 		}
 
-		// GuildMemberInfo as the client reads it; the leader holds rank 1, the others the rank given them or 4 (a member).
+		// The leader holds rank 1, an applicant 5, the others the rank given them or 4 (a member).
+		static byte RankOf(GuildRecord g, Character c)
+		{
+			byte rank;
+			return c == g.Leader ? (byte)1 : g.Applicants.Contains(c) ? (byte)5 : g.Ranks.TryGetValue(c, out rank) ? rank : (byte)4;
+		}
+
+		// GuildMemberInfo as the client reads it.
 		static void PutMember(ByteArray bin, GuildRecord g, Character c)
 		{
 			bin.Put(c.Id);
 			bin.Put(c.Name, 25);
 			bin.Put(c.Vocation);
 			bin.Put((ushort)c.Level);
-			byte rank;
-			bin.Put(c == g.Leader ? (byte)1 : g.Ranks.TryGetValue(c, out rank) ? rank : (byte)4);
+			bin.Put(RankOf(g, c));
 			uint contributed;
 			g.Contributed.TryGetValue(c, out contributed);
 			bin.Put(contributed);

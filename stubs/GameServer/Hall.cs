@@ -1,6 +1,6 @@
 // Stand-in of the game server's room hall family (see Server.cs): the rooms of the team-challenge
-// hall, each bound to the instance its creator picked, with up to four seats. Not the real server's
-// rules: any instance asked for gets a room, and a room is joined while a seat is free.
+// hall, each bound to the instance its creator picked, with up to four seats, and their start. Not the
+// real server's rules: any instance asked for gets a room, and a room is joined while a seat is free.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Net;
@@ -28,6 +28,7 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_GVE_GROUP_CREATE, OnCreate);
 			server.On(c2ss.kMSGIDX_REQ_GVE_GROUP_JOIN, OnJoin);
 			server.On(c2ss.kMSGIDX_REQ_GVE_GROUP_UPDATE_READY_STATUS, OnReady);
+			server.On(c2ss.kMSGIDX_REQ_GROUP_START_GAME, OnStart);
 		}
 
 		// The rooms of the server that holds store.
@@ -67,7 +68,7 @@ namespace GameServer
 			s.Send(rep.GetData());
 		}
 
-		// A room for the instance the client sent, the creator in its first seat and leading it.
+		// A room for the instance the client sent, the creator in its first seat, ready, and leading it.
 		static void OnCreate(Session s, ByteArray bin)
 		{
 			if (s.Character == null || Mine(s) != null)
@@ -80,7 +81,7 @@ namespace GameServer
 			while (all.Exists(x => x.Table == r.Table))
 				r.Table++;
 			r.Seats[0] = s.Character;
-			r.Status[0] = SlotStatus.SS_SITTING;
+			r.Status[0] = SlotStatus.SS_GAMING;   // the leader has no ready button: UIRoomWindow's start wants no seat sitting unready
 			all.Add(r);
 			SendMembers(s, r);
 		}
@@ -117,6 +118,21 @@ namespace GameServer
 				Session other = c == null ? null : Team.Playing(s, c);
 				if (other != null)
 					other.Send(rep.GetData());
+			}
+		}
+
+		// The leader starts the room: every seated player online is taken into the room's instance, as a
+		// transfer takes a character into an instance, and comes back where it was on the instance's exit.
+		static void OnStart(Session s, ByteArray bin)
+		{
+			HallRoom r = Mine(s);
+			if (r == null || r.Leader != s.Character)
+				return;
+			foreach (Character c in r.Seats)
+			{
+				Session member = c == null ? null : Team.Playing(s, c);
+				if (member != null)
+					Team.Enter(member, r.Instance);
 			}
 		}
 

@@ -1,12 +1,16 @@
 // Stand-in of the game server's PvE instance family (see Server.cs): the instance picked on the instance map is
 // entered (a scene id above 10000), the character gets the game start with its own unit, the instance plays once the
-// client has loaded it, and its exit leads back to the map it came from; an auto-clear is started and stopped. Not
-// the real server's rules: no monsters, drops, rewards or auto-clear results are worked out here.
+// client has loaded it, and its exit leads back to the map it came from; an auto-clear is started and stopped. The
+// instance is won once the client has reported dead every monster that the instance's table places (the reward is
+// the table's, the drawn item one of its items), a time-limited one runs out after the table's time, relive and
+// bought time are granted, and the finished instances are held and sent at each scene entry. Not the real server's
+// rules: no monster AI, damage, stars, costs or auto-clear results are worked out here.
 using System;
 using System.IO;
 using System.Text;
 using System.Xml;
 using Net;
+using zenvodor.app;
 using zenvodor.app.unit;
 using zenvodor.protocol;
 
@@ -23,15 +27,24 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_START_INSTANCE_HOOK, OnStartHook);
 			server.On(c2ss.kMSGIDX_REQ_STOP_INSTANCE_HOOK, OnStopHook);
 			server.On(c2ss.kMSGIDX_REQ_EXIT_INSTANCE, OnExit);
+			server.On(c2ss.kMSGIDX_REQ_DEATH_NOTIFY, OnDeath);
+			server.On(c2ss.kMSGIDX_REQ_HANDLE_INSTANCE_REWARD, OnReward);
+			server.On(c2ss.kMSGIDX_REQ_PLAYER_RELIVE, OnRelive);
+			server.On(c2ss.kMSGIDX_REQ_BUY_TIME, OnBuyTime);
 		}
 
 		// What the stand-in holds of a character's instances: the map it came from, and the instance that it
-		// auto-clears (0 for none) with the runs asked for.
+		// auto-clears (0 for none) with the runs asked for; the instance map and slot it entered, the monsters reported
+		// dead there, the time-limit clock, and the finished slots of each instance map.
 		public class Hook
 		{
 			public uint City;
 			public uint Instance;
 			public uint Count;
+			public byte Map, Slot;
+			public int Killed;
+			public System.Threading.Timer Clock;
+			public readonly byte[,] Finished = new byte[30, 15];
 		}
 
 		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Character, Hook> sHooks =
@@ -114,7 +127,10 @@ namespace GameServer
 			uint instance = InstanceAt(req.map_idx, req.slot_idx);
 			if (instance == 0)
 				return;
-			HookOf(s.Character).City = s.Character.Scene;
+			Hook hook = HookOf(s.Character);
+			hook.City = s.Character.Scene;
+			hook.Map = req.map_idx;
+			hook.Slot = req.slot_idx;
 			Transfer(s, instance, req.src_hole_idx);
 		}
 
@@ -122,6 +138,7 @@ namespace GameServer
 		public static void Start(Session s)
 		{
 			Character c = s.Character;
+			HookOf(c).Killed = 0;
 			ByteArray rep = new ByteArray();
 			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_PVE_GAME_START).ToBin());
 			rep.Put((byte)0);    // level
@@ -166,6 +183,164 @@ namespace GameServer
 			if (s.Character == null || s.Character.Scene < kFirstInstance)
 				return;
 			s.Send(new PackBaseSTC(ss2c.kMSGIDX_REP_PVE_GAME_SCENE_LOADED).ToBin());
+			XmlElement hard = Hard(s.Character.Scene);
+			if (hard != null && hard.GetAttribute("is_time_limit") == "1")
+				RunClock(s, uint.Parse(hard.GetAttribute("use_time")));
+		}
+
+		// The first difficulty of an instance in the game's instance table.
+		static XmlElement Hard(uint instance)
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "XML", "instance.xml"));
+			return (XmlElement)doc.SelectSingleNode(string.Format("/instances/instance[@ID='{0}']/hard", instance));
+		}
+
+		// The time limit runs out after seconds, unless the instance is left first.
+		static void RunClock(Session s, uint seconds)
+		{
+			Hook hook = HookOf(s.Character);
+			uint scene = s.Character.Scene;
+			if (hook.Clock != null)
+				hook.Clock.Dispose();
+			hook.Clock = new System.Threading.Timer(_ =>
+			{
+				lock (s.Server.Store)
+				{
+					if (s.Character != null && s.Character.Scene == scene)
+						s.Send(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_TIME_OVER).ToBin());
+				}
+			}, null, seconds * 1000, System.Threading.Timeout.Infinite);
+		}
+
+		// A unit's death: once every monster that the instance's table places is dead, the instance is won, with the
+		// table's rewards and items to draw from.
+		static void OnDeath(Session s, ByteArray bin)
+		{
+			if (s.Character == null || s.Character.Scene < kFirstInstance)
+				return;
+			c2ss.ReqDeathNotify req = new c2ss.ReqDeathNotify();
+			req.FromBin(bin);
+			req.src_attack.FromBin(bin);
+			req.dst_attack.FromBin(bin);
+			System.Console.WriteLine("DEATH " + req.dst_attack.type + " " + req.dst_attack.obj_idx);
+			Hook hook = HookOf(s.Character);
+			XmlElement hard = Hard(s.Character.Scene);
+			if (req.dst_attack.type != (byte)EUnitType.UNITTYPE_MONSTER || hard == null
+				|| ++hook.Killed != hard.SelectNodes("level/section/camps/camp/init_monsters/monster").Count)
+				return;
+			if (hook.Clock != null)
+				hook.Clock.Dispose();
+			hook.Clock = null;
+			if (hook.Map < 30 && hook.Slot < 15)
+				hook.Finished[hook.Map, hook.Slot] = 1;
+			// RepInstanceCompletedUpdate: the map, its slot, finished
+			ByteArray done = new ByteArray();
+			done.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_INSTANCE_COMPLETED_UPDATE).ToBin());
+			done.Put((uint)hook.Map);
+			done.Put((uint)hook.Slot);
+			done.Put((byte)1);
+			s.Send(done.GetData());
+			// RepGameEnd: not a team level, won, then the rewards, a draw, and the items
+			XmlNodeList items = hard.SelectNodes("items/item");
+			ByteArray rep = new ByteArray();
+			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_GAME_END).ToBin());
+			rep.Put((byte)0);
+			rep.Put((byte)1);
+			rep.Put(0u);         // time
+			rep.Put(0);          // stars
+			rep.Put(0);          // combo
+			rep.Put(0);          // times attacked
+			rep.Put(int.Parse(hard.GetAttribute("player_exp")));
+			rep.Put(0);          // pet exp
+			rep.Put(int.Parse(hard.GetAttribute("silver")));
+			rep.Put(int.Parse(hard.GetAttribute("honor")));
+			for (int i = 0; i < 4; i++)
+				rep.Put(0);      // stuff, team exp, honor points, star stones
+			rep.Put((byte)1);
+			rep.Put((byte)items.Count);
+			foreach (XmlElement item in items)
+			{
+				rep.Put(uint.Parse(item.GetAttribute("type_idx")));
+				rep.Put((ushort)1);
+			}
+			s.Send(rep.GetData());
+		}
+
+		// The reward draw: a free draw gets one of the instance's items, a paid one all of them (-1).
+		static void OnReward(Session s, ByteArray bin)
+		{
+			if (s.Character == null || s.Character.Scene < kFirstInstance)
+				return;
+			c2ss.ReqHandleInstanceReward req = new c2ss.ReqHandleInstanceReward();
+			req.FromBin(bin);
+			bin.Get_(out req.handle_type);
+			XmlElement hard = Hard(s.Character.Scene);
+			int count = hard != null ? hard.SelectNodes("items/item").Count : 0;
+			ByteArray rep = new ByteArray();
+			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_INSTANCE_REWARD_RESULT).ToBin());
+			rep.Put(req.handle_type == 0 && count > 0 ? (sbyte)Random.Shared.Next(count) : (sbyte)-1);
+			s.Send(rep.GetData());
+		}
+
+		// Relive where the client asks, with the time of the limit again (none for an instance without one).
+		static void OnRelive(Session s, ByteArray bin)
+		{
+			if (s.Character == null || s.Character.Scene < kFirstInstance)
+				return;
+			c2ss.ReqPlayerRelive req = new c2ss.ReqPlayerRelive();
+			req.FromBin(bin);
+			req.role_id = new UnitID();
+			req.position = new Position();
+			req.role_id.FromBin(bin);
+			bin.Get_(out req.dir);
+			req.position.FromBin(bin);
+			XmlElement hard = Hard(s.Character.Scene);
+			uint time = hard != null && hard.GetAttribute("is_time_limit") == "1" ? uint.Parse(hard.GetAttribute("use_time")) : 0;
+			if (time > 0)
+				RunClock(s, time);
+			// RepPlayerRelive: the unit, success, the time given, where
+			ByteArray rep = new ByteArray();
+			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_PLAYER_RELIVE).ToBin());
+			rep.Put(req.role_id.ToBin());
+			rep.Put((byte)1);
+			rep.Put(time);
+			rep.Put(req.position.ToBin());
+			s.Send(rep.GetData());
+		}
+
+		// Bought time: the three minutes that the reward window offers, on a new clock.
+		const uint kBoughtSeconds = 180;
+
+		static void OnBuyTime(Session s, ByteArray bin)
+		{
+			if (s.Character == null || s.Character.Scene < kFirstInstance)
+				return;
+			RunClock(s, kBoughtSeconds);
+			ByteArray rep = new ByteArray();
+			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_BUY_TIME).ToBin());
+			rep.Put((byte)1);
+			rep.Put(kBoughtSeconds);
+			s.Send(rep.GetData());
+		}
+
+		// At each scene entry: the character's finished instances (RepInstanceInfosNotify), with no counted runs.
+		public static void OnEnterScene(Session s)
+		{
+			Hook hook = HookOf(s.Character);
+			ByteArray rep = new ByteArray();
+			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_INSTANCE_INFOS_NOTIFY).ToBin());
+			for (int map = 0; map < 30; map++)
+			{
+				rep.Put((byte)0);    // stars of the map
+				for (int slot = 0; slot < 15; slot++)
+				{
+					rep.Put((byte)0);
+					rep.Put(hook.Finished[map, slot]);
+				}
+			}
+			rep.Put(new byte[200]);
+			s.Send(rep.GetData());
 		}
 	}
 }

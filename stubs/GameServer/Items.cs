@@ -156,6 +156,7 @@ namespace GameServer
 				gifts.Put(p.Value);
 			}
 			s.Send(gifts.GetData());
+			//Godhoods.OnEnterScene(s);
 		}
 
 		static ByteArray Header(ushort id)
@@ -279,20 +280,20 @@ namespace GameServer
 			return Of(s.Character);
 		}
 
-		// Takes amount from a bag slot: the slot is emptied or shows what is left.
-		static void Take(Session s, ushort index, ushort amount)
+		// Takes amount from a slot of the bag (or of another group): the slot is emptied or shows what is left.
+		static void Take(Session s, ushort index, ushort amount, byte group = kInventory)
 		{
-			Goods g = Of(s.Character);
-			Item it = g.Bag[index];
+			Item[] slots = Of(s.Character).Group(group);
+			Item it = slots[index];
 			if (it.Amount > amount)
 			{
 				it.Amount -= amount;
-				SendSlots(s, kInventory, g.Bag, 1, index);
+				SendSlots(s, group, slots, 1, index);
 			}
 			else
 			{
-				g.Bag[index] = null;
-				SendDelete(s, kInventory, index);
+				slots[index] = null;
+				SendDelete(s, group, index);
 			}
 		}
 
@@ -302,7 +303,7 @@ namespace GameServer
 			ushort index, amount;
 			bin.Get_(out index);
 			bin.Get_(out amount);
-			if (g != null && index < g.Bag.Length && g.Bag[index] != null && amount > 0)
+			if (g != null && index < g.Bag.Length && g.Bag[index] != null && amount > 0 && Pets.Eats(s, g.Bag[index].Type)) // pet food feeds the pet
 				Take(s, index, Math.Min(amount, g.Bag[index].Amount));
 		}
 
@@ -527,7 +528,8 @@ namespace GameServer
 			SendResult(s, ss2c.kMSGIDX_NOTIFY_STRENGTHEN_RESULT, (byte)(paid ? 0 : 1));
 		}
 
-		// A recipe of item_compound_template.csv: its stuff and silver taken, its product (the recipe's id) given.
+		// A recipe of item_compound_template.csv: its stuff (from the bag or the worn gear) and silver taken, its
+		// product (the recipe's id) given.
 		static void OnCompound(Session s, ByteArray bin)
 		{
 			Goods g = Read(s, bin);
@@ -547,9 +549,10 @@ namespace GameServer
 				if (uint.TryParse(recipes.Select(key, "item_idx_" + k), out type))
 					stuff[type] = int.Parse(recipes.Select(key, "item_amount_" + k)) * times;
 			}
+			Item[] all = g.Bag.Concat(g.Worn).ToArray();
 			bool enough = money <= g.Silver && g.FreeSlot() >= 0;
 			foreach (KeyValuePair<uint, int> p in stuff)
-				enough &= Array.FindAll(g.Bag, it => it != null && it.Type == p.Key).Sum(it => it.Amount) >= p.Value;
+				enough &= Array.FindAll(all, it => it != null && it.Type == p.Key).Sum(it => it.Amount) >= p.Value;
 			if (enough)
 			{
 				g.Silver -= money;
@@ -557,11 +560,14 @@ namespace GameServer
 				{
 					for (int left = p.Value, i = 0; left > 0; i++)
 					{
-						if (g.Bag[i] == null || g.Bag[i].Type != p.Key)
+						if (all[i] == null || all[i].Type != p.Key)
 							continue;
-						ushort taken = (ushort)Math.Min(left, g.Bag[i].Amount);
+						ushort taken = (ushort)Math.Min(left, all[i].Amount);
 						left -= taken;
-						Take(s, (ushort)i, taken);
+						if (i < g.Bag.Length)
+							Take(s, (ushort)i, taken);
+						else
+							Take(s, (ushort)(i - g.Bag.Length), taken, (byte)ItemStorageType.ITEM_STORAGE_TYPE_CHAR_EQUIPMENT);
 					}
 				}
 				SendSlots(s, kInventory, g.Bag, 0, Add(g, recipe, times));

@@ -36,6 +36,7 @@ namespace GameServer
 			Items.Register(this);
 			Combat.Register(this);
 			Instance.Register(this);
+			Quest.Register(this);
 			Social.Register(this);
 			Settings.Register(this);
 			Pets.Register(this);
@@ -44,6 +45,11 @@ namespace GameServer
 			Team.Register(this);
 			Hall.Register(this);
 			Arena.Register(this);
+			Polis.Register(this);
+			Tarot.Register(this);
+			Goals.Register(this);
+			News.Register(this);
+			Godhoods.Register(this);
 		}
 
 		// The dispatch table: a request id and the handler that answers it.

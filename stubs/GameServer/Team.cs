@@ -18,8 +18,19 @@ namespace GameServer
 		public byte Level = 1;
 		public string Notice = "";
 		public ulong Created;
+		// the rank battle's tries left and tries still to buy (ten, as UITeamChallengeWindow's price reckons)
+		public byte ChallengeTimes = 5, BuyTimes = 10;
 		public readonly List<Character> Members = new List<Character>();
 		public readonly List<Character> Applicants = new List<Character>();
+		public readonly Dictionary<Character, uint[]> Badges = new Dictionary<Character, uint[]>();   // each member's six badge slots
+
+		public uint[] BadgesOf(Character c)
+		{
+			uint[] b;
+			if (!Badges.TryGetValue(c, out b))
+				Badges[c] = b = new uint[6];
+			return b;
+		}
 	}
 
 	public static class Team
@@ -36,6 +47,10 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_TEAM_MEMBER_LIST, OnMemberList);
 			server.On(c2ss.kMSGIDX_REQ_CHAR_TEAM_DATA, OnCharTeamData);
 			server.On(c2ws.kMSGIDX_REQ_TEAM_LEAVE, OnLeave);
+			server.On(c2ss.kMSGIDX_REQ_TEAM_CHALLENGE_BATTLE, OnChallenge);
+			server.On(c2ss.kMSGIDX_REQ_BUY_TEAM_CHALLENGE_TIME, OnBuyChallenge);
+			server.On(c2ss.kMSGIDX_REQ_TEAM_SEQUENCE_BATTLE, OnSequenceBattle);
+			server.On(c2ss.kMSGIDX_REQ_TEAM_BADGE_LEVELUP, OnBadgeLevelup);
 		}
 
 		// The teams of the server that holds store.
@@ -147,11 +162,17 @@ namespace GameServer
 			ByteArray rep = Header((ushort)ss2c.MessageID.ID_ss2c_RepTeamMemberList);
 			rep.Put((ushort)t.Members.Count);
 			foreach (Character c in t.Members)
-				PutMember(rep, s, c);
+				PutMember(rep, s, t, c);
 			s.Send(rep.GetData());
 		}
 
 		static void OnCharTeamData(Session s, ByteArray bin)
+		{
+			OnEnterScene(s);
+		}
+
+		// The character's team, if any, once it is in the world.
+		public static void OnEnterScene(Session s)
 		{
 			TeamRecord t = Mine(s);
 			if (t != null)
@@ -205,8 +226,103 @@ namespace GameServer
 		{
 			ByteArray data = Header((ushort)ss2c.MessageID.ID_ss2c_NotifyCharTeamData);
 			PutInfo(data, t);
-			PutMember(data, s, s.Character);
+			PutMember(data, s, t, s.Character);
 			s.Send(data.GetData());
+			SendChallengeTimes(s, t);
+		}
+
+		static void SendChallengeTimes(Session s, TeamRecord t)
+		{
+			ByteArray rep = Header((ushort)ss2c.MessageID.ID_ss2c_NotifyTeamUpdateChallengeTime);
+			rep.Put(t.ChallengeTimes);
+			rep.Put(t.BuyTimes);
+			s.Send(rep.GetData());
+		}
+
+		// A try of the rank battle matches the first other team of the server (its first three members);
+		// this stand-in starts no battle.
+		static void OnChallenge(Session s, ByteArray bin)
+		{
+			TeamRecord t = Mine(s);
+			List<TeamRecord> all = Of(s.Server.Store);
+			TeamRecord enemy = all.Find(x => x != t);
+			if (t == null || t.ChallengeTimes == 0 || enemy == null)
+				return;
+			t.ChallengeTimes--;
+			SendChallengeTimes(s, t);
+			ByteArray rep = Header((ushort)ss2c.MessageID.ID_ss2c_RepTeamChallengeMatchResult);
+			rep.Put(enemy.Id);
+			rep.Put(enemy.Name, 19);
+			rep.Put((byte)(all.IndexOf(enemy) + 1));
+			List<Character> three = enemy.Members.GetRange(0, Math.Min(3, enemy.Members.Count));
+			rep.Put((ushort)three.Count);
+			foreach (Character c in three)
+			{
+				rep.Put(c.Id);
+				rep.Put(c.Name, 25);
+				rep.Put(c.Vocation);
+				rep.Put((ushort)c.Level);
+				rep.Put(0);
+			}
+			s.Send(rep.GetData());
+		}
+
+		// A member goes into the team instance asked for.
+		static void OnSequenceBattle(Session s, ByteArray bin)
+		{
+			c2ss.ReqTeamSequenceBattle req = new c2ss.ReqTeamSequenceBattle();
+			req.FromBin(bin);
+			bin.Get_(out req.instance_type_idx);
+			if (Mine(s) != null && req.instance_type_idx >= Instance.kFirstInstance)
+				Enter(s, req.instance_type_idx);
+		}
+
+		// The character of s is taken into an instance, as a transfer does; the instance's exit leads back.
+		internal static void Enter(Session s, uint instance)
+		{
+			Instance.HookOf(s.Character).City = s.Character.Scene;
+			c2ss.ReqTransfer transfer = new c2ss.ReqTransfer();
+			transfer.dst_scene_type_idx = instance;
+			s.Server.Dispatch(s, transfer.ToBin());
+		}
+
+		// A worn badge becomes the badge of item_compound_template.csv made from it (its item_idx_2);
+		// this stand-in takes none of the other materials.
+		static void OnBadgeLevelup(Session s, ByteArray bin)
+		{
+			c2ss.ReqTeamBadgeLevelup req = new c2ss.ReqTeamBadgeLevelup();
+			req.FromBin(bin);
+			bin.Get_(out req.slot_index);
+			bin.Get_(out req.dst_badge_idx);
+			TeamRecord t = Mine(s);
+			uint[] badges = t == null ? null : t.BadgesOf(s.Character);
+			if (badges == null || req.slot_index >= 2 || badges[req.slot_index] == 0
+				|| Items.Table("item_compound_template").Select(req.dst_badge_idx.ToString(), "item_idx_2") != badges[req.slot_index].ToString())
+				return;
+			badges[req.slot_index] = req.dst_badge_idx;
+			ByteArray rep = Header((ushort)ss2c.MessageID.ID_ss2c_NotifyCharBadgeInfo);
+			rep.Put(req.slot_index);
+			rep.Put(req.dst_badge_idx);
+			s.Send(rep.GetData());
+		}
+
+		// A bought try at the price the window showed, bound gold first.
+		static void OnBuyChallenge(Session s, ByteArray bin)
+		{
+			TeamRecord t = Mine(s);
+			if (t == null || t.BuyTimes == 0)
+				return;
+			Goods g = Items.Of(s.Character);
+			int price = (10 - t.BuyTimes + 1) * 20;
+			if (g.BindGold + g.Gold < price)
+				return;
+			int bound = Math.Min(price, g.BindGold);
+			g.BindGold -= bound;
+			g.Gold -= price - bound;
+			t.BuyTimes--;
+			t.ChallengeTimes++;
+			Items.SendMoney(s);
+			SendChallengeTimes(s, t);
 		}
 
 		// TeamInformation as the client reads it.
@@ -220,8 +336,8 @@ namespace GameServer
 			bin.Put(t.Notice, 61);
 		}
 
-		// TeamMemberInfoForClient as the client reads it: no honour, stars or badges yet, the first two badge slots open.
-		static void PutMember(ByteArray bin, Session s, Character c)
+		// TeamMemberInfoForClient as the client reads it: no honour or stars yet, the first two badge slots open.
+		static void PutMember(ByteArray bin, Session s, TeamRecord t, Character c)
 		{
 			bin.Put(c.Id);
 			bin.Put(c.Name, 25);
@@ -233,8 +349,8 @@ namespace GameServer
 			bin.Put(0u);
 			bin.Put(0u);
 			bin.Put((byte)2);
-			for (int i = 0; i < 6; i++)
-				bin.Put(0u);
+			foreach (uint b in t.BadgesOf(c))
+				bin.Put(b);
 		}
 	}
 }

@@ -50,6 +50,10 @@ namespace GameServer
 			Skills.OnEnterScene(s);
 			Pets.OnEnterScene(s);
 			Guild.OnEnterScene(s);
+			Quest.OnEnterScene(s);
+			Team.OnEnterScene(s);
+			Tarot.OnEnterScene(s);
+			Goals.OnEnterScene(s);
 			SendScene(s);
 		}
 
@@ -58,7 +62,7 @@ namespace GameServer
 			ss2c.EnterScene scene = new ss2c.EnterScene();
 			scene.header = ReplyTypeDefine.CREATE_OR_RECONNECT;
 			scene.location.scene_type_idx = s.Character.Scene;
-			scene.instance_rule_type = (byte)zenvodor.app.scene.InstanceRuleType.IRT_GENERAL;
+			scene.instance_rule_type = Arena.RuleOf(s.Character.Scene);
 			s.Send(scene.ToBin());
 		}
 

@@ -59,6 +59,7 @@ namespace UnityEngine
 				}
 				Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
 				cc.mGameObject = copy;
+				cc.mGrown = c.mGrown;
 				copy.mComponents.Add(cc);
 				Behaviour b = c as Behaviour;
 				if (b != null) ((Behaviour)cc).mEnabled = b.mEnabled;

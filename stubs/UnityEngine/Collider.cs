@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: colliders. They keep their shape and flags; nothing collides.
+// Stand-in for the Unity engine: colliders. They keep their shape and flags; Physics queries find them by their
+// bounds; nothing collides.
 // bounds is the world box of the shape: its centre placed by the transform, its size scaled by the lossy scale
 // (rotation is not taken into account).
 namespace UnityEngine

@@ -8,6 +8,8 @@ namespace UnityEngine
 	public partial class Component : Object
 	{
 		internal GameObject mGameObject;
+		/// <summary>Grown by a placeholder (the prefab held it), not given by code.</summary>
+		internal bool mGrown;
 
 		public GameObject gameObject { get { return mGameObject; } }
 		public Transform transform { get { return mGameObject == null ? null : mGameObject.transform; } }

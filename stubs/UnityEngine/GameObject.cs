@@ -98,14 +98,14 @@ namespace UnityEngine
 			return Alive(c) && type.IsInstanceOfType(c);
 		}
 
-		/// <summary>On a placeholder a missing component is added on first use; of an abstract type, its first concrete
-		/// subclass by name (the prefab held one of them).</summary>
 		/// <summary>A type of the engine or of the widget library, not of the game's own code.</summary>
 		static bool Library(Type type)
 		{
 			return type.Assembly == typeof(GameObject).Assembly || type.Assembly.GetName().Name == "NGUI";
 		}
 
+		/// <summary>On a placeholder a missing component is added on first use; of an abstract type, its first concrete
+		/// subclass by name (the prefab held one of them).</summary>
 		internal Component Grow(Type type)
 		{
 			if (!mPlaceholder || !typeof(Component).IsAssignableFrom(type) || type.IsInterface) return null;
@@ -118,8 +118,9 @@ namespace UnityEngine
 			if (type == null) return null;
 			// a placeholder that code has already given one of the game's own components (an actor
 			// body's loading stand-in given its Npc ...) held none other of the game's
-			if (!Library(type) && mComponents.Exists(c => !Library(c.GetType()))) return null;
+			if (!Library(type) && mComponents.Exists(c => !Library(c.GetType()) && !c.mGrown)) return null;
 			Component grown = AddComponent(type);
+			grown.mGrown = true;
 			// its inspector fields as the prefab held them: objects (templates ...) as blank children named as the fields,
 			// arrays and lists empty
 			foreach (System.Reflection.FieldInfo f in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
@@ -209,7 +210,59 @@ namespace UnityEngine
 		{
 			List<Component> found = new List<Component>();
 			Collect(type, includeInactive, found, false);
+			// a placeholder holding none: the prefab held them on children that the asking code picks by name
+			if (found.Count == 0 && mPlaceholder && Library(type))
+			{
+				foreach (string name in NamesAskedFor()) found.Add(mTransform.Find(name).gameObject.GetComponent(type));
+			}
 			return found.ToArray();
+		}
+
+		static readonly Dictionary<System.Reflection.MethodBase, List<string>> sNamesAskedFor = new Dictionary<System.Reflection.MethodBase, List<string>>();
+
+		/// <summary>The names that the game's method that asked compares with the name of what it found (a string
+		/// constant beside a read of Object.name in its code): the children it picks by name.</summary>
+		static List<string> NamesAskedFor()
+		{
+			System.Reflection.MethodBase m = null;
+			foreach (System.Diagnostics.StackFrame f in new System.Diagnostics.StackTrace().GetFrames())
+			{
+				System.Reflection.MethodBase caller = f.GetMethod();
+				if (caller == null || caller.DeclaringType == null || caller.DeclaringType.Assembly == typeof(GameObject).Assembly) continue;
+				if (!Library(caller.DeclaringType)) m = caller;
+				break;
+			}
+			List<string> names;
+			if (m == null) return new List<string>();
+			if (sNamesAskedFor.TryGetValue(m, out names)) return names;
+			byte[] il = m.GetMethodBody()?.GetILAsByteArray();
+			List<KeyValuePair<int, string>> constants = new List<KeyValuePair<int, string>>();
+			List<int> nameReads = new List<int>();
+			// ldstr (0x72) of a string token (0x70......), call / callvirt (0x28 / 0x6F) of a method token (0x06/0x0A......)
+			for (int i = 0; il != null && i + 4 < il.Length; i++)
+			{
+				int token = BitConverter.ToInt32(il, i + 1);
+				try
+				{
+					if (il[i] == 0x72 && il[i + 4] == 0x70)
+						constants.Add(new KeyValuePair<int, string>(i, m.Module.ResolveString(token)));
+					else if ((il[i] == 0x28 || il[i] == 0x6F) && (il[i + 4] == 0x06 || il[i + 4] == 0x0A))
+					{
+						System.Reflection.MethodBase called = m.Module.ResolveMethod(token);
+						if (called.Name == "get_name" && called.DeclaringType == typeof(Object)) nameReads.Add(i);
+					}
+				}
+				catch (Exception)
+				{
+				}
+			}
+			names = new List<string>();
+			foreach (KeyValuePair<int, string> c in constants)
+			{
+				if (c.Value.Length > 0 && c.Value.IndexOf('/') < 0 && nameReads.Exists(at => Math.Abs(at - c.Key) <= 12) && !names.Contains(c.Value)) names.Add(c.Value);
+			}
+			sNamesAskedFor[m] = names;
+			return names;
 		}
 
 		public T[] GetComponentsInChildren<T>()

@@ -56,7 +56,7 @@ namespace ly
         // Cooldown ids the client looks up itself, unique beside the server's CooldownSort ids (102..2000) and 1005.
         public enum CD_TYPE
         {
-            CD_PET_FEED_TOOK_DOWN = 105,    // the pet's digestion after a feed
+            CD_PET_FEED_TOOK_DOWN = (int)PetManager.PET_FEED_CD,    // the pet's digestion after a feed
         }
 
         // Client operations held in the server cooldown list for a life time the caller gives.

@@ -181,12 +181,12 @@ namespace ly
             mTaskChaseOrder.Add(key, 5);
             // Every quest and instance notice goes to the single HandleServerData, which
             // dispatches on the protocol number.
-            Game.GetInstance().SubscribeNetNotify(0x4b03, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().SubscribeNetNotify(0x4b04, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().SubscribeNetNotify(0x4b05, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().SubscribeNetNotify(0x4b06, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().SubscribeNetNotify(0x4b08, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().SubscribeNetNotify(0x4b09, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(0x4b83, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(0x4b84, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(0x4b85, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(0x4b86, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(0x4b88, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(0x4b89, new Game.DataReplyDelegate(this.HandleServerData));
             ClientEventMgr.GetInstance().SubscribeClientEvent(ClientEvent.CE_ENTER_GAME, new ClientEventMgr.ClientEventFunc(this.OnTaskEnterGame));
             Game.GetInstance().SubscribeNetNotify(0x4a7f, new Game.DataReplyDelegate(this.HandleServerData));
             Game.GetInstance().SubscribeNetNotify(0x4a80, new Game.DataReplyDelegate(this.HandleServerData));
@@ -200,12 +200,12 @@ namespace ly
         /// </summary>
         ~TaskManager()
         {
-            Game.GetInstance().UnsubscribeNetNotify(0x4b03, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().UnsubscribeNetNotify(0x4b04, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().UnsubscribeNetNotify(0x4b05, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().UnsubscribeNetNotify(0x4b06, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().UnsubscribeNetNotify(0x4b08, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().UnsubscribeNetNotify(0x4b09, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(0x4b83, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(0x4b84, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(0x4b85, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(0x4b86, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(0x4b88, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(0x4b89, new Game.DataReplyDelegate(this.HandleServerData));
             Game.GetInstance().UnsubscribeNetNotify(0x4a7f, new Game.DataReplyDelegate(this.HandleServerData));
             Game.GetInstance().UnsubscribeNetNotify(0x4a80, new Game.DataReplyDelegate(this.HandleServerData));
             Game.GetInstance().UnsubscribeNetNotify(0x4a81, new Game.DataReplyDelegate(this.HandleServerData));
@@ -243,7 +243,7 @@ namespace ly
             Net.ByteArray packet = new Net.ByteArray(data);
             switch (protocol)
             {
-                case 0x4b03:
+                case 0x4b83:
                 {
                     NotifyActiveQuestList activeList = new NotifyActiveQuestList();
                     activeList.FromBin(packet);
@@ -274,7 +274,7 @@ namespace ly
                     ClientEventMgr.GetInstance().FireEvent(ClientEvent.CE_TASKSUPDATE, new CEventBaseArgs(0));
                     break;
                 }
-                case 0x4b04:
+                case 0x4b84:
                 {
                     NotifyCanAcceptQuestList list = new NotifyCanAcceptQuestList();
                     list.FromBin(packet);
@@ -315,11 +315,11 @@ namespace ly
                     ClientEventMgr.GetInstance().FireEvent(ClientEvent.CE_TASKSUPDATE, new CEventBaseArgs(0));
                     break;
                 }
-                case 0x4b05:
+                case 0x4b85:
                     this.OnFinishQuestList(packet);
                     break;
 
-                case 0x4b06:
+                case 0x4b86:
                 {
                     NotifyQuestUpdated updated = new NotifyQuestUpdated();
                     updated.FromBin(packet);
@@ -381,7 +381,7 @@ namespace ly
                     }
                     break;
                 }
-                case 0x4b08:
+                case 0x4b88:
                 {
                     NotifyQuestRemove remove = new NotifyQuestRemove();
                     remove.FromBin(packet);

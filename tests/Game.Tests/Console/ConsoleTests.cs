@@ -98,6 +98,14 @@ namespace Game.Tests.Console
 		}
 
 		[Fact]
+		public void TheDebugBoxAndInstanceOpenTheTestInstanceWithItsMonsters()
+		{
+			EnterTestInstance();
+			// instance.xml: 20001's first section starts with its camp's two monsters
+			Assert.Equal(2, Alive<Monster>());
+		}
+
+		[Fact]
 		public void MonstersSandbagsAndPlayersAreSpawnedBesideTheLocalPlayer()
 		{
 			EnterTestInstance();

@@ -42,5 +42,21 @@ namespace Game.Tests.Console
 			Run("console petskill");
 			Assert.True(Shown("UIPetSkillWindow"));
 		}
+
+		[Fact]
+		public void HofTransfersToTheHallOfFameWithItsWindowAndCrossWaitsForItsActivity()
+		{
+			EnterWorld();
+			System.IO.TextWriter stdout = System.Console.Out;
+			System.IO.StringWriter printed = new System.IO.StringWriter();
+			System.Console.SetOut(printed);
+			Run("console cross");
+			System.Console.SetOut(stdout);
+			// the stand-in opens no activity
+			Assert.Contains("活动未开启或状态错误", printed.ToString());
+			Run("console hof");
+			Until(() => Shown("UICrossWorshipWindow"), "the hall of fame window");
+			Assert.Equal(1009u, ly.Game.GetInstance().CurSceneTypeID);
+		}
 	}
 }

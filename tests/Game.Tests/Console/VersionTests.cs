@@ -1,12 +1,11 @@
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests.Console
 {
-	/// <summary>Jobs 2 and 15: the version check in package mode against the stand-in's resource server, and the client
-	/// update window.</summary>
+	/// <summary>Jobs 2 and 15: the version check in package mode against the stand-in's resource server, from the start,
+	/// and the client update window.</summary>
 	[Collection("Engine")]
 	public class VersionTests : Game.Tests.Server.ServerTest
 	{
@@ -24,6 +23,17 @@ namespace Game.Tests.Console
 			AssetManager.SVersionFileAddrs = new string[0];
 		}
 
+		/// <summary>The start in package mode. The check starts as the game wakes, at the one resource server that cfg
+		/// names (AssetsURL, the program's port); this test's server listens on another port. Before the first frame
+		/// the list becomes this server, twice: the check fails over from the first entry to the next, as it does when
+		/// a server is down, and the update settings come from the first.</summary>
+		void OpenPackage()
+		{
+			Open("--mode", "UsePackage,Net");
+			string assets = "http://127.0.0.1:" + Server.PortalPort + "/assets";
+			AssetManager.SVersionFileAddrs = new[] { assets, assets };
+		}
+
 		[Fact]
 		public void AClientBelowTheServersVersionIsSentToTheDownloadPage()
 		{
@@ -31,13 +41,7 @@ namespace Game.Tests.Console
 			File.WriteAllText(mAssets + "/ClientInfo.bytes", "ClientVersion=9.9.9\nClientUrl_9=" + url + "\n");
 			File.WriteAllText(mAssets + "/ClientUpdateCfg.bytes", "ClientUpdateEnable=1\n");
 			File.WriteAllText(mAssets + "/changelog.txt", "<b>9.9.9</b>");
-			Open("--mode", "UsePackage,Net");
-			// The check ran at start-up against the port that cfg names (AssetsURL): it runs again against this
-			// test's server, as entering the state runs it.
-			Until(() => PlayerStart.Find("Tip").GetComponent<UILabel>().text.StartsWith("连接资源服务器错误"), "the first check");
-			AssetManager.SVersionFileAddrs = new[] { "http://127.0.0.1:" + Server.PortalPort + "/assets" };
-			typeof(ly.GameInitState).GetMethod("StateEnter_CheckingVersion", BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(ly.Game.GetInstance().GetFSM().GetCurState(), new object[] { null });
+			OpenPackage();
 
 			Until(() => Notice() == "您的游戏版本过低，需要更新游戏", "the update message");
 			Run("click OkBtn");
@@ -48,6 +52,17 @@ namespace Game.Tests.Console
 			Assert.Equal("<b>9.9.9</b>", ly.ChangelogManager.GetInstance().html);
 			Run("click ButtonEnsure");
 			Assert.Equal(new[] { url, url }, StandIn.OpenedURLs);
+		}
+
+		/// <summary>The tables of package mode are in the engine's bundles, which the stand-in can't make: the start
+		/// goes as far as loading them.</summary>
+		[Fact]
+		public void AClientAtTheServersVersionReadsTheResourceListAndGoesOnToLoadTheTables()
+		{
+			File.WriteAllText(mAssets + "/ClientInfo.bytes", "ClientVersion=" + ly.ClientVersion.GetMainVersionStr() + "\n");
+			File.WriteAllText(mAssets + "/assetversion.xml", "<AssetVersion/>");
+			OpenPackage();
+			Until(() => PlayerStart.Find("Tip").GetComponent<UILabel>().text == "加载数据库...", "the tables' loading");
 		}
 	}
 }

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests.Items
 {
-	/// <summary>Jobs 27 and 28: strengthening worn gear and setting a gem in it.</summary>
+	/// <summary>Jobs 27 and 28: strengthening and compounding worn gear, and setting a gem in it.</summary>
 	[Collection("Engine")]
 	public class ForgeTests : ItemsTest
 	{
@@ -24,6 +24,34 @@ namespace Game.Tests.Items
 			Run("click " + Right + "ButtonStrengthen");
 			Until(() => Label(Right + "LabelLevel") == "[75923c]青铜一级[-]" && ly.DBActor.LocalActorInfo.silver == 4900, "the first level for 100 silver");
 			Assert.Equal(1, Goods.Worn[0].Strengthen);
+		}
+
+		[Fact]
+		public void TheWornSwordIsCompoundedWithItsDrawing()
+		{
+			const string Right = "UIRoot(Clone)/Camera/UIStrengthenWindow/Panel/PanelCompound/PanelRight/";
+			EnterWorld(25, g => { GameServer.Items.Add(g, 60002, 1); GameServer.Items.Add(g, 30002, 2); });
+			WearTheSword();
+			Run("click UIRoot(Clone)/Camera/UIMainmapWindow/BRAnchor/MenuPanelH/MenuBkH/ButtonStrengthen");
+			Run("click UIRoot(Clone)/Camera/UIStrengthenWindow/Panel/SpriteCompound");
+			Assert.Equal("[00FF00]精钢长剑[-]", Label(Right + "LabelName"));
+			Assert.Equal("10[-]/5", Label(Right + "PanelView/PanelComRightItem3/LabelNum"));
+			Run("click " + Right + "ButtonCompound");
+			Until(() => ly.ItemManager.GetInstance().GetItemCount(112107) == 1 && ly.DBActor.LocalActorInfo.silver == 4500, "the new sword for 500 silver");
+			Assert.Equal(0, ly.ItemManager.GetInstance().GetItemCount(112101));
+			Assert.Equal(5, ly.ItemManager.GetInstance().GetItemCount(30001));
+		}
+
+		[Fact]
+		public void NoCompoundIsAskedWithoutAllItsItems()
+		{
+			EnterWorld(25);
+			WearTheSword();
+			Run("click UIRoot(Clone)/Camera/UIMainmapWindow/BRAnchor/MenuPanelH/MenuBkH/ButtonStrengthen");
+			Run("click UIRoot(Clone)/Camera/UIStrengthenWindow/Panel/SpriteCompound");
+			Run("click UIRoot(Clone)/Camera/UIStrengthenWindow/Panel/PanelCompound/PanelRight/ButtonCompound");
+			Until(() => Says("材料不足。"), "the message");
+			Assert.Equal(112101u, Goods.Worn[0].Type);
 		}
 
 		[Fact]

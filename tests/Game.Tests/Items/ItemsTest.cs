@@ -15,7 +15,7 @@ namespace Game.Tests.Items
 		/// <summary>The managers that these jobs fill are made afresh too, as each run of the program makes them.</summary>
 		protected ItemsTest()
 		{
-			foreach (System.Type t in new[] { typeof(ItemManager), typeof(ShopManager), typeof(RewardManager) })
+			foreach (System.Type t in new[] { typeof(ItemManager), typeof(ShopManager), typeof(RewardManager), typeof(GodhoodManager) })
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 				{

@@ -96,14 +96,18 @@ namespace Game.Tests.Items
 			Assert.Equal(5, Goods.FreeSlot());
 		}
 
-		// The reward window's code label and package pages come from its prefab (art, not in the repo), so the
-		// code and the draw go in as its buttons send them.
+		// The code is typed where the window reads it, its code field's label "Input" (the prefab, art not in the
+		// repo, joins the field to that label). The package rows' tabs name their targets in the prefab only, so
+		// the draw goes in as a row's button sends it.
 		[Fact]
 		public void ARedeemedCodeGivesItsPackageAndADrawnPackageFillsTheBag()
 		{
+			const string Code = "UIRoot(Clone)/Camera/UIRewardWindow/Root/ContentRoot/PageRoot/Page2/Item/";
 			GameServer.Items.Codes(Server.Store)["ABCDEFGH12345678"] = 2;
 			EnterWorld(25);
-			ly.RewardManager.SendReqRedeemCode("ABCDEFGH12345678");
+			Run("click ButtonReward");
+			Run("type " + Code + "Input/Input ABCDEFGH12345678");
+			Run("click " + Code + "UIRewardItem/ButtonDraw");
 			Until(() => ly.RewardManager.GetInstance().GetPackageInfo(2) != null, "the VIP1 package");
 			ly.RewardManager.SendReqDrawGiftPackage(1);
 			Until(() => ly.RewardManager.GetInstance().GetPackageInfo(1) == null, "the new player's package drawn");

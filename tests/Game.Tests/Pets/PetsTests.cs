@@ -22,7 +22,7 @@ namespace Game.Tests.Pets
 		}
 	}
 
-	/// <summary>Jobs 37 and 40: getting a pet (and its level gate) and training its inner skills.</summary>
+	/// <summary>Jobs 37–40: getting a pet (and its level gate), feeding it, its star-up and training its inner skills.</summary>
 	[Collection("Engine")]
 	public class PetsTests : MainMapTest
 	{
@@ -54,6 +54,76 @@ namespace Game.Tests.Pets
 			Assert.Equal(1002u, GameServer.Pets.Of(Hero).avatar_idx);
 			Assert.Equal(1002u, PetManager.GetInstance().PetInfo.avatar_idx);
 			Assert.True(Says("雷鹰"));
+		}
+
+		const string Feed = "UIRoot(Clone)/Camera/UIPetFeedWindow/Panel/";
+
+		/// <summary>The pet window's feed button, then the first attribute's food checked and fed.</summary>
+		void FeedPet()
+		{
+			Run("click UIRoot(Clone)/Camera/UIPetMainWindow/Panel/ButtonFeed");
+			Until(() => Shown("UIPetFeedWindow"), "the feed window");
+			Run("click " + Feed + "FoodItems/Item 0/Checkbox");
+			Run("click " + Feed + "ButtonFeed");
+			Until(() => ly.Game.GetInstance().mServerCDCtrl.IsInCD(PetManager.PET_FEED_CD), "the digestion");
+		}
+
+		void ClearDigestion()
+		{
+			Run("click " + Feed + "ButtonFinished");
+			Until(() => Notice() == "本次消除CD需要消耗[c8c800]60[-]金币/绑定金币", "the price of the digestion");
+			Run("click OkBtn");
+		}
+
+		[Fact]
+		public void AFedPetGrowsAndItsDigestionIsClearedForGold()
+		{
+			EnterWorld(13, c => { GameServer.Goods g = GameServer.Items.Of(c); g.Gold = 0; g.BindGold = 100; GameServer.Items.Add(g, 400723, 3); });
+			PickPet();
+			FeedPet();
+			Until(() => Says("成长值： 10/10"), "the grown pet");
+			Assert.Equal(10u, PetManager.GetInstance().PetInfo.bin_feedinfos.feed_infos[0].feed_exp);
+			Run("click " + Feed + "ButtonFeed");
+			Until(() => Says("喂养间隔太短，请稍后再试。"), "the feed interval message");
+			ClearDigestion();
+			Until(() => !ly.Game.GetInstance().mServerCDCtrl.IsInCD(PetManager.PET_FEED_CD), "the cleared digestion");
+			Assert.Equal(40, GameServer.Items.Of(Hero).BindGold);
+
+			Run("click " + Feed + "ButtonFeed");
+			Until(() => ly.Game.GetInstance().mServerCDCtrl.IsInCD(PetManager.PET_FEED_CD) && Says("LV 2"), "the second digestion");
+			ClearDigestion();
+			Until(() => Says("金币不足。"), "the gold message");
+			Assert.Equal(40, GameServer.Items.Of(Hero).BindGold);
+			Assert.Equal(1, GameServer.Items.Of(Hero).Bag.Single(i => i != null && i.Type == 400723).Amount);
+		}
+
+		/// <summary>Fed to full growth, the pet's star-up window with that many of the star's stuff.</summary>
+		void OpenStarUp(ushort stuff)
+		{
+			EnterWorld(13, c => { GameServer.Items.Add(GameServer.Items.Of(c), 400723, 1); GameServer.Items.Add(GameServer.Items.Of(c), 50001, stuff); });
+			PickPet();
+			FeedPet();
+			Until(() => Says("成长值： 10/10"), "the grown pet");
+			Run("click " + Feed + "ButtonAdvance");
+			Until(() => Shown("UIPetAdvanceWindow"), "the star-up window");
+			Run("click UIRoot(Clone)/Camera/UIPetAdvanceWindow/Panel/ButtonEnsure");
+		}
+
+		[Fact]
+		public void AGrownPetGainsAStarForItsStuff()
+		{
+			OpenStarUp(5);
+			Until(() => PetManager.GetInstance().PetInfo.star_level == 2 && Says("成长值：0/20") && Says("宠物口粮:[ff0000]0[-]/10"), "the second star");
+			Assert.Equal(2, GameServer.Pets.Of(Hero).star_level);
+			Assert.DoesNotContain(GameServer.Items.Of(Hero).Bag, i => i != null && i.Type == 50001);
+		}
+
+		[Fact]
+		public void AStarUpShortOfStuffIsRefused()
+		{
+			OpenStarUp(4);
+			Until(() => Says("材料不足。"), "the stuff message");
+			Assert.Equal(1, GameServer.Pets.Of(Hero).star_level);
 		}
 
 		[Fact]

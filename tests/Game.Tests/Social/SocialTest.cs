@@ -18,6 +18,8 @@ namespace Game.Tests.Social
 			typeof(MailManager).GetField("sInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(RelationManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(RelationManager).GetField("mbSendReqList", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+			typeof(Singleton<UIGoalMgr>).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(Activity2Manager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, System.Activator.CreateInstance(typeof(Activity2Manager), true));
 		}
 
 		protected void EnterWorld()

@@ -31,16 +31,51 @@ namespace Game.Tests.Teams
 				Assert.Equal(1010u, Hero.Scene);
 		}
 
+		[Fact]
+		public void ACityBuildingIsBuiltAndItsIncomeDrawn()
+		{
+			EnterWorld(30);
+			Run("click CityBtn");
+			Until(() => Shown("UIPolisWindow") && PolisManager.GetInstance().GetPolisInfo().haved_draw_income_count == 1, "the city and its income");
+			Run("click " + UI + "UIPolisWindow/Panel/PanelBuildingBottom/ButtonCommon");
+			Until(() => PolisManager.GetInstance().GetPolisInfo().build_idxs[1] == 10100u, "the main building");
+			Assert.Equal(4000, GameServer.Items.Of(Hero).Silver);
+			Run("click " + UI + "UIPolisWindow/Panel/ButtonDraw");
+			Until(() => PolisManager.GetInstance().GetPolisInfo().haved_draw_income_count == 0, "the drawn income");
+			lock (Server.Store)
+				Assert.Equal(0, Polis.Of(Hero).Incomes);
+		}
+
+		[Fact]
+		public void TheFirstTarotCardIsTurned()
+		{
+			EnterWorld(25);
+			Run("click ActivityBtn");
+			Until(() => Shown("UIActivityWindow") && Says("占卜"), "the daily calendar");
+			Run("click Activity4");
+			Run("click EnterBtn");
+			Until(() => Shown("UITarotWindow") && TarotManager.GetInstance().ActiveIdx == 0, "the tarot cards");
+			Run("click " + UI + "UITarotWindow/Panel/PanelCard/TarotCard0/SpriteActiveEffect");
+			Until(() => TarotManager.GetInstance().ActiveIdx == 1, "the next card");
+			Assert.Equal(1, TarotManager.GetInstance().ShowCount);
+			lock (Server.Store)
+				Assert.Contains(GameServer.Items.Of(Hero).Bag, it => it != null && it.Type == 111101u);
+		}
+
 		const string UI = "UIRoot(Clone)/Camera/";
 
-		// The hall manager subscribes to the game that made it: one run of the program makes it once
-		// (the old one is dropped without its finaliser, which would unsubscribe from the new game),
+		// The hall, arena and city managers subscribe to the game that made them: one run of the program makes them
+		// once (an old one is dropped without its finaliser, which would unsubscribe from the new game),
 		public TeamsTests()
 		{
-			FieldInfo hall = typeof(UIHallMgr).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic);
-			if (hall.GetValue(null) != null)
-				System.GC.SuppressFinalize(hall.GetValue(null));
-			hall.SetValue(null, null);
+			foreach (System.Type t in new[] { typeof(UIHallMgr), typeof(UIArenaMgr), typeof(PolisManager) })
+			{
+				FieldInfo one = t.GetFields(BindingFlags.Static | BindingFlags.NonPublic).First(f => f.FieldType == t);
+				if (one.GetValue(null) != null)
+					System.GC.SuppressFinalize(one.GetValue(null));
+				one.SetValue(null, null);
+			}
+			typeof(PolisManager).GetField("HasReqPolisInfo", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			// so are the listeners of the character's details (the city window of an earlier run)
 			typeof(DBActor).GetField("OnPlayerInfoCallback", BindingFlags.Static | BindingFlags.Public).SetValue(null, null);
 		}
@@ -82,6 +117,54 @@ namespace Game.Tests.Teams
 			Run("click OkBtn");
 			Until(() => TeamManager.GetInstance().GetMyTeamInformation() == null, "the team gone");
 			Assert.Null(MyTeam());
+		}
+
+		[Fact]
+		public void TheRankBattleMatchesAnotherTeam()
+		{
+			Character bear = Seed("other", "Bear", 30);
+			lock (Server.Store)
+				Team.Add(Server.Store, "Bears", bear);
+			EnterWorld(25);
+			CreateTeam("Wolves");
+			TeamFunction(0);
+			Until(() => Shown("UITeamChallengeWindow"), "the rank battle window");
+			Run("click ButtonMatch");
+			Until(() => TeamManager.GetInstance().GetEnemyTeamInformation() != null && Says("Bears"), "the matched team");
+			Assert.Equal(4, MyTeam().ChallengeTimes);
+		}
+
+		[Fact]
+		public void TheTeamInstanceIsEntered()
+		{
+			EnterWorld(25);
+			CreateTeam("Wolves");
+			TeamFunction(1);
+			Until(() => Shown("UITeamInstanceWindow") && Says("山贼老巢"), "the team instance window");
+			Run("click " + UI + "UITeamInstanceWindow/PanelInstanceTable/Table/Item0/ButtonGo");
+			Until(() => ly.Game.GetInstance().CurSceneTypeID == 20101u, "the instance");
+			lock (Server.Store)
+				Assert.Equal(20101u, Hero.Scene);
+		}
+
+		[Fact]
+		public void AWornBadgeIsLevelledUp()
+		{
+			TeamRecord wolves = null;
+			EnterWorld(25, c =>
+			{
+				wolves = Team.Add(Server.Store, "Wolves", c);
+				wolves.Level = 2;
+				wolves.BadgesOf(c)[0] = 70001;
+			});
+			Run("click TeamButton");
+			Until(() => Shown("UITeamWindow"), "the team window");
+			TeamFunction(2);
+			Until(() => Shown("UITeamBagWindow"), "the badge window");
+			Run("click ButtonLevelup");
+			Until(() => TeamManager.GetInstance().GetMyMemberInfo().badge.badge_items[0] == 70002u, "the levelled badge");
+			lock (Server.Store)
+				Assert.Equal(70002u, wolves.BadgesOf(Hero)[0]);
 		}
 
 		[Fact]
@@ -177,6 +260,24 @@ namespace Game.Tests.Teams
 		}
 
 		[Fact]
+		public void ACreatedHallRoomIsStartedIntoItsInstance()
+		{
+			EnterWorld(22);
+			OpenCompetitive();
+			Run("click Activity0");
+			Run("click EnterBtn");
+			Until(() => Shown("UIHallWindow"), "the hall");
+			Run("click CreateRoomBtn");
+			Until(() => Shown("UIRoomCreateWindow") && Says("无尽武斗"), "the room's instances");
+			Run("click 20201");
+			Until(() => Shown("UIRoomWindow"), "the room");
+			Run("click StartBtn");
+			Until(() => ly.Game.GetInstance().CurSceneTypeID == 20201u, "the room's instance");
+			lock (Server.Store)
+				Assert.Equal(20201u, Hero.Scene);
+		}
+
+		[Fact]
 		public void A1v1QueueIsJoinedAndCancelled()
 		{
 			EnterWorld(28);
@@ -190,6 +291,22 @@ namespace Game.Tests.Teams
 			Until(() => Queued(), "the 1v1 queue");
 			Run("click " + UI + "UIGVGWindow/Matching/Info/CancelMatchBtn");
 			Until(() => !Queued(), "the cancelled queue");
+		}
+
+		// The rivals arrive in the arena manager; their slots are children of the window's missing prefab.
+		[Fact]
+		public void TheArenaLadderListsItsRivals()
+		{
+			Seed("other", "Bear", 30);
+			EnterWorld(28);
+			OpenCompetitive();
+			Run("click Activity2");
+			Run("click EnterBtn");
+			Until(() => Shown("UIArenaWindow"), "the arena window");
+			Run("click ChallengeBtn");
+			Until(() => Shown("UIChallengeWindow") && UIArenaMgr.GetInstance().RobotInfo != null, "the ladder");
+			Assert.Equal("Bear", UIArenaMgr.GetInstance().RobotInfo[0].name);
+			Assert.Equal(1u, UIArenaMgr.GetInstance().RobotInfo[0].rank_no);
 		}
 
 		bool Queued()

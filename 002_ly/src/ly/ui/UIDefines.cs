@@ -79,7 +79,7 @@ namespace ly.ui
         EXP = 1,
         GOLD = 2,
         POWER = 3,
-        TAROT = 4,
+        TAROT = 1004,
     }
 
     /// <summary>

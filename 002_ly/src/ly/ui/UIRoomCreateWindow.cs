@@ -77,9 +77,9 @@ namespace ly.ui
             }
             mAllItemObjs.Clear();
 
-            // Only GVE-type (team challenge) instances are listed. Each row's name is its instance id, and the
+            // Only GVE-type (sequence) instances are listed. Each row's name is its instance id, and the
             // button Param carries the same id for OnClickItemBtn.
-            List<DBInstance.Instance> DBInstances = db.GetInstancesByType((int)zenvodor.app.scene.InstanceRuleType.IRT_TEAM_CHALLENGE);
+            List<DBInstance.Instance> DBInstances = db.GetInstancesByType((int)zenvodor.app.scene.InstanceRuleType.IRT_SEQUENCE);
             foreach (DBInstance.Instance inst in DBInstances)
             {
                 GameObject go = (GameObject)UnityEngine.Object.Instantiate(mItemObj);

@@ -2,12 +2,13 @@ namespace zenvodor.app
 {
     public class EnumDef
     {
-        // The team's member lists by battle kind (TeamManager.mBattleMemberGroup).
+        // The team's member lists by battle kind (TeamManager.mBattleMemberGroup), as the windows ask for them:
+        // the team instance's 0, the rank battle's own 1 and its enemy 2.
         public enum TeamBattleType
         {
             TeamBattleType_ManorFight = 1,
-            TeamBattleType_TeamSequnce = 2,
-            TeamBattleType_ManorPKEnemy = 3,
+            TeamBattleType_TeamSequnce = 0,
+            TeamBattleType_ManorPKEnemy = 2,
         }
 
         public enum TeamApplyState

@@ -18,14 +18,15 @@ namespace zenvodor.app.scene
         IRT_PREY = 11,
     }
 
-    // Scene ids of the fake (client-drawn) scenes, after camp war 1006, guild war 1007 and cross 1008 (Game, CrossServerState).
+    // Scene ids of the fake (client-drawn) scenes: those that the windows enter (the team's rank battle 2222 and
+    // its instance 3333 in UITeamWindow, the city 1010 in UIMainmapWindow) and the two of CrossServerState.
     public enum ESceneFakeType
     {
-        ESFT_TeamFake = 1009,
-        ESFT_TeamFightingFake = 1010,
-        ESFT_ChatRoomFake = 1011,
-        ESFT_ChallengeFake = 1012,
-        ESFT_ChallengeTeamFake = 1013,
+        ESFT_TeamFake = 3333,
+        ESFT_TeamFightingFake = 2222,
+        ESFT_ChatRoomFake = 1010,
+        ESFT_ChallengeFake = 1008,
+        ESFT_ChallengeTeamFake = 1009,
         ESFT_YWFake1 = 1014,
     }
 }

@@ -1,0 +1,224 @@
+// Stand-in of the game server's quest family (see Server.cs): the quests of quest.csv that a character may accept,
+// has accepted and has finished. A new character may accept the first quest of each chain (one that no quest names
+// as its next) and the daily quests (type 3); an accepted quest is done at once when the table asks nothing to
+// complete it, otherwise once a paid auto-finish is asked; a committed one is finished and its next quest may be
+// accepted; an abandoned one may be accepted again; a refresh offers every daily not accepted again. At each
+// scene entry the lists are sent, with the finished instances (both go to the client's quest manager). Not the
+// real server's rules: no kills or talks are counted, no rewards given and no costs taken.
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Net;
+using zenvodor.protocol;
+
+namespace GameServer
+{
+	public static class Quest
+	{
+		// What the stand-in holds of a character's quests: the acceptable ones, the accepted ones with their status
+		// (1 accepted, 2 done), and the finished ones.
+		public class Book
+		{
+			public readonly List<ushort> CanAccept = new List<ushort>();
+			public readonly Dictionary<ushort, byte> Active = new Dictionary<ushort, byte>();
+			public readonly List<ushort> Finished = new List<ushort>();
+			public bool Started;
+		}
+
+		const byte kAccepted = 1, kDone = 2;
+		const int kDaily = 3;
+
+		static readonly ConditionalWeakTable<Character, Book> sBooks = new ConditionalWeakTable<Character, Book>();
+
+		public static Book Of(Character c)
+		{
+			Book book = sBooks.GetOrCreateValue(c);
+			if (!book.Started)
+			{
+				book.Started = true;
+				book.CanAccept.AddRange(Firsts());
+			}
+			return book;
+		}
+
+		public static void Register(Server server)
+		{
+			server.On(c2ss.kMSGIDX_REQ_QUEST_ACCEPT, OnAccept);
+			server.On(c2ss.kMSGIDX_REQ_QUEST_COMMIT, OnCommit);
+			server.On(c2ss.kMSGIDX_REQ_QUEST_ABANDON, OnAbandon);
+			server.On(c2ss.kMSGIDX_REQ_QUEST_TACH_REFRESH, OnRefresh);
+			server.On(c2ss.kMSGIDX_REQ_QUEST_TACH_AUTO_FINISH, OnAutoFinish);
+		}
+
+		static csv.Table Table()
+		{
+			return Items.Table("quest");
+		}
+
+		static int Type(ushort quest)
+		{
+			return int.Parse(Table().Select(quest.ToString(), "quest_type"));
+		}
+
+		// The quests that start a chain, and the dailies.
+		static List<ushort> Firsts()
+		{
+			csv.Table t = Table();
+			HashSet<string> led = new HashSet<string>();
+			for (int row = 0; row < t.Count; row++)
+				led.Add(t.Select(row, "next_quest_idx"));
+			List<ushort> firsts = new List<ushort>();
+			for (int row = 0; row < t.Count; row++)
+			{
+				if (!led.Contains(t.Select(row, "type_idx")) || t.Select(row, "quest_type") == kDaily.ToString())
+					firsts.Add(ushort.Parse(t.Select(row, "type_idx")));
+			}
+			return firsts;
+		}
+
+		// At each scene entry: the accepted quests, the acceptable ones, the finished ones, then the instances.
+		public static void OnEnterScene(Session s)
+		{
+			Book book = Of(s.Character);
+			ByteArray active = new ByteArray();
+			active.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_ACTIVE_QUEST_LIST).ToBin());
+			active.Put((ushort)book.Active.Count);
+			foreach (KeyValuePair<ushort, byte> q in book.Active)
+			{
+				active.Put(q.Key);
+				active.Put(q.Value);
+				for (int i = 0; i < 4; i++)
+					active.Put((short)0);
+			}
+			s.Send(active.GetData());
+			SendCanAccept(s, book.CanAccept, false);
+			ByteArray finished = new ByteArray();
+			finished.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_FINISHED_QUEST_LIST).ToBin());
+			finished.Put((ushort)book.Finished.Count);
+			foreach (ushort q in book.Finished)
+				finished.Put(q);
+			s.Send(finished.GetData());
+			Instance.OnEnterScene(s);
+		}
+
+		static void SendCanAccept(Session s, List<ushort> quests, bool clean)
+		{
+			ByteArray bin = new ByteArray();
+			bin.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_CAN_ACCEPT_QUEST_LIST).ToBin());
+			bin.Put((byte)(clean ? 1 : 0));
+			bin.Put((ushort)quests.Count);
+			foreach (ushort q in quests)
+				bin.Put(q);
+			s.Send(bin.GetData());
+		}
+
+		static void SendStatus(Session s, ushort quest, byte status)
+		{
+			ByteArray bin = new ByteArray();
+			bin.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_QUEST_UPDATED).ToBin());
+			bin.Put(quest);
+			bin.Put(status);
+			for (int i = 0; i < 4; i++)
+				bin.Put((short)0);
+			s.Send(bin.GetData());
+		}
+
+		static void SendRemove(Session s, ushort quest, byte reason)
+		{
+			ByteArray bin = new ByteArray();
+			bin.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_QUEST_REMOVE_QUEST).ToBin());
+			bin.Put(reason);
+			bin.Put(quest);
+			s.Send(bin.GetData());
+		}
+
+		// The quest id of a request that carries only one.
+		static ushort Requested(Session s, ByteArray bin)
+		{
+			PackBaseCTS head = new PackBaseCTS(0);
+			head.FromBin(bin);
+			ushort quest;
+			bin.Get_(out quest);
+			return quest;
+		}
+
+		static void OnAccept(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			ushort quest = Requested(s, bin);
+			Book book = Of(s.Character);
+			if (!book.CanAccept.Remove(quest))
+			{
+				ByteArray fail = new ByteArray();
+				fail.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_QUEST_ACCEPT_FAIL).ToBin());
+				fail.Put(quest);
+				s.Send(fail.GetData());
+				return;
+			}
+			byte status = Table().Select(quest.ToString(), "count_complete_required") == "0" ? kDone : kAccepted;
+			book.Active[quest] = status;
+			SendStatus(s, quest, status);
+		}
+
+		static void OnCommit(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			ushort quest = Requested(s, bin);
+			Book book = Of(s.Character);
+			byte status;
+			if (!book.Active.TryGetValue(quest, out status) || status != kDone)
+				return;
+			book.Active.Remove(quest);
+			book.Finished.Add(quest);
+			SendRemove(s, quest, 0);
+			ushort next = ushort.Parse(Table().Select(quest.ToString(), "next_quest_idx"));
+			if (next != 0 && Table().RecordExist(next.ToString()))
+			{
+				book.CanAccept.Add(next);
+				SendCanAccept(s, new List<ushort> { next }, false);
+			}
+		}
+
+		static void OnAbandon(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			ushort quest = Requested(s, bin);
+			Book book = Of(s.Character);
+			if (!book.Active.Remove(quest))
+				return;
+			book.CanAccept.Add(quest);
+			SendStatus(s, quest, 0);
+		}
+
+		// The paid auto-finish of an accepted daily: it is done.
+		static void OnAutoFinish(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			ushort quest = Requested(s, bin);
+			Book book = Of(s.Character);
+			byte status;
+			if (!book.Active.TryGetValue(quest, out status) || status != kAccepted)
+				return;
+			book.Active[quest] = kDone;
+			SendStatus(s, quest, kDone);
+		}
+
+		// A refresh: every daily that is not accepted is offered again, committed ones too (the client drops its
+		// unaccepted ones first).
+		static void OnRefresh(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			Book book = Of(s.Character);
+			foreach (ushort q in Firsts())
+			{
+				if (Type(q) == kDaily && !book.Active.ContainsKey(q) && !book.CanAccept.Contains(q))
+					book.CanAccept.Add(q);
+			}
+			SendCanAccept(s, book.CanAccept.FindAll(q => Type(q) == kDaily), true);
+		}
+	}
+}

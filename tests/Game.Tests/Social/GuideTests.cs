@@ -1,0 +1,73 @@
+using System.Linq;
+using System.Reflection;
+using ly;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Social
+{
+	/// <summary>Job 71: the tutorials. The first instance shows the control guide in the hint window; holding the
+	/// joystick finishes it, and the guide's progress is saved to the server. A window guide starts on low stamina.</summary>
+	[Collection("Engine")]
+	public class GuideTests : SocialTest
+	{
+		public GuideTests()
+		{
+			// made once by one run of the program, subscribed to that run's events
+			typeof(GuideManager).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(WindowGuideManager).GetField("SInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		}
+
+		/// <summary>On a device: the joystick is read only outside the editor.</summary>
+		void EnterNetWorld()
+		{
+			Hero = Seed("tester", "Hero", 12);
+			LogIn("tester", "--mode", "Net");
+			PickFirstCharacter();
+		}
+
+		[Fact]
+		public void TheControlGuideOfTheFirstInstanceIsDoneByHoldingTheJoystick()
+		{
+			EnterNetWorld();
+			// the player runs to the instance portal (the help's and the goals' jump), and the engine's collision there
+			((ly.ui.UIMainmapWindow)ly.ui.UIManager.GetInstance().GetWindow("UIMainmapWindow")).GotoInstPortal();
+			Start.Frames(20);
+			Actor me = ly.Game.GetInstance().GetLocalPlayer();
+			me.gameObject.layer = LayerMask.NameToLayer("Player");
+			Object.FindObjectsOfType<PortalColliderComponent>().Single(p => p.TargetID == 0)
+				.SendMessage("OnTriggerEnter", me.GetComponent<Collider>());
+			Until(() => Shown("UIInstanceMapWindow"), "the instance map");
+			Run("click Hole0");
+			Run("click EnterInstBtn");
+			Until(() => Shown("UIHintWindow"), "the control guide");
+			Assert.Contains("按住左边移动。", Shown());
+			Assert.Equal(0, GuideManager.GetInstance().GuideProcess);
+
+			Run("touch 100 100 5");
+			Until(() => GuideManager.GetInstance().GuideProcess == 1, "the guide's end");
+			Until(() => GameServer.Settings.Of(Hero).reserved[0] == 1, "the saved progress");
+			Assert.Equal(1, GameServer.Settings.Of(Hero).reserved[1]);
+		}
+	
+		[Fact]
+		public void LowStaminaStartsTheMainMapsBuyStaminaGuideAndKeepsIt()
+		{
+			// the stamina that the server holds, as after a day's instances
+			Hero = Seed("tester", "Hero", 12);
+			GameServer.Items.Of(Hero).Vp = 10;
+			LogIn("tester", "--mode", "Net");
+			PickFirstCharacter();
+			Assert.Null(WindowGuideManager.GetInstance().GetWindowProgress("UIMainmapWindow"));
+			// the guide looks at the stamina on the player's next change, here a goal's reward
+			Run("click GoalBtn");
+			Until(() => Shown("UIGoalWindow"), "the goal window");
+			Run("click btnGetReward");
+			Until(() => WindowGuideManager.GetInstance().GetWindowProgress("UIMainmapWindow") != null, "the window guide");
+			Assert.Equal((uint)WindowGuideManager.GuideStep.GS_FirstBuyVP, WindowGuideManager.GetInstance().GetWindowProgress("UIMainmapWindow").CurStep);
+			string saved = System.IO.File.ReadAllText(AssetManager.GetLocalPathNoPrefix("/PlayerCfg/" + Hero.Id + "/WinGuideCfg.xml"));
+			Assert.Contains("UIMainmapWindow", saved);
+			Assert.Contains("2000001", saved);
+		}
+	}
+}
