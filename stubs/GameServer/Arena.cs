@@ -1,7 +1,7 @@
 // Stand-in of the game server's PvP matchmaking family (see Server.cs): the queue of each PvP mode
 // (1v1, 2v2, 3v3), the group leave that takes a player out of a queue or a hall room, the arena
-// ladder's rivals and the rule of each scene entered. Not the real
-// server's rules: a queued player waits until enough others are queued, and this stand-in starts no match.
+// ladder's rivals and the rule of each scene entered. Not the real server's rules: a queued player
+// waits until enough others are queued, and this stand-in starts no match or arena battle.
 using System;
 using System.Collections.Generic;
 using System.IO;

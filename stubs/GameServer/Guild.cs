@@ -1,6 +1,7 @@
 // Stand-in of the game server's guild family (see Server.cs): the guilds of this server, their
-// members and applicants, and the requests of the guild windows. Not the real server's rules: a guild
-// is made with the name that the client sent, and an application waits until it is cancelled.
+// members and applicants, skills and fiefs, and the requests of the guild windows and of the guild war.
+// Not the real server's rules: a guild is made with the name that the client sent, an application waits
+// until the leader takes it in or it is cancelled, and a fief is open to bids, or to invasion once held.
 using System;
 using System.Collections.Generic;
 using System.Linq;

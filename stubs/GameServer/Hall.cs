@@ -156,7 +156,10 @@ namespace GameServer
 			if (System.Array.TrueForAll(r.Seats, c => c == null))
 				Of(s.Server.Store).Remove(r);
 			else if (r.Leader == s.Character)
+			{
 				r.Leader = System.Array.Find(r.Seats, c => c != null);
+				r.Status[System.Array.IndexOf(r.Seats, r.Leader)] = SlotStatus.SS_GAMING;
+			}
 		}
 
 		static HallRoom Mine(Session s)

@@ -3,8 +3,9 @@
 // client has loaded it, and its exit leads back to the map it came from; an auto-clear is started and stopped. The
 // instance is won once the client has reported dead every monster that the instance's table places (the reward is
 // the table's, the drawn item one of its items), a time-limited one runs out after the table's time, relive and
-// bought time are granted, and the finished instances are held and sent at each scene entry. Not the real server's
-// rules: no monster AI, damage, stars, costs or auto-clear results are worked out here.
+// bought time are granted, and the finished instances are held and sent at each scene entry; a sped-up auto-clear
+// ends at once with the table's rewards for each run. Not the real server's rules: no monster AI, damage, stars,
+// costs or bag space are worked out here.
 using System;
 using System.IO;
 using System.Text;
@@ -26,6 +27,7 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_PVE_GAME_SCENE_LOADED, OnSceneLoaded);
 			server.On(c2ss.kMSGIDX_REQ_START_INSTANCE_HOOK, OnStartHook);
 			server.On(c2ss.kMSGIDX_REQ_STOP_INSTANCE_HOOK, OnStopHook);
+			server.On(c2ss.kMSGIDX_REQ_INSTANCE_HOOK_SPEED_UP, OnSpeedUpHook);
 			server.On(c2ss.kMSGIDX_REQ_EXIT_INSTANCE, OnExit);
 			server.On(c2ss.kMSGIDX_REQ_DEATH_NOTIFY, OnDeath);
 			server.On(c2ss.kMSGIDX_REQ_HANDLE_INSTANCE_REWARD, OnReward);
@@ -103,6 +105,35 @@ namespace GameServer
 			hook.Instance = 0;
 			hook.Count = 0;
 			s.Send(new PackBaseSTC(ss2c.KMSGIDX_NOTIFY_STOP_INSTANCE_HOOK).ToBin());
+		}
+
+		// A speed-up ends the auto-clear at once: each run asked for brings the table's rewards and its items.
+		static void OnSpeedUpHook(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			Hook hook = HookOf(s.Character);
+			XmlElement hard = Hard(hook.Instance);
+			for (uint run = 0; hard != null && run < hook.Count; run++)
+			{
+				XmlNodeList items = hard.SelectNodes("items/item");
+				// NotifyInstanceHookResult: exp, pet exp, silver, honor, success, the items
+				ByteArray rep = new ByteArray();
+				rep.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_INSTANCE_HOOK_RESULT).ToBin());
+				rep.Put(int.Parse(hard.GetAttribute("player_exp")));
+				rep.Put(0);
+				rep.Put(int.Parse(hard.GetAttribute("silver")));
+				rep.Put(int.Parse(hard.GetAttribute("honor")));
+				rep.Put((byte)1);
+				rep.Put((byte)items.Count);
+				foreach (XmlElement item in items)
+				{
+					rep.Put(uint.Parse(item.GetAttribute("type_idx")));
+					rep.Put((ushort)1);
+				}
+				s.Send(rep.GetData());
+			}
+			OnStopHook(s, bin);
 		}
 
 		// The instance at a slot of an instance map, as the game's map table lists it (maps/map/transport).
@@ -223,7 +254,6 @@ namespace GameServer
 			req.FromBin(bin);
 			req.src_attack.FromBin(bin);
 			req.dst_attack.FromBin(bin);
-			System.Console.WriteLine("DEATH " + req.dst_attack.type + " " + req.dst_attack.obj_idx);
 			Hook hook = HookOf(s.Character);
 			XmlElement hard = Hard(s.Character.Scene);
 			if (req.dst_attack.type != (byte)EUnitType.UNITTYPE_MONSTER || hard == null

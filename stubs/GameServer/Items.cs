@@ -156,7 +156,7 @@ namespace GameServer
 				gifts.Put(p.Value);
 			}
 			s.Send(gifts.GetData());
-			//Godhoods.OnEnterScene(s);
+			Godhoods.OnEnterScene(s);
 		}
 
 		static ByteArray Header(ushort id)
@@ -466,7 +466,7 @@ namespace GameServer
 			s.Send(reply.GetData());
 		}
 
-		// A pending gift package is opened: its goods of gift_package_template.csv go into the bag.
+		// A pending gift package is opened: its items (the type 2 entries of gift_package_template.csv) go into the bag.
 		static void OnDrawGiftPackage(Session s, ByteArray bin)
 		{
 			Goods g = Read(s, bin);
@@ -480,7 +480,7 @@ namespace GameServer
 			{
 				uint item;
 				ushort amount;
-				if (gifts.Select(type.ToString(), "gift_item_type_" + i) == "1"
+				if (gifts.Select(type.ToString(), "gift_item_type_" + i) == "2"
 					&& uint.TryParse(gifts.Select(type.ToString(), "gift_item_idx_" + i), out item)
 					&& ushort.TryParse(gifts.Select(type.ToString(), "amount_value_" + i), out amount))
 					slots.Add(Add(g, item, amount));

@@ -2,10 +2,12 @@
 // that the channel reaches. Not the real server's rules: a world line goes to every character in the
 // world, a private line to the character it names; the text is passed on as the client sent it.
 // Friends: a character's friend list, kept in memory; a friend is named by the client or, for an
-// automatic add, the first character that is not yet one.
+// automatic add, the first character that is not yet one. A character added by name is told with a
+// friend notice that names who added it.
 // Mail: a character's notices, kept in memory; SendMail is how one arrives (a test's own call, as
 // the real server's senders are not rebuilt). Taking the attachment puts its items into the bag.
-// Rankings: the level ranking lists every character by level; the stand-in keeps no other scores.
+// Rankings: the level ranking lists every character by level; the stand-in keeps no other scores, so
+// in the other rankings nobody is ranked.
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -21,6 +23,7 @@ namespace GameServer
 	{
 		public ulong Id;
 		public byte Type = 2;            // the notice window lists types 2 and 7
+		public byte Content;             // EMailContentType: where the notice's Go button leads
 		public string Subject, Body;
 		public uint Flags;               // EMailFlag
 		public uint Item;                // an attached item type, 0 for none
@@ -147,7 +150,11 @@ namespace GameServer
 			if (s.Character == null)
 				return;
 			new PackBaseCTS().FromBin(bin);
-			AddFriend(s, s.Server.Store.FindCharacter(bin.GetStringData(25)));
+			Character c = s.Server.Store.FindCharacter(bin.GetStringData(25));
+			int before = Friends(s.Character).Count;
+			AddFriend(s, c);
+			if (Friends(s.Character).Count > before)
+				SendMail(s.Server, c, s.Character.Name, s.Character.Name, 0, 0, (byte)EMailContentType.EMAIL_CONTENT_TYPE_FRIEND);
 		}
 
 		static void OnAutoAddFriend(Session s, ByteArray bin)
@@ -174,9 +181,9 @@ namespace GameServer
 		}
 
 		// A mail arrives for c: kept, and shown at once when c is in the world.
-		public static Mail SendMail(Server server, Character c, string subject, string body, uint item, ushort amount)
+		public static Mail SendMail(Server server, Character c, string subject, string body, uint item, ushort amount, byte content = 0)
 		{
-			Mail m = new Mail { Subject = subject, Body = body, Item = item, Amount = amount };
+			Mail m = new Mail { Subject = subject, Body = body, Item = item, Amount = amount, Content = content };
 			if (item != 0)
 				m.Flags = (uint)EMailFlag.EMAILFLAG_NONATTACH;   // the client shows the attachment view for this flag
 			lock (server.Store)
@@ -198,7 +205,7 @@ namespace GameServer
 			bin.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_MAIL_INFO).ToBin());
 			bin.Put(m.Id);
 			bin.Put(m.Type);
-			bin.Put((byte)0);
+			bin.Put(m.Content);
 			bin.Put(m.Subject, 25);
 			bin.Put(0u);
 			bin.Put(0u);
@@ -277,7 +284,7 @@ namespace GameServer
 			ByteArray reply = new ByteArray();
 			reply.Put(new PackBaseSTC(19351).ToBin());
 			reply.Put(type);
-			reply.Put((uint)(ranked.IndexOf(s.Character) + 1));
+			reply.Put(ranked.Contains(s.Character) ? (uint)(ranked.IndexOf(s.Character) + 1) : uint.MaxValue);   // not ranked
 			reply.Put((uint)(type == kRankLevel ? s.Character.Level : 0));
 			reply.Put((byte)1);
 			reply.Put(page);

@@ -72,6 +72,8 @@ namespace Game.Tests.Server
 			SetStatic(typeof(ClientEventMgr), "sInstance");
 			SetStatic(typeof(UINotifyMessageManager), "instance");
 			DBActor.LocalActorInfo = null;
+			DBActor.OnPlayerInfoCallback = null;
+			UIMyDragObject.mCanDragSwitch = false;
 			SetStatic(typeof(PlayerPrefs), "sValues");
 		}
 

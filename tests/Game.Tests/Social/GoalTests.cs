@@ -4,12 +4,12 @@ using Xunit;
 
 namespace Game.Tests.Social
 {
-	/// <summary>Job 67: the goal window, opened from the main map, shows the goals that the server counts, and a done goal's reward is drawn once.</summary>
+	/// <summary>Job 67: the goal window, opened from the main map, shows the goals that the server counts, and a done goal's reward is drawn.</summary>
 	[Collection("Engine")]
 	public class GoalTests : SocialTest
 	{
 		[Fact]
-		public void ADoneGoalsRewardIsDrawnOnce()
+		public void ADoneGoalsRewardIsDrawn()
 		{
 			EnterWorld();
 			Run("click GoalBtn");

@@ -135,6 +135,21 @@ namespace Game.Tests.Teams
 		}
 
 		[Fact]
+		public void ABoughtRankBattleTryIsPaidInBoundGoldFirst()
+		{
+			EnterWorld(25);
+			CreateTeam("Wolves");
+			TeamFunction(0);
+			Until(() => Shown("UITeamChallengeWindow") && TeamManager.GetInstance().LeftChallengeBuyTime == 10, "the rank battle window");
+			Run("click ButtonBuy");
+			Until(() => Notice() != null && Notice().Contains("[c8c800]20[-]金币"), "the price");
+			Run("click OkBtn");
+			Until(() => TeamManager.GetInstance().LeftChallengeTime == 6, "the bought try");
+			lock (Server.Store)
+				Assert.Equal(80, GameServer.Items.Of(Hero).BindGold);
+		}
+
+		[Fact]
 		public void TheTeamInstanceIsEntered()
 		{
 			EnterWorld(25);

@@ -20,13 +20,14 @@ namespace zenvodor.app.mail
         EMAIL_CONTENT_TYPE_TEAM_CHALLENGE_RESULT = 7,
     }
 
-    // What a system mail carries.
+    // What a system mail carries: a unit attribute (UnitModType's exp, honor, gold, bind_gold, silver), with
+    // the icons UIGoalWindow gives the same values.
     public enum ECHAR_MODULUS_E
     {
-        eCHAR_MODULUS_ITEM_OVERLORD = 0,
-        eCHAR_MODULUS_ITEM_WARRIOR = 1,
-        eCHAR_MODULUS_MONEY = 2,
-        eCHAR_MODULUS_BINDING_MONEY = 3,
-        eCHAR_MODULUS_SYSTEM_MONEY = 4,
+        eCHAR_MODULUS_ITEM_OVERLORD = 4,
+        eCHAR_MODULUS_ITEM_WARRIOR = 8,
+        eCHAR_MODULUS_MONEY = 9,
+        eCHAR_MODULUS_BINDING_MONEY = 10,
+        eCHAR_MODULUS_SYSTEM_MONEY = 11,
     }
 }

@@ -1,0 +1,57 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Combat
+{
+	/// <summary>The quests of the quest window (issue 17's quest part): a daily quest accepted, abandoned, finished
+	/// at a price, committed, and offered again by a refresh.</summary>
+	[Collection("Engine")]
+	public class QuestTests : Server.ServerTest
+	{
+		/// <summary>The path of the daily tab's row button with that label.</summary>
+		static string Button(string label)
+		{
+			Transform t = Object.FindObjectsOfType<UILabel>().Single(l => l.name == "Label" && l.text == label
+				&& l.transform.parent.parent.name.StartsWith("Task0(")).transform.parent;
+			string path = t.name;
+			for (Transform p = t.parent; p != null; p = p.parent)
+				path = p.name + "/" + path;
+			return path;
+		}
+
+		void Press(string label, string next)
+		{
+			Run("click " + Button(label));
+			Until(() => Object.FindObjectsOfType<UILabel>().Any(l => l.name == "Label" && l.text == next), next);
+		}
+
+		[Fact]
+		public void ADailyQuestIsAcceptedAbandonedFinishedAtAPriceCommittedAndOfferedAgain()
+		{
+			GameServer.Character hero = Seed("tester", "Hero", 25);
+			LogIn("tester", "--mode", "Editor,Net");
+			PickFirstCharacter();
+			Run("click UIRoot(Clone)/Camera/UIMainmapWindow/TaskBtn");
+			// (the window's prefab makes its three tabs one radio group)
+			foreach (UICheckbox tab in Object.FindObjectsOfType<UICheckbox>().Where(c => c.name.EndsWith("Chkbox")))
+				tab.radioButtonRoot = tab.transform.parent;
+			Run("click ScheduleChkbox");
+			Until(() => Says("【日常】日常：木桩练习"), "the daily quest");
+			Press("接受任务", "放弃任务");
+			Press("放弃任务", "接受任务");
+			Press("接受任务", "立即完成");
+			Run("click " + Button("立即完成"));
+			Assert.Contains("20", Notice());
+			Run("click OkBtn");
+			Until(() => Says("完成任务"), "the finished quest");
+			Run("click " + Button("完成任务"));
+			Until(() => !Says("【日常】"), "the committed quest");
+			Assert.Contains((ushort)101, GameServer.Quest.Of(hero).Finished);
+			Run("click RefreshBtn");
+			Assert.Contains("刷新日常任务", Notice());
+			Run("click OkBtn");
+			Until(() => Says("接受任务"), "the daily quest offered again");
+		}
+	}
+}

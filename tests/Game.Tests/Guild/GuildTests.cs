@@ -1,0 +1,316 @@
+using System.Linq;
+using ly;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Guild
+{
+	/// <summary>Jobs 43–47: the guild list, creation, management, donations, skills and the guild war (and the guild level gate).</summary>
+	[Collection("Engine")]
+	public class GuildTests : Pets.MainMapTest
+	{
+		[Fact]
+		public void ALowCharacterIsToldTheGuildLevel()
+		{
+			EnterWorld(17);
+			Run("click TeamBtn");
+			Until(() => Says("角色18级开放公会。"), "the guild level message");
+			Assert.False(Shown("UIGuildListWindow"));
+		}
+
+		const string Create = "UIRoot(Clone)/Camera/UIGuildCreateWindow/Panel/";
+		const string Window = "UIRoot(Clone)/Camera/UIGuildWindow/Panel/";
+
+		/// <summary>A character that may found a guild opens the guild list and its creation.</summary>
+		void OpenCreation(short level = 18)
+		{
+			EnterWorld(level, c => { GameServer.Goods g = GameServer.Items.Of(c); g.Silver = 500000; g.VipLevel = 1; });
+			Run("click TeamBtn");
+			Until(() => Shown("UIGuildListWindow"), "the guild list");
+			Run("click UIRoot(Clone)/Camera/UIGuildListWindow/Panel/ButtonCreate");
+			Until(() => Shown("UIGuildCreateWindow"), "the guild creation");
+		}
+
+		/// <summary>The character founds the guild Knights and waits in its window.</summary>
+		void Found(short level = 18)
+		{
+			OpenCreation(level);
+			Run("type " + Create + "Input Knights");
+			Run("click " + Create + "ButtonCreate");
+			Until(() => Shown("UIGuildWindow") && GuildManager.GetInstance().GetMyMemberInfo() != null, "the guild window");
+		}
+
+		/// <summary>The program started again, and another account's first character on the main map.</summary>
+		void Relog(string account)
+		{
+			Net.NetClient.GetBaseClient().Stop();
+			StandIn.Reset();
+			ResetSingletons();
+			LogIn(new string('\b', 6) + account);  // the login window shows the last account: erased first
+			PickFirstCharacter();
+		}
+
+		const string Popup = "UIRoot(Clone)/Camera/UIFriendPopUpWindow/Panel/PanelInsider/";
+
+		/// <summary>An entry of the guild window's menu.</summary>
+		void Menu(int entry)
+		{
+			Run("click " + Window + "PanelBaseInfo/PanelButtons/1ButtonManager");
+			Until(() => Shown("UIFriendPopUpWindow"), "the guild menu");
+			Run("click " + Popup + "Button" + entry);
+		}
+
+		const string Manager = "UIRoot(Clone)/Camera/UIGuildManagerWindow/Panel/PanelContent/";
+
+		/// <summary>Ally applies to Hero's guild Knights, and Hero lets him in from the manager window.</summary>
+		GameServer.Character TakeIn()
+		{
+			GameServer.Character ally = Seed("ally", "Ally", 18);
+			Found();
+			Relog("ally");
+			Run("click TeamBtn");
+			Until(() => Shown("UIGuildListWindow") && Says("申请加入"), "the guild list");
+			Run("click " + Item + "ButtonOp");
+			Until(() => GameServer.Guild.Of(Server.Store).Single().Applicants.Contains(ally), "the application");
+			Relog("tester");
+			Run("click TeamBtn");
+			Until(() => Shown("UIGuildWindow") && GuildManager.GetInstance().GetMyMemberInfo() != null, "the guild window");
+			Menu(0);
+			Until(() => Shown("UIGuildManagerWindow") && Says("Ally"), "the applicant");
+			Run("click UIRoot(Clone)/Camera/UIGuildManagerWindow/Panel/PanelButtons/CheckboxApplyManager");
+			Run("click " + Manager + "PanelApplyManager/PanelView/PanelTable/Item/Checkbox");
+			Run("click " + Manager + "PanelApplyManager/ButtonPass");
+			Until(() => GuildManager.GetInstance().GetMemberInfo(ally.Id)?.rank_idx == 4, "the new member");
+			Assert.Contains(ally, GameServer.Guild.Of(Server.Store).Single().Members);
+			return ally;
+		}
+
+		const string Item = "UIRoot(Clone)/Camera/UIGuildListWindow/Panel/PanelView/PanelTable/Item00001/";
+
+		static string Label(string path)
+		{
+			return PlayerStart.Find(path).GetComponent<UILabel>().text;
+		}
+
+		[Fact]
+		public void AGuildOfTheListIsAppliedToAndCancelled()
+		{
+			GameServer.Account other = Server.Store.AddAccount("other", null, null);
+			GameServer.GuildRecord alpha = GameServer.Guild.Add(Server.Store, "Alpha", Server.Store.AddCharacter(other, "Boss", 1));
+			EnterWorld(18);
+			Run("click TeamBtn");
+			Until(() => Shown("UIGuildListWindow") && Says("申请加入"), "the guild list");
+
+			Run("click " + Item + "ButtonOp");
+			Until(() => Label(Item + "ButtonOp/Label") != "#u申请加入#n", "the application");
+			Assert.Contains(Hero, alpha.Applicants);
+
+			Run("click " + Item + "ButtonOp");
+			Until(() => Label(Item + "ButtonOp/Label") == "#u申请加入#n", "the cancelled application");
+			Assert.Empty(alpha.Applicants);
+		}
+
+		[Fact]
+		public void ACreatedGuildNeedsANameOfFourToEighteenBytes()
+		{
+			OpenCreation();
+			Run("type " + Create + "Input Abc");
+			Run("click " + Create + "ButtonCreate");
+			Until(() => Says("请输入名称。"), "the name's refusal");
+			Assert.Empty(GameServer.Guild.Of(Server.Store));
+
+			Run("type " + Create + "Input d");
+			Run("click " + Create + "ButtonCreate");
+			Until(() => GuildManager.GetInstance().GetMyGuildInfo() != null, "the guild");
+			Assert.Equal("Abcd", GuildManager.GetInstance().GetMyGuildInfo().name);
+			Assert.Same(Hero, GameServer.Guild.Of(Server.Store).Single().Leader);
+			Until(() => Shown("UIGuildWindow"), "the guild window");
+		}
+
+		[Fact]
+		public void TheLeaderChangesTheNotice()
+		{
+			Found();
+			Run("type " + Window + "PanelNotice/Input Meet at eight");
+			Run("click " + Window + "PanelNotice/Panel/ButtonModifyNotice");
+			Until(() => GuildManager.GetInstance().GetMyGuildInfo().notice == "Meet at eight", "the new notice");
+			Assert.Equal("Meet at eight", GameServer.Guild.Of(Server.Store).Single().Notice);
+		}
+
+		/// <summary>A donation from the donate window that the guild window opens.</summary>
+		void Donate(string input, string count)
+		{
+			Run("click " + Window + "PanelBaseInfo/PanelRank/ButtonDonate");
+			Until(() => Shown("UIGuildDonateWindow"), "the donate window");
+			Run("type UIRoot(Clone)/Camera/UIGuildDonateWindow/Panel/Input" + input + " " + count);
+			Run("click UIRoot(Clone)/Camera/UIGuildDonateWindow/Panel/ButtonDonate" + input);
+		}
+
+		[Fact]
+		public void SilverDonatedGoesToTheFund()
+		{
+			Found();
+			Donate("Silver", "3");
+			Until(() => GuildManager.GetInstance().GetMyGuildInfo().fund == 3 && DBActor.LocalActorInfo.silver == 470000, "the donation");
+			Assert.Equal(470000, GameServer.Items.Of(Hero).Silver);
+			Assert.Equal("3", Label("UIRoot(Clone)/Camera/UIGuildWindow/LabelFund"));
+		}
+
+		[Fact]
+		public void TheGuildRisesALevelForItsFund()
+		{
+			Found();
+			Menu(1);
+			Until(() => Shown("UIGuildLevelUpWindow"), "the level-up window");
+			Assert.Contains("[ff0000]500[-]", Label(LevelUp + "LabelLevelUpInfo"));
+			Run("click " + LevelUp + "ButtonLevelUp");
+			Donate("Gold", "100");
+			Until(() => !Label(LevelUp + "LabelLevelUpInfo").Contains("[ff0000]"), "the fund");
+			Assert.Equal((byte)1, GameServer.Guild.Of(Server.Store).Single().Level);
+			Run("click " + LevelUp + "ButtonLevelUp");
+			Until(() => GuildManager.GetInstance().GetMyGuildInfo().level == 2, "the new level");
+			Assert.Equal(0u, GameServer.Guild.Of(Server.Store).Single().Fund);
+			Assert.Contains("军团等级 : 2", Label(LevelUp + "LabelLevelUpInfo"));
+		}
+
+		const string LevelUp = "UIRoot(Clone)/Camera/UIGuildLevelUpWindow/Panel/";
+
+		/// <summary>The manager window's rank menu for a member's row, found by the name it shows.</summary>
+		void RankMenu(string name)
+		{
+			Transform table = PlayerStart.Find(Manager + "PanelPosManager/PanelView/PanelTable").transform;
+			UILabel label = Object.FindObjectsOfType<UILabel>().Single(l => l.text == name && l.transform.parent.parent == table);
+			UICamera.Click(label.transform.parent.Find("Op").gameObject);
+			Until(() => Shown("UIFriendPopUpWindow"), "the rank menu");
+		}
+
+		[Fact]
+		public void TheLeaderAppointsAMemberAndPutsHimOut()
+		{
+			GameServer.Character ally = TakeIn();
+			Run("click UIRoot(Clone)/Camera/UIGuildManagerWindow/Panel/PanelButtons/CheckboxPosManager");
+			RankMenu("Ally");
+			Run("click " + Popup + "Button1");
+			Until(() => GuildManager.GetInstance().GetMemberInfo(ally.Id).rank_idx == 2, "the vice leader");
+			Assert.Equal((byte)2, GameServer.Guild.Of(Server.Store).Single().Ranks[ally]);
+			Assert.True(Says("副团长"));
+			RankMenu("Ally");
+			Run("click " + Popup + "Button4");
+			Until(() => Notice() == "确定开除该成员吗?", "the confirmation");
+			Run("click OkBtn");
+			Until(() => GuildManager.GetInstance().GetMemberInfo(ally.Id) == null, "the dismissal");
+			Assert.DoesNotContain(ally, GameServer.Guild.Of(Server.Store).Single().Members);
+		}
+
+		[Fact]
+		public void AMemberLeavesTheGuild()
+		{
+			GameServer.Character ally = TakeIn();
+			Relog("ally");
+			Run("click TeamBtn");
+			Until(() => Shown("UIGuildWindow") && GuildManager.GetInstance().GetMyMemberInfo() != null, "the guild window");
+			Menu(2);
+			Until(() => Notice() != null && Notice().StartsWith("退出军团后将清空你的军团贡献"), "the confirmation");
+			Run("click OkBtn");
+			Until(() => GuildManager.GetInstance().GetMyGuildInfo() == null, "the leave");
+			Assert.Equal(new[] { Hero }, GameServer.Guild.Of(Server.Store).Single().Members);
+		}
+
+		const string Skill = "UIRoot(Clone)/Camera/UIGuildSkillWindow/Panel/";
+
+		[Fact]
+		public void AResearchedSkillIsLearnt()
+		{
+			Found();
+			Donate("Gold", "100");
+			Until(() => GuildManager.GetInstance().GetMyGuildInfo().fund == 500, "the donation");
+			Run("click " + Window + "PanelBaseInfo/PanelButtons/3ButtonSkill");
+			Until(() => Shown("UIGuildSkillWindow"), "the skill window");
+			Run("click " + Skill + "CheckboxStudy");
+			Until(() => Says("公会强身(0/1)"), "the skill list");
+			Run("click " + Skill + "PanelRight/ButtonResearch");
+			Until(() => Label(Skill + "PanelRight/LabelSkillName") == "公会强身(1/1)", "the research");
+			Assert.Equal(501001u, GameServer.Guild.Of(Server.Store).Single().Skills.Single());
+			Run("click " + Skill + "CheckboxLearn");
+			Until(() => Label(Skill + "PanelRight/LabelSkillName") == "公会强身(0/1)", "the learning tab");
+			Run("click " + Skill + "PanelRight/ButtonLearn");
+			Until(() => Label(Skill + "PanelRight/LabelSkillName") == "公会强身(1/1)", "the learnt skill");
+			Assert.Contains(501001u, GameServer.Skills.Of(Hero).Learnt);
+		}
+
+		const string Activity = "UIRoot(Clone)/Camera/UIGuildActivityWindow/Panel/PanelItemTable/Table/Item1/ButtonGo";
+
+		[Fact]
+		public void ALowLeaderIsToldTheGuildWarLevel()
+		{
+			Found();
+			Run("click " + Window + "PanelBaseInfo/PanelButtons/2ButtonActivity");
+			Until(() => Shown("UIGuildActivityWindow"), "the guild activities");
+			Run("click " + Activity);
+			Until(() => Says("帮战活动35级开放"), "the guild war level message");
+			Assert.False(Shown("UIGuildWarWindow"));
+		}
+
+		/// <summary>A guild leader (who first does what inGuild does) enters the guild war from the guild's activities and
+		/// pages to its second fief.</summary>
+		void EnterWar(System.Action inGuild = null)
+		{
+			GuildWarManager.SLastSelectID = 0;  // no fief chosen yet, as each run of the program starts
+			Found(35);
+			if (inGuild != null)
+				inGuild();
+			Run("click " + Window + "PanelBaseInfo/PanelButtons/2ButtonActivity");
+			Until(() => Shown("UIGuildActivityWindow"), "the guild activities");
+			Run("click " + Activity);
+			Until(() => Shown("UIGuildWarWindow"), "the guild war");
+			Run("click UIRoot(Clone)/Camera/UIGuildWarWindow/PanelRoot/Panels/RightShift/IBShift");
+		}
+
+		const string Fief = "UIRoot(Clone)/Camera/UIGuildWarWindow/PanelRoot/Panels/DragPanel/ScrollPanel/DomainPanel1/";
+
+		[Fact]
+		public void TheLeaderBidsTheGuildsFundForAFief()
+		{
+			EnterWar(() => { Donate("Gold", "100"); Until(() => GuildManager.GetInstance().GetMyGuildInfo().fund == 500, "the donation"); });
+			string bids = Fief + "Template0(Clone)/";
+			Until(() => Says("1.--"), "the bids");
+			Run("click " + bids + "IBBidup");
+			Assert.Equal("请输入竞价军团资金", Label(bids + "InputRoot/LabelTitle"));
+			Run("type " + bids + "InputRoot/Input 600");
+			Run("click " + bids + "InputRoot/IBOK");
+			Until(() => Says("公会资金不足，无法出价。"), "the fund's refusal");
+			Run("type " + bids + "InputRoot/Input \b\b\b300");
+			Run("click " + bids + "InputRoot/IBOK");
+			Until(() => Label(bids + "MyGuildBidupValue") == "我的军团已出价：[ffff00]300[-]", "the bid");
+			Assert.Equal("1.Knights", Label(bids + "RankingRoot/Label0"));
+			Assert.Equal("1.Knights", Label(bids + "RankingRoot/Label3"));
+			Assert.Equal(200u, GameServer.Guild.Of(Server.Store).Single().Fund);
+		}
+
+		[Fact]
+		public void AnInvaderMeetsTheFiefsDefender()
+		{
+			GameServer.Guild.Add(Server.Store, "Alpha", Seed("other", "Boss", 35)).Fiefs.Add(2);  // won in an earlier war
+			EnterWar();
+			Until(() => Says("Alpha的军团领地"), "the fief's holder");
+			Run("click " + Fief + "Template1(Clone)/InvasionIBRoot/IBJoinToInvasion");
+			Until(() => Shown("UIGuildWarBattleWindow") && Says("Boss"), "the defender");
+			const string Battle = "UIRoot(Clone)/Camera/UIGuildWarWindow/UIGuildWarBattleWindow/Panel/";
+			Assert.Equal("Hero", Label(Battle + "MyPhoto/LabelName"));
+			Assert.Equal("3", Label(Battle + "BattleInfo/BottomRoot/LabelMyLife_v"));
+			Run("click " + Battle + "BattleInfo/BottomRoot/IBLifeRecover");
+			Until(() => Says("血量已满。"), "the full hp's refusal");
+		}
+
+		[Fact]
+		public void TheLastLeaderLeavingDisbandsTheGuild()
+		{
+			Found();
+			Menu(2);
+			Until(() => Notice() == "现在退出军团，军团将解散，是否确认?", "the confirmation");
+			Run("click OkBtn");
+			Until(() => GuildManager.GetInstance().GetMyGuildInfo() == null, "the disbanded guild");
+			Assert.Empty(GameServer.Guild.Of(Server.Store));
+		}
+	}
+}
