@@ -1,7 +1,8 @@
 // Stand-in of the game server's PvP matchmaking family (see Server.cs): the queue of each PvP mode
 // (1v1, 2v2, 3v3), the group leave that takes a player out of a queue or a hall room, the arena
-// ladder's rivals and the rule of each scene entered. Not the real server's rules: a queued player
-// waits until enough others are queued, and this stand-in starts no match or arena battle.
+// ladder's rivals, the loot boxes that battles left a character and the rule of each scene entered.
+// Not the real server's rules: a queued player waits until enough others are queued, and this
+// stand-in starts no match or arena battle.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,12 +17,14 @@ namespace GameServer
 	public static class Arena
 	{
 		static readonly ConditionalWeakTable<Store, List<Character>[]> sQueues = new ConditionalWeakTable<Store, List<Character>[]>();
+		static readonly ConditionalWeakTable<Character, Dictionary<byte, ss2c.ReqLotteryBoxUpdate>> sBoxes = new ConditionalWeakTable<Character, Dictionary<byte, ss2c.ReqLotteryBoxUpdate>>();
 
 		public static void Register(Server server)
 		{
 			server.On(c2ss.kMSGIDX_REQ_PVP_GROUP_JOIN, OnJoin);
 			server.On(c2ss.kMSGIDX_REQ_GROUP_LEAVE, OnLeave);
 			server.On(c2ss.kMSGIDX_REQ_ARENA_CHAR_LIST, OnLadder);
+			server.On(c2ss.kMSGIDX_REQ_OPEN_BOX, OnOpenBox);
 		}
 
 		// The rule of a scene as EnterScene names it: an instance's type in the game's instance table
@@ -75,6 +78,50 @@ namespace GameServer
 				rep.Put(c != null ? (uint)(ladder.IndexOf(c) + 1) : 0u);
 				rep.Put(0);
 			}
+			s.Send(rep.GetData());
+		}
+
+		// The loot boxes that the character's battles left it, by loot type (status 1: to be opened).
+		public static Dictionary<byte, ss2c.ReqLotteryBoxUpdate> BoxesOf(Character c)
+		{
+			return sBoxes.GetValue(c, x => new Dictionary<byte, ss2c.ReqLotteryBoxUpdate>());
+		}
+
+		public static void SendBoxes(Session s)
+		{
+			foreach (ss2c.ReqLotteryBoxUpdate box in BoxesOf(s.Character).Values)
+				SendBox(s, box);
+		}
+
+		// A box to be opened gives the star stones and silver that it holds, then reads as opened.
+		static void OnOpenBox(Session s, ByteArray bin)
+		{
+			c2ss.ReqOpenBox req = new c2ss.ReqOpenBox();
+			req.FromBin(bin);
+			bin.Get_(out req.loot_type);
+			ss2c.ReqLotteryBoxUpdate box;
+			if (s.Character == null || !BoxesOf(s.Character).TryGetValue(req.loot_type, out box) || box.status != 1)
+				return;
+			Team.StarStonesOf(s.Character).Value += box.star_stone;
+			Items.Of(s.Character).Silver += box.silver;
+			Team.SendStarStones(s);
+			Items.SendMoney(s);
+			box.status = 2;
+			SendBox(s, box);
+			BoxesOf(s.Character).Remove(req.loot_type);
+		}
+
+		// ReqLotteryBoxUpdate as the client reads it, without reward items.
+		static void SendBox(Session s, ss2c.ReqLotteryBoxUpdate box)
+		{
+			ByteArray rep = new ByteArray();
+			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_ARENA_LOTTERYBOX_UPDATE).ToBin());
+			rep.Put(box.loot_type);
+			rep.Put(box.status);
+			foreach (int v in new[] { box.stuff, box.honor, box.honor_point, box.star_stone, box.silver, box.team_exp })
+				rep.Put(v);
+			rep.Put(box.have_second_send_loot);
+			rep.Put((byte)0);
 			s.Send(rep.GetData());
 		}
 

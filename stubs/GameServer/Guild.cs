@@ -37,7 +37,6 @@ namespace GameServer
 		static readonly ConditionalWeakTable<Store, List<GuildRecord>> sGuilds = new ConditionalWeakTable<Store, List<GuildRecord>>();
 		// the fief of the guild war window that each character looked at last (its bids go to it)
 		static readonly ConditionalWeakTable<Character, StrongBox<uint>> sFiefShown = new ConditionalWeakTable<Character, StrongBox<uint>>();
-		const uint kWarScene = 1007;  // the guild war's scene, which the client shows as its window
 		const byte kLives = 3;        // the lives of an invader
 		const int kHp = 100;          // his hp, full as World gives it
 
@@ -57,7 +56,6 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_GUILD_SKILL_LIST, OnSkillList);
 			server.On(c2ws.kMSGIDX_REQ_GUILD_SKILL_RESEARCH, OnSkillResearch);
 			server.On(c2ss.kMSGIDX_REQ_GUILD_SKILL_UP, OnSkillLearn);
-			server.On(c2ss.kMSGIDX_REQ_JOIN_ACTIVITY, OnJoinActivity);
 			server.On(c2ss.kMSGIDX_REQ_GUILD_WAR_FIEF_INFO, OnFiefInfo);
 			server.On(c2ss.kMSGIDX_REQ_GUILD_WAR_BIDUP, OnBidup);
 			server.On(c2ss.kMSGIDX_REQ_GUILD_WAR_JOIN_INVASION, OnJoinInvasion);
@@ -424,19 +422,6 @@ namespace GameServer
 			rep.Put(now == 0 ? next : now);
 			rep.Put(next);
 			s.Send(rep.GetData());
-		}
-
-		// Joining the guild war takes the character to its scene, as a transfer there does.
-		static void OnJoinActivity(Session s, ByteArray bin)
-		{
-			c2ss.ReqJoinActivity req = new c2ss.ReqJoinActivity();
-			req.FromBin(bin);
-			bin.Get_(out req.activity_type);
-			if (req.activity_type != (ushort)ActivityType.ACTIVITY_TYPE_GUILD_WAR)
-				return;
-			c2ss.ReqTransfer transfer = new c2ss.ReqTransfer();
-			transfer.dst_scene_type_idx = kWarScene;
-			s.Server.Dispatch(s, transfer.ToBin());
 		}
 
 		static GuildRecord Holder(Session s, uint fief)

@@ -2,10 +2,10 @@
 // entered (a scene id above 10000), the character gets the game start with its own unit, the instance plays once the
 // client has loaded it, and its exit leads back to the map it came from; an auto-clear is started and stopped. The
 // instance is won once the client has reported dead every monster that the instance's table places (the reward is
-// the table's, the drawn item one of its items), a time-limited one runs out after the table's time, relive and
-// bought time are granted, and the finished instances are held and sent at each scene entry; a sped-up auto-clear
-// ends at once with the table's rewards for each run. Not the real server's rules: no monster AI, damage, stars,
-// costs or bag space are worked out here.
+// the table's, its exp added to the character's, the drawn item one of its items), a time-limited one runs out after
+// the table's time, relive and bought time are granted, and the finished instances are held and sent at each scene
+// entry; a sped-up auto-clear ends at once with the table's rewards for each run. Not the real server's rules: no
+// monster AI, damage, stars, costs or bag space are worked out here.
 using System;
 using System.IO;
 using System.Text;
@@ -71,6 +71,9 @@ namespace GameServer
 			if (s.Character == null || s.Character.Scene < kFirstInstance)
 				return;
 			Hook hook = HookOf(s.Character);
+			if (hook.Clock != null)
+				hook.Clock.Dispose();
+			hook.Clock = null;
 			Transfer(s, hook.City, 0);
 		}
 
@@ -132,6 +135,7 @@ namespace GameServer
 					rep.Put((ushort)1);
 				}
 				s.Send(rep.GetData());
+				Level.AddExp(s, int.Parse(hard.GetAttribute("player_exp")));
 			}
 			OnStopHook(s, bin);
 		}
@@ -295,6 +299,7 @@ namespace GameServer
 				rep.Put((ushort)1);
 			}
 			s.Send(rep.GetData());
+			Level.AddExp(s, int.Parse(hard.GetAttribute("player_exp")));
 		}
 
 		// The reward draw: a free draw gets one of the instance's items, a paid one all of them (-1).

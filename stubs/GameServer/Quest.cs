@@ -4,7 +4,7 @@
 // complete it, otherwise once a paid auto-finish is asked; a committed one is finished and its next quest may be
 // accepted; an abandoned one may be accepted again; a refresh offers every daily not accepted again. At each
 // scene entry the lists are sent, with the finished instances (both go to the client's quest manager). Not the
-// real server's rules: no kills or talks are counted, no rewards given and no costs taken.
+// real server's rules: no kills or talks are counted, no rewards but the exp given (Level.cs) and no costs taken.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Net;
@@ -172,12 +172,35 @@ namespace GameServer
 			book.Active.Remove(quest);
 			book.Finished.Add(quest);
 			SendRemove(s, quest, 0);
+			Level.AddExp(s, Exp(quest, s.Character.Level));
 			ushort next = ushort.Parse(Table().Select(quest.ToString(), "next_quest_idx"));
 			if (next != 0 && Table().RecordExist(next.ToString()))
 			{
 				book.CanAccept.Add(next);
 				SendCanAccept(s, new List<ushort> { next }, false);
 			}
+		}
+
+		const string kExpReward = "0";   // QuestRewardType.eReward_exp
+
+		// The exp rewards of a quest, as the client's quest info works them out from the table's four values and the
+		// level: (a * level * level + b * level + c) * d.
+		static int Exp(ushort quest, int level)
+		{
+			csv.Table t = Table();
+			string key = quest.ToString();
+			int exp = 0, count;
+			int.TryParse(t.Select(key, "reward_count"), out count);
+			for (int i = 0; i < count; i++)
+			{
+				if (t.Select(key, "reward_" + i + "_type") != kExpReward)
+					continue;
+				float[] v = new float[4];
+				for (int j = 0; j < 4; j++)
+					float.TryParse(t.Select(key, "reward_" + i + "_value_" + j), out v[j]);
+				exp += (int)((v[0] * level * level + v[1] * level + v[2]) * v[3]);
+			}
+			return exp;
 		}
 
 		static void OnAbandon(Session s, ByteArray bin)

@@ -41,6 +41,8 @@ namespace GameServer
 			Settings.Register(this);
 			Pets.Register(this);
 			Guild.Register(this);
+			Activity.Register(this);
+			Cross.Register(this);
 			Skills.Register(this);
 			Team.Register(this);
 			Hall.Register(this);

@@ -9,6 +9,7 @@ namespace GameServer
 		public string Name;
 		public uint Vocation;          // 1..4, the class picked in UICreateActor
 		public short Level = 1;
+		public int Exp;                // the experience gathered in all, as the level table counts it
 		public uint Flags;             // ActorMyFlags; NEWFLAG_HAVEN_PLAYER once the intro was entered
 		public uint Scene = 1001;      // the map the character stands in
 

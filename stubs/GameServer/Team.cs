@@ -23,6 +23,7 @@ namespace GameServer
 		public readonly List<Character> Members = new List<Character>();
 		public readonly List<Character> Applicants = new List<Character>();
 		public readonly Dictionary<Character, uint[]> Badges = new Dictionary<Character, uint[]>();   // each member's six badge slots
+		public readonly Dictionary<Character, uint> Stars = new Dictionary<Character, uint>();        // each member's lit star level
 
 		public uint[] BadgesOf(Character c)
 		{
@@ -37,6 +38,7 @@ namespace GameServer
 	{
 		const int kPerPage = 10;   // TeamDef.MAX_TEAM_LIST_COUNT_PER_PAGE
 		static readonly ConditionalWeakTable<Store, List<TeamRecord>> sTeams = new ConditionalWeakTable<Store, List<TeamRecord>>();
+		static readonly ConditionalWeakTable<Character, StrongBox<int>> sStarStones = new ConditionalWeakTable<Character, StrongBox<int>>();
 
 		public static void Register(Server server)
 		{
@@ -51,6 +53,7 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_BUY_TEAM_CHALLENGE_TIME, OnBuyChallenge);
 			server.On(c2ss.kMSGIDX_REQ_TEAM_SEQUENCE_BATTLE, OnSequenceBattle);
 			server.On(c2ss.kMSGIDX_REQ_TEAM_BADGE_LEVELUP, OnBadgeLevelup);
+			server.On(c2ss.kMSGIDX_REQ_TEAM_STAR_LEVELUP, OnStarLevelup);
 		}
 
 		// The teams of the server that holds store.
@@ -171,9 +174,17 @@ namespace GameServer
 			OnEnterScene(s);
 		}
 
-		// The character's team, if any, once it is in the world.
+		// The character's star stones (a team's currency), held here.
+		public static StrongBox<int> StarStonesOf(Character c)
+		{
+			return sStarStones.GetValue(c, x => new StrongBox<int>());
+		}
+
+		// The character's star stones, loot boxes and team, if any, once it is in the world.
 		public static void OnEnterScene(Session s)
 		{
+			SendStarStones(s);
+			Arena.SendBoxes(s);
 			TeamRecord t = Mine(s);
 			if (t != null)
 				SendTeamData(s, t);
@@ -306,6 +317,40 @@ namespace GameServer
 			s.Send(rep.GetData());
 		}
 
+		// The next star is lit for the stones that team_star_template.csv asks of it; this stand-in
+		// draws no chance of failing.
+		static void OnStarLevelup(Session s, ByteArray bin)
+		{
+			TeamRecord t = Mine(s);
+			uint star = 0;
+			string next = t == null ? null : Items.Table("team_star_template").Select((t.Stars.TryGetValue(s.Character, out star) ? star + 1 : 1).ToString(), "require_star_stone");
+			StrongBox<int> stones = StarStonesOf(s.Character);
+			if (string.IsNullOrEmpty(next) || stones.Value < int.Parse(next))
+				return;
+			stones.Value -= int.Parse(next);
+			t.Stars[s.Character] = ++star;
+			SendStarStones(s);
+			ByteArray rep = Header((ushort)ss2c.MessageID.ID_ss2c_NotifyTeamUpdateMemberInfo);
+			rep.Put(s.Character.Id);
+			rep.Put(0u);
+			rep.Put(star);
+			rep.Put(0u);
+			s.Send(rep.GetData());
+		}
+
+		// NotifyCharModification of the star stones: one change, as its type, its size and its value.
+		internal static void SendStarStones(Session s)
+		{
+			ByteArray bin = Header(ss2c.kMSGIDX_NOTIFY_CHAR_MODIFICATION);
+			bin.Put((ushort)30);
+			bin.Put(new zenvodor.app.unit.UnitID((byte)zenvodor.app.unit.EUnitType.UNITTYPE_PLAYER, 0, s.Character.Id).ToBin());
+			bin.Put((ushort)1);
+			bin.Put((ushort)zenvodor.app.unit.UnitModType.UMT_star_stone);
+			bin.Put((byte)4);
+			bin.Put(StarStonesOf(s.Character).Value);
+			s.Send(bin.GetData());
+		}
+
 		// A bought try at the price the window showed, bound gold first.
 		static void OnBuyChallenge(Session s, ByteArray bin)
 		{
@@ -336,7 +381,7 @@ namespace GameServer
 			bin.Put(t.Notice, 61);
 		}
 
-		// TeamMemberInfoForClient as the client reads it: no honour or stars yet, the first two badge slots open.
+		// TeamMemberInfoForClient as the client reads it: no honour yet, the first two badge slots open.
 		static void PutMember(ByteArray bin, Session s, TeamRecord t, Character c)
 		{
 			bin.Put(c.Id);
@@ -346,7 +391,7 @@ namespace GameServer
 			bin.Put(0);
 			bin.Put(Playing(s, c) != null ? 1u : 0u);
 			bin.Put(0u);
-			bin.Put(0u);
+			bin.Put(t.Stars.ContainsKey(c) ? t.Stars[c] : 0u);
 			bin.Put(0u);
 			bin.Put((byte)2);
 			foreach (uint b in t.BadgesOf(c))

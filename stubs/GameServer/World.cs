@@ -54,6 +54,7 @@ namespace GameServer
 			Team.OnEnterScene(s);
 			Tarot.OnEnterScene(s);
 			Goals.OnEnterScene(s);
+			Activity.OnEnterScene(s);
 			SendScene(s);
 		}
 
@@ -81,6 +82,7 @@ namespace GameServer
 			aoi.player.level = s.Character.Level;
 			s.Send(Wire.ToBin(aoi));
 			Combat.EnterView(s);
+			Activity.OnSceneLoaded(s);
 		}
 
 		static void OnTransfer(Session s, ByteArray bin)
@@ -106,6 +108,7 @@ namespace GameServer
 			info.loc.scene_type_idx = c.Scene;
 			info.vocation_type = c.Vocation;
 			info.level = c.Level;
+			info.exp = c.Exp;
 			info.hp = info.hp_max = kHp;
 			info.mp = info.mp_max = kHp;
 			info.flags = c.Flags;

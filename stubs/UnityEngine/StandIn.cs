@@ -74,6 +74,7 @@ namespace UnityEngine
 					Time.sInFixed = false;
 				}
 			}
+			Triggers.Step();
 			Each("Update");
 			Resume(Due);
 			Each("LateUpdate");

@@ -77,7 +77,7 @@ namespace ly
             pos.x = data.pos.x / 100.0f;
             pos.z = data.pos.y / 100.0f;
             UnitID id = new UnitID();
-            id.type = (byte)UnitType.UT_MONSTER;
+            id.type = (byte)EUnitType.UNITTYPE_INVASION;
             id.obj_idx = data.obj_idx;
             // Serial index is always 0 here, so DeleteMonster must build the identical id (type,
             // obj_idx, serial 0) to match this unit.
@@ -97,7 +97,7 @@ namespace ly
         protected void DeleteMonster(uint obj_idx)
         {
             UnitID id = new UnitID();
-            id.type = (byte)UnitType.UT_MONSTER;
+            id.type = (byte)EUnitType.UNITTYPE_INVASION;
             id.obj_idx = obj_idx;
             id.serial_idx = 0;
             Game.UnitCacheInfo cacheData = new Game.UnitCacheInfo();

@@ -1,4 +1,5 @@
 using System.Linq;
+using ly;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +10,11 @@ namespace Game.Tests.Combat
 	[Collection("Engine")]
 	public class QuestTests : Server.ServerTest
 	{
+		public QuestTests()
+		{
+			CombatTests.ResetQuestManagers();
+		}
+
 		/// <summary>The path of the daily tab's row button with that label.</summary>
 		static string Button(string label)
 		{

@@ -71,6 +71,11 @@ namespace Game.Tests.Server
 			SetStatic(typeof(GlobalSettings), "msInstance");
 			SetStatic(typeof(ClientEventMgr), "sInstance");
 			SetStatic(typeof(UINotifyMessageManager), "instance");
+			SetStatic(typeof(ActivityManager), "instance");
+			SetStatic(typeof(CampWarManager), "instance");
+			if (CrossEliminateManager.mInstance != null)
+				GC.SuppressFinalize(CrossEliminateManager.mInstance);  // its finaliser would unsubscribe from the new game
+			CrossEliminateManager.mInstance = null;
 			DBActor.LocalActorInfo = null;
 			DBActor.OnPlayerInfoCallback = null;
 			UIMyDragObject.mCanDragSwitch = false;

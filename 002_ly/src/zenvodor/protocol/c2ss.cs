@@ -2976,6 +2976,7 @@ namespace zenvodor.protocol
             {
                 ByteArray arrayResult = new ByteArray();
                 arrayResult.Put(base.ToBin());
+                arrayResult.Put(area_idx);
                 return arrayResult.GetData();
             }
         }

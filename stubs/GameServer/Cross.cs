@@ -1,0 +1,297 @@
+// Stand-in of the game server's cross-server war family (see Server.cs): the tournament's state and each
+// character's line in it, shown in its scene, matching two waiting characters into a room, bets on a camp, the
+// elimination's players and bets on them, and the hall of fame's winners and their worship. The elimination is in
+// its first round open to bets while the stand-in holds its activity open. Not the real
+// server's rules: the tournament is in its battle period while the stand-in holds the cross score war open
+// (Activity.Open), the camps go by the order of the first match, and the challenges are what the record holds.
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Net;
+using zenvodor.app.activity;
+using zenvodor.app.cross_war;
+using zenvodor.protocol;
+
+namespace GameServer
+{
+	// A character's line in the tournament.
+	public class CrossRecord
+	{
+		public byte Camp;
+		public uint Score, Encourage, ChallengeTimes;
+		public uint GuessSilver;  // the silver bet on a camp
+		public byte GuessCamp;
+	}
+
+	public static class Cross
+	{
+		const uint kScene = 1008;  // CrossServerState.CrossFakeSceneID
+		const uint kHallOfFame = 1009;  // CrossServerState.CrossHallOfFrame
+		static readonly ConditionalWeakTable<Character, CrossRecord> sRecords = new ConditionalWeakTable<Character, CrossRecord>();
+		static readonly ConditionalWeakTable<Store, List<Character>> sWaiting = new ConditionalWeakTable<Store, List<Character>>();
+		static readonly ConditionalWeakTable<Store, StrongBox<uint>> sHallTime = new ConditionalWeakTable<Store, StrongBox<uint>>();
+		static readonly ConditionalWeakTable<Store, List<Character>> sStrong = new ConditionalWeakTable<Store, List<Character>>();
+		static readonly ConditionalWeakTable<Character, HashSet<uint>> sPicks = new ConditionalWeakTable<Character, HashSet<uint>>();
+		static readonly ConditionalWeakTable<Store, List<Character>> sWinners = new ConditionalWeakTable<Store, List<Character>>();
+		static readonly ConditionalWeakTable<Character, HashSet<byte>> sWorshipped = new ConditionalWeakTable<Character, HashSet<byte>>();
+
+		public static void Register(Server server)
+		{
+			server.On(c2ss.kMSGIDX_REQ_CROSS_WAR_MATCH_PLAYER, OnMatch);
+			server.On(c2ss.kMSGIDX_REQ_CROSS_WAR_WORSHIP_WINNER, OnWorship);
+			server.On(c2ss.kMSGIDX_REQ_CROSS_WAR_GUESS_LIST, OnGuessList);
+			server.On(c2ss.kMSGIDX_REQ_CROSS_WAR_GUESS_WIN_CAMP, OnGuess);
+			server.On(c2ss.kMSGIDX_REQ_CROSS_WAR_GUESS_WIN_PLAYER, OnPick);
+		}
+
+		// The players of the elimination, paired in order (the first two fight each other ...).
+		public static List<Character> Strong(Store store)
+		{
+			return sStrong.GetValue(store, s => new List<Character>());
+		}
+
+		// The players whom a character bet will win the elimination.
+		public static HashSet<uint> Picks(Character c)
+		{
+			return sPicks.GetValue(c, k => new HashSet<uint>());
+		}
+
+		// The seconds left to bet on a camp (0: no betting).
+		public static StrongBox<uint> HallTime(Store store)
+		{
+			return sHallTime.GetValue(store, s => new StrongBox<uint>());
+		}
+
+		// The winners of the last tournament, by area (the first is area 1), whom the hall of fame shows.
+		public static List<Character> Winners(Store store)
+		{
+			return sWinners.GetValue(store, s => new List<Character>());
+		}
+
+		// The areas whose winner a character worshipped.
+		public static HashSet<byte> Worshipped(Character c)
+		{
+			return sWorshipped.GetValue(c, k => new HashSet<byte>());
+		}
+
+		public static CrossRecord Of(Character c)
+		{
+			return sRecords.GetValue(c, k => new CrossRecord());
+		}
+
+		// The characters waiting for a match, first come first.
+		public static List<Character> Waiting(Store store)
+		{
+			return sWaiting.GetValue(store, s => new List<Character>());
+		}
+
+		static ByteArray Header(ushort id)
+		{
+			ByteArray bin = new ByteArray();
+			bin.Put(new PackBaseSTC(id).ToBin());
+			return bin;
+		}
+
+		// Once the tournament's scene is loaded: its period (or the elimination's round), the elimination's players and
+		// the character's bets on them, the time left to bet, then the character's line; once the hall of fame's is, its
+		// winners.
+		public static void OnSceneLoaded(Session s)
+		{
+			if (s.Character.Scene == kHallOfFame)
+				SendWinners(s);
+			if (s.Character.Scene != kScene)
+				return;
+			HashSet<ushort> open = Activity.Open(s.Server.Store);
+			ByteArray state = Header(ss2c.kMSGIDX_NOTIFY_CROSS_WAR_STATE_CHANGE);
+			if (open.Contains((ushort)ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR))
+				state.Put((byte)CrossWarStatus.CROSS_SCORE_WAR_PERIOD_BATTLE);
+			else if (open.Contains((ushort)ActivityType.ACTIVITY_TYPE_CROSS_4_RANK_WAR))
+				state.Put(zenvodor.app.cross_war.state.PRELIMINARIES64_PK);  // the rounds to the four best, open to bets
+			else if (open.Contains((ushort)ActivityType.ACTIVITY_TYPE_CROSS_1_RANK_WAR))
+				state.Put(zenvodor.app.cross_war.state.FINAL_TIP);  // the final, open to bets
+			else
+				state.Put((byte)CrossWarStatus.CROSS_WAR_PERIOD_INVALID);
+			s.Send(state.GetData());
+			List<Character> strong = Strong(s.Server.Store);
+			ByteArray list = Header(ss2c.kMSGIDX_NOTIFY_CROSS_WAR_STRONG_PLAYER_LIST);
+			list.Put((ushort)strong.Count);
+			foreach (Character c in strong)
+			{
+				list.Put(c.Id);
+				list.Put(c.Name, 25);
+				list.Put(c.TypeId);
+				list.Put(0u);
+				list.Put(0u);
+			}
+			s.Send(list.GetData());
+			SendPicks(s);
+			ByteArray hall = Header(ss2c.KMSGIDX_NOTIFY_HALL_TIME);
+			hall.Put(HallTime(s.Server.Store).Value);
+			s.Send(hall.GetData());
+			SendLine(s);
+		}
+
+		static void SendLine(Session s)
+		{
+			CrossRecord r = Of(s.Character);
+			ByteArray info = Header(ss2c.KMSGIDX_NOTIFY_CROSS_WAR_SCORE_INFO_UPDATE);
+			info.Put((byte)0);
+			info.Put(r.Camp);
+			info.Put(r.Score);
+			info.Put(r.Encourage);
+			info.Put(r.ChallengeTimes);
+			info.Put(0u);  // bought challenges
+			info.Put(0u);  // rank
+			info.Put(r.GuessSilver);
+			info.Put(r.GuessCamp);
+			info.Put((byte)0);  // box_status: no prize taken
+			info.Put(0u);
+			info.Put(0u);
+			s.Send(info.GetData());
+		}
+
+		// The tournament's players of this server (each with a line) and the score of each camp.
+		static void OnGuessList(Session s, ByteArray bin)
+		{
+			List<Character> players = new List<Character>();
+			foreach (Account a in s.Server.Store.Accounts)
+			{
+				CrossRecord r;
+				players.AddRange(a.Characters.FindAll(c => sRecords.TryGetValue(c, out r)));
+			}
+			uint[] camps = new uint[2];
+			foreach (Character c in players)
+				camps[Of(c).Camp & 1] += Of(c).Score;
+			ByteArray rep = Header(ss2c.kMSGIDX_NOTIFY_CROSS_WAR_GUESS_LIST);
+			rep.Put(camps[0]);
+			rep.Put(camps[1]);
+			rep.Put((ushort)players.Count);
+			foreach (Character c in players)
+			{
+				rep.Put(c.Id);
+				rep.Put(c.Name, 25);
+				rep.Put(Of(c).Camp);
+				rep.Put(Of(c).Score);
+			}
+			s.Send(rep.GetData());
+		}
+
+		// A bet of the silver that the client sent on a camp, while betting is open and the silver is there.
+		static void OnGuess(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			c2ss.ReqCrossWarGuessWinCamp req = new c2ss.ReqCrossWarGuessWinCamp();
+			req.FromBin(bin);
+			bin.Get_(out req.cmap_idx);
+			bin.Get_(out req.silver);
+			Goods g = Items.Of(s.Character);
+			CrossRecord r = Of(s.Character);
+			if (HallTime(s.Server.Store).Value == 0 || r.GuessSilver != 0 || g.Silver < req.silver)
+				return;
+			g.Silver -= (int)req.silver;
+			r.GuessSilver = req.silver;
+			r.GuessCamp = req.cmap_idx;
+			Items.SendMoney(s);
+			SendLine(s);
+		}
+
+		static void SendWinners(Session s)
+		{
+			List<Character> winners = Winners(s.Server.Store);
+			ByteArray bin = Header(ss2c.kMSGIDX_NOTIFY_CROSS_WAR_AREA_WINNER_LIST);
+			bin.Put(0u);
+			bin.Put((ushort)winners.Count);
+			for (int i = 0; i < winners.Count; i++)
+			{
+				bin.Put(winners[i].Id);
+				bin.Put(winners[i].Name, 25);
+				bin.Put(winners[i].Vocation);
+				bin.Put(winners[i].TypeId);
+				bin.Put(0u);
+				bin.Put(0u);
+				bin.Put((byte)(i + 1));
+			}
+			s.Send(bin.GetData());
+		}
+
+		static void OnWorship(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			c2ss.ReqCrossWarWorshipWinner req = new c2ss.ReqCrossWarWorshipWinner();
+			req.FromBin(bin);
+			bin.Get_(out req.area_idx);
+			if (req.area_idx >= 1 && req.area_idx <= Winners(s.Server.Store).Count)
+				Worshipped(s.Character).Add(req.area_idx);
+		}
+
+		static void SendPicks(Session s)
+		{
+			HashSet<uint> picks = Picks(s.Character);
+			ByteArray bin = Header(ss2c.KMSGIDX_NOTIFY_CROSS_WAR_GUESS_INFOS);
+			bin.Put((byte)picks.Count);
+			foreach (uint id in picks)
+				bin.Put(id);
+			s.Send(bin.GetData());
+		}
+
+		// A bet on a player of the elimination.
+		static void OnPick(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			c2ss.ReqCrossWarGuessWinPlayer req = new c2ss.ReqCrossWarGuessWinPlayer();
+			req.FromBin(bin);
+			bin.Get_(out req.guess_win_id);
+			if (!Strong(s.Server.Store).Exists(c => c.Id == req.guess_win_id))
+				return;
+			Picks(s.Character).Add(req.guess_win_id);
+			SendPicks(s);
+		}
+
+		// 1 waits for a match, or makes one with the first character waiting; 0 stops waiting. A match sends the
+		// room, both players, to each of them that is online.
+		static void OnMatch(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			c2ss.ReqCrossWarMatchPlayer req = new c2ss.ReqCrossWarMatchPlayer();
+			req.FromBin(bin);
+			bin.Get_(out req.match_flag);
+			List<Character> waiting = Waiting(s.Server.Store);
+			waiting.Remove(s.Character);
+			if (req.match_flag == 0)
+				return;
+			if (waiting.Count == 0)
+			{
+				waiting.Add(s.Character);
+				return;
+			}
+			Character other = waiting[0];
+			waiting.RemoveAt(0);
+			Of(other).Camp = 0;
+			Of(s.Character).Camp = 1;
+			ByteArray room = Header(ss2c.KMSGIDX_NOTIFY_CROSS_WAR_ROOM_PLAYER_LIST);
+			room.Put((ushort)2);
+			foreach (Character c in new[] { other, s.Character })
+			{
+				room.Put(c.Id);
+				room.Put(c.Name, 25);
+				room.Put(c.Vocation);
+				room.Put(c.TypeId);
+				room.Put(0u);
+				room.Put(0u);
+				room.Put((byte)0);
+				room.Put(Of(c).Camp);
+				room.Put(Of(c).Encourage);
+				room.Put((int)Of(c).Score);
+				room.Put((ushort)c.Level);
+			}
+			s.Send(room.GetData());
+			Account a = s.Server.Store.Accounts.Find(x => x.Characters.Contains(other));
+			Session o = a != null ? s.Server.Online(a) : null;
+			if (o != null && o.Character == other)
+				o.Send(room.GetData());
+		}
+	}
+}

@@ -1,0 +1,313 @@
+using System.Reflection;
+using System.Linq;
+using ly;
+using ly.ui;
+using UnityEngine;
+using Xunit;
+using Quest = GameServer.Quest;
+using zenvodor.protocol;
+
+namespace Game.Tests.Combat
+{
+	/// <summary>Jobs 16–23: moving and attacking, other players entering and leaving the view, a portal's level limit
+	/// and map change, entering an instance, fighting it to its end (reward, exp, relive, bought time, exit; lost and left, the grow-up window), auto-clearing
+	/// it, the quest chase and NPC talk, another player's panel.</summary>
+	[Collection("Engine")]
+	public class CombatTests : Server.ServerTest
+	{
+		GameServer.Character mHero;
+
+		public CombatTests()
+		{
+			ResetQuestManagers();
+		}
+
+		/// <summary>The quest and NPC managers are made once a run (the quest manager with its order tables) and
+		/// subscribe to that run's game: an earlier test's are dropped, without their finalizers, which would
+		/// unsubscribe from this test's game.</summary>
+		internal static void ResetQuestManagers()
+		{
+			System.GC.SuppressFinalize(TaskManager.mInstance ?? new object());
+			System.GC.SuppressFinalize(NpcManager.mInstance ?? new object());
+			TaskManager.mInstance = null;
+			NpcManager.mInstance = null;
+			foreach (string order in new[] { "mTaskOrder", "mTaskChaseOrder" })
+				((System.Collections.IDictionary)typeof(TaskManager).GetField(order, System.Reflection.BindingFlags.Static
+					| System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
+		}
+
+		/// <summary>The seeded character logged in with the start in net mode, standing in its map; the stand-in's
+		/// record of its finished instance slots (map 1) is set first.</summary>
+		void EnterWorld(short level, params int[] finished)
+		{
+			mHero = Seed("tester", "Hero", level);
+			foreach (int slot in finished)
+				GameServer.Instance.HookOf(mHero).Finished[1, slot] = 1;
+			LogIn("tester", "--mode", "Editor,Net");
+			PickFirstCharacter();
+		}
+
+		static ly.Game Game()
+		{
+			return ly.Game.GetInstance();
+		}
+
+		GameServer.Combat.Unit Held
+		{
+			get { return GameServer.Combat.Of(mHero); }
+		}
+
+		/// <summary>What the engine does when the local player (its prefab on the Player layer) walks into a portal.</summary>
+		static void WalkInto(uint target, int levelLimit)
+		{
+			Actor me = Game().GetLocalPlayer();
+			me.gameObject.layer = LayerMask.NameToLayer("Player");
+			Object.FindObjectsOfType<PortalColliderComponent>()
+				.Single(p => p.TargetID == target && ((PortalArgs)p.mkArgs).PortalData.level_limit == levelLimit)
+				.SendMessage("OnTriggerEnter", me.GetComponent<Collider>());
+		}
+
+		[Fact]
+		public void APortalRefusesALowCharacterAndTakesOneHighEnoughToTheNextMap()
+		{
+			EnterWorld(12);
+			WalkInto(1002, 30);
+			Until(() => Object.FindObjectsOfType<UILabel>().Any(l => l.text == "角色等级未达到30级，暂时不能进入"), "the level limit message");
+			Assert.Equal(1001u, mHero.Scene);
+
+			WalkInto(1002, 1);
+			Until(() => Game().CurSceneTypeID == 1002 && Game().GetLocalPlayer() != null, "the next map");
+			Assert.Equal(1002u, mHero.Scene);
+		}
+
+		/// <summary>The goal window's "go" runs the player to the instance portal; there the instance map opens, and a
+		/// hole shows its instance's description.</summary>
+		void OpenInstance(int hole)
+		{
+			((UIMainmapWindow)UIManager.GetInstance().GetWindow("UIMainmapWindow")).GotoInstPortal();
+			Until(() => Held.Moves == 1, "the move");
+			Assert.Equal(100, Held.Pos.x);
+			WalkInto(0, 1);
+			Until(() => Shown("UIInstanceMapWindow"), "the instance map");
+			Run("click Hole" + hole);
+			Assert.True(Shown("UIInstDescWindow"));
+		}
+
+		/// <summary>The description of the map's first (or another) hole enters its instance.</summary>
+		void EnterInstance(int hole = 0, uint instance = 20001)
+		{
+			OpenInstance(hole);
+			Run("click EnterInstBtn");
+			Until(() => Game().GetFSM().GetCurState() is PlayingInstanceState && Shown("UIInstanceWindow"), "the instance");
+			Assert.Equal(instance, mHero.Scene);
+		}
+
+		[Fact]
+		public void AnInstanceIsEnteredFromItsPortalAndTheKeysMoveAndAttackInIt()
+		{
+			EnterWorld(12);
+			EnterInstance();
+			Actor me = Game().GetLocalPlayer();
+			float x = 0;
+			int moves = Held.Moves;
+			// (the keys answer once the instance's ready countdown is over)
+			Until(() => { x = me.Trans.position.x; Run("key D 5"); return Held.Moves > moves; }, "the walk");
+			Until(() => Held.Pos.x == (int)(me.Trans.position.x * 100), "the walk's stop");
+			Assert.True(me.Trans.position.x < x);
+			// the attack axis ("Command0", a key of the project's input settings) held for a few frames
+			Input.SetAxis("Command0", 1);
+			Start.Frames(5);
+			Input.SetAxis("Command0", 0);
+			Until(() => Held.Skills > 0, "the skill start");
+			Assert.Equal(201001u, Held.LastSkill);
+		}
+
+		/// <summary>Fights the instance's monsters with the keys and the attack axis: walks up to the nearest one, turns
+		/// to it and attacks, until every monster is dead.</summary>
+		void FightToTheEnd()
+		{
+			Until(() => Game().MainInterface.ActorSet.Values.OfType<Monster>().Any(), "the monsters");
+			Until(() =>
+			{
+				Actor me = Game().GetLocalPlayer();
+				Actor foe = Game().MainInterface.ActorSet.Values.OfType<Monster>().Where(m => !m.IsDead())
+					.OrderBy(m => Mathf.Abs(m.Trans.position.x - me.Trans.position.x)).FirstOrDefault();
+				if (foe == null)
+					return true;
+				float dx = foe.Trans.position.x - me.Trans.position.x;
+				Run("key " + (dx > 0 ? "A" : "D") + (Mathf.Abs(dx) > 1.5f ? " 5" : ""));
+				Input.SetAxis("Command0", 1);
+				Start.Frames(3);
+				Input.SetAxis("Command0", 0);
+				Start.Frames(10);
+				return false;
+			}, "the monsters dead");
+		}
+
+		[Fact]
+		public void AnInstanceFoughtToItsEndShowsTheRewardDrawsAnItemAndOpensTheNextInstance()
+		{
+			EnterWorld(12);
+			EnterInstance();
+			FightToTheEnd();
+			Until(() => Shown("UIInstRewardWindow") && Object.FindObjectsOfType<UILabel>().Any(l => l.name == "ExpLabel" && l.text == "100"), "the reward");
+			Until(() => DBActor.LocalActorInfo.exp == 100, "the exp");
+			Assert.Equal(12, mHero.Level);
+			Run("click InstLotteryBtn");
+			Until(() => Says("获得: "), "the drawn item");
+			Run("click ExitInstBtn");
+			Until(() => Game().GetFSM().GetCurState() is PlayingMapState, "the map");
+			Assert.True(TaskManager.GetInstance().InstHasFinish(1, 1));
+			Assert.True(TaskManager.GetInstance().InsCanDo(1, 2));
+		}
+
+		[Fact]
+		public void AFallenPlayerIsRelivedFromTheFailWindow()
+		{
+			EnterWorld(12);
+			EnterInstance();
+			Until(() => Game().MainInterface.ActorSet.Values.OfType<Monster>().Any(), "the monsters");
+			Actor me = Game().GetLocalPlayer();
+			me.BeattackedCtrl.TestKillSelf(me.UID);   // (the monsters of an ordinary instance have no AI to do it)
+			Until(() => Says("10绑定金币[-]立即复活"), "the relive offer");
+			Run("click ReliveBtn");
+			Until(() => !me.IsDead() && !Shown("UIInstRewardWindow"), "the relive");
+		}
+
+		[Fact]
+		public void AnInstanceLostAndLeftOpensTheGrowUpWindow()
+		{
+			typeof(LevelNoticeManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			EnterWorld(12);
+			EnterInstance();
+			Actor me = Game().GetLocalPlayer();
+			me.BeattackedCtrl.TestKillSelf(me.UID);
+			Until(() => Says("10绑定金币[-]立即复活"), "the fail window");
+			Run("click UIRoot(Clone)/Camera/UIInstRewardWindow/Reason/Dead/ExitInstBtn");
+			Run("click OkBtn");
+			Until(() => Shown("UIGrowUpWindow"), "the grow-up window");
+			Assert.True(Says("分享有礼"));
+			Run("click BagItem1");
+			Until(() => Shown("UIShareWindow"), "the share window");
+		}
+
+		[Fact]
+		public void ATimedInstanceRunsOutAndBoughtTimeResumesIt()
+		{
+			EnterWorld(12, 1);
+			EnterInstance(1, 20002);
+			Until(() => Says("10绑定金币[-]购买3分钟时间"), "the time over");
+			Run("click BuyTimeBtn");
+			Until(() => !Shown("UIInstRewardWindow") && Game().GetFSM().GetCurState() is PlayingInstanceState, "the resumed instance");
+			Start.Frames(90);
+			Assert.False(Shown("UIInstRewardWindow"));
+		}
+
+		[Fact]
+		public void AFinishedInstanceIsAutoClearedAndSpedUpToItsResults()
+		{
+			EnterWorld(12, 1);
+			OpenInstance(0);
+			Run("click HookInstBtn");
+			Assert.True(Shown("UIInstanceHookWindow"));
+			Run("click BtnSpdup");
+			Until(() => Says("加速"), "the auto-clear");
+			Assert.Equal(20001u, GameServer.Instance.HookOf(mHero).Instance);
+			Run("click BtnSpdup");
+			Run("click OkBtn");
+			Until(() => Says("人物+100"), "the results");
+			Until(() => Says("开始挂机"), "the end of the auto-clear");
+		}
+
+		[Fact]
+		public void TheInstancesExitButtonTakesThePlayerBackToItsMap()
+		{
+			EnterWorld(12);
+			EnterInstance();
+			Run("click ExitInstanceBtn");
+			Run("click OkBtn");
+			Until(() => Game().GetFSM().GetCurState() is PlayingMapState && Shown("UIMainmapWindow"), "the map");
+			Assert.Equal(1001u, mHero.Scene);
+		}
+
+		/// <summary>The main map's quest chase runs the player to the quest's NPC; its window lists the quest, and its
+		/// talk picks it.</summary>
+		void TalkToTheQuestNpc(string status)
+		{
+			Run("click TaskChaseBtn");
+			Until(() => Says("【主线】初到青石镇（" + status + "）"), "the NPC's quest");
+			Run("click UIRoot(Clone)/Camera/UINpcTaskWindow/Task_0/TaskBtn");
+			Assert.True(Shown("UINpcSelectedTaskWindow"));
+		}
+
+		[Fact]
+		public void TheQuestChaseLeadsToTheNpcWhoseTalkAcceptsAndCommitsTheQuest()
+		{
+			EnterWorld(12);
+			Until(() => Says("初到青石镇"), "the quest to chase");
+			TalkToTheQuestNpc("可接");
+			Assert.True(Says("欢迎来到青石镇。"));
+			Run("click AcceptTaskBtn");
+			Until(() => Quest.Of(mHero).Active.ContainsKey(1) && TaskManager.GetInstance().ActiveTasks.ContainsKey(1), "the accepted quest");
+			TalkToTheQuestNpc("完成");
+			Run("click FinishTaskBtn");
+			Until(() => Says("清剿山贼"), "the next quest");
+			Assert.Equal(new ushort[] { 1 }, Quest.Of(mHero).Finished);
+		}
+
+		/// <summary>A second player's client, reduced to the requests that bring its character into its scene.</summary>
+		class Peer : Net.NetClient.IListener
+		{
+			public readonly Net.NetClient Net = new Net.NetClient();
+			public bool Connected;
+
+			public void OnConnect() { Connected = true; }
+			public void OnDisconnect(int e) { }
+			public void OnDataReply(byte[] data) { }
+
+			public void Send(byte[] data)
+			{
+				Net.SendData(data);
+				Net.Update();
+			}
+		}
+
+		[Fact]
+		public void AnotherPlayerIsSeenEnteringAndLeavingTheMap()
+		{
+			GameServer.Character rival = Server.Store.AddCharacter(Server.Store.AddAccount("rival", null, null), "Rival", 3);
+			rival.Flags = 1;
+			EnterWorld(12);
+			Peer peer = new Peer();
+			peer.Net.mListener = peer;
+			peer.Net.Start("127.0.0.1", Server.Port);
+			Until(() => { peer.Net.Update(); return peer.Connected; }, "the second connection");
+			foreach (string data in new[] { "rival", AssetManager.GetMD5("secret") })
+				peer.Send(new zenvodor.protocol.c2fep.ReqLogin { Data = data }.ToBin());
+			peer.Send(new c2ws.ReqEnterGame { obj_idx = rival.Id }.ToBin());
+			peer.Send(new PackBaseCTS(c2ws.kMSGIDX_ENTER_SCENE).ToBin());
+			peer.Send(new PackBaseCTS(c2ss.kMSGIDX_SCENE_RES_LOADED).ToBin());
+
+			zenvodor.app.unit.UnitID id = GameServer.Combat.IdOf(rival);
+			Until(() => Game().MainInterface.GetActor(id) != null, "the other player");
+			Assert.Equal("Rival", Game().MainInterface.GetActor(id).UserName);
+
+			peer.Send(new c2ss.ReqTransfer { dst_scene_type_idx = 1002 }.ToBin());
+			Until(() => Game().MainInterface.GetActor(id) == null, "the other player gone");
+			peer.Net.Stop();
+		}
+
+		[Fact]
+		public void AnotherPlayersPanelShowsTheirCharacter()
+		{
+			GameServer.Character rival = Server.Store.AddCharacter(Server.Store.AddAccount("rival", null, null), "Rival", 3);
+			rival.Level = 20;
+			EnterWorld(12);
+			ItemManager.SendReqOtherPlayerInfo("Rival");
+			Until(() => Shown("UIActorMainWindow"), "the other player's panel");
+			zenvodor.app.unit.ActorInfo shown = ItemManager.GetInstance().GetFriendInfo(rival.Id);
+			Assert.Equal("Rival", shown.name);
+			Assert.Equal(20, shown.level);
+		}
+	}
+}

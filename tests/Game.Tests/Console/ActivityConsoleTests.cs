@@ -1,0 +1,64 @@
+using GameServer;
+using ly;
+using zenvodor.app.activity;
+using Xunit;
+
+namespace Game.Tests.Console
+{
+	/// <summary>Job 83: the console's jumps into the activities that the server runs, typed on the main map against the stand-in.</summary>
+	[Collection("Engine")]
+	public class ActivityConsoleTests : Pets.MainMapTest
+	{
+		[Fact]
+		public void GuildwarJoinsTheGuildWarInItsScene()
+		{
+			EnterWorld(35);
+			Run("console guildwar");
+			Until(() => Shown("UIGuildWarWindow"), "the guild war");
+			Assert.Equal(1007u, ly.Game.GetInstance().CurSceneTypeID);
+		}
+
+		[Fact]
+		public void CampJoinsTheCampWarInItsScene()
+		{
+			EnterWorld(40);
+			Run("console camp");
+			Until(() => Shown("UICampWarWindow"), "the camp war");
+			Assert.Equal(1006u, ly.Game.GetInstance().CurSceneTypeID);
+			lock (Server.Store)
+				Assert.True(Activity.Camps(Server.Store).ContainsKey(Hero));
+		}
+
+		[Fact]
+		public void CrossOpensTheTournamentWhileTheServerRunsIt()
+		{
+			lock (Server.Store)
+				Activity.Open(Server.Store).Add((ushort)ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);
+			EnterWorld(30);
+			Run("console cross");
+			Until(() => Shown("UICrossTournament"), "the tournament");
+			Assert.Equal(1008u, ly.Game.GetInstance().CurSceneTypeID);
+		}
+
+		[Fact]
+		public void HofShowsTheWinnersAndOneIsWorshipped()
+		{
+			lock (Server.Store)
+				Cross.Winners(Server.Store).Add(Seed("other", "Bear", 30));
+			EnterWorld(30);
+			Run("console hof");
+			Until(() => Shown("UICrossWorshipWindow") && Says("苹果0"), "the winner's place and server");
+			Run("click ButtonWorship0");
+			Until(() => Cross.Worshipped(Hero).Contains(1), "the worship");
+		}
+
+		// With no cross-server session, stopping it closes the one connection there is: the home server's.
+		[Fact]
+		public void StopcrossClosesTheConnection()
+		{
+			EnterWorld(30);
+			Run("console stopcross");
+			Until(() => { lock (Server.Store) return Server.Online(Server.Store.Accounts[0]) == null; }, "the closed connection");
+		}
+	}
+}
