@@ -1,8 +1,8 @@
 // Stand-in of the game server's PvP matchmaking family (see Server.cs): the queue of each PvP mode
 // (1v1, 2v2, 3v3), the group leave that takes a player out of a queue or a hall room, the arena
 // ladder's rivals, the loot boxes that battles left a character and the rule of each scene entered.
-// Not the real server's rules: a queued player waits until enough others are queued, and this
-// stand-in starts no match or arena battle.
+// Not the real server's rules: a queued player waits until enough others are queued (a full queue
+// is a match, see Pvp.cs), and this stand-in starts no arena battle.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,6 +52,11 @@ namespace GameServer
 			if (s.Character == null || req.pvp_type >= queues.Length || System.Array.Exists(queues, q => q.Contains(s.Character)))
 				return;
 			queues[req.pvp_type].Add(s.Character);
+			// a full queue is a match: its first half against its second
+			List<Character> q = queues[req.pvp_type];
+			int size = req.pvp_type + 1;
+			if (q.Count >= 2 * size && Pvp.Begin(s, InstanceRuleType.IRT_CHALLENGE, q.GetRange(0, size), q.GetRange(size, size)) != null)
+				q.RemoveRange(0, 2 * size);
 		}
 
 		// CharacterArenaInfo: five rivals of the ladder, which ranks the server's characters in the order

@@ -1,9 +1,12 @@
 // Stand-in of the game server's cross-server war family (see Server.cs): the tournament's state and each
 // character's line in it, shown in its scene, matching two waiting characters into a room, bets on a camp, the
 // elimination's players and bets on them, and the hall of fame's winners and their worship. The elimination is in
-// its first round open to bets while the stand-in holds its activity open. Not the real
+// its first round open to bets while the stand-in holds its activity open, and its players wait in their room. Not the real
 // server's rules: the tournament is in its battle period while the stand-in holds the cross score war open
 // (Activity.Open), the camps go by the order of the first match, and the challenges are what the record holds.
+// The stand-in serves as the cross server too: entering the tournament's field while the cross war runs sends the
+// character there, with an account and password made for it, which the login family then answers.
+using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Net;
@@ -33,6 +36,8 @@ namespace GameServer
 		static readonly ConditionalWeakTable<Character, HashSet<uint>> sPicks = new ConditionalWeakTable<Character, HashSet<uint>>();
 		static readonly ConditionalWeakTable<Store, List<Character>> sWinners = new ConditionalWeakTable<Store, List<Character>>();
 		static readonly ConditionalWeakTable<Character, HashSet<byte>> sWorshipped = new ConditionalWeakTable<Character, HashSet<byte>>();
+		static readonly ConditionalWeakTable<Character, Account> sCrossAccounts = new ConditionalWeakTable<Character, Account>();
+		static readonly ConditionalWeakTable<Store, HashSet<Character>> sInRoom = new ConditionalWeakTable<Store, HashSet<Character>>();
 
 		public static void Register(Server server)
 		{
@@ -41,6 +46,8 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_CROSS_WAR_GUESS_LIST, OnGuessList);
 			server.On(c2ss.kMSGIDX_REQ_CROSS_WAR_GUESS_WIN_CAMP, OnGuess);
 			server.On(c2ss.kMSGIDX_REQ_CROSS_WAR_GUESS_WIN_PLAYER, OnPick);
+			server.On(c2ss.kMSGIDX_REQ_CROSS_WAR_ENTER_ROOM, OnEnterRoom);
+			server.On(c2ss.kMSGIDX_REQ_CROSS_WAR_LEAVE_ROOM, OnLeaveRoom);
 		}
 
 		// The players of the elimination, paired in order (the first two fight each other ...).
@@ -82,6 +89,48 @@ namespace GameServer
 		public static List<Character> Waiting(Store store)
 		{
 			return sWaiting.GetValue(store, s => new List<Character>());
+		}
+
+		// The elimination's players in their room, waiting for the battle.
+		public static HashSet<Character> InRoom(Store store)
+		{
+			return sInRoom.GetValue(store, s => new HashSet<Character>());
+		}
+
+		// Whether an account is one that a character logs in to the cross server with: its password is sent as it is.
+		public static bool IsCrossAccount(Account a)
+		{
+			Account cross;
+			return a.Characters.Count == 1 && sCrossAccounts.TryGetValue(a.Characters[0], out cross) && cross == a;
+		}
+
+		// The account that a character logs in to the cross server with, made on its first move there and holding it.
+		public static Account CrossAccount(Store store, Character c)
+		{
+			return sCrossAccounts.GetValue(c, k =>
+			{
+				Account a = store.AddAccount(null, "cross" + k.Id, Guid.NewGuid().ToString("N"));
+				a.Characters.Add(k);
+				return a;
+			});
+		}
+
+		// A transfer of a home login to the tournament's field while the cross war runs: the character goes to the
+		// cross server, and the account and password of its second login are sent instead of the scene.
+		public static bool SendAway(Session s)
+		{
+			HashSet<ushort> open = Activity.Open(s.Server.Store);
+			Account cross;
+			if (s.Character.Scene != kScene || (sCrossAccounts.TryGetValue(s.Character, out cross) && s.Account == cross)
+				|| !(open.Contains((ushort)ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR) || open.Contains((ushort)ActivityType.ACTIVITY_TYPE_CROSS_4_RANK_WAR)
+				|| open.Contains((ushort)ActivityType.ACTIVITY_TYPE_CROSS_1_RANK_WAR)))
+				return false;
+			cross = CrossAccount(s.Server.Store, s.Character);
+			ByteArray bin = Header(ws2c.kMSGIDX_NOTIFY_CROSS_SERVER);
+			bin.Put(cross.Login, 33);
+			bin.Put(cross.PasswordMD5, 33);
+			s.Send(bin.GetData());
+			return true;
 		}
 
 		static ByteArray Header(ushort id)
@@ -156,7 +205,7 @@ namespace GameServer
 			foreach (Account a in s.Server.Store.Accounts)
 			{
 				CrossRecord r;
-				players.AddRange(a.Characters.FindAll(c => sRecords.TryGetValue(c, out r)));
+				players.AddRange(a.Characters.FindAll(c => sRecords.TryGetValue(c, out r) && !players.Contains(c)));
 			}
 			uint[] camps = new uint[2];
 			foreach (Character c in players)
@@ -247,6 +296,32 @@ namespace GameServer
 				return;
 			Picks(s.Character).Add(req.guess_win_id);
 			SendPicks(s);
+		}
+
+		static void SendRoom(Session s, CrossWarRoomStatus status)
+		{
+			ByteArray bin = Header(ss2c.KMSGIDX_UPDATE_ROOM_STATUS);
+			bin.Put((byte)status);
+			s.Send(bin.GetData());
+		}
+
+		// A player of the elimination enters its room and waits there for the battle, told the time left of the round
+		// (the hall time, as the elimination's list counts it).
+		static void OnEnterRoom(Session s, ByteArray bin)
+		{
+			if (s.Character == null || !Strong(s.Server.Store).Contains(s.Character))
+				return;
+			InRoom(s.Server.Store).Add(s.Character);
+			SendRoom(s, CrossWarRoomStatus.CROSS_WAR_RANK_ROOM_STAT_WAIT_BATTLE);
+			ByteArray time = Header(ss2c.KMSGIDX_NOTIFY_ROOM_TIME);
+			time.Put(HallTime(s.Server.Store).Value);
+			s.Send(time.GetData());
+		}
+
+		static void OnLeaveRoom(Session s, ByteArray bin)
+		{
+			if (s.Character != null && InRoom(s.Server.Store).Remove(s.Character))
+				SendRoom(s, CrossWarRoomStatus.CROSS_WAR_RANK_ROOM_STAT_NOT_BEGIN);
 		}
 
 		// 1 waits for a match, or makes one with the first character waiting; 0 stops waiting. A match sends the

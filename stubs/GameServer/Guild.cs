@@ -59,6 +59,7 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_GUILD_WAR_FIEF_INFO, OnFiefInfo);
 			server.On(c2ss.kMSGIDX_REQ_GUILD_WAR_BIDUP, OnBidup);
 			server.On(c2ss.kMSGIDX_REQ_GUILD_WAR_JOIN_INVASION, OnJoinInvasion);
+			server.On(c2ss.kMSGIDX_REQ_GUILD_WAR_START_INVASION_BATTLE, OnStartInvasion);
 		}
 
 		// The guilds of the server that holds store.
@@ -523,6 +524,18 @@ namespace GameServer
 			info.Put(0u);
 			info.Put(kHp);
 			s.Send(info.GetData());
+		}
+
+		// The invader's battle against the fief's defender (see Pvp.cs).
+		static void OnStartInvasion(Session s, ByteArray bin)
+		{
+			c2ss.ReqGuildWarStartInvasionBattle req = new c2ss.ReqGuildWarStartInvasionBattle();
+			req.FromBin(bin);
+			bin.Get_(out req.fief_idx);
+			GuildRecord holder = Holder(s, req.fief_idx);
+			GuildRecord mine = MyGuild(s);
+			if (holder != null && mine != null && holder != mine)
+				Pvp.Begin(s, zenvodor.app.scene.InstanceRuleType.IRT_GUILD_WAR, new[] { s.Character }, new[] { holder.Leader });
 		}
 
 		// The three highest bids for the fief, then the place of the character's guild when it has bid.

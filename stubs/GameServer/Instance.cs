@@ -70,6 +70,8 @@ namespace GameServer
 		{
 			if (s.Character == null || s.Character.Scene < kFirstInstance)
 				return;
+			if (Pvp.Plays(s) && Pvp.GiveUp(s))
+				return;
 			Hook hook = HookOf(s.Character);
 			if (hook.Clock != null)
 				hook.Clock.Dispose();
@@ -172,6 +174,11 @@ namespace GameServer
 		// The instance's players as RepPVEGameStart carries them: here the character alone.
 		public static void Start(Session s)
 		{
+			if (Pvp.Plays(s))
+			{
+				Pvp.Start(s);
+				return;
+			}
 			Character c = s.Character;
 			HookOf(c).Killed = 0;
 			ByteArray rep = new ByteArray();
@@ -217,6 +224,11 @@ namespace GameServer
 		{
 			if (s.Character == null || s.Character.Scene < kFirstInstance)
 				return;
+			if (Pvp.Plays(s))
+			{
+				Pvp.OnSceneLoaded(s);
+				return;
+			}
 			s.Send(new PackBaseSTC(ss2c.kMSGIDX_REP_PVE_GAME_SCENE_LOADED).ToBin());
 			XmlElement hard = Hard(s.Character.Scene);
 			if (hard != null && hard.GetAttribute("is_time_limit") == "1")

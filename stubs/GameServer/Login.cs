@@ -63,7 +63,7 @@ namespace GameServer
 			if (account == null)
 				account = store.AddAccount(null, login, null);
 			bool proved;
-			if (!platform)
+			if (!platform || Cross.IsCrossAccount(account))
 			{
 				if (account.PasswordMD5 == null)
 					account.PasswordMD5 = data;

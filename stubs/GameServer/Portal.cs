@@ -1,5 +1,5 @@
 // Stand-in of the sign-in portal (see Server.cs) that ly/IxvoNo talks to over HTTP: the server list
-// (this server on 127.0.0.1), sign-in, register, temp accounts, binding a temp account and changing
+// (this server on 127.0.0.1), the cross server (this server too), sign-in, register, temp accounts, binding a temp account and changing
 // the password. Replies are the <belravel> XML that IxvoNo parses; state 0 is success, and a failure
 // answers the code that the client's windows name. Request signatures are not checked: not the real
 // portal's rules. Each request's last path segment (and req= for upgrade) picks its handler.
@@ -44,6 +44,7 @@ namespace GameServer
 			mRoutes["register"] = Register;
 			mRoutes["userInfo"] = BindTempAccount;
 			mRoutes["chgPassword"] = ChangePassword;
+			mRoutes["getWorldServer"] = q => Reply("<state value=\"0\"/><server ip=\"" + IPAddress.Loopback + "\" port=\"" + mServer.Port + "\"/>"); // this server serves as the cross server
 			mRoutes["device_status_register"] = q => Reply("<state value=\"0\"/>");
 			mRoutes["billno"] = q => Reply("<state value=\"0\" billno=\"" + Token() + "\"/>"); // a bill number only: nothing is ever paid or credited
 			mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");

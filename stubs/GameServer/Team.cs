@@ -250,8 +250,8 @@ namespace GameServer
 			s.Send(rep.GetData());
 		}
 
-		// A try of the rank battle matches the first other team of the server (its first three members);
-		// this stand-in starts no battle.
+		// A try of the rank battle matches the first other team of the server (its first three members),
+		// and the first three of each team go into its battle (see Pvp.cs).
 		static void OnChallenge(Session s, ByteArray bin)
 		{
 			TeamRecord t = Mine(s);
@@ -276,6 +276,7 @@ namespace GameServer
 				rep.Put(0);
 			}
 			s.Send(rep.GetData());
+			Pvp.Begin(s, zenvodor.app.scene.InstanceRuleType.IRT_TEAM_CHALLENGE, t.Members.GetRange(0, Math.Min(3, t.Members.Count)), three);
 		}
 
 		// A member goes into the team instance asked for.

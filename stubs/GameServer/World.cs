@@ -83,6 +83,7 @@ namespace GameServer
 			s.Send(Wire.ToBin(aoi));
 			Combat.EnterView(s);
 			Activity.OnSceneLoaded(s);
+			Pvp.AfterBattle(s);
 		}
 
 		static void OnTransfer(Session s, ByteArray bin)
@@ -95,7 +96,8 @@ namespace GameServer
 			Combat.LeaveView(s);
 			s.Character.Scene = req.dst_scene_type_idx;
 			s.Character.Flags |= (uint)ActorMyFlags.NEWFLAG_HAVEN_PLAYER;
-			SendScene(s);
+			if (!Cross.SendAway(s))
+				SendScene(s);
 		}
 
 		const int kHp = 100;

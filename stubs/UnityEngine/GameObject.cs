@@ -104,6 +104,25 @@ namespace UnityEngine
 			return type.Assembly == typeof(GameObject).Assembly || type.Assembly.GetName().Name == "NGUI";
 		}
 
+		/// <summary>A class of the game's that others of the game's derive from.</summary>
+		static bool Family(Type type)
+		{
+			bool family;
+			if (sFamilies.TryGetValue(type, out family)) return family;
+			Type[] all;
+			try
+			{
+				all = type.Assembly.GetTypes();
+			}
+			catch (System.Reflection.ReflectionTypeLoadException e)
+			{
+				all = e.Types;
+			}
+			return sFamilies[type] = Array.Exists(all, t => t != null && t.IsSubclassOf(type));
+		}
+
+		static readonly Dictionary<Type, bool> sFamilies = new Dictionary<Type, bool>();
+
 		/// <summary>On a placeholder a missing component is added on first use; of an abstract type, its first concrete
 		/// subclass by name (the prefab held one of them).</summary>
 		internal Component Grow(Type type)
@@ -117,8 +136,11 @@ namespace UnityEngine
 			}
 			if (type == null) return null;
 			// a placeholder that code has already given one of the game's own components (an actor
-			// body's loading stand-in given its Npc ...) held none other of the game's
-			if (!Library(type) && mComponents.Exists(c => !Library(c.GetType()) && !c.mGrown)) return null;
+			// body's loading stand-in given its Npc ...) held none other of the game's; one holding only grown ones (a
+			// window and its grid, a portal and its title ...) grows no class that others of the game's derive from: which
+			// of them an object is (an Actor's Npc, Monster, LocalPlayer ...), code gives it itself
+			if (!Library(type) && mComponents.Exists(c => !Library(c.GetType()) && (!c.mGrown || Family(type))))
+				return null;
 			Component grown = AddComponent(type);
 			grown.mGrown = true;
 			// its inspector fields as the prefab held them: objects (templates ...) as blank children named as the fields,

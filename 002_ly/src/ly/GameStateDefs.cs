@@ -107,8 +107,8 @@ namespace ly
     public enum PStateEvent
     {
         PE_LevelLoaded = 150,
-        PE_ResLoaded,
-        PE_Abort,
+        PE_ResLoaded = PlayingState.eInPlaying,   // the GVG state reacts with eInPlaying to leave LoadRes
+        PE_Abort = 152,
     }
 
     /// <summary>Sub-states of the test instance state (TestInstanceState).</summary>

@@ -68,6 +68,8 @@ namespace Game.Tests.Server
 			SetStatic(typeof(IxvoNo), "msInstance");
 			SetStatic(typeof(Net.NetClient), "msBase");
 			SetStatic(typeof(Net.NetClient), "msCross");
+			SetStatic(typeof(Net.NetClient), "msCrossToggle");
+			SetStatic(typeof(CrossServerIntegration), "msInstance");
 			SetStatic(typeof(GlobalSettings), "msInstance");
 			SetStatic(typeof(ClientEventMgr), "sInstance");
 			SetStatic(typeof(UINotifyMessageManager), "instance");

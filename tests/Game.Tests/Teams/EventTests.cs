@@ -68,6 +68,26 @@ namespace Game.Tests.Teams
 				Assert.Equal(1001u, Hero.Scene);
 		}
 
+		// The invader's trigger box is in its prefab (art, not in the repo): the engine tells its portal that the player
+		// walked in.
+		[Fact]
+		public void AnInvaderIsFought()
+		{
+			lock (Server.Store)
+				Activity.Invaders(Server.Store).Add(new Invader { Obj = 7, Type = 10002, X = 250, Y = 250 });
+			EnterWorld(25);
+			Pick(1);
+			Run("click EnterBtn");
+			PortalColliderComponent portal = null;
+			Until(() => (portal = System.Array.Find(UnityEngine.Object.FindObjectsOfType<PortalColliderComponent>(), p => p.TargetID == 7)) != null, "the invader");
+			Actor me = ly.Game.GetInstance().GetLocalPlayer();
+			me.gameObject.layer = UnityEngine.LayerMask.NameToLayer("Player");
+			portal.SendMessage("OnTriggerEnter", me.GetComponent<UnityEngine.Collider>());
+			Until(() => portal == null && PlayerStart.Find("LabelLeftTimes").GetComponent<UILabel>().text == "9", "the invader gone, one fight fewer left");
+			lock (Server.Store)
+				Assert.Equal(1u, Activity.Battles(Hero).Value);
+		}
+
 		[Fact]
 		public void TheTournamentMatchesAWaitingPlayer()
 		{
@@ -147,6 +167,39 @@ namespace Game.Tests.Teams
 			Until(() => CrossEliminateManager.GetInstance().GuessDatas.ContainsKey(bear.Id), "the bet");
 			lock (Server.Store)
 				Assert.Contains(bear.Id, Cross.Picks(Hero));
+		}
+
+		[Fact]
+		public void AnEliminationPlayerEntersItsRoom()
+		{
+			Character bear = Seed("other", "Bear", 30);
+			lock (Server.Store)
+				Activity.Open(Server.Store).Add((ushort)ActivityType.ACTIVITY_TYPE_CROSS_4_RANK_WAR);
+			EnterWorld(30, c => Cross.Strong(Server.Store).AddRange(new[] { c, bear }));
+			Pick(3);
+			Run("click EnterBtn");
+			Until(() => Shown("UICrossEliminateListWindow") && Says("Bear"), "the elimination's pairs");
+			Run("click EnterReadyBtn");
+			Until(() => Shown("UICrossEliminateReadyWindow") && CrossEliminateManager.GetInstance().RoomState == 1, "the room");
+			lock (Server.Store)
+				Assert.Contains(Hero, Cross.InRoom(Server.Store));
+		}
+
+		// The login window points the cross server at the server that the start names (this stand-in).
+		[Fact]
+		public void TheTournamentIsEnteredByASecondLoginToTheCrossServer()
+		{
+			lock (Server.Store)
+				Activity.Open(Server.Store).Add((ushort)ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);
+			EnterWorld(30, c => Cross.Of(c).ChallengeTimes = 3);
+			Pick(3);
+			Run("click EnterBtn");
+			Until(() => Shown("UICrossTournament") && PlayerStart.Find("LabeRemainCount").GetComponent<UILabel>().text == "3", "the tournament on the cross server");
+			Assert.True(Net.NetClient.CrossToggle);
+			lock (Server.Store)
+				Assert.Same(Hero, Server.Online(Cross.CrossAccount(Server.Store, Hero)).Character);
+			Run("click ButtonClose");
+			Assert.False(Net.NetClient.CrossToggle);
 		}
 	}
 }

@@ -20,6 +20,8 @@ namespace Game.Tests.Teams
 				System.GC.SuppressFinalize(one.GetValue(null));
 			one.SetValue(null, null);
 			typeof(DBActor).GetField("OnPlayerInfoCallback", BindingFlags.Static | BindingFlags.Public).SetValue(null, null);
+			// as is the guild war's battle window left open (see GuildTests)
+			typeof(ly.ui.UIGuildWarBattleWindow).GetField("SIsWindowOpen", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		}
 
 		// A box that an earlier arena battle left is opened from the ladder window.
@@ -39,6 +41,78 @@ namespace Game.Tests.Teams
 			Assert.Equal(5100, DBActor.LocalActorInfo.silver);
 			lock (Server.Store)
 				Assert.Empty(Arena.BoxesOf(Hero));
+		}
+
+		// Job 54: a 1v1 match is played in the PvP state; leaving it gives it up, and its result leads back out.
+		[Fact]
+		public void A1v1MatchIsPlayedGivenUpAndLeft()
+		{
+			Character bear = Seed("other", "Bear", 30);
+			EnterWorld(28, c => Arena.Queues(Server.Store)[0].Add(bear));
+			Run("click CompetitiveBtn");
+			Until(() => Shown("UIActivityWindow") && Says("怪物入侵"), "the competitive calendar");
+			Run("click Activity2");
+			Run("click EnterBtn");
+			Until(() => Shown("UIArenaWindow"), "the arena window");
+			Run("click GVGBtn");
+			Until(() => Shown("UIGVGWindow"), "the PvP window");
+			Run("click 1v1Btn");
+			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingGVGState && ly.Game.GetInstance().MainInterface.PlayerSet.Values.OfType<Robot>().Any(r => r.UID.obj_idx == bear.Id), "the match with its rival");
+			Until(() => ly.Game.GetInstance().GetFSM().GetCurState().GetChild().GetID() == (uint)PlayingState.eInPlaying, "the fight");
+			Run("click ExitInstanceBtn");
+			Run("click OkBtn");
+			Until(() => Shown("UIArenaRewardWindow") && DBActor.GetInstance().LastBattleResult != null, "the result");
+			Assert.Equal(0, DBActor.GetInstance().LastBattleResult.result);
+			lock (Server.Store)
+				Assert.Equal(0, Pvp.Of(Hero).Winner);
+			Run("click ExitInstBtn");
+			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingFakeSceneState && ly.Game.GetInstance().CurSceneTypeID == UIArenaMgr.GetInstance().FakeSceneID, "the arena's scene");
+			lock (Server.Store)
+				Assert.Equal(UIArenaMgr.GetInstance().FakeSceneID, Hero.Scene);
+		}
+
+		// Job 47: the invader's battle for a held fief is played against its defender in the PvP state.
+		[Fact]
+		public void AGuildWarInvasionIsPlayedAgainstTheDefender()
+		{
+			Character boss = Seed("other", "Boss", 35);
+			GameServer.Guild.Add(Server.Store, "Alpha", boss).Fiefs.Add(2);
+			GuildWarManager.SLastSelectID = 0;
+			EnterWorld(35, c => GameServer.Guild.Add(Server.Store, "Knights", c));
+			Run("click TeamBtn");
+			Until(() => Shown("UIGuildWindow"), "the guild window");
+			Run("click " + UI + "UIGuildWindow/Panel/PanelBaseInfo/PanelButtons/2ButtonActivity");
+			Run("click " + UI + "UIGuildActivityWindow/Panel/PanelItemTable/Table/Item1/ButtonGo");
+			Until(() => Shown("UIGuildWarWindow"), "the guild war");
+			Run("click " + UI + "UIGuildWarWindow/PanelRoot/Panels/RightShift/IBShift");
+			Until(() => Says("Alpha的军团领地"), "the fief's holder");
+			Run("click " + UI + "UIGuildWarWindow/PanelRoot/Panels/DragPanel/ScrollPanel/DomainPanel1/Template1(Clone)/InvasionIBRoot/IBJoinToInvasion");
+			Until(() => Shown("UIGuildWarBattleWindow") && Says("Boss"), "the defender");
+			Run("click " + UI + "UIGuildWarWindow/UIGuildWarBattleWindow/Panel/BattleInfo/BottomRoot/IBJoinInvasion");
+			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingGVGState && ly.Game.GetInstance().GetFSM().GetCurState().GetChild().GetID() == (uint)PlayingState.eInPlaying, "the battle");
+			Assert.Equal((byte)zenvodor.app.scene.InstanceRuleType.IRT_GUILD_WAR, ly.Game.GetInstance().CurInstanceType);
+			Assert.Contains(ly.Game.GetInstance().MainInterface.PlayerSet.Values.OfType<Robot>(), r => r.UID.obj_idx == boss.Id);
+		}
+
+		// Job 50: a rank battle is played in the team PvP state, and back in the rank window its box can be opened.
+		[Fact]
+		public void ARankBattleLeavesABoxInTheRankWindow()
+		{
+			Character bear = Seed("other", "Bear", 30);
+			Team.Add(Server.Store, "Bears", bear);
+			EnterWorld(25, c => Team.Add(Server.Store, "Wolves", c));
+			Run("click TeamButton");
+			Until(() => Shown("UITeamWindow"), "the team window");
+			Run("click " + UI + "UITeamWindow/Panel/PanelMember/PanelView/PanelTable/Item0/ButtonEnter");
+			Until(() => Shown("UITeamChallengeWindow"), "the rank battle window");
+			Run("click ButtonMatch");
+			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingGVDState && ly.Game.GetInstance().GetFSM().GetCurState().GetChild().GetID() == (uint)PlayingState.eInPlaying, "the battle");
+			Assert.Contains(ly.Game.GetInstance().MainInterface.PlayerSet.Values.OfType<Robot>(), r => r.UID.obj_idx == bear.Id);
+			Run("click ExitInstanceBtn");
+			Run("click OkBtn");
+			Until(() => Shown("UIArenaRewardWindow"), "the result");
+			Run("click ExitInstBtn");
+			Until(() => Shown("UITeamChallengeWindow") && UnityEngine.GameObject.Find("ButtonReward").GetComponent<UIImageButton>().isEnabled, "the rank window's box");
 		}
 
 		[Fact]

@@ -73,6 +73,10 @@ namespace ly.ui
 
         int LoadCrossServerPort()
         {
+            if (!string.IsNullOrEmpty(Game.GetInstance().ServerIP))
+            {
+                return Game.GetInstance().ServerPort;
+            }
             return PlayerPrefs.GetInt("LastCrossServerPort", 6201);
         }
 
