@@ -8,7 +8,6 @@
 // monster AI, damage, stars, costs or bag space are worked out here.
 using System;
 using System.IO;
-using System.Text;
 using System.Xml;
 using Net;
 using zenvodor.app;
@@ -121,7 +120,6 @@ namespace GameServer
 			XmlElement hard = Hard(hook.Instance);
 			for (uint run = 0; hard != null && run < hook.Count; run++)
 			{
-				XmlNodeList items = hard.SelectNodes("items/item");
 				// NotifyInstanceHookResult: exp, pet exp, silver, honor, success, the items
 				ByteArray rep = new ByteArray();
 				rep.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_INSTANCE_HOOK_RESULT).ToBin());
@@ -129,15 +127,7 @@ namespace GameServer
 				rep.Put(0);
 				rep.Put(int.Parse(hard.GetAttribute("silver")));
 				rep.Put(int.Parse(hard.GetAttribute("honor")));
-				rep.Put((byte)1);
-				rep.Put((byte)items.Count);
-				foreach (XmlElement item in items)
-				{
-					rep.Put(uint.Parse(item.GetAttribute("type_idx")));
-					rep.Put((ushort)1);
-				}
-				s.Send(rep.GetData());
-				Level.AddExp(s, int.Parse(hard.GetAttribute("player_exp")));
+				Won(s, rep, hard);
 			}
 			OnStopHook(s, bin);
 		}
@@ -186,36 +176,7 @@ namespace GameServer
 			rep.Put((byte)0);    // level
 			rep.Put((sbyte)0);   // section
 			rep.Put((byte)1);    // one player
-			// PlayerAttr: creator, online, type, weapon, robe, face level, pet, unit, name, camp, slot
-			rep.Put(c.Id);
-			rep.Put((byte)1);
-			rep.Put(c.TypeId);
-			rep.Put(0u);
-			rep.Put(0u);
-			rep.Put((byte)0);
-			rep.Put(0u);
-			rep.Put(new UnitID((byte)EUnitType.UNITTYPE_OFFLINEPLAYER, 0, c.Id).ToBin());
-			byte[] name = new byte[25];
-			byte[] utf8 = Encoding.UTF8.GetBytes(c.Name);
-			System.Array.Copy(utf8, name, System.Math.Min(utf8.Length, name.Length));
-			rep.Put(name);
-			rep.Put((byte)0);
-			rep.Put((byte)0);
-			Combat.Unit u = Combat.Of(c);
-			rep.Put(u.Pos.x);
-			rep.Put(u.Pos.y);
-			rep.Put(0);          // max combo
-			rep.Put(0);          // times attacked
-			rep.Put((sbyte)0);   // not over
-			rep.Put(0);          // lives bought
-			rep.Put((byte)0);    // not dead
-			PlayerBattleAttr attr = new PlayerBattleAttr();
-			attr.level = c.Level;
-			attr.hp = attr.hp_max = attr.mp = attr.mp_max = 100;
-			rep.Put(attr.ToBin());
-			rep.Put((ushort)0);  // no skills of its own beyond its class's
-			for (int i = 0; i < 9; i++)
-				rep.Put(0u);
+			Pvp.PutPlayer(rep, c, true, 0, 0, EUnitType.UNITTYPE_OFFLINEPLAYER, Combat.Of(c).Pos);
 			s.Send(rep.GetData());
 		}
 
@@ -288,7 +249,6 @@ namespace GameServer
 			done.Put((byte)1);
 			s.Send(done.GetData());
 			// RepGameEnd: not a team level, won, then the rewards, a draw, and the items
-			XmlNodeList items = hard.SelectNodes("items/item");
 			ByteArray rep = new ByteArray();
 			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_GAME_END).ToBin());
 			rep.Put((byte)0);
@@ -303,6 +263,13 @@ namespace GameServer
 			rep.Put(int.Parse(hard.GetAttribute("honor")));
 			for (int i = 0; i < 4; i++)
 				rep.Put(0);      // stuff, team exp, honor points, star stones
+			Won(s, rep, hard);
+		}
+
+		// A won result's end: success, the hard level's items, one of each; sent, and its exp given.
+		static void Won(Session s, ByteArray rep, XmlElement hard)
+		{
+			XmlNodeList items = hard.SelectNodes("items/item");
 			rep.Put((byte)1);
 			rep.Put((byte)items.Count);
 			foreach (XmlElement item in items)

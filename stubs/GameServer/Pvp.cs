@@ -12,6 +12,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Xml;
 using Net;
+using zenvodor.app;
 using zenvodor.app.scene;
 using zenvodor.app.team;
 using zenvodor.app.unit;
@@ -87,12 +88,12 @@ namespace GameServer
 			rep.Put((byte)(m.Sides[0].Count + m.Sides[1].Count));
 			for (byte camp = 0; camp < 2; camp++)
 				for (int i = 0; i < m.Sides[camp].Count; i++)
-					PutPlayer(rep, m.Sides[camp][i], Team.Playing(s, m.Sides[camp][i]) != null, camp, (byte)(2 * i + camp));
+					PutPlayer(rep, m.Sides[camp][i], Team.Playing(s, m.Sides[camp][i]) != null, camp, (byte)(2 * i + camp), EUnitType.UNITTYPE_PLAYER, new Position());
 			s.Send(rep.GetData());
 		}
 
-		// PlayerAttr: creator, online, type, weapon, robe, face level, pet, unit, name, camp, place ...
-		static void PutPlayer(ByteArray rep, Character c, bool online, byte camp, byte pos)
+		// PlayerAttr: creator, online, type, weapon, robe, face level, pet, unit, name, camp, place, position ...
+		internal static void PutPlayer(ByteArray rep, Character c, bool online, byte camp, byte pos, EUnitType unit, Position at)
 		{
 			rep.Put(c.Id);
 			rep.Put((byte)(online ? 1 : 0));
@@ -101,15 +102,15 @@ namespace GameServer
 			rep.Put(0u);
 			rep.Put((byte)0);
 			rep.Put(0u);
-			rep.Put(new UnitID((byte)EUnitType.UNITTYPE_PLAYER, 0, c.Id).ToBin());
+			rep.Put(new UnitID((byte)unit, 0, c.Id).ToBin());
 			byte[] name = new byte[25];
 			byte[] utf8 = Encoding.UTF8.GetBytes(c.Name);
 			Array.Copy(utf8, name, Math.Min(utf8.Length, name.Length));
 			rep.Put(name);
 			rep.Put(camp);
 			rep.Put(pos);
-			rep.Put(0);          // x
-			rep.Put(0);          // y
+			rep.Put(at.x);
+			rep.Put(at.y);
 			rep.Put(0);          // max combo
 			rep.Put(0);          // times attacked
 			rep.Put((sbyte)0);   // not over

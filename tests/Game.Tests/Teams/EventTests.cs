@@ -152,8 +152,8 @@ namespace Game.Tests.Teams
 			}
 		}
 
-		[Fact]
-		public void AnEliminationPlayerIsBetOn()
+		// The elimination's list, with the hero and Bear its players.
+		Character EnterElimination()
 		{
 			Character bear = Seed("other", "Bear", 30);
 			lock (Server.Store)
@@ -162,6 +162,13 @@ namespace Game.Tests.Teams
 			Pick(3);
 			Run("click EnterBtn");
 			Until(() => Shown("UICrossEliminateListWindow") && Says("Bear"), "the elimination's pairs");
+			return bear;
+		}
+
+		[Fact]
+		public void AnEliminationPlayerIsBetOn()
+		{
+			Character bear = EnterElimination();
 			Run("click Player1Btn");
 			Run("click SupportBtn");
 			Until(() => CrossEliminateManager.GetInstance().GuessDatas.ContainsKey(bear.Id), "the bet");
@@ -172,13 +179,7 @@ namespace Game.Tests.Teams
 		[Fact]
 		public void AnEliminationPlayerEntersItsRoom()
 		{
-			Character bear = Seed("other", "Bear", 30);
-			lock (Server.Store)
-				Activity.Open(Server.Store).Add((ushort)ActivityType.ACTIVITY_TYPE_CROSS_4_RANK_WAR);
-			EnterWorld(30, c => Cross.Strong(Server.Store).AddRange(new[] { c, bear }));
-			Pick(3);
-			Run("click EnterBtn");
-			Until(() => Shown("UICrossEliminateListWindow") && Says("Bear"), "the elimination's pairs");
+			Character bear = EnterElimination();
 			Run("click EnterReadyBtn");
 			Until(() => Shown("UICrossEliminateReadyWindow") && CrossEliminateManager.GetInstance().RoomState == 1, "the room");
 			lock (Server.Store)
