@@ -72,19 +72,12 @@ namespace GameServer
 			return sCamps.GetValue(store, s => new Dictionary<Character, CampWarRecord>());
 		}
 
-		static ByteArray Header(ushort id)
-		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(id).ToBin());
-			return bin;
-		}
-
 		// Once in the world: each activity held open is running (the client takes one it has not heard of as closed).
 		public static void OnEnterScene(Session s)
 		{
 			foreach (ushort type in Open(s.Server.Store))
 			{
-				ByteArray bin = Header(ss2c.kMSGIDX_NOTIFY_ACTIVITY_STAT);
+				ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_ACTIVITY_STAT);
 				bin.Put(type);
 				bin.Put((ushort)ActivityStat.ACTIVITY_STAT_START);
 				bin.Put((ushort)0);
@@ -130,7 +123,7 @@ namespace GameServer
 				return;
 			SendBattles(s);
 			List<Invader> all = Invaders(s.Server.Store);
-			ByteArray bin = Header(ss2c.kMSGIDX_NOTIFY_MONSTER_INVASION_ADD);
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_MONSTER_INVASION_ADD);
 			bin.Put((ushort)all.Count);
 			foreach (Invader i in all)
 			{
@@ -144,7 +137,7 @@ namespace GameServer
 
 		static void SendBattles(Session s)
 		{
-			ByteArray bin = Header(ss2c.kMSGIDX_NOTIFY_MONSTER_INVASION_TIMES);
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_MONSTER_INVASION_TIMES);
 			bin.Put(Battles(s.Character).Value);
 			s.Send(bin.GetData());
 		}
@@ -160,7 +153,7 @@ namespace GameServer
 			if (Invaders(s.Server.Store).RemoveAll(i => i.Obj == req.obj_idx) == 0)
 				return;
 			Battles(s.Character).Value++;
-			ByteArray rep = Header(ss2c.kMSGIDX_NOTIFY_MONSTER_INVASION_REMOVE);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_MONSTER_INVASION_REMOVE);
 			rep.Put(req.obj_idx);
 			s.Send(rep.GetData());
 			SendBattles(s);
@@ -173,7 +166,7 @@ namespace GameServer
 			if (!camps.TryGetValue(s.Character, out me))
 				camps[s.Character] = me = new CampWarRecord { Camp = (byte)(camps.Count % 2 == 0 ? CampType.CAMP_TYPE_ATTACKER : CampType.CAMP_TYPE_DEFENSER) };
 			SendInfo(s, me);
-			ByteArray list = Header(ss2c.kMSGIDX_NOTIFY_CAMP_WAR_PLAYER_JOIN_CAMP);
+			ByteArray list = Wire.Header(ss2c.kMSGIDX_NOTIFY_CAMP_WAR_PLAYER_JOIN_CAMP);
 			list.Put((ushort)camps.Count);
 			foreach (KeyValuePair<Character, CampWarRecord> c in camps)
 			{
@@ -182,7 +175,7 @@ namespace GameServer
 				list.Put(c.Value.Camp);
 			}
 			s.Send(list.GetData());
-			ByteArray state = Header(ss2c.kMSGIDX_NOTIFY_CAMP_WAR_STATE);
+			ByteArray state = Wire.Header(ss2c.kMSGIDX_NOTIFY_CAMP_WAR_STATE);
 			// CampWarState: before the battle (the stand-in fights none) for its time, 300 s, or stopped
 			bool open = Open(s.Server.Store).Contains((ushort)ActivityType.ACTIVITY_TYPE_CAMP_WAR);
 			state.Put((byte)(open ? 0 : 2));
@@ -193,7 +186,7 @@ namespace GameServer
 		// NotifyCampWarInfo: the character's own line, in CampWarPlayerActivityInfo's order.
 		static void SendInfo(Session s, CampWarRecord me)
 		{
-			ByteArray bin = Header(ss2c.kMSGIDX_NOTIFY_CAMP_WAR_INFO);
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_CAMP_WAR_INFO);
 			bin.Put(s.Character.Id);
 			bin.Put(s.Character.Name, 25);
 			bin.Put((ushort)s.Character.Level);
@@ -222,7 +215,7 @@ namespace GameServer
 			req.FromBin(bin);
 			bin.Get_(out req.req);
 			me.Combat = req.req;
-			ByteArray rep = Header(ss2c.kMSGIDX_NOTIFY_CAMP_WAR_COMBAT_STAT);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_CAMP_WAR_COMBAT_STAT);
 			rep.Put(me.Combat);
 			s.Send(rep.GetData());
 		}
@@ -244,7 +237,7 @@ namespace GameServer
 			me.Hp = me.HpMax;
 			Items.SendMoney(s);
 			SendInfo(s, me);
-			ByteArray rep = Header(ss2c.kMSGIDX_NOTIFY_CAMP_WAR_CURE_BLOOD);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_CAMP_WAR_CURE_BLOOD);
 			rep.Put(me.Hp);
 			s.Send(rep.GetData());
 		}

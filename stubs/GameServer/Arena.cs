@@ -70,8 +70,7 @@ namespace GameServer
 				ladder.AddRange(a.Characters);
 			ladder.Sort((x, y) => x.Id.CompareTo(y.Id));
 			List<Character> rivals = ladder.FindAll(c => c != s.Character);
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_CHARACTER_ARENA_INFO).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_CHARACTER_ARENA_INFO);
 			for (int i = 0; i < 5; i++)
 			{
 				Character c = i < rivals.Count ? rivals[i] : null;
@@ -119,8 +118,7 @@ namespace GameServer
 		// ReqLotteryBoxUpdate as the client reads it, without reward items.
 		static void SendBox(Session s, ss2c.ReqLotteryBoxUpdate box)
 		{
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_ARENA_LOTTERYBOX_UPDATE).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_ARENA_LOTTERYBOX_UPDATE);
 			rep.Put(box.loot_type);
 			rep.Put(box.status);
 			foreach (int v in new[] { box.stuff, box.honor, box.honor_point, box.star_stone, box.silver, box.team_exp })

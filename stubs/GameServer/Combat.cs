@@ -98,15 +98,13 @@ namespace GameServer
 		{
 			if (s.Character == null || !Of(s.Character).InScene)
 				return;
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(ReplyTypeDefine.UNIT_LEAVE_AOI).ToBin());
+			ByteArray bin = Wire.Header(ReplyTypeDefine.UNIT_LEAVE_AOI);
 			bin.Put(IdOf(s.Character).ToBin());
 			byte[] leave = bin.GetData();
 			foreach (Session o in Others(s))
 			{
 				o.Send(leave);
-				ByteArray other = new ByteArray();
-				other.Put(new PackBaseSTC(ReplyTypeDefine.UNIT_LEAVE_AOI).ToBin());
+				ByteArray other = Wire.Header(ReplyTypeDefine.UNIT_LEAVE_AOI);
 				other.Put(IdOf(o.Character).ToBin());
 				s.Send(other.GetData());
 			}
@@ -127,8 +125,7 @@ namespace GameServer
 			u.Pos = req.dst_pos;
 			u.Moves++;
 			// RepMove: the unit, speed, from and to
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_MOVE_NOTIFY).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_MOVE_NOTIFY);
 			rep.Put(req.uid.ToBin());
 			rep.Put(req.speed);
 			rep.Put(req.src_pos.ToBin());
@@ -152,8 +149,7 @@ namespace GameServer
 			u.Pos = req.src_pos;
 			u.Moves++;
 			// RepWalk: the unit, type, start time, from, direction, speeds
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_WALK_NOTIFY).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_WALK_NOTIFY);
 			rep.Put(req.uid.ToBin());
 			rep.Put(req.type);
 			rep.Put((uint)System.Environment.TickCount);
@@ -174,8 +170,7 @@ namespace GameServer
 			req.stop_pos.FromBin(bin);
 			req.dir.FromBin(bin);
 			Of(s.Character).Pos = req.stop_pos;
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_WALK_STOP_NOTIFY).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_WALK_STOP_NOTIFY);
 			rep.Put(req.uid.ToBin());
 			rep.Put(req.stop_pos.ToBin());
 			rep.Put(req.dir.ToBin());
@@ -200,8 +195,7 @@ namespace GameServer
 			u.LastSkill = req.skill_idx;
 			u.Skills++;
 			// RepSkillStartNotify: the unit, skill, emitter, direction, position
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_SKILL_START_NOTIFY).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_SKILL_START_NOTIFY);
 			rep.Put(req.unit_idx.ToBin());
 			rep.Put(req.skill_idx);
 			rep.Put(req.emitter_obj_idx);
@@ -220,8 +214,7 @@ namespace GameServer
 			if (c == null)
 				return;
 			// RepOtherPlayerInfo: the show data, then the count of equipment entries
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ws2c.kMSGIDX_REP_OTHER_PLAYER_INFO).ToBin());
+			ByteArray rep = Wire.Header(ws2c.kMSGIDX_REP_OTHER_PLAYER_INFO);
 			rep.Put(c.Id);
 			rep.Put(c.Name, req.name.Length);
 			rep.Put(c.TypeId);

@@ -126,18 +126,11 @@ namespace GameServer
 				|| open.Contains((ushort)ActivityType.ACTIVITY_TYPE_CROSS_1_RANK_WAR)))
 				return false;
 			cross = CrossAccount(s.Server.Store, s.Character);
-			ByteArray bin = Header(ws2c.kMSGIDX_NOTIFY_CROSS_SERVER);
+			ByteArray bin = Wire.Header(ws2c.kMSGIDX_NOTIFY_CROSS_SERVER);
 			bin.Put(cross.Login, 33);
 			bin.Put(cross.PasswordMD5, 33);
 			s.Send(bin.GetData());
 			return true;
-		}
-
-		static ByteArray Header(ushort id)
-		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(id).ToBin());
-			return bin;
 		}
 
 		// Once the tournament's scene is loaded: its period (or the elimination's round), the elimination's players and
@@ -150,7 +143,7 @@ namespace GameServer
 			if (s.Character.Scene != kScene)
 				return;
 			HashSet<ushort> open = Activity.Open(s.Server.Store);
-			ByteArray state = Header(ss2c.kMSGIDX_NOTIFY_CROSS_WAR_STATE_CHANGE);
+			ByteArray state = Wire.Header(ss2c.kMSGIDX_NOTIFY_CROSS_WAR_STATE_CHANGE);
 			if (open.Contains((ushort)ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR))
 				state.Put((byte)CrossWarStatus.CROSS_SCORE_WAR_PERIOD_BATTLE);
 			else if (open.Contains((ushort)ActivityType.ACTIVITY_TYPE_CROSS_4_RANK_WAR))
@@ -161,7 +154,7 @@ namespace GameServer
 				state.Put((byte)CrossWarStatus.CROSS_WAR_PERIOD_INVALID);
 			s.Send(state.GetData());
 			List<Character> strong = Strong(s.Server.Store);
-			ByteArray list = Header(ss2c.kMSGIDX_NOTIFY_CROSS_WAR_STRONG_PLAYER_LIST);
+			ByteArray list = Wire.Header(ss2c.kMSGIDX_NOTIFY_CROSS_WAR_STRONG_PLAYER_LIST);
 			list.Put((ushort)strong.Count);
 			foreach (Character c in strong)
 			{
@@ -173,7 +166,7 @@ namespace GameServer
 			}
 			s.Send(list.GetData());
 			SendPicks(s);
-			ByteArray hall = Header(ss2c.KMSGIDX_NOTIFY_HALL_TIME);
+			ByteArray hall = Wire.Header(ss2c.KMSGIDX_NOTIFY_HALL_TIME);
 			hall.Put(HallTime(s.Server.Store).Value);
 			s.Send(hall.GetData());
 			SendLine(s);
@@ -182,7 +175,7 @@ namespace GameServer
 		static void SendLine(Session s)
 		{
 			CrossRecord r = Of(s.Character);
-			ByteArray info = Header(ss2c.KMSGIDX_NOTIFY_CROSS_WAR_SCORE_INFO_UPDATE);
+			ByteArray info = Wire.Header(ss2c.KMSGIDX_NOTIFY_CROSS_WAR_SCORE_INFO_UPDATE);
 			info.Put((byte)0);
 			info.Put(r.Camp);
 			info.Put(r.Score);
@@ -210,7 +203,7 @@ namespace GameServer
 			uint[] camps = new uint[2];
 			foreach (Character c in players)
 				camps[Of(c).Camp & 1] += Of(c).Score;
-			ByteArray rep = Header(ss2c.kMSGIDX_NOTIFY_CROSS_WAR_GUESS_LIST);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_CROSS_WAR_GUESS_LIST);
 			rep.Put(camps[0]);
 			rep.Put(camps[1]);
 			rep.Put((ushort)players.Count);
@@ -247,7 +240,7 @@ namespace GameServer
 		static void SendWinners(Session s)
 		{
 			List<Character> winners = Winners(s.Server.Store);
-			ByteArray bin = Header(ss2c.kMSGIDX_NOTIFY_CROSS_WAR_AREA_WINNER_LIST);
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_CROSS_WAR_AREA_WINNER_LIST);
 			bin.Put(0u);
 			bin.Put((ushort)winners.Count);
 			for (int i = 0; i < winners.Count; i++)
@@ -277,7 +270,7 @@ namespace GameServer
 		static void SendPicks(Session s)
 		{
 			HashSet<uint> picks = Picks(s.Character);
-			ByteArray bin = Header(ss2c.KMSGIDX_NOTIFY_CROSS_WAR_GUESS_INFOS);
+			ByteArray bin = Wire.Header(ss2c.KMSGIDX_NOTIFY_CROSS_WAR_GUESS_INFOS);
 			bin.Put((byte)picks.Count);
 			foreach (uint id in picks)
 				bin.Put(id);
@@ -300,7 +293,7 @@ namespace GameServer
 
 		static void SendRoom(Session s, CrossWarRoomStatus status)
 		{
-			ByteArray bin = Header(ss2c.KMSGIDX_UPDATE_ROOM_STATUS);
+			ByteArray bin = Wire.Header(ss2c.KMSGIDX_UPDATE_ROOM_STATUS);
 			bin.Put((byte)status);
 			s.Send(bin.GetData());
 		}
@@ -313,7 +306,7 @@ namespace GameServer
 				return;
 			InRoom(s.Server.Store).Add(s.Character);
 			SendRoom(s, CrossWarRoomStatus.CROSS_WAR_RANK_ROOM_STAT_WAIT_BATTLE);
-			ByteArray time = Header(ss2c.KMSGIDX_NOTIFY_ROOM_TIME);
+			ByteArray time = Wire.Header(ss2c.KMSGIDX_NOTIFY_ROOM_TIME);
 			time.Put(HallTime(s.Server.Store).Value);
 			s.Send(time.GetData());
 		}
@@ -346,7 +339,7 @@ namespace GameServer
 			waiting.RemoveAt(0);
 			Of(other).Camp = 0;
 			Of(s.Character).Camp = 1;
-			ByteArray room = Header(ss2c.KMSGIDX_NOTIFY_CROSS_WAR_ROOM_PLAYER_LIST);
+			ByteArray room = Wire.Header(ss2c.KMSGIDX_NOTIFY_CROSS_WAR_ROOM_PLAYER_LIST);
 			room.Put((ushort)2);
 			foreach (Character c in new[] { other, s.Character })
 			{

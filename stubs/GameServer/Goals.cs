@@ -32,8 +32,7 @@ namespace GameServer
 		public static void OnEnterScene(Session s)
 		{
 			csv.Table goals = Items.Table("goal_template");
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_GOAL_INFO_LIST).ToBin());
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_GOAL_INFO_LIST);
 			bin.Put((ushort)goals.Count);
 			for (int row = 0; row < goals.Count; row++)
 				PutGoal(bin, s.Character, goals, uint.Parse(goals.Select(row, "goal_idx")));
@@ -86,8 +85,7 @@ namespace GameServer
 					g.Silver += (int)amount;
 			}
 			Items.SendMoney(s);
-			ByteArray reply = new ByteArray();
-			reply.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_GOAL_INFO_UPDATE).ToBin());
+			ByteArray reply = Wire.Header(ss2c.kMSGIDX_NOTIFY_GOAL_INFO_UPDATE);
 			PutGoal(reply, s.Character, goals, goal);
 			s.Send(reply.GetData());
 		}

@@ -83,7 +83,7 @@ namespace GameServer
 		public static void OnEnterScene(Session s)
 		{
 			Gods g = Of(s.Character);
-			ByteArray bin = Header(ss2c.kMSGIDX_NOTIFY_CHAR_GODHOOD_BASE_INFO);
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_CHAR_GODHOOD_BASE_INFO);
 			bin.Put(g.PlayerSlots);
 			bin.Put(g.PetSlots);
 			bin.Put(g.BagSlots);
@@ -99,13 +99,6 @@ namespace GameServer
 			return (uint)g.Player.Concat(g.Pet).Where(h => h != null).Sum(h => h.Exp);
 		}
 
-		static ByteArray Header(ushort id)
-		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(id).ToBin());
-			return bin;
-		}
-
 		static Gods Read(Session s, ByteArray bin)
 		{
 			if (s.Character == null)
@@ -117,7 +110,7 @@ namespace GameServer
 		static void SendGodStatus(Session s)
 		{
 			Gods g = Of(s.Character);
-			ByteArray bin = Header(ss2c.kMSGIDX_NOTIFY_GOD_STATUS_LIST);
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_GOD_STATUS_LIST);
 			for (int i = 0; i < g.Active.Length; i++)
 			{
 				bin.Put((byte)(i + 1)); // god_template's type_idx
@@ -129,7 +122,7 @@ namespace GameServer
 		static void SendPrayZone(Session s)
 		{
 			Gods g = Of(s.Character);
-			ByteArray bin = Header(ss2c.kMSGIDX_NOTIFY_PRAY_ZONE_GODHOODS_LIST);
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_PRAY_ZONE_GODHOODS_LIST);
 			bin.Put((byte)g.PrayZone.Count);
 			foreach (uint type in g.PrayZone)
 				bin.Put(type);
@@ -142,7 +135,7 @@ namespace GameServer
 			Godhood[] slots = Of(s.Character).Group(group);
 			if (indexes.Length == 0)
 				indexes = Enumerable.Range(0, slots.Length).Where(i => slots[i] != null).ToArray();
-			ByteArray bin = Header(ss2c.kMSGIDX_REP_QUERY_GODHOOD_INFO);
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_REP_QUERY_GODHOOD_INFO);
 			bin.Put(group);
 			bin.Put((ushort)indexes.Length);
 			foreach (int i in indexes)
@@ -158,7 +151,7 @@ namespace GameServer
 
 		static void SendByte(Session s, ushort id, params byte[] values)
 		{
-			ByteArray bin = Header(id);
+			ByteArray bin = Wire.Header(id);
 			foreach (byte b in values)
 				bin.Put(b);
 			s.Send(bin.GetData());
@@ -166,14 +159,14 @@ namespace GameServer
 
 		static void SendChips(Session s)
 		{
-			ByteArray bin = Header(ss2c.kMSGIDX_NOTIFY_UPDATE_GODHOOD_CHIP);
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_UPDATE_GODHOOD_CHIP);
 			bin.Put(Of(s.Character).Chips);
 			s.Send(bin.GetData());
 		}
 
 		static void SendTotalExp(Session s)
 		{
-			ByteArray bin = Header(ss2c.kMSGIDX_NOTIFY_UPDATE_GODHOOD_TOTAL_EXP);
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_UPDATE_GODHOOD_TOTAL_EXP);
 			bin.Put(TotalExp(Of(s.Character)));
 			s.Send(bin.GetData());
 		}
@@ -219,11 +212,11 @@ namespace GameServer
 			Items.SendMoney(s);
 			uint type = drop[sRandom.Next(drop.Count)];
 			g.PrayZone.Add(type);
-			ByteArray prayed = Header(ss2c.kMSGIDX_NOTIFY_PRAY_GODHOOD);
+			ByteArray prayed = Wire.Header(ss2c.kMSGIDX_NOTIFY_PRAY_GODHOOD);
 			prayed.Put(type);
 			s.Send(prayed.GetData());
 			g.Xp = (ushort)Math.Min(GodhoodDef.MAX_GODHOOD_VP_VAULE, g.Xp + int.Parse(gods.Select(key, "vp")));
-			ByteArray xp = Header(ss2c.kMSGIDX_NOTIFY_UPDATE_GODHOOD_XP);
+			ByteArray xp = Wire.Header(ss2c.kMSGIDX_NOTIFY_UPDATE_GODHOOD_XP);
 			xp.Put(g.Xp);
 			s.Send(xp.GetData());
 			if (god > 0)

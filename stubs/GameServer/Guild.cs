@@ -14,17 +14,9 @@ using zenvodor.protocol;
 
 namespace GameServer
 {
-	public class GuildRecord
+	public class GuildRecord : GroupRecord
 	{
-		public ulong Id;
-		public string Name;
-		public Character Leader;
-		public byte Level = 1;
 		public uint Exp, Fund;
-		public string Notice = "";
-		public ulong Created;
-		public readonly List<Character> Members = new List<Character>();
-		public readonly List<Character> Applicants = new List<Character>();
 		public readonly Dictionary<Character, uint> Contributed = new Dictionary<Character, uint>();
 		public readonly Dictionary<Character, byte> Ranks = new Dictionary<Character, byte>();
 		public readonly List<uint> Skills = new List<uint>();  // the researched level of each guild skill
@@ -70,12 +62,7 @@ namespace GameServer
 
 		public static GuildRecord Add(Store store, string name, Character leader)
 		{
-			List<GuildRecord> all = Of(store);
-			GuildRecord g = new GuildRecord { Id = (ulong)all.Count + 1, Name = name, Leader = leader };
-			g.Created = (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-			g.Members.Add(leader);
-			all.Add(g);
-			return g;
+			return GroupRecord.Found(Of(store), name, leader);
 		}
 
 		static GuildRecord Find(Session s, ulong id)
@@ -89,17 +76,10 @@ namespace GameServer
 			GuildRecord g = MyGuild(s);
 			if (g == null)
 				return;
-			ByteArray data = Header(ss2c.kMSGIDX_NOTIFY_CHAR_GUILD_DATA);
+			ByteArray data = Wire.Header(ss2c.kMSGIDX_NOTIFY_CHAR_GUILD_DATA);
 			PutInfo(data, g);
 			PutMember(data, g, s.Character);
 			s.Send(data.GetData());
-		}
-
-		static ByteArray Header(ushort id)
-		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(id).ToBin());
-			return bin;
 		}
 
 		// Every guild in one package, each marked when the character has applied to it.
@@ -108,7 +88,7 @@ namespace GameServer
 			if (s.Character == null)
 				return;
 			List<GuildRecord> all = Of(s.Server.Store);
-			ByteArray rep = Header(ss2c.kMSGIDX_REP_GUILD_LIST);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_GUILD_LIST);
 			rep.Put((byte)1);
 			rep.Put((ushort)all.Count);
 			foreach (GuildRecord g in all)
@@ -134,7 +114,7 @@ namespace GameServer
 		// The guild's experience and fund.
 		static void SendFund(Session s, GuildRecord g)
 		{
-			ByteArray info = Header(ws2c.kMSGIDX_UPDATE_GUILD_INFO);
+			ByteArray info = Wire.Header(ws2c.kMSGIDX_UPDATE_GUILD_INFO);
 			info.Put((long)g.Id);
 			info.Put(g.Exp);
 			info.Put(g.Fund);
@@ -152,11 +132,11 @@ namespace GameServer
 			GuildRecord g = Add(s.Server.Store, Encoding.UTF8.GetString(req.guild_name).TrimEnd('\0'), s.Character);
 			foreach (GuildRecord other in Of(s.Server.Store))
 				other.Applicants.Remove(s.Character);
-			ByteArray data = Header(ss2c.kMSGIDX_NOTIFY_CHAR_GUILD_DATA);
+			ByteArray data = Wire.Header(ss2c.kMSGIDX_NOTIFY_CHAR_GUILD_DATA);
 			PutInfo(data, g);
 			PutMember(data, g, s.Character);
 			s.Send(data.GetData());
-			ByteArray info = Header(ws2c.kMSGIDX_NOTIFY_CHAR_GUILD_INFO);
+			ByteArray info = Wire.Header(ws2c.kMSGIDX_NOTIFY_CHAR_GUILD_INFO);
 			PutInfo(info, g);
 			s.Send(info.GetData());
 		}
@@ -171,7 +151,7 @@ namespace GameServer
 				return;
 			if (!g.Applicants.Contains(s.Character))
 				g.Applicants.Add(s.Character);
-			ByteArray rep = Header(ws2c.kMSGIDX_NOTIFY_APPLY_GUILD_RESULT);
+			ByteArray rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_APPLY_GUILD_RESULT);
 			rep.Put(g.Id);
 			s.Send(rep.GetData());
 		}
@@ -184,7 +164,7 @@ namespace GameServer
 			GuildRecord g = Find(s, req.guild_idx);
 			if (s.Character == null || g == null || !g.Applicants.Remove(s.Character))
 				return;
-			ByteArray rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_REMOVE_APPLY_MEMBER);
+			ByteArray rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_GUILD_REMOVE_APPLY_MEMBER);
 			rep.Put(g.Id);
 			rep.Put(s.Character.Id);
 			s.Send(rep.GetData());
@@ -196,7 +176,7 @@ namespace GameServer
 			GuildRecord g = MyGuild(s);
 			if (g == null)
 				return;
-			ByteArray rep = Header(ss2c.kMSGIDX_REP_GUILD_MEMBER_LIST);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_GUILD_MEMBER_LIST);
 			rep.Put((ushort)(g.Members.Count + g.Applicants.Count));
 			foreach (Character c in g.Members.Concat(g.Applicants))
 				PutMember(rep, g, c);
@@ -212,7 +192,7 @@ namespace GameServer
 			req.FromBin(bin);
 			bin.Get_(out req.notice_size);
 			g.Notice = Encoding.UTF8.GetString(bin.GetByteArray_(req.notice_size));
-			ByteArray rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_NOTICE_UPDATED);
+			ByteArray rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_GUILD_NOTICE_UPDATED);
 			rep.Put(req.notice_size);
 			rep.Put(g.Notice, req.notice_size);
 			s.Send(rep.GetData());
@@ -244,7 +224,7 @@ namespace GameServer
 			g.Fund += gained;
 			Items.SendMoney(s);
 			SendFund(s, g);
-			ByteArray member = Header(ws2c.kMSGIDX_NOTIFY_GUILD_UPDATE_MEMBER);
+			ByteArray member = Wire.Header(ws2c.kMSGIDX_NOTIFY_GUILD_UPDATE_MEMBER);
 			PutMember(member, g, s.Character);
 			s.Send(member.GetData());
 		}
@@ -278,7 +258,7 @@ namespace GameServer
 
 		static void PutUpdate(Session s, GuildRecord g, Character c)
 		{
-			ByteArray rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_UPDATE_MEMBER);
+			ByteArray rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_GUILD_UPDATE_MEMBER);
 			PutMember(rep, g, c);
 			s.Send(rep.GetData());
 		}
@@ -297,7 +277,7 @@ namespace GameServer
 			ByteArray rep;
 			if (g.Applicants.Remove(c))
 			{
-				rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_REMOVE_APPLY_MEMBER);
+				rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_GUILD_REMOVE_APPLY_MEMBER);
 				rep.Put(g.Id);
 			}
 			else
@@ -305,7 +285,7 @@ namespace GameServer
 				g.Members.Remove(c);
 				g.Ranks.Remove(c);
 				g.Contributed.Remove(c);
-				rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_REMOVE_MEMBER);
+				rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_GUILD_REMOVE_MEMBER);
 			}
 			rep.Put(c.Id);
 			s.Send(rep.GetData());
@@ -317,7 +297,7 @@ namespace GameServer
 			if (g == null || g.Leader != s.Character)
 				return;
 			Of(s.Server.Store).Remove(g);
-			ByteArray rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_DELETE);
+			ByteArray rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_GUILD_DELETE);
 			rep.Put(g.Id);
 			s.Send(rep.GetData());
 		}
@@ -336,7 +316,7 @@ namespace GameServer
 					return;
 				g.Fund -= fund;
 				g.Level++;
-				ByteArray info = Header(ws2c.kMSGIDX_UPDATE_GUILD_LIST_INFO);
+				ByteArray info = Wire.Header(ws2c.kMSGIDX_UPDATE_GUILD_LIST_INFO);
 				PutListInfo(info, g);
 				s.Send(info.GetData());
 				SendFund(s, g);
@@ -349,7 +329,7 @@ namespace GameServer
 			GuildRecord g = MyGuild(s);
 			if (g == null)
 				return;
-			ByteArray rep = Header(ss2c.kMSGIDX_REP_GUILD_SKILL_LIST);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_GUILD_SKILL_LIST);
 			rep.Put((ushort)g.Skills.Count);
 			foreach (uint skill in g.Skills)
 				rep.Put(skill);
@@ -387,7 +367,7 @@ namespace GameServer
 			g.Skills.Remove(now);
 			g.Skills.Add(next);
 			SendFund(s, g);
-			ByteArray rep = Header(ws2c.kMSGIDX_NOTIFY_GUILD_SKILL_UPDATE);
+			ByteArray rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_GUILD_SKILL_UPDATE);
 			rep.Put(next);
 			s.Send(rep.GetData());
 		}
@@ -418,7 +398,7 @@ namespace GameServer
 			book.Learnt.Remove(now);
 			book.Learnt.Add(next);
 			PutUpdate(s, g, s.Character);
-			ByteArray rep = Header(ss2c.kMSGIDX_REP_SKILL_UP);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_SKILL_UP);
 			rep.Put(new UnitID((byte)EUnitType.UNITTYPE_PLAYER, 0, s.Character.Id).ToBin());
 			rep.Put(now == 0 ? next : now);
 			rep.Put(next);
@@ -448,7 +428,7 @@ namespace GameServer
 					SendBids(s, req.fief_idx);
 					return;
 				}
-				ByteArray rep = Header(ss2c.kMSGIDX_NOTIFY_GUILD_WAR_FIEF_INFO);
+				ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_GUILD_WAR_FIEF_INFO);
 				rep.Put(req.fief_idx);
 				rep.Put((byte)(holder == MyGuild(s) ? 1 : 0));
 				rep.Put(holder.Id);
@@ -504,7 +484,7 @@ namespace GameServer
 				return;
 			foreach (Character c in new[] { s.Character, holder.Leader })
 			{
-				ByteArray match = Header(ss2c.kMSGIDX_NOTIFY_GUILD_WAR_MATCH_RESULT);
+				ByteArray match = Wire.Header(ss2c.kMSGIDX_NOTIFY_GUILD_WAR_MATCH_RESULT);
 				match.Put(c.Id);
 				match.Put(c.Name, 25);
 				match.Put(c.TypeId);
@@ -516,7 +496,7 @@ namespace GameServer
 				match.Put(0u);
 				s.Send(match.GetData());
 			}
-			ByteArray info = Header(ss2c.kMSGIDX_NOTIFY_GUILD_WAR_BATTLE_INFO);
+			ByteArray info = Wire.Header(ss2c.kMSGIDX_NOTIFY_GUILD_WAR_BATTLE_INFO);
 			info.Put(s.Character.Id);
 			info.Put(0u);
 			info.Put(0u);
@@ -542,7 +522,7 @@ namespace GameServer
 		static void SendBids(Session s, uint fief)
 		{
 			List<GuildRecord> ranked = Of(s.Server.Store).Where(g => g.Bids.ContainsKey(fief)).OrderByDescending(g => g.Bids[fief]).ToList();
-			ByteArray rep = Header(ss2c.kMSGIDX_NOTIFY_GUILD_WAR_BIDUP_LIST);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_GUILD_WAR_BIDUP_LIST);
 			rep.Put(fief);
 			rep.Put((byte)1);
 			rep.Put((byte)Math.Min(3, ranked.Count));
@@ -552,7 +532,7 @@ namespace GameServer
 			GuildRecord mine = MyGuild(s);
 			if (!ranked.Contains(mine))
 				return;
-			ByteArray rank = Header(ss2c.kMSGIDX_NOTIFY_GUILD_WAR_CHAR_RANK_INFO);
+			ByteArray rank = Wire.Header(ss2c.kMSGIDX_NOTIFY_GUILD_WAR_CHAR_RANK_INFO);
 			rank.Put(fief);
 			PutBid(rank, mine, ranked.IndexOf(mine) + 1, fief);
 			s.Send(rank.GetData());

@@ -37,13 +37,6 @@ namespace GameServer
 			return sRooms.GetValue(store, s => new List<HallRoom>());
 		}
 
-		static ByteArray Header(ushort id)
-		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(id).ToBin());
-			return bin;
-		}
-
 		static int Count(HallRoom r)
 		{
 			return System.Array.FindAll(r.Seats, c => c != null).Length;
@@ -61,7 +54,7 @@ namespace GameServer
 		static void OnList(Session s, ByteArray bin)
 		{
 			List<HallRoom> all = Of(s.Server.Store);
-			ByteArray rep = Header(19051);
+			ByteArray rep = Wire.Header(19051);
 			rep.Put((ushort)all.Count);
 			foreach (HallRoom r in all)
 				PutRoom(rep, r);
@@ -111,7 +104,7 @@ namespace GameServer
 				return;
 			byte seat = (byte)System.Array.IndexOf(r.Seats, s.Character);
 			r.Status[seat] = req.is_ready ? SlotStatus.SS_GAMING : SlotStatus.SS_SITTING;
-			ByteArray rep = Header(19054);
+			ByteArray rep = Wire.Header(19054);
 			PutMember(rep, r, seat);
 			foreach (Character c in r.Seats)
 			{
@@ -143,7 +136,7 @@ namespace GameServer
 			if (r == null)
 				return;
 			int seat = System.Array.IndexOf(r.Seats, s.Character);
-			ByteArray rep = Header(19057);
+			ByteArray rep = Wire.Header(19057);
 			rep.Put(s.Character.Id);
 			foreach (Character c in r.Seats)
 			{
@@ -170,7 +163,7 @@ namespace GameServer
 		// NotifyGveGroupMemberList: the room's table, its leader and its four seats (an empty seat reads as zeros).
 		static void SendMembers(Session s, HallRoom r)
 		{
-			ByteArray rep = Header(19055);
+			ByteArray rep = Wire.Header(19055);
 			rep.Put(r.Table);
 			rep.Put(r.Leader.Id);
 			for (byte i = 0; i < r.Seats.Length; i++)

@@ -93,8 +93,7 @@ namespace GameServer
 			hook.Instance = req.instance_type_idx;
 			hook.Count = req.hook_count;
 			// RepStartInstanceHook: the instance, the runs left and their time
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_START_INSTANCE_HOOK).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_START_INSTANCE_HOOK);
 			rep.Put(hook.Instance);
 			rep.Put(hook.Count);
 			rep.Put(hook.Count * kSecondsPerRun);
@@ -121,8 +120,7 @@ namespace GameServer
 			for (uint run = 0; hard != null && run < hook.Count; run++)
 			{
 				// NotifyInstanceHookResult: exp, pet exp, silver, honor, success, the items
-				ByteArray rep = new ByteArray();
-				rep.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_INSTANCE_HOOK_RESULT).ToBin());
+				ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_INSTANCE_HOOK_RESULT);
 				rep.Put(int.Parse(hard.GetAttribute("player_exp")));
 				rep.Put(0);
 				rep.Put(int.Parse(hard.GetAttribute("silver")));
@@ -171,8 +169,7 @@ namespace GameServer
 			}
 			Character c = s.Character;
 			HookOf(c).Killed = 0;
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_PVE_GAME_START).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_PVE_GAME_START);
 			rep.Put((byte)0);    // level
 			rep.Put((sbyte)0);   // section
 			rep.Put((byte)1);    // one player
@@ -242,15 +239,13 @@ namespace GameServer
 			if (hook.Map < 30 && hook.Slot < 15)
 				hook.Finished[hook.Map, hook.Slot] = 1;
 			// RepInstanceCompletedUpdate: the map, its slot, finished
-			ByteArray done = new ByteArray();
-			done.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_INSTANCE_COMPLETED_UPDATE).ToBin());
+			ByteArray done = Wire.Header(ss2c.kMSGIDX_REP_INSTANCE_COMPLETED_UPDATE);
 			done.Put((uint)hook.Map);
 			done.Put((uint)hook.Slot);
 			done.Put((byte)1);
 			s.Send(done.GetData());
 			// RepGameEnd: not a team level, won, then the rewards, a draw, and the items
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_GAME_END).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_GAME_END);
 			rep.Put((byte)0);
 			rep.Put((byte)1);
 			rep.Put(0u);         // time
@@ -291,8 +286,7 @@ namespace GameServer
 			bin.Get_(out req.handle_type);
 			XmlElement hard = Hard(s.Character.Scene);
 			int count = hard != null ? hard.SelectNodes("items/item").Count : 0;
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_INSTANCE_REWARD_RESULT).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_INSTANCE_REWARD_RESULT);
 			rep.Put(req.handle_type == 0 && count > 0 ? (sbyte)Random.Shared.Next(count) : (sbyte)-1);
 			s.Send(rep.GetData());
 		}
@@ -314,8 +308,7 @@ namespace GameServer
 			if (time > 0)
 				RunClock(s, time);
 			// RepPlayerRelive: the unit, success, the time given, where
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_PLAYER_RELIVE).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_PLAYER_RELIVE);
 			rep.Put(req.role_id.ToBin());
 			rep.Put((byte)1);
 			rep.Put(time);
@@ -331,8 +324,7 @@ namespace GameServer
 			if (s.Character == null || s.Character.Scene < kFirstInstance)
 				return;
 			RunClock(s, kBoughtSeconds);
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_BUY_TIME).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_BUY_TIME);
 			rep.Put((byte)1);
 			rep.Put(kBoughtSeconds);
 			s.Send(rep.GetData());
@@ -342,8 +334,7 @@ namespace GameServer
 		public static void OnEnterScene(Session s)
 		{
 			Hook hook = HookOf(s.Character);
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_INSTANCE_INFOS_NOTIFY).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_INSTANCE_INFOS_NOTIFY);
 			for (int map = 0; map < 30; map++)
 			{
 				rep.Put((byte)0);    // stars of the map

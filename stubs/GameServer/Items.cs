@@ -138,7 +138,7 @@ namespace GameServer
 		public static void OnEnterScene(Session s)
 		{
 			Goods g = Of(s.Character);
-			ByteArray info = Header(ss2c.kMSGIDX_NOTIFY_BAG_UNLOCK_SLOT_INFO);
+			ByteArray info = Wire.Header(ss2c.kMSGIDX_NOTIFY_BAG_UNLOCK_SLOT_INFO);
 			info.Put((byte)ItemDefines.CHAR_EQUIP_SLOT_TOTALSIZE);
 			info.Put((byte)ItemDefines.PET_EQUIP_SLOT_TOTALSIZE);
 			info.Put((byte)g.Unlocked);
@@ -146,7 +146,7 @@ namespace GameServer
 			SendMoney(s);
 			SendSlots(s, (byte)ItemStorageType.ITEM_STORAGE_TYPE_CHAR_EQUIPMENT, g.Worn, 1);
 			SendSlots(s, kInventory, g.Bag, 1);
-			ByteArray gifts = Header(ss2c.kMSGIDX_NOTIFY_GIFT_PACKAGE_LIST);
+			ByteArray gifts = Wire.Header(ss2c.kMSGIDX_NOTIFY_GIFT_PACKAGE_LIST);
 			gifts.Put((byte)1);
 			gifts.Put(0u);
 			gifts.Put((ushort)g.Gifts.Count);
@@ -157,13 +157,6 @@ namespace GameServer
 			}
 			s.Send(gifts.GetData());
 			Godhoods.OnEnterScene(s);
-		}
-
-		static ByteArray Header(ushort id)
-		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(id).ToBin());
-			return bin;
 		}
 
 		// The filled slots of a group, all at once (flag 1) or as news (flag 0, marked new in the bag).
@@ -180,7 +173,7 @@ namespace GameServer
 		{
 			if (indexes.Length == 0)
 				return;
-			ByteArray bin = Header(ss2c.kMSGIDX_REP_ITEM_QUERYITEMINFO_BY_POS);
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_REP_ITEM_QUERYITEMINFO_BY_POS);
 			bin.Put(flag);
 			bin.Put(group);
 			bin.Put((ushort)indexes.Length);
@@ -232,7 +225,7 @@ namespace GameServer
 				buffer.Put(m.Value);
 			}
 			byte[] data = buffer.GetData();
-			ByteArray bin = Header(ss2c.kMSGIDX_NOTIFY_CHAR_MODIFICATION);
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_CHAR_MODIFICATION);
 			bin.Put((ushort)(23 + data.Length));
 			bin.Put(new UnitID((byte)EUnitType.UNITTYPE_PLAYER, 0, s.Character.Id).ToBin());
 			bin.Put((ushort)mods.Count);
@@ -242,7 +235,7 @@ namespace GameServer
 
 		static void SendMove(Session s, ushort id, byte srcGroup, ushort src, byte dstGroup, ushort dst)
 		{
-			ByteArray bin = Header(id);
+			ByteArray bin = Wire.Header(id);
 			bin.Put(srcGroup);
 			bin.Put(src);
 			bin.Put(dstGroup);
@@ -252,7 +245,7 @@ namespace GameServer
 
 		static void SendDelete(Session s, byte group, ushort index)
 		{
-			ByteArray bin = Header(ss2c.kMSGIDX_REP_ITEM_DELETE);
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_REP_ITEM_DELETE);
 			bin.Put(group);
 			bin.Put(index);
 			s.Send(bin.GetData());
@@ -383,7 +376,7 @@ namespace GameServer
 			if (g == null || group != kInventory)
 				return;
 			g.Unlocked = (ushort)Math.Min(g.Bag.Length, g.Unlocked + count);
-			ByteArray reply = Header(ss2c.kMSGIDX_NOTIFY_BAG_UNLOCK);
+			ByteArray reply = Wire.Header(ss2c.kMSGIDX_NOTIFY_BAG_UNLOCK);
 			reply.Put(group);
 			reply.Put(g.Unlocked);
 			s.Send(reply.GetData());
@@ -422,7 +415,7 @@ namespace GameServer
 			if (limit != 0)
 			{
 				g.Bought[code] = (ushort)(bought + count);
-				ByteArray reply = Header(ss2c.kMSGIDX_UPDATE_SHOP_LIMIT_INFO);
+				ByteArray reply = Wire.Header(ss2c.kMSGIDX_UPDATE_SHOP_LIMIT_INFO);
 				reply.Put(code);
 				reply.Put(g.Bought[code]);
 				s.Send(reply.GetData());
@@ -461,7 +454,7 @@ namespace GameServer
 				g.Silver += (int)((20000 + (s.Character.Level - 1) * 40000 / 49) * Math.Pow(g.VipLevel + 1, 0.678071952) / 10) * 10;
 				SendMoney(s);
 			}
-			ByteArray reply = Header(ss2c.kMSGIDX_NOTIFY_MONEY_TREE_RESULT);
+			ByteArray reply = Wire.Header(ss2c.kMSGIDX_NOTIFY_MONEY_TREE_RESULT);
 			reply.Put((byte)(paid ? 0 : 1));
 			s.Send(reply.GetData());
 		}
@@ -489,7 +482,7 @@ namespace GameServer
 			if (--g.Gifts[type] == 0)
 			{
 				g.Gifts.Remove(type);
-				ByteArray reply = Header(ss2c.kMSGIDX_NOTIFY_DELETE_GIFT_PACKAGE);
+				ByteArray reply = Wire.Header(ss2c.kMSGIDX_NOTIFY_DELETE_GIFT_PACKAGE);
 				reply.Put(type);
 				s.Send(reply.GetData());
 			}
@@ -498,7 +491,7 @@ namespace GameServer
 
 		static void SendResult(Session s, ushort id, byte result)
 		{
-			ByteArray reply = Header(id);
+			ByteArray reply = Wire.Header(id);
 			reply.Put(result);
 			s.Send(reply.GetData());
 		}
@@ -608,7 +601,7 @@ namespace GameServer
 					left -= taken;
 					Take(s, (ushort)i, taken);
 				}
-				ByteArray list = Header(ss2c.kMSGIDX_NOTIFY_ITEM_RAFFLE_LIST);
+				ByteArray list = Wire.Header(ss2c.kMSGIDX_NOTIFY_ITEM_RAFFLE_LIST);
 				list.Put((ushort)draws);
 				List<int> slots = new List<int>();
 				for (int d = 0; d < draws; d++)
@@ -627,7 +620,7 @@ namespace GameServer
 				SendMoney(s);
 				s.Send(list.GetData());
 			}
-			s.Send(Header(ss2c.kMSGIDX_NOTIFY_ITEM_RAFFLE_RESULT).GetData());
+			s.Send(Wire.Header(ss2c.kMSGIDX_NOTIFY_ITEM_RAFFLE_RESULT).GetData());
 		}
 
 		// The gear that a gem request names (group, index), or null.
@@ -707,7 +700,7 @@ namespace GameServer
 			byte held;
 			g.Gifts.TryGetValue(type, out held);
 			g.Gifts[type] = (byte)(held + 1);
-			ByteArray reply = Header(ss2c.kMSGIDX_NOTIFY_ADD_GIFT_PACKAGE);
+			ByteArray reply = Wire.Header(ss2c.kMSGIDX_NOTIFY_ADD_GIFT_PACKAGE);
 			reply.Put(type);
 			reply.Put((byte)1);
 			s.Send(reply.GetData());

@@ -32,8 +32,7 @@ namespace GameServer
 				mods.Put(c.Level);
 			}
 			byte[] data = mods.GetData();
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_CHAR_MODIFICATION).ToBin());
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_CHAR_MODIFICATION);
 			bin.Put((ushort)(23 + data.Length));
 			bin.Put(new UnitID((byte)EUnitType.UNITTYPE_PLAYER, 0, c.Id).ToBin());
 			bin.Put((ushort)(c.Level != level ? 2 : 1));

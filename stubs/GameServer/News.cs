@@ -47,8 +47,7 @@ namespace GameServer
 			List<NewsItem> all = Of(s.Server.Store);
 			if (s.Character == null || all.Count == 0)
 				return;
-			ByteArray reply = new ByteArray();
-			reply.Put(new PackBaseSTC(14293).ToBin());
+			ByteArray reply = Wire.Header(14293);
 			reply.Put((uint)all.Count);
 			foreach (NewsItem n in all)
 			{

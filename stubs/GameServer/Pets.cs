@@ -109,8 +109,7 @@ namespace GameServer
 			Items.SendMoney(s);
 			csv.Table stars = Items.Table("pet_star_template");
 			int[] values = new int[PetInhesions.INHESIONS_INDEX_MAX_COUNT];
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_FOSTER_DATA).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_FOSTER_DATA);
 			for (int i = 0; i < values.Length; i++)
 			{
 				PetInhesion inhesion = pet.bin_inhesions.pet_inhesions[i];
@@ -167,8 +166,7 @@ namespace GameServer
 				info.feed_exp -= require;
 				info.type_idx++;
 			}
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_FEED_CHANGE).ToBin());
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_FEED_CHANGE);
 			bin.Put(info.ToBin());
 			s.Send(bin.GetData());
 			pet.increment_value += value;
@@ -201,8 +199,7 @@ namespace GameServer
 		static void Digest(Session s, PetInfoForClient pet, uint ms)
 		{
 			sDigested.AddOrUpdate(pet, new StrongBox<System.DateTime>(System.DateTime.UtcNow.AddMilliseconds(ms)));
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_CD_TIME_UPDATE).ToBin());
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_CD_TIME_UPDATE);
 			bin.Put((ushort)PetManager.PET_FEED_CD);
 			bin.Put(ms);
 			s.Send(bin.GetData());
@@ -241,8 +238,7 @@ namespace GameServer
 		// NotifyCharModification of the pet: one change, as its type, its size and its value.
 		static void SendModification(Session s, PetInfoForClient pet, UnitModType type, int value)
 		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_CHAR_MODIFICATION).ToBin());
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_CHAR_MODIFICATION);
 			bin.Put((ushort)(23 + 7));
 			bin.Put(pet.unit_idx.ToBin());
 			bin.Put((ushort)1);
@@ -254,8 +250,7 @@ namespace GameServer
 
 		static void SendBaseInfo(Session s, PetInfoForClient pet)
 		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_PET_INFO).ToBin());
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_PET_INFO);
 			bin.Put(pet.ToBin());
 			s.Send(bin.GetData());
 		}

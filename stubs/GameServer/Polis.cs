@@ -33,19 +33,12 @@ namespace GameServer
 			return sCities.GetOrCreateValue(c);
 		}
 
-		static ByteArray Header(ushort id)
-		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(id).ToBin());
-			return bin;
-		}
-
 		static void OnInfo(Session s, ByteArray bin)
 		{
 			if (s.Character == null)
 				return;
 			City city = Of(s.Character);
-			ByteArray rep = Header(ss2c.kMSGIDX_NOTIFY_POLIS_INFO);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_POLIS_INFO);
 			rep.Put(city.Level);
 			rep.Put(city.Incomes);
 			rep.Put((byte)city.Buildings.Count);
@@ -75,7 +68,7 @@ namespace GameServer
 			g.Silver -= silver;
 			city.Buildings[slot] = next;
 			Items.SendMoney(s);
-			ByteArray rep = Header(ss2c.kMSGIDX_REP_BUILDING_LEVELUP);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_BUILDING_LEVELUP);
 			rep.Put(old);
 			rep.Put(next);
 			rep.Put(city.Level);
@@ -89,7 +82,7 @@ namespace GameServer
 				return;
 			City city = Of(s.Character);
 			city.Incomes = 0;
-			ByteArray rep = Header(ss2c.kMSGIDX_REP_DRAW_POLIS_INCOME);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_DRAW_POLIS_INCOME);
 			rep.Put(city.Incomes);
 			s.Send(rep.GetData());
 		}

@@ -81,8 +81,7 @@ namespace GameServer
 			Match m = Of(s.Character);
 			if (m == null || m.Instance != s.Character.Scene)
 				return;
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_GVG_GAME_START).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_GVG_GAME_START);
 			rep.Put((byte)0);    // level
 			rep.Put((sbyte)0);   // section
 			rep.Put((byte)(m.Sides[0].Count + m.Sides[1].Count));
@@ -169,8 +168,7 @@ namespace GameServer
 					Session player = Team.Playing(s, c);
 					if (player == null || c.Scene != m.Instance)
 						continue;
-					ByteArray rep = new ByteArray();
-					rep.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_GAME_END).ToBin());
+					ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_GAME_END);
 					rep.Put((byte)0);
 					rep.Put((byte)(side == m.Winner ? 1 : 0));
 					rep.Put(0u);         // time

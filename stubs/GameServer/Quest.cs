@@ -79,8 +79,7 @@ namespace GameServer
 		public static void OnEnterScene(Session s)
 		{
 			Book book = Of(s.Character);
-			ByteArray active = new ByteArray();
-			active.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_ACTIVE_QUEST_LIST).ToBin());
+			ByteArray active = Wire.Header(ss2c.kMSGIDX_NOTIFY_ACTIVE_QUEST_LIST);
 			active.Put((ushort)book.Active.Count);
 			foreach (KeyValuePair<ushort, byte> q in book.Active)
 			{
@@ -91,8 +90,7 @@ namespace GameServer
 			}
 			s.Send(active.GetData());
 			SendCanAccept(s, book.CanAccept, false);
-			ByteArray finished = new ByteArray();
-			finished.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_FINISHED_QUEST_LIST).ToBin());
+			ByteArray finished = Wire.Header(ss2c.kMSGIDX_NOTIFY_FINISHED_QUEST_LIST);
 			finished.Put((ushort)book.Finished.Count);
 			foreach (ushort q in book.Finished)
 				finished.Put(q);
@@ -102,8 +100,7 @@ namespace GameServer
 
 		static void SendCanAccept(Session s, List<ushort> quests, bool clean)
 		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_CAN_ACCEPT_QUEST_LIST).ToBin());
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_CAN_ACCEPT_QUEST_LIST);
 			bin.Put((byte)(clean ? 1 : 0));
 			bin.Put((ushort)quests.Count);
 			foreach (ushort q in quests)
@@ -113,8 +110,7 @@ namespace GameServer
 
 		static void SendStatus(Session s, ushort quest, byte status)
 		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_QUEST_UPDATED).ToBin());
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_QUEST_UPDATED);
 			bin.Put(quest);
 			bin.Put(status);
 			for (int i = 0; i < 4; i++)
@@ -124,8 +120,7 @@ namespace GameServer
 
 		static void SendRemove(Session s, ushort quest, byte reason)
 		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_QUEST_REMOVE_QUEST).ToBin());
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_QUEST_REMOVE_QUEST);
 			bin.Put(reason);
 			bin.Put(quest);
 			s.Send(bin.GetData());
@@ -149,8 +144,7 @@ namespace GameServer
 			Book book = Of(s.Character);
 			if (!book.CanAccept.Remove(quest))
 			{
-				ByteArray fail = new ByteArray();
-				fail.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_QUEST_ACCEPT_FAIL).ToBin());
+				ByteArray fail = Wire.Header(ss2c.kMSGIDX_REP_QUEST_ACCEPT_FAIL);
 				fail.Put(quest);
 				s.Send(fail.GetData());
 				return;

@@ -38,24 +38,17 @@ namespace GameServer
 		public static void OnEnterScene(Session s)
 		{
 			SkillBook book = Of(s.Character);
-			ByteArray list = Header(ss2c.kMSGIDX_NOTIFY_SKILL_LIST);
+			ByteArray list = Wire.Header(ss2c.kMSGIDX_NOTIFY_SKILL_LIST);
 			list.Put(new UnitID((byte)EUnitType.UNITTYPE_PLAYER, 0, s.Character.Id).ToBin());
 			list.Put((byte)book.Learnt.Count);
 			foreach (uint skill in book.Learnt)
 				list.Put(skill);
 			s.Send(list.GetData());
-			ByteArray slots = Header(ss2c.kMSGIDX_NOTIFY_SKILL_SLOT_DATA);
+			ByteArray slots = Wire.Header(ss2c.kMSGIDX_NOTIFY_SKILL_SLOT_DATA);
 			slots.Put(book.Unlocked);
 			for (int i = 0; i < book.Unlocked; i++)
 				slots.Put(book.Slots[i]);
 			s.Send(slots.GetData());
-		}
-
-		static ByteArray Header(ushort id)
-		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(id).ToBin());
-			return bin;
 		}
 
 		// A skill not yet learnt is learnt as it is; a learnt one becomes its next level.
@@ -87,7 +80,7 @@ namespace GameServer
 				}
 			}
 			book.Learnt.Add(next);
-			ByteArray rep = Header(ss2c.kMSGIDX_REP_SKILL_UP);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_SKILL_UP);
 			rep.Put(req.unit_idx.ToBin());
 			rep.Put(req.skill_idx);
 			rep.Put(next);
@@ -123,7 +116,7 @@ namespace GameServer
 					book.Slots[i] = 0;
 			}
 			book.Slots[req.dst_slot_index] = req.skill_idx;
-			ByteArray rep = Header(ss2c.kMSGIDX_REP_ADD_SKILL_TO_SLOT);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_ADD_SKILL_TO_SLOT);
 			rep.Put(req.dst_slot_index);
 			rep.Put(req.skill_idx);
 			s.Send(rep.GetData());
@@ -140,7 +133,7 @@ namespace GameServer
 			if (req.slot_index >= book.Slots.Length)
 				return;
 			book.Slots[req.slot_index] = 0;
-			ByteArray rep = Header(ss2c.kMSGIDX_REP_REMOVE_SKILL_FROM_SLOT);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_REMOVE_SKILL_FROM_SLOT);
 			rep.Put(req.slot_index);
 			s.Send(rep.GetData());
 		}
@@ -160,7 +153,7 @@ namespace GameServer
 			g.Gold -= cost - bound;
 			Items.SendMoney(s);
 			book.Unlocked++;
-			ByteArray rep = Header(ss2c.kMSGIDX_REP_UNLOCK_SKILL_SLOT);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_UNLOCK_SKILL_SLOT);
 			rep.Put(book.Unlocked);
 			s.Send(rep.GetData());
 		}

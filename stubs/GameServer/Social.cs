@@ -126,8 +126,7 @@ namespace GameServer
 			List<Character> friends = s.Character != null ? Friends(s.Character) : null;
 			if (friends == null || friends.Count == 0)
 				return;
-			ByteArray reply = new ByteArray();
-			reply.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_RELATION_LIST).ToBin());
+			ByteArray reply = Wire.Header(ss2c.kMSGIDX_REP_RELATION_LIST);
 			reply.Put((ushort)friends.Count);
 			foreach (Character c in friends)
 				PutRelation(reply, s.Server, c);
@@ -139,8 +138,7 @@ namespace GameServer
 			if (c == null || c == s.Character || Friends(s.Character).Contains(c))
 				return;
 			Friends(s.Character).Add(c);
-			ByteArray reply = new ByteArray();
-			reply.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_RELATION_ADD).ToBin());
+			ByteArray reply = Wire.Header(ss2c.kMSGIDX_REP_RELATION_ADD);
 			PutRelation(reply, s.Server, c);
 			s.Send(reply.GetData());
 		}
@@ -173,8 +171,7 @@ namespace GameServer
 			bin.Get_(out id);
 			if (Friends(s.Character).RemoveAll(c => c.Id == id) == 0)
 				return;
-			ByteArray reply = new ByteArray();
-			reply.Put(new PackBaseSTC(ss2c.kMSGIDX_REP_RELATION_REMOVE).ToBin());
+			ByteArray reply = Wire.Header(ss2c.kMSGIDX_REP_RELATION_REMOVE);
 			reply.Put(id);
 			reply.Put((byte)0);
 			s.Send(reply.GetData());
@@ -201,8 +198,7 @@ namespace GameServer
 		// NotifyMailInfo as MailManager reads it: four item slots and two value slots, then the body.
 		static void SendMailInfo(Session s, Mail m)
 		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_MAIL_INFO).ToBin());
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_MAIL_INFO);
 			bin.Put(m.Id);
 			bin.Put(m.Type);
 			bin.Put(m.Content);
@@ -261,8 +257,7 @@ namespace GameServer
 			if (m == null)
 				return;
 			Mails(s.Character).Remove(m);
-			ByteArray reply = new ByteArray();
-			reply.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_DELETE_MAIL).ToBin());
+			ByteArray reply = Wire.Header(ss2c.kMSGIDX_NOTIFY_DELETE_MAIL);
 			reply.Put(m.Id);
 			s.Send(reply.GetData());
 		}
@@ -281,8 +276,7 @@ namespace GameServer
 			List<Character> ranked = new List<Character>();
 			if (type == kRankLevel)
 				ranked = s.Server.Store.Accounts.SelectMany(a => a.Characters).OrderByDescending(c => c.Level).ToList();
-			ByteArray reply = new ByteArray();
-			reply.Put(new PackBaseSTC(19351).ToBin());
+			ByteArray reply = Wire.Header(19351);
 			reply.Put(type);
 			reply.Put(ranked.Contains(s.Character) ? (uint)(ranked.IndexOf(s.Character) + 1) : uint.MaxValue);   // not ranked
 			reply.Put((uint)(type == kRankLevel ? s.Character.Level : 0));

@@ -1,4 +1,4 @@
-// Stand-in of the game server's records (see Server.cs): accounts and characters, in memory only.
+// Stand-in of the game server's records (see Server.cs): accounts, characters and the groups (guilds, teams) they found, in memory only.
 using System.Collections.Generic;
 
 namespace GameServer
@@ -28,6 +28,29 @@ namespace GameServer
 		public string GameCheck = "";
 		public byte LastSelected;
 		public List<Character> Characters = new List<Character>();
+	}
+
+	// A guild or a fixed team: a group that a leader founds under a name, with its members and applicants.
+	public class GroupRecord
+	{
+		public ulong Id;
+		public string Name;
+		public Character Leader;
+		public byte Level = 1;
+		public string Notice = "";
+		public ulong Created;
+		public readonly List<Character> Members = new List<Character>();
+		public readonly List<Character> Applicants = new List<Character>();
+
+		// A new group in all, numbered after the others, its leader its first member.
+		public static T Found<T>(List<T> all, string name, Character leader) where T : GroupRecord, new()
+		{
+			T g = new T { Id = (ulong)all.Count + 1, Name = name, Leader = leader };
+			g.Created = (ulong)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			g.Members.Add(leader);
+			all.Add(g);
+			return g;
+		}
 	}
 
 	public class Store

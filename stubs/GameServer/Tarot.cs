@@ -42,8 +42,7 @@ namespace GameServer
 		// NotifyTarotInfo once the character is in the world: its cards, and no free reset used.
 		public static void OnEnterScene(Session s)
 		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_TAROT_INFO).ToBin());
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_TAROT_INFO);
 			foreach (TarotInfo card in Of(s.Character))
 				Put(bin, card);
 			bin.Put((byte)0);
@@ -69,8 +68,7 @@ namespace GameServer
 			bool next = req.card_index + 1 < cards.Length;
 			if (next)
 				cards[req.card_index + 1].card_status = (byte)CardStatus.CS_ACTIVATED;
-			ByteArray rep = new ByteArray();
-			rep.Put(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_ITEM_TAROT_DATA).ToBin());
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_ITEM_TAROT_DATA);
 			rep.Put(req.card_index);
 			Put(rep, card);
 			rep.Put(next);

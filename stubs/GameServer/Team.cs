@@ -10,18 +10,10 @@ using zenvodor.protocol;
 
 namespace GameServer
 {
-	public class TeamRecord
+	public class TeamRecord : GroupRecord
 	{
-		public ulong Id;
-		public string Name;
-		public Character Leader;
-		public byte Level = 1;
-		public string Notice = "";
-		public ulong Created;
 		// the rank battle's tries left and tries still to buy (ten, as UITeamChallengeWindow's price reckons)
 		public byte ChallengeTimes = 5, BuyTimes = 10;
-		public readonly List<Character> Members = new List<Character>();
-		public readonly List<Character> Applicants = new List<Character>();
 		public readonly Dictionary<Character, uint[]> Badges = new Dictionary<Character, uint[]>();   // each member's six badge slots
 		public readonly Dictionary<Character, uint> Stars = new Dictionary<Character, uint>();        // each member's lit star level
 
@@ -64,24 +56,12 @@ namespace GameServer
 
 		public static TeamRecord Add(Store store, string name, Character leader)
 		{
-			List<TeamRecord> all = Of(store);
-			TeamRecord t = new TeamRecord { Id = (ulong)all.Count + 1, Name = name, Leader = leader };
-			t.Created = (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-			t.Members.Add(leader);
-			all.Add(t);
-			return t;
+			return GroupRecord.Found(Of(store), name, leader);
 		}
 
 		public static TeamRecord Mine(Session s)
 		{
 			return Of(s.Server.Store).Find(t => t.Members.Contains(s.Character));
-		}
-
-		static ByteArray Header(ushort id)
-		{
-			ByteArray bin = new ByteArray();
-			bin.Put(new PackBaseSTC(id).ToBin());
-			return bin;
 		}
 
 		// One page of the teams, ranked in the order they were made, each marked when the character has applied.
@@ -95,7 +75,7 @@ namespace GameServer
 			List<TeamRecord> all = Of(s.Server.Store);
 			int first = (int)Math.Min((long)req.page_index * kPerPage, all.Count);
 			List<TeamRecord> page = all.GetRange(first, Math.Min(kPerPage, all.Count - first));
-			ByteArray rep = Header((ushort)ss2c.MessageID.ID_ss2c_RepTeamList);
+			ByteArray rep = Wire.Header((ushort)ss2c.MessageID.ID_ss2c_RepTeamList);
 			rep.Put((ushort)page.Count);
 			foreach (TeamRecord t in page)
 			{
@@ -122,7 +102,7 @@ namespace GameServer
 			TeamRecord t = Add(s.Server.Store, Encoding.UTF8.GetString(bin.GetByteArray_(19)).TrimEnd('\0'), s.Character);
 			foreach (TeamRecord other in Of(s.Server.Store))
 				other.Applicants.Remove(s.Character);
-			ByteArray info = Header(ws2c.kMSGIDX_NOTIFY_CHAR_TEAM_INFO);
+			ByteArray info = Wire.Header(ws2c.kMSGIDX_NOTIFY_CHAR_TEAM_INFO);
 			PutInfo(info, t);
 			s.Send(info.GetData());
 			SendTeamData(s, t);
@@ -138,7 +118,7 @@ namespace GameServer
 				return;
 			if (!t.Applicants.Contains(s.Character))
 				t.Applicants.Add(s.Character);
-			ByteArray rep = Header(ws2c.kMSGIDX_NOTIFY_APPLY_TEAM_RESULT);
+			ByteArray rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_APPLY_TEAM_RESULT);
 			rep.Put(t.Id);
 			s.Send(rep.GetData());
 		}
@@ -151,7 +131,7 @@ namespace GameServer
 			TeamRecord t = Of(s.Server.Store).Find(x => x.Id == req.team_idx);
 			if (s.Character == null || t == null || !t.Applicants.Remove(s.Character))
 				return;
-			ByteArray rep = Header(ws2c.kMSGIDX_NOTIFY_TEAM_REMOVE_APPLY_MEMBER);
+			ByteArray rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_TEAM_REMOVE_APPLY_MEMBER);
 			rep.Put(t.Id);
 			rep.Put(s.Character.Id);
 			s.Send(rep.GetData());
@@ -162,7 +142,7 @@ namespace GameServer
 			TeamRecord t = Mine(s);
 			if (t == null)
 				return;
-			ByteArray rep = Header((ushort)ss2c.MessageID.ID_ss2c_RepTeamMemberList);
+			ByteArray rep = Wire.Header((ushort)ss2c.MessageID.ID_ss2c_RepTeamMemberList);
 			rep.Put((ushort)t.Members.Count);
 			foreach (Character c in t.Members)
 				PutMember(rep, s, t, c);
@@ -208,13 +188,13 @@ namespace GameServer
 			if (gone == t.Leader)
 			{
 				Of(s.Server.Store).Remove(t);
-				rep = Header(ws2c.kMSGIDX_NOTIFY_TEAM_DELETE);
+				rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_TEAM_DELETE);
 				rep.Put(t.Id);
 			}
 			else
 			{
 				t.Members.Remove(gone);
-				rep = Header(ws2c.kMSGIDX_NOTIFY_TEAM_REMOVE_MEMBER);
+				rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_TEAM_REMOVE_MEMBER);
 				rep.Put(gone.Id);
 			}
 			foreach (Character c in told)
@@ -235,7 +215,7 @@ namespace GameServer
 
 		static void SendTeamData(Session s, TeamRecord t)
 		{
-			ByteArray data = Header((ushort)ss2c.MessageID.ID_ss2c_NotifyCharTeamData);
+			ByteArray data = Wire.Header((ushort)ss2c.MessageID.ID_ss2c_NotifyCharTeamData);
 			PutInfo(data, t);
 			PutMember(data, s, t, s.Character);
 			s.Send(data.GetData());
@@ -244,7 +224,7 @@ namespace GameServer
 
 		static void SendChallengeTimes(Session s, TeamRecord t)
 		{
-			ByteArray rep = Header((ushort)ss2c.MessageID.ID_ss2c_NotifyTeamUpdateChallengeTime);
+			ByteArray rep = Wire.Header((ushort)ss2c.MessageID.ID_ss2c_NotifyTeamUpdateChallengeTime);
 			rep.Put(t.ChallengeTimes);
 			rep.Put(t.BuyTimes);
 			s.Send(rep.GetData());
@@ -261,7 +241,7 @@ namespace GameServer
 				return;
 			t.ChallengeTimes--;
 			SendChallengeTimes(s, t);
-			ByteArray rep = Header((ushort)ss2c.MessageID.ID_ss2c_RepTeamChallengeMatchResult);
+			ByteArray rep = Wire.Header((ushort)ss2c.MessageID.ID_ss2c_RepTeamChallengeMatchResult);
 			rep.Put(enemy.Id);
 			rep.Put(enemy.Name, 19);
 			rep.Put((byte)(all.IndexOf(enemy) + 1));
@@ -312,7 +292,7 @@ namespace GameServer
 				|| Items.Table("item_compound_template").Select(req.dst_badge_idx.ToString(), "item_idx_2") != badges[req.slot_index].ToString())
 				return;
 			badges[req.slot_index] = req.dst_badge_idx;
-			ByteArray rep = Header((ushort)ss2c.MessageID.ID_ss2c_NotifyCharBadgeInfo);
+			ByteArray rep = Wire.Header((ushort)ss2c.MessageID.ID_ss2c_NotifyCharBadgeInfo);
 			rep.Put(req.slot_index);
 			rep.Put(req.dst_badge_idx);
 			s.Send(rep.GetData());
@@ -331,7 +311,7 @@ namespace GameServer
 			stones.Value -= int.Parse(next);
 			t.Stars[s.Character] = ++star;
 			SendStarStones(s);
-			ByteArray rep = Header((ushort)ss2c.MessageID.ID_ss2c_NotifyTeamUpdateMemberInfo);
+			ByteArray rep = Wire.Header((ushort)ss2c.MessageID.ID_ss2c_NotifyTeamUpdateMemberInfo);
 			rep.Put(s.Character.Id);
 			rep.Put(0u);
 			rep.Put(star);
@@ -342,7 +322,7 @@ namespace GameServer
 		// NotifyCharModification of the star stones: one change, as its type, its size and its value.
 		internal static void SendStarStones(Session s)
 		{
-			ByteArray bin = Header(ss2c.kMSGIDX_NOTIFY_CHAR_MODIFICATION);
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_CHAR_MODIFICATION);
 			bin.Put((ushort)30);
 			bin.Put(new zenvodor.app.unit.UnitID((byte)zenvodor.app.unit.EUnitType.UNITTYPE_PLAYER, 0, s.Character.Id).ToBin());
 			bin.Put((ushort)1);

@@ -8,6 +8,14 @@ namespace GameServer
 {
 	public static class Wire
 	{
+		// A reply that begins with its message id; its fields are put after it.
+		public static ByteArray Header(ushort id)
+		{
+			ByteArray bin = new ByteArray();
+			bin.Put(new PackBaseSTC(id).ToBin());
+			return bin;
+		}
+
 		public static byte[] ToBin(ss2c.RepCharacterInfo msg)
 		{
 			ByteArray bin = new ByteArray();
