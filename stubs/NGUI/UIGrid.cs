@@ -36,15 +36,22 @@ public class UIGrid : MonoBehaviour
 		return string.Compare(a.name, b.name);
 	}
 
-	public void Reposition()
+	// The children of parent that a layout places: the active ones (all when hideInactive is off), by name when sorted.
+	internal static List<Transform> Placed(Transform parent, bool hideInactive, bool sorted)
 	{
 		List<Transform> children = new List<Transform>();
-		for (int i = 0; i < transform.childCount; i++)
+		for (int i = 0; i < parent.childCount; i++)
 		{
-			Transform t = transform.GetChild(i);
+			Transform t = parent.GetChild(i);
 			if (!hideInactive || t.gameObject.activeSelf) children.Add(t);
 		}
 		if (sorted) children.Sort(SortByName);
+		return children;
+	}
+
+	public void Reposition()
+	{
+		List<Transform> children = Placed(transform, hideInactive, sorted);
 		int x = 0;
 		int y = 0;
 		foreach (Transform t in children)

@@ -25,13 +25,7 @@ public class UITable : MonoBehaviour
 
 	public void Reposition()
 	{
-		List<Transform> children = new List<Transform>();
-		for (int i = 0; i < transform.childCount; i++)
-		{
-			Transform t = transform.GetChild(i);
-			if (!hideInactive || t.gameObject.activeSelf) children.Add(t);
-		}
-		if (sorted) children.Sort(UIGrid.SortByName);
+		List<Transform> children = UIGrid.Placed(transform, hideInactive, sorted);
 		int cols = columns > 0 ? columns : Mathf.Max(1, children.Count);
 		int rows = (children.Count + cols - 1) / cols;
 		Vector3[] mins = new Vector3[children.Count];

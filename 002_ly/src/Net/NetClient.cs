@@ -83,21 +83,17 @@ namespace Net
         // Connects in the background; Update then reports OnConnect, or OnDisconnect on failure.
         public void Start(string ip, int port)
         {
-            Stop();
-            int session;
-            lock (mLock)
-            {
-                session = ++mSession;
-                mEncrypt = new Encrypt();
-                mState = ENetState.ES_Start;
-            }
-            Thread t = new Thread(() => Run(session, ip, port, null));
-            t.IsBackground = true;
-            t.Start();
+            Begin(ip, port, null);
         }
 
         // Serves a connection that is already open (the server side of an accepted socket).
         public void Attach(TcpClient tcp)
+        {
+            Begin(null, 0, tcp);
+        }
+
+        // A new session, in the background: connects to ip:port, or serves tcp when it is given.
+        void Begin(string ip, int port, TcpClient tcp)
         {
             Stop();
             int session;
@@ -107,7 +103,7 @@ namespace Net
                 mEncrypt = new Encrypt();
                 mState = ENetState.ES_Start;
             }
-            Thread t = new Thread(() => Run(session, null, 0, tcp));
+            Thread t = new Thread(() => Run(session, ip, port, tcp));
             t.IsBackground = true;
             t.Start();
         }

@@ -20,6 +20,15 @@ namespace Game.Tests.Pets
 			LogIn("tester");
 			PickFirstCharacter();
 		}
+
+		/// <summary>The competitive tab of the calendar, on the button of the activity at index (its activities by level:
+		/// hall, invasion, arena, tournament, guild war, camp war, as activity.csv lists them).</summary>
+		protected void PickCompetitive(int index)
+		{
+			Run("click CompetitiveBtn");
+			Until(() => Shown("UIActivityWindow") && Says("怪物入侵"), "the competitive calendar");
+			Run("click Activity" + index);
+		}
 	}
 
 	/// <summary>Jobs 37–40: getting a pet (and its level gate), feeding it, its star-up and training its inner skills.</summary>

@@ -10,20 +10,11 @@ namespace Game.Tests.Teams
 	[Collection("Engine")]
 	public class EventTests : Pets.MainMapTest
 	{
-		// The competitive calendar, on the button of the activity at index (by level: hall, invasion, arena, tournament,
-		// guild war, camp war).
-		void Pick(int index)
-		{
-			Run("click CompetitiveBtn");
-			Until(() => Shown("UIActivityWindow") && Says("怪物入侵"), "the competitive calendar");
-			Run("click Activity" + index);
-		}
-
 		[Fact]
 		public void TheCampWarIsClosedUntilTheServerRunsIt()
 		{
 			EnterWorld(40);
-			Pick(5);
+			PickCompetitive(5);
 			Run("click EnterBtn");
 			Until(() => Says("活动还未开启"), "the closed activity's message");
 			Assert.False(Shown("UICampWarWindow"));
@@ -35,7 +26,7 @@ namespace Game.Tests.Teams
 			lock (Server.Store)
 				Activity.Open(Server.Store).Add((ushort)ActivityType.ACTIVITY_TYPE_CAMP_WAR);
 			EnterWorld(40, c => Activity.Camps(Server.Store)[c] = new CampWarRecord { Camp = 1, Hp = 40 });
-			Pick(5);
+			PickCompetitive(5);
 			Run("click EnterBtn");
 			Until(() => Shown("UICampWarWindow") && Says("当前血量: 40/100"), "the camp war");
 			Assert.Equal(1006u, ly.Game.GetInstance().CurSceneTypeID);
@@ -58,7 +49,7 @@ namespace Game.Tests.Teams
 		public void TheMonsterInvasionIsEnteredAndLeft()
 		{
 			EnterWorld(25);
-			Pick(1);
+			PickCompetitive(1);
 			Run("click EnterBtn");
 			Until(() => Shown("UIDefendMainWindow"), "the invasion's main screen");
 			Assert.Equal(1005u, ly.Game.GetInstance().CurSceneTypeID);
@@ -76,7 +67,7 @@ namespace Game.Tests.Teams
 			lock (Server.Store)
 				Activity.Invaders(Server.Store).Add(new Invader { Obj = 7, Type = 10002, X = 250, Y = 250 });
 			EnterWorld(25);
-			Pick(1);
+			PickCompetitive(1);
 			Run("click EnterBtn");
 			PortalColliderComponent portal = null;
 			Until(() => (portal = System.Array.Find(UnityEngine.Object.FindObjectsOfType<PortalColliderComponent>(), p => p.TargetID == 7)) != null, "the invader");
@@ -98,7 +89,7 @@ namespace Game.Tests.Teams
 				Cross.Waiting(Server.Store).Add(bear);
 			}
 			EnterWorld(30, c => Cross.Of(c).ChallengeTimes = 3);
-			Pick(3);
+			PickCompetitive(3);
 			Run("click EnterBtn");
 			Until(() => Shown("UICrossTournament") && PlayerStart.Find("LabeRemainCount").GetComponent<UILabel>().text == "3", "the tournament and its challenges");
 			Run("click ButtonRight");
@@ -136,7 +127,7 @@ namespace Game.Tests.Teams
 				Cross.Of(bear).Score = 5;
 			}
 			EnterWorld(30, c => { Cross.Of(c).Camp = 1; GameServer.Items.Of(c).Silver = 2000000; });
-			Pick(3);
+			PickCompetitive(3);
 			Run("click EnterBtn");
 			Until(() => Shown("UICrossTournament") && CrossServerState.GetState() != null && CrossServerState.GetState().HallTime == 600, "the tournament");
 			Run("click ButtonGuess");
@@ -159,7 +150,7 @@ namespace Game.Tests.Teams
 			lock (Server.Store)
 				Activity.Open(Server.Store).Add((ushort)ActivityType.ACTIVITY_TYPE_CROSS_4_RANK_WAR);
 			EnterWorld(30, c => Cross.Strong(Server.Store).AddRange(new[] { c, bear }));
-			Pick(3);
+			PickCompetitive(3);
 			Run("click EnterBtn");
 			Until(() => Shown("UICrossEliminateListWindow") && Says("Bear"), "the elimination's pairs");
 			return bear;
@@ -193,7 +184,7 @@ namespace Game.Tests.Teams
 			lock (Server.Store)
 				Activity.Open(Server.Store).Add((ushort)ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);
 			EnterWorld(30, c => Cross.Of(c).ChallengeTimes = 3);
-			Pick(3);
+			PickCompetitive(3);
 			Run("click EnterBtn");
 			Until(() => Shown("UICrossTournament") && PlayerStart.Find("LabeRemainCount").GetComponent<UILabel>().text == "3", "the tournament on the cross server");
 			Assert.True(Net.NetClient.CrossToggle);

@@ -29,9 +29,7 @@ namespace Game.Tests.Teams
 		public void TheArenaBoxGivesItsReward()
 		{
 			EnterWorld(28, c => Arena.BoxesOf(c)[1] = new zenvodor.protocol.ss2c.ReqLotteryBoxUpdate { loot_type = 1, status = 1, honor = 7, silver = 100 });
-			Run("click CompetitiveBtn");
-			Until(() => Shown("UIActivityWindow") && Says("怪物入侵"), "the competitive calendar");
-			Run("click Activity2");
+			PickCompetitive(2);
 			Run("click EnterBtn");
 			Until(() => Shown("UIArenaWindow"), "the arena window");
 			Run("click ChallengeBtn");
@@ -49,9 +47,7 @@ namespace Game.Tests.Teams
 		{
 			Character bear = Seed("other", "Bear", 30);
 			EnterWorld(28, c => Arena.Queues(Server.Store)[0].Add(bear));
-			Run("click CompetitiveBtn");
-			Until(() => Shown("UIActivityWindow") && Says("怪物入侵"), "the competitive calendar");
-			Run("click Activity2");
+			PickCompetitive(2);
 			Run("click EnterBtn");
 			Until(() => Shown("UIArenaWindow"), "the arena window");
 			Run("click GVGBtn");

@@ -229,19 +229,11 @@ namespace Game.Tests.Teams
 				Assert.Empty(bears.Applicants);
 		}
 
-		// The competitive tab of the calendar, its activities by level: hall 20, invasion 25, tournament 30 (activity.csv).
-		void OpenCompetitive()
-		{
-			Run("click CompetitiveBtn");
-			Until(() => Shown("UIActivityWindow") && Says("怪物入侵"), "the competitive calendar");
-		}
-
 		[Fact]
 		public void TheCalendarKeepsALowCharacterOut()
 		{
 			EnterWorld(22);
-			OpenCompetitive();
-			Run("click Activity1");
+			PickCompetitive(1);
 			Run("click EnterBtn");
 			Until(() => Says("等级不够，暂时不能进入"), "the activity level message");
 			Assert.True(Shown("UIActivityWindow"));
@@ -257,8 +249,7 @@ namespace Game.Tests.Teams
 			lock (Server.Store)
 				Hall.Of(Server.Store).Add(room);
 			EnterWorld(22);
-			OpenCompetitive();
-			Run("click Activity0");
+			PickCompetitive(0);
 			Run("click EnterBtn");
 			Until(() => Shown("UIHallWindow") && Says("等待中..."), "the hall and its room");
 
@@ -278,8 +269,7 @@ namespace Game.Tests.Teams
 		public void ACreatedHallRoomIsStartedIntoItsInstance()
 		{
 			EnterWorld(22);
-			OpenCompetitive();
-			Run("click Activity0");
+			PickCompetitive(0);
 			Run("click EnterBtn");
 			Until(() => Shown("UIHallWindow"), "the hall");
 			Run("click CreateRoomBtn");
@@ -296,8 +286,7 @@ namespace Game.Tests.Teams
 		public void A1v1QueueIsJoinedAndCancelled()
 		{
 			EnterWorld(28);
-			OpenCompetitive();
-			Run("click Activity2");
+			PickCompetitive(2);
 			Run("click EnterBtn");
 			Until(() => Shown("UIArenaWindow"), "the arena window");
 			Run("click GVGBtn");
@@ -314,8 +303,7 @@ namespace Game.Tests.Teams
 		{
 			Seed("other", "Bear", 30);
 			EnterWorld(28);
-			OpenCompetitive();
-			Run("click Activity2");
+			PickCompetitive(2);
 			Run("click EnterBtn");
 			Until(() => Shown("UIArenaWindow"), "the arena window");
 			Run("click ChallengeBtn");
