@@ -356,9 +356,8 @@ namespace GameServer
 				room.Put((ushort)c.Level);
 			}
 			s.Send(room.GetData());
-			Account a = s.Server.Store.Accounts.Find(x => x.Characters.Contains(other));
-			Session o = a != null ? s.Server.Online(a) : null;
-			if (o != null && o.Character == other)
+			Session o = s.Server.Online(other);
+			if (o != null)
 				o.Send(room.GetData());
 		}
 	}

@@ -1,6 +1,7 @@
 // The stand-in game server's command line (see Server.cs):
 //   GameServer --port 6101 [--portal-port 8080]
-// serves on 127.0.0.1 until it reads "quit" on standard input (or is ended; with no input, until then).
+// serves on 127.0.0.1 until it reads "quit" on standard input (or is ended; with no input, until then). Every other
+// line read there is an operator's (Operator.cs), and what it did is printed.
 using System;
 
 namespace GameServer
@@ -29,6 +30,8 @@ namespace GameServer
 			string line;
 			while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
 			{
+				if (line.Trim() != "")
+					Console.WriteLine(Operator.Run(server, line));
 			}
 			if (line == null)
 				System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);

@@ -52,6 +52,7 @@ namespace GameServer
 			Goals.Register(this);
 			News.Register(this);
 			Godhoods.Register(this);
+			Operator.Register(this);
 		}
 
 		// The dispatch table: a request id and the handler that answers it.
@@ -125,6 +126,14 @@ namespace GameServer
 		public Session Online(Account account)
 		{
 			return mSessions.Find(s => s.Account == account && !s.Closed);
+		}
+
+		// The live session that plays c, if any.
+		public Session Online(Character c)
+		{
+			Account a = Store.Accounts.Find(x => x.Characters.Contains(c));
+			Session s = a != null ? Online(a) : null;
+			return s != null && s.Character == c ? s : null;
 		}
 	}
 

@@ -4,8 +4,8 @@
 // Friends: a character's friend list, kept in memory; a friend is named by the client or, for an
 // automatic add, the first character that is not yet one. A character added by name is told with a
 // friend notice that names who added it.
-// Mail: a character's notices, kept in memory; SendMail is how one arrives (a test's own call, as
-// the real server's senders are not rebuilt). Taking the attachment puts its items into the bag.
+// Mail: a character's notices, kept in memory; SendMail is how one arrives (the GM command `mail send` and the
+// operator's `mail` line, see Operator.cs). Taking the attachment puts its items into the bag.
 // Rankings: the level ranking lists every character by level; the stand-in keeps no other scores, so
 // in the other rankings nobody is ranked.
 using System.Collections.Generic;
@@ -115,9 +115,7 @@ namespace GameServer
 			bin.Put(c.Name, 25);
 			bin.Put((ushort)c.Level);
 			bin.Put(c.Vocation);
-			Account a = server.Store.Accounts.Find(x => x.Characters.Contains(c));
-			Session online = a != null ? server.Online(a) : null;
-			bin.Put((byte)(online != null && online.Character == c ? 1 : 0));
+			bin.Put((byte)(server.Online(c) != null ? 1 : 0));
 		}
 
 		// The client takes an empty list for a fault, so none is sent while there are no friends.
@@ -187,9 +185,8 @@ namespace GameServer
 			{
 				m.Id = sNextMail++;
 				Mails(c).Add(m);
-				Account a = server.Store.Accounts.Find(x => x.Characters.Contains(c));
-				Session online = a != null ? server.Online(a) : null;
-				if (online != null && online.Character == c)
+				Session online = server.Online(c);
+				if (online != null)
 					SendMailInfo(online, m);
 			}
 			return m;

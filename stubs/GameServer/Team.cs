@@ -208,9 +208,7 @@ namespace GameServer
 		// The live session that plays c, if any.
 		internal static Session Playing(Session s, Character c)
 		{
-			Account a = s.Server.Store.Accounts.Find(x => x.Characters.Contains(c));
-			Session other = a == null ? null : s.Server.Online(a);
-			return other != null && other.Character == c ? other : null;
+			return s.Server.Online(c);
 		}
 
 		static void SendTeamData(Session s, TeamRecord t)

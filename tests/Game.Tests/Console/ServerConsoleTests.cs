@@ -1,10 +1,8 @@
-using System.Text;
 using Xunit;
-using static zenvodor.protocol.c2ss;
 
 namespace Game.Tests.Console
 {
-	/// <summary>Jobs 74 and 83: console lines that need the server, typed against the stand-in once logged in.</summary>
+	/// <summary>Jobs 74 and 83: console lines that need the server (the GM command that the help names carried out by the stand-in), typed against the stand-in once logged in.</summary>
 	[Collection("Engine")]
 	public class ServerConsoleTests : Game.Tests.Server.ServerTest
 	{
@@ -16,22 +14,14 @@ namespace Game.Tests.Console
 		}
 
 		[Fact]
-		public void ADotCommandGoesToTheServerWithoutTheDot()
+		public void TheGmMailCommandOfTheHelpSendsTheSenderAMailThatTheMainMapCounts()
 		{
-			string received = null;
-			Server.On(kMSGIDX_DEBUG_COMMAND, (s, request) =>
-			{
-				new zenvodor.protocol.PackBaseCTS().FromBin(request);
-				ushort len;
-				request.Get_(out len);
-				received = Encoding.UTF8.GetString(request.GetByteArray_(len));
-			});
-			Seed("tester", "Hero", 30);
-			LogIn("tester");
-			Until(() => Shown("UISelectActor"), "character selection");
-			Run("console .mail send hello world");
-			Until(() => received != null, "the command at the server");
-			Assert.Equal("mail send hello world ", received);
+			EnterWorld();
+			Run("console .mail send 问候 欢迎");
+			Until(() => ly.MailManager.GetInstance().miNoticeNum == 1, "the GM mail");
+			Assert.Equal("1", Label("UIRoot(Clone)/Camera/UIMainmapWindow/LeftAnchor/NoticeSystemBtn/NoticeNumSprite"));
+			GameServer.Mail mail = GameServer.Social.Mails(Server.Store.FindCharacter("Hero"))[0];
+			Assert.Equal(("问候", "欢迎"), (mail.Subject, mail.Body));
 		}
 
 		[Fact]

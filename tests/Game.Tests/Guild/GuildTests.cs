@@ -87,11 +87,6 @@ namespace Game.Tests.Guild
 
 		const string Item = "UIRoot(Clone)/Camera/UIGuildListWindow/Panel/PanelView/PanelTable/Item00001/";
 
-		static string Label(string path)
-		{
-			return PlayerStart.Find(path).GetComponent<UILabel>().text;
-		}
-
 		[Fact]
 		public void AGuildOfTheListIsAppliedToAndCancelled()
 		{

@@ -45,11 +45,6 @@ namespace Game.Tests.Items
 		protected const string Bag = "UIRoot(Clone)/Camera/UIBagWindow/Panel/";
 		protected const string PopUp = "UIRoot(Clone)/Camera/UIPropPopUpDlg/Panel/Panel/";
 
-		protected static string Label(string path)
-		{
-			return PlayerStart.Find(path).GetComponentInChildren<UILabel>().text;
-		}
-
 		/// <summary>Plays frames until the stand-in's goods meet done (it answers on its own thread).</summary>
 		protected void UntilServer(System.Func<GameServer.Goods, bool> done, string what)
 		{

@@ -16,11 +16,6 @@ namespace Game.Tests.Server
 				&& ly.Game.GetInstance().GetLocalPlayer() != null;
 		}
 
-		static string Label(string name)
-		{
-			return PlayerStart.Find(name).GetComponent<UILabel>().text;
-		}
-
 		[Fact]
 		public void LoggingInWithNoCharacterOpensCharacterCreation()
 		{

@@ -72,6 +72,7 @@ namespace Game.Tests.Server
 			SetStatic(typeof(CrossServerIntegration), "msInstance");
 			SetStatic(typeof(GlobalSettings), "msInstance");
 			SetStatic(typeof(ClientEventMgr), "sInstance");
+			SetStatic(typeof(MailManager), "sInstance");
 			SetStatic(typeof(UINotifyMessageManager), "instance");
 			SetStatic(typeof(ActivityManager), "instance");
 			SetStatic(typeof(CampWarManager), "instance");
@@ -167,12 +168,18 @@ namespace Game.Tests.Server
 			return UnityEngine.Object.FindObjectsOfType<UILabel>().Any(l => l.gameObject.activeInHierarchy && l.text != null && l.text.Contains(text));
 		}
 
+		/// <summary>The text of the label at that path (or of its first label).</summary>
+		protected static string Label(string path)
+		{
+			return PlayerStart.Find(path).GetComponentInChildren<UILabel>().text;
+		}
+
 		/// <summary>An account of the stand-in with one character, as a portal sign-up and an earlier creation leave it.</summary>
 		protected GameServer.Character Seed(string account, string character, short level)
 		{
 			GameServer.Account a = Server.Store.AddAccount(account, null, null);
 			GameServer.Character c = Server.Store.AddCharacter(a, character, 2);
-			c.Level = level;
+			GameServer.Level.Set(Server, c, level);   // as the operator's `level` line
 			c.Flags = 1;
 			return c;
 		}

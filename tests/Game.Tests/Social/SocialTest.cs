@@ -15,7 +15,6 @@ namespace Game.Tests.Social
 		{
 			// managers that one run of the program makes once, each subscribed to that run's game
 			typeof(UIChatMgr).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-			typeof(MailManager).GetField("sInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(RelationManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(RelationManager).GetField("mbSendReqList", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			typeof(Singleton<UIGoalMgr>).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
