@@ -169,7 +169,7 @@ namespace GameServer
 			SendSlots(s, group, slots, flag, filled.ToArray());
 		}
 
-		static void SendSlots(Session s, byte group, Item[] slots, byte flag, params int[] indexes)
+		public static void SendSlots(Session s, byte group, Item[] slots, byte flag, params int[] indexes)
 		{
 			if (indexes.Length == 0)
 				return;

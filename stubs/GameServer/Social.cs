@@ -240,12 +240,14 @@ namespace GameServer
 		static void OnTakeMail(Session s, ByteArray bin)
 		{
 			Mail m = MailOf(s, bin);
-			if (m == null || m.Item == 0 || Items.Add(Items.Of(s.Character), m.Item, m.Amount) < 0)
+			int slot = m == null || m.Item == 0 ? -1 : Items.Add(Items.Of(s.Character), m.Item, m.Amount);
+			if (slot < 0)
 				return;
 			m.Item = 0;
 			m.Amount = 0;
 			m.Flags &= ~(uint)EMailFlag.EMAILFLAG_NONATTACH;
 			SendMailInfo(s, m);
+			Items.SendSlots(s, Items.kInventory, Items.Of(s.Character).Bag, 0, slot);
 		}
 
 		static void OnDeleteMail(Session s, ByteArray bin)
