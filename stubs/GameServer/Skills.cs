@@ -1,7 +1,7 @@
 // Stand-in of the game server's skill family (see Server.cs): the skills a character (or its pet)
-// has learnt, its shortcut slots, and the requests of the skill window. Not the real server's rules:
-// a skill learns or goes to the next level that skill.csv names, for the silver that it names, and a slot
-// holds what the client put.
+// has learnt (from its creation on, its actor type's default skills), its shortcut slots, and the
+// requests of the skill window. Not the real server's rules: a skill learns or goes to the next level
+// that skill.csv names, for the silver that it names, and a slot holds what the client put.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Net;
@@ -29,9 +29,21 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_UNLOCK_SKILL_SLOT, OnUnlockSlot);
 		}
 
+		// A character's skills; a new character has learnt the default skills of its actor type (Actor.csv's skill_idx_N,
+		// as SkillManager.GetActorSkills reads them).
 		public static SkillBook Of(Character c)
 		{
-			return sBooks.GetValue(c, x => new SkillBook());
+			return sBooks.GetValue(c, Start);
+		}
+
+		static SkillBook Start(Character c)
+		{
+			SkillBook book = new SkillBook();
+			csv.Table actors = Items.Table("Actor");
+			string type = c.TypeId.ToString();
+			for (int i = 0; i < int.Parse(actors.Select(type, "skill_count")); i++)
+				book.Learnt.Add(uint.Parse(actors.Select(type, "skill_idx_" + i)));
+			return book;
 		}
 
 		// Once the character is in the world: the skills it has learnt and its shortcut slots.

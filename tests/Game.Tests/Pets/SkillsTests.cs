@@ -3,7 +3,8 @@ using Xunit;
 
 namespace Game.Tests.Pets
 {
-	/// <summary>Jobs 41–42: a skill's level and the shortcut slots, from the skill window of the main map.</summary>
+	/// <summary>Jobs 41–42: a skill's level and the shortcut slots, from the skill window of the main map; a new character
+	/// has learnt its class's first skill.</summary>
 	[Collection("Engine")]
 	public class SkillsTests : MainMapTest
 	{
@@ -12,19 +13,19 @@ namespace Game.Tests.Pets
 		[Fact]
 		public void ALearntSkillIsLevelledUpForItsSilver()
 		{
-			EnterWorld(5, c => GameServer.Skills.Of(c).Learnt.Add(204001));
+			EnterWorld(5);
 			Run("click SkillBtn");
 			Until(() => Shown("UISkillWindow") && SkillManager.GetInstance().GetSelfSkillByIDPre(204) != null, "the skill window");
 			Run("click " + Skill + "SelectedPanel/BTNLevelUp");
 			Until(() => SkillManager.GetInstance().GetSelfSkillByIDPre(204).muiID == 204002, "the skill's next level");
-			Assert.Equal(new uint[] { 204002 }, GameServer.Skills.Of(Hero).Learnt);
+			Assert.Equal(new uint[] { 201001, 202001, 204002 }, GameServer.Skills.Of(Hero).Learnt);
 			Assert.Equal(4900, GameServer.Items.Of(Hero).Silver);
 		}
 
 		[Fact]
 		public void AnUnlockedSlotTakesASkillAndGivesItBack()
 		{
-			EnterWorld(5, c => GameServer.Skills.Of(c).Learnt.Add(204001));
+			EnterWorld(1);
 			Run("click SkillBtn");
 			Until(() => Shown("UISkillWindow") && SkillManager.GetInstance().GetSelfSkillByIDPre(204) != null, "the skill window");
 			Run("click " + Skill + "SkillShortCuts/SkillShortCut0");
