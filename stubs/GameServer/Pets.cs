@@ -26,6 +26,7 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_FOSTER_MAKE_SURE, OnFosterMakeSure);
 			server.On(c2ss.kMSGIDX_REQ_CLEAR_PET_FEED_CD, OnClearFeedCd);
 			server.On(c2ss.kMSGIDX_REQ_STAR_UP_PET, OnStarUp);
+			server.On(c2ss.kMSGIDX_REQ_LEVELUP_PET_INHESION, OnLevelupInhesion);
 		}
 
 		// The character's pet, or null before it has one.
@@ -215,16 +216,52 @@ namespace GameServer
 			string row = pet == null ? "" : pet.star_level.ToString();
 			if (!stars.RecordExist(row))
 				return;
-			uint stuff = uint.Parse(stars.Select(row, "item_idx"));
 			int count = int.Parse(stars.Select(row, "item_count"));
 			uint max = uint.Parse(stars.Select(row, "increment_max"));
-			Item[] bag = Items.Of(s.Character).Bag;
-			if (pet.increment_value < max || bag.Where(it => it != null && it.Type == stuff).Sum(it => it.Amount) < count)
+			if (pet.increment_value < max || Held(s, stars, row) < count)
 				return;
 			pet.star_level++;
 			pet.increment_value -= max;
 			SendModification(s, pet, UnitModType.UMT_star_level, pet.star_level);
 			SendModification(s, pet, UnitModType.UMT_increment_value, (int)pet.increment_value);
+			UseUp(s, stars, row, count);
+		}
+
+		// An inner skill (its index among the six) a star more, while it is below the pet's star and its value at the
+		// cap of its star, for the inhesion_item_count of the stuff that its star's row of pet_star_template names.
+		static void OnLevelupInhesion(Session s, ByteArray bin)
+		{
+			PetInfoForClient pet = s.Character == null ? null : Of(s.Character);
+			c2ss.ReqLevelupPetInhesion req = new c2ss.ReqLevelupPetInhesion();
+			req.FromBin(bin);
+			bin.Get_(out req.mod_idx);
+			if (pet == null || req.mod_idx >= PetInhesions.INHESIONS_INDEX_MAX_COUNT)
+				return;
+			PetInhesion inhesion = pet.bin_inhesions.pet_inhesions[req.mod_idx];
+			csv.Table stars = Items.Table("pet_star_template");
+			string row = inhesion.star_level.ToString();
+			int count = int.Parse(stars.Select(row, "inhesion_item_count"));
+			if (inhesion.star_level >= pet.star_level || inhesion.mod_value < int.Parse(stars.Select(row, "max_value_" + req.mod_idx)) || Held(s, stars, row) < count)
+				return;
+			inhesion.star_level++;
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_STAR_LEVEL_CHANGE);
+			rep.Put(inhesion.ToBin());
+			s.Send(rep.GetData());
+			UseUp(s, stars, row, count);
+		}
+
+		// How much of a star's stuff (the item_idx of its row) the bag holds.
+		static int Held(Session s, csv.Table stars, string row)
+		{
+			uint stuff = uint.Parse(stars.Select(row, "item_idx"));
+			return Items.Of(s.Character).Bag.Where(it => it != null && it.Type == stuff).Sum(it => it.Amount);
+		}
+
+		// count of a star's stuff used up, as an item use takes it.
+		static void UseUp(Session s, csv.Table stars, string row, int count)
+		{
+			uint stuff = uint.Parse(stars.Select(row, "item_idx"));
+			Item[] bag = Items.Of(s.Character).Bag;
 			for (int i = 0; count > 0; i++)
 			{
 				if (bag[i] == null || bag[i].Type != stuff)

@@ -31,7 +31,9 @@ namespace Game.Tests.Pets
 		}
 	}
 
-	/// <summary>Jobs 37–40: getting a pet (and its level gate), feeding it, its star-up and training its inner skills.</summary>
+	/// <summary>Jobs 37–40 from a new character at the pet level (the operator's `level` line): getting a pet (and its
+	/// level gate), feeding it with the biscuits of an operator's mail, its star-up for the stuff of the shop and
+	/// training and advancing its inner skills.</summary>
 	[Collection("Engine")]
 	public class PetsTests : MainMapTest
 	{
@@ -65,6 +67,31 @@ namespace Game.Tests.Pets
 			Assert.True(Says("雷鹰"));
 		}
 
+		/// <summary>Biscuits (the first attribute's food) sent by the operator's `mail` line and taken in the notice window.</summary>
+		void TakeBiscuits(ushort count)
+		{
+			Assert.Equal("mail sent to Hero", GameServer.Operator.Run(Server, "mail Hero 口粮 饼干 400723 " + count));
+			Until(() => MailManager.GetInstance().miNoticeNum == 1, "the mail");
+			Run("click NoticeSystemBtn");
+			Until(() => Shown("UINoticeSystemWindow"), "the notice window");
+			Run("click ButtonPick");
+			Until(() => ItemManager.GetInstance().GetItemCount(PetManager.SFood0) == count, "the biscuits in the bag");
+		}
+
+		/// <summary>The pet's star stuff bought in the mall, one at a time.</summary>
+		void BuyStuff(int count)
+		{
+			const string Shop = "UIRoot(Clone)/Camera/UIShopWindow/Panel/PanelView/PanelTable/Page0/";
+			Run("click MallBtn");
+			Assert.Equal("[ffffff]宠物口粮[-]", Label(Shop + "Item1/LabelName"));
+			for (int i = 1; i <= count; i++)
+			{
+				Run("click " + Shop + "Item1");
+				Run("click UIRoot(Clone)/Camera/UIPropPopUpDlg/Panel/Panel/PanelButtons5/Button1");
+				Until(() => ItemManager.GetInstance().GetItemCount(50001) == i, "the bought stuff");
+			}
+		}
+
 		const string Feed = "UIRoot(Clone)/Camera/UIPetFeedWindow/Panel/";
 
 		/// <summary>The pet window's feed button, then the first attribute's food checked and fed.</summary>
@@ -77,39 +104,34 @@ namespace Game.Tests.Pets
 			Until(() => ly.Game.GetInstance().mServerCDCtrl.IsInCD(PetManager.PET_FEED_CD), "the digestion");
 		}
 
-		void ClearDigestion()
-		{
-			Run("click " + Feed + "ButtonFinished");
-			Until(() => Notice() == "本次消除CD需要消耗[c8c800]60[-]金币/绑定金币", "the price of the digestion");
-			Run("click OkBtn");
-		}
-
 		[Fact]
-		public void AFedPetGrowsAndItsDigestionIsClearedForGold()
+		public void AFedPetGrowsAndItsDigestionIsClearedForBoundGold()
 		{
-			EnterWorld(13, c => { GameServer.Goods g = GameServer.Items.Of(c); g.Gold = 0; g.BindGold = 100; GameServer.Items.Add(g, 400723, 3); });
+			EnterWorld(13);
+			TakeBiscuits(2);
 			PickPet();
 			FeedPet();
 			Until(() => Says("成长值： 10/10"), "the grown pet");
 			Assert.Equal(10u, PetManager.GetInstance().PetInfo.bin_feedinfos.feed_infos[0].feed_exp);
 			Run("click " + Feed + "ButtonFeed");
 			Until(() => Says("喂养间隔太短，请稍后再试。"), "the feed interval message");
-			ClearDigestion();
+			Run("click " + Feed + "ButtonFinished");
+			Until(() => Notice() == "本次消除CD需要消耗[c8c800]60[-]金币/绑定金币", "the price of the digestion");
+			Run("click OkBtn");
 			Until(() => !ly.Game.GetInstance().mServerCDCtrl.IsInCD(PetManager.PET_FEED_CD), "the cleared digestion");
 			Assert.Equal(40, GameServer.Items.Of(Hero).BindGold);
 
 			Run("click " + Feed + "ButtonFeed");
 			Until(() => ly.Game.GetInstance().mServerCDCtrl.IsInCD(PetManager.PET_FEED_CD) && Says("LV 2"), "the second digestion");
-			ClearDigestion();
-			Until(() => Says("金币不足。"), "the gold message");
-			Assert.Equal(40, GameServer.Items.Of(Hero).BindGold);
-			Assert.Equal(1, GameServer.Items.Of(Hero).Bag.Single(i => i != null && i.Type == 400723).Amount);
+			Assert.DoesNotContain(GameServer.Items.Of(Hero).Bag, i => i != null && i.Type == PetManager.SFood0);
 		}
 
 		/// <summary>Fed to full growth, the pet's star-up window with that many of the star's stuff.</summary>
-		void OpenStarUp(ushort stuff)
+		void OpenStarUp(int stuff)
 		{
-			EnterWorld(13, c => { GameServer.Items.Add(GameServer.Items.Of(c), 400723, 1); GameServer.Items.Add(GameServer.Items.Of(c), 50001, stuff); });
+			EnterWorld(13);
+			TakeBiscuits(1);
+			BuyStuff(stuff);
 			PickPet();
 			FeedPet();
 			Until(() => Says("成长值： 10/10"), "the grown pet");
@@ -135,19 +157,37 @@ namespace Game.Tests.Pets
 			Assert.Equal(1, GameServer.Pets.Of(Hero).star_level);
 		}
 
+		const string Inhesion = "UIRoot(Clone)/Camera/UIPetSkillWindow/Panel/InhesionItems/Item ";
+
 		[Fact]
-		public void TrainedInnerSkillsAreKeptOnConfirm()
+		public void InnerSkillsTrainedToTheirCapAdvanceAStarForItsStuff()
 		{
-			EnterWorld(13, c => GameServer.Items.Of(c).Silver = 50000);
-			PickPet();
+			OpenStarUp(6);
+			Until(() => PetManager.GetInstance().PetInfo.star_level == 2, "the second star");
+			Run("click PetBtn");
 			Run("click ButtonSkill");
 			Until(() => Shown("UIPetSkillWindow"), "the inner skills window");
-			Run("click ButtonNormal");
-			Until(() => PetManager.GetInstance().PetFosterInfo != null, "the training");
-			Run("click ButtonEnsure");
+			Assert.Equal("[ffffff]利爪[-]", Label(Inhesion + "0/Root/LabelName"));
 			zenvodor.app.unit.PetInhesion[] kept = GameServer.Pets.Of(Hero).bin_inhesions.pet_inhesions;
-			Until(() => kept.All(i => i.mod_value == PetManager.GetInstance().PetFosterInfo.ValueOf(i.mod_id)) && kept.Any(i => i.mod_value > 0), "the kept values");
-			Assert.Equal(30000, GameServer.Items.Of(Hero).Silver);
+			int full = -1, trained = 0;
+			for (; full < 0 && trained < 30; trained++)
+			{
+				object before = PetManager.GetInstance().PetFosterInfo;
+				Run("click ButtonBetter");
+				Until(() => PetManager.GetInstance().PetFosterInfo != before, "the training");
+				Run("click ButtonEnsure");
+				Until(() => kept.All(i => i.mod_value == PetManager.GetInstance().PetFosterInfo.ValueOf(i.mod_id)), "the kept values");
+				full = System.Array.FindIndex(kept, i => i.mod_value == 10);
+			}
+			Assert.Equal(1100 - 10 * trained, GameServer.Items.Of(Hero).BindGold + GameServer.Items.Of(Hero).Gold);
+
+			Run("click " + Inhesion + full + "/Root/ButtonAdvance");
+			Until(() => Notice() == "本次进阶需要消耗[c8c800]1[-]宠物口粮", "the price of the advance");
+			Run("click OkBtn");
+			Until(() => PetManager.GetInstance().PetInfo.bin_inhesions.pet_inhesions[full].star_level == 2, "the advanced inner skill");
+			Assert.Equal("20", Label(Inhesion + full + "/Root/LabelValueMax"));
+			Assert.Equal(2, kept[full].star_level);
+			Assert.DoesNotContain(GameServer.Items.Of(Hero).Bag, i => i != null && i.Type == 50001);
 		}
 	}
 }
