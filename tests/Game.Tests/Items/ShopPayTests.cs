@@ -28,20 +28,33 @@ namespace Game.Tests.Items
 			Assert.Null(Goods.Bag[6]);
 		}
 
+		// The raffle opens on using a star chart, bought in the mall; more are bought in the raffle's own panel.
 		[Fact]
-		public void AStarChartIsDrawnForAPrizeOfTheRaffle()
+		public void AStarChartIsBoughtAndDrawnForAPrizeOfTheRaffle()
 		{
-			EnterWorld(30, g => GameServer.Items.Add(g, 300110, 3));
+			const string Raffle = "UIRoot(Clone)/Camera/UIRaffleWindow/";
+			EnterWorld(30);
+			Run("click MallBtn");
+			Assert.Equal("[ffffff]占星图[-]", Label(Shop + "Item4/LabelName"));
+			Run("click " + Shop + "Item4");
+			Run("click " + PopUp + "PanelButtons5/Button1");
+			Until(() => ly.ItemManager.GetInstance().GetItemCount(300110u) == 1, "the chart bought");
 			Run("click ButtonBag");
 			Run("click " + Bag + "PanelProp/TableProp/PanelPage0/Item5");
 			Run("click " + PopUp + "PanelButtons5/Button1");
 			Until(() => Shown("UIRaffleWindow"), "the raffle");
-			Assert.Equal("您的占星图还剩 [ffff00]3张[-]", Label("UIRoot(Clone)/Camera/UIRaffleWindow/RemainCountLabel"));
+			Assert.Equal("您的占星图还剩 [ffff00]1张[-]", Label(Raffle + "RemainCountLabel"));
 			Run("click RaffleBtn");
-			Until(() => Label("UIRoot(Clone)/Camera/UIRaffleWindow/TodayRemainCountLabel") == "今日幸运占星还剩 [ffff00]99次[-]", "a draw counted");
-			Assert.Equal(2, Goods.Bag[5].Amount);
-			Until(() => Label("UIRoot(Clone)/Camera/UIRaffleWindow/RecordList").StartsWith("获得  "), "the prize shown");
-			Assert.Contains(Goods.Bag[6].Type, new uint[] { 40001, 30002, 20001 });
+			Until(() => Label(Raffle + "TodayRemainCountLabel") == "今日幸运占星还剩 [ffff00]99次[-]", "a draw counted");
+			Until(() => Label(Raffle + "RecordList").StartsWith("获得  "), "the prize shown");
+			Assert.Contains(Goods.Bag[5].Type, new uint[] { 40001, 30002, 20001 });
+
+			Run("click BuyBtn");
+			Run("click IncreaseBtn");
+			Assert.Equal("10金币", Label(Raffle + "BuyPanel/PriceLabel"));
+			Run("click BuyConfirmBtn");
+			Until(() => Label(Raffle + "RemainCountLabel") == "您的占星图还剩 [ffff00]1张[-]", "a chart bought in the raffle");
+			Assert.Equal(980, ly.DBActor.LocalActorInfo.gold);
 		}
 
 		[Fact]
