@@ -29,7 +29,7 @@ namespace GameServer
 	public class Goods
 	{
 		public int Gold = 1000, BindGold = 100, Silver = 5000;
-		public byte VipLevel;
+		byte mVipLevel;
 		public short Vp = 100, VpBuyTimes, MoneyTreeTimes, LuckRaffles, HighRaffles;
 		public ushort Unlocked = ItemDefines.INIT_INVENTORY_SLOT_COUNT;
 		public readonly Item[] Bag = new Item[ItemDefines.INVENTORY_SLOT_ITEM_SIZE];
@@ -37,6 +37,21 @@ namespace GameServer
 		public readonly Dictionary<uint, byte> Gifts = new Dictionary<uint, byte>();   // pending gift packages
 		public readonly Dictionary<uint, ushort> Bought = new Dictionary<uint, ushort>(); // limited wares bought
 		public uint NextSerial = 1;
+
+		// Each VIP level reached makes its gift package of gift_package_template.csv (13000 + level) pending.
+		public byte VipLevel
+		{
+			get { return mVipLevel; }
+			set
+			{
+				for (int v = mVipLevel + 1; v <= value; v++)
+				{
+					if (Items.Table("gift_package_template").RecordExist((13000 + v).ToString()))
+						Gifts[(uint)(13000 + v)] = 1;
+				}
+				mVipLevel = value;
+			}
+		}
 
 		public Item[] Group(byte group)
 		{

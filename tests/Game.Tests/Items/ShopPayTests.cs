@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests.Items
 {
-	/// <summary>Jobs 29–32 and 36: the shop, the raffle, real-money top-up, the VIP gift gate, the gift code.</summary>
+	/// <summary>Jobs 29–32 and 36: the shop, the raffle, real-money top-up, the VIP gift, the gift code.</summary>
 	[Collection("Engine")]
 	public class ShopPayTests : ItemsTest
 	{
@@ -98,6 +98,19 @@ namespace Game.Tests.Items
 		}
 
 		[Fact]
+		public void TheVipGiftIsDrawnOnceItsLevelIsReached()
+		{
+			const string Draw = "UIRoot(Clone)/Camera/UIVIPWindow/Panel/PanelButton/ButtonDraw";
+			EnterWorld(25, g => g.VipLevel = 1);   // as the operator's `vip` line
+			Run("click VIPBtn");
+			Assert.Equal("领 取", Label(Draw));
+			Run("click " + Draw);
+			Until(() => Label(Draw) == "已领取", "the gift drawn");
+			Until(() => ly.ItemManager.GetInstance().GetItemAt(zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_INVENTORY_ITEM, 5) != null, "its ruby in the bag");
+			Assert.Equal(40001u, ly.ItemManager.GetInstance().GetItemAt(zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_INVENTORY_ITEM, 5).type_idx);
+		}
+
+		[Fact]
 		public void TheVipGiftStaysShutBelowItsLevel()
 		{
 			EnterWorld(25);
@@ -110,22 +123,18 @@ namespace Game.Tests.Items
 		}
 
 		// The code is typed where the window reads it, its code field's label "Input" (the prefab, art not in the
-		// repo, joins the field to that label). The package rows' tabs name their targets in the prefab only, so
-		// the draw goes in as a row's button sends it.
+		// repo, joins the field to that label). (The package rows' tabs name their targets in the prefab only, so
+		// the reward window lists no package to draw: the VIP window draws one.)
 		[Fact]
-		public void ARedeemedCodeGivesItsPackageAndADrawnPackageFillsTheBag()
+		public void ARedeemedCodeGivesItsPackage()
 		{
 			const string Code = "UIRoot(Clone)/Camera/UIRewardWindow/Root/ContentRoot/PageRoot/Page2/Item/";
-			GameServer.Items.Codes(Server.Store)["ABCDEFGH12345678"] = 2;
+			GameServer.Items.Codes(Server.Store)["ABCDEFGH12345678"] = 2;   // as the operator's `code` line
 			EnterWorld(25);
 			Run("click ButtonReward");
 			Run("type " + Code + "Input/Input ABCDEFGH12345678");
 			Run("click " + Code + "UIRewardItem/ButtonDraw");
 			Until(() => ly.RewardManager.GetInstance().GetPackageInfo(2) != null, "the VIP1 package");
-			ly.RewardManager.SendReqDrawGiftPackage(1);
-			Until(() => ly.RewardManager.GetInstance().GetPackageInfo(1) == null, "the new player's package drawn");
-			Until(() => ly.ItemManager.GetInstance().GetItemAt(zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_INVENTORY_ITEM, 6) != null, "its goods in the bag");
-			Assert.Equal(30001u, ly.ItemManager.GetInstance().GetItemAt(zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_INVENTORY_ITEM, 6).type_idx);
 			Assert.Empty(GameServer.Items.Codes(Server.Store));
 		}
 
