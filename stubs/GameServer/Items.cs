@@ -149,6 +149,16 @@ namespace GameServer
 			return slot;
 		}
 
+		// Puts amount of type into the bag of s's character and shows the client the new slot; the slot, or -1 when the bag is full.
+		public static int Give(Session s, uint type, ushort amount)
+		{
+			Goods g = Of(s.Character);
+			int slot = Add(g, type, amount);
+			if (slot >= 0)
+				SendSlots(s, kInventory, g.Bag, 0, slot);
+			return slot;
+		}
+
 		// Once the character is in the world: its unlocked slots, money, bag, gear and gift packages.
 		public static void OnEnterScene(Session s)
 		{

@@ -240,7 +240,7 @@ namespace GameServer
 		static void OnTakeMail(Session s, ByteArray bin)
 		{
 			Mail m = MailOf(s, bin);
-			if (m == null || m.Item == 0 || Items.Add(Items.Of(s.Character), m.Item, m.Amount) < 0)
+			if (m == null || m.Item == 0 || Items.Give(s, m.Item, m.Amount) < 0)
 				return;
 			m.Item = 0;
 			m.Amount = 0;

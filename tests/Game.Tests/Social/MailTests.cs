@@ -1,6 +1,4 @@
-using System.Linq;
 using ly;
-using ly.ui;
 using Xunit;
 
 namespace Game.Tests.Social
@@ -20,15 +18,13 @@ namespace Game.Tests.Social
 			Until(() => (mail.Flags & (uint)zenvodor.app.mail.EMailFlag.EMAILFLAG_TOREAD) != 0, "the notice read");
 			Assert.Contains(": 送你药水", Shown());
 
-			int before = GameServer.Items.Of(Hero).Bag.Count(i => i != null);
+			int before = ItemManager.GetInstance().GetItemCount(30001u);
 			Run("click ButtonPick");
-			Until(() => mail.Item == 0, "the attachment taken");
-			Assert.Equal(before + 1, GameServer.Items.Of(Hero).Bag.Count(i => i != null));
-			Assert.Contains(GameServer.Items.Of(Hero).Bag, i => i != null && i.Type == 30001 && i.Amount == 2);
+			Until(() => ItemManager.GetInstance().GetItemCount(30001u) == before + 2
+				&& (MailManager.GetInstance().MailSet[mail.Id].flags & (uint)zenvodor.app.mail.EMailFlag.EMAILFLAG_NONATTACH) == 0, "the attachment in the bag");
 
 			// the notice opened again shows its delete button once nothing is attached
-			UIBaseWindow window = UIManager.GetInstance().GetWindow("UINoticeSystemWindow");
-			UICamera.Click(window.UIObject.transform.Find("Panel/PanelItemTable/Table").GetComponentsInChildren<UIImageButton>()[0].gameObject);
+			Run("click UIRoot(Clone)/Camera/UINoticeSystemWindow/Panel/PanelItemTable/Table/Item0");
 			Run("click ButtonDelete");
 			Until(() => MailManager.GetInstance().miNoticeNum == 0, "the notice deleted");
 			Assert.Empty(GameServer.Social.Mails(Hero));
