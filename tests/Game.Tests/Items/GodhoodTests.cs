@@ -26,6 +26,13 @@ namespace Game.Tests.Items
 			Until(() => Shown("UIGodhoodWindow") && Label(Window + "LabelSilver") == "5000", "the godhood window");
 		}
 
+		void Pray(int god, string silverLeft)
+		{
+			Until(() => GodhoodManager.GetInstance().GetGodStatus()[god].active_status == 1, "god " + god + " awake");
+			Run("click " + Window + "PanelTable/TableGod/Item" + god + "/Item");
+			Until(() => Label(Window + "LabelSilver") == silverLeft, "the prayer to god " + god);
+		}
+
 		[Fact]
 		public void APrayerGivesAGodhoodAndWakesTheNextGod()
 		{
@@ -56,14 +63,34 @@ namespace Game.Tests.Items
 		}
 
 		[Fact]
-		public void HadesIsSummonedForGoldBoundGoldFirst()
+		public void HadesIsSummonedForGoldBoundGoldFirstAndHisChipFostersAWornGodhood()
 		{
+			const string Foster = "UIRoot(Clone)/Camera/UIGodhoodFosterWindow/Panel/";
 			EnterWorld(25);
 			OpenGodhood();
+			Pray(0, "4000");
 			Run("click " + Window + "PanelTable/ButtonCall");
 			Run("click OkBtn");
 			Until(() => Label(Window + "LabelGold") == "900" && Label(Window + "LabelBindGold") == "0", "200 gold paid");
 			Until(() => !PlayerStart.Find(Window + "PanelTable").transform.Find("ButtonCall").gameObject.activeSelf, "the summon button gone");
+			Pray(3, "3000");
+			Until(() => GodhoodManager.GetInstance().GetGodhoodCountInPrayZone() == 2, "Hades' chip");
+			Assert.Equal("[ffffff]神格碎片[-]", Label(Window + "PanelTable/TableGodhood/Item1"));
+			Run("click " + Window + "ButtonPickAll");
+			Run("click " + Window + "PanelTable/ButtonGodhoodBag");
+			Until(() => Held(EGodhoodStorageType.EGODHOODSTORAGE_BAG, 0) != null && Label(BagWindow + "LabelChip") == "神格碎片 : [c8c800]1[-]", "the wind godhood and Hades' chip");
+
+			Run("click " + BagWindow + "PanelRight/PanelTable/Item0");
+			Run("click " + Buttons + "Button0");
+			Until(() => Held(EGodhoodStorageType.EGODHOODSTORAGE_PLAYER, 0) != null, "the wind godhood worn");
+			Run("click " + BagWindow + "PanelLeft/PanelTable/Panel0/Item0");
+			Assert.Equal("培 养", Label(Buttons + "Button1"));
+			Run("click " + Buttons + "Button1");
+			Run("click " + Foster + "ButtonRight");
+			Assert.Equal("1", Label(Foster + "Input"));
+			Run("click " + Foster + "ButtonOK");
+			Until(() => Label(BagWindow + "LabelChip") == "神格碎片 : [c8c800]0[-]", "the chip spent");
+			Assert.Equal(300u, Godhoods.Of(Hero).Player[0].Exp);
 		}
 
 		[Fact]
@@ -71,9 +98,12 @@ namespace Game.Tests.Items
 		{
 			EnterWorld(25);
 			Gods gods = Godhoods.Of(Hero);
-			foreach (uint type in new uint[] { 1, 2, 1, 1 })
-				gods.Bag[System.Array.IndexOf(gods.Bag, null)] = new Godhood { Type = type, Serial = gods.NextSerial++ };
 			OpenGodhood();
+			Pray(0, "4000");
+			Pray(1, "2000");
+			Pray(0, "1000");
+			Pray(0, "0");
+			Run("click " + Window + "ButtonPickAll");
 			Run("click " + Window + "PanelTable/ButtonGodhoodBag");
 			Until(() => Held(EGodhoodStorageType.EGODHOODSTORAGE_BAG, 3) != null, "the godhood bag");
 			Assert.Equal("[ffffff]风之神格[-]", Label(BagWindow + "PanelRight/PanelTable/Item3"));
@@ -95,25 +125,6 @@ namespace Game.Tests.Items
 			Until(() => Held(EGodhoodStorageType.EGODHOODSTORAGE_PLAYER, 0) != null, "the fire godhood worn");
 			Assert.Equal("[00FF00]火之神格[-]", Label(BagWindow + "PanelLeft/PanelTable/Panel0/Item0"));
 			Assert.Equal(2u, gods.Player[0].Type);
-		}
-
-		[Fact]
-		public void ChipsFosterAWornGodhood()
-		{
-			const string Foster = "UIRoot(Clone)/Camera/UIGodhoodFosterWindow/Panel/";
-			EnterWorld(25, g => { Godhoods.Of(Hero).Chips = 3; Godhoods.Of(Hero).Player[0] = new Godhood { Type = 1, Serial = 1 }; });
-			OpenGodhood();
-			Run("click " + Window + "PanelTable/ButtonGodhoodBag");
-			Until(() => Held(EGodhoodStorageType.EGODHOODSTORAGE_PLAYER, 0) != null, "the worn godhood");
-			Run("click " + BagWindow + "PanelLeft/PanelTable/Panel0/Item0");
-			Assert.Equal("培 养", Label(Buttons + "Button1"));
-			Run("click " + Buttons + "Button1");
-			Run("click " + Foster + "ButtonRight");
-			Run("click " + Foster + "ButtonRight");
-			Assert.Equal("2", Label(Foster + "Input"));
-			Run("click " + Foster + "ButtonOK");
-			Until(() => Label(BagWindow + "LabelChip") == "神格碎片 : [c8c800]1[-]", "two chips spent");
-			Assert.Equal(600u, Godhoods.Of(Hero).Player[0].Exp);
 		}
 
 		[Fact]
