@@ -29,7 +29,7 @@ namespace GameServer
 	public class Goods
 	{
 		public int Gold = 1000, BindGold = 100, Silver = 5000;
-		public byte VipLevel;
+		byte mVipLevel;
 		public short Vp = 100, VpBuyTimes, MoneyTreeTimes, LuckRaffles, HighRaffles;
 		public ushort Unlocked = ItemDefines.INIT_INVENTORY_SLOT_COUNT;
 		public readonly Item[] Bag = new Item[ItemDefines.INVENTORY_SLOT_ITEM_SIZE];
@@ -37,6 +37,21 @@ namespace GameServer
 		public readonly Dictionary<uint, byte> Gifts = new Dictionary<uint, byte>();   // pending gift packages
 		public readonly Dictionary<uint, ushort> Bought = new Dictionary<uint, ushort>(); // limited wares bought
 		public uint NextSerial = 1;
+
+		// Each VIP level reached makes its gift package of gift_package_template.csv (13000 + level) pending.
+		public byte VipLevel
+		{
+			get { return mVipLevel; }
+			set
+			{
+				for (int v = mVipLevel + 1; v <= value; v++)
+				{
+					if (Items.Table("gift_package_template").RecordExist((13000 + v).ToString()))
+						Gifts[(uint)(13000 + v)] = 1;
+				}
+				mVipLevel = value;
+			}
+		}
 
 		public Item[] Group(byte group)
 		{
@@ -134,6 +149,16 @@ namespace GameServer
 			return slot;
 		}
 
+		// Puts amount of type into the bag of s's character and shows the client the new slot; the slot, or -1 when the bag is full.
+		public static int Give(Session s, uint type, ushort amount)
+		{
+			Goods g = Of(s.Character);
+			int slot = Add(g, type, amount);
+			if (slot >= 0)
+				SendSlots(s, kInventory, g.Bag, 0, slot);
+			return slot;
+		}
+
 		// Once the character is in the world: its unlocked slots, money, bag, gear and gift packages.
 		public static void OnEnterScene(Session s)
 		{
@@ -169,7 +194,7 @@ namespace GameServer
 			SendSlots(s, group, slots, flag, filled.ToArray());
 		}
 
-		public static void SendSlots(Session s, byte group, Item[] slots, byte flag, params int[] indexes)
+		static void SendSlots(Session s, byte group, Item[] slots, byte flag, params int[] indexes)
 		{
 			if (indexes.Length == 0)
 				return;

@@ -240,14 +240,12 @@ namespace GameServer
 		static void OnTakeMail(Session s, ByteArray bin)
 		{
 			Mail m = MailOf(s, bin);
-			int slot = m == null || m.Item == 0 ? -1 : Items.Add(Items.Of(s.Character), m.Item, m.Amount);
-			if (slot < 0)
+			if (m == null || m.Item == 0 || Items.Give(s, m.Item, m.Amount) < 0)
 				return;
 			m.Item = 0;
 			m.Amount = 0;
 			m.Flags &= ~(uint)EMailFlag.EMAILFLAG_NONATTACH;
 			SendMailInfo(s, m);
-			Items.SendSlots(s, Items.kInventory, Items.Of(s.Character).Bag, 0, slot);
 		}
 
 		static void OnDeleteMail(Session s, ByteArray bin)

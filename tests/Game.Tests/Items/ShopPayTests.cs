@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests.Items
 {
-	/// <summary>Jobs 29–32 and 36: the shop, the raffle, real-money top-up, the VIP gift gate, the gift code.</summary>
+	/// <summary>Jobs 29–32 and 36: the shop, the raffle, real-money top-up, the VIP gift, the gift code.</summary>
 	[Collection("Engine")]
 	public class ShopPayTests : ItemsTest
 	{
@@ -28,20 +28,33 @@ namespace Game.Tests.Items
 			Assert.Null(Goods.Bag[6]);
 		}
 
+		// The raffle opens on using a star chart, bought in the mall; more are bought in the raffle's own panel.
 		[Fact]
-		public void AStarChartIsDrawnForAPrizeOfTheRaffle()
+		public void AStarChartIsBoughtAndDrawnForAPrizeOfTheRaffle()
 		{
-			EnterWorld(30, g => GameServer.Items.Add(g, 300110, 3));
+			const string Raffle = "UIRoot(Clone)/Camera/UIRaffleWindow/";
+			EnterWorld(30);
+			Run("click MallBtn");
+			Assert.Equal("[ffffff]占星图[-]", Label(Shop + "Item4/LabelName"));
+			Run("click " + Shop + "Item4");
+			Run("click " + PopUp + "PanelButtons5/Button1");
+			Until(() => ly.ItemManager.GetInstance().GetItemCount(300110u) == 1, "the chart bought");
 			Run("click ButtonBag");
 			Run("click " + Bag + "PanelProp/TableProp/PanelPage0/Item5");
 			Run("click " + PopUp + "PanelButtons5/Button1");
 			Until(() => Shown("UIRaffleWindow"), "the raffle");
-			Assert.Equal("您的占星图还剩 [ffff00]3张[-]", Label("UIRoot(Clone)/Camera/UIRaffleWindow/RemainCountLabel"));
+			Assert.Equal("您的占星图还剩 [ffff00]1张[-]", Label(Raffle + "RemainCountLabel"));
 			Run("click RaffleBtn");
-			Until(() => Label("UIRoot(Clone)/Camera/UIRaffleWindow/TodayRemainCountLabel") == "今日幸运占星还剩 [ffff00]99次[-]", "a draw counted");
-			Assert.Equal(2, Goods.Bag[5].Amount);
-			Until(() => Label("UIRoot(Clone)/Camera/UIRaffleWindow/RecordList").StartsWith("获得  "), "the prize shown");
-			Assert.Contains(Goods.Bag[6].Type, new uint[] { 40001, 30002, 20001 });
+			Until(() => Label(Raffle + "TodayRemainCountLabel") == "今日幸运占星还剩 [ffff00]99次[-]", "a draw counted");
+			Until(() => Label(Raffle + "RecordList").StartsWith("获得  "), "the prize shown");
+			Assert.Contains(Goods.Bag[5].Type, new uint[] { 40001, 30002, 20001 });
+
+			Run("click BuyBtn");
+			Run("click IncreaseBtn");
+			Assert.Equal("10金币", Label(Raffle + "BuyPanel/PriceLabel"));
+			Run("click BuyConfirmBtn");
+			Until(() => Label(Raffle + "RemainCountLabel") == "您的占星图还剩 [ffff00]1张[-]", "a chart bought in the raffle");
+			Assert.Equal(980, ly.DBActor.LocalActorInfo.gold);
 		}
 
 		[Fact]
@@ -85,6 +98,19 @@ namespace Game.Tests.Items
 		}
 
 		[Fact]
+		public void TheVipGiftIsDrawnOnceItsLevelIsReached()
+		{
+			const string Draw = "UIRoot(Clone)/Camera/UIVIPWindow/Panel/PanelButton/ButtonDraw";
+			EnterWorld(25, g => g.VipLevel = 1);   // as the operator's `vip` line
+			Run("click VIPBtn");
+			Assert.Equal("领 取", Label(Draw));
+			Run("click " + Draw);
+			Until(() => Label(Draw) == "已领取", "the gift drawn");
+			Until(() => ly.ItemManager.GetInstance().GetItemAt(zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_INVENTORY_ITEM, 5) != null, "its ruby in the bag");
+			Assert.Equal(40001u, ly.ItemManager.GetInstance().GetItemAt(zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_INVENTORY_ITEM, 5).type_idx);
+		}
+
+		[Fact]
 		public void TheVipGiftStaysShutBelowItsLevel()
 		{
 			EnterWorld(25);
@@ -97,22 +123,18 @@ namespace Game.Tests.Items
 		}
 
 		// The code is typed where the window reads it, its code field's label "Input" (the prefab, art not in the
-		// repo, joins the field to that label). The package rows' tabs name their targets in the prefab only, so
-		// the draw goes in as a row's button sends it.
+		// repo, joins the field to that label). (The package rows' tabs name their targets in the prefab only, so
+		// the reward window lists no package to draw: the VIP window draws one.)
 		[Fact]
-		public void ARedeemedCodeGivesItsPackageAndADrawnPackageFillsTheBag()
+		public void ARedeemedCodeGivesItsPackage()
 		{
 			const string Code = "UIRoot(Clone)/Camera/UIRewardWindow/Root/ContentRoot/PageRoot/Page2/Item/";
-			GameServer.Items.Codes(Server.Store)["ABCDEFGH12345678"] = 2;
+			GameServer.Items.Codes(Server.Store)["ABCDEFGH12345678"] = 2;   // as the operator's `code` line
 			EnterWorld(25);
 			Run("click ButtonReward");
 			Run("type " + Code + "Input/Input ABCDEFGH12345678");
 			Run("click " + Code + "UIRewardItem/ButtonDraw");
 			Until(() => ly.RewardManager.GetInstance().GetPackageInfo(2) != null, "the VIP1 package");
-			ly.RewardManager.SendReqDrawGiftPackage(1);
-			Until(() => ly.RewardManager.GetInstance().GetPackageInfo(1) == null, "the new player's package drawn");
-			Until(() => ly.ItemManager.GetInstance().GetItemAt(zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_INVENTORY_ITEM, 6) != null, "its goods in the bag");
-			Assert.Equal(30001u, ly.ItemManager.GetInstance().GetItemAt(zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_INVENTORY_ITEM, 6).type_idx);
 			Assert.Empty(GameServer.Items.Codes(Server.Store));
 		}
 
