@@ -76,7 +76,7 @@ namespace GameServer
 			{
 				uint type = Number(goals, goal, "item_type_" + i), idx = Number(goals, goal, "item_idx_" + i), amount = Number(goals, goal, "amount_value_" + i);
 				if (type == 2)
-					Items.Add(g, idx, (ushort)amount);
+					Items.Give(s, idx, (ushort)amount);
 				else if (type == 1 && idx == 9)
 					g.Gold += (int)amount;
 				else if (type == 1 && idx == 10)

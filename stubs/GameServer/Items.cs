@@ -725,6 +725,12 @@ namespace GameServer
 			byte held;
 			g.Gifts.TryGetValue(type, out held);
 			g.Gifts[type] = (byte)(held + 1);
+			SendGift(s, type);
+		}
+
+		// A gift package that became pending, as the client is told of it.
+		public static void SendGift(Session s, uint type)
+		{
 			ByteArray reply = Wire.Header(ss2c.kMSGIDX_NOTIFY_ADD_GIFT_PACKAGE);
 			reply.Put(type);
 			reply.Put((byte)1);

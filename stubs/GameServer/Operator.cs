@@ -2,12 +2,14 @@
 // jobs need, set by a line typed on the stand-in's standard input while it runs (Program.cs); tests make the same
 // calls. Each line is a word and its values, split at spaces:
 //   level NAME N                       the character's level (its client is told while it plays)
-//   vip NAME N                         its VIP level
+//   vip NAME N                         its VIP level (and the gift packages of the levels it reaches)
 //   code CODE PACKAGE                  a gift code, redeemed once for a package of gift_package_template.csv
 //   news CAPTION IMAGE EVENT TEXT      a news item: its picture's URL, its button's event (link|URL, charge or close) and text
 //   mail NAME SUBJECT BODY [ITEM N]    a mail to the character, with N of item type ITEM attached
 // Also the GM command that the client's console sends (`.mail send SUBJECT BODY`, DebugCommand): a mail to the sender.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Net;
 using zenvodor.protocol;
 
@@ -39,10 +41,16 @@ namespace GameServer
 						if (c == null) break;
 						lock (server.Store)
 						{
-							Items.Of(c).VipLevel = byte.Parse(w[2]);
+							Goods g = Items.Of(c);
+							List<uint> held = new List<uint>(g.Gifts.Keys);
+							g.VipLevel = byte.Parse(w[2]);
 							Session s = server.Online(c);
 							if (s != null)
+							{
 								Items.SendMoney(s);
+								foreach (uint gift in g.Gifts.Keys.Except(held))
+									Items.SendGift(s, gift);
+							}
 						}
 						return c.Name + " is VIP " + w[2];
 					case "code":

@@ -101,8 +101,10 @@ namespace Game.Tests.Items
 		public void TheVipGiftIsDrawnOnceItsLevelIsReached()
 		{
 			const string Draw = "UIRoot(Clone)/Camera/UIVIPWindow/Panel/PanelButton/ButtonDraw";
-			EnterWorld(25, g => g.VipLevel = 1);   // as the operator's `vip` line
+			EnterWorld(25);
+			GameServer.Operator.Run(Server, "vip Hero 1");
 			Run("click VIPBtn");
+			Until(() => PlayerStart.Find(Draw).GetComponent<UIImageButton>().isEnabled, "the gift to draw");
 			Assert.Equal("领 取", Label(Draw));
 			Run("click " + Draw);
 			Until(() => Label(Draw) == "已领取", "the gift drawn");
