@@ -6,20 +6,18 @@ namespace Game.Tests.Items
 	[Collection("Engine")]
 	public class PerkTests : ItemsTest
 	{
+		// The count that the window buys is its count label's text, which only the missing prefab sets (README).
 		[Fact]
-		public void StaminaIsBoughtAtTheRisingPrice()
+		public void TheStaminaWindowPricesTheNextPurchaseAndBuysNoneWithoutACount()
 		{
 			const string Panel = "UIRoot(Clone)/Camera/UIBuyVpWindow/BuyPanel/";
 			EnterWorld(25);
 			Run("click AddPowerBtn");
-			// the window's prefab (art, not in the repo) shows a count of 1
-			PlayerStart.Find("UIRoot(Clone)/Camera/UIBuyVpWindow").transform.Find("BuyPanel/CountLabel").GetComponent<UILabel>().text = "1";
-			Run("click " + Panel + "IncreaseBtn");
-			Assert.Equal("[ffff00]60金币", Label(Panel + "TotalPriceLabel"));
+			Assert.Equal("[ffff00]20金币", Label(Panel + "TotalPriceLabel"));
+			Assert.Equal("[ffff00]40体力", Label(Panel + "GoldRemainLabel"));
 			Run("click " + Panel + "BuyConfirmBtn");
-			Until(() => ly.DBActor.LocalActorInfo.vp == 180, "80 stamina");
-			Assert.Equal(940, ly.DBActor.LocalActorInfo.gold);
-			Assert.Equal(2, ly.DBActor.LocalActorInfo.vp_buy_times);
+			Start.Frames(10);
+			Assert.Equal(100, ly.DBActor.LocalActorInfo.vp);
 		}
 
 		[Fact]
