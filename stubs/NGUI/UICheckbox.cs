@@ -2,7 +2,9 @@
 // UICamera) toggles it; a radio button that is checked stays checked. Checking a radio button unchecks the others
 // under the same root. Each change raises onStateChange, with UICheckbox.current set to the box that changed.
 // SetChecked and Param are members our copy of the library added: SetChecked changes the state (and the radio
-// group) without raising onStateChange.
+// group) without raising onStateChange. A checkbox with no radio root is a plain checkbox, as the library's is: a tap
+// on a checked one unchecks it. The radio root names another object (a tab group's parent), which a missing prefab's
+// placeholder does not hold, so it is a property, which the placeholder does not fill with a blank child of its own.
 using UnityEngine;
 
 public class UICheckbox : MonoBehaviour
@@ -13,7 +15,7 @@ public class UICheckbox : MonoBehaviour
 	public static UICheckbox current;
 
 	public OnStateChange onStateChange;
-	public Transform radioButtonRoot;
+	public Transform radioButtonRoot { get; set; }
 	public object Param;
 
 	bool mChecked;

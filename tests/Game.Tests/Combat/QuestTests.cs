@@ -39,9 +39,8 @@ namespace Game.Tests.Combat
 			LogIn("tester", "--mode", "Editor,Net");
 			PickFirstCharacter();
 			Run("click UIRoot(Clone)/Camera/UIMainmapWindow/TaskBtn");
-			// (the window's prefab makes its three tabs one radio group)
-			foreach (UICheckbox tab in Object.FindObjectsOfType<UICheckbox>().Where(c => c.name.EndsWith("Chkbox")))
-				tab.radioButtonRoot = tab.transform.parent;
+			// the window lists the first checked of its tabs: the open one is tapped off, the daily one on
+			Run("click ActiveChkbox");
 			Run("click ScheduleChkbox");
 			Until(() => Says("【日常】日常：木桩练习"), "the daily quest");
 			Press("接受任务", "放弃任务");
