@@ -91,6 +91,8 @@ namespace GameServer
 			Of(s.Character).InScene = true;
 			if (s.Character.Scene >= Instance.kFirstInstance)
 				Instance.Start(s);
+			else
+				Instance.HookOf(s.Character).City = s.Character.Scene;   // where an instance's exit leads back
 		}
 
 		// s's unit leaves its scene: the others see it go.

@@ -1,12 +1,17 @@
 // Stand-in of the game server's PvE instance family (see Server.cs): the instance picked on the instance map is
 // entered (a scene id above 10000), the character gets the game start with its own unit, the instance plays once the
-// client has loaded it, and its exit leads back to the map it came from; an auto-clear is started and stopped. The
-// instance is won once the client has reported dead every monster that the instance's table places (the reward is
-// the table's, its exp added to the character's, the drawn item one of its items), a time-limited one runs out after
-// the table's time, relive and bought time are granted, and the finished instances are held and sent at each scene
-// entry; a sped-up auto-clear ends at once with the table's rewards for each run. Not the real server's rules: no
-// monster AI, damage, stars, costs or bag space are worked out here.
+// client has loaded it, and its exit leads back to the map it came from (the last map its unit entered); an
+// auto-clear is started and stopped. The one player's client is named the instance's main machine, which checks the
+// monsters' hits and works out their damage; the monsters, which that client gives no AI in an ordinary instance,
+// are driven here: each that the table places uses its first skill (Actor.csv) where the table places it, turned to
+// the player, at the pace of MonsterAI's fight, while the player lives and has time. The instance is won once the
+// client has reported dead every monster that the instance's table places (the reward is the table's, its exp added
+// to the character's, the drawn item one of its items, the finished slot the map table's transport to it), a
+// time-limited one runs out after the table's time, relive and bought time are granted, and the finished instances
+// are held and sent at each scene entry; a sped-up auto-clear ends at once with the table's rewards for each run.
+// Not the real server's rules: no monster moves, stars, costs or bag space are worked out here.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using Net;
@@ -35,8 +40,9 @@ namespace GameServer
 		}
 
 		// What the stand-in holds of a character's instances: the map it came from, and the instance that it
-		// auto-clears (0 for none) with the runs asked for; the instance map and slot it entered, the monsters reported
-		// dead there, the time-limit clock, and the finished slots of each instance map.
+		// auto-clears (0 for none) with the runs asked for; the instance map and slot of the one it is in, the monsters
+		// reported dead there, the time-limit clock, the finished slots of each instance map; the living monsters by the
+		// client's number, the monsters' pace, and whether they wait (the player dead or out of time).
 		public class Hook
 		{
 			public uint City;
@@ -46,6 +52,16 @@ namespace GameServer
 			public int Killed;
 			public System.Threading.Timer Clock;
 			public readonly byte[,] Finished = new byte[30, 15];
+			public readonly Dictionary<uint, Foe> Foes = new Dictionary<uint, Foe>();
+			public System.Threading.Timer Pace;
+			public bool Waiting;
+		}
+
+		// A monster of the instance: where the table places it and its first skill.
+		public class Foe
+		{
+			public Position Pos = new Position();
+			public uint Skill;
 		}
 
 		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Character, Hook> sHooks =
@@ -75,6 +91,9 @@ namespace GameServer
 			if (hook.Clock != null)
 				hook.Clock.Dispose();
 			hook.Clock = null;
+			if (hook.Pace != null)
+				hook.Pace.Dispose();
+			hook.Pace = null;
 			Transfer(s, hook.City, 0);
 		}
 
@@ -130,13 +149,13 @@ namespace GameServer
 			OnStopHook(s, bin);
 		}
 
-		// The instance at a slot of an instance map, as the game's map table lists it (maps/map/transport).
-		static uint InstanceAt(byte map, byte slot)
+		// The transport of an instance map that the game's map table lists (maps/map/transport), by the map and slot
+		// or by the instance it leads to.
+		static XmlElement Transport(string where)
 		{
 			XmlDocument doc = new XmlDocument();
 			doc.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "XML", "map.xml"));
-			XmlNode t = doc.SelectSingleNode(string.Format("/root/maps/map[@ID='{0}']/transport[@ID='{1}']", map, slot));
-			return t != null ? uint.Parse(t.Attributes["instance"].Value) : 0;
+			return (XmlElement)doc.SelectSingleNode("/root/maps/map/transport[" + where + "]");
 		}
 
 		// UIInstDescWindow's enter: the character is taken into the instance of that slot, as a transfer does.
@@ -149,14 +168,9 @@ namespace GameServer
 			bin.Get_(out req.map_idx);
 			bin.Get_(out req.slot_idx);
 			bin.Get_(out req.src_hole_idx);
-			uint instance = InstanceAt(req.map_idx, req.slot_idx);
-			if (instance == 0)
-				return;
-			Hook hook = HookOf(s.Character);
-			hook.City = s.Character.Scene;
-			hook.Map = req.map_idx;
-			hook.Slot = req.slot_idx;
-			Transfer(s, instance, req.src_hole_idx);
+			XmlElement t = Transport(string.Format("../@ID='{0}' and @ID='{1}'", req.map_idx, req.slot_idx));
+			if (t != null)
+				Transfer(s, uint.Parse(t.GetAttribute("instance")), req.src_hole_idx);
 		}
 
 		// The instance's players as RepPVEGameStart carries them: here the character alone.
@@ -168,7 +182,22 @@ namespace GameServer
 				return;
 			}
 			Character c = s.Character;
-			HookOf(c).Killed = 0;
+			Hook hook = HookOf(c);
+			hook.Killed = 0;
+			XmlElement t = Transport(string.Format("@instance='{0}'", c.Scene));
+			hook.Map = t != null ? byte.Parse(((XmlElement)t.ParentNode).GetAttribute("ID")) : byte.MaxValue;
+			hook.Slot = t != null ? byte.Parse(t.GetAttribute("ID")) : byte.MaxValue;
+			hook.Foes.Clear();
+			XmlElement hard = Hard(c.Scene);
+			uint number = 100;   // the client numbers a section's monsters from 100 (PlayingInstanceState, monsterStartID)
+			foreach (XmlElement m in hard != null ? hard.SelectNodes("level/section/camps/camp/init_monsters/monster") : new XmlDocument().ChildNodes)
+			{
+				Foe foe = new Foe();
+				foe.Pos.x = int.Parse(m.GetAttribute("x"));
+				foe.Pos.y = int.Parse(m.GetAttribute("y"));
+				foe.Skill = uint.Parse(Items.Table("Actor").Select(m.GetAttribute("ID"), "skill_idx_0"));
+				hook.Foes[number++] = foe;
+			}
 			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_PVE_GAME_START);
 			rep.Put((byte)0);    // level
 			rep.Put((sbyte)0);   // section
@@ -191,6 +220,42 @@ namespace GameServer
 			XmlElement hard = Hard(s.Character.Scene);
 			if (hard != null && hard.GetAttribute("is_time_limit") == "1")
 				RunClock(s, uint.Parse(hard.GetAttribute("use_time")));
+			ByteArray main = Wire.Header(ss2c.kMSGIDX_REP_PVE_GAME_SCENE_MAIN_AI);
+			main.Put(Combat.IdOf(s.Character).ToBin());
+			s.Send(main.GetData());
+			RunMonsters(s);
+		}
+
+		// MonsterAI's time between two attacks in a fight.
+		const int kPace = 3000;
+
+		static void RunMonsters(Session s)
+		{
+			Hook hook = HookOf(s.Character);
+			uint scene = s.Character.Scene;
+			hook.Waiting = false;
+			if (hook.Pace != null)
+				hook.Pace.Dispose();
+			hook.Pace = new System.Threading.Timer(_ =>
+			{
+				lock (s.Server.Store)
+				{
+					if (s.Character == null || s.Character.Scene != scene || hook.Waiting)
+						return;
+					Position player = Combat.Of(s.Character).Pos;
+					foreach (KeyValuePair<uint, Foe> f in hook.Foes)
+					{
+						// RepSkillStartNotify: the unit, skill, emitter, direction, position
+						ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_SKILL_START_NOTIFY);
+						rep.Put(new UnitID((byte)EUnitType.UNITTYPE_MONSTER, 0, f.Key).ToBin());
+						rep.Put(f.Value.Skill);
+						rep.Put((ushort)0);
+						rep.Put((sbyte)(player.x < f.Value.Pos.x ? -1 : 1));
+						rep.Put(f.Value.Pos.ToBin());
+						s.Send(rep.GetData());
+					}
+				}
+			}, null, kPace, kPace);
 		}
 
 		// The first difficulty of an instance in the game's instance table.
@@ -213,7 +278,10 @@ namespace GameServer
 				lock (s.Server.Store)
 				{
 					if (s.Character != null && s.Character.Scene == scene)
+					{
+						hook.Waiting = true;
 						s.Send(new PackBaseSTC(ss2c.kMSGIDX_NOTIFY_TIME_OVER).ToBin());
+					}
 				}
 			}, null, seconds * 1000, System.Threading.Timeout.Infinite);
 		}
@@ -229,6 +297,10 @@ namespace GameServer
 			req.src_attack.FromBin(bin);
 			req.dst_attack.FromBin(bin);
 			Hook hook = HookOf(s.Character);
+			if (req.dst_attack.type != (byte)EUnitType.UNITTYPE_MONSTER)
+				hook.Waiting |= req.dst_attack.obj_idx == s.Character.Id;
+			else
+				hook.Foes.Remove(req.dst_attack.obj_idx);
 			XmlElement hard = Hard(s.Character.Scene);
 			if (req.dst_attack.type != (byte)EUnitType.UNITTYPE_MONSTER || hard == null
 				|| ++hook.Killed != hard.SelectNodes("level/section/camps/camp/init_monsters/monster").Count)
@@ -237,13 +309,15 @@ namespace GameServer
 				hook.Clock.Dispose();
 			hook.Clock = null;
 			if (hook.Map < 30 && hook.Slot < 15)
+			{
 				hook.Finished[hook.Map, hook.Slot] = 1;
-			// RepInstanceCompletedUpdate: the map, its slot, finished
-			ByteArray done = Wire.Header(ss2c.kMSGIDX_REP_INSTANCE_COMPLETED_UPDATE);
-			done.Put((uint)hook.Map);
-			done.Put((uint)hook.Slot);
-			done.Put((byte)1);
-			s.Send(done.GetData());
+				// RepInstanceCompletedUpdate: the map, its slot, finished
+				ByteArray done = Wire.Header(ss2c.kMSGIDX_REP_INSTANCE_COMPLETED_UPDATE);
+				done.Put((uint)hook.Map);
+				done.Put((uint)hook.Slot);
+				done.Put((byte)1);
+				s.Send(done.GetData());
+			}
 			// RepGameEnd: not a team level, won, then the rewards, a draw, and the items
 			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_GAME_END);
 			rep.Put((byte)0);
@@ -307,6 +381,7 @@ namespace GameServer
 			uint time = hard != null && hard.GetAttribute("is_time_limit") == "1" ? uint.Parse(hard.GetAttribute("use_time")) : 0;
 			if (time > 0)
 				RunClock(s, time);
+			HookOf(s.Character).Waiting = false;
 			// RepPlayerRelive: the unit, success, the time given, where
 			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_PLAYER_RELIVE);
 			rep.Put(req.role_id.ToBin());
@@ -324,6 +399,7 @@ namespace GameServer
 			if (s.Character == null || s.Character.Scene < kFirstInstance)
 				return;
 			RunClock(s, kBoughtSeconds);
+			HookOf(s.Character).Waiting = false;
 			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_BUY_TIME);
 			rep.Put((byte)1);
 			rep.Put(kBoughtSeconds);

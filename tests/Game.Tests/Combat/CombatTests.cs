@@ -144,11 +144,35 @@ namespace Game.Tests.Combat
 			}, "the monsters dead");
 		}
 
+		/// <summary>The developer console's instance command takes the character from its map into that instance.</summary>
+		void EnterByConsole(uint instance)
+		{
+			Run("console instance " + instance);
+			Until(() => Game().GetFSM().GetCurState() is PlayingInstanceState && Shown("UIInstanceWindow"), "the instance");
+			Assert.Equal(instance, mHero.Scene);
+		}
+
+		/// <summary>Walks in between the instance's first two monsters and stays there, fighting back not, until their
+		/// blows (the stand-in's pace, a few seconds each) have killed the player.</summary>
+		void FallToTheMonsters()
+		{
+			Until(() => Game().MainInterface.ActorSet.Values.OfType<Monster>().Count() == 2, "the monsters");
+			Actor me = Game().GetLocalPlayer();
+			float between = Game().MainInterface.ActorSet.Values.OfType<Monster>().Average(m => m.Trans.position.x);
+			Until(() =>
+			{
+				System.Threading.Thread.Sleep(20);
+				if (me.Trans.position.x < between - 0.2f)
+					Run("key A 3");
+				return me.IsDead();
+			}, "the fall");
+		}
+
 		[Fact]
 		public void AnInstanceFoughtToItsEndShowsTheRewardDrawsAnItemAndOpensTheNextInstance()
 		{
 			EnterWorld(12);
-			EnterInstance();
+			EnterByConsole(20001);
 			FightToTheEnd();
 			Until(() => Shown("UIInstRewardWindow") && Object.FindObjectsOfType<UILabel>().Any(l => l.name == "ExpLabel" && l.text == "100"), "the reward");
 			Until(() => DBActor.LocalActorInfo.exp == 100, "the exp");
@@ -164,24 +188,21 @@ namespace Game.Tests.Combat
 		[Fact]
 		public void AFallenPlayerIsRelivedFromTheFailWindow()
 		{
-			EnterWorld(12);
-			EnterInstance();
-			Until(() => Game().MainInterface.ActorSet.Values.OfType<Monster>().Any(), "the monsters");
-			Actor me = Game().GetLocalPlayer();
-			me.BeattackedCtrl.TestKillSelf(me.UID);   // (the monsters of an ordinary instance have no AI to do it)
+			EnterWorld(1);
+			EnterByConsole(20001);
+			FallToTheMonsters();
 			Until(() => Says("10绑定金币[-]立即复活"), "the relive offer");
 			Run("click ReliveBtn");
-			Until(() => !me.IsDead() && !Shown("UIInstRewardWindow"), "the relive");
+			Until(() => !Game().GetLocalPlayer().IsDead() && !Shown("UIInstRewardWindow"), "the relive");
 		}
 
 		[Fact]
 		public void AnInstanceLostAndLeftOpensTheGrowUpWindow()
 		{
 			typeof(LevelNoticeManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-			EnterWorld(12);
-			EnterInstance();
-			Actor me = Game().GetLocalPlayer();
-			me.BeattackedCtrl.TestKillSelf(me.UID);
+			EnterWorld(12);   // (the window is for a level above 8)
+			EnterByConsole(20001);
+			FallToTheMonsters();
 			Until(() => Says("10绑定金币[-]立即复活"), "the fail window");
 			Run("click UIRoot(Clone)/Camera/UIInstRewardWindow/Reason/Dead/ExitInstBtn");
 			Run("click OkBtn");
@@ -194,8 +215,8 @@ namespace Game.Tests.Combat
 		[Fact]
 		public void ATimedInstanceRunsOutAndBoughtTimeResumesIt()
 		{
-			EnterWorld(12, 1);
-			EnterInstance(1, 20002);
+			EnterWorld(12);
+			EnterByConsole(20002);
 			Until(() => Says("10绑定金币[-]购买3分钟时间"), "the time over");
 			Run("click BuyTimeBtn");
 			Until(() => !Shown("UIInstRewardWindow") && Game().GetFSM().GetCurState() is PlayingInstanceState, "the resumed instance");
@@ -223,7 +244,7 @@ namespace Game.Tests.Combat
 		public void TheInstancesExitButtonTakesThePlayerBackToItsMap()
 		{
 			EnterWorld(12);
-			EnterInstance();
+			EnterByConsole(20001);
 			Run("click ExitInstanceBtn");
 			Run("click OkBtn");
 			Until(() => Game().GetFSM().GetCurState() is PlayingMapState && Shown("UIMainmapWindow"), "the map");
