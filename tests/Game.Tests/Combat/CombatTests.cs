@@ -264,7 +264,7 @@ namespace Game.Tests.Combat
 		[Fact]
 		public void TheQuestChaseLeadsToTheNpcWhoseTalkAcceptsAndCommitsTheQuest()
 		{
-			EnterWorld(12);
+			EnterWorld(1);
 			Until(() => Says("初到青石镇"), "the quest to chase");
 			TalkToTheQuestNpc("可接");
 			Assert.True(Says("欢迎来到青石镇。"));
@@ -272,8 +272,10 @@ namespace Game.Tests.Combat
 			Until(() => Quest.Of(mHero).Active.ContainsKey(1) && TaskManager.GetInstance().ActiveTasks.ContainsKey(1), "the accepted quest");
 			TalkToTheQuestNpc("完成");
 			Run("click FinishTaskBtn");
+			Until(() => Says("恭喜升级！"), "the level-up notice");
 			Until(() => Says("清剿山贼"), "the next quest");
 			Assert.Equal(new ushort[] { 1 }, Quest.Of(mHero).Finished);
+			Assert.Equal(2, mHero.Level);
 		}
 
 		/// <summary>A second player's client, reduced to the requests that bring its character into its scene.</summary>
