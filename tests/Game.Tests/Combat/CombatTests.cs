@@ -152,8 +152,8 @@ namespace Game.Tests.Combat
 			Assert.Equal(instance, mHero.Scene);
 		}
 
-		/// <summary>Walks in between the instance's first two monsters and stays there, fighting back not, until their
-		/// blows (the stand-in's pace, a few seconds each) have killed the player.</summary>
+		/// <summary>Walks in between the instance's two monsters and stays there, without fighting back, until their blows
+		/// (the stand-in's pace: a few seconds of the wall clock) have killed the player.</summary>
 		void FallToTheMonsters()
 		{
 			Until(() => Game().MainInterface.ActorSet.Values.OfType<Monster>().Count() == 2, "the monsters");
