@@ -73,6 +73,7 @@ namespace Game.Tests.Server
 			SetStatic(typeof(GlobalSettings), "msInstance");
 			SetStatic(typeof(ClientEventMgr), "sInstance");
 			SetStatic(typeof(MailManager), "sInstance");
+			SetStatic(typeof(LevelNoticeManager), "instance");
 			SetStatic(typeof(UINotifyMessageManager), "instance");
 			SetStatic(typeof(ActivityManager), "instance");
 			SetStatic(typeof(CampWarManager), "instance");
