@@ -118,7 +118,27 @@ namespace GameServer
 			info.Put((long)g.Id);
 			info.Put(g.Exp);
 			info.Put(g.Fund);
-			s.Send(info.GetData());
+			Tell(s, g, info);
+		}
+
+		// Its name, leader, level and member count.
+		static void SendListInfo(Session s, GuildRecord g)
+		{
+			ByteArray info = Wire.Header(ws2c.kMSGIDX_UPDATE_GUILD_LIST_INFO);
+			PutListInfo(info, g);
+			Tell(s, g, info);
+		}
+
+		// A change of the guild that each member who plays now hears, and the character it concerns (one
+		// put out, who is no member now), if any.
+		static void Tell(Session s, GuildRecord g, ByteArray data, Character concerned = null)
+		{
+			foreach (Character c in g.Members.Append(concerned).Distinct())
+			{
+				Session player = c != null ? s.Server.Online(c) : null;
+				if (player != null)
+					player.Send(data.GetData());
+			}
 		}
 
 		// A new guild with the character as its leader, under the name the client sent.
@@ -195,7 +215,7 @@ namespace GameServer
 			ByteArray rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_GUILD_NOTICE_UPDATED);
 			rep.Put(req.notice_size);
 			rep.Put(g.Notice, req.notice_size);
-			s.Send(rep.GetData());
+			Tell(s, g, rep);
 		}
 
 		// A donation of steps of silver (type 1, 10000 a step, one contribution each) or of gold (type 2, five
@@ -226,7 +246,7 @@ namespace GameServer
 			SendFund(s, g);
 			ByteArray member = Wire.Header(ws2c.kMSGIDX_NOTIFY_GUILD_UPDATE_MEMBER);
 			PutMember(member, g, s.Character);
-			s.Send(member.GetData());
+			Tell(s, g, member);
 		}
 
 		// A member (or an applicant, who so joins) given the rank that the leader picked.
@@ -245,6 +265,10 @@ namespace GameServer
 				foreach (GuildRecord other in Of(s.Server.Store))
 					other.Applicants.Remove(c);
 				g.Members.Add(c);
+				Session joined = s.Server.Online(c);
+				if (joined != null)
+					OnEnterScene(joined);
+				SendListInfo(s, g);
 			}
 			if (req.rank_idx == 1)
 			{
@@ -260,7 +284,7 @@ namespace GameServer
 		{
 			ByteArray rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_GUILD_UPDATE_MEMBER);
 			PutMember(rep, g, c);
-			s.Send(rep.GetData());
+			Tell(s, g, rep);
 		}
 
 		// The character leaves its guild (its own id) and its contribution, or the leader puts a member out or
@@ -286,9 +310,10 @@ namespace GameServer
 				g.Ranks.Remove(c);
 				g.Contributed.Remove(c);
 				rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_GUILD_REMOVE_MEMBER);
+				SendListInfo(s, g);
 			}
 			rep.Put(c.Id);
-			s.Send(rep.GetData());
+			Tell(s, g, rep, c);
 		}
 
 		static void OnDisband(Session s, ByteArray bin)
@@ -299,7 +324,7 @@ namespace GameServer
 			Of(s.Server.Store).Remove(g);
 			ByteArray rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_GUILD_DELETE);
 			rep.Put(g.Id);
-			s.Send(rep.GetData());
+			Tell(s, g, rep);
 		}
 
 		// The next level, for the fund that guild_info_template asks of the level the guild has.
@@ -316,9 +341,7 @@ namespace GameServer
 					return;
 				g.Fund -= fund;
 				g.Level++;
-				ByteArray info = Wire.Header(ws2c.kMSGIDX_UPDATE_GUILD_LIST_INFO);
-				PutListInfo(info, g);
-				s.Send(info.GetData());
+				SendListInfo(s, g);
 				SendFund(s, g);
 				return;
 			}
@@ -369,7 +392,7 @@ namespace GameServer
 			SendFund(s, g);
 			ByteArray rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_GUILD_SKILL_UPDATE);
 			rep.Put(next);
-			s.Send(rep.GetData());
+			Tell(s, g, rep);
 		}
 
 		// The member learns the next level of a guild skill type, up to the level the guild has researched,
