@@ -466,6 +466,22 @@ namespace GameServer
 			}
 		}
 
+		// The end of a fief's bidding, which the real server's war brings at the fief's time: the highest bidder
+		// holds the fief, open to invasion, and the bids for it are spent. What it did, for the operator.
+		public static string EndBidding(Server server, uint fief)
+		{
+			lock (server.Store)
+			{
+				List<GuildRecord> all = Of(server.Store);
+				GuildRecord top = all.Where(g => g.Bids.ContainsKey(fief)).OrderByDescending(g => g.Bids[fief]).FirstOrDefault();
+				if (top == null)
+					return "? no bid for fief " + fief;
+				all.ForEach(g => g.Bids.Remove(fief));
+				top.Fiefs.Add(fief);
+				return top.Name + " holds fief " + fief;
+			}
+		}
+
 		// A bid of the leader or vice leader from the guild's fund, of another member from his gold, for the fief
 		// the character looks at.
 		static void OnBidup(Session s, ByteArray bin)

@@ -21,23 +21,48 @@ namespace Game.Tests.Guild
 		const string Create = "UIRoot(Clone)/Camera/UIGuildCreateWindow/Panel/";
 		const string Window = "UIRoot(Clone)/Camera/UIGuildWindow/Panel/";
 
-		/// <summary>A character that may found a guild opens the guild list and its creation.</summary>
-		void OpenCreation(short level = 18)
+		/// <summary>A character of that level, VIP 3 by the operator's `vip` line, on the main map.</summary>
+		void EnterAsVip(short level)
 		{
-			EnterWorld(level, c => { GameServer.Goods g = GameServer.Items.Of(c); g.Silver = 500000; g.VipLevel = 1; });
+			EnterWorld(level, c => GameServer.Operator.Run(Server, "vip " + c.Name + " 3"));
+		}
+
+		/// <summary>The character on the main map shakes the money tree for the silver that founding a guild asks,
+		/// opens the guild list and its creation.</summary>
+		void OpenCreation()
+		{
+			Run("click ActivityBtn");
+			Until(() => Shown("UIActivityWindow"), "the activities");
+			Run("click UIRoot(Clone)/Camera/UIActivityWindow/ButtonGrid/Activity1");
+			Start.Frames(2);
+			Run("click EnterBtn");
+			Until(() => Shown("UIMoneyTreeWindow"), "the money tree");
+			while (DBActor.LocalActorInfo.silver < 500000)
+			{
+				int had = DBActor.LocalActorInfo.silver;
+				Run("click Button_OK");
+				Until(() => DBActor.LocalActorInfo.silver > had, "the shaken silver");
+			}
 			Run("click TeamBtn");
 			Until(() => Shown("UIGuildListWindow"), "the guild list");
 			Run("click UIRoot(Clone)/Camera/UIGuildListWindow/Panel/ButtonCreate");
 			Until(() => Shown("UIGuildCreateWindow"), "the guild creation");
 		}
 
-		/// <summary>The character founds the guild Knights and waits in its window.</summary>
-		void Found(short level = 18)
+		/// <summary>The character on the main map founds the guild and waits in its window.</summary>
+		void FoundAs(string name)
 		{
-			OpenCreation(level);
-			Run("type " + Create + "Input Knights");
+			OpenCreation();
+			Run("type " + Create + "Input " + name);
 			Run("click " + Create + "ButtonCreate");
 			Until(() => Shown("UIGuildWindow") && GuildManager.GetInstance().GetMyMemberInfo() != null, "the guild window");
+		}
+
+		/// <summary>Hero founds the guild Knights.</summary>
+		void Found(short level = 18)
+		{
+			EnterAsVip(level);
+			FoundAs("Knights");
 		}
 
 		/// <summary>The program started again, and another account's first character on the main map.</summary>
@@ -90,24 +115,26 @@ namespace Game.Tests.Guild
 		[Fact]
 		public void AGuildOfTheListIsAppliedToAndCancelled()
 		{
-			GameServer.Account other = Server.Store.AddAccount("other", null, null);
-			GameServer.GuildRecord alpha = GameServer.Guild.Add(Server.Store, "Alpha", Server.Store.AddCharacter(other, "Boss", 1));
-			EnterWorld(18);
+			GameServer.Character ally = Seed("ally", "Ally", 18);
+			Found();
+			Relog("ally");
 			Run("click TeamBtn");
 			Until(() => Shown("UIGuildListWindow") && Says("申请加入"), "the guild list");
+			GameServer.GuildRecord knights = GameServer.Guild.Of(Server.Store).Single();
 
 			Run("click " + Item + "ButtonOp");
 			Until(() => Label(Item + "ButtonOp/Label") != "#u申请加入#n", "the application");
-			Assert.Contains(Hero, alpha.Applicants);
+			Assert.Contains(ally, knights.Applicants);
 
 			Run("click " + Item + "ButtonOp");
 			Until(() => Label(Item + "ButtonOp/Label") == "#u申请加入#n", "the cancelled application");
-			Assert.Empty(alpha.Applicants);
+			Assert.Empty(knights.Applicants);
 		}
 
 		[Fact]
 		public void ACreatedGuildNeedsANameOfFourToEighteenBytes()
 		{
+			EnterAsVip(18);
 			OpenCreation();
 			Run("type " + Create + "Input Abc");
 			Run("click " + Create + "ButtonCreate");
@@ -145,10 +172,16 @@ namespace Game.Tests.Guild
 		public void SilverDonatedGoesToTheFund()
 		{
 			Found();
-			Donate("Silver", "3");
-			Until(() => GuildManager.GetInstance().GetMyGuildInfo().fund == 3 && DBActor.LocalActorInfo.silver == 470000, "the donation");
-			Assert.Equal(470000, GameServer.Items.Of(Hero).Silver);
-			Assert.Equal("3", Label("UIRoot(Clone)/Camera/UIGuildWindow/LabelFund"));
+			int silver = DBActor.LocalActorInfo.silver - 30000;
+			Run("click " + Window + "PanelBaseInfo/PanelButtons/2ButtonActivity");
+			Until(() => Shown("UIGuildActivityWindow") && Says("军团捐献"), "the guild activities");
+			Run("click UIRoot(Clone)/Camera/UIGuildActivityWindow/Panel/PanelItemTable/Table/Item0/ButtonGo");
+			Until(() => Shown("UIGuildDonateWindow"), "the donate window");
+			Run("type UIRoot(Clone)/Camera/UIGuildDonateWindow/Panel/InputSilver 3");
+			Run("click UIRoot(Clone)/Camera/UIGuildDonateWindow/Panel/ButtonDonateSilver");
+			Until(() => GuildManager.GetInstance().GetMyGuildInfo().fund == 3 && DBActor.LocalActorInfo.silver == silver, "the donation");
+			Assert.Equal(silver, GameServer.Items.Of(Hero).Silver);
+			Assert.Equal(3u, GameServer.Guild.Of(Server.Store).Single().Fund);
 		}
 
 		[Fact]
@@ -170,12 +203,10 @@ namespace Game.Tests.Guild
 
 		const string LevelUp = "UIRoot(Clone)/Camera/UIGuildLevelUpWindow/Panel/";
 
-		/// <summary>The manager window's rank menu for a member's row, found by the name it shows.</summary>
-		void RankMenu(string name)
+		/// <summary>The rank menu of the second row of the manager window's ranks.</summary>
+		void RankMenu()
 		{
-			Transform table = PlayerStart.Find(Manager + "PanelPosManager/PanelView/PanelTable").transform;
-			UILabel label = Object.FindObjectsOfType<UILabel>().Single(l => l.text == name && l.transform.parent.parent == table);
-			UICamera.Click(label.transform.parent.Find("Op").gameObject);
+			Run("click " + Manager + "PanelPosManager/PanelView/PanelTable/Item1/Op");
 			Until(() => Shown("UIFriendPopUpWindow"), "the rank menu");
 		}
 
@@ -183,13 +214,19 @@ namespace Game.Tests.Guild
 		public void TheLeaderAppointsAMemberAndPutsHimOut()
 		{
 			GameServer.Character ally = TakeIn();
+			// a row added while the window is open is named as the first (Item0): the program is started again
+			Relog("tester");
+			Run("click TeamBtn");
+			Until(() => Shown("UIGuildWindow") && GuildManager.GetInstance().GetMyMemberInfo() != null, "the guild window");
+			Menu(0);
 			Run("click UIRoot(Clone)/Camera/UIGuildManagerWindow/Panel/PanelButtons/CheckboxPosManager");
-			RankMenu("Ally");
+			Until(() => Says("Ally"), "the member's row");
+			RankMenu();
 			Run("click " + Popup + "Button1");
 			Until(() => GuildManager.GetInstance().GetMemberInfo(ally.Id).rank_idx == 2, "the vice leader");
 			Assert.Equal((byte)2, GameServer.Guild.Of(Server.Store).Single().Ranks[ally]);
-			Assert.True(Says("副团长"));
-			RankMenu("Ally");
+			Assert.Equal("副团长", Label(Manager + "PanelPosManager/PanelView/PanelTable/Item1/LabelPos"));
+			RankMenu();
 			Run("click " + Popup + "Button4");
 			Until(() => Notice() == "确定开除该成员吗?", "the confirmation");
 			Run("click OkBtn");
@@ -246,14 +283,10 @@ namespace Game.Tests.Guild
 			Assert.False(Shown("UIGuildWarWindow"));
 		}
 
-		/// <summary>A guild leader (who first does what inGuild does) enters the guild war from the guild's activities and
-		/// pages to its second fief.</summary>
-		void EnterWar(System.Action inGuild = null)
+		/// <summary>A guild's leader enters the guild war from the guild's activities and pages to its second fief.</summary>
+		void EnterWar()
 		{
 			GuildWarManager.SLastSelectID = 0;  // no fief chosen yet, as each run of the program starts
-			Found(35);
-			if (inGuild != null)
-				inGuild();
 			Run("click " + Window + "PanelBaseInfo/PanelButtons/2ButtonActivity");
 			Until(() => Shown("UIGuildActivityWindow"), "the guild activities");
 			Run("click " + Activity);
@@ -263,29 +296,55 @@ namespace Game.Tests.Guild
 
 		const string Fief = "UIRoot(Clone)/Camera/UIGuildWarWindow/PanelRoot/Panels/DragPanel/ScrollPanel/DomainPanel1/";
 
+		/// <summary>The leader gives his guild a fund of 500 and enters the war.</summary>
+		void EnterWarWithFund()
+		{
+			Donate("Gold", "100");
+			Until(() => GuildManager.GetInstance().GetMyGuildInfo().fund == 500, "the donation");
+			EnterWar();
+		}
+
+		const string Bids = Fief + "Template0(Clone)/";
+
 		[Fact]
 		public void TheLeaderBidsTheGuildsFundForAFief()
 		{
-			EnterWar(() => { Donate("Gold", "100"); Until(() => GuildManager.GetInstance().GetMyGuildInfo().fund == 500, "the donation"); });
-			string bids = Fief + "Template0(Clone)/";
+			Found(35);
+			EnterWarWithFund();
 			Until(() => Says("1.--"), "the bids");
-			Run("click " + bids + "IBBidup");
-			Assert.Equal("请输入竞价军团资金", Label(bids + "InputRoot/LabelTitle"));
-			Run("type " + bids + "InputRoot/Input 600");
-			Run("click " + bids + "InputRoot/IBOK");
+			Run("click " + Bids + "IBBidup");
+			Assert.Equal("请输入竞价军团资金", Label(Bids + "InputRoot/LabelTitle"));
+			Run("type " + Bids + "InputRoot/Input 600");
+			Run("click " + Bids + "InputRoot/IBOK");
 			Until(() => Says("公会资金不足，无法出价。"), "the fund's refusal");
-			Run("type " + bids + "InputRoot/Input \b\b\b300");
-			Run("click " + bids + "InputRoot/IBOK");
-			Until(() => Label(bids + "MyGuildBidupValue") == "我的军团已出价：[ffff00]300[-]", "the bid");
-			Assert.Equal("1.Knights", Label(bids + "RankingRoot/Label0"));
-			Assert.Equal("1.Knights", Label(bids + "RankingRoot/Label3"));
+			Run("type " + Bids + "InputRoot/Input \b\b\b300");
+			Run("click " + Bids + "InputRoot/IBOK");
+			Until(() => Label(Bids + "MyGuildBidupValue") == "我的军团已出价：[ffff00]300[-]", "the bid");
+			Assert.Equal("1.Knights", Label(Bids + "RankingRoot/Label0"));
+			Assert.Equal("1.Knights", Label(Bids + "RankingRoot/Label3"));
 			Assert.Equal(200u, GameServer.Guild.Of(Server.Store).Single().Fund);
 		}
 
 		[Fact]
 		public void AnInvaderMeetsTheFiefsDefender()
 		{
-			GameServer.Guild.Add(Server.Store, "Alpha", Seed("other", "Boss", 35)).Fiefs.Add(2);  // won in an earlier war
+			Seed("other", "Boss", 35);
+			GameServer.Operator.Run(Server, "vip Boss 3");
+			LogIn("other");
+			PickFirstCharacter();
+			FoundAs("Alpha");
+			EnterWarWithFund();
+			Until(() => Says("1.--"), "the bids");
+			Run("click " + Bids + "IBBidup");
+			Run("type " + Bids + "InputRoot/Input 300");
+			Run("click " + Bids + "InputRoot/IBOK");
+			Until(() => GameServer.Guild.Of(Server.Store).Single().Bids.ContainsKey(2), "the bid");
+			// the war's end, which no player brings: Alpha holds the fief (the `war 2` line asked of the operator's lines)
+			Assert.Equal("Alpha holds fief 2", GameServer.Guild.EndBidding(Server, 2));
+			Hero = Seed("tester", "Hero", 35);
+			GameServer.Operator.Run(Server, "vip Hero 3");
+			Relog("tester");
+			FoundAs("Knights");
 			EnterWar();
 			Until(() => Says("Alpha的军团领地"), "the fief's holder");
 			Run("click " + Fief + "Template1(Clone)/InvasionIBRoot/IBJoinToInvasion");
