@@ -45,7 +45,7 @@ namespace GameServer
 		// A new group in all, numbered after the others, its leader its first member.
 		public static T Found<T>(List<T> all, string name, Character leader) where T : GroupRecord, new()
 		{
-			T g = new T { Id = (ulong)all.Count + 1, Name = name, Leader = leader };
+			T g = new T { Id = all.Count > 0 ? all[all.Count - 1].Id + 1 : 1, Name = name, Leader = leader };
 			g.Created = (ulong)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			g.Members.Add(leader);
 			all.Add(g);
