@@ -1,7 +1,8 @@
 // Stand-in of the game server's guild family (see Server.cs): the guilds of this server, their
 // members and applicants, skills and fiefs, and the requests of the guild windows and of the guild war.
 // Not the real server's rules: a guild is made with the name that the client sent, an application waits
-// until the leader takes it in or it is cancelled, and a fief is open to bids, or to invasion once held.
+// until the leader takes it in or it is cancelled, a fief is open to bids, or to invasion once its top bidder holds it
+// (EndBidding), and each change of a guild goes to its members who play.
 using System;
 using System.Collections.Generic;
 using System.Linq;
