@@ -6,6 +6,7 @@
 //   code CODE PACKAGE                  a gift code, redeemed once for a package of gift_package_template.csv
 //   news CAPTION IMAGE EVENT TEXT      a news item: its picture's URL, its button's event (link|URL, charge or close) and text
 //   mail NAME SUBJECT BODY [ITEM N]    a mail to the character, with N of item type ITEM attached
+//   war FIEF                           the end of the fief's bidding in the guild war: its top bidder holds it
 // Also the GM command that the client's console sends (`.mail send SUBJECT BODY`, DebugCommand): a mail to the sender.
 using System;
 using System.Collections.Generic;
@@ -63,8 +64,10 @@ namespace GameServer
 						if (c == null) break;
 						Social.SendMail(server, c, w[2], w[3], w.Length > 5 ? uint.Parse(w[4]) : 0, w.Length > 5 ? ushort.Parse(w[5]) : (ushort)0);
 						return "mail sent to " + c.Name;
+					case "war":
+						return Guild.EndBidding(server, uint.Parse(w[1]));
 					default:
-						return "? level NAME N | vip NAME N | code CODE PACKAGE | news CAPTION IMAGE EVENT TEXT | mail NAME SUBJECT BODY [ITEM N] | quit";
+						return "? level NAME N | vip NAME N | code CODE PACKAGE | news CAPTION IMAGE EVENT TEXT | mail NAME SUBJECT BODY [ITEM N] | war FIEF | quit";
 				}
 				return "? no character " + (w.Length > 1 ? w[1] : "");
 			}

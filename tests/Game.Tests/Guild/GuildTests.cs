@@ -339,8 +339,8 @@ namespace Game.Tests.Guild
 			Run("type " + Bids + "InputRoot/Input 300");
 			Run("click " + Bids + "InputRoot/IBOK");
 			Until(() => GameServer.Guild.Of(Server.Store).Single().Bids.ContainsKey(2), "the bid");
-			// the war's end, which no player brings: Alpha holds the fief (the `war 2` line asked of the operator's lines)
-			Assert.Equal("Alpha holds fief 2", GameServer.Guild.EndBidding(Server, 2));
+			// the end of the bidding, which no player brings: the operator's `war` line
+			Assert.Equal("Alpha holds fief 2", GameServer.Operator.Run(Server, "war 2"));
 			Hero = Seed("tester", "Hero", 35);
 			GameServer.Operator.Run(Server, "vip Hero 3");
 			Relog("tester");
