@@ -1,6 +1,7 @@
 // Stand-ins for the publishers' Java SDK classes that ly.SDKBelravel, ly.SDK360 and ly.SDKUC
 // reach through AndroidJavaClass (see stubs/UnityEngine/AndroidJava.cs), under their Java names.
-// Sign-in answers with VendorAccount.Name; a payment is taken and never paid.
+// Sign-in answers with VendorAccount.Name; a payment is taken and never paid. The 360 and UC quit
+// (the SDK's quit dialog, confirmed) calls the game back on its Main object.
 namespace com.belravel.ent.hdzr
 {
 	public class GameSDKBelravel
@@ -43,7 +44,11 @@ namespace com.belravel.ent.hdzr
 		public void initSDK(bool isLandscape, bool isBGTransparent) { mInit = true; }
 		public bool isSDKInit() { return mInit; }
 		public bool isSDKInitializing() { return false; }
-		public void quitSDK() { mInit = false; mLogined = false; mCode = null; }
+		public void quitSDK()
+		{
+			mInit = false; mLogined = false; mCode = null;
+			com.unity3d.player.UnityPlayer.UnitySendMessage("Main", "GameQuit360", "");
+		}
 		public void login()
 		{
 			mLogined = mInit && VendorAccount.CanSignIn;
@@ -73,7 +78,11 @@ namespace com.belravel.ent.hdzr
 			bool enablePayHistory, bool enableLogout) { sInit = true; }
 		public static bool isinitSDK() { return sInit; }
 		public static bool isInitializingSDK() { return false; }
-		public static void exitSDK() { sInit = false; sSid = null; }
+		public static void exitSDK()
+		{
+			sInit = false; sSid = null;
+			com.unity3d.player.UnityPlayer.UnitySendMessage("Main", "GameQuitUC", "");
+		}
 		public static void login(bool enableGameAccount, string gameAccountTitle)
 		{
 			sSid = sInit && VendorAccount.CanSignIn ? System.Guid.NewGuid().ToString("N") : null;
