@@ -1,11 +1,22 @@
 namespace ly
 {
 	/// <summary>
-	/// The client's version: the highest one listed in the version table (/XML/version.xml),
-	/// "0.0.0" before that table is loaded.
+	/// The client's version: the highest one listed in the version table (/XML/version.xml); before
+	/// the tables load (the version check comes first), in the copy the client ships in Resources.
 	/// </summary>
 	public static class ClientVersion
 	{
+		class Shipped : DBVersion
+		{
+			public static readonly Shipped Table = new Shipped();
+
+			Shipped() : base("version", "/XML/version.xml")
+			{
+				ParseData(((UnityEngine.TextAsset)UnityEngine.Resources.Load("XML/version")).text);
+				IsLoaded = true;
+			}
+		}
+
 		public static string FormatVersion(string strPre, ushort main, ushort sub, ushort min, ushort build, uint reversion)
 		{
 			return string.Format("{0}{1}.{2}.{3}.{4}.{5}", strPre, main, sub, min, build, reversion);
@@ -15,7 +26,7 @@ namespace ly
 		{
 			DBManager kMgr = DBManager.GetInstance();
 			DBVersion kTable = kMgr == null ? null : kMgr.GetDB<DBVersion>();
-			return (kTable != null && kTable.IsLoaded) ? kTable : null;
+			return (kTable != null && kTable.IsLoaded) ? kTable : Shipped.Table;
 		}
 
 		/// <summary>
@@ -24,13 +35,13 @@ namespace ly
 		public static string GetMainVersionStr()
 		{
 			DBVersion kTable = GetTable();
-			return kTable == null ? "0.0.0" : string.Format("{0}.{1}.{2}", kTable.mMaxMain, kTable.mMaxSub, kTable.mMaxMin);
+			return string.Format("{0}.{1}.{2}", kTable.mMaxMain, kTable.mMaxSub, kTable.mMaxMin);
 		}
 
 		public static string GetVerstionStr()
 		{
 			DBVersion kTable = GetTable();
-			return kTable == null ? "0.0.0" : FormatVersion(string.Empty, kTable.mMaxMain, kTable.mMaxSub, kTable.mMaxMin, kTable.mMaxBuild, kTable.mReversion);
+			return FormatVersion(string.Empty, kTable.mMaxMain, kTable.mMaxSub, kTable.mMaxMin, kTable.mMaxBuild, kTable.mReversion);
 		}
 	}
 }

@@ -59,7 +59,8 @@ namespace Game.Tests.Console
 		[Fact]
 		public void AClientAtTheServersVersionReadsTheResourceListAndGoesOnToLoadTheTables()
 		{
-			File.WriteAllText(mAssets + "/ClientInfo.bytes", "ClientVersion=" + ly.ClientVersion.GetMainVersionStr() + "\n");
+			// the highest version in the client's version.xml, which the check reads before the tables load
+			File.WriteAllText(mAssets + "/ClientInfo.bytes", "ClientVersion=1.0.1\n");
 			File.WriteAllText(mAssets + "/assetversion.xml", "<AssetVersion/>");
 			OpenPackage();
 			Until(() => PlayerStart.Find("Tip").GetComponent<UILabel>().text == "加载数据库...", "the tables' loading");
