@@ -27,6 +27,17 @@ namespace Game.Tests.Items
 		}
 
 		[Fact]
+		public void GearIsNotStrengthenedPastTheCharactersLevel()
+		{
+			EnterWorld(25, g => g.Bag[0].Strengthen = 25);
+			WearTheSword();
+			Run("click UIRoot(Clone)/Camera/UIMainmapWindow/BRAnchor/MenuPanelH/MenuBkH/ButtonStrengthen");
+			Run("click UIRoot(Clone)/Camera/UIStrengthenWindow/Panel/PanelStrengthen/PanelRight/ButtonStrengthen");
+			Until(() => Says("强化等级不能超过角色等级。"), "the message");
+			Assert.Equal(25, Goods.Worn[0].Strengthen);
+		}
+
+		[Fact]
 		public void TheWornSwordIsCompoundedWithItsDrawing()
 		{
 			const string Right = "UIRoot(Clone)/Camera/UIStrengthenWindow/Panel/PanelCompound/PanelRight/";

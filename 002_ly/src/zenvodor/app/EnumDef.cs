@@ -21,7 +21,7 @@ namespace zenvodor.app
     public class MSG
     {
         // Row of the notify-message table shown when gold runs short to reset a team instance.
-        public const uint COST_NO_ENOUGH_USE_GOLD_RESET_INSTANCE_TEAMERROR = 1001;
+        public const uint COST_NO_ENOUGH_USE_GOLD_RESET_INSTANCE_TEAMERROR = 99;
 
         public enum UNIT_TYPE
         {
