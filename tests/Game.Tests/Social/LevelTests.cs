@@ -42,6 +42,8 @@ namespace Game.Tests.Social
 			Assert.True(Says("经验 [c8c800]100[-]"));
 			Run("click FinishTaskBtn");
 			Until(() => Says("宠物功能开启"), "the level's notice");
+			// the level-up aura (LocalPlayer.OnLevelup), a table row of its own
+			Assert.True(ly.Game.GetInstance().GetLocalPlayer().AuraCtrl.IsAuraEffective(47));
 			Assert.Equal(13, DBActor.LocalActorInfo.level);
 			Assert.Equal(7850, DBActor.LocalActorInfo.exp);
 			Assert.Equal(13, Hero.Level);
