@@ -14,8 +14,9 @@ namespace ly
 	/// A table read from a text resource: mStrPath (e.g. "/DB/Actor.csv") names it under the
 	/// Resources data, or under the bundle "resources" + mstrBundlePath when the game uses
 	/// packages. Load hands the text to ParseData, or, when the config asks for binary tables and
-	/// SaveToBinaryFile has written mDBBinaryFileName (in the data folder, "/DB/Actor.csv" giving
-	/// "DB_Actor.dbbin"), that file to ParseBinaryMemoryStream.
+	/// SaveToBinaryFile has written mDBBinaryFileName (in Resources/DB/dbf under the data path, the
+	/// folder that the console's savebin makes; "/DB/Actor.csv" giving "DB_Actor.dbbin"), that file
+	/// to ParseBinaryMemoryStream.
 	/// </summary>
 	public abstract class DBTextResource : DBManager.DBBase
 	{
@@ -37,7 +38,7 @@ namespace ly
 			mStrName = strName;
 			mStrPath = strPath;
 			mstrBundlePath = strPath;
-			mDBBinaryFileName = AssetManager.GetLocalPathNoPrefix(AssetManager.GetPathWithNoExtend(strPath ?? string.Empty).Trim('/').Replace('/', '_') + ".dbbin");
+			mDBBinaryFileName = Application.dataPath + "/Resources/DB/dbf/" + AssetManager.GetPathWithNoExtend(strPath ?? string.Empty).Trim('/').Replace('/', '_') + ".dbbin";
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -273,10 +273,12 @@ namespace Game.Tests.Console
 		[Fact]
 		public void SavebinWritesEveryTableThatTheGameReadsBack()
 		{
+			string bin = Application.dataPath + "/Resources/DB/dbf/DB_Actor.dbbin";
+			if (File.Exists(bin))
+				File.Delete(bin);
 			Open();
 			Run("console savebin");
 			Assert.True(Directory.Exists(Application.dataPath + "/Resources/DB/dbf"));
-			string bin = AssetManager.GetLocalPathNoPrefix("DB_Actor.dbbin");
 			Assert.True(File.Exists(bin));
 			Assert.True(new FileInfo(bin).Length > 0);
 		}
