@@ -366,6 +366,8 @@ namespace GameServer
 			SendMoney(s);
 		}
 
+		static readonly int[] sSlotPrices = { 4, 10, 20, 30, 50, 80, 100, 150 };
+
 		static void OnUnlock(Session s, ByteArray bin)
 		{
 			Goods g = Read(s, bin);
@@ -375,6 +377,16 @@ namespace GameServer
 			bin.Get_(out count);
 			if (g == null || group != kInventory)
 				return;
+			// the bag window's price (ItemManager.GetBagUnLockCost): each slot past the first 64, by eights
+			int cost = 0;
+			for (int i = g.Unlocked - ItemDefines.INIT_INVENTORY_SLOT_COUNT; i < g.Unlocked - ItemDefines.INIT_INVENTORY_SLOT_COUNT + count && i < 64; i++)
+				cost += sSlotPrices[i / 8];
+			if (g.BindGold + g.Gold < cost)
+				return;
+			int bound = Math.Min(cost, g.BindGold);
+			g.BindGold -= bound;
+			g.Gold -= cost - bound;
+			SendMoney(s);
 			g.Unlocked = (ushort)Math.Min(g.Bag.Length, g.Unlocked + count);
 			ByteArray reply = Wire.Header(ss2c.kMSGIDX_NOTIFY_BAG_UNLOCK);
 			reply.Put(group);

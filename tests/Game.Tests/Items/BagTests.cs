@@ -32,6 +32,7 @@ namespace Game.Tests.Items
 			Assert.Equal("是否花费[ffff00]4[-]金币开启[ffff00]1[-]个背包格?\n(优先使用绑定金币)", Notice());
 			Run("click OkBtn");
 			Until(() => Label(Bag + "LabelPageStatus") == "3/65", "a slot unlocked");
+			Assert.Equal(96, Goods.BindGold);
 		}
 
 		[Fact]
