@@ -155,6 +155,7 @@ namespace GameServer
 
 		public void OnDisconnect(int e)
 		{
+			Combat.LeaveView(this);
 			Closed = true;
 		}
 

@@ -272,8 +272,10 @@ namespace Game.Tests.Combat
 			}
 		}
 
-		[Fact]
-		public void AnotherPlayerIsSeenEnteringAndLeavingTheMap()
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void AnotherPlayerIsSeenEnteringAndLeavingTheMap(bool disconnects)
 		{
 			GameServer.Character rival = Server.Store.AddCharacter(Server.Store.AddAccount("rival", null, null), "Rival", 3);
 			rival.Flags = 1;
@@ -292,7 +294,10 @@ namespace Game.Tests.Combat
 			Until(() => Game().MainInterface.GetActor(id) != null, "the other player");
 			Assert.Equal("Rival", Game().MainInterface.GetActor(id).UserName);
 
-			peer.Send(new c2ss.ReqTransfer { dst_scene_type_idx = 1002 }.ToBin());
+			if (disconnects)
+				peer.Net.Stop();
+			else
+				peer.Send(new c2ss.ReqTransfer { dst_scene_type_idx = 1002 }.ToBin());
 			Until(() => Game().MainInterface.GetActor(id) == null, "the other player gone");
 			peer.Net.Stop();
 		}
