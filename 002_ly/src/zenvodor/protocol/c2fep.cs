@@ -27,7 +27,7 @@ namespace zenvodor.protocol.c2fep
             return bin.GetData();
         }
 
-        public override void FromBin(ByteArray bin)
+        public void FromBin(ByteArray bin)
         {
             base.FromBin(bin);
             signiture = bin.GetByteArray_(4);
@@ -81,7 +81,7 @@ namespace zenvodor.protocol.c2fep
             return bin.GetData();
         }
 
-        public override void FromBin(ByteArray bin)
+        public void FromBin(ByteArray bin)
         {
             base.FromBin(bin);
             bin.Get_(out version);
@@ -122,7 +122,7 @@ namespace zenvodor.protocol.c2fep
             return bin.GetData();
         }
 
-        public override void FromBin(ByteArray bin)
+        public void FromBin(ByteArray bin)
         {
             base.FromBin(bin);
             bin.Get_(out check_sn);
@@ -154,7 +154,7 @@ namespace zenvodor.protocol.c2fep
             return bin.GetData();
         }
 
-        public override void FromBin(ByteArray bin)
+        public void FromBin(ByteArray bin)
         {
             base.FromBin(bin);
             bin.Get_(out len);

@@ -19,7 +19,7 @@ namespace zenvodor.protocol.c2ls
             return bin.GetData();
         }
 
-        public override void FromBin(ByteArray bin)
+        public void FromBin(ByteArray bin)
         {
             base.FromBin(bin);
             bin.Get_(out char_idx);

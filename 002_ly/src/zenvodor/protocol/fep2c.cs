@@ -15,7 +15,7 @@ namespace zenvodor.protocol.fep2c
 
         public ReqSpeedHackCheck() : base(ID) { }
 
-        public override void FromBin(ByteArray bin)
+        public void FromBin(ByteArray bin)
         {
             base.FromBin(bin);
             bin.Get_(out check_sn);

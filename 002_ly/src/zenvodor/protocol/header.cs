@@ -51,9 +51,11 @@ namespace zenvodor.protocol
         }
 
         /// <summary>
-        /// Reads the header and then both uid fields, in the same order ToBin writes them.
+        /// Reads the header and then both uid fields, in the same order ToBin writes them. These
+        /// methods hide the base methods rather than override them, so calls through a PacketBase
+        /// reference use only the header versions.
         /// </summary>
-        public override void FromBin(ByteArray bin)
+        public void FromBin(ByteArray bin)
         {
             base.FromBin(bin);
             bin.Get_(out client_uid.fepsrv_uid);

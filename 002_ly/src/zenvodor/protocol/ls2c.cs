@@ -28,7 +28,7 @@ namespace zenvodor.protocol
             public List<CharacterBaseEx> data;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-public override void FromBin(ByteArray bin)
+public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out account_idx);
@@ -84,7 +84,7 @@ public override void FromBin(ByteArray bin)
                 this.header = ls2c.kMSGIDX_REP_CREATE_CHARACTER;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
-public override void FromBin(ByteArray bin)
+public void FromBin(ByteArray bin)
             {
                 // The base fields are read first, because they come first on the wire.
                 base.FromBin(bin);
@@ -125,7 +125,7 @@ public override void FromBin(ByteArray bin)
                 this.header = ls2c.kMSGIDX_REP_DELETE_CHARACTER;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
-public override void FromBin(ByteArray bin)
+public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out e_result);

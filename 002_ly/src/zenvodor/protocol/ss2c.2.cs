@@ -62,7 +62,7 @@ namespace zenvodor.protocol
             /// type-specific block, then the movement tail. Reordering any read shifts every later
             /// field.
             /// </summary>
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -131,7 +131,7 @@ namespace zenvodor.protocol
                 unit_idx = new UnitID();
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // The unit id is read field by field here rather than through UnitID.FromBin; the
@@ -161,7 +161,7 @@ namespace zenvodor.protocol
                 position = new Position();
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -187,7 +187,7 @@ namespace zenvodor.protocol
                 position = new Position();
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -211,7 +211,7 @@ namespace zenvodor.protocol
                 position = new Position();
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -235,7 +235,7 @@ namespace zenvodor.protocol
             public ushort under_attack_count;
             public UnderAttackerInfo[] under_attack_infos;
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 src_attack.FromBin(bin);
@@ -279,7 +279,7 @@ namespace zenvodor.protocol
                 bullet_id = 0;
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out bullet_id);
@@ -299,7 +299,7 @@ namespace zenvodor.protocol
                 skills = new uint[64];
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 dst_unit_idx.FromBin(bin);
@@ -325,7 +325,7 @@ namespace zenvodor.protocol
             public byte inhesion_count;
             public uint[] inhesions;
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out refresh_inhesion_count);
@@ -354,7 +354,7 @@ namespace zenvodor.protocol
             public byte inhesion_count;
             public uint[] inhesions;
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
 
@@ -389,7 +389,7 @@ namespace zenvodor.protocol
                 skill_slots = new uint[3];
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out skill_slot_count);
@@ -416,7 +416,7 @@ namespace zenvodor.protocol
             {
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // The unit id is created anew on each decode rather than in the constructor, so it
@@ -437,7 +437,7 @@ namespace zenvodor.protocol
             {
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // The unit id is created here, not in the constructor, so it stays null until
@@ -458,7 +458,7 @@ namespace zenvodor.protocol
             {
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out slot_index);
@@ -476,7 +476,7 @@ namespace zenvodor.protocol
             public uint old_skill_idx;
             public uint new_skill_idx;
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_id.FromBin(bin);
@@ -495,7 +495,7 @@ namespace zenvodor.protocol
         {
             public byte unlock_slot_count;
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out unlock_slot_count);
@@ -511,7 +511,7 @@ namespace zenvodor.protocol
         {
             public byte slot_index;
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out slot_index);
@@ -529,7 +529,7 @@ namespace zenvodor.protocol
             public uint change_flag;
             public byte is_effect;
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -564,7 +564,7 @@ namespace zenvodor.protocol
                 FromBin(bin);
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -589,7 +589,7 @@ namespace zenvodor.protocol
                 header = 19111;
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out level_idx);
@@ -623,7 +623,7 @@ namespace zenvodor.protocol
                 header = 19112;
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -643,7 +643,7 @@ namespace zenvodor.protocol
                 header = 19128;
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_idx.FromBin(bin);
@@ -667,7 +667,7 @@ namespace zenvodor.protocol
                 header = 19114;
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out level_idx);
@@ -703,7 +703,7 @@ namespace zenvodor.protocol
                 header = 19113;
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
             }
@@ -719,7 +719,7 @@ namespace zenvodor.protocol
                 header = 19116;
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out section_idx);
@@ -737,7 +737,7 @@ namespace zenvodor.protocol
                 header = 19117;
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out section_idx);
@@ -758,7 +758,7 @@ namespace zenvodor.protocol
                 header = 19118;
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out level_idx);
@@ -797,7 +797,7 @@ namespace zenvodor.protocol
                 drop_items = new DropItem[0];
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out is_team_level_result);
@@ -845,7 +845,7 @@ namespace zenvodor.protocol
                 header = 19121;
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 unit_id.FromBin(bin);
@@ -866,7 +866,7 @@ namespace zenvodor.protocol
             {
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out cross_idx);
@@ -882,7 +882,7 @@ namespace zenvodor.protocol
             {
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out cross_idx);
@@ -901,7 +901,7 @@ namespace zenvodor.protocol
             {
             }
 
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // unit_idx and pos are created only while decoding, so both are null before the
@@ -930,7 +930,7 @@ namespace zenvodor.protocol
             /// <summary>
             /// is_success is read before add_time; both are always present whatever the outcome.
             /// </summary>
-            public override void FromBin(ByteArray bin)
+            public void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out is_success);

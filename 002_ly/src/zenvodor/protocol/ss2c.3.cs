@@ -17,7 +17,7 @@ namespace zenvodor.protocol {
     public partial class ss2c {
         public partial class NotifyTimeOver : PackBaseSTC {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
             }
         }
@@ -34,7 +34,7 @@ namespace zenvodor.protocol {
             /// </summary>
             public sbyte item_index;
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 bin.Get_(out item_index);
             }
@@ -47,7 +47,7 @@ namespace zenvodor.protocol {
             public sbyte attack_dir;
             public Position stop_pos;
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 src_attack.FromBin(bin);
                 dst_attack.FromBin(bin);
@@ -73,7 +73,7 @@ namespace zenvodor.protocol {
             public ActorInfo character_info;
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 // This must be read before character_info, which fills the already-built
                 // ActorInfo.
@@ -101,7 +101,7 @@ namespace zenvodor.protocol {
                 return length - len;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 bin.Get_(out length);
                 unitID.FromBin(bin);
@@ -131,7 +131,7 @@ namespace zenvodor.protocol {
             public ushort txt_size;
             public string chat_txt;
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                  base.FromBin(bin);
                 byte chatType;
                 bin.Get_(out chatType);
@@ -186,7 +186,7 @@ namespace zenvodor.protocol {
             public byte[] parm_content;
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                  base.FromBin(bin);
                  bin.Get_(out flags);
                  bin.Get_(out msg_idx);
@@ -212,7 +212,7 @@ namespace zenvodor.protocol {
                 header=19501;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 bin.Get_(out list_flag);
                 bin.Get_(out dst_group);
@@ -237,7 +237,7 @@ namespace zenvodor.protocol {
             public RepItemQueryItemInfoByPosElem[] elems;
        	
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
 				bin.Get_(out amount);
                 // elems is grown to amount and never shrunk, so after a short reply entries past
@@ -264,7 +264,7 @@ namespace zenvodor.protocol {
 		    public byte pet_equip_slot_count;///已解锁的宠物槽位数（仅用于客户端解锁提示）
 		    public byte inventory_slot_count;///已解锁的背包槽位数（仅用于客户端解锁提示）
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                  base.FromBin(bin);
                  bin.Get_(out char_equip_slot_count);
                  bin.Get_(out pet_equip_slot_count);
@@ -279,7 +279,7 @@ namespace zenvodor.protocol {
             public byte src_group;//容器类型, 同 item.ItemBox.Type
             public ushort unlock_amount;//本次解锁的数量
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                  base.FromBin(bin);
                  bin.Get_(out src_group);
                  bin.Get_(out unlock_amount);                  
@@ -294,7 +294,7 @@ namespace zenvodor.protocol {
             public byte dst_group;//目标容器类型
             public ushort dst_index;//目标位置
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                  base.FromBin(bin);
                  bin.Get_(out src_group);
                  bin.Get_(out src_index);
@@ -319,7 +319,7 @@ namespace zenvodor.protocol {
             public byte dst_group;///目标容器类型
             public ushort dst_index;///目标位置
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                  base.FromBin(bin);
                  bin.Get_(out src_group);
                  bin.Get_(out src_index);
@@ -334,7 +334,7 @@ namespace zenvodor.protocol {
 		    public byte item_group;///删除的物品所属组别
 		    public ushort item_index;///删除的物品位置
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                  base.FromBin(bin);
                  bin.Get_(out item_group);
                  bin.Get_(out item_index);
@@ -365,7 +365,7 @@ namespace zenvodor.protocol {
                 header = 19211;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 bin.Get_(out message_idx);
 				bin.Get_(out message_type);
@@ -420,7 +420,7 @@ namespace zenvodor.protocol {
 				header = 19212;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 bin.Get_(out message_idx);
             }
@@ -437,7 +437,7 @@ namespace zenvodor.protocol {
             public ushort ItemNum;
             public List<RoomGVEGroupInfoForClient> GroupInfoList;
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
 				bin.Get_(out ItemNum);
                 // The list is created only when null and FromBin appends, so reusing the object
@@ -463,7 +463,7 @@ namespace zenvodor.protocol {
                 header = 19052;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 // A new group object is built on every read, so any reference kept from earlier
                 // still shows the old data.
@@ -478,7 +478,7 @@ namespace zenvodor.protocol {
             public NotifyRemoveGveGroup() : base(19053) {
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 bin.Get_(out table_number);
             }
@@ -491,7 +491,7 @@ namespace zenvodor.protocol {
             public NotifyGveGroupMemberUpdate() : base(19054) {
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 // A new MemberInfo is built on every read.
                 member_info = new MemberInfo();
@@ -509,7 +509,7 @@ namespace zenvodor.protocol {
                 member_info = new MemberInfo[4];
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 bin.Get_(out table_number);
                 bin.Get_(out group_leader_idx);
@@ -527,7 +527,7 @@ namespace zenvodor.protocol {
 			public uint obj_idx;			
 			public NotifyGveGroupMemberLeave() : base(19057){
 			}
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
 				base.FromBin(bin);
 				bin.Get_(out obj_idx);
 			}
@@ -538,7 +538,7 @@ namespace zenvodor.protocol {
 			public bool is_allow_sit;///<true为允许坐下，false为禁止坐下
 			public NotifyGveSlotUpdate() : base(19056){
 			}
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
 				base.FromBin(bin);
 				bin.Get_(out slot_index);
 				// The flag is read as a bool from the stream.
@@ -553,7 +553,7 @@ namespace zenvodor.protocol {
 		    public NotifyPvpGroupMemberCount() : base(19060) {
 		    }
 		    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
 				base.FromBin(bin);
 				bin.Get_(out member_count);
 				bin.Get_(out max_member_count);
@@ -567,7 +567,7 @@ namespace zenvodor.protocol {
             public RepInstanceInfosNotify() : base(19071) {
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin) {
+			public void FromBin(ByteArray bin) {
                 base.FromBin(bin);
                 // Completed is read before times; the two blocks sit back to back in the stream.
                 bin_instance_completed = new CharacterInstanceCompleted();
@@ -588,7 +588,7 @@ namespace zenvodor.protocol {
             public RepInstanceCompletedUpdate() : base(19072) {
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 bin.Get_(out map_id);
                 bin.Get_(out map_instance_id);
@@ -606,7 +606,7 @@ namespace zenvodor.protocol {
             public RepInstanceStarUpdate() : base(19073) {
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 bin.Get_(out map_id);
                 // The wire order is map_id, finish_all_star, map_instance_id, finish_star, which
@@ -631,7 +631,7 @@ namespace zenvodor.protocol {
             public RepInstanceTimesUpdate() : base(19074) {
             }      
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 bin.Get_(out hard_times_index);             
                 bin.Get_(out hard_times_value);
@@ -656,7 +656,7 @@ namespace zenvodor.protocol {
             public CharacterArenaInfo() : base(19081) {
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 // The arena info always carries five fixed records, and a new array is built on
                 // every read.
@@ -682,7 +682,7 @@ namespace zenvodor.protocol {
             public CharacterArenaInfoUpdate() : base(19082) {
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 bin.Get_(out slot);
                 bin.Get_(out level);
@@ -712,7 +712,7 @@ namespace zenvodor.protocol {
             }
        
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin( ByteArray bin ) {
+			public void FromBin( ByteArray bin ) {
                 base.FromBin(bin);
                 bin.Get_(out loot_type);
                 bin.Get_(out status);

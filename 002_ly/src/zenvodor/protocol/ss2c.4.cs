@@ -7,7 +7,7 @@ namespace zenvodor.protocol
         	public const ushort PROTOCOL_ID = kMSGIDX_NOTIFY_UPDATE_GODHOOD_TOTAL_EXP;
 		     public uint godhood_total_exp;
 		     public NotifyUpdateGodhoodTotalExp () {}
-			 public override void FromBin(Net.ByteArray bin){
+			 public void FromBin(Net.ByteArray bin){
 			  base.FromBin(bin);
 		       bin.Get_(out godhood_total_exp);
 		    }
@@ -21,7 +21,7 @@ namespace zenvodor.protocol
 		     
 		     public byte change_type;
 		     
-			 public override void FromBin(Net.ByteArray bin){
+			 public void FromBin(Net.ByteArray bin){
 			   base.FromBin(bin);
 		       bin.Get_(out char_idx);
 		       bin.Get_(out equip_type_idx);
@@ -61,7 +61,7 @@ namespace zenvodor.protocol
 
 		     public NotifyItemRaffleList () {}
 
-            public override void FromBin(Net.ByteArray bin)
+            public void FromBin(Net.ByteArray bin)
             {
 		       // The header is read first, then a ushort count, then count pairs of item index and
 		       // amount; a count of 0 yields an empty list, not null.
@@ -86,7 +86,7 @@ namespace zenvodor.protocol
                 
             }
             public bool is_success;
-            public override void FromBin(Net.ByteArray bin)
+            public void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out is_success);
@@ -111,7 +111,7 @@ namespace zenvodor.protocol
 		     public ushort count;
 		     public RepCdListElem[] items;
 		     public RepCdTimeListBase () {}
-              public override void FromBin(Net.ByteArray bin)
+              public void FromBin(Net.ByteArray bin)
               {
                   base.FromBin(bin);
                   bin.Get_(out count);
@@ -132,7 +132,7 @@ namespace zenvodor.protocol
              public ushort cd_sort;
 		     public uint cd_remain_time;
 		     public NotifyUpdateCdTime () {}
-              public override void FromBin(Net.ByteArray bin)
+              public void FromBin(Net.ByteArray bin)
               {
                   base.FromBin(bin);
                   bin.Get_(out cd_sort);
@@ -144,7 +144,7 @@ namespace zenvodor.protocol
 		     public ushort cd_sort;
 		     public byte clear_result;
 		     public RepCleanCdTime () {}
-              public override void FromBin(Net.ByteArray bin)
+              public void FromBin(Net.ByteArray bin)
               {
                   base.FromBin(bin);
                   bin.Get_(out cd_sort);
@@ -164,7 +164,7 @@ namespace zenvodor.protocol
         {
 			public zenvodor.app.unit.PetInfoForClient base_info;
 			public NotifyPetBaseInfo(){base_info = new zenvodor.app.unit.PetInfoForClient ();}
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				base_info.FromBin(bin);
 			}
@@ -173,7 +173,7 @@ namespace zenvodor.protocol
 		{
 			public const int INHESIONS_INDEX_MAX_COUNT = 6;
 			private int[] foster_value ;
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				// A fixed count of six ints is read with no length prefix, so the server must
 				// always send exactly six values in this order.
@@ -199,7 +199,7 @@ namespace zenvodor.protocol
 		{
 			public zenvodor.app.unit.PetInhesion pet_hesion_info;
 			public NotifyPetStarLevelChange(){pet_hesion_info = new zenvodor.app.unit.PetInhesion();}
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				pet_hesion_info.FromBin(bin);
 			}
@@ -208,7 +208,7 @@ namespace zenvodor.protocol
         {
 			public uint char_idx;
 			public uint pet_avatar_idx;
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out char_idx);
 				bin.Get_(out pet_avatar_idx);
@@ -227,7 +227,7 @@ namespace zenvodor.protocol
             public NotifyPetFeedChange() { feed_info = new zenvodor.app.unit.PetFeedObjectInfo();
             header = 19256;
             }
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				feed_info.FromBin(bin);
 			}
@@ -240,7 +240,7 @@ namespace zenvodor.protocol
             public NotifyPetAvatarsList() { 
             header = 19257;
             }
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out count);
                 // Rebuilt each read and sized to count, so avatars.Length always matches the list
@@ -265,7 +265,7 @@ namespace zenvodor.protocol
              public byte lastPackage;
 		     public ushort amount;
 		     public zenvodor.app.guild.RepGuilListElem[] elems;
-            public override void FromBin(Net.ByteArray bin)
+            public void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out lastPackage);
@@ -292,7 +292,7 @@ namespace zenvodor.protocol
               
 		     public ushort amount;
 		     public zenvodor.app.guild.GuildMemberInfo[] elems;
-            public override void FromBin(Net.ByteArray bin)
+            public void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out amount);
@@ -316,7 +316,7 @@ namespace zenvodor.protocol
 		{
 		     public ushort amount;
 		     public uint[] elems;
-            public override void FromBin(Net.ByteArray bin)
+            public void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out amount);
@@ -339,7 +339,7 @@ namespace zenvodor.protocol
         {
              public zenvodor.app.guild.GuildInfo guild_info;
              public zenvodor.app.guild.GuildMemberInfo member_info;
-            public override void FromBin(Net.ByteArray bin)
+            public void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 // Guild data comes before member data in the stream; swapping these reads would
@@ -364,7 +364,7 @@ namespace zenvodor.protocol
             {
                 
             }
-		     public override void FromBin(Net.ByteArray bin)
+		     public void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out shop_idx);
@@ -389,7 +389,7 @@ namespace zenvodor.protocol
 		     public uint remain_time;
 		     public RepStartInstanceHook () {}
 
-              public override void FromBin(Net.ByteArray bin)
+              public void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out instance_type_idx);
@@ -400,7 +400,7 @@ namespace zenvodor.protocol
         public class NotifyStopInstanceHook : PackBaseSTC
         {
 		     public NotifyStopInstanceHook () {}
-              public override void FromBin(Net.ByteArray bin)
+              public void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
             }
@@ -418,7 +418,7 @@ namespace zenvodor.protocol
 		          drop_items = new zenvodor.app.item.DropItem[4];
 		     }
 
-              public override void FromBin(Net.ByteArray bin)
+              public void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out char_exp);
@@ -446,7 +446,7 @@ namespace zenvodor.protocol
 		     public ushort amount;
 		     public zenvodor.app.unit.GiftPackageInfo[] elems;
 
-              public override void FromBin(Net.ByteArray bin)
+              public void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out continue_online_days);
@@ -474,7 +474,7 @@ namespace zenvodor.protocol
 		{
 		     public uint type_idx;
 		     public byte gift_amount;
-            public override void FromBin(Net.ByteArray bin)
+            public void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out type_idx);
@@ -488,7 +488,7 @@ namespace zenvodor.protocol
         {
 		     public uint type_idx;
 
-            public override void FromBin(Net.ByteArray bin)
+            public void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out type_idx);
@@ -501,7 +501,7 @@ namespace zenvodor.protocol
 			public uint char_idx;
 			public byte vip_level;
 
-            public override void FromBin(Net.ByteArray bin)
+            public void FromBin(Net.ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out char_idx);
@@ -516,7 +516,7 @@ namespace zenvodor.protocol
 			public ushort stat;
 			public uint remain_second;
 			public NotifyMonsterInvasionStat(){}
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out stat);
 				bin.Get_(out remain_second);
@@ -525,7 +525,7 @@ namespace zenvodor.protocol
 		public class NotifyMonsterInvasionTimes : PackBaseSTC
 		{
 			public uint time;
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out time);
 			}
@@ -553,7 +553,7 @@ namespace zenvodor.protocol
 			public NotifyMonsterInvasionAdd(){
 				elems = new NotifyMonsterInvasionAddElem[6];
 			}
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out amount);
 
@@ -571,7 +571,7 @@ namespace zenvodor.protocol
 		{
 			public uint obj_idx;
 			public NotifyMonsterInvasionRemove(){}
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out obj_idx);
 			}
@@ -579,7 +579,7 @@ namespace zenvodor.protocol
 		public class NotifyCampWarInfo : PackBaseSTC
 		{
 			public zenvodor.app.activity.CampWarPlayerActivityInfo camp_info;
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				camp_info.FromBin(bin);
 			}
@@ -592,7 +592,7 @@ namespace zenvodor.protocol
 		{
                 public ushort amount;
 			     public zenvodor.app.activity.CampWarReportCampInfo[] elems;
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out amount);
 
@@ -613,7 +613,7 @@ namespace zenvodor.protocol
 		public class NotifyCampWarPlayerLeaveCamp : PackBaseSTC
 		{
                 public uint char_id;
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out char_id);
 			}
@@ -624,7 +624,7 @@ namespace zenvodor.protocol
 		{
                 public ushort amount;
 			public zenvodor.app.activity.CampWarContinueWinInfoForClient[] elems;
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out amount);
 
@@ -645,7 +645,7 @@ namespace zenvodor.protocol
 		public class NotifyCampWarCombatStat : PackBaseSTC
 		{
 			public byte stat;
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out stat);
 			}
@@ -657,7 +657,7 @@ namespace zenvodor.protocol
                 public zenvodor.app.activity.CampWarReportCampInfo winner;
 			public zenvodor.app.activity.CampWarReportCampInfo loser;
 			public zenvodor.app.activity.CampWarBattleReportScoreInfo win_info;
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				// The stream order is winner, loser, then score info; the reads must keep that
 				// order.
@@ -674,7 +674,7 @@ namespace zenvodor.protocol
 		public partial class NotifyCampWarCureBlood : PackBaseSTC
 		{
 			public uint char_hp;
-			public override void FromBin(Net.ByteArray bin){
+			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
 				bin.Get_(out char_hp);
 			}

@@ -469,7 +469,7 @@ namespace zenvodor.protocol
 			/// base.FromBin must run first so the buffer position has moved past the packet header
 			/// before the body fields are read.
 			/// </summary>
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out this.total_page);
@@ -506,7 +506,7 @@ namespace zenvodor.protocol
 				this.header = 19321;
 			}
 
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				this.char_info.FromBin(bin);
@@ -526,7 +526,7 @@ namespace zenvodor.protocol
 				this.header = 19322;
 			}
 
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out this.char_idx);
@@ -549,7 +549,7 @@ namespace zenvodor.protocol
 				this.header = 19567;
 			}
 
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				// The UnitID is created lazily so a reused packet object keeps its instance; it
 				// must exist before unit_idx.FromBin below is called.
@@ -590,7 +590,7 @@ namespace zenvodor.protocol
 				this.header = 19510;
 			}
 
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				// Created lazily because the constructor does not allocate it; without this,
 				// unit_idx.FromBin would throw on a fresh instance.
@@ -614,7 +614,7 @@ namespace zenvodor.protocol
 				this.header = 19009;
 			}
 
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 			}
@@ -636,7 +636,7 @@ namespace zenvodor.protocol
 				this.header = 19010;
 			}
 
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				this.unit_idx.FromBin(bin);
@@ -663,7 +663,7 @@ namespace zenvodor.protocol
 			/// Reading instance_rule_type depends on Location.FromBin consuming exactly its own
 			/// fields.
 			/// </summary>
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				this.location.FromBin(bin);
@@ -705,7 +705,7 @@ namespace zenvodor.protocol
 			/// The positions are read in the order src_pos then dst_pos, so swapping these two
 			/// lines swaps the meaning of the two points.
 			/// </summary>
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				this.uid.FromBin(bin);
@@ -746,7 +746,7 @@ namespace zenvodor.protocol
 			/// Each read advances the shared buffer, so reordering any line misaligns every field
 			/// that follows it.
 			/// </summary>
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				this.uid.FromBin(bin);
@@ -777,7 +777,7 @@ namespace zenvodor.protocol
 				this.dir = new Direction();
 			}
 
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				this.uid.FromBin(bin);

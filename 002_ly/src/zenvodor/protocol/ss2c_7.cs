@@ -58,7 +58,7 @@ namespace zenvodor.protocol
 			public RepNoticePVPReportListElem[] reportList;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out count);
@@ -88,7 +88,7 @@ namespace zenvodor.protocol
 			public RepNoticePVPReportListElem[] reportList;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out count);
@@ -146,7 +146,7 @@ namespace zenvodor.protocol
 			public NotifyActiveQuestListElem[] elements;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out listCount);
@@ -175,7 +175,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out is_clean_tach_quest);
@@ -203,7 +203,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out count);
@@ -238,7 +238,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out remove_reason);
@@ -261,7 +261,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out quest_idx);
@@ -286,7 +286,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out quest_idx);
@@ -322,7 +322,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out amount);
@@ -353,7 +353,7 @@ namespace zenvodor.protocol
 			public byte relation_type;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out obj_id);
@@ -372,7 +372,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				relation_info.FromBin(bin);
@@ -390,7 +390,7 @@ namespace zenvodor.protocol
 			public byte is_online;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out obj_idx);
@@ -454,7 +454,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out ranking_type);
@@ -484,7 +484,7 @@ namespace zenvodor.protocol
 			public zenvodor.app.unit.OtherPlayerEquipInfo[] elems;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				// The show data must be read first, because the equipment count and entries follow
@@ -517,7 +517,7 @@ namespace zenvodor.protocol
 			public byte left_income_count;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out left_income_count);
@@ -533,7 +533,7 @@ namespace zenvodor.protocol
 			public uint polis_level;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out old_building_idx);
@@ -560,7 +560,7 @@ namespace zenvodor.protocol
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out polis_level);
@@ -583,7 +583,7 @@ namespace zenvodor.protocol
 			public uint title_idx;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out char_idx);
@@ -598,7 +598,7 @@ namespace zenvodor.protocol
 			public uint title_idx;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out char_idx);
@@ -612,7 +612,7 @@ namespace zenvodor.protocol
 			public zenvodor.app.godhood.GodhoodBaseInfo info;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				info.FromBin(bin);
@@ -631,7 +631,7 @@ namespace zenvodor.protocol
 			public zenvodor.app.godhood.GodInfo[] gods_info;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				// The god list has a fixed length of 5 with no count on the wire, so the server
@@ -658,7 +658,7 @@ namespace zenvodor.protocol
 			public uint[] pray_zone_godhoods;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out godhood_count);
@@ -709,7 +709,7 @@ namespace zenvodor.protocol
 			public RepQueryGodhoodInfoElem[] elems;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out godhood_group);
@@ -735,7 +735,7 @@ namespace zenvodor.protocol
 			public byte godhood_group;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out godhood_group);
@@ -748,7 +748,7 @@ namespace zenvodor.protocol
 			public uint godhood_type_id;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out godhood_type_id);
@@ -761,7 +761,7 @@ namespace zenvodor.protocol
 			public byte index;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out index);
@@ -776,7 +776,7 @@ namespace zenvodor.protocol
 			public byte index;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out group);
@@ -796,7 +796,7 @@ namespace zenvodor.protocol
 			public byte dst_index;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out src_group);
@@ -814,7 +814,7 @@ namespace zenvodor.protocol
 			public byte active;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out god_index);
@@ -828,7 +828,7 @@ namespace zenvodor.protocol
 			public ushort xp_count;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out xp_count);
@@ -841,7 +841,7 @@ namespace zenvodor.protocol
 			public uint chip_count;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out chip_count);
@@ -856,7 +856,7 @@ namespace zenvodor.protocol
 			public byte total_unlock_count;
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out group);

@@ -17,7 +17,7 @@ namespace zenvodor.protocol
 				header = (ushort)E_PROTOCOL_BASE.NotifyGoalInfoList;
 			}
 
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				
@@ -46,7 +46,7 @@ namespace zenvodor.protocol
 				header = (ushort)E_PROTOCOL_BASE.NotifyGoalInfoUpdate;
 			}
 
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				goal_info.FromBin( bin);

@@ -15,7 +15,7 @@ namespace zenvodor.protocol
 			public byte count;
 			public GuildBidupInfoForClient[] update_items;
 
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				
@@ -54,7 +54,7 @@ namespace zenvodor.protocol
 				char_guild_bidup_info = kTarget;
 			}
 			
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out fief_idx);
@@ -76,7 +76,7 @@ namespace zenvodor.protocol
 			public NotifyGuildWarFiefInfo()
 			{
 			}
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				
@@ -104,7 +104,7 @@ namespace zenvodor.protocol
                 char_battle_info = new GuildWarCharBattleInfo();
 			}
 
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out char_idx);
@@ -118,7 +118,7 @@ namespace zenvodor.protocol
 			public NotifyGuildWarMatchResult()
 			{
 			}
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				// A new match record is allocated on every decode, so a record handed out earlier

@@ -20,7 +20,7 @@ namespace zenvodor.protocol
 			/// The base header is read before the process block; swapping the two would misalign
 			/// the stream.
 			/// </summary>
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				process_info.FromBin(bin);

@@ -24,7 +24,7 @@ namespace zenvodor.protocol
 				header = (ushort)E_PROTOCOL_BASE.RepTeamChallengeMatchResult;
 			}
 			
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out team_idx);
@@ -62,7 +62,7 @@ namespace zenvodor.protocol
 				header = (ushort)E_PROTOCOL_BASE.NotifyTeamUpdateChallengeTime;
 			}
 			
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out left_challenge_time);
@@ -79,7 +79,7 @@ namespace zenvodor.protocol
 				header = (ushort)E_PROTOCOL_BASE.NotifyTeamUpdateChallengeCd;
 			}
 			
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out challenge_cd_remain_time);
@@ -95,7 +95,7 @@ namespace zenvodor.protocol
 				header = (ushort)E_PROTOCOL_BASE.NotifyTeamUpdateChallengeRank;
 			}
 			
-			public override void FromBin(ByteArray bin)
+			public void FromBin(ByteArray bin)
 			{
 				base.FromBin(bin);
 				bin.Get_(out rank_no);

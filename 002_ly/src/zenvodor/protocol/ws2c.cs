@@ -107,7 +107,7 @@ namespace zenvodor.protocol
             /// through the derived type; a call through a PackBaseSTC reference reads only the base
             /// fields.
             /// </summary>
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.msg.FromBin(bin);
@@ -125,7 +125,7 @@ namespace zenvodor.protocol
                 this.header = 14293;
             }
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // The count comes first on the wire, followed by exactly that many entries.
@@ -155,7 +155,7 @@ namespace zenvodor.protocol
                 this.header = 14292;
             }
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.msg_idx);
@@ -169,7 +169,7 @@ namespace zenvodor.protocol
                 this.header = 14010;
             }
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 // Reads only the base part; this notification carries no body of its own.
                 base.FromBin(bin);
@@ -184,7 +184,7 @@ namespace zenvodor.protocol
         {
             public zenvodor.app.guild.GuildInfo guild_info;
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.guild_info.FromBin(bin);
@@ -200,7 +200,7 @@ namespace zenvodor.protocol
         {
             public zenvodor.app.guild.GuildInfoForUpdate base_info;
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.base_info.FromBin(bin);
@@ -216,7 +216,7 @@ namespace zenvodor.protocol
         {
             public zenvodor.app.guild.GuildInfoForList base_info;
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.base_info.FromBin(bin);
@@ -232,7 +232,7 @@ namespace zenvodor.protocol
         {
             public zenvodor.app.guild.GuildMemberInfo member_info;
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.member_info.FromBin(bin);
@@ -250,7 +250,7 @@ namespace zenvodor.protocol
 
             public string notice;
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // A 16-bit length comes before the text, so a notice holds at most 65535 units as
@@ -266,7 +266,7 @@ namespace zenvodor.protocol
         {
             public ulong guild_idx;
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.guild_idx);
@@ -277,7 +277,7 @@ namespace zenvodor.protocol
         {
             public uint char_idx;
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.char_idx);
@@ -290,7 +290,7 @@ namespace zenvodor.protocol
 
             public uint char_idx;
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.guild_idx);
@@ -302,7 +302,7 @@ namespace zenvodor.protocol
         {
             public ulong guild_idx;
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.guild_idx);
@@ -313,7 +313,7 @@ namespace zenvodor.protocol
         {
             public uint skill_idx;
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.skill_idx);
@@ -328,7 +328,7 @@ namespace zenvodor.protocol
 
             public ushort activity_section;
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.activity_type);
@@ -341,7 +341,7 @@ namespace zenvodor.protocol
         {
             public zenvodor.app.guild.GuildEventInfo event_info;
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.event_info.FromBin(bin);
@@ -383,7 +383,7 @@ namespace zenvodor.protocol
                 }
             }
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // The buffer sizes set in the constructor fix how many bytes are read, 33 for each
@@ -412,7 +412,7 @@ namespace zenvodor.protocol
                 this.header = 14270;
             }
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.team_info.FromBin(bin);
@@ -429,7 +429,7 @@ namespace zenvodor.protocol
                 this.header = 14268;
             }
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 this.member_info.FromBin(bin);
@@ -450,7 +450,7 @@ namespace zenvodor.protocol
                 this.header = 14266;
             }
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.notice_size);
@@ -467,7 +467,7 @@ namespace zenvodor.protocol
                 this.header = 14265;
             }
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.team_idx);
@@ -483,7 +483,7 @@ namespace zenvodor.protocol
                 this.header = 14267;
             }
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.char_idx);
@@ -501,7 +501,7 @@ namespace zenvodor.protocol
                 this.header = 14271;
             }
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 // Team id is read before character id; swapping these two reads would misread both
@@ -520,7 +520,7 @@ namespace zenvodor.protocol
                 this.header = 14269;
             }
 
-            public override void FromBin(ByteArray bin)
+            public new void FromBin(ByteArray bin)
             {
                 base.FromBin(bin);
                 bin.Get_(out this.team_idx);
