@@ -1,4 +1,3 @@
-using System;
 using ly.ui;
 using UnityEngine;
 using Xunit;
@@ -7,28 +6,24 @@ namespace Game.Tests.Ui
 {
 	/// <summary>
 	/// Windows as UIManager creates them by class name, each from its prefab, which here is the
-	/// engine stand-in's blank placeholder under a placeholder UI root carrying UIMain.
+	/// engine stand-in's blank placeholder, on the main map as the start builds it against the
+	/// server stand-in.
 	/// </summary>
 	[Collection("Engine")]
-	public class WindowTests : IDisposable
+	public class WindowTests : Server.ServerTest
 	{
 		public WindowTests()
 		{
-			StandIn.Reset();
-			UIManager.InitInstance();
-			ly.DBManager.InitInstance();
-			// The scene's camera, which draws every layer, and the UI root that the first scene
-			// holds, with its UIMain.
-			new GameObject("Camera").AddComponent<Camera>();
-			GameObject root = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/UIRoot"));
-			root.AddComponent<UIMain>();
+			Seed("tester", "Hero", 25);
+			LogIn("tester");
+			PickFirstCharacter();
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			UIInstanceMapWindow.OnHideBuyVpWindowCallback = null;
 			UIInstDescWindow.OnHideBuyVpWindowCallback = null;
-			StandIn.Reset();
+			base.Dispose();
 		}
 
 		private static void Click(UIBaseWindow wnd, string button)
@@ -45,6 +40,7 @@ namespace Game.Tests.Ui
 		[InlineData("UINoticeSystemWindow", "ButtonClose")]
 		[InlineData("UIGuildListWindow", "ButtonClose")]
 		[InlineData("UIGodhoodFosterWindow", "ButtonCancel")]
+		[InlineData("UIActorMainWindow", "ButtonClose")]
 		public void AWindowOpensByNameAndItsCloseButtonClosesIt(string name, string closeButton)
 		{
 			UIBaseWindow wnd = UIManager.GetInstance().CreateWindow(name);
@@ -70,10 +66,10 @@ namespace Game.Tests.Ui
 			UIBaseWindow wnd = UIManager.GetInstance().CreateWindow("UIBuyVpWindow");
 			wnd.Show();
 
-			// Without the money-tree table no purchase is left.
-			Assert.Equal("[ffff00]0次", LabelText(wnd, "PriceLabel"));
-			Assert.Equal("[ffff00]0金币", LabelText(wnd, "TotalPriceLabel"));
-			Assert.Equal("[ffff00]0体力", LabelText(wnd, "GoldRemainLabel"));
+			// VIP 0 buys stamina twice a day (vip_template), the first time for 20 gold.
+			Assert.Equal("[ffff00]2次", LabelText(wnd, "PriceLabel"));
+			Assert.Equal("[ffff00]20金币", LabelText(wnd, "TotalPriceLabel"));
+			Assert.Equal("[ffff00]40体力", LabelText(wnd, "GoldRemainLabel"));
 		}
 
 		[Fact]
@@ -115,14 +111,12 @@ namespace Game.Tests.Ui
 		{
 			object answered = null;
 			UIManager.GetInstance().ShowNoticeDlg("hello", param => answered = "ok", null, null);
-			UIBaseWindow dlg = UIManager.GetInstance().GetWindow("UINoticeDialog");
 
-			Assert.True(dlg.IsShow);
-			Assert.Equal("hello", dlg.FindChild("NoticeLabel").GetComponentInChildren<UILabel>().text);
-			Assert.Equal("确 定", dlg.FindChild("OkBtn").transform.Find("Label").GetComponent<UILabel>().text);
+			Assert.Equal("hello", Notice());
+			Assert.Equal("确 定", PlayerStart.Find("OkBtn").transform.Find("Label").GetComponent<UILabel>().text);
 
-			Click(dlg, "OkBtn");
-			Assert.False(dlg.IsShow);
+			Run("click OkBtn");
+			Assert.Null(Notice());
 			Assert.Equal("ok", answered);
 		}
 
@@ -130,10 +124,9 @@ namespace Game.Tests.Ui
 		public void AOneButtonNoticeHidesTheCancelButton()
 		{
 			UIManager.GetInstance().ShowNoticeDlg("only ok");
-			UIBaseWindow dlg = UIManager.GetInstance().GetWindow("UINoticeDialog");
 
-			Assert.True(dlg.FindChild("OkBtn").activeSelf);
-			Assert.False(dlg.FindChild("CancelBtn").activeSelf);
+			Transform ok = PlayerStart.Find("OkBtn").transform;
+			Assert.False(ok.parent.Find("CancelBtn").gameObject.activeSelf);
 		}
 	}
 }
