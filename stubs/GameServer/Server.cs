@@ -164,6 +164,7 @@ namespace GameServer
 
 		public void OnDisconnect(int e)
 		{
+			Combat.LeaveView(this);
 			Closed = true;
 		}
 

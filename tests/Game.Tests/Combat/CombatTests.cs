@@ -272,6 +272,9 @@ namespace Game.Tests.Combat
 			Until(() => Quest.Of(mHero).Active.ContainsKey(1) && TaskManager.GetInstance().ActiveTasks.ContainsKey(1), "the accepted quest");
 			TalkToTheQuestNpc("完成");
 			Run("click FinishTaskBtn");
+			Until(() => DBActor.LocalActorInfo.level == 2, "the next level");
+			// the level-up aura (LocalPlayer.OnLevelup), a table row of its own
+			Assert.True(Game().GetLocalPlayer().AuraCtrl.IsAuraEffective(47));
 			Until(() => Says("恭喜升级！"), "the level-up notice");
 			Until(() => Says("清剿山贼"), "the next quest");
 			Assert.Equal(new ushort[] { 1 }, Quest.Of(mHero).Finished);
@@ -295,8 +298,10 @@ namespace Game.Tests.Combat
 			}
 		}
 
-		[Fact]
-		public void AnotherPlayerIsSeenEnteringAndLeavingTheMap()
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void AnotherPlayerIsSeenEnteringAndLeavingTheMap(bool disconnects)
 		{
 			GameServer.Character rival = Server.Store.AddCharacter(Server.Store.AddAccount("rival", null, null), "Rival", 3);
 			rival.Flags = 1;
@@ -315,7 +320,10 @@ namespace Game.Tests.Combat
 			Until(() => Game().MainInterface.GetActor(id) != null, "the other player");
 			Assert.Equal("Rival", Game().MainInterface.GetActor(id).UserName);
 
-			peer.Send(new c2ss.ReqTransfer { dst_scene_type_idx = 1002 }.ToBin());
+			if (disconnects)
+				peer.Net.Stop();
+			else
+				peer.Send(new c2ss.ReqTransfer { dst_scene_type_idx = 1002 }.ToBin());
 			Until(() => Game().MainInterface.GetActor(id) == null, "the other player gone");
 			peer.Net.Stop();
 		}
