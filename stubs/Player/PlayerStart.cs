@@ -1,7 +1,8 @@
 // The start program, standing in for the Unity player: it builds what the game's first scene held (the object "Main"
-// with Camera, CameraControl, AudioSource and the Main component, whose inspector fields come from the options), plays
-// the engine stand-in's frames at about 30 a second, and between frames runs the commands typed on standard input, as
-// a player's taps and keys (see Run). Tests build the same scene with new PlayerStart(options) and call Run.
+// with Camera, CameraControl, AudioSource and the Main component, whose inspector fields come from the options) and
+// what each later scene held (see Open), plays the engine stand-in's frames at about 30 a second, and between frames
+// runs the commands typed on standard input, as a player's taps and keys (see Run). Tests build the same scene with
+// new PlayerStart(options) and call Run.
 //   dotnet run --project stubs/Player -- [--mode Editor] [--platform EP_PC] [--device LinuxPlayer] [--server IP]
 //       [--port N] [--account NAME] [--password PW] [--replay FILE]
 // --mode takes Game.EGameMode names joined by ',' (GM_ may be left out), --device an Application.platform.
@@ -39,6 +40,11 @@ public class PlayerStart
 		GameObject uiRoot = (GameObject)Resources.Load("UI/UIRoot");
 		uiRoot.GetComponent<UIMain>();
 		uiRoot.transform.Find("Camera").GetComponent<UICamera>().GetComponent<Camera>();
+		// The portal prefabs (art) hold the trigger box that the player walks into.
+		foreach (string portal in new string[] { "core/prefabs/PortaToMap", "core/prefabs/PortalPVE" })
+		{
+			((GameObject)Resources.Load(portal)).AddComponent<BoxCollider>().isTrigger = true;
+		}
 		GameObject scenes = new GameObject("PlayerStart");
 		UnityEngine.Object.DontDestroyOnLoad(scenes);
 		scenes.AddComponent<Scenes>().mStart = this;
@@ -57,7 +63,8 @@ public class PlayerStart
 	}
 
 	/// <summary>Builds what the scene held that the game's code needs (scenes are not in the repo): the loading scene
-	/// its SceneLoader, each other scene the object "Main", whose inspector fields are set before it wakes.</summary>
+	/// its SceneLoader, each other scene the object "Main", whose inspector fields are set before it wakes, and the
+	/// scenes after the first (the maps) their ground.</summary>
 	void Open(string level)
 	{
 		if (level == "MapLoading")
@@ -68,6 +75,8 @@ public class PlayerStart
 		GameObject go = new GameObject("Main");
 		go.SetActive(false);
 		go.tag = "MainCamera";
+		// the scene's camera stands above the ground (CameraControl moves it along x and z only)
+		go.transform.position = new Vector3(0f, 10f, 0f);
 		go.AddComponent<Camera>();
 		go.AddComponent<CameraControl>();
 		go.AddComponent<AudioSource>();
@@ -81,6 +90,11 @@ public class PlayerStart
 		Main.mReplayFileName = Option("replay", "");
 		// the inspector fields are set: the scene opens, and Main wakes
 		go.SetActive(true);
+		if (level != "")
+		{
+			// a map's ground (art): flat at height 0, on the default layer, where Main.SGetHeight and a tap find it
+			new GameObject("Ground").AddComponent<BoxCollider>().size = new Vector3(100000f, 0f, 100000f);
+		}
 	}
 
 	string Option(string name, string value)

@@ -57,14 +57,11 @@ namespace Game.Tests.Combat
 			get { return GameServer.Combat.Of(mHero); }
 		}
 
-		/// <summary>What the engine does when the local player (its prefab on the Player layer) walks into a portal.</summary>
-		static void WalkInto(uint target, int levelLimit)
+		/// <summary>A tap on the portal to that map (of that level limit): the player walks into it.</summary>
+		void WalkInto(uint target, int levelLimit)
 		{
-			Actor me = Game().GetLocalPlayer();
-			me.gameObject.layer = LayerMask.NameToLayer("Player");
-			Object.FindObjectsOfType<PortalColliderComponent>()
-				.Single(p => p.TargetID == target && ((PortalArgs)p.mkArgs).PortalData.level_limit == levelLimit)
-				.SendMessage("OnTriggerEnter", me.GetComponent<Collider>());
+			Tap(Object.FindObjectsOfType<PortalColliderComponent>()
+				.Single(p => p.TargetID == target && ((PortalArgs)p.mkArgs).PortalData.level_limit == levelLimit).transform.position);
 		}
 
 		[Fact]
@@ -80,15 +77,13 @@ namespace Game.Tests.Combat
 			Assert.Equal(1002u, mHero.Scene);
 		}
 
-		/// <summary>The goal window's "go" runs the player to the instance portal; there the instance map opens, and a
-		/// hole shows its instance's description.</summary>
+		/// <summary>The player walks into the instance portal; there the instance map opens, and a hole shows its
+		/// instance's description.</summary>
 		void OpenInstance(int hole)
 		{
-			((UIMainmapWindow)UIManager.GetInstance().GetWindow("UIMainmapWindow")).GotoInstPortal();
-			Until(() => Held.Moves == 1, "the move");
-			Assert.Equal(100, Held.Pos.x);
 			WalkInto(0, 1);
 			Until(() => Shown("UIInstanceMapWindow"), "the instance map");
+			Assert.Equal(1, Held.Moves);
 			Run("click Hole" + hole);
 			Assert.True(Shown("UIInstDescWindow"));
 		}
@@ -103,7 +98,7 @@ namespace Game.Tests.Combat
 		}
 
 		[Fact]
-		public void AnInstanceIsEnteredFromItsPortalAndTheKeysMoveAndAttackInIt()
+		public void AnInstanceIsEnteredByWalkingIntoItsPortalAndTheKeysMoveAndAttackInIt()
 		{
 			EnterWorld(12);
 			EnterInstance();

@@ -161,6 +161,16 @@ namespace Game.Tests.Server
 			Until(() => Shown("UIMainmapWindow") && ly.Game.GetInstance().GetLocalPlayer() != null, "the main map");
 		}
 
+		/// <summary>A tap where the camera shows that point of the map, once it shows it (after a map loads, the camera
+		/// backs away from the player).</summary>
+		protected void Tap(Vector3 point)
+		{
+			Camera camera = ly.Game.GetInstance().MainInterface.GetCamera();
+			Until(() => camera.WorldToScreenPoint(point).z > 0 && new Rect(0, 0, Screen.width, Screen.height).Contains(camera.WorldToScreenPoint(point)), "the point in view");
+			Vector3 at = camera.WorldToScreenPoint(point);
+			Run("touch " + at.x + " " + at.y);
+		}
+
 		/// <summary>Whether a label of an open window or of the message roll reads text.</summary>
 		protected static bool Says(string text)
 		{

@@ -16,6 +16,7 @@ namespace Game.Tests.Social
 			// made once by one run of the program, subscribed to that run's events
 			typeof(GuideManager).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(WindowGuideManager).GetField("SInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			Combat.CombatTests.ResetQuestManagers();
 		}
 
 		/// <summary>On a device: the joystick is read only outside the editor.</summary>
@@ -30,13 +31,8 @@ namespace Game.Tests.Social
 		public void TheControlGuideOfTheFirstInstanceIsDoneByHoldingTheJoystick()
 		{
 			EnterNetWorld();
-			// the player runs to the instance portal (the help's and the goals' jump), and the engine's collision there
-			((ly.ui.UIMainmapWindow)ly.ui.UIManager.GetInstance().GetWindow("UIMainmapWindow")).GotoInstPortal();
-			Start.Frames(20);
-			Actor me = ly.Game.GetInstance().GetLocalPlayer();
-			me.gameObject.layer = LayerMask.NameToLayer("Player");
-			Object.FindObjectsOfType<PortalColliderComponent>().Single(p => p.TargetID == 0)
-				.SendMessage("OnTriggerEnter", me.GetComponent<Collider>());
+			// a tap on the instance portal: the player walks into it
+			Tap(Object.FindObjectsOfType<PortalColliderComponent>().Single(p => p.TargetID == 0).transform.position);
 			Until(() => Shown("UIInstanceMapWindow"), "the instance map");
 			Run("click Hole0");
 			Run("click EnterInstBtn");
