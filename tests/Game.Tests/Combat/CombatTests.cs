@@ -77,6 +77,21 @@ namespace Game.Tests.Combat
 			Assert.Equal(1002u, mHero.Scene);
 		}
 
+		[Fact]
+		public void ANewCharactersQuestChaseLeadsOutOfThePrologueThroughItsPortalToTheNpcInTown()
+		{
+			mHero = Seed("tester", "Hero", 1);
+			mHero.Flags = 0;   // (as created: never in the world yet)
+			LogIn("tester", "--mode", "Editor,Net");
+			PickFirstCharacter();
+			Assert.Equal(1014u, Game().CurSceneTypeID);
+			Until(() => Says("初到青石镇"), "the first quest");
+			Run("click TaskChaseBtn");
+			Until(() => Shown("UINpcTaskWindow"), "the NPC of the quest");
+			Assert.Equal(1001u, Game().CurSceneTypeID);
+			Assert.Equal(1001u, mHero.Scene);
+		}
+
 		/// <summary>The player walks into the instance portal; there the instance map opens, and a hole shows its
 		/// instance's description.</summary>
 		void OpenInstance(int hole)
