@@ -9,8 +9,8 @@ using zenvodor.protocol;
 
 namespace Game.Tests.Combat
 {
-	/// <summary>Jobs 16–23: moving and attacking, other players entering and leaving the view, a portal's level limit
-	/// and map change, entering an instance, fighting it to its end (reward, exp, relive, bought time, exit; lost and left, the grow-up window), auto-clearing
+	/// <summary>Jobs 16–23: moving (by taps on maps, by keys in instances) and attacking, other players entering and
+	/// leaving the view, a portal's level limit and map change, the prologue's portal to the town, entering an instance, fighting it to its end (reward, exp, relive, bought time, exit; lost and left, the grow-up window), auto-clearing
 	/// it, the quest chase and NPC talk, another player's panel.</summary>
 	[Collection("Engine")]
 	public class CombatTests : Server.ServerTest
@@ -98,7 +98,6 @@ namespace Game.Tests.Combat
 		{
 			WalkInto(0, 1);
 			Until(() => Shown("UIInstanceMapWindow"), "the instance map");
-			Assert.Equal(1, Held.Moves);
 			Run("click Hole" + hole);
 			Assert.True(Shown("UIInstDescWindow"));
 		}
@@ -113,9 +112,12 @@ namespace Game.Tests.Combat
 		}
 
 		[Fact]
-		public void AnInstanceIsEnteredByWalkingIntoItsPortalAndTheKeysMoveAndAttackInIt()
+		public void TapsWalkThePlayerOverTheGroundIntoTheInstanceAndTheKeysMoveAndAttackInIt()
 		{
 			EnterWorld(12);
+			Vector3 spot = new Vector3(3, 0, 1);
+			Tap(spot);
+			Until(() => Held.Moves == 1 && Vector3.Distance(Game().GetLocalPlayer().Trans.position, spot) < 0.01f, "the walk to the spot");
 			EnterInstance();
 			Actor me = Game().GetLocalPlayer();
 			float x = 0;
