@@ -76,7 +76,7 @@ public class PlayerStart
 		go.SetActive(false);
 		go.tag = "MainCamera";
 		// the scene's camera stands above the ground (CameraControl moves it along x and z only)
-		go.transform.position = new Vector3(0f, 10f, 0f);
+		go.transform.position = new Vector3(0f, 30f, 0f);
 		go.AddComponent<Camera>();
 		go.AddComponent<CameraControl>();
 		go.AddComponent<AudioSource>();
