@@ -9,8 +9,8 @@ using zenvodor.protocol;
 
 namespace Game.Tests.Combat
 {
-	/// <summary>Jobs 16–23: moving and attacking, other players entering and leaving the view, a portal's level limit
-	/// and map change, entering an instance, fighting it to its end (reward, exp, relive, bought time, exit; lost and left, the grow-up window), auto-clearing
+	/// <summary>Jobs 16–23: moving (by taps on maps, by keys in instances) and attacking, other players entering and
+	/// leaving the view, a portal's level limit and map change, the prologue's portal to the town, entering an instance, fighting it to its end (reward, exp, relive, bought time, exit; lost and left, the grow-up window), auto-clearing
 	/// it, the quest chase and NPC talk, another player's panel.</summary>
 	[Collection("Engine")]
 	public class CombatTests : Server.ServerTest
@@ -57,14 +57,11 @@ namespace Game.Tests.Combat
 			get { return GameServer.Combat.Of(mHero); }
 		}
 
-		/// <summary>What the engine does when the local player (its prefab on the Player layer) walks into a portal.</summary>
-		static void WalkInto(uint target, int levelLimit)
+		/// <summary>A tap on the portal to that map (of that level limit): the player walks into it.</summary>
+		void WalkInto(uint target, int levelLimit)
 		{
-			Actor me = Game().GetLocalPlayer();
-			me.gameObject.layer = LayerMask.NameToLayer("Player");
-			Object.FindObjectsOfType<PortalColliderComponent>()
-				.Single(p => p.TargetID == target && ((PortalArgs)p.mkArgs).PortalData.level_limit == levelLimit)
-				.SendMessage("OnTriggerEnter", me.GetComponent<Collider>());
+			Tap(Object.FindObjectsOfType<PortalColliderComponent>()
+				.Single(p => p.TargetID == target && ((PortalArgs)p.mkArgs).PortalData.level_limit == levelLimit).transform.position);
 		}
 
 		[Fact]
@@ -80,13 +77,25 @@ namespace Game.Tests.Combat
 			Assert.Equal(1002u, mHero.Scene);
 		}
 
-		/// <summary>The goal window's "go" runs the player to the instance portal; there the instance map opens, and a
-		/// hole shows its instance's description.</summary>
+		[Fact]
+		public void ANewCharactersQuestChaseLeadsOutOfThePrologueThroughItsPortalToTheNpcInTown()
+		{
+			mHero = Seed("tester", "Hero", 1);
+			mHero.Flags = 0;   // (as created: never in the world yet)
+			LogIn("tester", "--mode", "Editor,Net");
+			PickFirstCharacter();
+			Assert.Equal(1014u, Game().CurSceneTypeID);
+			Until(() => Says("初到青石镇"), "the first quest");
+			Run("click TaskChaseBtn");
+			Until(() => Shown("UINpcTaskWindow"), "the NPC of the quest");
+			Assert.Equal(1001u, Game().CurSceneTypeID);
+			Assert.Equal(1001u, mHero.Scene);
+		}
+
+		/// <summary>The player walks into the instance portal; there the instance map opens, and a hole shows its
+		/// instance's description.</summary>
 		void OpenInstance(int hole)
 		{
-			((UIMainmapWindow)UIManager.GetInstance().GetWindow("UIMainmapWindow")).GotoInstPortal();
-			Until(() => Held.Moves == 1, "the move");
-			Assert.Equal(100, Held.Pos.x);
 			WalkInto(0, 1);
 			Until(() => Shown("UIInstanceMapWindow"), "the instance map");
 			Run("click Hole" + hole);
@@ -103,9 +112,12 @@ namespace Game.Tests.Combat
 		}
 
 		[Fact]
-		public void AnInstanceIsEnteredFromItsPortalAndTheKeysMoveAndAttackInIt()
+		public void TapsWalkThePlayerOverTheGroundIntoTheInstanceAndTheKeysMoveAndAttackInIt()
 		{
 			EnterWorld(12);
+			Vector3 spot = new Vector3(3, 0, 1);
+			Tap(spot);
+			Until(() => Held.Moves == 1 && Vector3.Distance(Game().GetLocalPlayer().Trans.position, spot) < 0.01f, "the walk to the spot");
 			EnterInstance();
 			Actor me = Game().GetLocalPlayer();
 			float x = 0;
