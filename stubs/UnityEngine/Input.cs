@@ -3,6 +3,7 @@
 // (GetKeyDown / GetMouseButtonDown and TouchPhase.Began hold in the first frame after the press, GetMouseButtonUp
 // and TouchPhase.Ended in the first frame after the release).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -22,7 +23,6 @@ namespace UnityEngine
 
 		static readonly Dictionary<KeyCode, Press> sKeys = new Dictionary<KeyCode, Press>();
 		static readonly Dictionary<int, Press> sButtons = new Dictionary<int, Press>();
-		static readonly Dictionary<string, float> sAxes = new Dictionary<string, float>();
 		static readonly List<Finger> sFingers = new List<Finger>();
 
 		public static Vector3 mousePosition { get; set; }
@@ -47,9 +47,6 @@ namespace UnityEngine
 		/// <summary>Holds a mouse button down (true) or lets it go (false).</summary>
 		public static void SetMouseButton(int button, bool down) { Set(sButtons, button, down); }
 
-		/// <summary>Sets an axis that no key drives (e.g. "Mouse ScrollWheel", or one of the game's own axes).</summary>
-		public static void SetAxis(string axisName, float value) { sAxes[axisName] = value; }
-
 		/// <summary>Puts a finger down at a screen point, or moves it there (down true), or lifts it (down false).</summary>
 		public static void SetTouch(int fingerId, Vector2 position, bool down)
 		{
@@ -71,22 +68,34 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { Press p; sButtons.TryGetValue(button, out p); return p != null && p.mDown == Time.frameCount; }
 		public static bool GetMouseButtonUp(int button) { Press p; sButtons.TryGetValue(button, out p); return p != null && p.mUp == Time.frameCount; }
 
-		/// <summary>Horizontal reads A/D and the arrows, Vertical S/W and the arrows; other axes what SetAxis gave.</summary>
+		/// <summary>The project's axes (its input settings, ProjectSettings/InputManager.csv beside the program): each
+		/// axis's negative and positive keys.</summary>
+		static Dictionary<string, KeyCode[][]> sKeyAxes;
+
+		static Dictionary<string, KeyCode[][]> KeyAxes()
+		{
+			if (sKeyAxes == null)
+			{
+				sKeyAxes = new Dictionary<string, KeyCode[][]>();
+				string[] rows = System.IO.File.ReadAllLines(System.IO.Path.Combine(System.AppContext.BaseDirectory, "ProjectSettings", "InputManager.csv"));
+				for (int i = 1; i < rows.Length; i++)
+				{
+					string[] cells = rows[i].Split(',');
+					sKeyAxes[cells[0]] = new[] { cells[1], cells[2] }.Select(keys => keys.Split(' ', System.StringSplitOptions.RemoveEmptyEntries)
+						.Select(k => System.Enum.Parse<KeyCode>(k)).ToArray()).ToArray();
+				}
+			}
+			return sKeyAxes;
+		}
+
+		/// <summary>An axis of the input settings reads its keys (-1, 0 or 1).</summary>
 		public static float GetAxisRaw(string axisName)
 		{
-			if (axisName == "Horizontal") return Keys(KeyCode.A, KeyCode.LeftArrow, KeyCode.D, KeyCode.RightArrow);
-			if (axisName == "Vertical") return Keys(KeyCode.S, KeyCode.DownArrow, KeyCode.W, KeyCode.UpArrow);
-			float v;
-			sAxes.TryGetValue(axisName, out v);
-			return v;
+			KeyCode[][] keys = KeyAxes()[axisName];
+			return (keys[1].Any(GetKey) ? 1f : 0f) - (keys[0].Any(GetKey) ? 1f : 0f);
 		}
 
 		public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
-
-		static float Keys(KeyCode neg1, KeyCode neg2, KeyCode pos1, KeyCode pos2)
-		{
-			return (GetKey(pos1) || GetKey(pos2) ? 1f : 0f) - (GetKey(neg1) || GetKey(neg2) ? 1f : 0f);
-		}
 
 		static bool Live(Finger f) { return f.mBegan <= Time.frameCount && f.mEnded >= Time.frameCount; }
 
@@ -116,7 +125,6 @@ namespace UnityEngine
 		{
 			sKeys.Clear();
 			sButtons.Clear();
-			sAxes.Clear();
 			sFingers.Clear();
 			mousePosition = Vector3.zero;
 		}
@@ -146,15 +154,22 @@ namespace UnityEngine
 		Off = 2
 	}
 
-	/// <summary>The keys that our code reads, by itself or through the Horizontal and Vertical axes.</summary>
+	/// <summary>The keys that our code reads, by itself or through the axes of the input settings.</summary>
 	public enum KeyCode
 	{
 		None = 0,
 		Escape = 27,
 		Space = 32,
+		Alpha1 = 49,
+		Alpha2 = 50,
+		Alpha3 = 51,
 		A = 97,
 		D = 100,
+		J = 106,
+		K = 107,
+		L = 108,
 		S = 115,
+		U = 117,
 		W = 119,
 		X = 120,
 		Y = 121,

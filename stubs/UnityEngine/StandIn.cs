@@ -7,7 +7,7 @@
 //   StandIn.Reset()       destroys every object and clears the clock, input and coroutines (for tests).
 //   StandIn.FrameTime     seconds a frame lasts (1/30 by default).
 //   StandIn.QuitRequested / StandIn.OpenedURLs   what Application.Quit and Application.OpenURL asked for.
-// The start and tests also set what a device would give: Input.SetKey / SetMouseButton / SetAxis / SetTouch and
+// The start and tests also set what a device would give: Input.SetKey / SetMouseButton / SetTouch and
 // Input.mousePosition, Screen.width / height, Application.platform and Application.persistentDataPath.
 // Messages (Awake, Update, OnClick ...) are found by name, public or not, and called by reflection; an exception in
 // one is logged (Debug.LogException) and the frame goes on, as in the engine.

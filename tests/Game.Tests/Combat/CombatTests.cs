@@ -126,15 +126,13 @@ namespace Game.Tests.Combat
 			Until(() => { x = me.Trans.position.x; Run("key D 5"); return Held.Moves > moves; }, "the walk");
 			Until(() => Held.Pos.x == (int)(me.Trans.position.x * 100), "the walk's stop");
 			Assert.True(me.Trans.position.x < x);
-			// the attack axis ("Command0", a key of the project's input settings) held for a few frames
-			Input.SetAxis("Command0", 1);
-			Start.Frames(5);
-			Input.SetAxis("Command0", 0);
+			// the attack axis ("Command0", the key J of the project's input settings) held for a few frames
+			Run("key J 5");
 			Until(() => Held.Skills > 0, "the skill start");
 			Assert.Equal(201001u, Held.LastSkill);
 		}
 
-		/// <summary>Fights the instance's monsters with the keys and the attack axis: walks up to the nearest one, turns
+		/// <summary>Fights the instance's monsters with the keys (J attacks): walks up to the nearest one, turns
 		/// to it and attacks, until every monster is dead.</summary>
 		void FightToTheEnd()
 		{
@@ -148,9 +146,7 @@ namespace Game.Tests.Combat
 					return true;
 				float dx = foe.Trans.position.x - me.Trans.position.x;
 				Run("key " + (dx > 0 ? "A" : "D") + (Mathf.Abs(dx) > 1.5f ? " 5" : ""));
-				Input.SetAxis("Command0", 1);
-				Start.Frames(3);
-				Input.SetAxis("Command0", 0);
+				Run("key J 3");
 				Start.Frames(10);
 				return false;
 			}, "the monsters dead");
