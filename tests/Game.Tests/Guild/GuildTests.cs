@@ -31,12 +31,7 @@ namespace Game.Tests.Guild
 		/// opens the guild list and its creation.</summary>
 		void OpenCreation()
 		{
-			Run("click ActivityBtn");
-			Until(() => Shown("UIActivityWindow"), "the activities");
-			Run("click UIRoot(Clone)/Camera/UIActivityWindow/ButtonGrid/Activity1");
-			Start.Frames(2);
-			Run("click EnterBtn");
-			Until(() => Shown("UIMoneyTreeWindow"), "the money tree");
+			OpenMoneyTree();
 			while (DBActor.LocalActorInfo.silver < 500000)
 			{
 				int had = DBActor.LocalActorInfo.silver;

@@ -25,13 +25,7 @@ namespace Game.Tests.Items
 		{
 			const string Tree = "UIRoot(Clone)/Camera/UIMoneyTreeWindow/";
 			EnterWorld(25);
-			Run("click ActivityBtn");
-			Until(() => Shown("UIActivityWindow"), "the activities");
-			Assert.Equal("摇钱树", Label("UIRoot(Clone)/Camera/UIActivityWindow/ButtonGrid/Activity1/Name"));
-			Run("click UIRoot(Clone)/Camera/UIActivityWindow/ButtonGrid/Activity1");
-			Start.Frames(2);
-			Run("click EnterBtn");
-			Until(() => Shown("UIMoneyTreeWindow"), "the money tree");
+			OpenMoneyTree();
 			Start.Frames(2);
 			Assert.Equal("2", Label(Tree + "Label_Use"));
 			Assert.Equal("39590", Label(Tree + "Label_CanGet"));
@@ -45,12 +39,7 @@ namespace Game.Tests.Items
 		public void NoShakeIsLeftOnceTodaysAreUsed()
 		{
 			EnterWorld(25, g => g.MoneyTreeTimes = 3);
-			Run("click ActivityBtn");
-			Until(() => Shown("UIActivityWindow"), "the activities");
-			Run("click UIRoot(Clone)/Camera/UIActivityWindow/ButtonGrid/Activity1");
-			Start.Frames(2);
-			Run("click EnterBtn");
-			Until(() => Shown("UIMoneyTreeWindow"), "the money tree");
+			OpenMoneyTree();
 			Run("click Button_OK");
 			Assert.Equal("剩余次数不够!\n提升vip等级可增加开启宝藏次数", Notice());
 		}

@@ -173,6 +173,18 @@ namespace Game.Tests.Server
 			Run("touch " + at.x + " " + at.y);
 		}
 
+		/// <summary>The money tree, the activity calendar's second entry, opened from the main map.</summary>
+		protected void OpenMoneyTree()
+		{
+			Run("click ActivityBtn");
+			Until(() => Shown("UIActivityWindow"), "the activities");
+			Assert.Equal("摇钱树", Label("UIRoot(Clone)/Camera/UIActivityWindow/ButtonGrid/Activity1/Name"));
+			Run("click UIRoot(Clone)/Camera/UIActivityWindow/ButtonGrid/Activity1");
+			Start.Frames(2);
+			Run("click EnterBtn");
+			Until(() => Shown("UIMoneyTreeWindow"), "the money tree");
+		}
+
 		/// <summary>Whether a label of an open window or of the message roll reads text.</summary>
 		protected static bool Says(string text)
 		{
