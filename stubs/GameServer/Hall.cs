@@ -106,12 +106,7 @@ namespace GameServer
 			r.Status[seat] = req.is_ready ? SlotStatus.SS_GAMING : SlotStatus.SS_SITTING;
 			ByteArray rep = Wire.Header(19054);
 			PutMember(rep, r, seat);
-			foreach (Character c in r.Seats)
-			{
-				Session other = c == null ? null : Team.Playing(s, c);
-				if (other != null)
-					other.Send(rep.GetData());
-			}
+			Team.Tell(s, r.Seats, rep);
 		}
 
 		// The leader starts the room: every seated player online is taken into the room's instance, as a
@@ -138,12 +133,7 @@ namespace GameServer
 			int seat = System.Array.IndexOf(r.Seats, s.Character);
 			ByteArray rep = Wire.Header(19057);
 			rep.Put(s.Character.Id);
-			foreach (Character c in r.Seats)
-			{
-				Session other = c == null ? null : Team.Playing(s, c);
-				if (other != null)
-					other.Send(rep.GetData());
-			}
+			Team.Tell(s, r.Seats, rep);
 			r.Seats[seat] = null;
 			r.Status[seat] = 0;
 			if (System.Array.TrueForAll(r.Seats, c => c == null))

@@ -1,11 +1,13 @@
 // Stand-in of the game server's fixed-team family (see Server.cs): the teams of this server, their
 // members and applicants, and the requests of the team windows. Not the real server's rules: a team
-// is made with the name that the client sent, and an application waits until it is cancelled.
+// is made with the name that the client sent, and an application waits until it is cancelled or the
+// leader answers it; a team takes three members, as UITeamInfoWindow counts.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Text;
 using Net;
+using zenvodor.app.mail;
 using zenvodor.protocol;
 
 namespace GameServer
@@ -38,6 +40,9 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_TEAM_CREATE, OnCreate);
 			server.On(c2ss.kMSGIDX_REQ_TEAM_APPLY, OnApply);
 			server.On(c2ws.kMSGIDX_REQ_TEAM_CANCEL_APPLY, OnCancelApply);
+			server.On(c2ss.kMSGIDX_REQ_TEAM_APPLY_MEMBER_LIST, OnApplyList);
+			server.On(c2ws.kMSGIDX_REQ_TEAM_HANDLE_APPLY, OnHandleApply);
+			server.On(c2ws.kMSGIDX_REQ_TEAM_UPDATE_NOTICE, OnNotice);
 			server.On(c2ss.kMSGIDX_REQ_TEAM_MEMBER_LIST, OnMemberList);
 			server.On(c2ss.kMSGIDX_REQ_CHAR_TEAM_DATA, OnCharTeamData);
 			server.On(c2ws.kMSGIDX_REQ_TEAM_LEAVE, OnLeave);
@@ -116,8 +121,12 @@ namespace GameServer
 			TeamRecord t = Of(s.Server.Store).Find(x => x.Id == req.team_idx);
 			if (s.Character == null || t == null || Mine(s) != null)
 				return;
+			// a new application reaches the leader as a notice, whose Go opens the applicants (UINoticeSystemWindow)
 			if (!t.Applicants.Contains(s.Character))
+			{
 				t.Applicants.Add(s.Character);
+				Social.SendMail(s.Server, t.Leader, t.Name, s.Character.Name, 0, 0, (byte)EMailContentType.EMAIL_CONTENT_TYPE_TEAM_INSTANCE_RESULT);
+			}
 			ByteArray rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_APPLY_TEAM_RESULT);
 			rep.Put(t.Id);
 			s.Send(rep.GetData());
@@ -137,15 +146,82 @@ namespace GameServer
 			s.Send(rep.GetData());
 		}
 
-		static void OnMemberList(Session s, ByteArray bin)
+		// The applicants of the character's team (MemberBaseInfo each).
+		static void OnApplyList(Session s, ByteArray bin)
+		{
+			SendList(s, (ushort)ss2c.MessageID.ID_ss2c_RepTeamApplyMemberList, false);
+		}
+
+		// The leader agrees to an application (while a place is free) or refuses it: the application is
+		// gone for the leader and the applicant; one agreed to is a member, its team data sent to it and
+		// its line to the leader, and its other applications are dropped.
+		static void OnHandleApply(Session s, ByteArray bin)
+		{
+			c2ws.ReqTeamHandleApply req = new c2ws.ReqTeamHandleApply();
+			req.FromBin(bin);
+			bin.Get_(out req.char_idx);
+			bin.Get_(out req.handle_type);
+			TeamRecord t = Mine(s);
+			Character c = t == null || t.Leader != s.Character ? null : t.Applicants.Find(x => x.Id == req.char_idx);
+			bool agree = req.handle_type == (byte)zenvodor.data.TeamHandleType.THT_agree;
+			if (c == null || (agree && t.Members.Count >= 3))
+				return;
+			t.Applicants.Remove(c);
+			ByteArray gone = Wire.Header(ws2c.kMSGIDX_NOTIFY_TEAM_REMOVE_APPLY_MEMBER);
+			gone.Put(t.Id);
+			gone.Put(c.Id);
+			Tell(s, new[] { s.Character, c }, gone);
+			if (!agree)
+				return;
+			t.Members.Add(c);
+			foreach (TeamRecord x in Of(s.Server.Store))
+				x.Applicants.Remove(c);
+			Session other = Playing(s, c);
+			if (other != null)
+				SendTeamData(other, t);
+			ByteArray member = Wire.Header(ws2c.kMSGIDX_NOTIFY_TEAM_UPDATE_MEMBER);
+			PutMember(member, s, t, c);
+			s.Send(member.GetData());
+		}
+
+		// The team's notice, as the client sent it, to every member online.
+		static void OnNotice(Session s, ByteArray bin)
 		{
 			TeamRecord t = Mine(s);
 			if (t == null)
 				return;
-			ByteArray rep = Wire.Header((ushort)ss2c.MessageID.ID_ss2c_RepTeamMemberList);
-			rep.Put((ushort)t.Members.Count);
-			foreach (Character c in t.Members)
-				PutMember(rep, s, t, c);
+			new PackBaseCTS().FromBin(bin);
+			ushort size;
+			bin.Get_(out size);
+			t.Notice = bin.GetStringData(size);
+			ByteArray rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_TEAM_NOTICE_UPDATED);
+			byte[] text = Encoding.UTF8.GetBytes(t.Notice);
+			rep.Put((ushort)text.Length);
+			rep.Put(text);
+			Tell(s, t.Members, rep);
+		}
+
+		static void OnMemberList(Session s, ByteArray bin)
+		{
+			SendList(s, (ushort)ss2c.MessageID.ID_ss2c_RepTeamMemberList, true);
+		}
+
+		// The members (TeamMemberInfoForClient each) or the applicants of the character's team.
+		static void SendList(Session s, ushort id, bool members)
+		{
+			TeamRecord t = Mine(s);
+			if (t == null)
+				return;
+			List<Character> list = members ? t.Members : t.Applicants;
+			ByteArray rep = Wire.Header(id);
+			rep.Put((ushort)list.Count);
+			foreach (Character c in list)
+			{
+				if (members)
+					PutMember(rep, s, t, c);
+				else
+					PutBase(rep, c);
+			}
 			s.Send(rep.GetData());
 		}
 
@@ -197,18 +273,24 @@ namespace GameServer
 				rep = Wire.Header(ws2c.kMSGIDX_NOTIFY_TEAM_REMOVE_MEMBER);
 				rep.Put(gone.Id);
 			}
-			foreach (Character c in told)
-			{
-				Session other = Playing(s, c);
-				if (other != null)
-					other.Send(rep.GetData());
-			}
+			Tell(s, told, rep);
 		}
 
 		// The live session that plays c, if any.
 		internal static Session Playing(Session s, Character c)
 		{
 			return s.Server.Online(c);
+		}
+
+		// A message to each of them that is online.
+		internal static void Tell(Session s, IEnumerable<Character> who, ByteArray rep)
+		{
+			foreach (Character c in who)
+			{
+				Session other = c == null ? null : Playing(s, c);
+				if (other != null)
+					other.Send(rep.GetData());
+			}
 		}
 
 		static void SendTeamData(Session s, TeamRecord t)
@@ -360,14 +442,20 @@ namespace GameServer
 			bin.Put(t.Notice, 61);
 		}
 
-		// TeamMemberInfoForClient as the client reads it: no honour yet, the first two badge slots open.
-		static void PutMember(ByteArray bin, Session s, TeamRecord t, Character c)
+		// MemberBaseInfo: id, name, class, level and no power.
+		static void PutBase(ByteArray bin, Character c)
 		{
 			bin.Put(c.Id);
 			bin.Put(c.Name, 25);
 			bin.Put(c.Vocation);
 			bin.Put((ushort)c.Level);
 			bin.Put(0);
+		}
+
+		// TeamMemberInfoForClient as the client reads it: no honour yet, the first two badge slots open.
+		static void PutMember(ByteArray bin, Session s, TeamRecord t, Character c)
+		{
+			PutBase(bin, c);
 			bin.Put(Playing(s, c) != null ? 1u : 0u);
 			bin.Put(0u);
 			bin.Put(t.Stars.ContainsKey(c) ? t.Stars[c] : 0u);

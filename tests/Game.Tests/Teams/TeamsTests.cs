@@ -80,6 +80,18 @@ namespace Game.Tests.Teams
 			typeof(DBActor).GetField("OnPlayerInfoCallback", BindingFlags.Static | BindingFlags.Public).SetValue(null, null);
 		}
 
+		// A second player (Bear) founds a team by its creation window's request.
+		TeamRecord FoundOtherTeam(string name)
+		{
+			using (OtherPlayer bear = new OtherPlayer(Server, Seed("other", "Bear", 20)))
+			{
+				bear.Send(new zenvodor.protocol.c2ss.ReqTeamCreate { team_name = name }.ToBin());
+				Until(() => { lock (Server.Store) return Team.Of(Server.Store).Exists(t => t.Leader == bear.Character); }, "the other team");
+			}
+			lock (Server.Store)
+				return Team.Of(Server.Store).Find(t => t.Name == name);
+		}
+
 		TeamRecord MyTeam()
 		{
 			lock (Server.Store)
@@ -104,13 +116,37 @@ namespace Game.Tests.Teams
 			Run("click " + UI + "UITeamWindow/Panel/PanelMember/PanelView/PanelTable/Item" + row + "/ButtonEnter");
 		}
 
+		// Job 48: the created team's window stays open; a second player's application reaches the leader as a notice,
+		// whose Go opens the applicants, one of whom the leader takes; the leader writes the notice and disbands the team.
 		[Fact]
-		public void ACreatedTeamOpensTheTeamWindowAndItsLeaderDisbandsIt()
+		public void ALeaderTakesAnApplicantWritesTheNoticeAndDisbands()
 		{
-			EnterWorld(25);
+			EnterWorld(20);
 			CreateTeam("Wolves");
-			Assert.Equal("Wolves", MyTeam().Name);
-			Assert.Equal("Wolves", TeamManager.GetInstance().GetMyTeamInformation().name);
+			Start.Frames(15);
+			Assert.True(Shown("UITeamWindow"));
+			using (OtherPlayer bear = new OtherPlayer(Server, Seed("other", "Bear", 20)))
+			{
+				bear.Send(new zenvodor.protocol.c2ss.ReqTeamApply { team_idx = MyTeam().Id }.ToBin());
+				Until(() => MailManager.GetInstance().miNoticeNum == 1, "the application's notice");
+				Run("click NoticeSystemBtn");
+				Until(() => Shown("UINoticeSystemWindow"), "the notice window");
+				Run("click ButtonGo");
+				string applicant = UI + "UITeamInfoWindow/Panel/PageRoot/Page_1/PanelView/PanelTable/Item0000" + bear.Character.Id + "/";
+				Until(() => Shown("UITeamInfoWindow") && TeamManager.GetInstance().GetApplyMemberList().ContainsKey(bear.Character.Id), "the applicant");
+				Assert.Equal("Bear", Label(applicant + "Label_Name"));
+				Run("click " + applicant + "RadioRoot/Checkbox_Add");
+				Run("click Button_Confirm");
+				Until(() => TeamManager.GetInstance().GetMemberInfo(bear.Character.Id) != null, "the new member");
+				Assert.Contains(bear.Character, MyTeam().Members);
+			}
+
+			Run("click TeamButton");
+			Until(() => Shown("UITeamWindow"), "the team window");
+			Run("type " + UI + "UITeamWindow/Panel/PanelNotice/Input 周六集合");
+			Run("click ButtonModifyNotice");
+			Until(() => TeamManager.GetInstance().GetMyTeamInformation().notice == "周六集合", "the notice");
+			Assert.Equal("周六集合", MyTeam().Notice);
 
 			Run("click ButtonExit");
 			Until(() => Notice() != null, "the leave confirmation");
@@ -210,11 +246,8 @@ namespace Game.Tests.Teams
 		[Fact]
 		public void AListedTeamIsAppliedToAndTheApplicationCancelled()
 		{
-			Character bear = Seed("other", "Bear", 30);
-			TeamRecord bears;
-			lock (Server.Store)
-				bears = Team.Add(Server.Store, "Bears", bear);
-			EnterWorld(25);
+			EnterWorld(20);
+			TeamRecord bears = FoundOtherTeam("Bears");
 			Run("click TeamButton");
 			Until(() => Says("Bears"), "the listed team");
 			string op = UI + "UITeamListWindow/Panel/PanelView/PanelTable/Item00001/ButtonOp";

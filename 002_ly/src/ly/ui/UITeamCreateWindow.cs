@@ -167,7 +167,7 @@ namespace ly.ui
             if (mainmapWindow != null && window != null)
             {
                 mainmapWindow.SetCurChildWnd(window);
-                window.ChangeVisible();
+                window.Show();
             }
         }
     }
