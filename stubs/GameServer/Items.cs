@@ -299,7 +299,7 @@ namespace GameServer
 		}
 
 		// Takes amount from a slot of the bag (or of another group): the slot is emptied or shows what is left.
-		static void Take(Session s, ushort index, ushort amount, byte group = kInventory)
+		internal static void Take(Session s, ushort index, ushort amount, byte group = kInventory)
 		{
 			Item[] slots = Of(s.Character).Group(group);
 			Item it = slots[index];
@@ -360,7 +360,9 @@ namespace GameServer
 			bin.Get_(out src);
 			bin.Get_(out group);
 			bin.Get_(out dst);
-			if (g != null)
+			if (g != null && group == (byte)ItemStorageType.ITEM_STORAGE_TYPE_BADGE_ITEM)
+				Team.Wear(s, src, dst);
+			else if (g != null)
 				MoveOrSwap(s, kInventory, src, group, dst);
 		}
 

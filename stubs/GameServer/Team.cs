@@ -358,6 +358,54 @@ namespace GameServer
 			s.Server.Dispatch(s, transfer.ToBin());
 		}
 
+		// A badge of the bag (item_template main type 8) is worn in a free slot of the first two: it leaves the bag.
+		internal static void Wear(Session s, ushort src, ushort slot)
+		{
+			TeamRecord t = Mine(s);
+			Item it = src < Items.Of(s.Character).Bag.Length ? Items.Of(s.Character).Bag[src] : null;
+			if (t == null || it == null || slot >= 2 || t.BadgesOf(s.Character)[slot] != 0 || Items.Table("item_template").Select(it.Type.ToString(), "main_type") != "8")
+				return;
+			t.BadgesOf(s.Character)[slot] = it.Type;
+			Items.Take(s, src, 1);
+			SendBadge(s, (byte)slot, it.Type);
+		}
+
+		static void SendBadge(Session s, byte slot, uint badge)
+		{
+			ByteArray rep = Wire.Header((ushort)ss2c.MessageID.ID_ss2c_NotifyCharBadgeInfo);
+			rep.Put(slot);
+			rep.Put(badge);
+			s.Send(rep.GetData());
+		}
+
+		// An operator's: the team's level (its members online are told). The stand-in levels no team itself.
+		public static TeamRecord SetLevel(Server server, string name, byte level)
+		{
+			lock (server.Store)
+			{
+				TeamRecord t = Of(server.Store).Find(x => x.Name == name);
+				if (t != null)
+				{
+					t.Level = level;
+					foreach (Character c in t.Members)
+						if (server.Online(c) != null)
+							SendTeamData(server.Online(c), t);
+				}
+				return t;
+			}
+		}
+
+		// An operator's: the character's star stones (told while it plays). Battles' boxes here hold none.
+		public static void SetStarStones(Server server, Character c, int stones)
+		{
+			lock (server.Store)
+			{
+				StarStonesOf(c).Value = stones;
+				if (server.Online(c) != null)
+					SendStarStones(server.Online(c));
+			}
+		}
+
 		// A worn badge becomes the badge of item_compound_template.csv made from it (its item_idx_2);
 		// this stand-in takes none of the other materials.
 		static void OnBadgeLevelup(Session s, ByteArray bin)
@@ -372,10 +420,7 @@ namespace GameServer
 				|| Items.Table("item_compound_template").Select(req.dst_badge_idx.ToString(), "item_idx_2") != badges[req.slot_index].ToString())
 				return;
 			badges[req.slot_index] = req.dst_badge_idx;
-			ByteArray rep = Wire.Header((ushort)ss2c.MessageID.ID_ss2c_NotifyCharBadgeInfo);
-			rep.Put(req.slot_index);
-			rep.Put(req.dst_badge_idx);
-			s.Send(rep.GetData());
+			SendBadge(s, req.slot_index, req.dst_badge_idx);
 		}
 
 		// The next star is lit for the stones that team_star_template.csv asks of it; this stand-in

@@ -110,25 +110,5 @@ namespace Game.Tests.Teams
 			Run("click ExitInstBtn");
 			Until(() => Shown("UITeamChallengeWindow") && UnityEngine.GameObject.Find("ButtonReward").GetComponent<UIImageButton>().isEnabled, "the rank window's box");
 		}
-
-		[Fact]
-		public void AStarIsLitForItsStarStones()
-		{
-			TeamRecord wolves = null;
-			EnterWorld(25, c =>
-			{
-				wolves = Team.Add(Server.Store, "Wolves", c);
-				Team.StarStonesOf(c).Value = 15;
-			});
-			Run("click TeamButton");
-			Until(() => Shown("UITeamWindow"), "the team window");
-			Run("click " + UI + "UITeamWindow/Panel/PanelMember/PanelView/PanelTable/Item2/ButtonEnter");
-			Until(() => Shown("UITeamBagWindow") && DBActor.LocalActorInfo.star_stone == 15, "the badge window and the stones");
-			Run("click ButtonLight");
-			Until(() => TeamManager.GetInstance().GetMyMemberInfo().star_level == 1, "the lit star");
-			Assert.Equal(5, (int)DBActor.LocalActorInfo.star_stone);
-			lock (Server.Store)
-				Assert.Equal(1u, wolves.Stars[Hero]);
-		}
 	}
 }

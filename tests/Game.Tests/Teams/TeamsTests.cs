@@ -161,7 +161,7 @@ namespace Game.Tests.Teams
 			Character bear = Seed("other", "Bear", 30);
 			lock (Server.Store)
 				Team.Add(Server.Store, "Bears", bear);
-			EnterWorld(25);
+			EnterWorld(20);
 			CreateTeam("Wolves");
 			TeamFunction(0);
 			Until(() => Shown("UITeamChallengeWindow"), "the rank battle window");
@@ -173,7 +173,7 @@ namespace Game.Tests.Teams
 		[Fact]
 		public void ABoughtRankBattleTryIsPaidInBoundGoldFirst()
 		{
-			EnterWorld(25);
+			EnterWorld(20);
 			CreateTeam("Wolves");
 			TeamFunction(0);
 			Until(() => Shown("UITeamChallengeWindow") && TeamManager.GetInstance().LeftChallengeBuyTime == 10, "the rank battle window");
@@ -188,7 +188,7 @@ namespace Game.Tests.Teams
 		[Fact]
 		public void TheTeamInstanceIsEntered()
 		{
-			EnterWorld(25);
+			EnterWorld(20);
 			CreateTeam("Wolves");
 			TeamFunction(1);
 			Until(() => Shown("UITeamInstanceWindow") && Says("山贼老巢"), "the team instance window");
@@ -198,30 +198,55 @@ namespace Game.Tests.Teams
 				Assert.Equal(20101u, Hero.Scene);
 		}
 
+		// Job 49: a badge of an operator's mail is worn from the badge window's bag; with the team at the operator's level 2
+		// (no battle here gives a team experience) it levels up.
 		[Fact]
 		public void AWornBadgeIsLevelledUp()
 		{
-			TeamRecord wolves = null;
-			EnterWorld(25, c =>
-			{
-				wolves = Team.Add(Server.Store, "Wolves", c);
-				wolves.Level = 2;
-				wolves.BadgesOf(c)[0] = 70001;
-			});
+			EnterWorld(20);
+			CreateTeam("Wolves");
+			Assert.Equal("mail sent to Hero", Operator.Run(Server, "mail Hero 徽章 英勇 70001 1"));
+			Until(() => MailManager.GetInstance().miNoticeNum == 1, "the mail");
+			Run("click NoticeSystemBtn");
+			Until(() => Shown("UINoticeSystemWindow"), "the notice window");
+			Run("click ButtonPick");
+			Until(() => ItemManager.GetInstance().GetItemCount(70001) == 1, "the badge in the bag");
 			Run("click TeamButton");
 			Until(() => Shown("UITeamWindow"), "the team window");
 			TeamFunction(2);
 			Until(() => Shown("UITeamBagWindow"), "the badge window");
+			Run("click " + UI + "UITeamBagWindow/Panel/PanelBag/PanelView/PanelTable/Page0/Item00");
+			Run("click " + UI + "UIPropPopUpDlg/Panel/Panel/PanelButtons5/Button1");
+			Until(() => TeamManager.GetInstance().GetMyMemberInfo().badge.badge_items[0] == 70001u && Says("英勇徽章[-] 1级"), "the worn badge");
+
+			Assert.Equal(2, Team.SetLevel(Server, "Wolves", 2).Level);   // as an operator's line would
+			Until(() => TeamManager.GetInstance().GetMyTeamInformation().level == 2, "the team's level");
 			Run("click ButtonLevelup");
 			Until(() => TeamManager.GetInstance().GetMyMemberInfo().badge.badge_items[0] == 70002u, "the levelled badge");
 			lock (Server.Store)
-				Assert.Equal(70002u, wolves.BadgesOf(Hero)[0]);
+				Assert.Equal(70002u, MyTeam().BadgesOf(Hero)[0]);
+		}
+
+		// Job 49: a star is lit for the star stones that an operator gave (no battle's box here holds any).
+		[Fact]
+		public void AStarIsLitForItsStarStones()
+		{
+			EnterWorld(20);
+			CreateTeam("Wolves");
+			Team.SetStarStones(Server, Hero, 15);   // as an operator's line would
+			TeamFunction(2);
+			Until(() => Shown("UITeamBagWindow") && DBActor.LocalActorInfo.star_stone == 15, "the badge window and the stones");
+			Run("click ButtonLight");
+			Until(() => TeamManager.GetInstance().GetMyMemberInfo().star_level == 1, "the lit star");
+			Assert.Equal(5, (int)DBActor.LocalActorInfo.star_stone);
+			lock (Server.Store)
+				Assert.Equal(1u, MyTeam().Stars[Hero]);
 		}
 
 		[Fact]
 		public void AStarWithoutStarStonesIsRefused()
 		{
-			EnterWorld(25);
+			EnterWorld(20);
 			CreateTeam("Wolves");
 			TeamFunction(2);
 			Until(() => Shown("UITeamBagWindow"), "the badge window");
