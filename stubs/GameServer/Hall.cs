@@ -61,7 +61,8 @@ namespace GameServer
 			s.Send(rep.GetData());
 		}
 
-		// A room for the instance the client sent, the creator in its first seat, ready, and leading it.
+		// A room for the instance the client sent, the creator in its first seat, ready, and leading it; the creator
+		// hears of the room (NotifyUpdateGVEGroup, whose instance the room window names).
 		static void OnCreate(Session s, ByteArray bin)
 		{
 			if (s.Character == null || Mine(s) != null)
@@ -76,9 +77,13 @@ namespace GameServer
 			r.Seats[0] = s.Character;
 			r.Status[0] = SlotStatus.SS_GAMING;   // the leader has no ready button: UIRoomWindow's start wants no seat sitting unready
 			all.Add(r);
+			ByteArray rep = Wire.Header(19052);
+			PutRoom(rep, r);
+			s.Send(rep.GetData());
 			SendMembers(s, r);
 		}
 
+		// The joiner sits in the first free seat and gets the room; the others seated hear of the seat.
 		static void OnJoin(Session s, ByteArray bin)
 		{
 			c2ss.ReqGVEGroupJoin req = new c2ss.ReqGVEGroupJoin();
@@ -91,6 +96,7 @@ namespace GameServer
 			r.Seats[seat] = s.Character;
 			r.Status[seat] = SlotStatus.SS_SITTING;
 			SendMembers(s, r);
+			SendSeat(s, r, (byte)seat, System.Array.FindAll(r.Seats, c => c != s.Character));
 		}
 
 		// A seated player is ready (or no longer): every seated player online hears of the seat's change.
@@ -104,9 +110,15 @@ namespace GameServer
 				return;
 			byte seat = (byte)System.Array.IndexOf(r.Seats, s.Character);
 			r.Status[seat] = req.is_ready ? SlotStatus.SS_GAMING : SlotStatus.SS_SITTING;
+			SendSeat(s, r, seat, r.Seats);
+		}
+
+		// NotifyGveGroupMemberUpdate: a seat's change, to those of them online.
+		static void SendSeat(Session s, HallRoom r, byte seat, Character[] who)
+		{
 			ByteArray rep = Wire.Header(19054);
 			PutMember(rep, r, seat);
-			Team.Tell(s, r.Seats, rep);
+			Team.Tell(s, who, rep);
 		}
 
 		// The leader starts the room: every seated player online is taken into the room's instance, as a

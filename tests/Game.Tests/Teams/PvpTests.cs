@@ -89,26 +89,5 @@ namespace Game.Tests.Teams
 			Assert.Equal((byte)zenvodor.app.scene.InstanceRuleType.IRT_GUILD_WAR, ly.Game.GetInstance().CurInstanceType);
 			Assert.Contains(ly.Game.GetInstance().MainInterface.PlayerSet.Values.OfType<Robot>(), r => r.UID.obj_idx == boss.Id);
 		}
-
-		// Job 50: a rank battle is played in the team PvP state, and back in the rank window its box can be opened.
-		[Fact]
-		public void ARankBattleLeavesABoxInTheRankWindow()
-		{
-			Character bear = Seed("other", "Bear", 30);
-			Team.Add(Server.Store, "Bears", bear);
-			EnterWorld(25, c => Team.Add(Server.Store, "Wolves", c));
-			Run("click TeamButton");
-			Until(() => Shown("UITeamWindow"), "the team window");
-			Run("click " + UI + "UITeamWindow/Panel/PanelMember/PanelView/PanelTable/Item0/ButtonEnter");
-			Until(() => Shown("UITeamChallengeWindow"), "the rank battle window");
-			Run("click ButtonMatch");
-			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingGVDState && ly.Game.GetInstance().GetFSM().GetCurState().GetChild().GetID() == (uint)PlayingState.eInPlaying, "the battle");
-			Assert.Contains(ly.Game.GetInstance().MainInterface.PlayerSet.Values.OfType<Robot>(), r => r.UID.obj_idx == bear.Id);
-			Run("click ExitInstanceBtn");
-			Run("click OkBtn");
-			Until(() => Shown("UIArenaRewardWindow"), "the result");
-			Run("click ExitInstBtn");
-			Until(() => Shown("UITeamChallengeWindow") && UnityEngine.GameObject.Find("ButtonReward").GetComponent<UIImageButton>().isEnabled, "the rank window's box");
-		}
 	}
 }

@@ -155,19 +155,29 @@ namespace Game.Tests.Teams
 			Assert.Null(MyTeam());
 		}
 
+		// Job 50: a rank battle with a second player's team is played in the team PvP state; leaving it gives it up, and
+		// back in the rank window its box is opened.
 		[Fact]
-		public void TheRankBattleMatchesAnotherTeam()
+		public void ARankBattleLeavesABoxInTheRankWindow()
 		{
-			Character bear = Seed("other", "Bear", 30);
-			lock (Server.Store)
-				Team.Add(Server.Store, "Bears", bear);
 			EnterWorld(20);
+			Character bear = FoundOtherTeam("Bears").Leader;
 			CreateTeam("Wolves");
 			TeamFunction(0);
 			Until(() => Shown("UITeamChallengeWindow"), "the rank battle window");
 			Run("click ButtonMatch");
-			Until(() => TeamManager.GetInstance().GetEnemyTeamInformation() != null && Says("Bears"), "the matched team");
+			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingGVDState && ly.Game.GetInstance().GetFSM().GetCurState().GetChild().GetID() == (uint)PlayingState.eInPlaying, "the battle");
+			Assert.Contains(ly.Game.GetInstance().MainInterface.PlayerSet.Values.OfType<Robot>(), r => r.UID.obj_idx == bear.Id);
 			Assert.Equal(4, MyTeam().ChallengeTimes);
+			Run("click ExitInstanceBtn");
+			Run("click OkBtn");
+			Until(() => Shown("UIArenaRewardWindow"), "the result");
+			Run("click ExitInstBtn");
+			Until(() => Shown("UITeamChallengeWindow") && Says("Bears") && GameObject.Find("ButtonReward").GetComponent<UIImageButton>().isEnabled, "the rank window's box");
+			Run("click ButtonReward");
+			Until(() => Says("获得奖励"), "the opened box");
+			lock (Server.Store)
+				Assert.Empty(Arena.BoxesOf(Hero));
 		}
 
 		[Fact]
@@ -297,36 +307,40 @@ namespace Game.Tests.Teams
 			Assert.True(Shown("UIActivityWindow"));
 		}
 
+		// Job 52: a second player's room is joined from the calendar's hall; the ready seat is heard by its leader, who
+		// starts the room into its instance.
 		[Fact]
-		public void AHallRoomIsJoinedFromTheCalendar()
+		public void AHallRoomIsJoinedFromTheCalendarAndStartedByItsLeader()
 		{
-			Character bear = Seed("other", "Bear", 30);
-			HallRoom room = new HallRoom { Instance = 20001, Leader = bear };
-			room.Seats[0] = bear;
-			room.Status[0] = SlotStatus.SS_SITTING;
-			lock (Server.Store)
-				Hall.Of(Server.Store).Add(room);
-			EnterWorld(22);
-			PickCompetitive(0);
-			Run("click EnterBtn");
-			Until(() => Shown("UIHallWindow") && Says("等待中..."), "the hall and its room");
+			EnterWorld(20);
+			using (OtherPlayer bear = new OtherPlayer(Server, Seed("other", "Bear", 20)))
+			{
+				bear.Send(new zenvodor.protocol.c2ss.ReqGVEGroupCreate { bind_instance_scene_type_idx = 20201 }.ToBin());
+				HallRoom room = null;
+				Until(() => { lock (Server.Store) return (room = Hall.Of(Server.Store).Find(r => r.Leader == bear.Character)) != null; }, "the other player's room");
+				PickCompetitive(0);
+				Run("click EnterBtn");
+				Until(() => Shown("UIHallWindow") && Says("等待中..."), "the hall and its room");
 
-			Run("click RoomGrid0(Clone)");
-			Until(() => Shown("UIRoomWindow"), "the room");
-			lock (Server.Store)
-				Assert.Same(Hero, room.Seats[1]);
-			Assert.Equal(Hero.Id, UIHallMgr.GetInstance().CurTeamInfo.member_info[1].char_idx);
+				Run("click RoomGrid0(Clone)");
+				Until(() => Shown("UIRoomWindow") && Says("无尽武斗"), "the room");
+				lock (Server.Store)
+					Assert.Same(Hero, room.Seats[1]);
+				Assert.Equal(bear.Character.Id, UIHallMgr.GetInstance().CurTeamInfo.member_info[0].char_idx);
 
-			Run("click ReadyBtn");
-			Until(() => UIHallMgr.GetInstance().CurTeamInfo.member_info[1].slot_status == SlotStatus.SS_GAMING, "the ready seat");
-			lock (Server.Store)
-				Assert.Equal(SlotStatus.SS_GAMING, room.Status[1]);
+				Run("click ReadyBtn");
+				Until(() => UIHallMgr.GetInstance().CurTeamInfo.member_info[1].slot_status == SlotStatus.SS_GAMING, "the ready seat");
+				lock (Server.Store)
+					Assert.Equal(SlotStatus.SS_GAMING, room.Status[1]);
+				bear.Send(new zenvodor.protocol.c2ss.ReqGroupStartGame().ToBin());
+				Until(() => ly.Game.GetInstance().CurSceneTypeID == 20201u, "the room's instance");
+			}
 		}
 
 		[Fact]
 		public void ACreatedHallRoomIsStartedIntoItsInstance()
 		{
-			EnterWorld(22);
+			EnterWorld(20);
 			PickCompetitive(0);
 			Run("click EnterBtn");
 			Until(() => Shown("UIHallWindow"), "the hall");
