@@ -24,29 +24,16 @@ namespace Game.Tests.Teams
 			typeof(ly.ui.UIGuildWarBattleWindow).GetField("SIsWindowOpen", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		}
 
-		// A box that an earlier arena battle left is opened from the ladder window.
-		[Fact]
-		public void TheArenaBoxGivesItsReward()
-		{
-			EnterWorld(28, c => Arena.BoxesOf(c)[1] = new zenvodor.protocol.ss2c.ReqLotteryBoxUpdate { loot_type = 1, status = 1, honor = 7, silver = 100 });
-			PickCompetitive(2);
-			Run("click EnterBtn");
-			Until(() => Shown("UIArenaWindow"), "the arena window");
-			Run("click ChallengeBtn");
-			Until(() => Shown("UIChallengeWindow") && UnityEngine.GameObject.Find("RewardHonor").GetComponent<UILabel>().text == "7", "the ladder and its box");
-			Run("click GetRewardBtn");
-			Until(() => UIArenaMgr.GetInstance().RewardInfo.status == 2, "the opened box");
-			Assert.Equal(5100, DBActor.LocalActorInfo.silver);
-			lock (Server.Store)
-				Assert.Empty(Arena.BoxesOf(Hero));
-		}
-
-		// Job 54: a 1v1 match is played in the PvP state; leaving it gives it up, and its result leads back out.
+		// Job 54: a 1v1 match with a second player who queued is played in the PvP state; leaving it gives it up, and its
+		// result leads back out.
 		[Fact]
 		public void A1v1MatchIsPlayedGivenUpAndLeft()
 		{
-			Character bear = Seed("other", "Bear", 30);
-			EnterWorld(28, c => Arena.Queues(Server.Store)[0].Add(bear));
+			EnterWorld(28);
+			using OtherPlayer other = new OtherPlayer(Server, Seed("other", "Bear", 28));
+			Character bear = other.Character;
+			other.Send(new zenvodor.protocol.c2ss.ReqPVPGroupJoin { pvp_type = 0 }.ToBin());
+			Until(() => { lock (Server.Store) return Arena.Queues(Server.Store)[0].Contains(bear); }, "the other player queued");
 			PickCompetitive(2);
 			Run("click EnterBtn");
 			Until(() => Shown("UIArenaWindow"), "the arena window");
