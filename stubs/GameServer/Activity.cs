@@ -1,8 +1,8 @@
 // Stand-in of the game server's activity family (see Server.cs): which activities are running, joining one
 // (the client is taken to the scene that its code expects), the camp war's requests, the monster invasion's
 // invaders and battles, and drinks of stamina. Not the real server's rules: an activity runs while the
-// stand-in holds it open (Open), any activity with a scene is joined, a camp war camp is given by the order of
-// joining, and an invader fought leaves the scene.
+// stand-in holds it open (an operator's Start), any activity with a scene is joined, a camp war camp is given by the
+// order of joining, invaders come as an operator places them (AddInvader), and an invader fought leaves the scene.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Net;
@@ -76,12 +76,70 @@ namespace GameServer
 		public static void OnEnterScene(Session s)
 		{
 			foreach (ushort type in Open(s.Server.Store))
+				SendStart(s, type);
+		}
+
+		static void SendStart(Session s, ushort type)
+		{
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_ACTIVITY_STAT);
+			bin.Put(type);
+			bin.Put((ushort)ActivityStat.ACTIVITY_STAT_START);
+			bin.Put((ushort)0);
+			s.Send(bin.GetData());
+		}
+
+		// An operator's: the activity of that type (ActivityType) runs from now on, and each player in the world hears of
+		// it. The stand-in keeps no calendar of its own.
+		public static void Start(Server server, ushort type)
+		{
+			lock (server.Store)
 			{
-				ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_ACTIVITY_STAT);
-				bin.Put(type);
-				bin.Put((ushort)ActivityStat.ACTIVITY_STAT_START);
-				bin.Put((ushort)0);
-				s.Send(bin.GetData());
+				Open(server.Store).Add(type);
+				foreach (Session s in InWorld(server))
+					SendStart(s, type);
+			}
+		}
+
+		// The sessions that play a character now (a home and a cross login each).
+		internal static List<Session> InWorld(Server server)
+		{
+			List<Session> all = new List<Session>();
+			foreach (Account a in server.Store.Accounts)
+			{
+				Session s = server.Online(a);
+				if (s != null && s.Character != null)
+					all.Add(s);
+			}
+			return all;
+		}
+
+		// An operator's: an invader of that monster type at a point of the invasion's scene (in the server's units);
+		// whoever stands there sees it come. The stand-in sends none of its own.
+		public static Invader AddInvader(Server server, uint type, int x, int y)
+		{
+			lock (server.Store)
+			{
+				List<Invader> all = Invaders(server.Store);
+				Invader i = new Invader { Obj = all.Count == 0 ? 1 : all[all.Count - 1].Obj + 1, Type = type, X = x, Y = y };
+				all.Add(i);
+				foreach (Session s in InWorld(server))
+					if (s.Character.Scene == sScenes[(ushort)ActivityType.ACTIVITY_TYPE_MONSTER_INVASION])
+						SendInvaders(s, new List<Invader> { i });
+				return i;
+			}
+		}
+
+		// An operator's: the character's hp in the camp war, as its battles (which the stand-in does not fight) leave it.
+		public static void SetCampHp(Server server, Character c, uint hp)
+		{
+			lock (server.Store)
+			{
+				CampWarRecord me;
+				if (!Camps(server.Store).TryGetValue(c, out me))
+					return;
+				me.Hp = hp;
+				if (server.Online(c) != null)
+					SendInfo(server.Online(c), me);
 			}
 		}
 
@@ -122,7 +180,11 @@ namespace GameServer
 			if (s.Character.Scene != sScenes[(ushort)ActivityType.ACTIVITY_TYPE_MONSTER_INVASION])
 				return;
 			SendBattles(s);
-			List<Invader> all = Invaders(s.Server.Store);
+			SendInvaders(s, Invaders(s.Server.Store));
+		}
+
+		static void SendInvaders(Session s, List<Invader> all)
+		{
 			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_MONSTER_INVASION_ADD);
 			bin.Put((ushort)all.Count);
 			foreach (Invader i in all)

@@ -3,7 +3,8 @@
 // elimination's players and bets on them, and the hall of fame's winners and their worship. The elimination is in
 // its first round open to bets while the stand-in holds its activity open, and its players wait in their room. Not the real
 // server's rules: the tournament is in its battle period while the stand-in holds the cross score war open
-// (Activity.Open), the camps go by the order of the first match, and the challenges are what the record holds.
+// (Activity.Start), the camps go by the order of the first match, a character has the challenges it bought, and the
+// betting time, the elimination's players and the hall of fame's winners are an operator's.
 // The stand-in serves as the cross server too: entering the tournament's field while the cross war runs sends the
 // character there, with an account and password made for it, which the login family then answers.
 using System;
@@ -20,7 +21,7 @@ namespace GameServer
 	public class CrossRecord
 	{
 		public byte Camp;
-		public uint Score, Encourage, ChallengeTimes;
+		public uint Score, Encourage, ChallengeTimes, BoughtTimes;
 		public uint GuessSilver;  // the silver bet on a camp
 		public byte GuessCamp;
 	}
@@ -42,6 +43,7 @@ namespace GameServer
 		public static void Register(Server server)
 		{
 			server.On(c2ss.kMSGIDX_REQ_CROSS_WAR_MATCH_PLAYER, OnMatch);
+			server.On(c2ss.kMSGIDX_REQ_CROSS_WAR_ADD_CHALLENGE_TIMES, OnAddChallenge);
 			server.On(c2ss.kMSGIDX_REQ_CROSS_WAR_WORSHIP_WINNER, OnWorship);
 			server.On(c2ss.kMSGIDX_REQ_CROSS_WAR_GUESS_LIST, OnGuessList);
 			server.On(c2ss.kMSGIDX_REQ_CROSS_WAR_GUESS_WIN_CAMP, OnGuess);
@@ -166,9 +168,7 @@ namespace GameServer
 			}
 			s.Send(list.GetData());
 			SendPicks(s);
-			ByteArray hall = Wire.Header(ss2c.KMSGIDX_NOTIFY_HALL_TIME);
-			hall.Put(HallTime(s.Server.Store).Value);
-			s.Send(hall.GetData());
+			SendHallTime(s);
 			SendLine(s);
 		}
 
@@ -181,7 +181,7 @@ namespace GameServer
 			info.Put(r.Score);
 			info.Put(r.Encourage);
 			info.Put(r.ChallengeTimes);
-			info.Put(0u);  // bought challenges
+			info.Put(r.BoughtTimes);
 			info.Put(0u);  // rank
 			info.Put(r.GuessSilver);
 			info.Put(r.GuessCamp);
@@ -189,6 +189,62 @@ namespace GameServer
 			info.Put(0u);
 			info.Put(0u);
 			s.Send(info.GetData());
+		}
+
+		// Challenges bought at the price that the tournament window showed: 5 gold for the first two, 10 for the next
+		// two ..., bound gold first.
+		static void OnAddChallenge(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			CrossRecord r = Of(s.Character);
+			Goods g = Items.Of(s.Character);
+			int price = (int)((r.BoughtTimes + 2) / 2 * 5);
+			if (g.BindGold + g.Gold < price)
+				return;
+			int bound = Math.Min(price, g.BindGold);
+			g.BindGold -= bound;
+			g.Gold -= price - bound;
+			r.BoughtTimes++;
+			r.ChallengeTimes++;
+			Items.SendMoney(s);
+			SendLine(s);
+		}
+
+		// An operator's: the seconds left to bet on a camp, told to whoever is in the tournament's field.
+		public static void SetHallTime(Server server, uint seconds)
+		{
+			lock (server.Store)
+			{
+				HallTime(server.Store).Value = seconds;
+				foreach (Session s in Activity.InWorld(server))
+					if (s.Character.Scene == kScene)
+						SendHallTime(s);
+			}
+		}
+
+		static void SendHallTime(Session s)
+		{
+			ByteArray hall = Wire.Header(ss2c.KMSGIDX_NOTIFY_HALL_TIME);
+			hall.Put(HallTime(s.Server.Store).Value);
+			s.Send(hall.GetData());
+		}
+
+		// An operator's: the players of the elimination, paired in that order (the tournament's best, on the real
+		// server), and the winners of the last tournament that the hall of fame shows.
+		public static void SetStrong(Server server, params Character[] players)
+		{
+			lock (server.Store)
+			{
+				Strong(server.Store).Clear();
+				Strong(server.Store).AddRange(players);
+			}
+		}
+
+		public static void AddWinner(Server server, Character c)
+		{
+			lock (server.Store)
+				Winners(server.Store).Add(c);
 		}
 
 		// The tournament's players of this server (each with a line) and the score of each camp.
@@ -318,7 +374,7 @@ namespace GameServer
 		}
 
 		// 1 waits for a match, or makes one with the first character waiting; 0 stops waiting. A match sends the
-		// room, both players, to each of them that is online.
+		// room, both players, to each of them that is online (on the cross server, once it went there).
 		static void OnMatch(Session s, ByteArray bin)
 		{
 			if (s.Character == null)
@@ -356,7 +412,8 @@ namespace GameServer
 				room.Put((ushort)c.Level);
 			}
 			s.Send(room.GetData());
-			Session o = s.Server.Online(other);
+			Account cross;
+			Session o = sCrossAccounts.TryGetValue(other, out cross) ? s.Server.Online(cross) : s.Server.Online(other);
 			if (o != null)
 				o.Send(room.GetData());
 		}

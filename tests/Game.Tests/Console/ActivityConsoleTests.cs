@@ -7,7 +7,7 @@ namespace Game.Tests.Console
 {
 	/// <summary>Job 83: the console's jumps into the activities that the server runs, typed on the main map against the stand-in.</summary>
 	[Collection("Engine")]
-	public class ActivityConsoleTests : Pets.MainMapTest
+	public class ActivityConsoleTests : Teams.ActivityTest
 	{
 		[Fact]
 		public void GuildwarJoinsTheGuildWarInItsScene()
@@ -32,9 +32,8 @@ namespace Game.Tests.Console
 		[Fact]
 		public void CrossOpensTheTournamentWhileTheServerRunsIt()
 		{
-			lock (Server.Store)
-				Activity.Open(Server.Store).Add((ushort)ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);
 			EnterWorld(30);
+			OpenActivity(ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);   // as an operator's line would
 			Run("console cross");
 			Until(() => Shown("UICrossTournament"), "the tournament");
 			Assert.Equal(1008u, ly.Game.GetInstance().CurSceneTypeID);
@@ -43,8 +42,7 @@ namespace Game.Tests.Console
 		[Fact]
 		public void HofShowsTheWinnersAndOneIsWorshipped()
 		{
-			lock (Server.Store)
-				Cross.Winners(Server.Store).Add(Seed("other", "Bear", 30));
+			Cross.AddWinner(Server, Seed("other", "Bear", 30));   // as an operator's line would
 			EnterWorld(30);
 			Run("console hof");
 			Until(() => Shown("UICrossWorshipWindow") && Says("苹果0"), "the winner's place and server");

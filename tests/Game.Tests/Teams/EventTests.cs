@@ -7,8 +7,19 @@ namespace Game.Tests.Teams
 {
 	/// <summary>Jobs 55–57: the activities that the server runs (camp war, monster invasion, the cross-server war, a drink
 	/// of stamina), entered from the calendar of the main map against the server stand-in.</summary>
+	/// <summary>Plays from the main map activities that an operator opens.</summary>
+	public abstract class ActivityTest : Pets.MainMapTest
+	{
+		/// <summary>The activity runs from now on, as an operator's line would have it; the client has heard of it.</summary>
+		protected void OpenActivity(ActivityType type)
+		{
+			Activity.Start(Server, (ushort)type);
+			Until(() => ActivityManager.GetInstance().GetActivityState((ushort)type) != null, "the open activity");
+		}
+	}
+
 	[Collection("Engine")]
-	public class EventTests : Pets.MainMapTest
+	public class EventTests : ActivityTest
 	{
 		[Fact]
 		public void TheCampWarIsClosedUntilTheServerRunsIt()
@@ -20,15 +31,16 @@ namespace Game.Tests.Teams
 			Assert.False(Shown("UICampWarWindow"));
 		}
 
+		// Job 56: the camp war that an operator opened is joined from the calendar; the warrior leaves combat and, with
+		// the hp that its battles (the operator's, here) left it, is cured.
 		[Fact]
 		public void ACampWarriorLeavesCombatAndIsCured()
 		{
-			lock (Server.Store)
-				Activity.Open(Server.Store).Add((ushort)ActivityType.ACTIVITY_TYPE_CAMP_WAR);
-			EnterWorld(40, c => Activity.Camps(Server.Store)[c] = new CampWarRecord { Camp = 1, Hp = 40 });
+			EnterWorld(40);
+			OpenActivity(ActivityType.ACTIVITY_TYPE_CAMP_WAR);   // as an operator's line would
 			PickCompetitive(5);
 			Run("click EnterBtn");
-			Until(() => Shown("UICampWarWindow") && Says("当前血量: 40/100"), "the camp war");
+			Until(() => Shown("UICampWarWindow") && Says("当前血量: 100/100"), "the camp war");
 			Assert.Equal(1006u, ly.Game.GetInstance().CurSceneTypeID);
 
 			Run("click ButtonAutoJoin");
@@ -36,6 +48,8 @@ namespace Game.Tests.Teams
 			lock (Server.Store)
 				Assert.Equal(0, Activity.Camps(Server.Store)[Hero].Combat);
 
+			Activity.SetCampHp(Server, Hero, 40);
+			Until(() => Says("当前血量: 40/100"), "the wound");
 			Run("click ButtonCure");
 			Until(() => Notice() != null, "the cure's price");
 			Assert.Contains("200", Notice());
@@ -59,18 +73,18 @@ namespace Game.Tests.Teams
 				Assert.Equal(1001u, Hero.Scene);
 		}
 
-		// The invader's trigger box is in its prefab (art, not in the repo): the engine tells its portal that the player
-		// walked in.
+		// Job 57: an invader that an operator placed comes while the player stands in the invasion, and is fought. Its
+		// trigger box is in its prefab (art, not in the repo): the engine tells its portal that the player walked in.
 		[Fact]
 		public void AnInvaderIsFought()
 		{
-			lock (Server.Store)
-				Activity.Invaders(Server.Store).Add(new Invader { Obj = 7, Type = 10002, X = 250, Y = 250 });
 			EnterWorld(25);
 			PickCompetitive(1);
 			Run("click EnterBtn");
+			Until(() => Shown("UIDefendMainWindow"), "the invasion's main screen");
+			uint obj = Activity.AddInvader(Server, 10002, 250, 250).Obj;   // as an operator's line would
 			PortalColliderComponent portal = null;
-			Until(() => (portal = System.Array.Find(UnityEngine.Object.FindObjectsOfType<PortalColliderComponent>(), p => p.TargetID == 7)) != null, "the invader");
+			Until(() => (portal = System.Array.Find(UnityEngine.Object.FindObjectsOfType<PortalColliderComponent>(), p => p.TargetID == obj)) != null, "the invader");
 			Actor me = ly.Game.GetInstance().GetLocalPlayer();
 			me.gameObject.layer = UnityEngine.LayerMask.NameToLayer("Player");
 			portal.SendMessage("OnTriggerEnter", me.GetComponent<UnityEngine.Collider>());
@@ -79,19 +93,22 @@ namespace Game.Tests.Teams
 				Assert.Equal(1u, Activity.Battles(Hero).Value);
 		}
 
+		// Job 55: in the tournament that an operator opened, a challenge is bought and matched with a second player who
+		// waits for one.
 		[Fact]
-		public void TheTournamentMatchesAWaitingPlayer()
+		public void TheTournamentMatchesAWaitingPlayerForABoughtChallenge()
 		{
-			Character bear = Seed("other", "Bear", 30);
-			lock (Server.Store)
-			{
-				Activity.Open(Server.Store).Add((ushort)ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);
-				Cross.Waiting(Server.Store).Add(bear);
-			}
-			EnterWorld(30, c => Cross.Of(c).ChallengeTimes = 3);
-			PickCompetitive(3);
-			Run("click EnterBtn");
-			Until(() => Shown("UICrossTournament") && PlayerStart.Find("LabeRemainCount").GetComponent<UILabel>().text == "3", "the tournament and its challenges");
+			EnterWorld(30);
+			OpenActivity(ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);   // as an operator's line would
+			using OtherPlayer bear = new OtherPlayer(Server, Seed("other", "Bear", 30));
+			bear.Send(new zenvodor.protocol.c2ss.ReqCrossWarMatchPlayer { match_flag = 1 }.ToBin());
+			Until(() => { lock (Server.Store) return Cross.Waiting(Server.Store).Contains(bear.Character); }, "the waiting player");
+			EnterTournament();
+			Run("click ButtonAddCount");
+			Until(() => Notice() != null && Notice().Contains("5金币"), "the challenge's price");
+			Run("click OkBtn");
+			Until(() => Label("LabeRemainCount") == "1", "the bought challenge");
+			Assert.Equal(95, DBActor.LocalActorInfo.bind_gold);
 			Run("click ButtonRight");
 			Until(() => Cross.Of(Hero).Camp == 1, "the match");
 			lock (Server.Store)
@@ -99,14 +116,20 @@ namespace Game.Tests.Teams
 			Until(() => Notice() == null, "the match's room");
 		}
 
+		void EnterTournament()
+		{
+			PickCompetitive(3);
+			Run("click EnterBtn");
+			Until(() => Shown("UICrossTournament") && Label("LabeRemainCount") == "0", "the tournament");
+		}
+
 		// The free stamina's slot of the reward window names its package (32001) in the prefab only (art, not in the
 		// repo), so the drink goes in as that slot's button sends it: the package's activity type.
 		[Fact]
 		public void StaminaIsDrunkWhileItsActivityIsOpen()
 		{
-			lock (Server.Store)
-				Activity.Open(Server.Store).Add((ushort)ActivityType.ACTIVITY_TYPE_DRINK_VP_FIRST);
 			EnterWorld(25);
+			Activity.Start(Server, (ushort)ActivityType.ACTIVITY_TYPE_DRINK_VP_FIRST);   // as an operator's line would
 			Until(() => RewardManager.GetInstance().GetPackageInfo(32001) != null, "the free stamina");
 			zenvodor.protocol.c2ss.ReqJoinActivity drink = new zenvodor.protocol.c2ss.ReqJoinActivity();
 			drink.activity_type = RewardManager.GetInstance().GetPackageInfo(32001).gift_amount;
@@ -116,20 +139,34 @@ namespace Game.Tests.Teams
 				Assert.Equal(160, GameServer.Items.Of(Hero).Vp);
 		}
 
+		// A camp is bet on while an operator has betting open, with the silver of five shakes of the money tree at the
+		// operator's VIP 10; a second player who bought a challenge is listed.
 		[Fact]
 		public void ACampIsBetOnWhileBettingIsOpen()
 		{
-			Character bear = Seed("other", "Bear", 30);
-			lock (Server.Store)
-			{
-				Activity.Open(Server.Store).Add((ushort)ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);
-				Cross.HallTime(Server.Store).Value = 600;
-				Cross.Of(bear).Score = 5;
-			}
-			EnterWorld(30, c => { Cross.Of(c).Camp = 1; GameServer.Items.Of(c).Silver = 2000000; });
-			PickCompetitive(3);
+			EnterWorld(30);
+			Assert.Equal("Hero is VIP 10", Operator.Run(Server, "vip Hero 10"));
+			Run("click ActivityBtn");
+			Until(() => Shown("UIActivityWindow") && Says("摇钱树"), "the activities");
+			Run("click UIRoot(Clone)/Camera/UIActivityWindow/ButtonGrid/Activity1");
 			Run("click EnterBtn");
-			Until(() => Shown("UICrossTournament") && CrossServerState.GetState() != null && CrossServerState.GetState().HallTime == 600, "the tournament");
+			Until(() => Shown("UIMoneyTreeWindow") && DBActor.LocalActorInfo.vip_level == 10, "the money tree");
+			for (int i = 1; i <= 5; i++)
+			{
+				Run("click Button_OK");
+				Until(() => DBActor.LocalActorInfo.money_tree_times == i, "a shake");
+			}
+			Assert.True(DBActor.LocalActorInfo.silver >= 1000000);
+			Run("click UIRoot(Clone)/Camera/UIMoneyTreeWindow/Button_Close");
+
+			OpenActivity(ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);   // as operators' lines would
+			Cross.SetHallTime(Server, 600);
+			using OtherPlayer bear = new OtherPlayer(Server, Seed("other", "Bear", 30));
+			bear.Send(new zenvodor.protocol.c2ss.ReqCrossWarAddChallengeTimes { buy_count = 1 }.ToBin());
+			Until(() => { lock (Server.Store) return Cross.Of(bear.Character).ChallengeTimes == 1; }, "the other player's challenge");
+			EnterTournament();
+			Until(() => CrossServerState.GetState() != null && CrossServerState.GetState().HallTime == 600, "the betting time");
+			int silver = DBActor.LocalActorInfo.silver;
 			Run("click ButtonGuess");
 			Until(() => Shown("UICrossTournamentGuess") && Says("Bear"), "the players to bet on");
 			Run("click ButtonSupport");
@@ -139,7 +176,7 @@ namespace Game.Tests.Teams
 			lock (Server.Store)
 			{
 				Assert.Equal(1, Cross.Of(Hero).GuessCamp);
-				Assert.Equal(1000000, GameServer.Items.Of(Hero).Silver);
+				Assert.Equal(silver - 1000000, GameServer.Items.Of(Hero).Silver);
 			}
 		}
 
@@ -147,9 +184,9 @@ namespace Game.Tests.Teams
 		Character EnterElimination()
 		{
 			Character bear = Seed("other", "Bear", 30);
-			lock (Server.Store)
-				Activity.Open(Server.Store).Add((ushort)ActivityType.ACTIVITY_TYPE_CROSS_4_RANK_WAR);
-			EnterWorld(30, c => Cross.Strong(Server.Store).AddRange(new[] { c, bear }));
+			EnterWorld(30);
+			OpenActivity(ActivityType.ACTIVITY_TYPE_CROSS_4_RANK_WAR);   // as operators' lines would
+			Cross.SetStrong(Server, Hero, bear);
 			PickCompetitive(3);
 			Run("click EnterBtn");
 			Until(() => Shown("UICrossEliminateListWindow") && Says("Bear"), "the elimination's pairs");
@@ -181,12 +218,9 @@ namespace Game.Tests.Teams
 		[Fact]
 		public void TheTournamentIsEnteredByASecondLoginToTheCrossServer()
 		{
-			lock (Server.Store)
-				Activity.Open(Server.Store).Add((ushort)ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);
-			EnterWorld(30, c => Cross.Of(c).ChallengeTimes = 3);
-			PickCompetitive(3);
-			Run("click EnterBtn");
-			Until(() => Shown("UICrossTournament") && PlayerStart.Find("LabeRemainCount").GetComponent<UILabel>().text == "3", "the tournament on the cross server");
+			EnterWorld(30);
+			OpenActivity(ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);   // as an operator's line would
+			EnterTournament();
 			Assert.True(Net.NetClient.CrossToggle);
 			lock (Server.Store)
 				Assert.Same(Hero, Server.Online(Cross.CrossAccount(Server.Store, Hero)).Character);
