@@ -49,7 +49,7 @@ namespace Game.Tests.Teams
 		[Fact]
 		public void TheFirstTarotCardIsTurned()
 		{
-			EnterWorld(25);
+			EnterWorld(15);
 			Run("click ActivityBtn");
 			Until(() => Shown("UIActivityWindow") && Says("占卜"), "the daily calendar");
 			Run("click Activity4");
