@@ -40,8 +40,8 @@ public class PlayerStart
 		GameObject uiRoot = (GameObject)Resources.Load("UI/UIRoot");
 		uiRoot.GetComponent<UIMain>();
 		uiRoot.transform.Find("Camera").GetComponent<UICamera>().GetComponent<Camera>();
-		// The portal prefabs (art) hold the trigger box that the player walks into.
-		foreach (string portal in new string[] { "core/prefabs/PortaToMap", "core/prefabs/PortalPVE" })
+		// The portal prefabs and the monster invasion's invader (art) hold the trigger box that the player walks into.
+		foreach (string portal in new string[] { "core/prefabs/PortaToMap", "core/prefabs/PortalPVE", "Core/Prefabs/InvasionLoading" })
 		{
 			((GameObject)Resources.Load(portal)).AddComponent<BoxCollider>().isTrigger = true;
 		}

@@ -73,8 +73,8 @@ namespace Game.Tests.Teams
 				Assert.Equal(1001u, Hero.Scene);
 		}
 
-		// Job 57: an invader that an operator placed comes while the player stands in the invasion, and is fought. Its
-		// trigger box is in its prefab (art, not in the repo): the engine tells its portal that the player walked in.
+		// Job 57: an invader that an operator placed comes while the player stands in the invasion; the player walks into
+		// it by a tap and fights it.
 		[Fact]
 		public void AnInvaderIsFought()
 		{
@@ -85,9 +85,7 @@ namespace Game.Tests.Teams
 			uint obj = Activity.AddInvader(Server, 10002, 250, 250).Obj;   // as an operator's line would
 			PortalColliderComponent portal = null;
 			Until(() => (portal = System.Array.Find(UnityEngine.Object.FindObjectsOfType<PortalColliderComponent>(), p => p.TargetID == obj)) != null, "the invader");
-			Actor me = ly.Game.GetInstance().GetLocalPlayer();
-			me.gameObject.layer = UnityEngine.LayerMask.NameToLayer("Player");
-			portal.SendMessage("OnTriggerEnter", me.GetComponent<UnityEngine.Collider>());
+			Tap(portal.transform.position);
 			Until(() => portal == null && PlayerStart.Find("LabelLeftTimes").GetComponent<UILabel>().text == "9", "the invader gone, one fight fewer left");
 			lock (Server.Store)
 				Assert.Equal(1u, Activity.Battles(Hero).Value);
