@@ -24,29 +24,16 @@ namespace Game.Tests.Teams
 			typeof(ly.ui.UIGuildWarBattleWindow).GetField("SIsWindowOpen", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		}
 
-		// A box that an earlier arena battle left is opened from the ladder window.
-		[Fact]
-		public void TheArenaBoxGivesItsReward()
-		{
-			EnterWorld(28, c => Arena.BoxesOf(c)[1] = new zenvodor.protocol.ss2c.ReqLotteryBoxUpdate { loot_type = 1, status = 1, honor = 7, silver = 100 });
-			PickCompetitive(2);
-			Run("click EnterBtn");
-			Until(() => Shown("UIArenaWindow"), "the arena window");
-			Run("click ChallengeBtn");
-			Until(() => Shown("UIChallengeWindow") && UnityEngine.GameObject.Find("RewardHonor").GetComponent<UILabel>().text == "7", "the ladder and its box");
-			Run("click GetRewardBtn");
-			Until(() => UIArenaMgr.GetInstance().RewardInfo.status == 2, "the opened box");
-			Assert.Equal(5100, DBActor.LocalActorInfo.silver);
-			lock (Server.Store)
-				Assert.Empty(Arena.BoxesOf(Hero));
-		}
-
-		// Job 54: a 1v1 match is played in the PvP state; leaving it gives it up, and its result leads back out.
+		// Job 54: a 1v1 match with a second player who queued is played in the PvP state; leaving it gives it up, and its
+		// result leads back out.
 		[Fact]
 		public void A1v1MatchIsPlayedGivenUpAndLeft()
 		{
-			Character bear = Seed("other", "Bear", 30);
-			EnterWorld(28, c => Arena.Queues(Server.Store)[0].Add(bear));
+			EnterWorld(28);
+			using OtherPlayer other = new OtherPlayer(Server, Seed("other", "Bear", 28));
+			Character bear = other.Character;
+			other.Send(new zenvodor.protocol.c2ss.ReqPVPGroupJoin { pvp_type = 0 }.ToBin());
+			Until(() => { lock (Server.Store) return Arena.Queues(Server.Store)[0].Contains(bear); }, "the other player queued");
 			PickCompetitive(2);
 			Run("click EnterBtn");
 			Until(() => Shown("UIArenaWindow"), "the arena window");
@@ -88,47 +75,6 @@ namespace Game.Tests.Teams
 			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingGVGState && ly.Game.GetInstance().GetFSM().GetCurState().GetChild().GetID() == (uint)PlayingState.eInPlaying, "the battle");
 			Assert.Equal((byte)zenvodor.app.scene.InstanceRuleType.IRT_GUILD_WAR, ly.Game.GetInstance().CurInstanceType);
 			Assert.Contains(ly.Game.GetInstance().MainInterface.PlayerSet.Values.OfType<Robot>(), r => r.UID.obj_idx == boss.Id);
-		}
-
-		// Job 50: a rank battle is played in the team PvP state, and back in the rank window its box can be opened.
-		[Fact]
-		public void ARankBattleLeavesABoxInTheRankWindow()
-		{
-			Character bear = Seed("other", "Bear", 30);
-			Team.Add(Server.Store, "Bears", bear);
-			EnterWorld(25, c => Team.Add(Server.Store, "Wolves", c));
-			Run("click TeamButton");
-			Until(() => Shown("UITeamWindow"), "the team window");
-			Run("click " + UI + "UITeamWindow/Panel/PanelMember/PanelView/PanelTable/Item0/ButtonEnter");
-			Until(() => Shown("UITeamChallengeWindow"), "the rank battle window");
-			Run("click ButtonMatch");
-			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingGVDState && ly.Game.GetInstance().GetFSM().GetCurState().GetChild().GetID() == (uint)PlayingState.eInPlaying, "the battle");
-			Assert.Contains(ly.Game.GetInstance().MainInterface.PlayerSet.Values.OfType<Robot>(), r => r.UID.obj_idx == bear.Id);
-			Run("click ExitInstanceBtn");
-			Run("click OkBtn");
-			Until(() => Shown("UIArenaRewardWindow"), "the result");
-			Run("click ExitInstBtn");
-			Until(() => Shown("UITeamChallengeWindow") && UnityEngine.GameObject.Find("ButtonReward").GetComponent<UIImageButton>().isEnabled, "the rank window's box");
-		}
-
-		[Fact]
-		public void AStarIsLitForItsStarStones()
-		{
-			TeamRecord wolves = null;
-			EnterWorld(25, c =>
-			{
-				wolves = Team.Add(Server.Store, "Wolves", c);
-				Team.StarStonesOf(c).Value = 15;
-			});
-			Run("click TeamButton");
-			Until(() => Shown("UITeamWindow"), "the team window");
-			Run("click " + UI + "UITeamWindow/Panel/PanelMember/PanelView/PanelTable/Item2/ButtonEnter");
-			Until(() => Shown("UITeamBagWindow") && DBActor.LocalActorInfo.star_stone == 15, "the badge window and the stones");
-			Run("click ButtonLight");
-			Until(() => TeamManager.GetInstance().GetMyMemberInfo().star_level == 1, "the lit star");
-			Assert.Equal(5, (int)DBActor.LocalActorInfo.star_stone);
-			lock (Server.Store)
-				Assert.Equal(1u, wolves.Stars[Hero]);
 		}
 	}
 }

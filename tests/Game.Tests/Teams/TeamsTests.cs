@@ -49,7 +49,7 @@ namespace Game.Tests.Teams
 		[Fact]
 		public void TheFirstTarotCardIsTurned()
 		{
-			EnterWorld(25);
+			EnterWorld(15);
 			Run("click ActivityBtn");
 			Until(() => Shown("UIActivityWindow") && Says("占卜"), "the daily calendar");
 			Run("click Activity4");
@@ -80,6 +80,18 @@ namespace Game.Tests.Teams
 			typeof(DBActor).GetField("OnPlayerInfoCallback", BindingFlags.Static | BindingFlags.Public).SetValue(null, null);
 		}
 
+		// A second player (Bear) founds a team by its creation window's request.
+		TeamRecord FoundOtherTeam(string name)
+		{
+			using (OtherPlayer bear = new OtherPlayer(Server, Seed("other", "Bear", 20)))
+			{
+				bear.Send(new zenvodor.protocol.c2ss.ReqTeamCreate { team_name = name }.ToBin());
+				Until(() => { lock (Server.Store) return Team.Of(Server.Store).Exists(t => t.Leader == bear.Character); }, "the other team");
+			}
+			lock (Server.Store)
+				return Team.Of(Server.Store).Find(t => t.Name == name);
+		}
+
 		TeamRecord MyTeam()
 		{
 			lock (Server.Store)
@@ -104,13 +116,37 @@ namespace Game.Tests.Teams
 			Run("click " + UI + "UITeamWindow/Panel/PanelMember/PanelView/PanelTable/Item" + row + "/ButtonEnter");
 		}
 
+		// Job 48: the created team's window stays open; a second player's application reaches the leader as a notice,
+		// whose Go opens the applicants, one of whom the leader takes; the leader writes the notice and disbands the team.
 		[Fact]
-		public void ACreatedTeamOpensTheTeamWindowAndItsLeaderDisbandsIt()
+		public void ALeaderTakesAnApplicantWritesTheNoticeAndDisbands()
 		{
-			EnterWorld(25);
+			EnterWorld(20);
 			CreateTeam("Wolves");
-			Assert.Equal("Wolves", MyTeam().Name);
-			Assert.Equal("Wolves", TeamManager.GetInstance().GetMyTeamInformation().name);
+			Start.Frames(15);
+			Assert.True(Shown("UITeamWindow"));
+			using (OtherPlayer bear = new OtherPlayer(Server, Seed("other", "Bear", 20)))
+			{
+				bear.Send(new zenvodor.protocol.c2ss.ReqTeamApply { team_idx = MyTeam().Id }.ToBin());
+				Until(() => MailManager.GetInstance().miNoticeNum == 1, "the application's notice");
+				Run("click NoticeSystemBtn");
+				Until(() => Shown("UINoticeSystemWindow"), "the notice window");
+				Run("click ButtonGo");
+				string applicant = UI + "UITeamInfoWindow/Panel/PageRoot/Page_1/PanelView/PanelTable/Item0000" + bear.Character.Id + "/";
+				Until(() => Shown("UITeamInfoWindow") && TeamManager.GetInstance().GetApplyMemberList().ContainsKey(bear.Character.Id), "the applicant");
+				Assert.Equal("Bear", Label(applicant + "Label_Name"));
+				Run("click " + applicant + "RadioRoot/Checkbox_Add");
+				Run("click Button_Confirm");
+				Until(() => TeamManager.GetInstance().GetMemberInfo(bear.Character.Id) != null, "the new member");
+				Assert.Contains(bear.Character, MyTeam().Members);
+			}
+
+			Run("click TeamButton");
+			Until(() => Shown("UITeamWindow"), "the team window");
+			Run("type " + UI + "UITeamWindow/Panel/PanelNotice/Input 周六集合");
+			Run("click ButtonModifyNotice");
+			Until(() => TeamManager.GetInstance().GetMyTeamInformation().notice == "周六集合", "the notice");
+			Assert.Equal("周六集合", MyTeam().Notice);
 
 			Run("click ButtonExit");
 			Until(() => Notice() != null, "the leave confirmation");
@@ -119,25 +155,35 @@ namespace Game.Tests.Teams
 			Assert.Null(MyTeam());
 		}
 
+		// Job 50: a rank battle with a second player's team is played in the team PvP state; leaving it gives it up, and
+		// back in the rank window its box is opened.
 		[Fact]
-		public void TheRankBattleMatchesAnotherTeam()
+		public void ARankBattleLeavesABoxInTheRankWindow()
 		{
-			Character bear = Seed("other", "Bear", 30);
-			lock (Server.Store)
-				Team.Add(Server.Store, "Bears", bear);
-			EnterWorld(25);
+			EnterWorld(20);
+			Character bear = FoundOtherTeam("Bears").Leader;
 			CreateTeam("Wolves");
 			TeamFunction(0);
 			Until(() => Shown("UITeamChallengeWindow"), "the rank battle window");
 			Run("click ButtonMatch");
-			Until(() => TeamManager.GetInstance().GetEnemyTeamInformation() != null && Says("Bears"), "the matched team");
+			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingGVDState && ly.Game.GetInstance().GetFSM().GetCurState().GetChild().GetID() == (uint)PlayingState.eInPlaying, "the battle");
+			Assert.Contains(ly.Game.GetInstance().MainInterface.PlayerSet.Values.OfType<Robot>(), r => r.UID.obj_idx == bear.Id);
 			Assert.Equal(4, MyTeam().ChallengeTimes);
+			Run("click ExitInstanceBtn");
+			Run("click OkBtn");
+			Until(() => Shown("UIArenaRewardWindow"), "the result");
+			Run("click ExitInstBtn");
+			Until(() => Shown("UITeamChallengeWindow") && Says("Bears") && GameObject.Find("ButtonReward").GetComponent<UIImageButton>().isEnabled, "the rank window's box");
+			Run("click ButtonReward");
+			Until(() => Says("获得奖励"), "the opened box");
+			lock (Server.Store)
+				Assert.Empty(Arena.BoxesOf(Hero));
 		}
 
 		[Fact]
 		public void ABoughtRankBattleTryIsPaidInBoundGoldFirst()
 		{
-			EnterWorld(25);
+			EnterWorld(20);
 			CreateTeam("Wolves");
 			TeamFunction(0);
 			Until(() => Shown("UITeamChallengeWindow") && TeamManager.GetInstance().LeftChallengeBuyTime == 10, "the rank battle window");
@@ -152,7 +198,7 @@ namespace Game.Tests.Teams
 		[Fact]
 		public void TheTeamInstanceIsEntered()
 		{
-			EnterWorld(25);
+			EnterWorld(20);
 			CreateTeam("Wolves");
 			TeamFunction(1);
 			Until(() => Shown("UITeamInstanceWindow") && Says("山贼老巢"), "the team instance window");
@@ -162,30 +208,55 @@ namespace Game.Tests.Teams
 				Assert.Equal(20101u, Hero.Scene);
 		}
 
+		// Job 49: a badge of an operator's mail is worn from the badge window's bag; with the team at the operator's level 2
+		// (no battle here gives a team experience) it levels up.
 		[Fact]
 		public void AWornBadgeIsLevelledUp()
 		{
-			TeamRecord wolves = null;
-			EnterWorld(25, c =>
-			{
-				wolves = Team.Add(Server.Store, "Wolves", c);
-				wolves.Level = 2;
-				wolves.BadgesOf(c)[0] = 70001;
-			});
+			EnterWorld(20);
+			CreateTeam("Wolves");
+			Assert.Equal("mail sent to Hero", Operator.Run(Server, "mail Hero 徽章 英勇 70001 1"));
+			Until(() => MailManager.GetInstance().miNoticeNum == 1, "the mail");
+			Run("click NoticeSystemBtn");
+			Until(() => Shown("UINoticeSystemWindow"), "the notice window");
+			Run("click ButtonPick");
+			Until(() => ItemManager.GetInstance().GetItemCount(70001) == 1, "the badge in the bag");
 			Run("click TeamButton");
 			Until(() => Shown("UITeamWindow"), "the team window");
 			TeamFunction(2);
 			Until(() => Shown("UITeamBagWindow"), "the badge window");
+			Run("click " + UI + "UITeamBagWindow/Panel/PanelBag/PanelView/PanelTable/Page0/Item00");
+			Run("click " + UI + "UIPropPopUpDlg/Panel/Panel/PanelButtons5/Button1");
+			Until(() => TeamManager.GetInstance().GetMyMemberInfo().badge.badge_items[0] == 70001u && Says("英勇徽章[-] 1级"), "the worn badge");
+
+			Assert.Equal(2, Team.SetLevel(Server, "Wolves", 2).Level);   // as an operator's line would
+			Until(() => TeamManager.GetInstance().GetMyTeamInformation().level == 2, "the team's level");
 			Run("click ButtonLevelup");
 			Until(() => TeamManager.GetInstance().GetMyMemberInfo().badge.badge_items[0] == 70002u, "the levelled badge");
 			lock (Server.Store)
-				Assert.Equal(70002u, wolves.BadgesOf(Hero)[0]);
+				Assert.Equal(70002u, MyTeam().BadgesOf(Hero)[0]);
+		}
+
+		// Job 49: a star is lit for the star stones that an operator gave (no battle's box here holds any).
+		[Fact]
+		public void AStarIsLitForItsStarStones()
+		{
+			EnterWorld(20);
+			CreateTeam("Wolves");
+			Team.SetStarStones(Server, Hero, 15);   // as an operator's line would
+			TeamFunction(2);
+			Until(() => Shown("UITeamBagWindow") && DBActor.LocalActorInfo.star_stone == 15, "the badge window and the stones");
+			Run("click ButtonLight");
+			Until(() => TeamManager.GetInstance().GetMyMemberInfo().star_level == 1, "the lit star");
+			Assert.Equal(5, (int)DBActor.LocalActorInfo.star_stone);
+			lock (Server.Store)
+				Assert.Equal(1u, MyTeam().Stars[Hero]);
 		}
 
 		[Fact]
 		public void AStarWithoutStarStonesIsRefused()
 		{
-			EnterWorld(25);
+			EnterWorld(20);
 			CreateTeam("Wolves");
 			TeamFunction(2);
 			Until(() => Shown("UITeamBagWindow"), "the badge window");
@@ -210,11 +281,8 @@ namespace Game.Tests.Teams
 		[Fact]
 		public void AListedTeamIsAppliedToAndTheApplicationCancelled()
 		{
-			Character bear = Seed("other", "Bear", 30);
-			TeamRecord bears;
-			lock (Server.Store)
-				bears = Team.Add(Server.Store, "Bears", bear);
-			EnterWorld(25);
+			EnterWorld(20);
+			TeamRecord bears = FoundOtherTeam("Bears");
 			Run("click TeamButton");
 			Until(() => Says("Bears"), "the listed team");
 			string op = UI + "UITeamListWindow/Panel/PanelView/PanelTable/Item00001/ButtonOp";
@@ -239,36 +307,40 @@ namespace Game.Tests.Teams
 			Assert.True(Shown("UIActivityWindow"));
 		}
 
+		// Job 52: a second player's room is joined from the calendar's hall; the ready seat is heard by its leader, who
+		// starts the room into its instance.
 		[Fact]
-		public void AHallRoomIsJoinedFromTheCalendar()
+		public void AHallRoomIsJoinedFromTheCalendarAndStartedByItsLeader()
 		{
-			Character bear = Seed("other", "Bear", 30);
-			HallRoom room = new HallRoom { Instance = 20001, Leader = bear };
-			room.Seats[0] = bear;
-			room.Status[0] = SlotStatus.SS_SITTING;
-			lock (Server.Store)
-				Hall.Of(Server.Store).Add(room);
-			EnterWorld(22);
-			PickCompetitive(0);
-			Run("click EnterBtn");
-			Until(() => Shown("UIHallWindow") && Says("等待中..."), "the hall and its room");
+			EnterWorld(20);
+			using (OtherPlayer bear = new OtherPlayer(Server, Seed("other", "Bear", 20)))
+			{
+				bear.Send(new zenvodor.protocol.c2ss.ReqGVEGroupCreate { bind_instance_scene_type_idx = 20201 }.ToBin());
+				HallRoom room = null;
+				Until(() => { lock (Server.Store) return (room = Hall.Of(Server.Store).Find(r => r.Leader == bear.Character)) != null; }, "the other player's room");
+				PickCompetitive(0);
+				Run("click EnterBtn");
+				Until(() => Shown("UIHallWindow") && Says("等待中..."), "the hall and its room");
 
-			Run("click RoomGrid0(Clone)");
-			Until(() => Shown("UIRoomWindow"), "the room");
-			lock (Server.Store)
-				Assert.Same(Hero, room.Seats[1]);
-			Assert.Equal(Hero.Id, UIHallMgr.GetInstance().CurTeamInfo.member_info[1].char_idx);
+				Run("click RoomGrid0(Clone)");
+				Until(() => Shown("UIRoomWindow") && Says("无尽武斗"), "the room");
+				lock (Server.Store)
+					Assert.Same(Hero, room.Seats[1]);
+				Assert.Equal(bear.Character.Id, UIHallMgr.GetInstance().CurTeamInfo.member_info[0].char_idx);
 
-			Run("click ReadyBtn");
-			Until(() => UIHallMgr.GetInstance().CurTeamInfo.member_info[1].slot_status == SlotStatus.SS_GAMING, "the ready seat");
-			lock (Server.Store)
-				Assert.Equal(SlotStatus.SS_GAMING, room.Status[1]);
+				Run("click ReadyBtn");
+				Until(() => UIHallMgr.GetInstance().CurTeamInfo.member_info[1].slot_status == SlotStatus.SS_GAMING, "the ready seat");
+				lock (Server.Store)
+					Assert.Equal(SlotStatus.SS_GAMING, room.Status[1]);
+				bear.Send(new zenvodor.protocol.c2ss.ReqGroupStartGame().ToBin());
+				Until(() => ly.Game.GetInstance().CurSceneTypeID == 20201u, "the room's instance");
+			}
 		}
 
 		[Fact]
 		public void ACreatedHallRoomIsStartedIntoItsInstance()
 		{
-			EnterWorld(22);
+			EnterWorld(20);
 			PickCompetitive(0);
 			Run("click EnterBtn");
 			Until(() => Shown("UIHallWindow"), "the hall");
