@@ -7,6 +7,14 @@
 //   news CAPTION IMAGE EVENT TEXT      a news item: its picture's URL, its button's event (link|URL, charge or close) and text
 //   mail NAME SUBJECT BODY [ITEM N]    a mail to the character, with N of item type ITEM attached
 //   war FIEF                           the end of the fief's bidding in the guild war: its top bidder holds it
+//   open TYPE                          an activity of activity.csv's types opens (2 camp war, 4 tournament, 5 elimination...)
+//   invader TYPE X Y                   an invader of the monster invasion, of that actor type, at that place
+//   camphp NAME HP                     the character's hp in the camp war it joined
+//   team TEAM LEVEL                    a fixed team's level
+//   stones NAME N                      the character's star stones
+//   bet SECONDS                        the tournament's betting time left
+//   strong NAME NAME...                the players of the elimination
+//   winner NAME                        a winner of the hall of fame
 // Also the GM command that the client's console sends (`.mail send SUBJECT BODY`, DebugCommand): a mail to the sender.
 using System;
 using System.Collections.Generic;
@@ -64,10 +72,37 @@ namespace GameServer
 						if (c == null) break;
 						Social.SendMail(server, c, w[2], w[3], w.Length > 5 ? uint.Parse(w[4]) : 0, w.Length > 5 ? ushort.Parse(w[5]) : (ushort)0);
 						return "mail sent to " + c.Name;
+					case "open":
+						Activity.Start(server, ushort.Parse(w[1]));
+						return "activity " + w[1] + " open";
+					case "invader":
+						return "invader " + Activity.AddInvader(server, uint.Parse(w[1]), int.Parse(w[2]), int.Parse(w[3])).Obj;
+					case "camphp":
+						if (c == null) break;
+						Activity.SetCampHp(server, c, uint.Parse(w[2]));
+						return c.Name + " has " + w[2] + " hp in the camp war";
+					case "team":
+						return Team.SetLevel(server, w[1], byte.Parse(w[2])) != null ? "team " + w[1] + " is level " + w[2] : "? no team " + w[1];
+					case "stones":
+						if (c == null) break;
+						Team.SetStarStones(server, c, int.Parse(w[2]));
+						return c.Name + " has " + w[2] + " star stones";
+					case "bet":
+						Cross.SetHallTime(server, uint.Parse(w[1]));
+						return "betting open for " + w[1] + " s";
+					case "strong":
+						lock (server.Store)
+							Cross.SetStrong(server, System.Array.ConvertAll(w[1..], server.Store.FindCharacter));
+						return "elimination: " + string.Join(" ", w[1..]);
+					case "winner":
+						if (c == null) break;
+						Cross.AddWinner(server, c);
+						return c.Name + " is a winner";
 					case "war":
 						return Guild.EndBidding(server, uint.Parse(w[1]));
 					default:
-						return "? level NAME N | vip NAME N | code CODE PACKAGE | news CAPTION IMAGE EVENT TEXT | mail NAME SUBJECT BODY [ITEM N] | war FIEF | quit";
+						return "? level NAME N | vip NAME N | code CODE PACKAGE | news CAPTION IMAGE EVENT TEXT | mail NAME SUBJECT BODY [ITEM N] | war FIEF"
+							+ " | open TYPE | invader TYPE X Y | camphp NAME HP | team TEAM LEVEL | stones NAME N | bet SECONDS | strong NAME... | winner NAME | quit";
 				}
 				return "? no character " + (w.Length > 1 ? w[1] : "");
 			}

@@ -33,7 +33,7 @@ namespace Game.Tests.Console
 		public void CrossOpensTheTournamentWhileTheServerRunsIt()
 		{
 			EnterWorld(30);
-			OpenActivity(ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);   // as an operator's line would
+			OpenActivity(ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);   // as the operator's line does
 			Run("console cross");
 			Until(() => Shown("UICrossTournament"), "the tournament");
 			Assert.Equal(1008u, ly.Game.GetInstance().CurSceneTypeID);
@@ -42,7 +42,7 @@ namespace Game.Tests.Console
 		[Fact]
 		public void HofShowsTheWinnersAndOneIsWorshipped()
 		{
-			Cross.AddWinner(Server, Seed("other", "Bear", 30));   // as an operator's line would
+			Cross.AddWinner(Server, Seed("other", "Bear", 30));   // as the operator's line does
 			EnterWorld(30);
 			Run("console hof");
 			Until(() => Shown("UICrossWorshipWindow") && Says("苹果0"), "the winner's place and server");

@@ -10,7 +10,7 @@ namespace Game.Tests.Teams
 	/// <summary>Plays from the main map activities that an operator opens.</summary>
 	public abstract class ActivityTest : Pets.MainMapTest
 	{
-		/// <summary>The activity runs from now on, as an operator's line would have it; the client has heard of it.</summary>
+		/// <summary>The activity runs from now on, as the operator's line does have it; the client has heard of it.</summary>
 		protected void OpenActivity(ActivityType type)
 		{
 			Activity.Start(Server, (ushort)type);
@@ -37,7 +37,7 @@ namespace Game.Tests.Teams
 		public void ACampWarriorLeavesCombatAndIsCured()
 		{
 			EnterWorld(40);
-			OpenActivity(ActivityType.ACTIVITY_TYPE_CAMP_WAR);   // as an operator's line would
+			OpenActivity(ActivityType.ACTIVITY_TYPE_CAMP_WAR);   // as the operator's line does
 			PickCompetitive(5);
 			Run("click EnterBtn");
 			Until(() => Shown("UICampWarWindow") && Says("当前血量: 100/100"), "the camp war");
@@ -82,7 +82,7 @@ namespace Game.Tests.Teams
 			PickCompetitive(1);
 			Run("click EnterBtn");
 			Until(() => Shown("UIDefendMainWindow"), "the invasion's main screen");
-			uint obj = Activity.AddInvader(Server, 10002, 250, 250).Obj;   // as an operator's line would
+			uint obj = Activity.AddInvader(Server, 10002, 250, 250).Obj;   // as the operator's line does
 			PortalColliderComponent portal = null;
 			Until(() => (portal = System.Array.Find(UnityEngine.Object.FindObjectsOfType<PortalColliderComponent>(), p => p.TargetID == obj)) != null, "the invader");
 			Tap(portal.transform.position);
@@ -97,7 +97,7 @@ namespace Game.Tests.Teams
 		public void TheTournamentMatchesAWaitingPlayerForABoughtChallenge()
 		{
 			EnterWorld(30);
-			OpenActivity(ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);   // as an operator's line would
+			OpenActivity(ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);   // as the operator's line does
 			using OtherPlayer bear = new OtherPlayer(Server, Seed("other", "Bear", 30));
 			bear.Send(new zenvodor.protocol.c2ss.ReqCrossWarMatchPlayer { match_flag = 1 }.ToBin());
 			Until(() => { lock (Server.Store) return Cross.Waiting(Server.Store).Contains(bear.Character); }, "the waiting player");
@@ -127,7 +127,7 @@ namespace Game.Tests.Teams
 		public void StaminaIsDrunkWhileItsActivityIsOpen()
 		{
 			EnterWorld(25);
-			Activity.Start(Server, (ushort)ActivityType.ACTIVITY_TYPE_DRINK_VP_FIRST);   // as an operator's line would
+			Activity.Start(Server, (ushort)ActivityType.ACTIVITY_TYPE_DRINK_VP_FIRST);   // as the operator's line does
 			Until(() => RewardManager.GetInstance().GetPackageInfo(32001) != null, "the free stamina");
 			zenvodor.protocol.c2ss.ReqJoinActivity drink = new zenvodor.protocol.c2ss.ReqJoinActivity();
 			drink.activity_type = RewardManager.GetInstance().GetPackageInfo(32001).gift_amount;
@@ -217,7 +217,7 @@ namespace Game.Tests.Teams
 		public void TheTournamentIsEnteredByASecondLoginToTheCrossServer()
 		{
 			EnterWorld(30);
-			OpenActivity(ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);   // as an operator's line would
+			OpenActivity(ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);   // as the operator's line does
 			EnterTournament();
 			Assert.True(Net.NetClient.CrossToggle);
 			lock (Server.Store)

@@ -229,7 +229,7 @@ namespace Game.Tests.Teams
 			Run("click " + UI + "UIPropPopUpDlg/Panel/Panel/PanelButtons5/Button1");
 			Until(() => TeamManager.GetInstance().GetMyMemberInfo().badge.badge_items[0] == 70001u && Says("英勇徽章[-] 1级"), "the worn badge");
 
-			Assert.Equal(2, Team.SetLevel(Server, "Wolves", 2).Level);   // as an operator's line would
+			Assert.Equal(2, Team.SetLevel(Server, "Wolves", 2).Level);   // as the operator's line does
 			Until(() => TeamManager.GetInstance().GetMyTeamInformation().level == 2, "the team's level");
 			Run("click ButtonLevelup");
 			Until(() => TeamManager.GetInstance().GetMyMemberInfo().badge.badge_items[0] == 70002u, "the levelled badge");
@@ -243,7 +243,7 @@ namespace Game.Tests.Teams
 		{
 			EnterWorld(20);
 			CreateTeam("Wolves");
-			Team.SetStarStones(Server, Hero, 15);   // as an operator's line would
+			Team.SetStarStones(Server, Hero, 15);   // as the operator's line does
 			TeamFunction(2);
 			Until(() => Shown("UITeamBagWindow") && DBActor.LocalActorInfo.star_stone == 15, "the badge window and the stones");
 			Run("click ButtonLight");
