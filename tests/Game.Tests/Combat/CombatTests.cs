@@ -207,7 +207,6 @@ namespace Game.Tests.Combat
 		[Fact]
 		public void AnInstanceLostAndLeftOpensTheGrowUpWindow()
 		{
-			typeof(LevelNoticeManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			EnterWorld(12);   // (the window is for a level above 8)
 			EnterByConsole(20001);
 			FallToTheMonsters();
