@@ -240,7 +240,7 @@ namespace GameServer
 
 		// NotifyCharModification: each change is its type, its size and its value (little-endian, so
 		// a reader of fewer bytes reads the same value).
-		static void SendModification(Session s, Dictionary<UnitModType, int> mods)
+		internal static void SendModification(Session s, Dictionary<UnitModType, int> mods)
 		{
 			ByteArray buffer = new ByteArray();
 			foreach (KeyValuePair<UnitModType, int> m in mods)

@@ -2,9 +2,8 @@
 // character's, and each level whose total in the game's level table (character_levelup.csv, require_exp_count:
 // the exp gathered by the end of that level) is reached is risen; both go to the client as one modification of
 // the character (NotifyCharModification). An operator (or a test) may set a level outright (Operator.cs).
-using Net;
+using System.Collections.Generic;
 using zenvodor.app.unit;
-using zenvodor.protocol;
 
 namespace GameServer
 {
@@ -37,24 +36,10 @@ namespace GameServer
 
 		static void Send(Session s, Character c, bool levelChanged)
 		{
-			// each change: its type, its size and its value
-			ByteArray mods = new ByteArray();
-			mods.Put((ushort)UnitModType.UMT_exp);
-			mods.Put((byte)4);
-			mods.Put(c.Exp);
+			Dictionary<UnitModType, int> mods = new Dictionary<UnitModType, int> { { UnitModType.UMT_exp, c.Exp } };
 			if (levelChanged)
-			{
-				mods.Put((ushort)UnitModType.UMT_level);
-				mods.Put((byte)2);
-				mods.Put(c.Level);
-			}
-			byte[] data = mods.GetData();
-			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_CHAR_MODIFICATION);
-			bin.Put((ushort)(23 + data.Length));
-			bin.Put(new UnitID((byte)EUnitType.UNITTYPE_PLAYER, 0, c.Id).ToBin());
-			bin.Put((ushort)(levelChanged ? 2 : 1));
-			bin.Put(data);
-			s.Send(bin.GetData());
+				mods[UnitModType.UMT_level] = c.Level;
+			Items.SendModification(s, mods);
 		}
 	}
 }

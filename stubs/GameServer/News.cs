@@ -1,6 +1,6 @@
 // Stand-in of the game server's event news family (see Server.cs): the news that the server posts,
-// listed when the client asks (NotifyActivityMsgList). Post is how one arrives (a test's own call, as
-// the real server's operators are not rebuilt); its picture is a URL, e.g. a file that the portal
+// listed when the client asks (NotifyActivityMsgList). Post is how one arrives (the operator's `news` line,
+// Operator.cs); its picture is a URL, e.g. a file that the portal
 // serves under /assets/. While nothing is posted no list is sent, so the news window stays shut.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

@@ -29,6 +29,17 @@ namespace Game.Tests.Pets
 			Until(() => Shown("UIActivityWindow") && Says("怪物入侵"), "the competitive calendar");
 			Run("click Activity" + index);
 		}
+
+		/// <summary>The 1v1 queue joined: the arena of the competitive calendar, its PvP window and its 1v1 button.</summary>
+		protected void Join1v1()
+		{
+			PickCompetitive(2);
+			Run("click EnterBtn");
+			Until(() => Shown("UIArenaWindow"), "the arena window");
+			Run("click GVGBtn");
+			Until(() => Shown("UIGVGWindow"), "the PvP window");
+			Run("click 1v1Btn");
+		}
 	}
 
 	/// <summary>Jobs 37–40 from a new character at the pet level (the operator's `level` line): getting a pet (and its

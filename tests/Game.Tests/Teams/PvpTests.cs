@@ -34,12 +34,7 @@ namespace Game.Tests.Teams
 			Character bear = other.Character;
 			other.Send(new zenvodor.protocol.c2ss.ReqPVPGroupJoin { pvp_type = 0 }.ToBin());
 			Until(() => { lock (Server.Store) return Arena.Queues(Server.Store)[0].Contains(bear); }, "the other player queued");
-			PickCompetitive(2);
-			Run("click EnterBtn");
-			Until(() => Shown("UIArenaWindow"), "the arena window");
-			Run("click GVGBtn");
-			Until(() => Shown("UIGVGWindow"), "the PvP window");
-			Run("click 1v1Btn");
+			Join1v1();
 			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingGVGState && ly.Game.GetInstance().MainInterface.PlayerSet.Values.OfType<Robot>().Any(r => r.UID.obj_idx == bear.Id), "the match with its rival");
 			Until(() => ly.Game.GetInstance().GetFSM().GetCurState().GetChild().GetID() == (uint)PlayingState.eInPlaying, "the fight");
 			Run("click ExitInstanceBtn");

@@ -358,12 +358,7 @@ namespace Game.Tests.Teams
 		public void A1v1QueueIsJoinedAndCancelled()
 		{
 			EnterWorld(28);
-			PickCompetitive(2);
-			Run("click EnterBtn");
-			Until(() => Shown("UIArenaWindow"), "the arena window");
-			Run("click GVGBtn");
-			Until(() => Shown("UIGVGWindow"), "the PvP window");
-			Run("click 1v1Btn");
+			Join1v1();
 			Until(() => Queued(), "the 1v1 queue");
 			Run("click " + UI + "UIGVGWindow/Matching/Info/CancelMatchBtn");
 			Until(() => !Queued(), "the cancelled queue");
