@@ -5,8 +5,9 @@
 // server's rules: the tournament is in its battle period while the stand-in holds the cross score war open
 // (Activity.Start), the camps go by the order of the first match, a character has the challenges it bought, and the
 // betting time, the elimination's players and the hall of fame's winners are an operator's.
-// The stand-in serves as the cross server too: entering the tournament's field while the cross war runs sends the
-// character there, with an account and password made for it, which the login family then answers.
+// The stand-in serves as the cross server too: entering the hall of fame, or the tournament's field while the cross war
+// runs, sends the character there, with an account and password made for it, which the login family then answers; when
+// that login ends, the home login takes the character back to the map it left.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -39,6 +40,7 @@ namespace GameServer
 		static readonly ConditionalWeakTable<Character, HashSet<byte>> sWorshipped = new ConditionalWeakTable<Character, HashSet<byte>>();
 		static readonly ConditionalWeakTable<Character, Account> sCrossAccounts = new ConditionalWeakTable<Character, Account>();
 		static readonly ConditionalWeakTable<Store, HashSet<Character>> sInRoom = new ConditionalWeakTable<Store, HashSet<Character>>();
+		static readonly ConditionalWeakTable<Character, StrongBox<uint>> sHome = new ConditionalWeakTable<Character, StrongBox<uint>>();
 
 		public static void Register(Server server)
 		{
@@ -117,22 +119,37 @@ namespace GameServer
 			});
 		}
 
-		// A transfer of a home login to the tournament's field while the cross war runs: the character goes to the
-		// cross server, and the account and password of its second login are sent instead of the scene.
-		public static bool SendAway(Session s)
+		// A transfer of a home login from the map `from` to the hall of fame, or to the tournament's field while the cross
+		// war runs: the character goes to the cross server, and the account and password of its second login are sent
+		// instead of the scene.
+		public static bool SendAway(Session s, uint from)
 		{
 			HashSet<ushort> open = Activity.Open(s.Server.Store);
 			Account cross;
-			if (s.Character.Scene != kScene || (sCrossAccounts.TryGetValue(s.Character, out cross) && s.Account == cross)
-				|| !(open.Contains((ushort)ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR) || open.Contains((ushort)ActivityType.ACTIVITY_TYPE_CROSS_4_RANK_WAR)
-				|| open.Contains((ushort)ActivityType.ACTIVITY_TYPE_CROSS_1_RANK_WAR)))
+			if ((s.Character.Scene != kScene && s.Character.Scene != kHallOfFame) || (sCrossAccounts.TryGetValue(s.Character, out cross) && s.Account == cross)
+				|| (s.Character.Scene == kScene && !(open.Contains((ushort)ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR) || open.Contains((ushort)ActivityType.ACTIVITY_TYPE_CROSS_4_RANK_WAR)
+				|| open.Contains((ushort)ActivityType.ACTIVITY_TYPE_CROSS_1_RANK_WAR))))
 				return false;
+			sHome.GetValue(s.Character, k => new StrongBox<uint>()).Value = from;
 			cross = CrossAccount(s.Server.Store, s.Character);
 			ByteArray bin = Wire.Header(ws2c.kMSGIDX_NOTIFY_CROSS_SERVER);
 			bin.Put(cross.Login, 33);
 			bin.Put(cross.PasswordMD5, 33);
 			s.Send(bin.GetData());
 			return true;
+		}
+
+		// A cross login that ends (the client's leaving closes it): the home login, still open, takes the character back
+		// to the map it left, with its details as on entering the game (the client cleared them on leaving).
+		public static void SendHome(Session s)
+		{
+			StrongBox<uint> home;
+			Session h;
+			if (s.Character == null || !IsCrossAccount(s.Account) || !sHome.TryGetValue(s.Character, out home)
+				|| (h = s.Server.Online(s.Character)) == null)
+				return;
+			s.Character.Scene = home.Value;
+			World.OnEnterScene(h, null);
 		}
 
 		// Once the tournament's scene is loaded: its period (or the elimination's round), the elimination's players and

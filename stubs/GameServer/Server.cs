@@ -166,6 +166,7 @@ namespace GameServer
 		{
 			Combat.LeaveView(this);
 			Closed = true;
+			Cross.SendHome(this);
 		}
 
 		public void OnDataReply(byte[] data)

@@ -38,7 +38,7 @@ namespace GameServer
 		}
 
 		// The character's details, then the scene it stands in.
-		static void OnEnterScene(Session s, ByteArray bin)
+		internal static void OnEnterScene(Session s, ByteArray bin)
 		{
 			if (s.Character == null)
 				return;
@@ -94,9 +94,10 @@ namespace GameServer
 			req.FromBin(bin);
 			bin.Get_(out req.dst_scene_type_idx);
 			Combat.LeaveView(s);
+			uint from = s.Character.Scene;
 			s.Character.Scene = req.dst_scene_type_idx;
 			s.Character.Flags |= (uint)ActorMyFlags.NEWFLAG_HAVEN_PLAYER;
-			if (!Cross.SendAway(s))
+			if (!Cross.SendAway(s, from))
 				SendScene(s);
 		}
 

@@ -39,6 +39,7 @@ namespace Game.Tests.Console
 			Assert.Equal(1008u, ly.Game.GetInstance().CurSceneTypeID);
 		}
 
+		// The hall of fame is on the cross server; leaving it ends that login and the home server takes the player back.
 		[Fact]
 		public void HofShowsTheWinnersAndOneIsWorshipped()
 		{
@@ -48,6 +49,8 @@ namespace Game.Tests.Console
 			Until(() => Shown("UICrossWorshipWindow") && Says("苹果0"), "the winner's place and server");
 			Run("click ButtonWorship0");
 			Until(() => Cross.Worshipped(Hero).Contains(1), "the worship");
+			Run("click ButtonClose");
+			Until(() => Shown("UIMainmapWindow") && ly.Game.GetInstance().CurSceneTypeID == 1001u, "the main map");
 		}
 
 		// With no cross-server session, stopping it closes the one connection there is: the home server's.

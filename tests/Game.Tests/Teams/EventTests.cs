@@ -212,7 +212,8 @@ namespace Game.Tests.Teams
 				Assert.Contains(Hero, Cross.InRoom(Server.Store));
 		}
 
-		// The login window points the cross server at the server that the start names (this stand-in).
+		// The login window points the cross server at the server that the start names (this stand-in); leaving ends that
+		// login and the home server takes the player back to the map it left.
 		[Fact]
 		public void TheTournamentIsEnteredByASecondLoginToTheCrossServer()
 		{
@@ -224,6 +225,7 @@ namespace Game.Tests.Teams
 				Assert.Same(Hero, Server.Online(Cross.CrossAccount(Server.Store, Hero)).Character);
 			Run("click ButtonClose");
 			Assert.False(Net.NetClient.CrossToggle);
+			Until(() => Shown("UIMainmapWindow") && ly.Game.GetInstance().CurSceneTypeID == 1001u, "the main map");
 		}
 	}
 }
