@@ -9,7 +9,8 @@
 // to the character's, the drawn item one of its items, the finished slot the map table's transport to it), a
 // time-limited one runs out after the table's time, relive and bought time are granted, and the finished instances
 // are held and sent at each scene entry; a sped-up auto-clear ends at once with the table's rewards for each run.
-// Not the real server's rules: no monster moves, stars, costs or bag space are worked out here.
+// The stamina of an entry, relive, bought time and the speed-up cost what the client's windows name.
+// Not the real server's rules: no monster moves, stars or bag space are worked out here.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,16 +41,18 @@ namespace GameServer
 		}
 
 		// What the stand-in holds of a character's instances: the map it came from, and the instance that it
-		// auto-clears (0 for none) with the runs asked for; the instance map and slot of the one it is in, the monsters
-		// reported dead there, the time-limit clock, the finished slots of each instance map; the living monsters by the
-		// client's number, the monsters' pace, and whether they wait (the player dead or out of time).
+		// auto-clears (0 for none) with the runs asked for and their end; the instance map and slot of the one it is in,
+		// the monsters reported dead there, the relives and times bought there, the time-limit clock, the finished slots
+		// of each instance map; the living monsters by the client's number, the monsters' pace, and whether they wait
+		// (the player dead or out of time).
 		public class Hook
 		{
 			public uint City;
 			public uint Instance;
 			public uint Count;
+			public DateTime Ends;
 			public byte Map, Slot;
-			public int Killed;
+			public int Killed, Relives, TimesBought;
 			public System.Threading.Timer Clock;
 			public readonly byte[,] Finished = new byte[30, 15];
 			public readonly Dictionary<uint, Foe> Foes = new Dictionary<uint, Foe>();
@@ -111,6 +114,7 @@ namespace GameServer
 			Hook hook = HookOf(s.Character);
 			hook.Instance = req.instance_type_idx;
 			hook.Count = req.hook_count;
+			hook.Ends = DateTime.UtcNow.AddSeconds(hook.Count * kSecondsPerRun);
 			// RepStartInstanceHook: the instance, the runs left and their time
 			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_START_INSTANCE_HOOK);
 			rep.Put(hook.Instance);
@@ -129,12 +133,15 @@ namespace GameServer
 			s.Send(new PackBaseSTC(ss2c.KMSGIDX_NOTIFY_STOP_INSTANCE_HOOK).ToBin());
 		}
 
-		// A speed-up ends the auto-clear at once: each run asked for brings the table's rewards and its items.
+		// A speed-up ends the auto-clear at once, for the bound gold that UIInstanceHookWindow asks (one a minute left, a
+		// part minute counted whole): each run asked for brings the table's rewards and its items.
 		static void OnSpeedUpHook(Session s, ByteArray bin)
 		{
 			if (s.Character == null)
 				return;
 			Hook hook = HookOf(s.Character);
+			if (!Items.Pay(s, (int)Math.Ceiling(Math.Max(0, (hook.Ends - DateTime.UtcNow).TotalSeconds) / 60)))
+				return;
 			XmlElement hard = Hard(hook.Instance);
 			for (uint run = 0; hard != null && run < hook.Count; run++)
 			{
@@ -158,7 +165,11 @@ namespace GameServer
 			return (XmlElement)doc.SelectSingleNode("/root/maps/map/transport[" + where + "]");
 		}
 
-		// UIInstDescWindow's enter: the character is taken into the instance of that slot, as a transfer does.
+		// The stamina that UIInstDescWindow names for an instance's first difficulty.
+		static readonly short[] sStamina = { 10, 10, 20, 40 };
+
+		// UIInstDescWindow's enter: the character is taken into the instance of that slot, as a transfer does, for its
+		// stamina.
 		static void OnBattle(Session s, ByteArray bin)
 		{
 			if (s.Character == null)
@@ -169,8 +180,15 @@ namespace GameServer
 			bin.Get_(out req.slot_idx);
 			bin.Get_(out req.src_hole_idx);
 			XmlElement t = Transport(string.Format("../@ID='{0}' and @ID='{1}'", req.map_idx, req.slot_idx));
-			if (t != null)
-				Transfer(s, uint.Parse(t.GetAttribute("instance")), req.src_hole_idx);
+			XmlElement hard = t == null ? null : Hard(uint.Parse(t.GetAttribute("instance")));
+			int id = hard == null ? -1 : int.Parse(hard.GetAttribute("ID"));
+			short stamina = id >= 0 && id < sStamina.Length ? sStamina[id] : (short)0;
+			Goods g = Items.Of(s.Character);
+			if (t == null || g.Vp < stamina)
+				return;
+			g.Vp -= stamina;
+			Items.SendMoney(s);
+			Transfer(s, uint.Parse(t.GetAttribute("instance")), req.src_hole_idx);
 		}
 
 		// The instance's players as RepPVEGameStart carries them: here the character alone.
@@ -183,7 +201,7 @@ namespace GameServer
 			}
 			Character c = s.Character;
 			Hook hook = HookOf(c);
-			hook.Killed = 0;
+			hook.Killed = hook.Relives = hook.TimesBought = 0;
 			XmlElement t = Transport(string.Format("@instance='{0}'", c.Scene));
 			hook.Map = t != null ? byte.Parse(((XmlElement)t.ParentNode).GetAttribute("ID")) : byte.MaxValue;
 			hook.Slot = t != null ? byte.Parse(t.GetAttribute("ID")) : byte.MaxValue;
@@ -365,7 +383,8 @@ namespace GameServer
 			s.Send(rep.GetData());
 		}
 
-		// Relive where the client asks, with the time of the limit again (none for an instance without one).
+		// Relive where the client asks, with the time of the limit again (none for an instance without one), for the
+		// bound gold that the fail window names: 10 for each relive there so far and the next.
 		static void OnRelive(Session s, ByteArray bin)
 		{
 			if (s.Character == null || s.Character.Scene < kFirstInstance)
@@ -379,29 +398,42 @@ namespace GameServer
 			req.position.FromBin(bin);
 			XmlElement hard = Hard(s.Character.Scene);
 			uint time = hard != null && hard.GetAttribute("is_time_limit") == "1" ? uint.Parse(hard.GetAttribute("use_time")) : 0;
-			if (time > 0)
-				RunClock(s, time);
-			HookOf(s.Character).Waiting = false;
+			Hook hook = HookOf(s.Character);
+			bool paid = Items.Pay(s, (hook.Relives + 1) * 10);
+			if (paid)
+			{
+				hook.Relives++;
+				if (time > 0)
+					RunClock(s, time);
+				hook.Waiting = false;
+			}
 			// RepPlayerRelive: the unit, success, the time given, where
 			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_PLAYER_RELIVE);
 			rep.Put(req.role_id.ToBin());
-			rep.Put((byte)1);
+			rep.Put((byte)(paid ? 1 : 0));
 			rep.Put(time);
 			rep.Put(req.position.ToBin());
 			s.Send(rep.GetData());
 		}
 
-		// Bought time: the three minutes that the reward window offers, on a new clock.
+		// Bought time: the three minutes that the reward window offers, on a new clock, for the bound gold it names: 10 for
+		// each time bought there so far and the next.
 		const uint kBoughtSeconds = 180;
 
 		static void OnBuyTime(Session s, ByteArray bin)
 		{
 			if (s.Character == null || s.Character.Scene < kFirstInstance)
 				return;
-			RunClock(s, kBoughtSeconds);
-			HookOf(s.Character).Waiting = false;
+			Hook hook = HookOf(s.Character);
+			bool paid = Items.Pay(s, (hook.TimesBought + 1) * 10);
+			if (paid)
+			{
+				hook.TimesBought++;
+				RunClock(s, kBoughtSeconds);
+				hook.Waiting = false;
+			}
 			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_BUY_TIME);
-			rep.Put((byte)1);
+			rep.Put((byte)(paid ? 1 : 0));
 			rep.Put(kBoughtSeconds);
 			s.Send(rep.GetData());
 		}

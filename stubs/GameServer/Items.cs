@@ -238,6 +238,20 @@ namespace GameServer
 				{ UnitModType.UMT_high_raffle_times, g.HighRaffles } });
 		}
 
+		// A price in gold that the client's window names, taken from the bound gold first and then the gold, and the
+		// money shown; false (nothing taken) when both together fall short.
+		public static bool Pay(Session s, int cost)
+		{
+			Goods g = Of(s.Character);
+			if (g.BindGold + g.Gold < cost)
+				return false;
+			int bound = Math.Min(cost, g.BindGold);
+			g.BindGold -= bound;
+			g.Gold -= cost - bound;
+			SendMoney(s);
+			return true;
+		}
+
 		// NotifyCharModification: each change is its type, its size and its value (little-endian, so
 		// a reader of fewer bytes reads the same value).
 		internal static void SendModification(Session s, Dictionary<UnitModType, int> mods)
@@ -408,12 +422,8 @@ namespace GameServer
 			int cost = 0;
 			for (int i = g.Unlocked - ItemDefines.INIT_INVENTORY_SLOT_COUNT; i < g.Unlocked - ItemDefines.INIT_INVENTORY_SLOT_COUNT + count && i < 64; i++)
 				cost += sSlotPrices[i / 8];
-			if (g.BindGold + g.Gold < cost)
+			if (!Pay(s, cost))
 				return;
-			int bound = Math.Min(cost, g.BindGold);
-			g.BindGold -= bound;
-			g.Gold -= cost - bound;
-			SendMoney(s);
 			g.Unlocked = (ushort)Math.Min(g.Bag.Length, g.Unlocked + count);
 			ByteArray reply = Wire.Header(ss2c.kMSGIDX_NOTIFY_BAG_UNLOCK);
 			reply.Put(group);

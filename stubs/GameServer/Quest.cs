@@ -3,8 +3,9 @@
 // as its next) and the daily quests (type 3); an accepted quest is done at once when the table asks nothing to
 // complete it, otherwise once a paid auto-finish is asked; a committed one is finished and its next quest may be
 // accepted; an abandoned one may be accepted again; a refresh offers every daily not accepted again. At each
-// scene entry the lists are sent, with the finished instances (both go to the client's quest manager). Not the
-// real server's rules: no kills or talks are counted, no rewards but the exp given (Level.cs) and no costs taken.
+// scene entry the lists are sent, with the finished instances (both go to the client's quest manager). A commit
+// gives the table's rewards (the exp through Level.cs), and the paid finish and the refresh take the gold that the
+// quest window names. Not the real server's rules: no kills or talks are counted.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Net;
@@ -166,7 +167,7 @@ namespace GameServer
 			book.Active.Remove(quest);
 			book.Finished.Add(quest);
 			SendRemove(s, quest, 0);
-			Level.AddExp(s, Exp(quest, s.Character.Level));
+			Level.AddExp(s, Reward(s, quest));
 			ushort next = ushort.Parse(Table().Select(quest.ToString(), "next_quest_idx"));
 			if (next != 0 && Table().RecordExist(next.ToString()))
 			{
@@ -175,25 +176,37 @@ namespace GameServer
 			}
 		}
 
-		const string kExpReward = "0";   // QuestRewardType.eReward_exp
-
-		// The exp rewards of a quest, as the client's quest info works them out from the table's four values and the
-		// level: (a * level * level + b * level + c) * d.
-		static int Exp(ushort quest, int level)
+		// The rewards of a quest as the client's quest info names them (QuestRewardType): gold, bound gold and an item
+		// (of the character's class when the table checks it; its second value the amount) by the first of the table's
+		// four values, silver and exp as worked out from the four and the level: (a * level * level + b * level + c) * d.
+		// All but the exp are given here; the exp is returned.
+		static int Reward(Session s, ushort quest)
 		{
 			csv.Table t = Table();
 			string key = quest.ToString();
-			int exp = 0, count;
+			Goods g = Items.Of(s.Character);
+			int level = s.Character.Level, exp = 0, count;
 			int.TryParse(t.Select(key, "reward_count"), out count);
 			for (int i = 0; i < count; i++)
 			{
-				if (t.Select(key, "reward_" + i + "_type") != kExpReward)
-					continue;
+				string type = t.Select(key, "reward_" + i + "_type");
 				float[] v = new float[4];
 				for (int j = 0; j < 4; j++)
 					float.TryParse(t.Select(key, "reward_" + i + "_value_" + j), out v[j]);
-				exp += (int)((v[0] * level * level + v[1] * level + v[2]) * v[3]);
+				int value = (int)((v[0] * level * level + v[1] * level + v[2]) * v[3]);
+				if (type == "0")
+					exp += value;
+				else if (type == "1")
+					g.Gold += (int)v[0];
+				else if (type == "2")
+					g.BindGold += (int)v[0];
+				else if (type == "3")
+					g.Silver += value;
+				else if (type == "5" && v[0] != 0 && (t.Select(key, "reward_check_vocation") != "1"
+					|| Items.Table("item_template").Select(((uint)v[0]).ToString(), "need_vacation") == s.Character.Vocation.ToString()))
+					Items.Give(s, (uint)v[0], (ushort)System.Math.Max(1, v[1]));
 			}
+			Items.SendMoney(s);
 			return exp;
 		}
 
@@ -209,6 +222,8 @@ namespace GameServer
 			SendStatus(s, quest, 0);
 		}
 
+		const int kFinishPrice = 20, kRefreshPrice = 10;   // the gold that the quest window asks
+
 		// The paid auto-finish of an accepted daily: it is done.
 		static void OnAutoFinish(Session s, ByteArray bin)
 		{
@@ -217,7 +232,7 @@ namespace GameServer
 			ushort quest = Requested(s, bin);
 			Book book = Of(s.Character);
 			byte status;
-			if (!book.Active.TryGetValue(quest, out status) || status != kAccepted)
+			if (!book.Active.TryGetValue(quest, out status) || status != kAccepted || !Items.Pay(s, kFinishPrice))
 				return;
 			book.Active[quest] = kDone;
 			SendStatus(s, quest, kDone);
@@ -227,7 +242,7 @@ namespace GameServer
 		// unaccepted ones first).
 		static void OnRefresh(Session s, ByteArray bin)
 		{
-			if (s.Character == null)
+			if (s.Character == null || !Items.Pay(s, kRefreshPrice))
 				return;
 			Book book = Of(s.Character);
 			foreach (ushort q in Firsts())

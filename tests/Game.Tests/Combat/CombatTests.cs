@@ -102,13 +102,15 @@ namespace Game.Tests.Combat
 			Assert.True(Shown("UIInstDescWindow"));
 		}
 
-		/// <summary>The description of the map's first (or another) hole enters its instance.</summary>
+		/// <summary>The description of the map's first (or another) hole enters its instance, for the stamina it names.</summary>
 		void EnterInstance(int hole = 0, uint instance = 20001)
 		{
 			OpenInstance(hole);
+			Assert.Equal("10", Label("PowerCostLabel"));
 			Run("click EnterInstBtn");
 			Until(() => Game().GetFSM().GetCurState() is PlayingInstanceState && Shown("UIInstanceWindow"), "the instance");
 			Assert.Equal(instance, mHero.Scene);
+			Assert.Equal(90, GameServer.Items.Of(mHero).Vp);
 		}
 
 		[Fact]
@@ -202,6 +204,7 @@ namespace Game.Tests.Combat
 			Until(() => Says("10绑定金币[-]立即复活"), "the relive offer");
 			Run("click ReliveBtn");
 			Until(() => !Game().GetLocalPlayer().IsDead() && !Shown("UIInstRewardWindow"), "the relive");
+			Until(() => DBActor.LocalActorInfo.bind_gold == 90, "the relive's price");
 		}
 
 		[Fact]
@@ -227,6 +230,7 @@ namespace Game.Tests.Combat
 			Until(() => Says("10绑定金币[-]购买3分钟时间"), "the time over");
 			Run("click BuyTimeBtn");
 			Until(() => !Shown("UIInstRewardWindow") && Game().GetFSM().GetCurState() is PlayingInstanceState, "the resumed instance");
+			Assert.Equal(90, GameServer.Items.Of(mHero).BindGold);
 			Start.Frames(90);
 			Assert.False(Shown("UIInstRewardWindow"));
 		}
@@ -242,8 +246,10 @@ namespace Game.Tests.Combat
 			Until(() => Says("加速"), "the auto-clear");
 			Assert.Equal(20001u, GameServer.Instance.HookOf(mHero).Instance);
 			Run("click BtnSpdup");
+			Assert.Contains("1绑定金币", Notice());
 			Run("click OkBtn");
 			Until(() => Says("人物+100"), "the results");
+			Until(() => DBActor.LocalActorInfo.bind_gold == 99, "the speed-up's price");
 			Until(() => Says("开始挂机"), "the end of the auto-clear");
 		}
 

@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests.Combat
 {
 	/// <summary>The quests of the quest window (issue 17's quest part): a daily quest accepted, abandoned, finished
-	/// at a price, committed, and offered again by a refresh.</summary>
+	/// at a price, committed for its reward, and offered again by a paid refresh.</summary>
 	[Collection("Engine")]
 	public class QuestTests : Server.ServerTest
 	{
@@ -50,13 +50,17 @@ namespace Game.Tests.Combat
 			Assert.Contains("20", Notice());
 			Run("click OkBtn");
 			Until(() => Says("完成任务"), "the finished quest");
+			Assert.Equal(80, DBActor.LocalActorInfo.bind_gold);   // the 20 gold, from the bound gold first
 			Run("click " + Button("完成任务"));
 			Until(() => !Says("【日常】"), "the committed quest");
 			Assert.Contains((ushort)101, GameServer.Quest.Of(hero).Finished);
+			Until(() => DBActor.LocalActorInfo.gold == 1050, "the reward's 50 gold");
 			Run("click RefreshBtn");
 			Assert.Contains("刷新日常任务", Notice());
 			Run("click OkBtn");
 			Until(() => Says("接受任务"), "the daily quest offered again");
+			Assert.Equal(70, DBActor.LocalActorInfo.bind_gold);
+			Assert.Equal(70, GameServer.Items.Of(hero).BindGold);
 		}
 	}
 }
