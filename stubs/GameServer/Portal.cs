@@ -151,13 +151,15 @@ namespace GameServer
 			return Reply(s.ToString());
 		}
 
-		// auth is base64 of "serverRealmID=..&userName=..&hash=..". With a password (iOS) the account must
-		// exist and match; without one the platform SDK has signed the user in, and the account is made on
-		// first use. The answer names this server and a token that the game login then proves.
+		// auth is base64 of "serverRealmID=..&userName=..&hash=..", or a vendor's ticket names the user. With a
+		// password (iOS) the account must exist and match; without one the platform SDK has signed the user in, and
+		// the account is made on first use. The answer names this server and a token that the game login then proves.
 		private string Login(NameValueCollection q)
 		{
 			NameValueCollection auth = HttpUtility.ParseQueryString(Encoding.UTF8.GetString(Convert.FromBase64String(q["auth"] ?? "")));
-			string name = auth["userName"];
+			// 360's code or UC's sid, a ticket of the vendor sign-in stand-in (VendorAccount.Ticket), names its account
+			string ticket = !string.IsNullOrEmpty(q["code"]) ? q["code"] : q["sessionid"] ?? "";
+			string name = ticket.IndexOf('-') > 0 ? Encoding.UTF8.GetString(Convert.FromHexString(ticket.Substring(0, ticket.IndexOf('-')))) : auth["userName"];
 			if (string.IsNullOrEmpty(name))
 				name = !string.IsNullOrEmpty(q["uid"]) ? q["uid"] : "player_" + auth["hash"];
 			Store store = mServer.Store;

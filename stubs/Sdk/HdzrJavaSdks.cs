@@ -1,6 +1,6 @@
 // Stand-ins for the publishers' Java SDK classes that ly.SDKBelravel, ly.SDK360 and ly.SDKUC
 // reach through AndroidJavaClass (see stubs/UnityEngine/AndroidJava.cs), under their Java names.
-// Sign-in answers with VendorAccount.Name; a payment is taken and never paid. The 360 and UC quit
+// Sign-in answers with VendorAccount.Name (360's code and UC's sid are its tickets); a payment is taken and never paid. The 360 and UC quit
 // (the SDK's quit dialog, confirmed) calls the game back on its Main object.
 namespace com.belravel.ent.hdzr
 {
@@ -52,7 +52,7 @@ namespace com.belravel.ent.hdzr
 		public void login()
 		{
 			mLogined = mInit && VendorAccount.CanSignIn;
-			mCode = mLogined ? System.Guid.NewGuid().ToString("N") : null;
+			mCode = mLogined ? VendorAccount.Ticket() : null;
 		}
 		public void switchAccount() { mLogined = false; mCode = null; login(); }
 		public bool isLogined() { return mLogined; }
@@ -85,7 +85,7 @@ namespace com.belravel.ent.hdzr
 		}
 		public static void login(bool enableGameAccount, string gameAccountTitle)
 		{
-			sSid = sInit && VendorAccount.CanSignIn ? System.Guid.NewGuid().ToString("N") : null;
+			sSid = sInit && VendorAccount.CanSignIn ? VendorAccount.Ticket() : null;
 		}
 		public static void logout() { sSid = null; }
 		public static bool islogin() { return sSid != null; }

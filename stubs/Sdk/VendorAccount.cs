@@ -14,6 +14,13 @@ public static class VendorAccount
 
 	public static bool CanSignIn { get { return !string.IsNullOrEmpty(Name); } }
 
+	/// <summary>A new sign-in ticket (360's authorization code, UC's sid), which the vendor's service would check for the
+	/// game's portal: the signed-in name in hex, '-', a part of its own. The portal stand-in reads the name back.</summary>
+	public static string Ticket()
+	{
+		return System.Convert.ToHexString(System.Text.Encoding.UTF8.GetBytes(Name)) + "-" + System.Guid.NewGuid().ToString("N");
+	}
+
 	/// <summary>A stable numeric user id for the signed-in name, as a vendor's account id.</summary>
 	public static long Uid
 	{

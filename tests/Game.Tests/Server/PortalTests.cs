@@ -101,14 +101,17 @@ namespace Game.Tests.Server
 			Until(() => account.PasswordMD5 == AssetManager.GetMD5("pw2"), "the new password");
 		}
 
-		[Fact]
-		public void APlatformSdkSignInIsListedThisServerAndLogsIn()
+		[Theory]
+		[InlineData("EP_360")]
+		[InlineData("EP_UC")]
+		public void APlatformSdkSignInIsListedThisServerAndLogsInAsTheVendorsAccount(string platform)
 		{
 			VendorAccount.Name = "vendor";
-			Open("--platform", "EP_360", "--device", "Android");
+			Open("--platform", platform, "--device", "Android");
 			Until(() => Shown("UICreateActor"), "character creation");
 			Assert.Single(Server.Store.Accounts);
-			Assert.Equal(ly.Game.GetInstance().Account, Server.Store.Accounts[0].Name);
+			Assert.Equal("vendor", Server.Store.Accounts[0].Name);
+			Assert.Equal("vendor", ly.Game.GetInstance().Account);
 		}
 	}
 }
