@@ -27,6 +27,7 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_CLEAR_PET_FEED_CD, OnClearFeedCd);
 			server.On(c2ss.kMSGIDX_REQ_STAR_UP_PET, OnStarUp);
 			server.On(c2ss.kMSGIDX_REQ_LEVELUP_PET_INHESION, OnLevelupInhesion);
+			server.On(c2ss.kMSGIDX_REQ_PET_AVATARS_LIST, OnAvatarsList);
 		}
 
 		// The character's pet, or null before it has one.
@@ -82,6 +83,17 @@ namespace GameServer
 					pet.star_level = byte.Parse(avatars.Select(row, "star_level"));
 			}
 			SendBaseInfo(s, pet);
+		}
+
+		// The avatars that the character holds for its pet (the window of its looks): the pet's own, kept for good.
+		static void OnAvatarsList(Session s, ByteArray bin)
+		{
+			PetInfoForClient pet = s.Character == null ? null : Of(s.Character);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_PET_AVATARS_LIST);
+			rep.Put((ushort)(pet == null ? 0 : 1));
+			if (pet != null)
+				rep.Put(new PetAvatarObjectInfo { avatar_idx = pet.avatar_idx }.ToBin());
+			s.Send(rep.GetData());
 		}
 
 		// A training of the six inner skills, paid as PetDef.foster_cost_value names (silver for the normal one,

@@ -76,6 +76,12 @@ namespace Game.Tests.Pets
 			Assert.Equal(1002u, GameServer.Pets.Of(Hero).avatar_idx);
 			Assert.Equal(1002u, PetManager.GetInstance().PetInfo.avatar_idx);
 			Assert.True(Says("雷鹰"));
+			// the window of its looks lists the one the character holds, worn
+			Run("click UIRoot(Clone)/Camera/UIPetMainWindow/Panel/ButtonChangeDisplay");
+			string look = "UIRoot(Clone)/Camera/UIPetShowWindow/Panel/PanelProp/TableProp/PageGrid/PetInfo_0/";
+			Until(() => Shown("UIPetShowWindow") && Label(look + "CommonButton/Label") == "已装备", "the pet's looks");
+			Assert.Equal("雷鹰", Label(look + "Name"));
+			Assert.False(Says("岩龟"));   // the other starters' pads are hidden
 		}
 
 		/// <summary>Biscuits (the first attribute's food) sent by the operator's `mail` line and taken in the notice window.</summary>
