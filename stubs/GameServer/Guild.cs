@@ -153,12 +153,16 @@ namespace GameServer
 			GuildRecord g = Add(s.Server.Store, Encoding.UTF8.GetString(req.guild_name).TrimEnd('\0'), s.Character);
 			foreach (GuildRecord other in Of(s.Server.Store))
 				other.Applicants.Remove(s.Character);
-			ByteArray data = Wire.Header(ss2c.kMSGIDX_NOTIFY_CHAR_GUILD_DATA);
-			PutInfo(data, g);
-			PutMember(data, g, s.Character);
-			s.Send(data.GetData());
+			SendJoined(s);
+		}
+
+		// The guild that the character has founded or been taken into, and his place in it, as on entering the world;
+		// then the guild itself, on which the client turns from the guild list to the guild window.
+		static void SendJoined(Session s)
+		{
+			OnEnterScene(s);
 			ByteArray info = Wire.Header(ws2c.kMSGIDX_NOTIFY_CHAR_GUILD_INFO);
-			PutInfo(info, g);
+			PutInfo(info, MyGuild(s));
 			s.Send(info.GetData());
 		}
 
@@ -268,7 +272,7 @@ namespace GameServer
 				g.Members.Add(c);
 				Session joined = s.Server.Online(c);
 				if (joined != null)
-					OnEnterScene(joined);
+					SendJoined(joined);
 				SendListInfo(s, g);
 			}
 			if (req.rank_idx == 1)
@@ -373,14 +377,15 @@ namespace GameServer
 		}
 
 		// The next level of a guild skill type (its first, type * 1000 + 1, when none is researched), for the fund
-		// and at the guild level that guild_skill_template names.
+		// and at the guild level that guild_skill_template names, by a rank whose rights (GuildDef) hold the research
+		// (0x20, as UIGuildSkillWindow checks it).
 		static void OnSkillResearch(Session s, ByteArray bin)
 		{
 			GuildRecord g = MyGuild(s);
 			c2ws.ReqGuildSkillResearch req = new c2ws.ReqGuildSkillResearch();
 			req.FromBin(bin);
 			bin.Get_(out req.skill_type);
-			if (g == null || g.Leader != s.Character)
+			if (g == null || (zenvodor.app.guild.GuildDef.GetGuildMemberRights(RankOf(g, s.Character)) & 0x20) == 0)
 				return;
 			uint now = g.Skills.Find(k => k / 1000 == req.skill_type);
 			uint next = now == 0 ? req.skill_type * 1000 + 1 : uint.Parse(SkillColumn(now, "next_skill_idx") ?? "0");

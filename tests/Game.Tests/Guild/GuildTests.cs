@@ -108,6 +108,23 @@ namespace Game.Tests.Guild
 		const string Item = "UIRoot(Clone)/Camera/UIGuildListWindow/Panel/PanelView/PanelTable/Item00001/";
 
 		[Fact]
+		public void AnApplicantTakenInWhileHisListIsOpenTurnsToTheGuildWindow()
+		{
+			GameServer.Character bear = Seed("bear", "Bear", 18);
+			GameServer.GuildRecord knights = GameServer.Guild.Add(Server.Store, "Knights", bear);
+			EnterWorld(18);
+			using Teams.OtherPlayer leader = new Teams.OtherPlayer(Server, bear);
+			Run("click TeamBtn");
+			Until(() => Shown("UIGuildListWindow") && Says("申请加入"), "the guild list");
+			Run("click " + Item + "ButtonOp");
+			Until(() => knights.Applicants.Contains(Hero), "the application");
+			// the leader's manager window passes him (UIGuildManagerWindow's pass: a member's rank)
+			leader.Send(new zenvodor.protocol.c2ws.ReqGuildAdminAppoint { char_idx = Hero.Id, rank_idx = 4 }.ToBin());
+			Until(() => Shown("UIGuildWindow") && !Shown("UIGuildListWindow"), "the guild window");
+			Assert.Equal((byte)4, GuildManager.GetInstance().GetMyMemberInfo().rank_idx);
+		}
+
+		[Fact]
 		public void AGuildOfTheListIsAppliedToAndCancelled()
 		{
 			GameServer.Character ally = Seed("ally", "Ally", 18);
@@ -246,11 +263,17 @@ namespace Game.Tests.Guild
 		const string Skill = "UIRoot(Clone)/Camera/UIGuildSkillWindow/Panel/";
 
 		[Fact]
-		public void AResearchedSkillIsLearnt()
+		public void AViceLeadersResearchedSkillIsLearnt()
 		{
-			Found();
-			Donate("Gold", "100");
-			Until(() => GuildManager.GetInstance().GetMyGuildInfo().fund == 500, "the donation");
+			EnterWorld(18, hero =>
+			{
+				GameServer.GuildRecord knights = GameServer.Guild.Add(Server.Store, "Knights", Seed("bear", "Bear", 18));
+				knights.Members.Add(hero);
+				knights.Ranks[hero] = 2;   // as the leader's appointment leaves him
+				knights.Fund = knights.Contributed[hero] = 500;   // as his donation of 100 gold leaves them
+			});
+			Run("click TeamBtn");
+			Until(() => Shown("UIGuildWindow") && GuildManager.GetInstance().GetMyMemberInfo() != null, "the guild window");
 			Run("click " + Window + "PanelBaseInfo/PanelButtons/3ButtonSkill");
 			Until(() => Shown("UIGuildSkillWindow"), "the skill window");
 			Run("click " + Skill + "CheckboxStudy");
