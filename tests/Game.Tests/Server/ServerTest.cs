@@ -81,6 +81,7 @@ namespace Game.Tests.Server
 				GC.SuppressFinalize(CrossEliminateManager.mInstance);  // its finaliser would unsubscribe from the new game
 			CrossEliminateManager.mInstance = null;
 			DBActor.LocalActorInfo = null;
+			GameInitState.HavenInitUCSDK = false;
 			DBActor.OnPlayerInfoCallback = null;
 			UIMyDragObject.mCanDragSwitch = false;
 			SetStatic(typeof(PlayerPrefs), "sValues");
