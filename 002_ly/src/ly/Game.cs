@@ -2731,7 +2731,7 @@ namespace ly
             EP_91_ANDROID = 6,
             EP_MI = 7,
             EP_UC = 8,
-            EP_PC = 9,
+            EP_PC = EP_None,
 
             // KEEP BEG! android
 			EP_BELRAVEL_Android_1 = 11,

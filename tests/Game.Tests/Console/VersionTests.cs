@@ -38,7 +38,7 @@ namespace Game.Tests.Console
 		public void AClientBelowTheServersVersionIsSentToTheDownloadPage()
 		{
 			string url = "http://127.0.0.1/download/client.zip";
-			File.WriteAllText(mAssets + "/ClientInfo.bytes", "ClientVersion=9.9.9\nClientUrl_9=" + url + "\n");
+			File.WriteAllText(mAssets + "/ClientInfo.bytes", "ClientVersion=9.9.9\nClientUrl_0=" + url + "\n");
 			File.WriteAllText(mAssets + "/ClientUpdateCfg.bytes", "ClientUpdateEnable=1\n");
 			File.WriteAllText(mAssets + "/changelog.txt", "<b>9.9.9</b>");
 			OpenPackage();

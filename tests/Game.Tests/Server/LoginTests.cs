@@ -95,6 +95,7 @@ namespace Game.Tests.Server
 			Run("click OkBtn");
 			Until(() => Shown("UILoginWindow"), "the login window");
 
+			Run("type PasswordLabel secret");
 			Run("click Button_Enter");
 			Until(() => Shown("UISelectActor"), "character selection again");
 			UIManager.GetInstance().CreateWindow("UISettingWindow").Show();
@@ -104,14 +105,22 @@ namespace Game.Tests.Server
 		}
 
 		[Fact]
-		public void AWrongPasswordIsRefused()
+		public void AWrongPasswordIsRefusedAndTheRightOneLogsIn()
 		{
 			Server.Store.AddAccount("tester", null, AssetManager.GetMD5("right"));
-			Open("--mode", "Editor,Net", "--platform", "EP_None", "--account", "tester", "--password", "wrong");
-			Start.Frames(5);
-			ly.Game.GetInstance().Login();
+			Open();
+			Until(() => Shown("UILoginWindow"), "login window");
+			Run("type AccountLabel tester");
+			Run("type PasswordLabel wrong");
+			Run("click Button_Enter");
 			Until(() => Notice() == "登录失败!", "the login failure");
 			Assert.Null(Server.Online(Server.Store.Accounts[0]));
+
+			Run("click OkBtn");
+			Run("type PasswordLabel \b\b\b\b\bright");
+			Run("click Button_Enter");
+			Until(() => Shown("UICreateActor"), "character creation");
+			Assert.Single(Server.Store.Accounts);
 		}
 
 		[Fact]
