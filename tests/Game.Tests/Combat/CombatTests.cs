@@ -126,7 +126,11 @@ namespace Game.Tests.Combat
 			Until(() => { x = me.Trans.position.x; Run("key D 5"); return Held.Moves > moves; }, "the walk");
 			Until(() => Held.Pos.x == (int)(me.Trans.position.x * 100), "the walk's stop");
 			Assert.True(me.Trans.position.x < x);
-			// the attack axis ("Command0", the key J of the project's input settings) held for a few frames
+			// the jump axis ("Command1", K) alone jumps; K then the attack axis ("Command0", J) held for a few frames attacks
+			Run("key K");
+			Until(() => me.IsJumping() && me.Trans.position.y > 0, "the jump");
+			Until(() => me.IsGrounded() && !me.IsJumping() && !me.IsPlayingGrounded(), "the landing");
+			Run("key K");
 			Run("key J 5");
 			Until(() => Held.Skills > 0, "the skill start");
 			Assert.Equal(201001u, Held.LastSkill);
