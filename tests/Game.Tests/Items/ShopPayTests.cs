@@ -33,13 +33,18 @@ namespace Game.Tests.Items
 		public void AStarChartIsBoughtAndDrawnForAPrizeOfTheRaffle()
 		{
 			const string Raffle = "UIRoot(Clone)/Camera/UIRaffleWindow/";
-			EnterWorld(30);
+			EnterWorld(27);
 			Run("click MallBtn");
 			Assert.Equal("[ffffff]占星图[-]", Label(Shop + "Item4/LabelName"));
 			Run("click " + Shop + "Item4");
 			Run("click " + PopUp + "PanelButtons5/Button1");
 			Until(() => ly.ItemManager.GetInstance().GetItemCount(300110u) == 1, "the chart bought");
 			Run("click ButtonBag");
+			Run("click " + Bag + "PanelProp/TableProp/PanelPage0/Item5");
+			Run("click " + PopUp + "PanelButtons5/Button1");
+			Until(() => Says("角色28级开放占星。"), "the raffle's level gate");
+			GameServer.Operator.Run(Server, "level Hero 30");
+			Until(() => ly.DBActor.LocalActorInfo.level == 30, "level 30");
 			Run("click " + Bag + "PanelProp/TableProp/PanelPage0/Item5");
 			Run("click " + PopUp + "PanelButtons5/Button1");
 			Until(() => Shown("UIRaffleWindow"), "the raffle");
