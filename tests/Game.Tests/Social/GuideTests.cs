@@ -6,7 +6,8 @@ using Xunit;
 
 namespace Game.Tests.Social
 {
-	/// <summary>Job 71: the tutorials. The first instance shows the control guide in the hint window; holding the
+	/// <summary>Job 71: the tutorials. The village head shows a new character the quest hint, and (on a device: the
+	/// joystick is read only outside the editor) the first instance shows the control guide in the hint window; holding the
 	/// joystick finishes it, and the guide's progress is saved to the server. A window guide starts on low stamina.</summary>
 	[Collection("Engine")]
 	public class GuideTests : SocialTest
@@ -19,18 +20,19 @@ namespace Game.Tests.Social
 			Combat.CombatTests.ResetQuestManagers();
 		}
 
-		/// <summary>On a device: the joystick is read only outside the editor.</summary>
-		void EnterNetWorld()
+		[Fact]
+		public void TheQuestHintAtTheVillageHeadAndTheControlGuideOfTheFirstInstanceIsDoneByHoldingTheJoystick()
 		{
-			Hero = Seed("tester", "Hero", 12);
+			Hero = Seed("tester", "Hero", 1);
+			Hero.Flags = 0;   // (as created: never in the world yet)
 			LogIn("tester", "--mode", "Net");
 			PickFirstCharacter();
-		}
-
-		[Fact]
-		public void TheControlGuideOfTheFirstInstanceIsDoneByHoldingTheJoystick()
-		{
-			EnterNetWorld();
+			Until(() => Says("初到青石镇"), "the first quest");
+			Run("click TaskChaseBtn");
+			Until(() => Shown("UIHintWindow") && Shown().Contains("UIHintWindow/TopPoint/Tween/Text: 点这里接受任务。"), "the quest hint");
+			Run("click UIRoot(Clone)/Camera/UINpcTaskWindow/Task_0/TaskBtn");
+			Run("click AcceptTaskBtn");
+			Until(() => !Shown("UIHintWindow"), "the quest hint's end");
 			// a tap on the instance portal: the player walks into it
 			Tap(Object.FindObjectsOfType<PortalColliderComponent>().Single(p => p.TargetID == 0).transform.position);
 			Until(() => Shown("UIInstanceMapWindow"), "the instance map");
