@@ -206,6 +206,7 @@ namespace Game.Tests.Combat
 			Until(() => Says("10绑定金币[-]立即复活"), "the relive offer");
 			Run("click ReliveBtn");
 			Until(() => !Game().GetLocalPlayer().IsDead() && !Shown("UIInstRewardWindow"), "the relive");
+			Until(() => Game().GetLocalPlayer().IsInvincible, "the relive protection");
 		}
 
 		[Fact]
