@@ -233,6 +233,7 @@ namespace Game.Tests.Teams
 			Until(() => TeamManager.GetInstance().GetMyTeamInformation().level == 2, "the team's level");
 			Run("click ButtonLevelup");
 			Until(() => TeamManager.GetInstance().GetMyMemberInfo().badge.badge_items[0] == 70002u, "the levelled badge");
+			Until(() => Says("英勇徽章[-] 2级") && Says("已达到最高等级"), "the levelled badge's name and its top level");
 			lock (Server.Store)
 				Assert.Equal(70002u, MyTeam().BadgesOf(Hero)[0]);
 		}
