@@ -7,14 +7,21 @@ public class UIInput : MonoBehaviour
 {
 	public delegate void OnSubmit(string inputString);
 
-	public UILabel label;
 	public OnSubmit onSubmit;
 
+	UILabel mLabel;
 	string mText = "";
 
-	void Awake()
+	/// <summary>The label given, else the first one found on or below the input when it is first needed (a placeholder
+	/// grows its children after the input).</summary>
+	public UILabel label
 	{
-		if (label == null) label = GetComponentInChildren<UILabel>();
+		get
+		{
+			if (mLabel == null) mLabel = GetComponentInChildren<UILabel>();
+			return mLabel;
+		}
+		set { mLabel = value; }
 	}
 
 	/// <summary>The text, kept in the label when there is one (so text written to the label is the input's).</summary>

@@ -124,9 +124,8 @@ namespace Game.Tests.Items
 			Assert.Equal(5, Goods.FreeSlot());
 		}
 
-		// The code is typed where the window reads it, its code field's label "Input" (the prefab, art not in the
-		// repo, joins the field to that label). (The package rows' tabs name their targets in the prefab only, so
-		// the reward window lists no package to draw: the VIP window draws one.)
+		// (The package rows' tabs name their targets in the prefab only, so the reward window lists no package to
+		// draw: the VIP window draws one.)
 		[Fact]
 		public void ARedeemedCodeGivesItsPackage()
 		{
@@ -134,7 +133,7 @@ namespace Game.Tests.Items
 			GameServer.Items.Codes(Server.Store)["ABCDEFGH12345678"] = 2;   // as the operator's `code` line
 			EnterWorld(25);
 			Run("click ButtonReward");
-			Run("type " + Code + "Input/Input ABCDEFGH12345678");
+			Run("type " + Code + "Input ABCDEFGH12345678");
 			Run("click " + Code + "UIRewardItem/ButtonDraw");
 			Until(() => ly.RewardManager.GetInstance().GetPackageInfo(2) != null, "the VIP1 package");
 			Assert.Empty(GameServer.Items.Codes(Server.Store));
