@@ -246,21 +246,41 @@ namespace UnityEngine
 		/// constant beside a read of Object.name in its code): the children it picks by name.</summary>
 		static List<string> NamesAskedFor()
 		{
-			System.Reflection.MethodBase m = null;
+			return NamesAskedFor(Asker());
+		}
+
+		/// <summary>Whether the game's method that asked reads children by their index (Transform.GetChild), and is no walk
+		/// of the tree (a method that calls itself).</summary>
+		internal static bool AskedByIndex()
+		{
+			System.Reflection.MethodBase m = Asker();
+			NamesAskedFor(m);
+			return m != null && sByIndex.Contains(m);
+		}
+
+		static readonly HashSet<System.Reflection.MethodBase> sByIndex = new HashSet<System.Reflection.MethodBase>();
+
+		static System.Reflection.MethodBase Asker()
+		{
 			foreach (System.Diagnostics.StackFrame f in new System.Diagnostics.StackTrace().GetFrames())
 			{
 				System.Reflection.MethodBase caller = f.GetMethod();
 				if (caller == null || caller.DeclaringType == null || caller.DeclaringType.Assembly == typeof(GameObject).Assembly) continue;
-				if (!Library(caller.DeclaringType)) m = caller;
-				break;
+				return Library(caller.DeclaringType) ? null : caller;
 			}
+			return null;
+		}
+
+		static List<string> NamesAskedFor(System.Reflection.MethodBase m)
+		{
 			List<string> names;
 			if (m == null) return new List<string>();
 			if (sNamesAskedFor.TryGetValue(m, out names)) return names;
 			byte[] il = m.GetMethodBody()?.GetILAsByteArray();
 			List<KeyValuePair<int, string>> constants = new List<KeyValuePair<int, string>>();
 			List<int> nameReads = new List<int>();
-			// ldstr (0x72) of a string token (0x70......), call / callvirt (0x28 / 0x6F) of a method token (0x06/0x0A......)
+			bool byIndex = false, walk = false;
+			// ldstr (0x72) of a string token (0x70......), call / callvirt (0x28 / 0x6F) of a method token (0x06/0x0A/0x2B......)
 			for (int i = 0; il != null && i + 4 < il.Length; i++)
 			{
 				int token = BitConverter.ToInt32(il, i + 1);
@@ -268,10 +288,12 @@ namespace UnityEngine
 				{
 					if (il[i] == 0x72 && il[i + 4] == 0x70)
 						constants.Add(new KeyValuePair<int, string>(i, m.Module.ResolveString(token)));
-					else if ((il[i] == 0x28 || il[i] == 0x6F) && (il[i + 4] == 0x06 || il[i + 4] == 0x0A))
+					else if ((il[i] == 0x28 || il[i] == 0x6F) && (il[i + 4] == 0x06 || il[i + 4] == 0x0A || il[i + 4] == 0x2B))
 					{
-						System.Reflection.MethodBase called = m.Module.ResolveMethod(token);
+						System.Reflection.MethodBase called = m.Module.ResolveMethod(token, m.DeclaringType.GetGenericArguments(), m.IsGenericMethod ? m.GetGenericArguments() : null);
 						if (called.Name == "get_name" && called.DeclaringType == typeof(Object)) nameReads.Add(i);
+						byIndex |= called.Name == "GetChild" && called.DeclaringType == typeof(Transform);
+						walk |= called.Module == m.Module && called.MetadataToken == m.MetadataToken;
 					}
 				}
 				catch (Exception)
@@ -283,6 +305,7 @@ namespace UnityEngine
 			{
 				if (c.Value.Length > 0 && c.Value.IndexOf('/') < 0 && nameReads.Exists(at => Math.Abs(at - c.Key) <= 12) && !names.Contains(c.Value)) names.Add(c.Value);
 			}
+			if (byIndex && !walk) sByIndex.Add(m);
 			sNamesAskedFor[m] = names;
 			return names;
 		}

@@ -154,11 +154,23 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount { get { return mChildren.Count; } }
+		bool mCounted;
+
+		/// <summary>A placeholder first counted, while it has no children, by code that reads children by index (not a walk
+		/// of the whole tree) holds its template row, as the prefab's list did (a row grown so holds no list of its own).</summary>
+		public int childCount
+		{
+			get
+			{
+				if (!mCounted && mChildren.Count == 0 && gameObject.mPlaceholder && GameObject.AskedByIndex()) GetChild(0);
+				mCounted = true;
+				return mChildren.Count;
+			}
+		}
 
 		public int GetChildCount()
 		{
-			return mChildren.Count;
+			return childCount;
 		}
 
 		/// <summary>On a placeholder the child just past the last one grows (a prefab's template row); on other objects it is out of range.</summary>
@@ -168,6 +180,7 @@ namespace UnityEngine
 			{
 				GameObject grown = new GameObject(name + index);
 				grown.mPlaceholder = true;
+				grown.transform.mCounted = true;
 				grown.transform.SetParent(this, false);
 			}
 			return mChildren[index];

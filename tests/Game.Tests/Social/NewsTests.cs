@@ -24,12 +24,12 @@ namespace Game.Tests.Social
 			File.WriteAllBytes(mAssets + "/news1.png", new byte[16]);
 			string assets = "http://127.0.0.1:" + Server.PortalPort + "/assets/";
 			GameServer.News.Post(Server, "开服活动", assets + "news1.png", "link|" + assets + "event.html", "去看看");
+			GameServer.News.Post(Server, "充值返利", assets + "news1.png", "charge", "去充值");
 			EnterWorld();
 			Until(() => Shown("UIActivity2Window") && PlayerStart.Find("ButtonEvent").activeInHierarchy, "the news and their picture");
-			// (the placeholder prefab grows its item template only when the window first asks for it, after counting its
-			// items, so the window's second pass hides the item that it filled)
-			Transform item = PlayerStart.Find("Items").transform.Find("Item 0");
-			Assert.Equal("开服活动", item.GetComponentInChildren<UILabel>(true).text);
+			Transform items = PlayerStart.Find("Items").transform;
+			Assert.Equal("开服活动", items.Find("Item 0").GetComponentInChildren<UILabel>().text);
+			Assert.Equal("充值返利", items.Find("Item 1").GetComponentInChildren<UILabel>().text);
 			Assert.Equal("去看看", PlayerStart.Find("ButtonEvent").transform.Find("Label").GetComponent<UILabel>().text);
 
 			Run("click ButtonEvent");
