@@ -8,6 +8,8 @@
 // operator's `mail` line, see Operator.cs). Taking the attachment puts its items into the bag.
 // Rankings: the level ranking lists every character by level; the stand-in keeps no other scores, so
 // in the other rankings nobody is ranked.
+// Shares: the platform of each share that a character reports (ReqShareGift); the client names no gift for it and
+// waits for no answer, so none is sent.
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -55,8 +57,16 @@ namespace GameServer
 			return sFriends.GetValue(c, x => new List<Character>());
 		}
 
+		static readonly ConditionalWeakTable<Character, List<byte>> sShares = new ConditionalWeakTable<Character, List<byte>>();
+
+		public static List<byte> Shares(Character c)
+		{
+			return sShares.GetValue(c, x => new List<byte>());
+		}
+
 		public static void Register(Server server)
 		{
+			server.On(c2ss.kMSGIDX_REQ_SHARE_GIFT, OnShareGift);
 			server.On(c2ss.kMSGIDX_REQ_RELATION_LIST, OnRelationList);
 			server.On(c2ss.kMSGIDX_REQ_RELATION_ADD, OnRelationAdd);
 			server.On(c2ss.kMSGIDX_REQ_AUTO_ADD_FRIEND, OnAutoAddFriend);
@@ -66,6 +76,17 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_SIGN_READ_MAIL, OnReadMail);
 			server.On(c2ss.kMSGIDX_REQ_TAKE_MAIL, OnTakeMail);
 			server.On(c2ss.kMSGIDX_REQ_DELETE_MAIL, OnDeleteMail);
+		}
+
+		// ReqShareGift as the client writes it: the platform (ESharePlatform).
+		static void OnShareGift(Session s, ByteArray bin)
+		{
+			if (s.Character == null)
+				return;
+			new c2ss.ReqShareGift().FromBin(bin);
+			byte platform;
+			bin.Get_(out platform);
+			Shares(s.Character).Add(platform);
 		}
 
 		// ReqChat as the client writes it: type, receiver id and server, the 25-byte receiver name, the text.

@@ -1,5 +1,5 @@
 // Stand-in for the UniShare social-share plugin (Sina Weibo, Tencent Weibo, WeChat), as
-// UIShareWindow calls it. Authorisation answers granted; a share always answers not shared.
+// UIShareWindow calls it. Authorisation answers granted; a share that the user sends answers shared.
 using UnityEngine;
 
 namespace UniShare
@@ -48,11 +48,10 @@ namespace UniShare
 				OnOauthCallBack(Type, true);
 		}
 
-		protected void NotShared()
+		protected void Shared()
 		{
 			ResponseResult res = new ResponseResult();
-			res.returnType = ReturnType.Failed;
-			res.description = "no share service";
+			res.returnType = ReturnType.Share;
 			if (OnCallBack != null)
 				OnCallBack(res);
 		}
@@ -63,7 +62,7 @@ namespace UniShare
 		public static SinaWeibo instance;
 		protected override PlatformType Type { get { return PlatformType.SinaWeibo; } }
 		void Awake() { instance = this; }
-		public void Share(string text) { NotShared(); }
+		public void Share(string text) { Shared(); }
 	}
 
 	public class TencentWeibo : SharePlatform
@@ -71,7 +70,7 @@ namespace UniShare
 		public static TencentWeibo instance;
 		protected override PlatformType Type { get { return PlatformType.TencentWeibo; } }
 		void Awake() { instance = this; }
-		public void Share(string text) { NotShared(); }
+		public void Share(string text) { Shared(); }
 	}
 
 	public class Weixin : SharePlatform
@@ -79,6 +78,6 @@ namespace UniShare
 		public static Weixin instance;
 		protected override PlatformType Type { get { return PlatformType.Weixin; } }
 		void Awake() { instance = this; }
-		public void Share(string title, string text, string imagePath, string url, WXScene scene) { NotShared(); }
+		public void Share(string title, string text, string imagePath, string url, WXScene scene) { Shared(); }
 	}
 }
