@@ -57,6 +57,7 @@ namespace Game.Tests.Teams
 			Until(() => Shown("UITarotWindow") && TarotManager.GetInstance().ActiveIdx == 0, "the tarot cards");
 			Run("click " + UI + "UITarotWindow/Panel/PanelCard/TarotCard0/SpriteActiveEffect");
 			Until(() => TarotManager.GetInstance().ActiveIdx == 1, "the next card");
+			Until(() => ly.ui.UIManager.GetInstance().GetWindow("UITarotWindow").UIObject.transform.Find("Panel/PanelCard/TarotCard1/SpriteActiveEffect").gameObject.activeInHierarchy, "the next card active");
 			Assert.Equal(1, TarotManager.GetInstance().ShowCount);
 			lock (Server.Store)
 				Assert.Contains(GameServer.Items.Of(Hero).Bag, it => it != null && it.Type == 111101u);
