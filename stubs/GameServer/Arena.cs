@@ -28,13 +28,14 @@ namespace GameServer
 		}
 
 		// The rule of a scene as EnterScene names it: an instance's type in the game's instance table
-		// (instance.xml), IRT_GENERAL for a map or a fake scene.
+		// (instance.xml); for a map or a fake scene IRT_MONSTER_INVASION, a rule that is no instance's, which the
+		// client loads as a map (taking the loading screen down) and plays as IRT_GENERAL (Game.ProcessEnterScene).
 		public static byte RuleOf(uint scene)
 		{
 			XmlDocument doc = new XmlDocument();
 			doc.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "XML", "instance.xml"));
 			XmlNode n = doc.SelectSingleNode(string.Format("/instances/instance[@ID='{0}']/@type", scene));
-			return n != null ? byte.Parse(n.Value) : (byte)InstanceRuleType.IRT_GENERAL;
+			return n != null ? byte.Parse(n.Value) : (byte)InstanceRuleType.IRT_MONSTER_INVASION;
 		}
 
 		// The queues of the server that holds store, by pvp_type (0 is 1v1).

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests.Platform
 {
-	/// <summary>Job 14 on 360 and UC: Esc goes to the vendor SDK's quit, whose callback ends the game.</summary>
+	/// <summary>Job 14 on 360 and UC: Esc on the main map goes to the vendor SDK's quit, whose callback ends the game.</summary>
 	public class VendorQuitTests : ServerTest
 	{
 		[Theory]
@@ -15,6 +15,10 @@ namespace Game.Tests.Platform
 			VendorAccount.Name = "vendor";
 			Open("--platform", platform, "--device", "Android");
 			Until(() => Shown("UICreateActor"), "character creation");
+			Run("click Btn_3Mage");
+			Run("type Input_Name Hero");
+			Run("click Button_OK");
+			Until(() => Shown("UIMainmapWindow") && ly.Game.GetInstance().GetLocalPlayer() != null, "the main map");
 
 			Run("key Escape");
 			Assert.True(StandIn.QuitRequested);

@@ -13,7 +13,7 @@ namespace Game.Tests.Server
 		static bool InWorld()
 		{
 			return ly.Game.GetInstance().GetFSM().GetCurState() is PlayingMapState && Shown("UIMainmapWindow")
-				&& ly.Game.GetInstance().GetLocalPlayer() != null;
+				&& ly.Game.GetInstance().GetLocalPlayer() != null && !UIManager.GetInstance().UIMain.BackgroundIsShow;
 		}
 
 		[Fact]

@@ -84,6 +84,7 @@ namespace Game.Tests.Server
 			DBActor.OnPlayerInfoCallback = null;
 			UIMyDragObject.mCanDragSwitch = false;
 			SetStatic(typeof(PlayerPrefs), "sValues");
+			((System.Collections.IDictionary)typeof(com.branevia.AndroidMachine).GetField("sValues", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();   // the Android device's store
 		}
 
 		static void SetStatic(Type t, string field)
