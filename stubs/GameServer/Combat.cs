@@ -74,7 +74,7 @@ namespace GameServer
 			aoi.dir = u.Dir;
 			aoi.player.type_idx = c.TypeId;
 			aoi.player.name = c.Name;
-			aoi.player.hp = aoi.player.hp_max = 100;
+			aoi.player.hp = aoi.player.hp_max = (uint)World.Attribute(c, "hp");
 			aoi.player.level = c.Level;
 			return Wire.ToBin(aoi);
 		}
@@ -226,10 +226,8 @@ namespace GameServer
 			rep.Put(0);      // power_value
 			for (int i = 0; i < 3; i++)
 				rep.Put(0);  // strength, intelligence, stunt
-			rep.Put(100);    // hp, as World gives every unit
-			rep.Put(100);    // hp_max
-			for (int i = 0; i < 12; i++)
-				rep.Put(0);  // critical .. stunt_defence
+			foreach (string a in World.kAttributes)   // hp .. stunt_defence, as World gives them
+				rep.Put(World.Attribute(c, a));
 			rep.Put((byte)0);
 			s.Send(rep.GetData());
 		}

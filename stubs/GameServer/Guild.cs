@@ -31,7 +31,6 @@ namespace GameServer
 		// the fief of the guild war window that each character looked at last (its bids go to it)
 		static readonly ConditionalWeakTable<Character, StrongBox<uint>> sFiefShown = new ConditionalWeakTable<Character, StrongBox<uint>>();
 		const byte kLives = 3;        // the lives of an invader
-		const int kHp = 100;          // his hp, full as World gives it
 
 		public static void Register(Server server)
 		{
@@ -542,7 +541,7 @@ namespace GameServer
 			info.Put(0u);
 			info.Put(kLives);
 			info.Put(0u);
-			info.Put(kHp);
+			info.Put(World.Attribute(s.Character, "hp"));   // his hp, full as World gives it
 			s.Send(info.GetData());
 		}
 

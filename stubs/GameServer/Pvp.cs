@@ -117,7 +117,7 @@ namespace GameServer
 			rep.Put((byte)0);    // not dead
 			PlayerBattleAttr attr = new PlayerBattleAttr();
 			attr.level = c.Level;
-			attr.hp = attr.hp_max = attr.mp = attr.mp_max = 100;
+			World.SetAttributes(attr, c);
 			rep.Put(attr.ToBin());
 			rep.Put((ushort)0);  // no skills of its own beyond its class's
 			for (int i = 0; i < 9; i++)

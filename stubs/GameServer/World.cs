@@ -1,6 +1,9 @@
 // Stand-in of the world server's entry family (see Server.cs): entering the game with a character,
 // its details, the scene it stands in, its own unit once the scene is loaded, and transfers between
-// scenes. Not the real server's rules: any scene asked for is entered.
+// scenes. Not the real server's rules: any scene asked for is entered. A character's attributes (its details, its
+// unit's hp, its battle attributes in an instance or a battle, Pvp.PutPlayer, and another player's panel, Combat.cs)
+// are those of its type's row in the game's actor table (Actor.csv, where each vocation's row is a level-1
+// character's), at any level; its mp is 100.
 using Net;
 using zenvodor.app;
 using zenvodor.app.unit;
@@ -78,7 +81,7 @@ namespace GameServer
 			aoi.unit_idx = new UnitID((byte)EUnitType.UNITTYPE_PLAYER, 0, s.Character.Id);
 			aoi.player.type_idx = s.Character.TypeId;
 			aoi.player.name = s.Character.Name;
-			aoi.player.hp = aoi.player.hp_max = kHp;
+			aoi.player.hp = aoi.player.hp_max = (uint)Attribute(s.Character, "hp");
 			aoi.player.level = s.Character.Level;
 			s.Send(Wire.ToBin(aoi));
 			Combat.EnterView(s);
@@ -100,7 +103,24 @@ namespace GameServer
 				SendScene(s);
 		}
 
-		const int kHp = 100;
+		// The attributes that Actor.csv's columns name (hp_max is its hp), in the order of another player's panel
+		// (CharShowInfoForClient), as ActorInfo and PlayerBattleAttr name their fields.
+		public static readonly string[] kAttributes = { "hp", "hp_max", "critical", "tenacity", "block", "brokenarmour", "dodge",
+			"hit", "physics_attack", "physics_defence", "magic_attack", "magic_defence", "stunt_attack", "stunt_defence" };
+
+		public static int Attribute(Character c, string name)
+		{
+			return int.Parse(Items.Table("Actor").Select(c.TypeId.ToString(), name == "hp_max" ? "hp" : name));
+		}
+
+		// The character's details (ActorInfo) or battle attributes (PlayerBattleAttr): the attributes, and mp 100.
+		public static void SetAttributes(object into, Character c)
+		{
+			foreach (string a in kAttributes)
+				into.GetType().GetField(a).SetValue(into, Attribute(c, a));
+			into.GetType().GetField("mp").SetValue(into, 100);
+			into.GetType().GetField("mp_max").SetValue(into, 100);
+		}
 
 		static void Fill(ActorInfo info, Character c)
 		{
@@ -111,8 +131,7 @@ namespace GameServer
 			info.vocation_type = c.Vocation;
 			info.level = c.Level;
 			info.exp = c.Exp;
-			info.hp = info.hp_max = kHp;
-			info.mp = info.mp_max = kHp;
+			SetAttributes(info, c);
 			info.flags = c.Flags;
 		}
 	}

@@ -132,14 +132,15 @@ namespace Game.Tests.Combat
 			Assert.Equal(201001u, Held.LastSkill);
 		}
 
-		/// <summary>Fights the instance's monsters with the keys (J attacks): walks up to the nearest one, turns
-		/// to it and attacks, until every monster is dead.</summary>
+		/// <summary>Fights the instance's monsters with the keys (J attacks) at a player's pace (the monsters strike at the
+		/// wall clock's): walks up to the nearest one, turns to it and attacks, until every monster is dead.</summary>
 		void FightToTheEnd()
 		{
 			Until(() => Game().MainInterface.ActorSet.Values.OfType<Monster>().Any(), "the monsters");
 			Until(() =>
 			{
 				Actor me = Game().GetLocalPlayer();
+				Assert.False(me.IsDead(), "the player fell");
 				Actor foe = Game().MainInterface.ActorSet.Values.OfType<Monster>().Where(m => !m.IsDead())
 					.OrderBy(m => Mathf.Abs(m.Trans.position.x - me.Trans.position.x)).FirstOrDefault();
 				if (foe == null)
@@ -148,6 +149,7 @@ namespace Game.Tests.Combat
 				Run("key " + (dx > 0 ? "A" : "D") + (Mathf.Abs(dx) > 1.5f ? " 5" : ""));
 				Run("key J 3");
 				Start.Frames(10);
+				System.Threading.Thread.Sleep(500);
 				return false;
 			}, "the monsters dead");
 		}
@@ -161,7 +163,7 @@ namespace Game.Tests.Combat
 		}
 
 		/// <summary>Walks in between the instance's two monsters and stays there, without fighting back, until their blows
-		/// (the stand-in's pace: a few seconds of the wall clock) have killed the player.</summary>
+		/// (the stand-in's pace: about half a minute of the wall clock) have killed the player.</summary>
 		void FallToTheMonsters()
 		{
 			Until(() => Game().MainInterface.ActorSet.Values.OfType<Monster>().Count() == 2, "the monsters");
@@ -169,7 +171,7 @@ namespace Game.Tests.Combat
 			float between = Game().MainInterface.ActorSet.Values.OfType<Monster>().Average(m => m.Trans.position.x);
 			Until(() =>
 			{
-				System.Threading.Thread.Sleep(20);
+				System.Threading.Thread.Sleep(80);
 				if (me.Trans.position.x < between - 0.2f)
 					Run("key A 3");
 				return me.IsDead();
@@ -179,12 +181,12 @@ namespace Game.Tests.Combat
 		[Fact]
 		public void AnInstanceFoughtToItsEndShowsTheRewardDrawsAnItemAndOpensTheNextInstance()
 		{
-			EnterWorld(12);
-			EnterByConsole(20001);
+			EnterWorld(1);
+			EnterInstance();
 			FightToTheEnd();
 			Until(() => Shown("UIInstRewardWindow") && Object.FindObjectsOfType<UILabel>().Any(l => l.name == "ExpLabel" && l.text == "100"), "the reward");
 			Until(() => DBActor.LocalActorInfo.exp == 100, "the exp");
-			Assert.Equal(12, mHero.Level);
+			Assert.Equal(2, mHero.Level);
 			Run("click InstLotteryBtn");
 			Until(() => Says("获得: "), "the drawn item");
 			Run("click ExitInstBtn");
@@ -346,6 +348,7 @@ namespace Game.Tests.Combat
 			zenvodor.app.unit.ActorInfo shown = ItemManager.GetInstance().GetFriendInfo(rival.Id);
 			Assert.Equal("Rival", shown.name);
 			Assert.Equal(20, shown.level);
+			Assert.Equal(50, shown.magic_attack);   // a mage's of Actor.csv, as its own details give it
 		}
 	}
 }
