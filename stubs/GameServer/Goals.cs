@@ -28,7 +28,7 @@ namespace GameServer
 			server.On(c2ss.kMSGIDX_REQ_DRAW_GOAL_REWARD, OnDraw);
 		}
 
-		// Once the character is in the world: every goal's state (NotifyGoalInfoList).
+		// Once the character is in the world, and when its level changes (Level.cs): every goal's state (NotifyGoalInfoList).
 		public static void OnEnterScene(Session s)
 		{
 			csv.Table goals = Items.Table("goal_template");

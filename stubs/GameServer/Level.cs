@@ -1,7 +1,9 @@
 // Stand-in of the game server's experience (see Server.cs): the exp that a reward brings is added to the
 // character's, and each level whose total in the game's level table (character_levelup.csv, require_exp_count:
 // the exp gathered by the end of that level) is reached is risen; both go to the client as one modification of
-// the character (NotifyCharModification). An operator (or a test) may set a level outright (Operator.cs).
+// the character (NotifyCharModification). An operator (or a test) may set a level outright (Operator.cs), at the
+// exp that the table gives its start (the total by the end of the level below). A change of level is told with the
+// goals' state (Goals.cs).
 using System.Collections.Generic;
 using zenvodor.app.unit;
 
@@ -27,6 +29,9 @@ namespace GameServer
 		{
 			lock (server.Store)
 			{
+				int start;   // 0 at level 1 and past the table's last level
+				int.TryParse(Items.Table("character_levelup").Select((level - 1).ToString(), "require_exp_count"), out start);
+				c.Exp = start;
 				c.Level = level;
 				Session s = server.Online(c);
 				if (s != null)
@@ -40,6 +45,8 @@ namespace GameServer
 			if (levelChanged)
 				mods[UnitModType.UMT_level] = c.Level;
 			Items.SendModification(s, mods);
+			if (levelChanged)
+				Goals.OnEnterScene(s);
 		}
 	}
 }

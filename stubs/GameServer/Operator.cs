@@ -1,7 +1,7 @@
 // Stand-in of the game server's operators (see Server.cs): the server state that a player can't make and that the
 // jobs need, set by a line typed on the stand-in's standard input while it runs (Program.cs); tests make the same
 // calls. Each line is a word and its values, split at spaces:
-//   level NAME N                       the character's level (its client is told while it plays)
+//   level NAME N                       the character's level, at the exp of its start (its client is told while it plays)
 //   vip NAME N                         its VIP level (and the gift packages of the levels it reaches)
 //   code CODE PACKAGE                  a gift code, redeemed once for a package of gift_package_template.csv
 //   news CAPTION IMAGE EVENT TEXT      a news item: its picture's URL, its button's event (link|URL, charge or close) and text

@@ -61,6 +61,7 @@ namespace Game.Tests.Items
 		{
 			EnterWorld(25);
 			Run("click UIRoot(Clone)/Camera/UIMainmapWindow/BRAnchor/MenuPanelH/MenuBkH/ButtonPlayer");
+			Assert.Equal("经验值:0/2500", Label("UIRoot(Clone)/Camera/UIActorMainWindow/Panel/LabelExp"));   // the operator's level 25
 			Run("click UIRoot(Clone)/Camera/UIActorMainWindow/Panel/PanelBetter/Button0");
 			UntilServer(g => g.Worn[0] != null && g.Worn[0].Type == 112101, "the sword worn");
 

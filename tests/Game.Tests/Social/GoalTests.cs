@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests.Social
 {
-	/// <summary>Job 67: the goal window, opened from the main map, shows the goals that the server counts, and a done goal's reward is drawn.</summary>
+	/// <summary>Job 67: the goal window, opened from the main map, shows the goals that the server counts (told as they change), and a done goal's reward is drawn.</summary>
 	[Collection("Engine")]
 	public class GoalTests : SocialTest
 	{
@@ -12,6 +12,8 @@ namespace Game.Tests.Social
 		public void ADoneGoalsRewardIsDrawn()
 		{
 			EnterWorld();
+			Assert.Equal("Hero is level 20", GameServer.Operator.Run(Server, "level Hero 20"));
+			Until(() => Singleton<UIGoalMgr>.GetInstance().getInfos()[20001].reward_stat == 1, "the level's goal told");
 			Run("click GoalBtn");
 			Until(() => Shown("UIGoalWindow"), "the goal window");
 			Assert.Equal("5级目标", PlayerStart.Find("lblTitle").GetComponent<UILabel>().text);
@@ -27,7 +29,7 @@ namespace Game.Tests.Social
 
 			Run("click btnRight");
 			Assert.Equal("20级目标", PlayerStart.Find("lblTitle").GetComponent<UILabel>().text);
-			Assert.Equal("12/20", PlayerStart.Find("lblRate").GetComponent<UILabel>().text);
+			Assert.True(PlayerStart.Find("GoalItem20001").transform.Find("btnGetReward").gameObject.activeSelf);
 		}
 	}
 }
