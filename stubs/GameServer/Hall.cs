@@ -136,18 +136,19 @@ namespace GameServer
 			}
 		}
 
-		// The seat is freed and the others hear of it (NotifyGveGroupMemberLeave); the last one out closes the room.
+		// The seat is freed and the others seated hear of it (NotifyGveGroupMemberLeave; the room window closes without waiting
+		// for it); the last one out closes the room.
 		public static void Leave(Session s)
 		{
 			HallRoom r = Mine(s);
 			if (r == null)
 				return;
 			int seat = System.Array.IndexOf(r.Seats, s.Character);
+			r.Seats[seat] = null;
+			r.Status[seat] = 0;
 			ByteArray rep = Wire.Header(19057);
 			rep.Put(s.Character.Id);
 			Team.Tell(s, r.Seats, rep);
-			r.Seats[seat] = null;
-			r.Status[seat] = 0;
 			if (System.Array.TrueForAll(r.Seats, c => c == null))
 				Of(s.Server.Store).Remove(r);
 			else if (r.Leader == s.Character)

@@ -354,14 +354,34 @@ namespace Game.Tests.Teams
 				Assert.Equal(20201u, Hero.Scene);
 		}
 
+		// Job 54 after job 52: the hall's room joined, the hall closed (its button leaves no room) and opened and closed
+		// again; the 1v1 queue's cancel leaves the room too, and the game goes on.
 		[Fact]
-		public void A1v1QueueIsJoinedAndCancelled()
+		public void A1v1QueueIsJoinedAndCancelledAfterAHallRoom()
 		{
 			EnterWorld(28);
+			using OtherPlayer bear = new OtherPlayer(Server, Seed("other", "Bear", 30));
+			bear.Send(new zenvodor.protocol.c2ss.ReqGVEGroupCreate { bind_instance_scene_type_idx = 20201 }.ToBin());
+			Until(() => { lock (Server.Store) return Hall.Of(Server.Store).Count == 1; }, "the other player's room");
+			for (int i = 0; i < 2; i++)
+			{
+				PickCompetitive(0);
+				Run("click EnterBtn");
+				Until(() => Shown("UIHallWindow") && Says("等待中..."), "the hall and its room");
+				if (i == 0)
+					Run("click RoomGrid0(Clone)");
+				Until(() => Shown("UIRoomWindow") == (i == 0), "the room");
+				Run("click " + UI + "UIHallWindow/CloseBtn");
+				Until(() => Shown("UIMainmapWindow") && !Shown("UIHallWindow"), "the main map");
+			}
 			Join1v1();
 			Until(() => Queued(), "the 1v1 queue");
 			Run("click " + UI + "UIGVGWindow/Matching/Info/CancelMatchBtn");
 			Until(() => !Queued(), "the cancelled queue");
+			lock (Server.Store)
+				Assert.DoesNotContain(Hero, Hall.Of(Server.Store)[0].Seats);
+			Start.Frames(10);
+			Assert.False(StandIn.QuitRequested);
 		}
 
 		// The rivals arrive in the arena manager; their slots are children of the window's missing prefab.
