@@ -265,19 +265,25 @@ namespace Game.Tests.Guild
 		[Fact]
 		public void AViceLeadersResearchedSkillIsLearnt()
 		{
+			GameServer.Character bear = Seed("bear", "Bear", 18);
 			EnterWorld(18, hero =>
 			{
-				GameServer.GuildRecord knights = GameServer.Guild.Add(Server.Store, "Knights", Seed("bear", "Bear", 18));
+				GameServer.GuildRecord knights = GameServer.Guild.Add(Server.Store, "Knights", bear);
 				knights.Members.Add(hero);
-				knights.Ranks[hero] = 2;   // as the leader's appointment leaves him
+				knights.Ranks[hero] = 4;   // a plain member, as the leader's pass leaves him
 				knights.Fund = knights.Contributed[hero] = 500;   // as his donation of 100 gold leaves them
 			});
+			using Teams.OtherPlayer leader = new Teams.OtherPlayer(Server, bear);
 			Run("click TeamBtn");
 			Until(() => Shown("UIGuildWindow") && GuildManager.GetInstance().GetMyMemberInfo() != null, "the guild window");
 			Run("click " + Window + "PanelBaseInfo/PanelButtons/3ButtonSkill");
 			Until(() => Shown("UIGuildSkillWindow"), "the skill window");
 			Run("click " + Skill + "CheckboxStudy");
 			Until(() => Says("公会强身(0/1)"), "the skill list");
+			Run("click " + Skill + "PanelRight/ButtonResearch");
+			Until(() => Says("你的职位不能进行公会研究。"), "the rank's refusal");
+			leader.Send(new zenvodor.protocol.c2ws.ReqGuildAdminAppoint { char_idx = Hero.Id, rank_idx = 2 }.ToBin());
+			Until(() => GuildManager.GetInstance().GetMyMemberInfo().rank_idx == 2, "the vice leader");
 			Run("click " + Skill + "PanelRight/ButtonResearch");
 			Until(() => Label(Skill + "PanelRight/LabelSkillName") == "公会强身(1/1)", "the research");
 			Assert.Equal(501001u, GameServer.Guild.Of(Server.Store).Single().Skills.Single());
