@@ -307,7 +307,7 @@ namespace Game.Tests.Guild
 			Assert.False(Shown("UIGuildWarWindow"));
 		}
 
-		/// <summary>A guild's leader enters the guild war from the guild's activities and pages to its second fief.</summary>
+		/// <summary>A guild's leader enters the guild war from the guild's activities, at its first fief.</summary>
 		void EnterWar()
 		{
 			GuildWarManager.SLastSelectID = 0;  // no fief chosen yet, as each run of the program starts
@@ -315,10 +315,9 @@ namespace Game.Tests.Guild
 			Until(() => Shown("UIGuildActivityWindow"), "the guild activities");
 			Run("click " + Activity);
 			Until(() => Shown("UIGuildWarWindow"), "the guild war");
-			Run("click UIRoot(Clone)/Camera/UIGuildWarWindow/PanelRoot/Panels/RightShift/IBShift");
 		}
 
-		const string Fief = "UIRoot(Clone)/Camera/UIGuildWarWindow/PanelRoot/Panels/DragPanel/ScrollPanel/DomainPanel1/";
+		const string Fief = "UIRoot(Clone)/Camera/UIGuildWarWindow/PanelRoot/Panels/DragPanel/ScrollPanel/DomainPanel0/";
 
 		/// <summary>The leader gives his guild a fund of 500 and enters the war.</summary>
 		void EnterWarWithFund()
@@ -362,9 +361,9 @@ namespace Game.Tests.Guild
 			Run("click " + Bids + "IBBidup");
 			Run("type " + Bids + "InputRoot/Input 300");
 			Run("click " + Bids + "InputRoot/IBOK");
-			Until(() => GameServer.Guild.Of(Server.Store).Single().Bids.ContainsKey(2), "the bid");
+			Until(() => GameServer.Guild.Of(Server.Store).Single().Bids.ContainsKey(0), "the bid");
 			// the end of the bidding, which no player brings: the operator's `war` line
-			Assert.Equal("Alpha holds fief 2", GameServer.Operator.Run(Server, "war 2"));
+			Assert.Equal("Alpha holds fief 0", GameServer.Operator.Run(Server, "war 0"));
 			Hero = Seed("tester", "Hero", 35);
 			GameServer.Operator.Run(Server, "vip Hero 3");
 			Relog("tester");

@@ -54,7 +54,7 @@ namespace Game.Tests.Teams
 		public void AGuildWarInvasionIsPlayedAgainstTheDefender()
 		{
 			Character boss = Seed("other", "Boss", 35);
-			GameServer.Guild.Add(Server.Store, "Alpha", boss).Fiefs.Add(2);
+			GameServer.Guild.Add(Server.Store, "Alpha", boss).Fiefs.Add(1);
 			GuildWarManager.SLastSelectID = 0;
 			EnterWorld(35, c => GameServer.Guild.Add(Server.Store, "Knights", c));
 			Run("click TeamBtn");
