@@ -6,6 +6,7 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Net;
+using zenvodor.app.unit;
 using zenvodor.protocol;
 
 namespace GameServer
@@ -75,13 +76,25 @@ namespace GameServer
 			s.Send(rep.GetData());
 		}
 
-		// The waiting incomes are drawn.
+		// The waiting incomes are drawn: the silver of the city's package of gift_package_template.csv (10001 up to
+		// level 30, one more for each 30 levels above, as PolisManager.DrawIncome names it) once for each.
 		static void OnDraw(Session s, ByteArray bin)
 		{
 			if (s.Character == null)
 				return;
 			City city = Of(s.Character);
+			csv.Table gifts = Items.Table("gift_package_template");
+			string package = ((city.Level - 1) / 30 + 10001).ToString();
+			Goods g = Items.Of(s.Character);
+			for (int i = 0; i < 8; i++)
+			{
+				int amount;
+				if (gifts.Select(package, "gift_item_type_" + i) == "1" && gifts.Select(package, "gift_item_idx_" + i) == ((int)UnitModType.UMT_silver).ToString()
+					&& int.TryParse(gifts.Select(package, "amount_value_" + i), out amount))
+					g.Silver += amount * city.Incomes;
+			}
 			city.Incomes = 0;
+			Items.SendMoney(s);
 			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_DRAW_POLIS_INCOME);
 			rep.Put(city.Incomes);
 			s.Send(rep.GetData());

@@ -44,6 +44,9 @@ namespace Game.Tests.Teams
 			Until(() => PolisManager.GetInstance().GetPolisInfo().haved_draw_income_count == 0, "the drawn income");
 			lock (Server.Store)
 				Assert.Equal(0, Polis.Of(Hero).Incomes);
+			// the city's package (10001) once for the one income
+			Until(() => Says("封魔收获: 银币[ff0000]1000[-]") && DBActor.LocalActorInfo.silver == 5000, "the income's silver");
+			Assert.Equal(5000, GameServer.Items.Of(Hero).Silver);
 		}
 
 		[Fact]
