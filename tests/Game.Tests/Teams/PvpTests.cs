@@ -36,6 +36,8 @@ namespace Game.Tests.Teams
 			Until(() => { lock (Server.Store) return Arena.Queues(Server.Store)[0].Contains(bear); }, "the other player queued");
 			Join1v1();
 			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingGVGState && ly.Game.GetInstance().MainInterface.PlayerSet.Values.OfType<Robot>().Any(r => r.UID.obj_idx == bear.Id), "the match with its rival");
+			// the rival keeps the placeholder aura that Robot adds (aura.csv's 100000001, of type 0)
+			Assert.True(ly.Game.GetInstance().MainInterface.PlayerSet.Values.OfType<Robot>().Single(r => r.UID.obj_idx == bear.Id).AuraCtrl.IsAuraEffective(0));
 			Until(() => ly.Game.GetInstance().GetFSM().GetCurState().GetChild().GetID() == (uint)PlayingState.eInPlaying, "the fight");
 			Run("click ExitInstanceBtn");
 			Run("click OkBtn");
