@@ -265,19 +265,25 @@ namespace Game.Tests.Guild
 		[Fact]
 		public void AViceLeadersResearchedSkillIsLearnt()
 		{
+			GameServer.Character bear = Seed("bear", "Bear", 18);
 			EnterWorld(18, hero =>
 			{
-				GameServer.GuildRecord knights = GameServer.Guild.Add(Server.Store, "Knights", Seed("bear", "Bear", 18));
+				GameServer.GuildRecord knights = GameServer.Guild.Add(Server.Store, "Knights", bear);
 				knights.Members.Add(hero);
-				knights.Ranks[hero] = 2;   // as the leader's appointment leaves him
+				knights.Ranks[hero] = 4;   // a plain member, as the leader's pass leaves him
 				knights.Fund = knights.Contributed[hero] = 500;   // as his donation of 100 gold leaves them
 			});
+			using Teams.OtherPlayer leader = new Teams.OtherPlayer(Server, bear);
 			Run("click TeamBtn");
 			Until(() => Shown("UIGuildWindow") && GuildManager.GetInstance().GetMyMemberInfo() != null, "the guild window");
 			Run("click " + Window + "PanelBaseInfo/PanelButtons/3ButtonSkill");
 			Until(() => Shown("UIGuildSkillWindow"), "the skill window");
 			Run("click " + Skill + "CheckboxStudy");
 			Until(() => Says("公会强身(0/1)"), "the skill list");
+			Run("click " + Skill + "PanelRight/ButtonResearch");
+			Until(() => Says("你的职位不能进行公会研究。"), "the rank's refusal");
+			leader.Send(new zenvodor.protocol.c2ws.ReqGuildAdminAppoint { char_idx = Hero.Id, rank_idx = 2 }.ToBin());
+			Until(() => GuildManager.GetInstance().GetMyMemberInfo().rank_idx == 2, "the vice leader");
 			Run("click " + Skill + "PanelRight/ButtonResearch");
 			Until(() => Label(Skill + "PanelRight/LabelSkillName") == "公会强身(1/1)", "the research");
 			Assert.Equal(501001u, GameServer.Guild.Of(Server.Store).Single().Skills.Single());
@@ -301,7 +307,7 @@ namespace Game.Tests.Guild
 			Assert.False(Shown("UIGuildWarWindow"));
 		}
 
-		/// <summary>A guild's leader enters the guild war from the guild's activities and pages to its second fief.</summary>
+		/// <summary>A guild's leader enters the guild war from the guild's activities, at its first fief.</summary>
 		void EnterWar()
 		{
 			GuildWarManager.SLastSelectID = 0;  // no fief chosen yet, as each run of the program starts
@@ -309,10 +315,9 @@ namespace Game.Tests.Guild
 			Until(() => Shown("UIGuildActivityWindow"), "the guild activities");
 			Run("click " + Activity);
 			Until(() => Shown("UIGuildWarWindow"), "the guild war");
-			Run("click UIRoot(Clone)/Camera/UIGuildWarWindow/PanelRoot/Panels/RightShift/IBShift");
 		}
 
-		const string Fief = "UIRoot(Clone)/Camera/UIGuildWarWindow/PanelRoot/Panels/DragPanel/ScrollPanel/DomainPanel1/";
+		const string Fief = "UIRoot(Clone)/Camera/UIGuildWarWindow/PanelRoot/Panels/DragPanel/ScrollPanel/DomainPanel0/";
 
 		/// <summary>The leader gives his guild a fund of 500 and enters the war.</summary>
 		void EnterWarWithFund()
@@ -356,9 +361,9 @@ namespace Game.Tests.Guild
 			Run("click " + Bids + "IBBidup");
 			Run("type " + Bids + "InputRoot/Input 300");
 			Run("click " + Bids + "InputRoot/IBOK");
-			Until(() => GameServer.Guild.Of(Server.Store).Single().Bids.ContainsKey(2), "the bid");
+			Until(() => GameServer.Guild.Of(Server.Store).Single().Bids.ContainsKey(0), "the bid");
 			// the end of the bidding, which no player brings: the operator's `war` line
-			Assert.Equal("Alpha holds fief 2", GameServer.Operator.Run(Server, "war 2"));
+			Assert.Equal("Alpha holds fief 0", GameServer.Operator.Run(Server, "war 0"));
 			Hero = Seed("tester", "Hero", 35);
 			GameServer.Operator.Run(Server, "vip Hero 3");
 			Relog("tester");

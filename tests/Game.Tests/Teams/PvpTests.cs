@@ -36,6 +36,8 @@ namespace Game.Tests.Teams
 			Until(() => { lock (Server.Store) return Arena.Queues(Server.Store)[0].Contains(bear); }, "the other player queued");
 			Join1v1();
 			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingGVGState && ly.Game.GetInstance().MainInterface.PlayerSet.Values.OfType<Robot>().Any(r => r.UID.obj_idx == bear.Id), "the match with its rival");
+			// the rival keeps the placeholder aura that Robot adds (aura.csv's 100000001, of type 0)
+			Assert.True(ly.Game.GetInstance().MainInterface.PlayerSet.Values.OfType<Robot>().Single(r => r.UID.obj_idx == bear.Id).AuraCtrl.IsAuraEffective(0));
 			Until(() => ly.Game.GetInstance().GetFSM().GetCurState().GetChild().GetID() == (uint)PlayingState.eInPlaying, "the fight");
 			Run("click ExitInstanceBtn");
 			Run("click OkBtn");
@@ -54,7 +56,7 @@ namespace Game.Tests.Teams
 		public void AGuildWarInvasionIsPlayedAgainstTheDefender()
 		{
 			Character boss = Seed("other", "Boss", 35);
-			GameServer.Guild.Add(Server.Store, "Alpha", boss).Fiefs.Add(2);
+			GameServer.Guild.Add(Server.Store, "Alpha", boss).Fiefs.Add(1);
 			GuildWarManager.SLastSelectID = 0;
 			EnterWorld(35, c => GameServer.Guild.Add(Server.Store, "Knights", c));
 			Run("click TeamBtn");
