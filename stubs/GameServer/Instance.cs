@@ -5,11 +5,13 @@
 // monsters' hits and works out their damage; the monsters, which that client gives no AI in an ordinary instance,
 // are driven here: each that the table places uses its first skill (Actor.csv) where the table places it, turned to
 // the player, at the pace of MonsterAI's fight, while the player lives and has time. The instance is won once the
-// client has reported dead every monster that the instance's table places (the reward is the table's, its exp added
-// to the character's, the drawn item one of its items, the finished slot the map table's transport to it), a
+// client has reported dead every monster that the instance's table places (the reward is the table's, its exp and
+// silver added to the character's, the drawn item one of its items or all for the table's gold, the time taken since
+// it began to play, the finished slot the map table's transport to it), a
 // time-limited one runs out after the table's time, relive and bought time are granted, and the finished instances
-// are held and sent at each scene entry; a sped-up auto-clear ends at once with the table's rewards for each run.
-// The stamina of an entry, relive, bought time and the speed-up cost what the client's windows name.
+// are held and sent at each scene entry; a sped-up auto-clear ends at once with the table's rewards and items for each
+// run. The stamina of an entry and of the auto-clear's runs, relive, bought time and the speed-up cost what the
+// client's windows name.
 // Not the real server's rules: no monster moves, stars or bag space are worked out here.
 using System;
 using System.Collections.Generic;
@@ -42,7 +44,7 @@ namespace GameServer
 
 		// What the stand-in holds of a character's instances: the map it came from, and the instance that it
 		// auto-clears (0 for none) with the runs asked for and their end; the instance map and slot of the one it is in,
-		// the monsters reported dead there, the relives and times bought there, the time-limit clock, the finished slots
+		// when it began to play, the monsters reported dead there, the relives and times bought there, the time-limit clock, the finished slots
 		// of each instance map; the living monsters by the client's number, the monsters' pace, and whether they wait
 		// (the player dead or out of time).
 		public class Hook
@@ -52,6 +54,7 @@ namespace GameServer
 			public uint Count;
 			public DateTime Ends;
 			public byte Map, Slot;
+			public DateTime Began;
 			public int Killed, Relives, TimesBought;
 			public System.Threading.Timer Clock;
 			public readonly byte[,] Finished = new byte[30, 15];
@@ -102,7 +105,8 @@ namespace GameServer
 
 		const uint kSecondsPerRun = 60;
 
-		// UIInstanceHookWindow's start: the runs asked for are taken on, with their time.
+		// UIInstanceHookWindow's start: the runs asked for are taken on, with their time, for the stamina that it names
+		// (the table's hook_vp a run).
 		static void OnStartHook(Session s, ByteArray bin)
 		{
 			if (s.Character == null)
@@ -111,6 +115,13 @@ namespace GameServer
 			req.FromBin(bin);
 			bin.Get_(out req.instance_type_idx);
 			bin.Get_(out req.hook_count);
+			XmlElement hard = Hard(req.instance_type_idx), run = hard == null ? null : hard["hook"];
+			int stamina = run == null ? 0 : int.Parse(run.GetAttribute("hook_vp")) * (int)req.hook_count;
+			Goods g = Items.Of(s.Character);
+			if (g.Vp < stamina)
+				return;
+			g.Vp -= (short)stamina;
+			Items.SendMoney(s);
 			Hook hook = HookOf(s.Character);
 			hook.Instance = req.instance_type_idx;
 			hook.Count = req.hook_count;
@@ -151,7 +162,7 @@ namespace GameServer
 				rep.Put(0);
 				rep.Put(int.Parse(hard.GetAttribute("silver")));
 				rep.Put(int.Parse(hard.GetAttribute("honor")));
-				Won(s, rep, hard);
+				Won(s, rep, hard, true);
 			}
 			OnStopHook(s, bin);
 		}
@@ -235,6 +246,7 @@ namespace GameServer
 				return;
 			}
 			s.Send(new PackBaseSTC(ss2c.kMSGIDX_REP_PVE_GAME_SCENE_LOADED).ToBin());
+			HookOf(s.Character).Began = DateTime.UtcNow;
 			XmlElement hard = Hard(s.Character.Scene);
 			if (hard != null && hard.GetAttribute("is_time_limit") == "1")
 				RunClock(s, uint.Parse(hard.GetAttribute("use_time")));
@@ -340,7 +352,7 @@ namespace GameServer
 			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_GAME_END);
 			rep.Put((byte)0);
 			rep.Put((byte)1);
-			rep.Put(0u);         // time
+			rep.Put((uint)(DateTime.UtcNow - hook.Began).TotalSeconds);
 			rep.Put(0);          // stars
 			rep.Put(0);          // combo
 			rep.Put(0);          // times attacked
@@ -350,11 +362,12 @@ namespace GameServer
 			rep.Put(int.Parse(hard.GetAttribute("honor")));
 			for (int i = 0; i < 4; i++)
 				rep.Put(0);      // stuff, team exp, honor points, star stones
-			Won(s, rep, hard);
+			Won(s, rep, hard, false);
 		}
 
-		// A won result's end: success, the hard level's items, one of each; sent, and its exp given.
-		static void Won(Session s, ByteArray rep, XmlElement hard)
+		// A won result's end: success, the hard level's items, one of each (given here for an auto-clear's run, drawn
+		// after a fight); sent, and its exp and silver given.
+		static void Won(Session s, ByteArray rep, XmlElement hard, bool given)
 		{
 			XmlNodeList items = hard.SelectNodes("items/item");
 			rep.Put((byte)1);
@@ -363,12 +376,17 @@ namespace GameServer
 			{
 				rep.Put(uint.Parse(item.GetAttribute("type_idx")));
 				rep.Put((ushort)1);
+				if (given)
+					Items.Give(s, uint.Parse(item.GetAttribute("type_idx")), 1);
 			}
 			s.Send(rep.GetData());
+			Items.Of(s.Character).Silver += int.Parse(hard.GetAttribute("silver"));
+			Items.SendMoney(s);
 			Level.AddExp(s, int.Parse(hard.GetAttribute("player_exp")));
 		}
 
-		// The reward draw: a free draw gets one of the instance's items, a paid one all of them (-1).
+		// The reward draw: a free draw gets one of the instance's items, a paid one all of them (-1)
+		// for the gold that the window names (reward_value_gold).
 		static void OnReward(Session s, ByteArray bin)
 		{
 			if (s.Character == null || s.Character.Scene < kFirstInstance)
@@ -377,9 +395,24 @@ namespace GameServer
 			req.FromBin(bin);
 			bin.Get_(out req.handle_type);
 			XmlElement hard = Hard(s.Character.Scene);
-			int count = hard != null ? hard.SelectNodes("items/item").Count : 0;
+			XmlNodeList items = hard != null ? hard.SelectNodes("items/item") : new XmlDocument().ChildNodes;
+			Goods g = Items.Of(s.Character);
+			int price = req.handle_type == 0 || hard == null ? 0 : int.Parse(hard.GetAttribute("reward_value_gold"));
+			if (g.Gold < price)
+			{
+				Items.Refuse(s);
+				return;
+			}
+			g.Gold -= price;
+			sbyte drawn = req.handle_type == 0 && items.Count > 0 ? (sbyte)Random.Shared.Next(items.Count) : (sbyte)-1;
+			for (int i = 0; i < items.Count; i++)
+			{
+				if (drawn < 0 || drawn == i)
+					Items.Give(s, uint.Parse(((XmlElement)items[i]).GetAttribute("type_idx")), 1);
+			}
+			Items.SendMoney(s);
 			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_INSTANCE_REWARD_RESULT);
-			rep.Put(req.handle_type == 0 && count > 0 ? (sbyte)Random.Shared.Next(count) : (sbyte)-1);
+			rep.Put(drawn);
 			s.Send(rep.GetData());
 		}
 

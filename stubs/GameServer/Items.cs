@@ -239,17 +239,28 @@ namespace GameServer
 		}
 
 		// A price in gold that the client's window names, taken from the bound gold first and then the gold, and the
-		// money shown; false (nothing taken) when both together fall short.
+		// money shown; false (nothing taken, the refusal told) when both together fall short.
 		public static bool Pay(Session s, int cost)
 		{
 			Goods g = Of(s.Character);
 			if (g.BindGold + g.Gold < cost)
-				return false;
+				return Refuse(s);
 			int bound = Math.Min(cost, g.BindGold);
 			g.BindGold -= bound;
 			g.Gold -= cost - bound;
 			SendMoney(s);
 			return true;
+		}
+
+		// NotifyMessage: the client's 金币不足。 (client_string 2), shown at once; false.
+		public static bool Refuse(Session s)
+		{
+			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_MESSAGE);
+			bin.Put((byte)1);
+			bin.Put(2u);
+			bin.Put((ushort)0);
+			s.Send(bin.GetData());
+			return false;
 		}
 
 		// NotifyCharModification: each change is its type, its size and its value (little-endian, so

@@ -191,10 +191,13 @@ namespace Game.Tests.Combat
 			EnterInstance();
 			FightToTheEnd();
 			Until(() => Shown("UIInstRewardWindow") && Object.FindObjectsOfType<UILabel>().Any(l => l.name == "ExpLabel" && l.text == "100"), "the reward");
-			Until(() => DBActor.LocalActorInfo.exp == 100, "the exp");
+			Until(() => DBActor.LocalActorInfo.exp == 100 && DBActor.LocalActorInfo.silver == 5050, "the exp and silver");
 			Assert.Equal(2, mHero.Level);
+			Assert.NotEqual("00:00:00", Label("InstTimeLabel"));   // the fight's time
+			int iron = ItemManager.GetInstance().GetItemCount(30001);
 			Run("click InstLotteryBtn");
 			Until(() => Says("获得: "), "the drawn item");
+			Until(() => ItemManager.GetInstance().GetItemCount(30001) == iron + 1, "the drawn item in the bag");
 			Run("click ExitInstBtn");
 			Until(() => Game().GetFSM().GetCurState() is PlayingMapState, "the map");
 			Assert.True(TaskManager.GetInstance().InstHasFinish(1, 1));
@@ -252,10 +255,11 @@ namespace Game.Tests.Combat
 			Run("click BtnSpdup");
 			Until(() => Says("加速"), "the auto-clear");
 			Assert.Equal(20001u, GameServer.Instance.HookOf(mHero).Instance);
+			Until(() => DBActor.LocalActorInfo.vp == 95, "the run's stamina");
 			Run("click BtnSpdup");
 			Assert.Contains("1绑定金币", Notice());
 			Run("click OkBtn");
-			Until(() => Says("人物+100"), "the results");
+			Until(() => Says("人物+100") && DBActor.LocalActorInfo.silver == 5050, "the results");
 			Until(() => DBActor.LocalActorInfo.bind_gold == 99, "the speed-up's price");
 			Until(() => Says("开始挂机"), "the end of the auto-clear");
 		}

@@ -61,6 +61,14 @@ namespace Game.Tests.Combat
 			Until(() => Says("接受任务"), "the daily quest offered again");
 			Assert.Equal(70, DBActor.LocalActorInfo.bind_gold);
 			Assert.Equal(70, GameServer.Items.Of(hero).BindGold);
+			// with too little money, the paid finish is refused and says so
+			GameServer.Items.Of(hero).Gold = 0;
+			GameServer.Items.Of(hero).BindGold = 8;
+			Press("接受任务", "立即完成");
+			Run("click " + Button("立即完成"));
+			Run("click OkBtn");
+			Until(() => Says("金币不足。"), "the refusal");
+			Assert.Equal(1, GameServer.Quest.Of(hero).Active[101]);
 		}
 	}
 }
