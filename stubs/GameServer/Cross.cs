@@ -1,5 +1,5 @@
 // Stand-in of the game server's cross-server war family (see Server.cs): the tournament's state and each
-// character's line in it, shown in its scene, matching two waiting characters into a room, bets on a camp, the
+// character's line in it, shown in its scene, matching two waiting characters into a room and its battle, bets on a camp, the
 // elimination's players and bets on them, and the hall of fame's winners and their worship. The elimination is in
 // its first round open to bets while the stand-in holds its activity open, and its players wait in their room. Not the real
 // server's rules: the tournament is in its battle period while the stand-in holds the cross score war open
@@ -14,6 +14,7 @@ using System.Runtime.CompilerServices;
 using Net;
 using zenvodor.app.activity;
 using zenvodor.app.cross_war;
+using zenvodor.app.scene;
 using zenvodor.protocol;
 
 namespace GameServer
@@ -429,10 +430,17 @@ namespace GameServer
 				room.Put((ushort)c.Level);
 			}
 			s.Send(room.GetData());
-			Account cross;
-			Session o = sCrossAccounts.TryGetValue(other, out cross) ? s.Server.Online(cross) : s.Server.Online(other);
+			Session o = Playing(s, other);
 			if (o != null)
 				o.Send(room.GetData());
+			Pvp.Begin(s, InstanceRuleType.IRT_CROSS_SYSTEM_WAR, new[] { other }, new[] { s.Character });
+		}
+
+		// The live session that plays c: its login to the cross server while that is open, else its home login.
+		public static Session Playing(Session s, Character c)
+		{
+			Account cross;
+			return (sCrossAccounts.TryGetValue(c, out cross) ? s.Server.Online(cross) : null) ?? s.Server.Online(c);
 		}
 	}
 }

@@ -1,10 +1,11 @@
 // Stand-in of the game server's PvP battle family (see Server.cs): a match made of two sides (the
-// queued players of a PvP mode, two guilds at war, two teams of the rank battle) is taken into the
+// queued players of a PvP mode, two guilds at war, two teams of the rank battle, a tournament's pair) is taken into the
 // first instance of its rule in the game's instance table; its players get the game start with both
 // sides, the battle plays once the client has loaded it, and a player who leaves it before its end
 // gives it up for its side. Not the real server's rules: no damage (the client leaves it to the
 // server in these battles), AI or rewards are worked out here, so no battle is won by fighting, and a
-// player who is not online stands in the battle as its own offline unit.
+// player who is not online stands in the battle as its own offline unit (in the tournament's, each client fights
+// the other player's data itself).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,7 +44,7 @@ namespace GameServer
 		{
 			byte rule = Arena.RuleOf(s.Character.Scene);
 			return rule == (byte)InstanceRuleType.IRT_CHALLENGE || rule == (byte)InstanceRuleType.IRT_GUILD_WAR
-				|| rule == (byte)InstanceRuleType.IRT_TEAM_CHALLENGE;
+				|| rule == (byte)InstanceRuleType.IRT_TEAM_CHALLENGE || rule == (byte)InstanceRuleType.IRT_CROSS_SYSTEM_WAR;
 		}
 
 		// The first instance of a rule in the game's instance table, 0 for none.
@@ -67,27 +68,30 @@ namespace GameServer
 				foreach (Character c in side)
 				{
 					sMatches.AddOrUpdate(c, m);
-					Session player = Team.Playing(s, c);
+					Session player = Cross.Playing(s, c);
 					if (player != null)
 						Team.Enter(player, m.Instance);
 				}
 			return m;
 		}
 
-		// RepGVGGameStart (read as RepPVEGameStart): both sides' players, their side as their camp and
-		// their place among the instance's positions (the sides' places alternate).
+		// RepGVGGameStart (RepPVDGameStart in a cross battle; both read as RepPVEGameStart): both sides' players, their
+		// side as their camp and their place among the instance's positions (the sides' places alternate). A cross
+		// battle is fought against the other side's data (PlayingPVDCrossState), whose camp is 1 to each player.
 		public static void Start(Session s)
 		{
 			Match m = Of(s.Character);
 			if (m == null || m.Instance != s.Character.Scene)
 				return;
-			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_GVG_GAME_START);
+			bool pvd = Arena.RuleOf(m.Instance) == (byte)InstanceRuleType.IRT_CROSS_SYSTEM_WAR;
+			byte mine = (byte)(pvd && m.Sides[1].Contains(s.Character) ? 1 : 0);
+			ByteArray rep = Wire.Header(pvd ? ss2c.kMSGIDX_REP_PVD_GAME_START : ss2c.kMSGIDX_REP_GVG_GAME_START);
 			rep.Put((byte)0);    // level
 			rep.Put((sbyte)0);   // section
 			rep.Put((byte)(m.Sides[0].Count + m.Sides[1].Count));
 			for (byte camp = 0; camp < 2; camp++)
 				for (int i = 0; i < m.Sides[camp].Count; i++)
-					PutPlayer(rep, m.Sides[camp][i], Team.Playing(s, m.Sides[camp][i]) != null, camp, (byte)(2 * i + camp), EUnitType.UNITTYPE_PLAYER, new Position());
+					PutPlayer(rep, m.Sides[camp][i], Cross.Playing(s, m.Sides[camp][i]) != null, (byte)(camp ^ mine), (byte)(2 * i + camp), EUnitType.UNITTYPE_PLAYER, new Position());
 			s.Send(rep.GetData());
 		}
 
@@ -127,8 +131,10 @@ namespace GameServer
 		// The client has loaded the battle and counted down: it is fought.
 		public static void OnSceneLoaded(Session s)
 		{
-			if (Of(s.Character) != null)
-				s.Send(new PackBaseSTC(ss2c.kMSGIDX_REP_GVG_GAME_SCENE_LOADED).ToBin());
+			Match m = Of(s.Character);
+			if (m != null)
+				s.Send(new PackBaseSTC(Arena.RuleOf(m.Instance) == (byte)InstanceRuleType.IRT_CROSS_SYSTEM_WAR
+					? ss2c.kMSGIDX_REP_PVD_GAME_SCENE_LOADED : ss2c.kMSGIDX_REP_GVG_GAME_SCENE_LOADED).ToBin());
 		}
 
 		// Back out of a battle that has ended, the player hears of the boxes it left (the scene's window
@@ -165,7 +171,7 @@ namespace GameServer
 			for (int side = 0; side < 2; side++)
 				foreach (Character c in m.Sides[side])
 				{
-					Session player = Team.Playing(s, c);
+					Session player = Cross.Playing(s, c);
 					if (player == null || c.Scene != m.Instance)
 						continue;
 					ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_GAME_END);

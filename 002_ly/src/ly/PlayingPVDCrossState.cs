@@ -118,7 +118,7 @@ namespace ly
                         PlayingInstanceState.LoadPlayerSkillEffects(msg.players, OnAllEffectLoaded, null);
 
                         // Only the first camp-1 player becomes the selected unit and triggers
-                        // React(14u); with no camp-1 player, no transition fires.
+                        // the load of its resources (PlayLoadRes); with no camp-1 player, no transition fires.
                         foreach (zenvodor.app.unit.PlayerAttr attribute in mPlayersData)
                         {
                             if (attribute.Camp == 1)
@@ -132,7 +132,7 @@ namespace ly
                                 info.AOIPlayer.weapon_face_level = attribute.weapon_face_level;
                                 info.AOIPlayer.pet_avatar_idx = attribute.pet_avatar_idx;
                                 mSelectUnitInfo = info;
-                                mMachine.React(14u);
+                                mMachine.React((uint)fsm.Machine.Event.PlayLoadRes);
                                 break;
                             }
                         }
@@ -143,7 +143,7 @@ namespace ly
 						Game.GetInstance().Log(">>>kMSGIDX_REP_PVD_GAME_SCENE_LOADED");
                         // The transition fires even when the instance window is absent; Go is then
                         // skipped.
-                        mMachine.React(13u);
+                        mMachine.React((uint)fsm.Machine.Event.InPlay);
                         var pInstanceWindow = (UIInstanceWindow)UIManager.GetInstance().GetWindow("UIInstanceWindow");
                         if (pInstanceWindow != null)
                         {
@@ -165,7 +165,7 @@ namespace ly
                         ShowEveryBoddyVictory(msg.result);
 
                         // An existing reward window is reused, otherwise one is created; if
-                        // neither yields a window, React(24u) still runs.
+                        // neither yields a window, the battle is still complete.
                         UIArenaRewardWindow reward_wnd = (UIArenaRewardWindow)UIManager.GetInstance().GetWindow("UIArenaRewardWindow");
                         if (reward_wnd == null)
                             reward_wnd = (UIArenaRewardWindow)UIManager.GetInstance().CreateWindow("UIArenaRewardWindow");
@@ -174,7 +174,7 @@ namespace ly
                             reward_wnd.SetBattleResult(msg);
                             reward_wnd.Show();
                         }
-                        mMachine.React(24u);
+                        mMachine.React((uint)InstanceState.Complete);
                     }
                     break;
             }

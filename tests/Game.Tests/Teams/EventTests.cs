@@ -92,7 +92,7 @@ namespace Game.Tests.Teams
 		}
 
 		// Job 55: in the tournament that an operator opened, a challenge is bought and matched with a second player who
-		// waits for one.
+		// waits for one; the match takes both into its battle, which a leave ends, and its result leads back to the field.
 		[Fact]
 		public void TheTournamentMatchesAWaitingPlayerForABoughtChallenge()
 		{
@@ -112,6 +112,18 @@ namespace Game.Tests.Teams
 			lock (Server.Store)
 				Assert.Empty(Cross.Waiting(Server.Store));
 			Until(() => Notice() == null, "the match's room");
+			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingPVDCrossState && Shown("UIInstanceWindow"), "the battle");
+			lock (Server.Store)
+				Assert.Equal(Hero.Scene, bear.Character.Scene);
+			Until(() => ly.Game.GetInstance().GetFSM().GetCurState().GetChild().GetID() == (uint)InstanceState.InPlay, "the fight");
+			Run("click ExitInstanceBtn");
+			Run("click OkBtn");
+			Until(() => Shown("UIArenaRewardWindow") && DBActor.GetInstance().LastBattleResult != null, "the result");
+			Run("click ExitInstBtn");
+			Until(() => CrossServerState.GetState() != null && Shown("UICrossTournament"), "the tournament's field");
+			bear.Send(new zenvodor.protocol.c2ss.ReqExitInstance().ToBin());
+			Until(() => { lock (Server.Store) return bear.Character.Scene < Instance.kFirstInstance; }, "the other player's way out");
+			Run("click ButtonClose");
 		}
 
 		void EnterTournament()
