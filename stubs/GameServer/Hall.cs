@@ -122,12 +122,14 @@ namespace GameServer
 		}
 
 		// The leader starts the room: every seated player online is taken into the room's instance, as a
-		// transfer takes a character into an instance, and comes back where it was on the instance's exit.
+		// transfer takes a character into an instance, and comes back where it was on the instance's exit. The
+		// room is over: no client shows it afterwards (the hall's list is asked anew), so none hears of it.
 		static void OnStart(Session s, ByteArray bin)
 		{
 			HallRoom r = Mine(s);
 			if (r == null || r.Leader != s.Character)
 				return;
+			Of(s.Server.Store).Remove(r);
 			foreach (Character c in r.Seats)
 			{
 				Session member = c == null ? null : Team.Playing(s, c);

@@ -339,10 +339,15 @@ namespace Game.Tests.Teams
 			}
 		}
 
+		// Job 54 after job 52: a created room joined, readied and started into its instance, the instance left and the hall
+		// closed: the room-mate's 1v1 queue and its cancel tell the creator nothing (the room is over). The other's room
+		// joined, the hall closed (its button leaves no room) and opened and closed again; the 1v1 queue's cancel leaves
+		// the room too, and the game goes on.
 		[Fact]
-		public void ACreatedHallRoomIsStartedIntoItsInstance()
+		public void A1v1QueueIsJoinedAndCancelledAfterAHallRoom()
 		{
-			EnterWorld(20);
+			EnterWorld(28);
+			using OtherPlayer bear = new OtherPlayer(Server, Seed("other", "Bear", 30));
 			PickCompetitive(0);
 			Run("click EnterBtn");
 			Until(() => Shown("UIHallWindow"), "the hall");
@@ -350,19 +355,24 @@ namespace Game.Tests.Teams
 			Until(() => Shown("UIRoomCreateWindow") && Says("无尽武斗"), "the room's instances");
 			Run("click 20201");
 			Until(() => Shown("UIRoomWindow"), "the room");
+			bear.Send(new zenvodor.protocol.c2ss.ReqGVEGroupJoin { table_number = 0 }.ToBin());
+			bear.Send(new zenvodor.protocol.c2ss.ReqGVEGroupUpdateReadyStatus { is_ready = true }.ToBin());
+			Until(() => UIHallMgr.GetInstance().CurTeamInfo.member_info[1].slot_status == SlotStatus.SS_GAMING, "the ready seat");
 			Run("click StartBtn");
-			Until(() => ly.Game.GetInstance().CurSceneTypeID == 20201u, "the room's instance");
+			Until(() => Shown("UIInstanceWindow") && ly.Game.GetInstance().CurSceneTypeID == 20201u, "the room's instance");
 			lock (Server.Store)
 				Assert.Equal(20201u, Hero.Scene);
-		}
-
-		// Job 54 after job 52: the hall's room joined, the hall closed (its button leaves no room) and opened and closed
-		// again; the 1v1 queue's cancel leaves the room too, and the game goes on.
-		[Fact]
-		public void A1v1QueueIsJoinedAndCancelledAfterAHallRoom()
-		{
-			EnterWorld(28);
-			using OtherPlayer bear = new OtherPlayer(Server, Seed("other", "Bear", 30));
+			Run("click ExitInstanceBtn");
+			Run("click OkBtn");
+			Until(() => Shown("UIHallWindow") && ly.Game.GetInstance().CurSceneTypeID != 20201u, "the hall again");
+			Run("click " + UI + "UIHallWindow/CloseBtn");
+			Until(() => Shown("UIMainmapWindow") && !Shown("UIHallWindow"), "the main map");
+			bear.Send(new zenvodor.protocol.c2ss.ReqPVPGroupJoin { pvp_type = 0 }.ToBin());
+			Until(() => { lock (Server.Store) return Arena.Queues(Server.Store)[0].Contains(bear.Character); }, "the other's 1v1 queue");
+			bear.Send(new zenvodor.protocol.c2ss.ReqGroupleave().ToBin());
+			Until(() => { lock (Server.Store) return Arena.Queues(Server.Store)[0].Count == 0; }, "the other's cancel");
+			Start.Frames(10);
+			Assert.False(StandIn.QuitRequested);
 			bear.Send(new zenvodor.protocol.c2ss.ReqGVEGroupCreate { bind_instance_scene_type_idx = 20201 }.ToBin());
 			Until(() => { lock (Server.Store) return Hall.Of(Server.Store).Count == 1; }, "the other player's room");
 			for (int i = 0; i < 2; i++)
