@@ -314,15 +314,19 @@ namespace GameServer
 			req.FromBin(bin);
 			req.src_attack.FromBin(bin);
 			req.dst_attack.FromBin(bin);
+			bin.Get_(out req.dead_type_id);
 			Hook hook = HookOf(s.Character);
 			if (req.dst_attack.type != (byte)EUnitType.UNITTYPE_MONSTER)
 				hook.Waiting |= req.dst_attack.obj_idx == s.Character.Id;
 			else
 				hook.Foes.Remove(req.dst_attack.obj_idx);
+			if (req.dst_attack.type == (byte)EUnitType.UNITTYPE_MONSTER)
+				Quest.Count(s, zenvodor.app.quest.QuestRequired.eReq_KillMonster, req.dead_type_id);
 			XmlElement hard = Hard(s.Character.Scene);
 			if (req.dst_attack.type != (byte)EUnitType.UNITTYPE_MONSTER || hard == null
 				|| ++hook.Killed != hard.SelectNodes("level/section/camps/camp/init_monsters/monster").Count)
 				return;
+			Quest.Count(s, zenvodor.app.quest.QuestRequired.eReq_Task, s.Character.Scene);
 			if (hook.Clock != null)
 				hook.Clock.Dispose();
 			hook.Clock = null;

@@ -1,14 +1,15 @@
 // Stand-in of the game server's quest family (see Server.cs): the quests of quest.csv that a character may accept,
 // has accepted and has finished. A new character may accept the first quest of each chain (one that no quest names
 // as its next) and the daily quests (type 3); an accepted quest is done at once when the table asks nothing to
-// complete it, otherwise once a paid auto-finish is asked; a committed one is finished and its next quest may be
-// accepted; an abandoned one may be accepted again; a refresh offers every daily not accepted again. At each
-// scene entry the lists are sent, with the finished instances (both go to the client's quest manager). A commit
+// complete it, otherwise once its kills or instance clearings (counted in play, see Count) reach the table's values,
+// or once a paid auto-finish is asked; a committed one is finished and its next quest may be accepted; an abandoned
+// one may be accepted again; a refresh offers every daily not accepted again. At each scene entry the lists are sent, with the finished instances (both go to the client's quest manager). A commit
 // gives the table's rewards (the exp through Level.cs), and the paid finish and the refresh take the gold that the
-// quest window names. Not the real server's rules: no kills or talks are counted.
+// quest window names. Not the real server's rules: no talks are counted.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Net;
+using zenvodor.app.quest;
 using zenvodor.protocol;
 
 namespace GameServer
@@ -16,11 +17,12 @@ namespace GameServer
 	public static class Quest
 	{
 		// What the stand-in holds of a character's quests: the acceptable ones, the accepted ones with their status
-		// (1 accepted, 2 done), and the finished ones.
+		// (1 accepted, 2 done) and the counts of their requirements, and the finished ones.
 		public class Book
 		{
 			public readonly List<ushort> CanAccept = new List<ushort>();
 			public readonly Dictionary<ushort, byte> Active = new Dictionary<ushort, byte>();
+			public readonly Dictionary<ushort, short[]> Counts = new Dictionary<ushort, short[]>();
 			public readonly List<ushort> Finished = new List<ushort>();
 			public bool Started;
 		}
@@ -86,8 +88,7 @@ namespace GameServer
 			{
 				active.Put(q.Key);
 				active.Put(q.Value);
-				for (int i = 0; i < 4; i++)
-					active.Put((short)0);
+				PutCounts(active, book, q.Key);
 			}
 			s.Send(active.GetData());
 			SendCanAccept(s, book.CanAccept, false);
@@ -114,9 +115,51 @@ namespace GameServer
 			ByteArray bin = Wire.Header(ss2c.kMSGIDX_NOTIFY_QUEST_UPDATED);
 			bin.Put(quest);
 			bin.Put(status);
-			for (int i = 0; i < 4; i++)
-				bin.Put((short)0);
+			PutCounts(bin, Of(s.Character), quest);
 			s.Send(bin.GetData());
+		}
+
+		// The four counts of a quest's requirements, as the quest lists and updates carry them.
+		static void PutCounts(ByteArray bin, Book book, ushort quest)
+		{
+			short[] counts;
+			book.Counts.TryGetValue(quest, out counts);
+			for (int i = 0; i < 4; i++)
+				bin.Put(counts != null ? counts[i] : (short)0);
+		}
+
+		// What a character did in play (Instance.cs): a monster of that type killed (requirement 1, in the quest's
+		// instance) or an instance of that id cleared (requirement 4). Each accepted quest that asks for it counts it,
+		// and is done once each of its requirements reaches the table's value.
+		public static void Count(Session s, byte requirement, uint type)
+		{
+			csv.Table t = Table();
+			Book book = Of(s.Character);
+			foreach (ushort quest in new List<ushort>(book.Active.Keys))
+			{
+				string key = quest.ToString();
+				if (book.Active[quest] != kAccepted || (requirement == QuestRequired.eReq_KillMonster
+					&& t.Select(key, "instance_id") != s.Character.Scene.ToString()))
+					continue;
+				short[] counts = book.Counts[quest];
+				bool counted = false, done = true;
+				for (int i = 0; i < int.Parse(t.Select(key, "count_complete_required")); i++)
+				{
+					int value = int.Parse(t.Select(key, "complete_required_value_" + i));
+					if (counts[i] < value && t.Select(key, "complete_required_req_idx_" + i) == requirement.ToString()
+						&& t.Select(key, "complete_required_type_idx_" + i) == type.ToString())
+					{
+						counts[i]++;
+						counted = true;
+					}
+					done &= counts[i] >= value;
+				}
+				if (!counted)
+					continue;
+				if (done)
+					book.Active[quest] = kDone;
+				SendStatus(s, quest, book.Active[quest]);
+			}
 		}
 
 		static void SendRemove(Session s, ushort quest, byte reason)
@@ -152,6 +195,7 @@ namespace GameServer
 			}
 			byte status = Table().Select(quest.ToString(), "count_complete_required") == "0" ? kDone : kAccepted;
 			book.Active[quest] = status;
+			book.Counts[quest] = new short[4];
 			SendStatus(s, quest, status);
 		}
 
@@ -165,6 +209,7 @@ namespace GameServer
 			if (!book.Active.TryGetValue(quest, out status) || status != kDone)
 				return;
 			book.Active.Remove(quest);
+			book.Counts.Remove(quest);
 			book.Finished.Add(quest);
 			SendRemove(s, quest, 0);
 			Level.AddExp(s, Reward(s, quest));
@@ -218,6 +263,7 @@ namespace GameServer
 			Book book = Of(s.Character);
 			if (!book.Active.Remove(quest))
 				return;
+			book.Counts.Remove(quest);
 			book.CanAccept.Add(quest);
 			SendStatus(s, quest, 0);
 		}

@@ -273,10 +273,10 @@ namespace Game.Tests.Combat
 
 		/// <summary>The main map's quest chase runs the player to the quest's NPC; its window lists the quest, and its
 		/// talk picks it.</summary>
-		void TalkToTheQuestNpc(string status)
+		void TalkToTheQuestNpc(string status, string quest = "初到青石镇")
 		{
 			Run("click TaskChaseBtn");
-			Until(() => Says("【主线】初到青石镇（" + status + "）"), "the NPC's quest");
+			Until(() => Says("【主线】" + quest + "（" + status + "）"), "the NPC's quest");
 			Run("click UIRoot(Clone)/Camera/UINpcTaskWindow/Task_0/TaskBtn");
 			Assert.True(Shown("UINpcSelectedTaskWindow"));
 		}
@@ -299,6 +299,23 @@ namespace Game.Tests.Combat
 			Until(() => Says("清剿山贼"), "the next quest");
 			Assert.Equal(new ushort[] { 1 }, Quest.Of(mHero).Finished);
 			Assert.Equal(2, mHero.Level);
+			// the next asks for four 木桩怪 of 20001, which holds two: it is done after two wins
+			TalkToTheQuestNpc("可接", "清剿山贼");
+			Run("click AcceptTaskBtn");
+			for (int win = 1; win <= 2; win++)
+			{
+				EnterByConsole(20001);
+				FightToTheEnd();
+				Until(() => Shown("UIInstRewardWindow"), "the reward");
+				Run("click InstLotteryBtn");
+				Run("click ExitInstBtn");
+				Until(() => Game().GetFSM().GetCurState() is PlayingMapState && Shown("UIMainmapWindow"), "the map");
+				Until(() => TaskManager.GetInstance().ActiveTasks[2].GetTaskFinishDesc().Contains("(" + 2 * win + "/4)"), "the count");
+			}
+			TalkToTheQuestNpc("完成", "清剿山贼");
+			Run("click FinishTaskBtn");
+			Until(() => Quest.Of(mHero).Finished.Contains(2) && !TaskManager.GetInstance().ActiveTasks.ContainsKey(2), "the quest handed in");
+			Until(() => Says("【主线】清剿山贼（可接）"), "the last main quest offered again");
 		}
 
 		/// <summary>A second player's client, reduced to the requests that bring its character into its scene.</summary>
