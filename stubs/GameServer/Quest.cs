@@ -5,7 +5,8 @@
 // or once a paid auto-finish is asked; a committed one is finished and its next quest may be accepted; an abandoned
 // one may be accepted again; a refresh offers every daily not accepted again. At each scene entry the lists are
 // sent, with the finished instances (both go to the client's quest manager). A commit gives the table's rewards (the
-// exp through Level.cs), and the paid finish and the refresh take the gold that the quest window names. Not the real server's rules: no talks are counted.
+// exp through Level.cs), and the paid finish and the refresh take the gold that the quest window names.
+// Not the real server's rules: no talks are counted.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Net;
