@@ -331,9 +331,10 @@ namespace GameServer
 			if (req.dst_attack.type != (byte)EUnitType.UNITTYPE_MONSTER)
 				hook.Waiting |= req.dst_attack.obj_idx == s.Character.Id;
 			else
+			{
 				hook.Foes.Remove(req.dst_attack.obj_idx);
-			if (req.dst_attack.type == (byte)EUnitType.UNITTYPE_MONSTER)
 				Quest.Count(s, zenvodor.app.quest.QuestRequired.eReq_KillMonster, req.dead_type_id);
+			}
 			XmlElement hard = Hard(s.Character.Scene);
 			if (req.dst_attack.type != (byte)EUnitType.UNITTYPE_MONSTER || hard == null
 				|| ++hook.Killed != hard.SelectNodes("level/section/camps/camp/init_monsters/monster").Count)
