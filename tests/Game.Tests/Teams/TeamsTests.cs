@@ -37,6 +37,8 @@ namespace Game.Tests.Teams
 			EnterWorld(30);
 			Run("click CityBtn");
 			Until(() => Shown("UIPolisWindow") && PolisManager.GetInstance().GetPolisInfo().haved_draw_income_count == 1, "the city and its income");
+			// the main building's model (building_template.csv's model_id, a row of Actor.csv) under the window's model root
+			Assert.Equal(1, PlayerStart.Find("MonsterRoot").transform.childCount);
 			Run("click " + UI + "UIPolisWindow/Panel/PanelBuildingBottom/ButtonCommon");
 			Until(() => PolisManager.GetInstance().GetPolisInfo().build_idxs[1] == 10100u, "the main building");
 			Assert.Equal(4000, GameServer.Items.Of(Hero).Silver);
