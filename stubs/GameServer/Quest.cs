@@ -5,12 +5,14 @@
 // or once a paid auto-finish is asked; a committed one is finished and its next quest may be accepted; an abandoned
 // one may be accepted again; a refresh offers every daily not accepted again. At each scene entry the lists are
 // sent, with the finished instances (both go to the client's quest manager). A commit gives the table's rewards (the
-// exp through Level.cs), and the paid finish and the refresh take the gold that the quest window names.
+// exp through Level.cs), and the paid finish and the refresh take the gold that the quest window names. A daily is
+// counted once when it is finished, by the paid finish or else at its commit, and the count sent (tach_can_finish_times).
 // Not the real server's rules: no talks are counted.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Net;
 using zenvodor.app.quest;
+using zenvodor.app.unit;
 using zenvodor.protocol;
 
 namespace GameServer
@@ -25,6 +27,8 @@ namespace GameServer
 			public readonly Dictionary<ushort, byte> Active = new Dictionary<ushort, byte>();
 			public readonly Dictionary<ushort, short[]> Counts = new Dictionary<ushort, short[]>();
 			public readonly List<ushort> Finished = new List<ushort>();
+			public readonly HashSet<ushort> Paid = new HashSet<ushort>();   // dailies done by the paid finish, counted then
+			public byte DailiesFinished;
 			public bool Started;
 		}
 
@@ -212,6 +216,8 @@ namespace GameServer
 			book.Active.Remove(quest);
 			book.Counts.Remove(quest);
 			book.Finished.Add(quest);
+			if (Type(quest) == kDaily && !book.Paid.Remove(quest))
+				CountDaily(s, book);
 			SendRemove(s, quest, 0);
 			Level.AddExp(s, Reward(s, quest));
 			ushort next = ushort.Parse(Table().Select(quest.ToString(), "next_quest_idx"));
@@ -282,7 +288,16 @@ namespace GameServer
 			if (!book.Active.TryGetValue(quest, out status) || status != kAccepted || !Items.Pay(s, kFinishPrice))
 				return;
 			book.Active[quest] = kDone;
+			book.Paid.Add(quest);
+			CountDaily(s, book);
 			SendStatus(s, quest, kDone);
+		}
+
+		// A finished daily: one more in the count sent as the character's tach_can_finish_times (sent before the quest's
+		// update, on which the quest window shows 10 less the count).
+		static void CountDaily(Session s, Book book)
+		{
+			Items.SendModification(s, new Dictionary<UnitModType, int> { { UnitModType.UMT_tach_can_finish_times, ++book.DailiesFinished } });
 		}
 
 		// A refresh: every daily that is not accepted is offered again, committed ones too (the client drops its

@@ -134,6 +134,7 @@ namespace GameServer
 			info.exp = c.Exp;
 			SetAttributes(info, c);
 			info.flags = c.Flags;
+			info.tach_can_finish_times = Quest.Of(c).DailiesFinished;
 		}
 	}
 }

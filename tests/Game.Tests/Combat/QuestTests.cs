@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests.Combat
 {
 	/// <summary>The quests of the quest window (issue 17's quest part): a daily quest accepted, abandoned, finished
-	/// at a price, committed for its reward, and offered again by a paid refresh.</summary>
+	/// at a price (counted once among the dailies), committed for its reward, and offered again by a paid refresh.</summary>
 	[Collection("Engine")]
 	public class QuestTests : Server.ServerTest
 	{
@@ -50,9 +50,11 @@ namespace Game.Tests.Combat
 			Assert.Contains("20", Notice());
 			Run("click OkBtn");
 			Until(() => Says("完成任务"), "the finished quest");
+			Assert.Equal("9/10", Label("RemainCountLabel"));   // a finished daily is counted once
 			Assert.Equal(80, DBActor.LocalActorInfo.bind_gold);   // the 20 gold, from the bound gold first
 			Run("click " + Button("完成任务"));
 			Until(() => !Says("【日常】"), "the committed quest");
+			Assert.Equal("9/10", Label("RemainCountLabel"));
 			Assert.Contains((ushort)101, GameServer.Quest.Of(hero).Finished);
 			Until(() => DBActor.LocalActorInfo.gold == 1050, "the reward's 50 gold");
 			Run("click RefreshBtn");
