@@ -3,8 +3,8 @@
 // elimination's players and bets on them, and the hall of fame's winners and their worship. The elimination is in
 // its first round open to bets while the stand-in holds its activity open, and its players wait in their room. Not the real
 // server's rules: the tournament is in its battle period while the stand-in holds the cross score war open
-// (Activity.Start), the camps go by the order of the first match, a character has the challenges it bought, and the
-// betting time, the elimination's players and the hall of fame's winners are an operator's.
+// (Activity.Start), a character's camp goes by the order of its first match, it has the challenges it bought less its
+// matches, and the betting time, the elimination's players and the hall of fame's winners are an operator's.
 // The stand-in serves as the cross server too: entering the hall of fame, or the tournament's field while the cross war
 // runs, sends the character there, with an account and password made for it, which the login family then answers; when
 // that login ends, the home login takes the character back to the map it left.
@@ -391,8 +391,9 @@ namespace GameServer
 				SendRoom(s, CrossWarRoomStatus.CROSS_WAR_RANK_ROOM_STAT_NOT_BEGIN);
 		}
 
-		// 1 waits for a match, or makes one with the first character waiting; 0 stops waiting. A match sends the
-		// room, both players, to each of them that is online (on the cross server, once it went there).
+		// 1 waits for a match, or makes one with the first character waiting, while the character has a challenge;
+		// 0 stops waiting. A match takes a challenge of each player, and sends each of them that is online (on the
+		// cross server, once it went there) its line, then the room, both players.
 		static void OnMatch(Session s, ByteArray bin)
 		{
 			if (s.Character == null)
@@ -402,7 +403,7 @@ namespace GameServer
 			bin.Get_(out req.match_flag);
 			List<Character> waiting = Waiting(s.Server.Store);
 			waiting.Remove(s.Character);
-			if (req.match_flag == 0)
+			if (req.match_flag == 0 || Of(s.Character).ChallengeTimes == 0)
 				return;
 			if (waiting.Count == 0)
 			{
@@ -411,8 +412,13 @@ namespace GameServer
 			}
 			Character other = waiting[0];
 			waiting.RemoveAt(0);
-			Of(other).Camp = 0;
-			Of(s.Character).Camp = 1;
+			Of(other).ChallengeTimes--;
+			if (Of(s.Character).ChallengeTimes-- == Of(s.Character).BoughtTimes)  // its first match: it came to one who waited
+				Of(s.Character).Camp = 1;
+			Session o = Playing(s, other);
+			SendLine(s);
+			if (o != null)
+				SendLine(o);
 			ByteArray room = Wire.Header(ss2c.KMSGIDX_NOTIFY_CROSS_WAR_ROOM_PLAYER_LIST);
 			room.Put((ushort)2);
 			foreach (Character c in new[] { other, s.Character })
@@ -430,7 +436,6 @@ namespace GameServer
 				room.Put((ushort)c.Level);
 			}
 			s.Send(room.GetData());
-			Session o = Playing(s, other);
 			if (o != null)
 				o.Send(room.GetData());
 			Pvp.Begin(s, InstanceRuleType.IRT_CROSS_SYSTEM_WAR, new[] { other }, new[] { s.Character });

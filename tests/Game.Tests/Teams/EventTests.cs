@@ -92,13 +92,15 @@ namespace Game.Tests.Teams
 		}
 
 		// Job 55: in the tournament that an operator opened, a challenge is bought and matched with a second player who
-		// waits for one; the match takes both into its battle, which a leave ends, and its result leads back to the field.
+		// waits for one; the match takes both into its battle, which a leave ends, and its result leads back to the field
+		// with the challenge used. A second match, which the player waits for, keeps the camps of the first.
 		[Fact]
 		public void TheTournamentMatchesAWaitingPlayerForABoughtChallenge()
 		{
 			EnterWorld(30);
 			OpenActivity(ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);   // as the operator's line does
 			using OtherPlayer bear = new OtherPlayer(Server, Seed("other", "Bear", 30));
+			bear.Send(new zenvodor.protocol.c2ss.ReqCrossWarAddChallengeTimes { buy_count = 1 }.ToBin());
 			bear.Send(new zenvodor.protocol.c2ss.ReqCrossWarMatchPlayer { match_flag = 1 }.ToBin());
 			Until(() => { lock (Server.Store) return Cross.Waiting(Server.Store).Contains(bear.Character); }, "the waiting player");
 			EnterTournament();
@@ -120,10 +122,22 @@ namespace Game.Tests.Teams
 			Run("click OkBtn");
 			Until(() => Shown("UIArenaRewardWindow") && DBActor.GetInstance().LastBattleResult != null, "the result");
 			Run("click ExitInstBtn");
-			Until(() => CrossServerState.GetState() != null && Shown("UICrossTournament"), "the tournament's field");
+			Until(() => CrossServerState.GetState() != null && Shown("UICrossTournament") && Label("LabeRemainCount") == "0", "the tournament's field");
 			bear.Send(new zenvodor.protocol.c2ss.ReqExitInstance().ToBin());
 			Until(() => { lock (Server.Store) return bear.Character.Scene < Instance.kFirstInstance; }, "the other player's way out");
-			Run("click ButtonClose");
+			Run("click ButtonAddCount");
+			Run("click OkBtn");
+			Until(() => Label("LabeRemainCount") == "1", "the second challenge");
+			Run("click ButtonRight");
+			Until(() => { lock (Server.Store) return Cross.Waiting(Server.Store).Contains(Hero); }, "the player waiting");
+			bear.Send(new zenvodor.protocol.c2ss.ReqCrossWarAddChallengeTimes { buy_count = 1 }.ToBin());
+			bear.Send(new zenvodor.protocol.c2ss.ReqCrossWarMatchPlayer { match_flag = 1 }.ToBin());
+			Until(() => { lock (Server.Store) return Cross.Waiting(Server.Store).Count == 0; }, "the second match");
+			lock (Server.Store)
+			{
+				Assert.Equal(1, Cross.Of(Hero).Camp);
+				Assert.Equal(0, Cross.Of(bear.Character).Camp);
+			}
 		}
 
 		void EnterTournament()
