@@ -391,9 +391,9 @@ namespace GameServer
 				SendRoom(s, CrossWarRoomStatus.CROSS_WAR_RANK_ROOM_STAT_NOT_BEGIN);
 		}
 
-		// 1 waits for a match, or makes one with the first character waiting, while the character has a challenge;
-		// 0 stops waiting. A match takes a challenge of each player, and sends each of them that is online (on the
-		// cross server, once it went there) its line, then the room, both players.
+		// 1 waits for a match, or makes one with the first character waiting; 0 stops waiting. A match takes a challenge
+		// of each player, and sends each of them that is online (on the cross server, once it went there) its line, then
+		// the room, both players.
 		static void OnMatch(Session s, ByteArray bin)
 		{
 			if (s.Character == null)
@@ -403,7 +403,7 @@ namespace GameServer
 			bin.Get_(out req.match_flag);
 			List<Character> waiting = Waiting(s.Server.Store);
 			waiting.Remove(s.Character);
-			if (req.match_flag == 0 || Of(s.Character).ChallengeTimes == 0)
+			if (req.match_flag == 0)
 				return;
 			if (waiting.Count == 0)
 			{
