@@ -9,9 +9,9 @@
 // silver added to the character's, the drawn item one of its items or all for the table's gold, the time taken since
 // it began to play, the finished slot the map table's transport to it), a
 // time-limited one runs out after the table's time, relive and bought time are granted, and the finished instances
-// are held and sent at each scene entry; a sped-up auto-clear ends at once with the table's rewards and items for each
-// run. The stamina of an entry and of the auto-clear's runs, relive, bought time and the speed-up cost what the
-// client's windows name.
+// are held and sent at each scene entry; an auto-clear's run brings the table's rewards and items when its minute has
+// passed, and a speed-up the runs left at once. The stamina of an entry and of the auto-clear's runs, relive, bought
+// time and the speed-up cost what the client's windows name.
 // Not the real server's rules: no monster moves, stars or bag space are worked out here.
 using System;
 using System.Collections.Generic;
@@ -43,7 +43,7 @@ namespace GameServer
 		}
 
 		// What the stand-in holds of a character's instances: the map it came from, and the instance that it
-		// auto-clears (0 for none) with the runs asked for and their end; the instance map and slot of the one it is in,
+		// auto-clears (0 for none) with the runs left, their end and their timer; the instance map and slot of the one it is in,
 		// when it began to play, the monsters reported dead there, the relives and times bought there, the time-limit clock, the finished slots
 		// of each instance map; the living monsters by the client's number, the monsters' pace, and whether they wait
 		// (the player dead or out of time).
@@ -53,6 +53,7 @@ namespace GameServer
 			public uint Instance;
 			public uint Count;
 			public DateTime Ends;
+			public System.Threading.Timer Runs;
 			public byte Map, Slot;
 			public DateTime Began;
 			public int Killed, Relives, TimesBought;
@@ -126,6 +127,20 @@ namespace GameServer
 			hook.Instance = req.instance_type_idx;
 			hook.Count = req.hook_count;
 			hook.Ends = DateTime.UtcNow.AddSeconds(hook.Count * kSecondsPerRun);
+			if (hook.Runs != null)
+				hook.Runs.Dispose();
+			System.Threading.Timer runs = null;
+			runs = hook.Runs = new System.Threading.Timer(_ =>
+			{
+				// a run each minute while this auto-clear goes on; a disconnect stops it
+				lock (s.Server.Store)
+				{
+					if (hook.Runs == runs && s.Closed)
+						OnStopHook(s, null);
+					else if (hook.Runs == runs)
+						GiveRuns(s, hook, hook.Count - 1);
+				}
+			}, null, kSecondsPerRun * 1000, kSecondsPerRun * 1000);
 			// RepStartInstanceHook: the instance, the runs left and their time
 			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_START_INSTANCE_HOOK);
 			rep.Put(hook.Instance);
@@ -139,22 +154,30 @@ namespace GameServer
 			if (s.Character == null)
 				return;
 			Hook hook = HookOf(s.Character);
+			if (hook.Runs != null)
+				hook.Runs.Dispose();
+			hook.Runs = null;
 			hook.Instance = 0;
 			hook.Count = 0;
 			s.Send(new PackBaseSTC(ss2c.KMSGIDX_NOTIFY_STOP_INSTANCE_HOOK).ToBin());
 		}
 
 		// A speed-up ends the auto-clear at once, for the bound gold that UIInstanceHookWindow asks (one a minute left, a
-		// part minute counted whole): each run asked for brings the table's rewards and its items.
+		// part minute counted whole), with the runs left.
 		static void OnSpeedUpHook(Session s, ByteArray bin)
 		{
 			if (s.Character == null)
 				return;
 			Hook hook = HookOf(s.Character);
-			if (!Items.Pay(s, (int)Math.Ceiling(Math.Max(0, (hook.Ends - DateTime.UtcNow).TotalSeconds) / 60)))
-				return;
+			if (Items.Pay(s, (int)Math.Ceiling(Math.Max(0, (hook.Ends - DateTime.UtcNow).TotalSeconds) / 60)))
+				GiveRuns(s, hook, 0);
+		}
+
+		// The auto-clear's runs down to left, each bringing the table's rewards and its items; it stops after the last.
+		static void GiveRuns(Session s, Hook hook, uint left)
+		{
 			XmlElement hard = Hard(hook.Instance);
-			for (uint run = 0; hard != null && run < hook.Count; run++)
+			for (; hard != null && hook.Count > left; hook.Count--)
 			{
 				// NotifyInstanceHookResult: exp, pet exp, silver, honor, success, the items
 				ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_INSTANCE_HOOK_RESULT);
@@ -164,7 +187,8 @@ namespace GameServer
 				rep.Put(int.Parse(hard.GetAttribute("honor")));
 				Won(s, rep, hard, true);
 			}
-			OnStopHook(s, bin);
+			if (hard == null || hook.Count == 0)
+				OnStopHook(s, null);
 		}
 
 		// The transport of an instance map that the game's map table lists (maps/map/transport), by the map and slot

@@ -256,10 +256,16 @@ namespace Game.Tests.Combat
 			Until(() => Says("加速"), "the auto-clear");
 			Assert.Equal(20001u, GameServer.Instance.HookOf(mHero).Instance);
 			Until(() => DBActor.LocalActorInfo.vp == 95, "the run's stamina");
+			// left to run out its minute (the stand-in's time a run), the run gives its result and the auto-clear ends
+			System.Threading.Thread.Sleep(60000);
+			Until(() => Says("第1次") && Says("人物+100") && DBActor.LocalActorInfo.silver == 5050, "the run's result");
+			Until(() => Says("开始挂机"), "the end of the run out auto-clear");
+			Run("click BtnSpdup");
+			Until(() => Says("加速") && DBActor.LocalActorInfo.vp == 90, "the second auto-clear");
 			Run("click BtnSpdup");
 			Assert.Contains("1绑定金币", Notice());
 			Run("click OkBtn");
-			Until(() => Says("人物+100") && DBActor.LocalActorInfo.silver == 5050, "the results");
+			Until(() => Says("人物+100") && DBActor.LocalActorInfo.silver == 5100, "the results");
 			Until(() => DBActor.LocalActorInfo.bind_gold == 99, "the speed-up's price");
 			Until(() => Says("开始挂机"), "the end of the auto-clear");
 		}
