@@ -135,9 +135,11 @@ namespace GameServer
 				// a run each minute while this auto-clear goes on; a disconnect stops it
 				lock (s.Server.Store)
 				{
-					if (hook.Runs == runs && s.Closed)
+					if (hook.Runs != runs)
+						return;
+					if (s.Closed)
 						OnStopHook(s, null);
-					else if (hook.Runs == runs)
+					else
 						GiveRuns(s, hook, hook.Count - 1);
 				}
 			}, null, kSecondsPerRun * 1000, kSecondsPerRun * 1000);
