@@ -3,8 +3,9 @@
 // elimination's players and bets on them, and the hall of fame's winners and their worship. The elimination is in
 // its first round open to bets while the stand-in holds its activity open, and its players wait in their room. Not the real
 // server's rules: the tournament is in its battle period while the stand-in holds the cross score war open
-// (Activity.Start), a character's camp goes by the order of its first match, it has the challenges it bought less its
-// matches, and the betting time, the elimination's players and the hall of fame's winners are an operator's.
+// (Activity.Start), a match pairs two camps and a character's camp is the other of its first opponent's, it has the
+// challenges it bought less its matches, and the betting time, the elimination's players and the hall of fame's winners are
+// an operator's.
 // The stand-in serves as the cross server too: entering the hall of fame, or the tournament's field while the cross war
 // runs, sends the character there, with an account and password made for it, which the login family then answers; when
 // that login ends, the home login takes the character back to the map it left.
@@ -391,9 +392,9 @@ namespace GameServer
 				SendRoom(s, CrossWarRoomStatus.CROSS_WAR_RANK_ROOM_STAT_NOT_BEGIN);
 		}
 
-		// 1 waits for a match, or makes one with the first character waiting; 0 stops waiting. A match takes a challenge
-		// of each player, and sends each of them that is online (on the cross server, once it went there) its line, then
-		// the room, both players.
+		// 1 makes a match with the first character waiting of the other camp (one that had no match yet fits either), or
+		// waits; 0 stops waiting. A match takes a challenge of each player, and sends each of them that is online (on the
+		// cross server, once it went there) its line, then the room, both players.
 		static void OnMatch(Session s, ByteArray bin)
 		{
 			if (s.Character == null)
@@ -405,16 +406,19 @@ namespace GameServer
 			waiting.Remove(s.Character);
 			if (req.match_flag == 0)
 				return;
-			if (waiting.Count == 0)
+			CrossRecord me = Of(s.Character);
+			Character other = waiting.Find(c => me.ChallengeTimes == me.BoughtTimes || Of(c).ChallengeTimes == Of(c).BoughtTimes || Of(c).Camp != me.Camp);
+			if (other == null)
 			{
 				waiting.Add(s.Character);
 				return;
 			}
-			Character other = waiting[0];
-			waiting.RemoveAt(0);
-			Of(other).ChallengeTimes--;
-			if (Of(s.Character).ChallengeTimes-- == Of(s.Character).BoughtTimes)  // its first match: it came to one who waited
-				Of(s.Character).Camp = 1;
+			waiting.Remove(other);
+			// at its first match a player takes the camp other than its opponent's (of two new ones, the one who came 1)
+			if (me.ChallengeTimes-- == me.BoughtTimes)
+				me.Camp = (byte)(1 - Of(other).Camp);
+			if (Of(other).ChallengeTimes-- == Of(other).BoughtTimes)
+				Of(other).Camp = (byte)(1 - me.Camp);
 			Session o = Playing(s, other);
 			SendLine(s);
 			if (o != null)
