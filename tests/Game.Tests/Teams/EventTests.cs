@@ -93,15 +93,15 @@ namespace Game.Tests.Teams
 
 		// Job 55: in the tournament that an operator opened, a challenge is bought and matched with a second player who
 		// waits for one; the match takes both into its battle, which a leave ends, and its result leads back to the field
-		// with the challenge used. A second match, which the player waits for, keeps the camps of the first.
+		// with the challenge used. A second match, which the player waits for, keeps the camps of the first; a third player
+		// who comes to it for its first match takes the other camp, and one who asks while only its own camp waits, waits.
 		[Fact]
 		public void TheTournamentMatchesAWaitingPlayerForABoughtChallenge()
 		{
 			EnterWorld(30);
 			OpenActivity(ActivityType.ACTIVITY_TYPE_CROSS_SCORE_WAR);   // as the operator's line does
 			using OtherPlayer bear = new OtherPlayer(Server, Seed("other", "Bear", 30));
-			bear.Send(new zenvodor.protocol.c2ss.ReqCrossWarAddChallengeTimes { buy_count = 1 }.ToBin());
-			bear.Send(new zenvodor.protocol.c2ss.ReqCrossWarMatchPlayer { match_flag = 1 }.ToBin());
+			Ask(bear);
 			Until(() => { lock (Server.Store) return Cross.Waiting(Server.Store).Contains(bear.Character); }, "the waiting player");
 			EnterTournament();
 			Run("click ButtonAddCount");
@@ -117,27 +117,50 @@ namespace Game.Tests.Teams
 			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingPVDCrossState && Shown("UIInstanceWindow"), "the battle");
 			lock (Server.Store)
 				Assert.Equal(Hero.Scene, bear.Character.Scene);
-			Until(() => ly.Game.GetInstance().GetFSM().GetCurState().GetChild().GetID() == (uint)InstanceState.InPlay, "the fight");
-			Run("click ExitInstanceBtn");
-			Run("click OkBtn");
-			Until(() => Shown("UIArenaRewardWindow") && DBActor.GetInstance().LastBattleResult != null, "the result");
-			Run("click ExitInstBtn");
-			Until(() => CrossServerState.GetState() != null && Shown("UICrossTournament") && Label("LabeRemainCount") == "0", "the tournament's field");
-			bear.Send(new zenvodor.protocol.c2ss.ReqExitInstance().ToBin());
-			Until(() => { lock (Server.Store) return bear.Character.Scene < Instance.kFirstInstance; }, "the other player's way out");
-			Run("click ButtonAddCount");
-			Run("click OkBtn");
-			Until(() => Label("LabeRemainCount") == "1", "the second challenge");
-			Run("click ButtonRight");
-			Until(() => { lock (Server.Store) return Cross.Waiting(Server.Store).Contains(Hero); }, "the player waiting");
-			bear.Send(new zenvodor.protocol.c2ss.ReqCrossWarAddChallengeTimes { buy_count = 1 }.ToBin());
-			bear.Send(new zenvodor.protocol.c2ss.ReqCrossWarMatchPlayer { match_flag = 1 }.ToBin());
+			Rematch();
+			Ask(bear);
 			Until(() => { lock (Server.Store) return Cross.Waiting(Server.Store).Count == 0; }, "the second match");
 			lock (Server.Store)
 			{
 				Assert.Equal(1, Cross.Of(Hero).Camp);
 				Assert.Equal(0, Cross.Of(bear.Character).Camp);
 			}
+			Rematch();
+			using OtherPlayer cat = new OtherPlayer(Server, Seed("cat", "Cat", 30));
+			Ask(cat);
+			Until(() => { lock (Server.Store) return Cross.Waiting(Server.Store).Count == 0; }, "the third match");
+			lock (Server.Store)
+				Assert.Equal(0, Cross.Of(cat.Character).Camp);
+			Ask(bear);
+			Until(() => { lock (Server.Store) return Cross.Waiting(Server.Store).Contains(bear.Character); }, "the waiting player of camp 0");
+			cat.Send(new zenvodor.protocol.c2ss.ReqExitInstance().ToBin());   // gives up, then leaves
+			cat.Send(new zenvodor.protocol.c2ss.ReqExitInstance().ToBin());
+			Ask(cat);
+			Until(() => { lock (Server.Store) return Cross.Waiting(Server.Store).Count == 2; }, "two of camp 0 waiting");
+
+			// the player leaves its battle and waits for a new match with a bought challenge; the other player leaves too
+			void Rematch()
+			{
+				Until(() => ly.Game.GetInstance().GetFSM().GetCurState().GetChild()?.GetID() == (uint)InstanceState.InPlay, "the fight");
+				Run("click ExitInstanceBtn");
+				Run("click OkBtn");
+				Until(() => Shown("UIArenaRewardWindow") && DBActor.GetInstance().LastBattleResult != null, "the result");
+				Run("click ExitInstBtn");
+				Until(() => CrossServerState.GetState() != null && Shown("UICrossTournament") && Label("LabeRemainCount") == "0", "the tournament's field");
+				bear.Send(new zenvodor.protocol.c2ss.ReqExitInstance().ToBin());
+				Until(() => { lock (Server.Store) return bear.Character.Scene < Instance.kFirstInstance; }, "the other player's way out");
+				Run("click ButtonAddCount");
+				Run("click OkBtn");
+				Until(() => Label("LabeRemainCount") == "1", "a new challenge");
+				Run("click ButtonRight");
+				Until(() => { lock (Server.Store) return Cross.Waiting(Server.Store).Contains(Hero); }, "the player waiting");
+			}
+		}
+
+		static void Ask(OtherPlayer p)
+		{
+			p.Send(new zenvodor.protocol.c2ss.ReqCrossWarAddChallengeTimes { buy_count = 1 }.ToBin());
+			p.Send(new zenvodor.protocol.c2ss.ReqCrossWarMatchPlayer { match_flag = 1 }.ToBin());
 		}
 
 		void EnterTournament()
