@@ -191,13 +191,15 @@ namespace GameServer
 				return;
 			ushort quest = Requested(s, bin);
 			Book book = Of(s.Character);
-			if (!book.CanAccept.Remove(quest))
+			if (!book.CanAccept.Contains(quest) || (Type(quest) == kDaily && book.DailiesFinished
+				+ new List<ushort>(book.Active.Keys).FindAll(q => Type(q) == kDaily && !book.Paid.Contains(q)).Count >= kDailies))
 			{
 				ByteArray fail = Wire.Header(ss2c.kMSGIDX_REP_QUEST_ACCEPT_FAIL);
 				fail.Put(quest);
 				s.Send(fail.GetData());
 				return;
 			}
+			book.CanAccept.Remove(quest);
 			byte status = Table().Select(quest.ToString(), "count_complete_required") == "0" ? kDone : kAccepted;
 			book.Active[quest] = status;
 			book.Counts[quest] = new short[4];
@@ -276,6 +278,7 @@ namespace GameServer
 		}
 
 		const int kFinishPrice = 20, kRefreshPrice = 10;   // the gold that the quest window asks
+		const int kDailies = 10;   // the dailies finished or accepted at most: the quest window (UITaskWindow) shows 10 less the count
 
 		// The paid auto-finish of an accepted daily: it is done.
 		static void OnAutoFinish(Session s, ByteArray bin)
