@@ -71,6 +71,14 @@ namespace Game.Tests.Combat
 			Run("click OkBtn");
 			Until(() => Says("金币不足。"), "the refusal");
 			Assert.Equal(1, GameServer.Quest.Of(hero).Active[101]);
+			// with ten dailies finished (played), an eleventh is refused with the accept-fail reply and stays offered
+			Press("放弃任务", "接受任务");
+			GameServer.Quest.Of(hero).DailiesFinished = 10;
+			bool refused = false;
+			ly.Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_REP_QUEST_ACCEPT_FAIL, (p, d) => refused = true);
+			Run("click " + Button("接受任务"));
+			Until(() => refused, "accept-fail reply");
+			Assert.Contains((ushort)101, GameServer.Quest.Of(hero).CanAccept);
 		}
 	}
 }
