@@ -6,7 +6,8 @@
 // one may be accepted again; a refresh offers every daily not accepted again. At each scene entry the lists are
 // sent, with the finished instances (both go to the client's quest manager). A commit gives the table's rewards (the
 // exp through Level.cs), and the paid finish and the refresh take the gold that the quest window names. A daily is
-// counted once when it is finished, by the paid finish or else at its commit, and the count sent (tach_can_finish_times).
+// counted once when it is finished, by the paid finish or else at its commit, and the count sent (tach_can_finish_times);
+// a daily is accepted only while fewer than ten are finished or accepted (kDailies).
 // Not the real server's rules: no talks are counted.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
