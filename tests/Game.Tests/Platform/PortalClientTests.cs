@@ -19,7 +19,7 @@ namespace Game.Tests.Platform
 	[Collection("Engine")]
 	public class PortalClientTests : IDisposable
 	{
-		private readonly HttpListener mPortal = new HttpListener();
+		private readonly HttpListener mPortal;
 		private readonly int mPort;
 		private string mReply;
 		private Uri mLastRequest;
@@ -27,12 +27,25 @@ namespace Game.Tests.Platform
 		public PortalClientTests()
 		{
 			StandIn.Reset();
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			mPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			mPortal.Prefixes.Add("http://127.0.0.1:" + mPort + "/");
-			mPortal.Start();
+			// The probed port can be taken before the portal binds it: then probe another.
+			for (int tries = 1; ; tries++)
+			{
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				mPort = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+				mPortal = new HttpListener();
+				mPortal.Prefixes.Add("http://127.0.0.1:" + mPort + "/");
+				try
+				{
+					mPortal.Start();
+					break;
+				}
+				catch (HttpListenerException) when (tries < 5)
+				{
+					// a failed start closes the listener: the next try makes a new one
+				}
+			}
 			Task.Run(Serve);
 
 			ly.Game game = ly.Game.GetInstance();

@@ -34,7 +34,19 @@ namespace Game.Tests.Server
 			StandIn.Reset();
 			Application.persistentDataPath = mOwnDevice;
 			ResetSingletons();
-			Server.Start(0, FreePort());
+			// The probed port can be taken before the portal binds it: then probe another.
+			for (int tries = 1; ; tries++)
+			{
+				try
+				{
+					Server.Start(0, FreePort());
+					break;
+				}
+				catch (HttpListenerException) when (tries < 5)
+				{
+					Server.Stop();
+				}
+			}
 		}
 
 		public virtual void Dispose()
