@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Specialized;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -30,10 +29,7 @@ namespace Game.Tests.Platform
 			// The probed port can be taken before the portal binds it: then probe another.
 			for (int tries = 1; ; tries++)
 			{
-				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				mPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
+				mPort = Server.ServerTest.FreePort();
 				mPortal = new HttpListener();
 				mPortal.Prefixes.Add("http://127.0.0.1:" + mPort + "/");
 				try

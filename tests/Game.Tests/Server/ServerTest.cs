@@ -62,7 +62,8 @@ namespace Game.Tests.Server
 			Application.platform = mPlatform;
 		}
 
-		static int FreePort()
+		// A port free on the loopback when asked (another can take it before it is bound).
+		internal static int FreePort()
 		{
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
