@@ -38,7 +38,10 @@ namespace Game.Tests.Teams
 			Run("click CityBtn");
 			Until(() => Shown("UIPolisWindow") && PolisManager.GetInstance().GetPolisInfo().haved_draw_income_count == 1, "the city and its income");
 			// the main building's model (building_template.csv's model_id, a row of Actor.csv) under the window's model root
-			Assert.Equal(1, PlayerStart.Find("MonsterRoot").transform.childCount);
+			// (a frame after it is made, its Npc puts its name plate and task notice beside it)
+			GameObject model = (GameObject)typeof(ly.ui.UIPolisWindow).GetField("MonsterObject", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ly.ui.UIManager.GetInstance().GetWindow("UIPolisWindow"));
+			Assert.NotNull(model);
+			Assert.Same(PlayerStart.Find("MonsterRoot").transform, model.transform.parent);
 			Run("click " + UI + "UIPolisWindow/Panel/PanelBuildingBottom/ButtonCommon");
 			Until(() => PolisManager.GetInstance().GetPolisInfo().build_idxs[1] == 10100u, "the main building");
 			Assert.Equal(4000, GameServer.Items.Of(Hero).Silver);
