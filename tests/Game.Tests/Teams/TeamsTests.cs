@@ -374,7 +374,8 @@ namespace Game.Tests.Teams
 			Run("click OkBtn");
 			Until(() => Shown("UIHallWindow") && ly.Game.GetInstance().CurSceneTypeID != 20201u, "the hall again");
 			Run("click " + UI + "UIHallWindow/CloseBtn");
-			Until(() => Shown("UIMainmapWindow") && !Shown("UIHallWindow"), "the main map");
+			// the way back is done when the character stands in the city again (the calendar's enter button does nothing before)
+			Until(() => Shown("UIMainmapWindow") && !Shown("UIHallWindow") && ly.Game.GetInstance().GetLocalPlayer() != null, "the main map");
 			bear.Send(new zenvodor.protocol.c2ss.ReqPVPGroupJoin { pvp_type = 0 }.ToBin());
 			Until(() => { lock (Server.Store) return Arena.Queues(Server.Store)[0].Contains(bear.Character); }, "the other's 1v1 queue");
 			bear.Send(new zenvodor.protocol.c2ss.ReqGroupleave().ToBin());
@@ -392,7 +393,7 @@ namespace Game.Tests.Teams
 					Run("click RoomGrid0(Clone)");
 				Until(() => Shown("UIRoomWindow") == (i == 0), "the room");
 				Run("click " + UI + "UIHallWindow/CloseBtn");
-				Until(() => Shown("UIMainmapWindow") && !Shown("UIHallWindow"), "the main map");
+				Until(() => Shown("UIMainmapWindow") && !Shown("UIHallWindow") && ly.Game.GetInstance().GetLocalPlayer() != null, "the main map");
 			}
 			Join1v1();
 			Until(() => Queued(), "the 1v1 queue");
