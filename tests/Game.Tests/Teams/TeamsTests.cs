@@ -38,7 +38,10 @@ namespace Game.Tests.Teams
 			Run("click CityBtn");
 			Until(() => Shown("UIPolisWindow") && PolisManager.GetInstance().GetPolisInfo().haved_draw_income_count == 1, "the city and its income");
 			// the main building's model (building_template.csv's model_id, a row of Actor.csv) under the window's model root
-			Assert.Equal(1, PlayerStart.Find("MonsterRoot").transform.childCount);
+			// (a frame after it is made, its Npc puts its name plate and task notice beside it)
+			GameObject model = (GameObject)typeof(ly.ui.UIPolisWindow).GetField("MonsterObject", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ly.ui.UIManager.GetInstance().GetWindow("UIPolisWindow"));
+			Assert.NotNull(model);
+			Assert.Same(PlayerStart.Find("MonsterRoot").transform, model.transform.parent);
 			Run("click " + UI + "UIPolisWindow/Panel/PanelBuildingBottom/ButtonCommon");
 			Until(() => PolisManager.GetInstance().GetPolisInfo().build_idxs[1] == 10100u, "the main building");
 			Assert.Equal(4000, GameServer.Items.Of(Hero).Silver);
@@ -371,7 +374,8 @@ namespace Game.Tests.Teams
 			Run("click OkBtn");
 			Until(() => Shown("UIHallWindow") && ly.Game.GetInstance().CurSceneTypeID != 20201u, "the hall again");
 			Run("click " + UI + "UIHallWindow/CloseBtn");
-			Until(() => Shown("UIMainmapWindow") && !Shown("UIHallWindow"), "the main map");
+			// the way back is done when the character stands in the city again (the calendar's enter button does nothing before)
+			Until(() => Shown("UIMainmapWindow") && !Shown("UIHallWindow") && ly.Game.GetInstance().GetLocalPlayer() != null, "the main map");
 			bear.Send(new zenvodor.protocol.c2ss.ReqPVPGroupJoin { pvp_type = 0 }.ToBin());
 			Until(() => { lock (Server.Store) return Arena.Queues(Server.Store)[0].Contains(bear.Character); }, "the other's 1v1 queue");
 			bear.Send(new zenvodor.protocol.c2ss.ReqGroupleave().ToBin());
@@ -389,7 +393,7 @@ namespace Game.Tests.Teams
 					Run("click RoomGrid0(Clone)");
 				Until(() => Shown("UIRoomWindow") == (i == 0), "the room");
 				Run("click " + UI + "UIHallWindow/CloseBtn");
-				Until(() => Shown("UIMainmapWindow") && !Shown("UIHallWindow"), "the main map");
+				Until(() => Shown("UIMainmapWindow") && !Shown("UIHallWindow") && ly.Game.GetInstance().GetLocalPlayer() != null, "the main map");
 			}
 			Join1v1();
 			Until(() => Queued(), "the 1v1 queue");
