@@ -79,7 +79,9 @@ namespace Game.Tests.Pets
 			// the window of its looks lists the one the character holds, worn
 			Run("click UIRoot(Clone)/Camera/UIPetMainWindow/Panel/ButtonChangeDisplay");
 			string look = "UIRoot(Clone)/Camera/UIPetShowWindow/Panel/PanelProp/TableProp/PageGrid/PetInfo_0/";
-			Until(() => Shown("UIPetShowWindow") && Label(look + "CommonButton/Label") == "已装备", "the pet's looks");
+			// a window of its looks made anew has no pads until the server's list comes, a frame or more later
+			Until(() => Shown("UIPetShowWindow") && Says("已装备"), "the pet's looks");
+			Assert.Equal("已装备", Label(look + "CommonButton/Label"));
 			Assert.Equal("雷鹰", Label(look + "Name"));
 			Assert.False(Says("岩龟"));   // the other starters' pads are hidden
 		}
