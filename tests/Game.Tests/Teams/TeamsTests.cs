@@ -269,7 +269,8 @@ namespace Game.Tests.Teams
 			EnterWorld(20);
 			CreateTeam("Wolves");
 			TeamFunction(2);
-			Until(() => Shown("UITeamBagWindow"), "the badge window");
+			// the light button does nothing until the member list that the window asks for has come
+			Until(() => Shown("UITeamBagWindow") && TeamManager.GetInstance().GetMyMemberInfo() != null, "the badge window");
 			Run("click ButtonLight");
 			Until(() => Says("星石不足。"), "the star stone message");
 		}
