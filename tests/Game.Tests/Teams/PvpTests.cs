@@ -67,7 +67,8 @@ namespace Game.Tests.Teams
 			Run("click " + UI + "UIGuildWarWindow/PanelRoot/Panels/RightShift/IBShift");
 			Until(() => Says("Alpha的军团领地"), "the fief's holder");
 			Run("click " + UI + "UIGuildWarWindow/PanelRoot/Panels/DragPanel/ScrollPanel/DomainPanel1/Template1(Clone)/InvasionIBRoot/IBJoinToInvasion");
-			Until(() => Shown("UIGuildWarBattleWindow") && Says("Boss"), "the defender");
+			// joining asks for a paid revive until the character's battle info, with its lives, has come
+			Until(() => Shown("UIGuildWarBattleWindow") && Says("Boss") && Says("0胜0负"), "the defender");
 			Run("click " + UI + "UIGuildWarWindow/UIGuildWarBattleWindow/Panel/BattleInfo/BottomRoot/IBJoinInvasion");
 			Until(() => ly.Game.GetInstance().GetFSM().GetCurState() is PlayingGVGState && ly.Game.GetInstance().GetFSM().GetCurState().GetChild().GetID() == (uint)PlayingState.eInPlaying, "the battle");
 			Assert.Equal((byte)zenvodor.app.scene.InstanceRuleType.IRT_GUILD_WAR, ly.Game.GetInstance().CurInstanceType);
