@@ -371,7 +371,8 @@ namespace Game.Tests.Guild
 			EnterWar();
 			Until(() => Says("Alpha的军团领地"), "the fief's holder");
 			Run("click " + Fief + "Template1(Clone)/InvasionIBRoot/IBJoinToInvasion");
-			Until(() => Shown("UIGuildWarBattleWindow") && Says("Boss"), "the defender");
+			// the character's battle info, with its lives, comes after the defender
+			Until(() => Shown("UIGuildWarBattleWindow") && Says("Boss") && Says("0胜0负"), "the defender");
 			const string Battle = "UIRoot(Clone)/Camera/UIGuildWarWindow/UIGuildWarBattleWindow/Panel/";
 			Assert.Equal("Hero", Label(Battle + "MyPhoto/LabelName"));
 			Assert.Equal("3", Label(Battle + "BattleInfo/BottomRoot/LabelMyLife_v"));
