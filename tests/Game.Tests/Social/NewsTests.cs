@@ -26,7 +26,8 @@ namespace Game.Tests.Social
 			GameServer.News.Post(Server, "开服活动", assets + "news1.png", "link|" + assets + "event.html", "去看看");
 			GameServer.News.Post(Server, "充值返利", assets + "news1.png", "charge", "去充值");
 			EnterWorld();
-			Until(() => Shown("UIActivity2Window") && PlayerStart.Find("ButtonEvent").activeInHierarchy, "the news and their picture");
+			// the button shows once the picture has come from the resource server, a moment after the window opens
+			Until(() => Shown("UIActivity2Window") && Says("去看看"), "the news and their picture");
 			Transform items = PlayerStart.Find("Items").transform;
 			Assert.Equal("开服活动", items.Find("Item 0").GetComponentInChildren<UILabel>().text);
 			Assert.Equal("充值返利", items.Find("Item 1").GetComponentInChildren<UILabel>().text);
