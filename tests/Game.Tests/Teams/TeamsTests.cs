@@ -269,7 +269,7 @@ namespace Game.Tests.Teams
 			EnterWorld(20);
 			CreateTeam("Wolves");
 			TeamFunction(2);
-			// the light button does nothing until the member list that the window asks for has come
+			// the light button does nothing until the character's member info has come (with the team's data or the member list)
 			Until(() => Shown("UITeamBagWindow") && TeamManager.GetInstance().GetMyMemberInfo() != null, "the badge window");
 			Run("click ButtonLight");
 			Until(() => Says("星石不足。"), "the star stone message");
