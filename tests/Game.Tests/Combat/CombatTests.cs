@@ -108,7 +108,8 @@ namespace Game.Tests.Combat
 			OpenInstance(hole);
 			Assert.Equal("10", Label("PowerCostLabel"));
 			Run("click EnterInstBtn");
-			Until(() => Game().GetFSM().GetCurState() is PlayingInstanceState && Shown("UIInstanceWindow"), "the instance");
+			// the character stands in the instance a frame or more after its window shows, when the server's unit comes
+			Until(() => Game().GetFSM().GetCurState() is PlayingInstanceState && Shown("UIInstanceWindow") && Game().GetLocalPlayer() != null, "the instance");
 			Assert.Equal(instance, mHero.Scene);
 			Assert.Equal(90, GameServer.Items.Of(mHero).Vp);
 		}
