@@ -42,6 +42,6 @@ public class AutoRotateComponent : AutoTransfromComponent
         // Wrapped into [0, 360) so the angle stays bounded.
         mfAngleCount = Mathf.Repeat(mfAngleCount, 360.0f);
 
-        mkTargetTrans.rotation = Quaternion.AngleAxis(mfAngleCount, mkTargetTrans.forward);
+        mkTargetTrans.localRotation = Quaternion.AngleAxis(mfAngleCount, Vector3.forward);
 	}
 }
