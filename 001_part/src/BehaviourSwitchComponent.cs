@@ -25,7 +25,7 @@ public class BehaviourSwitchComponent : MonoBehaviour
 	{
 		foreach (BehaviourSwitchData kData in DataList)
 		{
-			if (kData != null)
+			if (kData != null && kData.Target != null)
 			{
 				kData.Target.enabled = kData.SetEnable;
 			}
