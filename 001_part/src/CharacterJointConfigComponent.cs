@@ -168,7 +168,7 @@ public class CharacterJointConfigComponent : MonoBehaviour
 			mkWeapon.localRotation	= mkLocalRot;
 			mkWeapon.localScale		= mkLocalScale;
 
-			SetPhysicsEnable(true);
+			SetPhysicsEnable(false);
 		}
 	};
 
