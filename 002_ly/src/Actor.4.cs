@@ -137,6 +137,7 @@ public partial class Actor : MonoBehaviour,ly.IControlDelegate
         ST_ALL.AddTransition(15u, ST_ALL_ATKING);
         ST_ALL.AddTransition(16u, ST_ALL_ATKING);
         ST_ALL.AddTransition(17u, ST_ALL_ATKING);
+        ST_ALL.AddTransition(18u, ST_ALL_ATKING);
         ST_ALL.AddTransition(11u, ST_ALL_DEATH);
         // Only code 12 leaves death, and it returns to the normal group, where the neutral
         // sub-state maps 12 to idle.
@@ -617,10 +618,16 @@ public partial class Actor : MonoBehaviour,ly.IControlDelegate
     {
         AnimationOptions option = runOp;
         AnimationState animstate = animation[option.name];
+        if (null == animstate)
+        {
+            return;
+        }
         if (mMoveSpeed == 0.0f)
             mMoveSpeed = option.speed;
 
-        float speed = mMoveSpeed / option.stdSpeed;
+        float speed = 1.0f;
+        if (option.stdSpeed != 0.0f)
+            speed = mMoveSpeed / option.stdSpeed;
         animstate.speed = speed;
         _crossFade(option);
         mbRunning = true;

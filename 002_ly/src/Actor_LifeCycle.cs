@@ -479,9 +479,10 @@ public partial class Actor : MonoBehaviour, ly.IControlDelegate
     {
         AnimationState state = this.animation[runOp.name];
         // The playback rate scales with the actual move speed; for example, a move speed of 6 over
-        // a standard speed of 4 plays at 1.5x. A standard speed of zero would give an infinite
-        // rate.
-        float scale = this.mMoveSpeed / runOp.stdSpeed;
+        // a standard speed of 4 plays at 1.5x. A standard speed of zero keeps the rate at 1.
+        float scale = 1.0f;
+        if (runOp.stdSpeed != 0.0f)
+            scale = this.mMoveSpeed / runOp.stdSpeed;
         state.speed = scale;
     }
 

@@ -146,6 +146,25 @@ namespace Game.Tests.World
 		}
 
 		[Fact]
+		public void ADefendBackHitPushesAnIdlePlayerBackThenLetsItStandAgain()
+		{
+			LocalPlayer lp = CreateLocalPlayer(new Vector3(50f, -20f, 10f));
+			Assert.True(lp.IsWaiting());
+			Skill.Damage dam = new Skill.Damage();
+			dam.BeattackState = Skill.Damage.EBeattackState.BS_DefendBack;
+			dam.BeatDir = 1;
+			dam.BulletInfo = new DBBulletSev.BulletInfo { DefenceBackSpeed = 2f, DefenceBackTime = 0.5f };
+
+			lp.Beattacked(dam);
+			Assert.True(lp.IsInDefendBack);
+			mStart.Frames(30);
+			Assert.False(lp.IsInDefendBack);
+			Assert.True(lp.IsWaiting());
+			// pushed along the beat direction for the defence time: 2 * 0.5
+			Assert.Equal(51f, lp.transform.position.x, 1);
+		}
+
+		[Fact]
 		public void DamageStopsHitPointsAtZeroAndNegativeDamageHeals()
 		{
 			LocalPlayer lp = CreateLocalPlayer(new Vector3(40f, -20f, 10f));
