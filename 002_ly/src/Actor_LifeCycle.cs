@@ -283,8 +283,10 @@ public partial class Actor : MonoBehaviour, ly.IControlDelegate
         mbFreezing = false;
         mFreezeTime = 0.0f;
         mUpdateFlag = uint.MaxValue;
-        // Assumes the animation controller exists whenever a freeze snapshot was taken.
-        mkAnimationCtrl.Pause(false);
+        if (null != mkAnimationCtrl)
+        {
+            mkAnimationCtrl.Pause(false);
+        }
         mFreezeOp = null;
     }
 
