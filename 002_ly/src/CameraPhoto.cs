@@ -21,13 +21,14 @@ public class CameraPhoto : MonoBehaviour
 
     public void BeginRender()
     {
+        mkRenderCount = 0;
         enabled = true;
     }
 
     void OnPreRender()
     {
-        // The count is never reset, so after the first capture each later BeginRender captures on
-        // its very next frame.
+        // BeginRender resets the count, so each capture waits one frame before it reads the
+        // render.
         ++mkRenderCount;
 
         if (mkRenderCount < 2)
