@@ -20,6 +20,7 @@ public class ColorFade:MonoBehaviour
     string mColorUseProp = "";
     List<Color> mColorBK = new List<Color>();
     List<Renderer> mRenderBK = new List<Renderer>();
+    List<string> mPropBK = new List<string>();
     private void FadeColor()
     {
         // K runs from 0 to 1 across the delay. With mTimeDelay 0.7 and mTime 0.35, K is 0.5,
@@ -37,9 +38,8 @@ public class ColorFade:MonoBehaviour
             Renderer render = mRenderBK[i];
             if (render != null)
             {
-                // mColorUseProp holds the last property matched in Start. If renderers matched
-                // different properties, this writes to that one for all of them.
-                render.material.SetColor(mColorUseProp, c);
+                // Each renderer is written through the property it matched in Start.
+                render.material.SetColor(mPropBK[i], c);
             }
         }
     }
@@ -54,7 +54,7 @@ public class ColorFade:MonoBehaviour
             Renderer render = mRenderBK[i];
             if (render != null)
             {
-                render.material.SetColor(mColorUseProp, mColorBK[i]);
+                render.material.SetColor(mPropBK[i], mColorBK[i]);
             }
         }
     }
@@ -97,6 +97,7 @@ public class ColorFade:MonoBehaviour
                     Color c = render.material.GetColor(mColorProps[i]);
                     mColorBK.Add(c);
                     mRenderBK.Add(render);
+                    mPropBK.Add(mColorProps[i]);
                     render.material.SetColor(mColorProps[i], Color);
                     mColorUseProp = mColorProps[i];
                     break;
