@@ -20,7 +20,7 @@ public class CullHelper : MonoBehaviour
         {
             mkSendMessageRoot.SendMessage("OnBecameVisible", SendMessageOptions.DontRequireReceiver);
         }
-        else
+        else if (transform.root != transform)
         {
             transform.root.SendMessage("OnBecameVisible", SendMessageOptions.DontRequireReceiver);
         }
@@ -32,7 +32,7 @@ public class CullHelper : MonoBehaviour
         {
             mkSendMessageRoot.SendMessage("OnBecameInvisible", SendMessageOptions.DontRequireReceiver);
         }
-        else
+        else if (transform.root != transform)
         {
             transform.root.SendMessage("OnBecameInvisible", SendMessageOptions.DontRequireReceiver);
         }
