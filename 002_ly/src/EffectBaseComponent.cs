@@ -145,7 +145,9 @@ public class EffectBaseComponent : MonoBehaviour
     {
         if (fTime > 0.0f)
         {
+            bool bWasPaused = IsPause;
             mfPauseTime = fTime;
+            if (!bWasPaused)
             foreach (MonoPauseOption kOption in mkPauseOptionList)
             {
                 kOption.Pause(true);
