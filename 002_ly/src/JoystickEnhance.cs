@@ -153,18 +153,18 @@ public class JoystickEnhance : MonoBehaviour
                  }
 
                 // Latch the finger if this is a new touch.
-                if (touch.position.x > Screen.width * 0.5f)
+                if (touch.position.x > Screen.width * 0.5f && lastFingerId != touch.fingerId)
                 {
-                    // Touches on the right half of the screen are ignored, leaving that side for
-                    // other input; they can neither latch nor move the stick.
+                    // Unlatched touches on the right half of the screen are ignored, leaving that
+                    // side for other input; they cannot latch the stick.
                     continue;
                 }
                     
                 if (shouldLatchFinger)
                 {
-                    // Only a free stick (-1) or the finger already latched may latch; a second
+                    // Only a free stick (-1) may latch; a second
                     // finger on the left half is ignored while the first is down.
-                    if (lastFingerId == -1 || lastFingerId == touch.fingerId)
+                    if (lastFingerId == -1)
                         // Chs: 处理动态UI, 火候未到
                         // Cht: 處理動態UI, 火候未到
                         // Eng: Process the dynamic UI, not ready
