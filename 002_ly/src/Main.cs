@@ -2215,6 +2215,11 @@ public class Main : MonoBehaviour
                 TnAssetLoader.SRemoveBundleAndDepend(vRealBundlePath);
             }
         }
+
+        if (kAllCachedCB != null)
+        {
+            kAllCachedCB(kArgs);
+        }
     }
 
     public bool CreateRemoteMonster(Game.UnitCacheInfo info, Quaternion rote)
