@@ -49,21 +49,23 @@ public class MenuGrid : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A child without UIMainMenuOrder always sorts as "less". Equal indices return 1 in both
-	/// directions, so items with the same order can land in any order.
+	/// A child without UIMainMenuOrder always sorts as "less". Equal indices return 0, so items
+	/// with the same order keep no guaranteed relative order.
 	/// </summary>
 	public static int SortByOrder(Transform a, Transform b)
     {
         UIMainMenuOrder transA = a.GetComponent<UIMainMenuOrder>();
-        if (transA == null) return -1;
-
         UIMainMenuOrder transB = b.GetComponent<UIMainMenuOrder>();
-        if (transB == null) return -1;
+        if (transA == null) return (transB == null) ? 0 : -1;
 
-        if (transA.mMainMenuIndex >= transB.mMainMenuIndex)
+        if (transB == null) return 1;
+
+        if (transA.mMainMenuIndex > transB.mMainMenuIndex)
             return 1;
-        else
+        else if (transA.mMainMenuIndex < transB.mMainMenuIndex)
             return -1;
+        else
+            return 0;
     }
 
 
