@@ -1078,7 +1078,7 @@ public class PlayerAI : ly.AI
 				// chance equal to its own rate out of 100.
 				if(kRandom < kTempRateMinMaxArray[kIndex])
 				{
-					mSkillId = (uint)mRobot.GetSkillIDByIndex(kIndex);
+					mSkillId = mNormalSkillIDs[kIndex];
 					break;
 				}
 			}
