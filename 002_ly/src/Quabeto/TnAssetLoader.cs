@@ -347,6 +347,10 @@ namespace Quabeto
                 if (mkBundle != null)
                 {
                     muiLoadedCount = ResCount;
+                    if (mkOnLoaded != null)
+                    {
+                        mkOnLoaded(this);
+                    }
                     return;
                 }
 
@@ -576,8 +580,8 @@ namespace Quabeto
             kRequest.mkAllLoadedCallback = kAllLoadedCallback;
             kRequest.mbLoadDependencies = bLoadDependence;
             // A cache hit ends the request at once, without queuing it or counting it in the scene
-            // progress totals.
-            if (kBundle != null)
+            // progress totals, unless it carries the all-loaded callback behind queued requests.
+            if (kBundle != null && (kAllLoadedCallback == null || mkRequestQueue.Count == 0))
             {
                 kRequest.End(kBundle);
 				return;
@@ -893,6 +897,10 @@ namespace Quabeto
 
             // The callback receives the resolved path, not the path the caller passed in.
             LoadBundle(realPath, kCallback, kData);
+            if (kAllLoadedCallback != null)
+            {
+                kAllLoadedCallback(realPath, kData);
+            }
         }
 #endregion
 
