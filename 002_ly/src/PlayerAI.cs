@@ -1106,11 +1106,14 @@ public class PlayerAI : ly.AI
 	{
 		if(mRobot == null)
 			return;
-		// Only combo skills whose cooldown is off are in this list. If it is empty, mSkillId and
-		// the attack range keep their last values.
+		// Only combo skills whose cooldown is off are in this list. If it is empty, a normal
+		// skill is picked instead.
 		int kSkillCount = mkActiveSkillIDs.Count;
 		if(kSkillCount <= 0)	//Role无技能
+		{
+			RandomNormalSkill();
 			return;
+		}
 		
 		int kIndex = ly.Maths.Random_.Range(0, kSkillCount);
 		mSkillId = mkActiveSkillIDs[kIndex];

@@ -1120,7 +1120,7 @@ public class RobotAI : AI
                 // second, so the second skill is chosen.
                 if (rand < tempOdds[i])
                 {
-                    mSkillId = (UInt32)mRobot.GetSkillIDByIndex(i);
+                    mSkillId = mNormalSkillIDs[i];
                     break;
                 }
             }
@@ -1154,11 +1154,11 @@ public class RobotAI : AI
         {
             return;
         }
-        // This returns with mSkillId and the attack band left unchanged when every non-normal
-        // skill is cooling down.
+        // When every non-normal skill is cooling down, a normal skill is picked instead.
         var count = mkActiveSkillIDs.Count;
         if (count <= 0)
         {
+            RandomNormalSkill();
             return;
         }
         // The upper bound is excluded, so the index always falls inside the ready list.
