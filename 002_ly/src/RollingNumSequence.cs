@@ -407,8 +407,8 @@ public class RollingNumSequence : MonoBehaviour
 			
 		}
 		// When every position up to index is done, the next higher wheel speeds up tenfold;
-		// mkAllNumComponent must have an entry at index + 1.
-		if (newBug > index)
+		// the top wheel has no higher wheel to speed up.
+		if (newBug > index && index + 1 < mkAllNumComponent.Count)
 		{
 			RollingNumberAnimComponent comp = mkAllNumComponent[index + 1];
 			comp.mfRotSpeed *= 10;
