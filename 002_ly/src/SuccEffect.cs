@@ -130,7 +130,7 @@ public class SuccEffect : MonoBehaviour
 
 	void OnWord1Down(UITweener tw){
 		NGUITools.PlaySound(wordSound);
-		CameraControl cc = ly.Game.GetInstance().MainInterface.GetCameraControl();
+		CameraControl cc = ly.Game.GetInstance().MainInterface != null ? ly.Game.GetInstance().MainInterface.GetCameraControl() : null;
 		if(cc != null)
 			cc.ShakeZ();
 	}
@@ -148,7 +148,7 @@ public class SuccEffect : MonoBehaviour
 	}
 	
 	void OnStarStart(UITweener tw){
-        if(null != ly.Game.GetInstance().MainInterface)
+        if(null != ly.Game.GetInstance().MainInterface && null != ly.Game.GetInstance().MainInterface.GetCameraControl())
         {
             ly.Game.GetInstance().MainInterface.GetCameraControl().ShakeZ();
         }
