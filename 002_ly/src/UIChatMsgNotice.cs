@@ -41,16 +41,12 @@ public class UIChatMsgNotice : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void addText2Html(string text)
     {
-        if (!this.html.html.Equals(string.Empty))
-        {
-            text = "<br>" + text;
-        }
         if (this.htmlQueue.Count == this.mMaxLine)
         {
             this.htmlQueue.Dequeue();
         }
         this.htmlQueue.Enqueue(text);
-        this.html.html = string.Join("", this.htmlQueue.ToArray());
+        this.html.html = string.Join("<br>", this.htmlQueue.ToArray());
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
