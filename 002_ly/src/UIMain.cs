@@ -436,6 +436,7 @@ public class UIMain : MonoBehaviour
     }
 
     private bool mBackgroundIsShow = false;
+    private Coroutine mHideLoadingBKCoroutine = null;
 
     public bool BackgroundIsShow
     {
@@ -454,6 +455,12 @@ public class UIMain : MonoBehaviour
             {
                 mBackgroundIsShow = true;
 
+                if (mHideLoadingBKCoroutine != null)
+                {
+                    StopCoroutine(mHideLoadingBKCoroutine);
+                    mHideLoadingBKCoroutine = null;
+                }
+
                 mLoadingSlider.sliderValue = 0.0F;
                 Background.SetActive(true);
                 // The panel is refreshed so its draw depth updates once the background becomes
@@ -470,7 +477,7 @@ public class UIMain : MonoBehaviour
                 mBackgroundIsShow = false;
 
                 mLoadingSlider.sliderValue = 1.0F;
-                StartCoroutine(WaitForShowBillboard(false, 1));
+                mHideLoadingBKCoroutine = StartCoroutine(WaitForShowBillboard(false, 1));
             }
         }
     }

@@ -73,6 +73,11 @@ namespace UnityEngine
 			StandIn.Stop(c => c.mOwner == this && c.mName == methodName);
 		}
 
+		public void StopCoroutine(Coroutine routine)
+		{
+			StandIn.Stop(c => c == routine);
+		}
+
 		public void StopAllCoroutines()
 		{
 			StandIn.Stop(c => c.mOwner == this);
