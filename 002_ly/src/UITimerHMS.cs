@@ -94,7 +94,7 @@ public class UITimerHMS : MonoBehaviour
 		}
 		else
 		{
-			lDeltaTick = Int64.MaxValue - mlLastTick + lCurrentTick;
+			lDeltaTick = 0;
 		}
 		mlRemainTime -= lDeltaTick;
 		// TimerDead clamps to zero and disables the component before UpdateTime draws the final
