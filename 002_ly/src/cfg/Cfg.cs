@@ -61,10 +61,9 @@ namespace cfg
                     continue;
                 }
                 string strKey = tmp.Substring(0, nSplit).Trim();
-                string strValue = tmp.Substring(nSplit);
-                // Removes every '=' in the value, not only the separator, so "a=b=c" stores key
-                // "a" with value "bc".
-                strValue = strValue.Replace("=", string.Empty).Trim();
+                string strValue = tmp.Substring(nSplit + 1);
+                // Keeps any '=' after the separator, so "a=b=c" stores key "a" with value "b=c".
+                strValue = strValue.Trim();
                 // Later duplicates are ignored, so "x=1" followed by "x=2" keeps "1".
                 if(mData.ContainsKey(strKey) == false)
                 {

@@ -22,6 +22,15 @@ namespace Game.Tests.Tables
 		}
 
 		[Fact]
+		public void AValueKeepsTheEqualsSignsAfterTheFirst()
+		{
+			cfg.Cfg config = new cfg.Cfg("PortalURL=http://portal.test/scportal?zone=2\r\nKey = a=b\r\n");
+
+			Assert.Equal("http://portal.test/scportal?zone=2", config.GetValue("PortalURL"));
+			Assert.Equal("a=b", config.GetValue("Key"));
+		}
+
+		[Fact]
 		public void IniConfigAnswersAMissingKeyWithItsDefault()
 		{
 			ClientUpdateCfg off = new ClientUpdateCfg("ClientUpdateCfg");
