@@ -127,8 +127,7 @@ namespace ly
 			// With no prefab, a bare object carries only the audio.
 			if (mkData.Prefab == string.Empty)
 			{
-				mkEffectObject = new GameObject("AnimationEffect");
-				BindAudio(mkEffectObject);
+				InitObject(new GameObject("AnimationEffect"));
 			}
 			else
 			{
