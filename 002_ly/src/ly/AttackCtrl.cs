@@ -387,10 +387,9 @@ namespace ly
 						// The current skill is interrupted before Attack so that Attack sees no
 						// running skill and casts immediately instead of queueing again.
 						kCurSkill.Interrupt();
-						// Uses the key-press overload, so the queued mbNextSkillUseByKey value
-						// does not reach this cast.
-						Attack(muiNextSkill);
-						bSuccess = true;
+						// Passes the queued mbNextSkillUseByKey value, so this cast uses the same
+						// MP cost that was checked.
+						bSuccess = Attack(muiNextSkill, mbNextSkillUseByKey);
 					}
 					else
 					{
