@@ -269,9 +269,12 @@ namespace ly
             {
                 return;
             }
-            // The looked-up info is used without a null check, so an unknown aura id from the
-            // server stops at the effect_type access.
+            // An unknown aura id from the server is ignored.
             var kAuraInfo = DBAuraSev.GetInstance().GetAuraInfo(uiAuraID);
+            if (kAuraInfo == null)
+            {
+                return;
+            }
             AddAuraEffectObj(kAuraInfo);
             // Only effect types inside the BST_Begin to BST_End range also change battle state;
             // other types only attach the visual effect.
@@ -311,6 +314,10 @@ namespace ly
                 return;
             }
             var kAuraInfo = DBAuraSev.GetInstance().GetAuraInfo(uiAuraID);
+            if (kAuraInfo == null)
+            {
+                return;
+            }
             DestroyEffectObj(kAuraInfo.aura_idx);
             if ((int)(kAuraInfo.effect_type) >= (int)BattleStatusType.BST_Begin &&
                 (int)(kAuraInfo.effect_type) <= (int)BattleStatusType.BST_End)
