@@ -351,10 +351,10 @@ namespace ly
 				
 			bool critic = (psInfo.attack_effect & (ushort)Skill.Damage.EDamageEffect.DE_CRITIC) != 0;
 			// The local player's own hits, and on the main machine hits from type 1 sources or
-			// sources with IsCreaterOnline 0, only show numbers; the hit reaction is not replayed
+			// sources unknown locally or with IsCreaterOnline 0, only show numbers; the hit reaction is not replayed
 			// for them.
 			if( beattackMsg.src_attack.Equals(Game.GetInstance().LocalPlayerID)
-				|| Game.GetInstance().IsMainMachine &&  ( beattackMsg.src_attack.type == 1 || attacker.IsCreaterOnline == 0 ) )//优化远程怪的掉血表现
+				|| Game.GetInstance().IsMainMachine &&  ( beattackMsg.src_attack.type == 1 || attacker == null || attacker.IsCreaterOnline == 0 ) )//优化远程怪的掉血表现
 			{
 				for( int i=0; i<kBulletInfo.DamageCount; ++i )
 				{
