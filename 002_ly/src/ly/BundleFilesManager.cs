@@ -124,7 +124,6 @@ namespace ly
             {
                 // AddNewData
                 kData2 = mkBundlFilesVersionCfg.AddData(kData.muiID, false);
-                return;
             }
 
             List<ResourceFileInfo> kSubDiffFiles = new List<ResourceFileInfo>();
