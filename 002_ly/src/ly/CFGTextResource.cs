@@ -28,7 +28,7 @@ namespace ly
             // after DoUnload.
             if (File.Exists(path))
             {
-                FileStream fileStream = new FileStream(path, FileMode.Open);
+                FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
                 if (fileStream != null)
                 {
                     byte[] data = new byte[fileStream.Length];
