@@ -42,12 +42,17 @@ namespace ly
 
         public void StartCrossServer() 
         {
+            ClientEventMgr.GetInstance().UnsubscribeClientEvent(ClientEvent.CE_PORTAL_GETWORLDSERVER_REPLY, this.OnWorldInfoReply);
             ClientEventMgr.GetInstance().SubscribeClientEvent(ClientEvent.CE_PORTAL_GETWORLDSERVER_REPLY, this.OnWorldInfoReply);
+            bool alreadyCross = NetClient.CrossToggle;
             NetClient.CrossToggle = true;
             NetClient.GetInstance().mListener = this;
             // Save the home credentials before overwriting them, so Stop can restore them.
-            mBaseServerUser = Game.GetInstance().Account;
-            mBaseServerPassword = Game.GetInstance().Password;
+            if (!alreadyCross)
+            {
+                mBaseServerUser = Game.GetInstance().Account;
+                mBaseServerPassword = Game.GetInstance().Password;
+            }
             Game.GetInstance().Account = mUser;
             Game.GetInstance().Password = mPassword;
             // Reset after the swap, so the game picks up the realm credentials.
@@ -75,6 +80,7 @@ namespace ly
                 Login(mIP, mPort);
             else
             {
+                mIP = "";
                 string errorStr = "未知错误";
                 if (check_code == -1)
                     errorStr = "参数错误";
