@@ -152,6 +152,8 @@ namespace ly
         private Dictionary<uint, uint> mNpcOfCity;
         // 计算次数，防止无限循环
         private int mCircleCount;
+        // 已访问城市，防止来回搜索
+        private HashSet<uint> mVisitedCities = new HashSet<uint>();
         //城镇
         private Dictionary<uint, City> mCitys;
         //传送点
@@ -223,6 +225,7 @@ namespace ly
                             // The call counter is a shared field, so it must be reset before every
                             // search or earlier searches would use up its limit.
                             mCircleCount = 0;
+                            mVisitedCities.Clear();
                             GetCityPath(curCityId, cityId, ref portalList);
                             // GetCityPath appends hops from the target back toward the start,
                             // after the NPC entry. For A to B to C the list is [npc, (B,to C),
@@ -239,7 +242,7 @@ namespace ly
         // 获取城市到达城市的路径
         private bool GetCityPath(uint start, uint end, ref List<PathData> path)
         {
-            if (mCircleCount > 100)
+            if (mCircleCount > 100 || !mVisitedCities.Add(start))
             {
                 return false;
             }
