@@ -1,6 +1,7 @@
 using fsm;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using Quabeto;
 using zenvodor.app.unit;
@@ -268,17 +269,17 @@ public partial class Actor : MonoBehaviour, IControlDelegate
         this.muiDefaultChangeStateFlags = DBTextResource.ParseUI_s(dbTable.Select(text, "change_state_flag"), 1u);
         this.muiChangeStateFlags = this.muiDefaultChangeStateFlags;
         this.mstrDeathSoundFile = dbTable.Select(text, "DeathSound");
-        this.FallDownTime = float.Parse(dbTable.Select(text, "FallDownTime"));
+        this.FallDownTime = float.Parse(dbTable.Select(text, "FallDownTime"), CultureInfo.InvariantCulture);
         this.AnimationMaps[EAnimation.war_idle].name = dbTable.Select(text, "war_idle").ToLower();
         this.AnimationMaps[EAnimation.idle].name = dbTable.Select(text, "Idle").ToLower();
         this.AnimationMaps[EAnimation.walk].name = dbTable.Select(text, "Walk").ToLower();
-        this.AnimationMaps[EAnimation.walk].speed = float.Parse(dbTable.Select(text, "WalkSpeed"));
-        this.AnimationMaps[EAnimation.walk].stdSpeed = float.Parse(dbTable.Select(text, "StdWalkSpeed"));
+        this.AnimationMaps[EAnimation.walk].speed = float.Parse(dbTable.Select(text, "WalkSpeed"), CultureInfo.InvariantCulture);
+        this.AnimationMaps[EAnimation.walk].stdSpeed = float.Parse(dbTable.Select(text, "StdWalkSpeed"), CultureInfo.InvariantCulture);
         this.AnimationMaps[EAnimation.run].name = dbTable.Select(text, "Run").ToLower();
-        this.AnimationMaps[EAnimation.run].speed = float.Parse(dbTable.Select(text, "RunSpeed"));
-        this.AnimationMaps[EAnimation.run].stdSpeed = float.Parse(dbTable.Select(text, "StdRunSpeed"));
+        this.AnimationMaps[EAnimation.run].speed = float.Parse(dbTable.Select(text, "RunSpeed"), CultureInfo.InvariantCulture);
+        this.AnimationMaps[EAnimation.run].stdSpeed = float.Parse(dbTable.Select(text, "StdRunSpeed"), CultureInfo.InvariantCulture);
         this.AnimationMaps[EAnimation.jump].name = dbTable.Select(text, "Jump").ToLower();
-        this.AnimationMaps[EAnimation.jump].speed = float.Parse(dbTable.Select(text, "JumpUpSpeed"));
+        this.AnimationMaps[EAnimation.jump].speed = float.Parse(dbTable.Select(text, "JumpUpSpeed"), CultureInfo.InvariantCulture);
         this.AnimationMaps[EAnimation.normal_Falling].name = dbTable.Select(text, "NormalFalling").ToLower();
         this.AnimationMaps[EAnimation.normal_Grounded].name = dbTable.Select(text, "NormalGrounded").ToLower();
         // By default moveto reuses the run animation and its speeds. Monsters switch it to walk

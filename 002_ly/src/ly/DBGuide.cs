@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.IO;
 
@@ -326,8 +327,8 @@ namespace ly
                 guide.icon_name = tb.Select(i, "icon_name");
 
                 int.TryParse(tb.Select(i, "icon_dir"), out guide.icon_dir);
-                float.TryParse(tb.Select(i, "icon_offset_x"), out guide.icon_offset.x);
-                float.TryParse(tb.Select(i, "icon_offset_y"), out guide.icon_offset.y);
+                float.TryParse(tb.Select(i, "icon_offset_x"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out guide.icon_offset.x);
+                float.TryParse(tb.Select(i, "icon_offset_y"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out guide.icon_offset.y);
 
                 guide.text = tb.Select(i, "text");
 
@@ -339,8 +340,8 @@ namespace ly
                 // the Guide constructor.
                 guide.is_show_finger = ParseBT_s(tb.Select(i, "is_show_finger"), 1) == 1 ? true : false;
 
-                float.TryParse(tb.Select(i, "finger_offset_x"), out guide.finger_offset.x);
-                float.TryParse(tb.Select(i, "finger_offset_y"), out guide.finger_offset.y);
+                float.TryParse(tb.Select(i, "finger_offset_x"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out guide.finger_offset.x);
+                float.TryParse(tb.Select(i, "finger_offset_y"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out guide.finger_offset.y);
 
                 guide.custom_guide_widget = tb.Select(i, "custom_guide_widget");
                 guide.custom_guide_component = tb.Select(i, "custom_guide_component");

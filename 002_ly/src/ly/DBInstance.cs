@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -197,10 +198,10 @@ namespace ly
 			int.TryParse(strID, out arenaInstanceData.mLevel);
 
 			
-			float minX = float.Parse(element.GetAttribute("range_min_x")) * mUnitScale;
-			float maxX = float.Parse(element.GetAttribute("range_max_x")) * mUnitScale;
-			float minY = float.Parse(element.GetAttribute("range_min_y")) * mUnitScale;
-			float maxY = float.Parse(element.GetAttribute("range_max_y")) * mUnitScale;
+			float minX = float.Parse(element.GetAttribute("range_min_x"), CultureInfo.InvariantCulture) * mUnitScale;
+			float maxX = float.Parse(element.GetAttribute("range_max_x"), CultureInfo.InvariantCulture) * mUnitScale;
+			float minY = float.Parse(element.GetAttribute("range_min_y"), CultureInfo.InvariantCulture) * mUnitScale;
+			float maxY = float.Parse(element.GetAttribute("range_max_y"), CultureInfo.InvariantCulture) * mUnitScale;
 			// Rect takes a corner plus size, so the width and height come from the max minus the
 			// min: range_min_x="-500" and range_max_x="1500" give x = -5 with a width of 20. A max
 			// below its min gives a negative size.
@@ -229,8 +230,8 @@ namespace ly
 						Vector2 mPos = new Vector2();
 						float x;
 						float y;
-						float.TryParse(element.GetAttribute("x"), out x);
-						float.TryParse(element.GetAttribute("y"), out y);
+						float.TryParse(element.GetAttribute("x"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x);
+						float.TryParse(element.GetAttribute("y"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out y);
 						mPos.x =x;
 						mPos.y = y;
 						mPos *= mUnitScale;
@@ -269,10 +270,10 @@ namespace ly
 			strID = element.GetAttribute("level");
 			int.TryParse(strID, out instanceData.mLevel);
 
-			float minX = float.Parse(element.GetAttribute("range_min_x")) * mUnitScale;
-			float maxX = float.Parse(element.GetAttribute("range_max_x")) * mUnitScale;
-			float minY = float.Parse(element.GetAttribute("range_min_y")) * mUnitScale;
-			float maxY = float.Parse(element.GetAttribute("range_max_y")) * mUnitScale;
+			float minX = float.Parse(element.GetAttribute("range_min_x"), CultureInfo.InvariantCulture) * mUnitScale;
+			float maxX = float.Parse(element.GetAttribute("range_max_x"), CultureInfo.InvariantCulture) * mUnitScale;
+			float minY = float.Parse(element.GetAttribute("range_min_y"), CultureInfo.InvariantCulture) * mUnitScale;
+			float maxY = float.Parse(element.GetAttribute("range_max_y"), CultureInfo.InvariantCulture) * mUnitScale;
 			instanceData.mRange = new Rect(minX, minY, maxX - minX, maxY - minY);
 
 			instanceData.desc = element.GetAttribute("desc");
@@ -469,10 +470,10 @@ namespace ly
 			// range_min_x is read into mRangeMax on the next step, so each field holds the
 			// opposite bound from its name.
 			strID = element.GetAttribute("range_max_x");
-			sectionData.mRangeMin = float.Parse(strID) * mUnitScale;
+			sectionData.mRangeMin = float.Parse(strID, CultureInfo.InvariantCulture) * mUnitScale;
 
 			strID = element.GetAttribute("range_min_x");
-			sectionData.mRangeMax = float.Parse(strID) * mUnitScale;
+			sectionData.mRangeMax = float.Parse(strID, CultureInfo.InvariantCulture) * mUnitScale;
 
 			// The positions, camps, init_monsters, add_monster and add_monster_borns nodes are
 			// required; a missing one throws. crosses is optional.
@@ -483,8 +484,8 @@ namespace ly
 				// inside positions throws.
 				element = posNode as XmlElement;
 
-				float posX = float.Parse(element.GetAttribute("x")) * mUnitScale;
-				float posY = float.Parse(element.GetAttribute("y")) * mUnitScale;
+				float posX = float.Parse(element.GetAttribute("x"), CultureInfo.InvariantCulture) * mUnitScale;
+				float posY = float.Parse(element.GetAttribute("y"), CultureInfo.InvariantCulture) * mUnitScale;
 
 				Vector2 pos = new Vector2((float)(posX), (float)(posY));
 				sectionData.mPosSet.Add(pos);
@@ -536,8 +537,8 @@ namespace ly
 				Instance.Hard.Level.Section.Camp.InitMonster mon = new Instance.Hard.Level.Section.Camp.InitMonster();
 				mon.mTypeID = uint.Parse(element.GetAttribute("ID"));
 
-				float posX = float.Parse(element.GetAttribute("x")) * mUnitScale;
-				float posY = float.Parse(element.GetAttribute("y")) * mUnitScale;
+				float posX = float.Parse(element.GetAttribute("x"), CultureInfo.InvariantCulture) * mUnitScale;
+				float posY = float.Parse(element.GetAttribute("y"), CultureInfo.InvariantCulture) * mUnitScale;
 
 				Vector2 pos = new Vector2((float)(posX), (float)(posY));
 				mon.mBornPos = pos;
@@ -563,8 +564,8 @@ namespace ly
 				if(element == null)
 					continue;
 
-				float posX = float.Parse(element.GetAttribute("x")) * mUnitScale;
-				float posY = float.Parse(element.GetAttribute("y")) * mUnitScale;
+				float posX = float.Parse(element.GetAttribute("x"), CultureInfo.InvariantCulture) * mUnitScale;
+				float posY = float.Parse(element.GetAttribute("y"), CultureInfo.InvariantCulture) * mUnitScale;
 
 				camp.mAddMonstersPos.Add(new Vector2((float)(posX), (float)(posY)));
 			}
@@ -585,9 +586,9 @@ namespace ly
 			byte.TryParse(element.GetAttribute("ID"), out cross.ID);
 			uint.TryParse(element.GetAttribute("aura_id"), out cross.aura_id);
 			float x;
-			float.TryParse(element.GetAttribute("x"), out x);
+			float.TryParse(element.GetAttribute("x"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x);
 			float y;
-			float.TryParse(element.GetAttribute("y"), out y);
+			float.TryParse(element.GetAttribute("y"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out y);
 			cross.pos = new Vector2(x * mUnitScale, y * mUnitScale);
 
 			return cross;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 
 using UnityEngine;
 using System.Xml;
@@ -542,9 +543,9 @@ namespace ly
                             byte.TryParse(ele.GetAttribute("type"), out npc.type);
                             uint.TryParse(ele.GetAttribute("type_idx"), out npc.type_idx);
                             npc.name = ele.GetAttribute("name");
-                            float.TryParse(ele.GetAttribute("pos_x"), out npc.pos_x);
+                            float.TryParse(ele.GetAttribute("pos_x"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out npc.pos_x);
                             npc.pos_x *= mUnitScale;
-                            float.TryParse(ele.GetAttribute("pos_y"), out npc.pos_y);
+                            float.TryParse(ele.GetAttribute("pos_y"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out npc.pos_y);
                             npc.pos_y *= mUnitScale;
                             npc.img = ele.GetAttribute("img");
                             npc.chat = ele.GetAttribute("chat");
@@ -586,13 +587,13 @@ namespace ly
                             ins.is_go_instance = (isInstance == 1 ? true : false);
                             uint.TryParse(ele.GetAttribute("city_type_idx"), out ins.city_type_idx);
                             uint.TryParse(ele.GetAttribute("goto_hole"), out ins.goto_hole);
-                            float.TryParse(ele.GetAttribute("x"), out ins.x);
+                            float.TryParse(ele.GetAttribute("x"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out ins.x);
                             ins.x *= mUnitScale;
-                            float.TryParse(ele.GetAttribute("y"), out ins.y);
+                            float.TryParse(ele.GetAttribute("y"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out ins.y);
                             ins.y *= mUnitScale;
-                            float.TryParse(ele.GetAttribute("near_x"), out ins.near_x);
+                            float.TryParse(ele.GetAttribute("near_x"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out ins.near_x);
                             ins.near_x *= mUnitScale;
-                            float.TryParse(ele.GetAttribute("near_y"), out ins.near_y);
+                            float.TryParse(ele.GetAttribute("near_y"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out ins.near_y);
                             ins.near_y *= mUnitScale;
                             int.TryParse(ele.GetAttribute("level_limit"), out ins.level_limit);
 
@@ -635,8 +636,8 @@ namespace ly
                     int.TryParse(instEle.GetAttribute("is_heap"), out isHeap);
                     // As with portals, only 1 marks a heap.
                     tmp.is_heap = isHeap == 1 ? true : false;
-                    float.TryParse(instEle.GetAttribute("pos_x"), out tmp.uiPos.x);
-                    float.TryParse(instEle.GetAttribute("pos_y"), out tmp.uiPos.y);
+                    float.TryParse(instEle.GetAttribute("pos_x"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tmp.uiPos.x);
+                    float.TryParse(instEle.GetAttribute("pos_y"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tmp.uiPos.y);
 
                     map.insts.Add(tmp);
                 }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace ly
 {
@@ -169,9 +170,9 @@ namespace ly
                 val.next_quest_idx = binReader.ReadUInt16();
                 val.count_accept_required = binReader.ReadByte();
                 len = binReader.ReadInt32();
-                // A length of zero leaves the array null instead of empty, so rows from the cache
-                // can differ from rows parsed from text, which always get an array.
-                if (len > 0)
+                // A length of zero gives an empty array, so rows from the cache match rows parsed
+                // from text, which always get an array.
+                if (len >= 0)
                 {
                     if (null == val.accept_required)
                     {
@@ -190,7 +191,7 @@ namespace ly
                 }
                 val.count_complete_required = binReader.ReadByte();
                 len = binReader.ReadInt32();
-                if (len > 0)
+                if (len >= 0)
                 {
                     if (null == val.complete_required)
                     {
@@ -211,7 +212,7 @@ namespace ly
 
                 val.reward_count = binReader.ReadByte();
                 len = binReader.ReadInt32();
-                if (len > 0)
+                if (len >= 0)
                 {
                     if (null == val.reward)
                     {
@@ -235,7 +236,7 @@ namespace ly
                 val.begin_npc_id = binReader.ReadUInt32();
                 val.end_npc_id = binReader.ReadUInt32();
                 len = binReader.ReadInt32();
-                if (len > 0)
+                if (len >= 0)
                 {
                     if (null == val.accept_talks)
                     {
@@ -349,13 +350,13 @@ namespace ly
                     item = string.Format("{0}_{1}_{2}", rewardkey, j, "type");
                     ushort.TryParse(kTable.Select(i, item), out info.reward[j].reward_type);
                     item = string.Format("{0}_{1}_{2}", rewardkey, j, "value_0");
-                    float.TryParse(kTable.Select(i, item), out info.reward[j].reward_parm0);
+                    float.TryParse(kTable.Select(i, item), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out info.reward[j].reward_parm0);
                     item = string.Format("{0}_{1}_{2}", rewardkey, j, "value_1");
-                    float.TryParse(kTable.Select(i, item), out info.reward[j].reward_parm1);
+                    float.TryParse(kTable.Select(i, item), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out info.reward[j].reward_parm1);
                     item = string.Format("{0}_{1}_{2}", rewardkey, j, "value_2");
-                    float.TryParse(kTable.Select(i, item), out info.reward[j].reward_parm2);
+                    float.TryParse(kTable.Select(i, item), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out info.reward[j].reward_parm2);
                     item = string.Format("{0}_{1}_{2}", rewardkey, j, "value_3");
-                    float.TryParse(kTable.Select(i, item), out info.reward[j].reward_parm3);
+                    float.TryParse(kTable.Select(i, item), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out info.reward[j].reward_parm3);
                 }
 
                 int is_reward_check_vocation = 0;
