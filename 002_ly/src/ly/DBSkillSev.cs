@@ -62,9 +62,8 @@ namespace ly
                 this.mfCastingTime = binReader.ReadSingle();
                 this.musSkillFlag = binReader.ReadUInt16();
                 this.muiCDTypeID = binReader.ReadUInt32();
-                // The spell block is optional. When the flag is false, mkSpellInfo keeps the
-                // instance made by the constructor instead of becoming null, so a skill written
-                // without a spell reads back with an empty SpellInfo.
+                // The spell block is optional. When the flag is false, mkSpellInfo becomes null,
+                // so a skill written without a spell reads back with a null spell.
                 bool hasSpell = binReader.ReadBoolean();
                 if (hasSpell)
                 {
@@ -73,6 +72,10 @@ namespace ly
                         this.mkSpellInfo = new DBSpellSev.SpellInfo();
                     }
                     this.mkSpellInfo.ReadFromBinaryReader(ref binReader);
+                }
+                else
+                {
+                    this.mkSpellInfo = null;
                 }
 
                 // These two fields come after the optional spell block, so they must stay last in
