@@ -31,7 +31,6 @@ namespace ly
         public override void DoUnload()
         {
             mData = new string[] { "" };
-            mSplitString = string.Empty;
         }
 
         [MethodImpl( MethodImplOptions.NoInlining )]
