@@ -83,7 +83,10 @@ namespace ly
             else
             {
                 // Each queued callback gets its own instance when loading finishes.
-                mkInitFuncList.Add(kInitFunc);
+                if (kInitFunc != null)
+                {
+                    mkInitFuncList.Add(kInitFunc);
+                }
             }
         }
         /// <summary>
