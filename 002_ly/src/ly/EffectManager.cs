@@ -397,6 +397,7 @@ namespace ly
 			if (kAnimations == null || null == kComponent || null == kComponent.gameObject || kComponent.EffectTriggerSet == null)
 				return;
 
+			int iPending = 1;
 			foreach (EffectTrigger kTrigger in kComponent.EffectTriggerSet)
 			{
 				if (kTrigger == null)
@@ -446,13 +447,18 @@ namespace ly
 					if (kCachedRes != null)
 						kTrigger.Effect = kCachedRes as UnityEngine.Object;
 					else
+					{
+						iPending++;
                         ComponentHelper.LoadAsset(strFilePath, (name, obj, userData) =>
                             {
                                 name.ToLower();
                                 mCharAnmEffectCache[name.ToLower()] = obj;
                                 EffectTrigger kTriggerData = userData as EffectTrigger;
                                 kTriggerData.Effect = obj;
+                                if (--iPending == 0 && kInitedCB != null)
+                                    kInitedCB(kArgs);
                             }, kTrigger);
+					}
 				}
 
 				String strAudioName = kTrigger.audioName;
@@ -465,18 +471,24 @@ namespace ly
 					if (kCachedRes != null)
 						kTrigger.Audio = kCachedRes as UnityEngine.AudioClip;
 					else
+					{
+						iPending++;
                         ComponentHelper.LoadAsset(strFilePath, (name, obj, userData) =>
                             {
                                 name.ToLower();
                                 mCharAnmEffectCache[name.ToLower()] = obj;
                                 EffectTrigger kTriggerData = userData as EffectTrigger;
                                 kTriggerData.Audio = (obj as UnityEngine.AudioClip);
+                                if (--iPending == 0 && kInitedCB != null)
+                                    kInitedCB(kArgs);
                             }, kTrigger);
+					}
 				}
 
-				if (kInitedCB != null)
-					kInitedCB(kArgs);
 			}
+
+			if (--iPending == 0 && kInitedCB != null)
+				kInitedCB(kArgs);
 		}
 
         [MethodImpl(MethodImplOptions.NoInlining)]
