@@ -2494,6 +2494,10 @@ namespace ly
 										PetManager.GetInstance().InitActorPet(player as Player, data.AOIPlayer.pet_avatar_idx);
 									}
 								}
+								else
+								{
+									player = findPlayer;
+								}
 							}
 							Vector3 pos = player.transform.localPosition;
 							pos.y = data.PosBorn.y + player.MoveImplement.CharacterHeight * 0.5f - player.MoveImplement.CharacterCenter.y + 0.0001f;
