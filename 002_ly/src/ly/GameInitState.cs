@@ -24,6 +24,7 @@ namespace ly
         }
 
         private delegate void delRecursiveDownloadVersionFile(string strHttpUrl, int iIdx);
+        private int miVersionCfgStartIdx = 0;
         private const string SDownloadClientUpdateCfgTip = "正在检测更新配置";
         private const string SDownloadClientUpdateCfgFailed = "更新失败，请确认已连接上网络后重试!";
 
@@ -1189,7 +1190,7 @@ namespace ly
 
                 }
             }
-            else if (platform == Game.EPlatform.EP_IOS)
+            else if (platform == Game.EPlatform.EP_IOS && mEnterPortal == false)
             {
                 if (kSDKMgr.IsSDKInitialized() == true)
                 {
@@ -1215,7 +1216,7 @@ namespace ly
                     }
                 }
             }
-            else if (platform == Game.EPlatform.EP_PP)
+            else if (platform == Game.EPlatform.EP_PP && mEnterPortal == false)
             {
                 PPMain ppmain = PPMain.GetInstance();
                 bool bResult = ppmain.IsLogin;
@@ -1223,6 +1224,7 @@ namespace ly
                 {
                     Debug.Log("PP Logined, Portal start");
                     IxvoNo.GetInstance().Start();
+                    mEnterPortal = true;
                 }
             }
             else if (platform != Game.EPlatform.EP_BELRAVEL_WEB && platform == Game.EPlatform.EP_PC)
@@ -1763,11 +1765,10 @@ namespace ly
                         }
                 }
                 // kArgs is the index of the server that just failed. Failover walks forward from
-                // it and stops at the end of the list without wrapping, so servers before a random
-                // start index are never tried.
+                // it, wrapping at the end of the list, and stops once it is back at the start index.
                 int iIdx = (int)kArgs;
-                iIdx++;
-                if (iIdx < strAddr.Length)
+                iIdx = (iIdx + 1) % strAddr.Length;
+                if (iIdx != miVersionCfgStartIdx)
                 {
                     string strUrl = strAddr[iIdx];
 
@@ -1801,6 +1802,7 @@ namespace ly
             // A random server is picked first to spread the load. Random.Range with an int upper
             // bound excludes that bound, so the index is always within the array.
             int iRanIdx = UnityEngine.Random.Range(0, strAddr.Length);
+            miVersionCfgStartIdx = iRanIdx;
             string strUrl = strAddr[iRanIdx];
             if (kDLCB != null)
             {
