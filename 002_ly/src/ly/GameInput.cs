@@ -362,6 +362,8 @@ namespace ly {
             fs.Close();
 
             Net.ByteArray byteArray = new Net.ByteArray(buffer);
+            mAllCmds.frames.Clear();
+            mRandoms.Clear();
             mAllCmds.FromBin(byteArray);
             int num = 0;
             byteArray.Get_(out num);
@@ -585,10 +587,10 @@ namespace ly {
             }
             else
             {
-                // During playback attack, jump and direction reset every frame, but walk
-                // destination stays true once a recorded T_ToDst sets it.
+                // During playback attack, jump, direction and walk destination reset every frame.
                 mAttack = false;
                 mJump = false;
+                mWalkDst = false;
                 mCurPos = Vector2.zero;
                 if (mAllCmds.frames.Count > 0)
                 {
