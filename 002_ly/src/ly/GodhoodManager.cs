@@ -216,8 +216,8 @@ namespace ly
 					}
 				}
 
-				// godhoodType may be null here if the type id is unknown in the table, yet
-				// effect_prefix is read from it.
+				// godhoodType may be null here if the type id is unknown in the table; the
+				// effect color then falls back to white.
 				if (null != elem.effect)
 				{
 					elem.effect.gameObject.SetActive(true);
@@ -226,7 +226,7 @@ namespace ly
 					elem.effect.namePrefix = GodhoodEffectName;
 					
 					//set sprite color;
-					elem.us.color = GetGodhoodEffectColor(godhoodType.effect_prefix);
+					elem.us.color = godhoodType != null ? GetGodhoodEffectColor(godhoodType.effect_prefix) : Color.white;
 				}
 			}
 			else
