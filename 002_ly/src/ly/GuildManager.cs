@@ -895,7 +895,7 @@ namespace ly
                     if (mDBSkillSev != null)
                     {
 						data.GuildSkill = mDBSkillSev.GetSkillInfo(rep.elems[i]);
-                        if (data.GuildNextSkill != null)
+                        if (data.GuildCurSkillInfo != null)
                         {
                             data.GuildNextSkill = mDBSkillSev.GetSkillInfo(data.GuildCurSkillInfo.next_skill_idx);
                         }
@@ -1108,6 +1108,7 @@ namespace ly
                 memberInfo = mMemberList[rep.char_idx];
             }
             mMemberList.Remove(rep.char_idx);
+            mSortedMemberList.Remove(memberInfo);
 
             if (OnNotifyGuildRemoveMemberCallback != null)
             {
@@ -1176,8 +1177,12 @@ namespace ly
             if (mGuildInfo != null && mGuildInfo.obj_idx == rep.guild_idx)
             {
                 mGuildInfo = null;
+                mMyInfo = null;
+                mMemberList.Clear();
+                mSortedMemberList.Clear();
                 mbHasReqMemberList = false;
                 mbHasRequestGuildInfo = false;
+                mbHasReqSkillList = false;
                 if (OnMyGuildWasRemovedCallback != null)
                 {
                     OnMyGuildWasRemovedCallback();
@@ -1213,7 +1218,7 @@ namespace ly
                 if (mDBSkillSev != null)
                 {
                     data.GuildSkill = mDBSkillSev.GetSkillInfo(rep.skill_idx);
-                    if (data.GuildNextSkill != null)
+                    if (data.GuildCurSkillInfo != null)
                     {
                         data.GuildNextSkill = mDBSkillSev.GetSkillInfo(data.GuildCurSkillInfo.next_skill_idx);
                     }
