@@ -566,9 +566,11 @@ namespace ly
             // Only unlocked slots are copied. Every later index is below BagUnLockCount.
             ItemObjectInfo[] bagTemp = new ItemObjectInfo[BagUnLockCount];
             ItemObjectInfo[] bagOld = GetGroup(group);
+            int[] amountTemp = new int[BagUnLockCount];
             for (int i = 0; i < BagUnLockCount; ++i)
             {
                 bagTemp[i] = bagOld[i];
+                amountTemp[i] = bagOld[i] != null ? bagOld[i].amount : 0;
             }
             // Maps item type to the slot of the earliest stack of that type that can still take
             // more. An entry is removed or moved once that stack reaches 99.
@@ -597,8 +599,8 @@ namespace ly
                             move.src_index = i;
                             move.dst_index = firstpos[info.type_idx];
                             elems.Add(move);
-                            int dstTempC = dstItem.amount + srcItem.amount;
-                            int srcTempC = 99 - dstItem.amount;
+                            int dstTempC = amountTemp[move.dst_index] + amountTemp[i];
+                            int srcTempC = 99 - amountTemp[move.dst_index];
                             // Three outcomes, with dst holding 60. If src holds 30, the total is
                             // 90, src empties, and dst stays the merge target. If src holds 39,
                             // the total is exactly 99, src empties, and dst is full, so it is
@@ -607,6 +609,7 @@ namespace ly
                             if (dstTempC < 99)
                             {
                                 bagTemp[i] = null;
+                                amountTemp[move.dst_index] = dstTempC;
                             }
                             else if (99 == dstTempC)
                             {
@@ -615,10 +618,10 @@ namespace ly
                             }
                             else
                             {
-                                // Only the source slot's amount is reduced here. The destination
-                                // object in bagTemp is not raised, because dst is no longer a
-                                // target after this point.
-                                bagTemp[i].amount -= (ushort)srcTempC;
+                                // Only the source slot's scratch amount is reduced here. The
+                                // destination's scratch amount is not raised, because dst is no
+                                // longer a target after this point.
+                                amountTemp[i] -= srcTempC;
                                 firstpos[info.type_idx] = i;
                             }
                         }
@@ -945,6 +948,12 @@ namespace ly
             }
             else
             {
+                string kOld = GetWatingObjectIcon(obj);
+                if (kOld != null)
+                {
+                    mWaitingIcons[kOld].Remove(obj);
+                    mWaitingSetIconObjct.Remove(obj);
+                }
                 // Types are matched exactly with GetType, so subclasses of these three types are
                 // not given a texture.
                 if (typeof(UITexture) == obj.GetType())
