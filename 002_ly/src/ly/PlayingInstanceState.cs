@@ -1159,7 +1159,6 @@ namespace ly
                     // them.
                     if (mbIsFirstLoadRes)
                     {
-                        mbIsFirstLoadRes = false;
                         bool isCreateSuccess = Game.GetInstance().MainInterface.SetPlayerByConfig(kPosSet, mPlayersData, true);
                         if (!isCreateSuccess)
                         {
@@ -1167,6 +1166,7 @@ namespace ly
                             // tries again.
                             return;
                         }
+                        mbIsFirstLoadRes = false;
                     }
                     else
                     {
@@ -3942,6 +3942,15 @@ namespace ly
                     DBStory.Story tmpStory = GetStoryByType(DBStory.DialogType.BOSS_DIE);
                     if (tmpStory != null && tmpStory.boos_id == monster.TypeIdx)
                     {
+                        ui.UIBaseWindow plot_ui = ui.UIManager.GetInstance().GetWindow("UIInstStoryWindow");
+                        if (plot_ui == null)
+                        {
+                            plot_ui = ui.UIManager.GetInstance().CreateWindow("UIInstStoryWindow");
+                        }
+                        if (plot_ui != null)
+                        {
+                            ((ui.UIInstStoryWindow)plot_ui).SetStoryData(tmpStory);
+                        }
                         mGameEndRep = null;
                         mEndReason = null;
                         mPauseReason = PauseReason.REASON_INSTSTORY;
