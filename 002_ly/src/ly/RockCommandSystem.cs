@@ -88,7 +88,9 @@ namespace ly {
 				if (cmd.mSkillID == skillId) {
 					cmd.mDelay = delayTime;
 					cmd.mItems.Clear ();
-					cmd.mItems.AddRange (opList);
+					if (opList != null) {
+						cmd.mItems.AddRange (opList);
+					}
 					
 					break;
 				}
@@ -454,9 +456,9 @@ namespace ly {
 					}
 					bActing = true;
 				}
-				if (!trigger && !item.mTriggered) {
-					// mCurActiveIndex is always below mItems.Count here, because reaching Count
-					// sets mTriggered, which skips this branch.
+				if (!trigger && !item.mTriggered && item.mCurActiveIndex < item.mItems.Count) {
+					// mCurActiveIndex is kept below mItems.Count here, because reaching Count
+					// sets mTriggered, and a command with no operations is skipped.
 					DBCommandList.Command.OPFlag op = item.mItems[item.mCurActiveIndex];
 					if (op == curOP) {
 						item.mCurActiveIndex = item.mCurActiveIndex + 1;

@@ -107,6 +107,20 @@ namespace Game.Tests.Ui
 		}
 
 		[Fact]
+		public void AClearedSequenceSavedForASkillLeavesTheCommandInputRunning()
+		{
+			UISkillCommandWindow wnd = (UISkillCommandWindow)UIManager.GetInstance().CreateWindow("UISkillCommandWindow");
+			wnd.SetSelectedSkillItem(104001);
+			wnd.Show();
+			Click(wnd, "ClearBtn");
+			Click(wnd, "SaveBtn");
+
+			// what the local player's update runs each frame
+			for (int i = 0; i < 3; i++)
+				Singleton<ly.RockCommandSystem>.GetInstance().Update();
+		}
+
+		[Fact]
 		public void TheNoticeDialogShowsItsTextAndTheOkButtonAnswers()
 		{
 			object answered = null;
