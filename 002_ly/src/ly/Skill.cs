@@ -230,6 +230,13 @@ namespace ly
 
             this.mkUpdateFuncList = null;
 
+            if (this.SrcActor.AttackCtrl.mIsNeedAttackCheck)
+            {
+                this.mbFreeze = false;
+                this.SrcActor.funcFreezeListener -= this.FreezeCallback;
+                this.SrcActor.funcUnfreezeListener -= this.UnfreezeCallback;
+            }
+
             this.SrcActor.AttackCtrl.SendRestoreAction();
             this.SrcActor.MoveCtrl.SendCurrentPosToServer();
             this.SrcActor.SetCurSkill(null);
