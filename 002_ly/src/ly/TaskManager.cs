@@ -387,8 +387,8 @@ namespace ly
                     remove.FromBin(packet);
                     // The quest type is read before the removal so that, after the quest leaves
                     // every map, the main-line progress can still be advanced.
-                    uint type = this.GetTask(remove.quest_idx).quest_type;
                     TaskInfo info = GetInstance().GetTask(remove.quest_idx);
+                    uint type = (info != null) ? info.quest_type : 0;
                     if (info != null)
                     {
                         // Reason 0 shows the reward text and one "获得" line per reward item before
@@ -441,7 +441,10 @@ namespace ly
                         if (nextLevelTaskID != 1)
                         {
                             this.mNextLevelTask = this.mTaskTable.GetTaskInfo(nextLevelTaskID);
-                            this.mCanAcceptTasks[nextLevelTaskID] = this.mNextLevelTask;
+                            if (this.mNextLevelTask != null)
+                            {
+                                this.mCanAcceptTasks[nextLevelTaskID] = this.mNextLevelTask;
+                            }
                         }
                     }
                     // All three typed refreshes fire, whatever type was removed, because the
@@ -543,7 +546,10 @@ namespace ly
                     if (nextLevelTaskID != 1)
                     {
                         this.mNextLevelTask = this.mTaskTable.GetTaskInfo(nextLevelTaskID);
-                        this.mCanAcceptTasks[nextLevelTaskID] = this.mNextLevelTask;
+                        if (this.mNextLevelTask != null)
+                        {
+                            this.mCanAcceptTasks[nextLevelTaskID] = this.mNextLevelTask;
+                        }
                     }
                 }
                 ClientEventMgr.GetInstance().FireEvent(ClientEvent.CE_TASKSUPDATE, new CEventBaseArgs(1));
