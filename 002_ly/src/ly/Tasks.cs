@@ -68,8 +68,7 @@ namespace ly
             FinishRequired req;
             csv.Table actorTable = ly.DBManager.GetInstance().GetDB<DBActor>().Table;
 
-            // Each requirement overwrites desc, so only the last matching requirement's text is
-            // returned.
+            // Each requirement appends its text to desc.
             for (int i = 0; i < count_complete_required; ++i)
             {
                 req = complete_required[i];
@@ -84,7 +83,7 @@ namespace ly
                                 iname= instance.mName;
                             // complete_value[i] is read as progress, so only four requirements fit
                             // before an index error.
-                            desc = string.Format("去[c8c800]{0}[-]打败{1} [c8c800]({2}/{3})[-]\n", iname, name, complete_value[i], req.val);
+                            desc += string.Format("去[c8c800]{0}[-]打败{1} [c8c800]({2}/{3})[-]\n", iname, name, complete_value[i], req.val);
                         }
                         break;
                     case (byte)QuestRequired.eReq_CollectGoods:
@@ -95,11 +94,11 @@ namespace ly
                             if (instance != null)
                                 iname = instance.mName;
                             // No null check on itemInfo here, so an unknown item id throws.
-                            desc = string.Format("去[c8c800]{0}[-]收集道具{1}\n", iname, itemInfo.name);
+                            desc += string.Format("去[c8c800]{0}[-]收集道具{1}\n", iname, itemInfo.name);
                         }
                         break;
                     case (byte)QuestRequired.eReq_Arena:
-                        desc = string.Format("去角斗场进行[c8c800]{0}[-]场排位战",req.val);
+                        desc += string.Format("去角斗场进行[c8c800]{0}[-]场排位战",req.val);
                         break;
                     case (byte)QuestRequired.eReq_Task:
                         {
@@ -110,59 +109,59 @@ namespace ly
                                 continue;
 
               
-                            desc = string.Format("通关[c8c800]{0} ({1}/{2})[-]\n", inst.mName, complete_value[i], req.val);
+                            desc += string.Format("通关[c8c800]{0} ({1}/{2})[-]\n", inst.mName, complete_value[i], req.val);
                         }
                         break;
                     case (byte)QuestRequired.EReq_StrengthAll:
-                        desc ="装备强化";
+                        desc +="装备强化";
                         break;
                     case (byte)QuestRequired.EReq_IncActiveSkillAll:
-                        desc = "主动技能升级";
+                        desc += "主动技能升级";
                         break;
                     case (byte)QuestRequired.eReq_UpgradeSkillAll:
-                        desc = "被动技能升级";
+                        desc += "被动技能升级";
                         break;
                     case (byte)QuestRequired.eReq_UpgradePetSkillAll:
-                        desc = "宠物被动技能升级";
+                        desc += "宠物被动技能升级";
                         break;
                     case (byte)QuestRequired.eReq_GemCompose:
-                        desc = "宝石合成";
+                        desc += "宝石合成";
                         break;
                     case (byte)QuestRequired.eReq_PvpMagic:
-                        desc = "进行封魔";
+                        desc += "进行封魔";
                         break;
                     case (byte)QuestRequired.eReq_PetHungry:
-                        desc = "喂养宠物";
+                        desc += "喂养宠物";
                         break;
                     case (byte)QuestRequired.eReq_OpenTreasure:
-                        desc = "开启宝藏";
+                        desc += "开启宝藏";
                         break;
                     case (byte)QuestRequired.eReq_GainGod:
-                        desc = "获取神格";
+                        desc += "获取神格";
                         break;
                     case (byte)QuestRequired.EReq_CountGold:
-                        desc = string.Format("消费金币[c8c800]{0}[-]次", req.val);
+                        desc += string.Format("消费金币[c8c800]{0}[-]次", req.val);
                         break;
                     case (byte)QuestRequired.EReq_CountBindGold:
-                        desc = string.Format("消费绑定金币[c8c800]{0}[-]次", req.val);
+                        desc += string.Format("消费绑定金币[c8c800]{0}[-]次", req.val);
                         break;
                     case (byte)QuestRequired.EReq_CountBindMoney:
-                        desc = string.Format("消费绑定银币[c8c800]{0}[-]次", req.val);
+                        desc += string.Format("消费绑定银币[c8c800]{0}[-]次", req.val);
                         break;
                     case (byte)QuestRequired.EReq_WearWeapon:
-                        desc = "装备武器";
+                        desc += "装备武器";
                         break;
                     case (byte)QuestRequired.EReq_Horoscope:
-                        desc = string.Format("星盘占星[c8c800]{0}[-]次", req.val);
+                        desc += string.Format("星盘占星[c8c800]{0}[-]次", req.val);
                         break;
                     case (byte)QuestRequired.EReq_Tarot:
-                        desc = string.Format(" 塔罗牌占卜[c8c800]{0}[-]次",req.val);
+                        desc += string.Format(" 塔罗牌占卜[c8c800]{0}[-]次",req.val);
                         break;
                     case (byte)QuestRequired.EReq_AnyInstance:
-                        desc ="通关任意副本";
+                        desc +="通关任意副本";
                         break;
                     case (byte)QuestRequired.EReq_AnyKill:
-                        desc = "击杀任意怪物";
+                        desc += "击杀任意怪物";
                         break;
                     default:
                         break;
