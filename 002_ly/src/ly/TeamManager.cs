@@ -1102,11 +1102,10 @@ public class TeamManager
 
         mApplyMemberList.Remove(msg.char_idx);
 
-        // Progress is cleared on every applicant removal, not only when the local player is the
-        // one removed.
-        mTeamInstanceProcess.Clear();
+        // Progress is cleared only when the local player is the one removed.
         if (msg.char_idx == DBActor.LocalActorInfo.obj_id)
         {
+            mTeamInstanceProcess.Clear();
             if (mTeamList.ContainsKey(msg.team_idx))
             {
                 mTeamList[msg.team_idx].is_apply = 0;
@@ -1128,7 +1127,8 @@ public class TeamManager
         zenvodor.protocol.ws2c.NotifyTeamDelete msg = new zenvodor.protocol.ws2c.NotifyTeamDelete();
         msg.FromBin(bin);
         mTeamList.Remove(msg.team_idx);
-        if (myTeamInfo != null && myTeamInfo.obj_idx == msg.team_idx)
+        bool isMyTeam = myTeamInfo != null && myTeamInfo.obj_idx == msg.team_idx;
+        if (isMyTeam)
         {
             mTeamInstanceProcess.Clear();
             myTeamInfo = null;
@@ -1139,8 +1139,8 @@ public class TeamManager
             OnRemoveTeamCallback(msg.team_idx);
         }
 		
-		// This runs for any deleted team, not only the local one.
-		if (HideTeamLikeWindowCallback != null)
+		// This runs only when the local team is deleted.
+		if (isMyTeam && HideTeamLikeWindowCallback != null)
 		{
 			HideTeamLikeWindowCallback();
             ly.ui.UINotifyMessageManager.GetInstance().ShowMessage("您已经从战队中被移除!");
