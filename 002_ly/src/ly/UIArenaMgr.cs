@@ -235,10 +235,14 @@ namespace ly
 
         public void Reset()
         {
-            // Drops the timer reference without calling Destroy, unlike the finalizer and the
+            // Destroys the timer before dropping the reference, like the finalizer and the
             // 0x4a95 handler.
             this.mReportList = new System.Collections.Generic.List<RepNoticePVPReportListElem>();
             this.mTimeLabel = null;
+            if (this.mRewardTime != null)
+            {
+                this.mRewardTime.Destroy();
+            }
             this.mRewardTime = null;
         }
 
