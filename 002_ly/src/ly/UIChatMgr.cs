@@ -295,23 +295,36 @@ namespace ly
                             case 'v':
                             {
                                 int num9 = text.IndexOf('>', startIndex + 1);
-                                if (num9 == -1)
+                                if (num9 < startIndex + 3)
                                 {
                                     break;
                                 }
                                 string s = text.Substring(startIndex + 3, (num9 - startIndex) - 3);
                                 string[] strArray2 = s.Split(new char[] { ',' });
+                                if (strArray2.Length < 3)
+                                {
+                                    break;
+                                }
                                 startIndex += num9 - startIndex;
                                 string str11 = strArray2[1];
                                 int index = str11.IndexOf('/');
                                 int num12 = str11.IndexOf('_');
+                                if (num12 <= index)
+                                {
+                                    break;
+                                }
                                 string str13 = str11.Substring(index + 1, (num12 - index) - 1);
+                                uint senderIdx;
+                                if (!uint.TryParse(str13, out senderIdx))
+                                {
+                                    break;
+                                }
                                 builder.Append("<a href='");
                                 builder.Append("3,");
                                 AppendHtmlEscaped(builder, s, true);
                                 builder.Append("'>");
                                 uint obj_idx = Game.GetInstance().LocalPlayerID.obj_idx;
-                                int num14 = (uint.Parse(str13) != obj_idx) ? 1 : 0;
+                                int num14 = (senderIdx != obj_idx) ? 1 : 0;
                                 builder.Append(string.Format("<img src='chat_brows/gantan'>", num14));
                                 builder.Append("<a>");
                                 builder.Append("<font color=#FFFFFF>");
