@@ -37,7 +37,11 @@ namespace ly
             AudioListener.pause = true;
             recording = true;
 
-            StartRecord();
+            if (!StartRecord())
+            {
+                AudioListener.pause = prevPauseState;
+                recording = false;
+            }
         }
 
         /// <summary>
