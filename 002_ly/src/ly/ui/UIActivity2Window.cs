@@ -18,6 +18,7 @@ namespace ly.ui
         public UILabel LabelLoading;
 
         private int selectedItem = 0;
+        private Texture2D loadedTexture;
 
         public UIActivity2Window()
         {
@@ -166,11 +167,17 @@ namespace ly.ui
                 else
                 {
                     LabelLoading.gameObject.SetActive(false);
-                    TextureContent.mainTexture = www.texture;
+                    Texture2D tex = www.texture;
+                    if (null != loadedTexture)
+                    {
+                        UnityEngine.Object.Destroy(loadedTexture);
+                    }
+                    loadedTexture = tex;
+                    TextureContent.mainTexture = tex;
 
                     Vector3 scale = TextureContent.transform.localScale;
-                    scale.x = www.texture.width;
-                    scale.y = www.texture.height;
+                    scale.x = tex.width;
+                    scale.y = tex.height;
                     TextureContent.transform.localScale = scale;
 
                     ButtonEvent.gameObject.SetActive(true);
