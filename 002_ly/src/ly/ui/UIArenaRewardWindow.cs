@@ -268,6 +268,9 @@ namespace ly.ui
                 // would index past the slot arrays.
                 for (i = 0; i < dropItems.GetLength(0); i++)
                 {
+                    this.mItemButton[i].gameObject.SetActive(true);
+                    this.mItemTextures[i].gameObject.SetActive(true);
+                    this.mItemCount[i].gameObject.SetActive(true);
                     ItemTypeInfo info = ItemManager.GetInstance().GetItemInfoByID(dropItems[i].item_type_idx);
                     if (info == null)
                     {
@@ -294,8 +297,8 @@ namespace ly.ui
                         this.mDropItemEffects[i].gameObject.SetActive(true);
                     }
                 }
-                // Slots after the last drop are hidden. Nothing here turns slots back on, so slots
-                // hidden for a short list stay hidden the next time the window is shown.
+                // Slots after the last drop are hidden. The loop above turns used slots back on, so
+                // slots hidden for a short list show again when a later list fills them.
                 while (i < 3)
                 {
                     this.mItemButton[i].gameObject.SetActive(false);

@@ -359,6 +359,9 @@ namespace ly.ui
                 int i = 0;
                 for (; i < drops.GetLength(0); i++)
                 {
+                    mItemButton[i].gameObject.SetActive(true);
+                    mItemTextures[i].gameObject.SetActive(true);
+                    mItemCount[i].gameObject.SetActive(true);
                     ItemTypeInfo info = ItemManager.GetInstance().GetItemInfoByID(drops[i].item_type_idx);
                     // An unknown item leaves its slot empty but still visible.
                     if (null == info)
