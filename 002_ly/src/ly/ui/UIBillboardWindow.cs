@@ -64,6 +64,8 @@ namespace ly.ui
             if (SRemoteCfg == null)
                 AssetManager.GetInstance().StartDownloadFile_SF(Game.GetInstance().GameConfig.GetValue("AssetsURL") + "billboard/cfg.bytes",
                    new AssetManager.delFileDownloaded(OnPhotosCfgDownloaded), null, null);
+            else
+                this.InitPhotos();
         }
         
         // FileDownloaded
