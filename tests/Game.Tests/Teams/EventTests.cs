@@ -59,6 +59,23 @@ namespace Game.Tests.Teams
 				Assert.Equal(900, GameServer.Items.Of(Hero).Gold);
 		}
 
+		// The combat button names what a tap on it does: out of combat it joins, in combat it leaves.
+		[Fact]
+		public void TheCombatButtonNamesWhatItDoes()
+		{
+			EnterWorld(40);
+			OpenActivity(ActivityType.ACTIVITY_TYPE_CAMP_WAR);   // as the operator's line does
+			PickCompetitive(5);
+			Run("click EnterBtn");
+			Until(() => Shown("UICampWarWindow") && Says("当前血量: 100/100"), "the camp war");
+			Run("click ButtonAutoJoin");
+			Until(() => CampWarManager.GetInstance().GetAutoJoinState() == 0, "out of combat");
+			Assert.Equal("参加战斗", Label("ButtonAutoJoin"));
+			Run("click ButtonAutoJoin");
+			Until(() => CampWarManager.GetInstance().GetAutoJoinState() == 1, "back in combat");
+			Assert.Equal("退出战斗", Label("ButtonAutoJoin"));
+		}
+
 		[Fact]
 		public void TheMonsterInvasionIsEnteredAndLeft()
 		{

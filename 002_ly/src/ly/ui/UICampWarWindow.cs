@@ -62,7 +62,7 @@ namespace ly.ui
         /// Index 0 is shown while the auto-join state is 0 and index 1 while it is 1. The join
         /// effect is lit only for state 1.
         /// </summary>
-        private string[] AutoJoinButtonNames = { "退出战斗", "参加战斗" };
+        private string[] AutoJoinButtonNames = { "参加战斗", "退出战斗" };
         private string[] RankLabels = { "①", "②", "③" };
         private Dictionary<uint, MemberItemElem> mMemberList1 = new Dictionary<uint, MemberItemElem>();
         private Dictionary<uint, MemberItemElem> mMemberList2 = new Dictionary<uint, MemberItemElem>();
