@@ -278,6 +278,19 @@ namespace Game.Tests.Teams
 				Assert.Contains(Hero, Cross.InRoom(Server.Store));
 		}
 
+		// The ready room holds the camera still while its models stand; leaving the room frees it again.
+		[Fact]
+		public void TheCameraMovesAgainOnceTheRoomIsLeft()
+		{
+			EnterElimination();
+			Run("click EnterReadyBtn");
+			Until(() => Shown("UICrossEliminateReadyWindow") && CrossEliminateManager.GetInstance().RoomState == 1, "the room");
+			Assert.False(ly.Game.GetInstance().MainInterface.GetCameraControl().enabled);
+			Run("click CloseBtn");
+			Until(() => Shown("UICrossEliminateListWindow") && !Shown("UICrossEliminateReadyWindow"), "the list again");
+			Assert.True(ly.Game.GetInstance().MainInterface.GetCameraControl().enabled);
+		}
+
 		// The login window points the cross server at the server that the start names (this stand-in); leaving ends that
 		// login and the home server takes the player back to the map it left.
 		[Fact]

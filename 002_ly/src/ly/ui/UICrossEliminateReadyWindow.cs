@@ -145,7 +145,7 @@ namespace ly.ui
                 TeamEnemy = mCurTeam.player0;
             else
                 TeamEnemy = mCurTeam.player1;
-            if (TeamEnemy != null)
+            if (TeamEnemy != null && TeamEnemy.char_idx != 0)
             {
                 string enemy_pre_name = Game.GetInstance().MainInterface.GetPrefabName(TeamEnemy.type_idx);
                 enemy_pre_name += ".prefab";
@@ -166,6 +166,9 @@ namespace ly.ui
         protected override void HideUI()
         {
             base.HideUI();
+            CameraControl kCamCtrl = Game.GetInstance().MainInterface.GetCameraControl();
+            if (kCamCtrl != null)
+                kCamCtrl.enabled = true;
             for (int i = 0; i < playerObjs.GetLength(0); i++)
             {
                 Main.DestroyObjImmediate(playerObjs[i]);
