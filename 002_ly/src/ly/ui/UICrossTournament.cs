@@ -378,6 +378,17 @@ namespace ly.ui
             Game.GetInstance().UnsubscribeNetNotify(19715, this.HandleServerData);
             Game.GetInstance().UnsubscribeNetNotify(19704, this.HandleServerData);
             ClientEventMgr.GetInstance().UnsubscribeClientEvent(ClientEvent.CE_CROSS_LOCAL_INFO_UPDATE, this.OnLocalInfoUpdate);
+
+            if (mTimer != null)
+            {
+                mTimer.Destroy();
+                mTimer = null;
+            }
+            if (mRefreshInfoTimer != null)
+            {
+                mRefreshInfoTimer.Destroy();
+                mRefreshInfoTimer = null;
+            }
         }
 
         void OnClickRandomOpponent()
