@@ -338,6 +338,10 @@ namespace ly.ui
             {
                 this.ButtonQuickPray.mOnClickBtn = (UIImageButton.OnClickBtn)Delegate.Remove(this.ButtonQuickPray.mOnClickBtn, new UIImageButton.OnClickBtn(this.OnClickButtonQuickPray));
             }
+            if (null != this.ButtonCall)
+            {
+                this.ButtonCall.mOnClickBtn = (UIImageButton.OnClickBtn)Delegate.Remove(this.ButtonCall.mOnClickBtn, new UIImageButton.OnClickBtn(this.OnClickCallButton));
+            }
             GodhoodManager.GetInstance().OnNotifyPrayGodhoodCallback -= new GodhoodManager.deleOnNotifyPrayGodhood(this.OnNotifyPrayGodhood);
             GodhoodManager.GetInstance().OnNotifyRemoveGodhoodCallback -= new GodhoodManager.deleOnNotifyRemoveGodhood(this.OnNotifyRemoveGodhood);
             GodhoodManager.GetInstance().OnNotifyRemovePrayGodhoodCallback -= new GodhoodManager.deleOnNotifyRemovePrayGodhood(this.OnNotifyRemovePrayGodhood);
