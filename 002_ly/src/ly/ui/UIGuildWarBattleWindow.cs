@@ -320,6 +320,10 @@ namespace ly.ui
 			// one.
 			GameObject kGameObject = GameObject.Instantiate(kAsset, kModelPos, Quaternion.AngleAxis(SRot, Vector3.up)) as GameObject;
 
+			if (kUIPreviewTexture.TargetObject != null)
+			{
+				GameObject.Destroy(kUIPreviewTexture.TargetObject);
+			}
 			kUIPreviewTexture.TargetObject = kGameObject;	
 			Actor kActor = kGameObject.AddComponent<Actor>();
 			kActor.ClearTextMesh();/// 清除特效信息
@@ -388,14 +392,16 @@ namespace ly.ui
 			
 			Net.ByteArray kReceiveMsg = new Net.ByteArray(data);
 
-			// The message is decoded into the stored field before the owner check, so later cost
-			// and life checks read the newest report even when it belongs to another character.
-			mkMyBattleInfoMsg.FromBin(kReceiveMsg);
+			// The message is decoded into a local first and stored only when it belongs to the
+			// local character, so later cost and life checks read the player's own report.
+			NotifyGuildWarBattleInfo kMsg = new NotifyGuildWarBattleInfo();
+			kMsg.FromBin(kReceiveMsg);
 			
-			if ( mkMyBattleInfoMsg.char_idx != DBActor.LocalActorInfo.obj_id )
+			if ( kMsg.char_idx != DBActor.LocalActorInfo.obj_id )
 			{
 				return;
 			}
+			mkMyBattleInfoMsg = kMsg;
 			
 			GuildWarCharBattleInfo kBattleInfo = mkMyBattleInfoMsg.char_battle_info;
 			
