@@ -422,8 +422,8 @@ namespace ly.ui
             this.ShowDomainLabel(string.Format("{0}{1}的军团领地", kNotify.owner_guild_name, kNotify.owner_guild_idx == 0 ? "(已经解散)" : string.Empty));
             this.ShowPanel(kNotify.fief_idx, UIGuildWarPanelBase.PanelType.PT_InvasionWnd, kNotify);
             // While the battle view is meant to be open but is missing or hidden, the join request
-            // is sent again through the invasion panel. This cast holds only because ShowPanel has
-            // just built or kept an invasion panel, and it fails if that reply was dropped for a
+            // is sent again through the invasion panel. It is sent only when ShowPanel has just
+            // built or kept an invasion panel, and it is skipped if that reply was dropped for a
             // page mismatch.
             if (UIGuildWarBattleWindow.IsWindowOpen)
             {
@@ -432,9 +432,10 @@ namespace ly.ui
                 if (kNotify.my_guild_process != 1000)
                 {
                     UIGuildWarBattleWindow kUIBattleWindow = UIManager.GetInstance().GetWindow<UIGuildWarBattleWindow>();
-                    if (null == kUIBattleWindow || !kUIBattleWindow.IsShow)
+                    UIGuildWarInvasionPanel kInvasionPanel = this.mkCurrentPanel as UIGuildWarInvasionPanel;
+                    if (null != kInvasionPanel && (null == kUIBattleWindow || !kUIBattleWindow.IsShow))
                     {
-                        ((UIGuildWarInvasionPanel)this.mkCurrentPanel).OnIBIBJoinToInvasionClick();
+                        kInvasionPanel.OnIBIBJoinToInvasionClick();
                         return;
                     }
                 }
