@@ -339,7 +339,8 @@ namespace ly.ui
                                     DBInstance.Instance.Hard hard = ins.mHards[0];
                                     mNeedCost = hard.mAllLottryNeedGold;
                                     // The label shows the price for drawing all rewards with gold.
-                                    mGoldLotteryLabel.text = string.Format("{0}金币抽取所有", hard.mAllLottryNeedGold);
+                                    if (null != mGoldLotteryLabel)
+                                        mGoldLotteryLabel.text = string.Format("{0}金币抽取所有", hard.mAllLottryNeedGold);
                                 }
                             }
                         }
