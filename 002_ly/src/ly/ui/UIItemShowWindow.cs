@@ -105,10 +105,12 @@ namespace ly.ui
         protected override void InitEvent()
         {
             udo.OnClickCallBack += OnClickItem;
+            ButtonClose.mOnClickBtn += OnClickCloseButton;
         }
         protected override void UnInitEvent()
         {
             udo.OnClickCallBack -= OnClickItem;
+            ButtonClose.mOnClickBtn -= OnClickCloseButton;
 			
             if (mTimer != null)
             {
@@ -150,12 +152,13 @@ namespace ly.ui
 
                 // Items with main_type 2 go to the pet equipment container. All others go to the
                 // character.
-                if (2 == info.main_type)
+                if (info != null && 2 == info.main_type)
                 {
                     dest_container = zenvodor.app.item.ItemStorageType.ITEM_STORAGE_TYPE_PET_EQUIPMENT;
                 }
 
-                ItemManager.SendReqItemEquip((ushort)LevelNoticeParam.ID, dest_container, info.equip_slot);
+                if (info != null)
+                    ItemManager.SendReqItemEquip((ushort)LevelNoticeParam.ID, dest_container, info.equip_slot);
             
             }else if(4 == LevelNoticeParam.Type)
             {
