@@ -463,6 +463,10 @@ namespace ly.ui
             {
                 mGodBtn.mOnClickBtn -= new UIButton.OnClickBtn(OnClickGodBtn);
             }
+            if (null != mGoalBtn)
+            {
+                mGoalBtn.mOnClickBtn -= new UIButton.OnClickBtn(OnClickGoalBtn);
+            }
             if (null != mPetBtn)
             {
                 mPetBtn.mOnClickBtn -= new UIButton.OnClickBtn(OnClickPetBtn);
@@ -1908,7 +1912,7 @@ namespace ly.ui
                 return;
             }
             _OnProcessNotice(info);
-            mbShowingNotice = true;
+            mbShowingNotice = mNoticeObjects.Count > 0;
         }
 
         /// <summary>
@@ -1919,7 +1923,7 @@ namespace ly.ui
         {
             GameObject root = FindChild(info.transform_name);
             // A notice whose button is not found is dropped without display, and mbShowingNotice
-            // is still set by the caller.
+            // stays false in the caller.
             if (null == root)
             {
                 return;
