@@ -62,7 +62,7 @@ namespace ly.ui
             Vector2 relativeSize = this.label.relativeSize;
             // For example, a 200-wide label at scale 1 in a 400-wide view ends at x = -400.
             this.dstPos.x = -(relativeSize.x * this.label.transform.localScale.x) - (this.ViewSize.x / 2f);
-            this.dstPos.y = -(relativeSize.y * this.label.transform.localScale.y) - (this.ViewSize.y / 2f);
+            this.dstPos.y = (relativeSize.y * this.label.transform.localScale.y) + (this.ViewSize.y / 2f);
             this.curPos = this.oriPos;
             this.enable = true;
         }
@@ -89,8 +89,8 @@ namespace ly.ui
                 }
                 else if (this.ScrollType == EScrollType.ST_VERTICAL)
                 {
-                    // The vertical end point is computed as a negative y, so if it lies below the
-                    // start position the scroll finishes on the first frame.
+                    // The vertical end point is computed as a positive y, so the label scrolls up
+                    // until it reaches that point.
                     if (this.curPos.y < this.dstPos.y)
                     {
                         this.curPos.y += Time.deltaTime * this.ScrollSpeed;
