@@ -165,9 +165,8 @@ namespace ly.ui
             // value changes no panel and leaves the talk text empty.
             case 0:
                 int acceptTalkesLen = mTaskInfo.accept_talks.GetLength(0);
-                // When the level is too low, none of the four panels are toggled in this case, so
-                // they keep whatever state the previous show left them in. Only the talk text is
-                // replaced below.
+                // When the level is too low, all four panels are hidden in this case. Only the
+                // talk text is replaced below.
                 if( DBActor.LocalActorInfo.level >= mTaskInfo.accept_required[0].val ){
                     // One accept talk means no dialogue steps, so the accept panel and rewards are
                     // shown at once. More than one talk starts the answer-button chain. Zero talks
@@ -204,6 +203,7 @@ namespace ly.ui
 
                             itemInfo = itemDB.GetItemInfoByID( (uint)itemId );
                             itemTransform = mRewardTableTrans.GetChild( i );
+                            itemTransform.gameObject.SetActive( true );
 
                             itemBtn = itemTransform.GetComponent<UIButton>();
                             if( itemBtn != null )
@@ -281,6 +281,11 @@ namespace ly.ui
                         mAcceptedPanel.SetActive( false );
                         mCanFinishPanel.SetActive( false );
                     }
+                }else{
+                    mCanAcceptPanel.SetActive( false );
+                    mCanAcceptTalkPanel.SetActive( false );
+                    mAcceptedPanel.SetActive( false );
+                    mCanFinishPanel.SetActive( false );
                 }
                 break;
             case 1:
@@ -320,6 +325,7 @@ namespace ly.ui
 
                         itemInfo = itemDB.GetItemInfoByID( (uint)itemId );
                         itemTransform = mFinishRewardTableTrans.GetChild( i );
+                        itemTransform.gameObject.SetActive( true );
 
                         itemBtn = itemTransform.GetComponent<UIButton>();
                         if( itemBtn != null )
@@ -536,6 +542,7 @@ namespace ly.ui
 
                     itemInfo = itemDB.GetItemInfoByID( (uint)itemId );
                     itemTransform = mRewardTableTrans.GetChild( i );
+                    itemTransform.gameObject.SetActive( true );
 
                     itemBtn = itemTransform.GetComponent<UIButton>();
                     if( itemBtn != null )
