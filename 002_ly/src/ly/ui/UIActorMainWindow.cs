@@ -764,9 +764,9 @@ namespace ly.ui
                 ItemObjectInfo equip_info = info[i];
                 ushort index_better =
                     ItemManager.GetInstance().GetBestItemIndexInBag(ItemMainType.ITEM_MAIN_TYPE_CHAR_EQUIPMENT, (ItemSubType_Equipment)i);
-                // The button is hidden only when there is no better bag item, the slot is filled,
-                // and no upgrade scroll is held for the equipped item.
-                if (index_better == ushort.MaxValue && null != equip_info && ItemManager.GetInstance().GetCompoundReelNum(equip_info.type_idx) <= 0)
+                // The button is hidden when there is no better bag item and the slot is empty or
+                // no upgrade scroll is held for the equipped item.
+                if (index_better == ushort.MaxValue && (null == equip_info || ItemManager.GetInstance().GetCompoundReelNum(equip_info.type_idx) <= 0))
                 {
                     if (null != mBetterButtons[i])
                     {

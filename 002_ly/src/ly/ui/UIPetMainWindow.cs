@@ -527,10 +527,9 @@ namespace ly.ui
                     // The slot number is cast to the equipment sub type, so slot i only looks for
                     // bag items of sub type i.
                     index = ItemManager.GetInstance().GetBestItemIndexInBag( zenvodor.app.item.ItemMainType.ITEM_MAIN_TYPE_PET_EQUIPMENT, (zenvodor.app.item.ItemSubType_Equipment)i);
-                    // 65535 means there is no candidate in the bag. The button is hidden only when
-                    // the slot also holds an item with no compound reel. An empty slot with no
-                    // candidate still goes to the branch below.
-                    if (65535 == index && item != null && ItemManager.GetInstance().GetCompoundReelNum(item.type_idx) <= 0)
+                    // 65535 means there is no candidate in the bag. The button is hidden when the
+                    // slot is empty or holds an item with no compound reel.
+                    if (65535 == index && (item == null || ItemManager.GetInstance().GetCompoundReelNum(item.type_idx) <= 0))
                     {
                         if (null != mBetterButtons[i])
                         {
