@@ -462,7 +462,7 @@ namespace ly.ui
             {
                 for (int i = 0; i < this.mkAllInhesionItems.Length; ++i)
                 {
-                    PetInhesion inhesion = this.mkAllInhesionItems[i]._inhesion;
+                    PetInhesion inhesion = this.mkAllInhesionItems[i] == null ? null : this.mkAllInhesionItems[i]._inhesion;
                     if (inhesion == null)
                     {
                         continue;
@@ -485,9 +485,9 @@ namespace ly.ui
                 {
                     // This indexes the pet's talent array by the row count, which is 6, so it
                     // assumes the server always sends at least six talents. A row whose slot was
-                    // not found in InitUI would be null here.
+                    // not found in InitUI is null and skipped.
                     PetInhesion inhesion = petinfo.bin_inhesions.pet_inhesions[i];
-                    if (inhesion == null)
+                    if (inhesion == null || this.mkAllInhesionItems[i] == null)
                     {
                         continue;
                     }
@@ -506,7 +506,7 @@ namespace ly.ui
                 for (int i = 0; i < this.mkAllInhesionItems.Length; ++i)
                 {
                     PetInhesion inhesion = petInfo.bin_inhesions.pet_inhesions[i];
-                    if (inhesion == null)
+                    if (inhesion == null || this.mkAllInhesionItems[i] == null)
                     {
                         continue;
                     }
