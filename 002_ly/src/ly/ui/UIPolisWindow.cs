@@ -507,6 +507,11 @@ namespace ly.ui
                 ButtonCommon.mOnClickBtn -= OnClickCommonButton;
             }
 
+            if (null != ButtonDraw)
+            {
+                ButtonDraw.mOnClickBtn -= OnClickDrawButton;
+            }
+
             if (null != ButtonHelp)
             {
                 ButtonHelp.mOnClickBtn -= OnClickHelp;

@@ -101,10 +101,9 @@ namespace ly.ui
 
             ClientEventMgr.GetInstance().UnsubscribeClientEvent(ClientEvent.CE_LOTTERYBOXUPDATE, OnLotteryBoxUpdate);
 
-            // Only the close and reward click handlers are removed here, while InitEvent also
-            // added one for the detail button.
             ButtonClose.mOnClickBtn -= OnClickCloseButton;
             ButtonReward.mOnClickBtn -= OnClickRewardButton;
+            mkIBDetail.mOnClickBtn -= OnClickDetailButton;
         }
 
         // for child class implement
