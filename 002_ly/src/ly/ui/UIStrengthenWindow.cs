@@ -1126,9 +1126,9 @@ namespace ly.ui
 					_selectParam -= 6;
 				}
 			}
-			// Values outside 0..5 return before anything is cleared, so the previous material list
+			// Values outside -1..5 return before anything is cleared, so the previous material list
 			// stays on screen.
-			if ((0 > _selectParam || _selectParam > 5))
+			if ((-1 > _selectParam || _selectParam > 5))
 			{
 				return;
 			}
@@ -1144,10 +1144,13 @@ namespace ly.ui
 					this.ComMaterialItemInfo[i].icon.mainTexture = null;
 					this.ComMaterialItemInfo[i].name.text = "";
 					this.ComMaterialItemInfo[i].count.text = "";
+					this.ComMaterialItemInfo[i].movebtn.Param = null;
 				}
 				this.ComDstWeapenName.text = "";
 				this.ComDstWeapenLevel.text = "";
 				this.ComDstWeapenTex.mainTexture = null;
+				this.mDstID = 0U;
+				this.mbEnoughMaterial = false;
 			}
 			else
 			{
@@ -2502,7 +2505,7 @@ namespace ly.ui
 
 		public UIImageButton ReelChangeBtn;
 
-		private List<uint> mSelectedReelIdList = new List<uint>();
+		private List<uint> mSelectedReelIdList = new List<uint>(new uint[MaxSelectReelNum]);
 
 		public UIStrengthenWindow.ReelItem[] ReelHavenSelectInfo = new UIStrengthenWindow.ReelItem[4];
 
