@@ -111,9 +111,9 @@ namespace ly.ui
 			public void Reset()
 			{
 				mkRotationTween.enabled = false;
-				// Reset puts the card at the tween's current start angle without animating, and
+				// Reset puts the card face down without animating, and
 				// disables it for clicks until a flip finishes.
-				mkRotationTween.gameObject.transform.localRotation = Quaternion.Euler(mkRotationTween.from);
+				mkRotationTween.gameObject.transform.localRotation = Quaternion.Euler(SBackRot);
 
 				mkFrontBtnCollider.enabled = false;
 				mbIsShow = false;
