@@ -399,6 +399,7 @@ namespace ly.ui
             // 显示CD时间
             if (0 == TeamManager.GetInstance().ChallengeCDRaminTime)
             {
+                DestroyTimer();
                 LabelColdTime.text = "";
                 return;
             }
