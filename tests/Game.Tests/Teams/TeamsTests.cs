@@ -309,6 +309,28 @@ namespace Game.Tests.Teams
 		}
 
 		[Fact]
+		public void AFullTeamHiddenByTheCanJoinBoxStaysHiddenWhenTheListIsRebuilt()
+		{
+			EnterWorld(20);
+			TeamRecord bears = FoundOtherTeam("Bears");
+			lock (Server.Store)
+			{
+				TeamRecord wolves = Team.Add(Server.Store, "Wolves", Seed("wolf", "Wolf", 20));
+				wolves.Members.Add(Seed("cub1", "CubA", 20));
+				wolves.Members.Add(Seed("cub2", "CubB", 20));
+			}
+			Run("click TeamButton");
+			Until(() => Says("Wolves"), "the full team listed");
+			const string Table = UI + "UITeamListWindow/Panel/PanelView/PanelTable";
+			Run("click " + UI + "UITeamListWindow/Panel/Checkbox_ShowCanJoin");
+			Assert.False(PlayerStart.Find(Table).transform.Find("Item00002").gameObject.activeSelf);
+			// the application's answer rebuilds the list; the box is still checked
+			Run("click " + Table + "/Item00001/ButtonOp");
+			Until(() => TeamManager.GetInstance().GetTeamInfo(bears.Id).is_apply == 1, "the application");
+			Assert.False(PlayerStart.Find(Table).transform.Find("Item00002").gameObject.activeSelf);
+		}
+
+		[Fact]
 		public void TheCalendarKeepsALowCharacterOut()
 		{
 			EnterWorld(22);

@@ -312,6 +312,10 @@ namespace ly.ui
                 // unchanged.
                 mCurrPage = (info.team_info_for_list.rank_num - 1) / 10u;
             }
+            if (null != CheckBoxShowCanJoin && CheckBoxShowCanJoin.isChecked)
+            {
+                ShowCanJoinTeamList(true);
+            }
             if (null != TeamTable)
             {
                 // The table is told to lay out again because rows were added or removed.
@@ -334,8 +338,8 @@ namespace ly.ui
         }
 
         /// <summary>
-        /// Rows created after this call are active regardless of the checkbox, since rebuilding the
-        /// list does not reapply the filter.
+        /// UpdateTeamList reapplies the filter after rebuilding; a row added singly elsewhere starts
+        /// active.
         /// </summary>
         protected void ShowCanJoinTeamList(bool isShowCanJoin)
         {
