@@ -52,7 +52,7 @@ namespace ly.ui
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void UnInitUI()
         {
-            base.InitUI();
+            base.UnInitUI();
         }
         [MethodImpl( MethodImplOptions.NoInlining )]
         protected override void InitEvent()
