@@ -473,12 +473,11 @@ namespace ly.ui
             {
                 int hardTimes = TaskManager.GetInstance().GetHardTimes(instance2.mHards[0].mHardTimesIndex);
                 // The label shows the remaining tries over the daily limit, so GetHardTimes is
-                // treated as the count used so far. With a limit of 3 and 1 try used it reads
-                // "2/3".
-                this.mRemainTimesLabel.text = string.Format("{0}/{1}", instance2.mHards[0].mHardTimesValue - hardTimes, instance2.mHards[0].mHardTimesValue);
+                // treated as the count of tries still left. With a limit of 3 and 1 try used it
+                // reads "2/3".
+                this.mRemainTimesLabel.text = string.Format("{0}/{1}", hardTimes, instance2.mHards[0].mHardTimesValue);
                 // The colour check tests whether the value from GetHardTimes is positive and does
-                // not compare it with the limit, so this test and the "remaining" label above read
-                // that value differently.
+                // not compare it with the limit, so it turns red once no tries remain.
                 if (hardTimes > 0)
                 {
                     this.mRemainTimesLabel.color = new Color(0.41f, 0.41f, 0.06f, 1f);
