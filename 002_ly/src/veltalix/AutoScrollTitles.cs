@@ -84,6 +84,8 @@ namespace ly
 			if(null != info)
 			{
 				this.mTitles.Remove(info);
+				if(mEffects.ContainsKey(info.type_idx) && null != mEffects[info.type_idx])
+					mEffects[info.type_idx].SetActive(false);
 			}
 
 			this.mFirstIndex = 0;
@@ -94,7 +96,14 @@ namespace ly
 		public void UpdateTitles()
 		{
 			if( mTitles.Count==0 )
+			{
+				for(int i=0; i<3; ++i)
+				{
+					if(null!=sp3d[i])
+						sp3d[i].SetTexute(null);
+				}
 				return;
+			}
 
 			int num = 3;
 
