@@ -250,7 +250,7 @@ namespace ly
 											// of the cast phase the bullet is alive for, then by
 											// its remaining life within the casting time.
 											float castBase = Mathf.Max(0, CastPoint - bullet.CastPoint);
-											d += CastSpeed * castBase * Vector3.right + CastingSpeed * (Mathf.Min(bullet.LifeTime - castBase, mkSkillInfo.mfCastingTime)) * Vector3.right;
+											d += mkSkillInfo.mfForwardSpeed * castBase * Vector3.right + mkSkillInfo.mfCastingSpeed * (Mathf.Min(bullet.LifeTime - castBase, mkSkillInfo.mfCastingTime)) * Vector3.right;
 										}
 										break;
 								}
