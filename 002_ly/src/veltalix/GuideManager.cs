@@ -389,7 +389,7 @@ namespace ly
                 if (mCurGuide.id % 100 == 1)
                 {
                     byte thisGuideGroup = (byte)(mCurGuide.id / 100);
-                    if (mGuideProcess < thisGuideGroup)
+                    if (mGuideProcess == 0xff || mGuideProcess < thisGuideGroup)
                     {
                         mGuideProcess = (byte)thisGuideGroup;
                     }
