@@ -256,7 +256,7 @@ namespace ly
             Main main = Game.GetInstance().MainInterface;
             LocalPlayer me = Game.GetInstance().GetLocalPlayer() as LocalPlayer;
 
-            if( ( false == me.IsResLoaded ) && ( true == Game.GetInstance().IsAllActorEffectLoaded() ) )
+            if( ( false == me.IsResLoaded ) || ( false == Game.GetInstance().IsAllActorEffectLoaded() ) )
             {
                 return;
             }
@@ -297,9 +297,9 @@ namespace ly
             if( arenaData != null )
             {
                 UIPlayerStatusManager unitStatus = Game.GetInstance().MainInterface.ActorStatus;
-            }
 
-            Game.GetInstance().MainInterface.SetPlayerByConfig( arenaData.mPos, arenaData.mDir, mPlayersData, true );
+                Game.GetInstance().MainInterface.SetPlayerByConfig( arenaData.mPos, arenaData.mDir, mPlayersData, true );
+            }
 
             if( false == mIsCenterEnter )
             {
