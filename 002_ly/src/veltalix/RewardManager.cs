@@ -138,8 +138,7 @@ namespace ly
         }
 
         /// <summary>
-        /// Login day and flags are overwritten, but packages are merged: existing type_idx entries
-        /// keep their old amount and entries absent from the list stay.
+        /// Login day and flags are overwritten, and the held packages are replaced by the list.
         /// </summary>
         protected void ProcessNotifyGiftPackageList(ByteArray bin)
         {
@@ -149,6 +148,7 @@ namespace ly
             mLoginDay = proto.continue_online_days;
             mFlag = proto.flags;
 
+            mItems.Clear();
             for(int i = 0; i < proto.amount; i++)
             {
                 if (!mItems.ContainsKey(proto.elems[i].type_idx))
