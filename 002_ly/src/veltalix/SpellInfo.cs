@@ -138,8 +138,7 @@ namespace ly
                 {
                     foreach (DBBulletSev.BulletInfo kBulletInfo in mkBulletInfos)
                     {
-                        // A null entry in mkBulletInfos, left there by a failed lookup in
-                        // ParseData, would throw here.
+                        // A null entry in mkBulletInfos would throw here.
                         kBulletInfo.WriteIntoBinaryWriter(ref binWriter);
                     }
                 }
@@ -269,10 +268,11 @@ namespace ly
                     if (null == kBulletInfo)
                     {
                         UnityEngine.Debug.LogError(string.Format("Spell[{1}]使用Bullet表中不存在ID[{0}]的记录",uiBulletInfo,kSpellInfo.muiID));
+                        continue;
                     }
 
-                    // A missing projectile is logged but still added as null, so the positions in
-                    // the list stay aligned with bullet_idx_j.
+                    // A missing projectile is logged and skipped, so the list holds no null
+                    // entries.
                     kSpellInfo.mkBulletInfos.Add(kBulletInfo);
                 }
 
