@@ -78,30 +78,30 @@ namespace ly.ui
             {
                 SetAlpha(0f);
                 BeginRestoreAlpha(mFadeInDuration);
-                // Slides start offset from the current position and end at the position recorded
-                // at load, so repeated shows always finish at the same spot.
-                BeginPosition(mUIObject.transform.localPosition - new Vector3(0f, mFadeOffset.y, 0f),
+                // Slides start offset from the position recorded at load and end there, so
+                // repeated shows always play the same slide and finish at the same spot.
+                BeginPosition(mOriRootLocalPositon - new Vector3(0f, mFadeOffset.y, 0f),
                     mOriRootLocalPositon, mFadeInDuration);
             }
             else if (mFadeInFlag == EFade.F_AlphaScrollDown)
             {
                 SetAlpha(0f);
                 BeginRestoreAlpha(mFadeInDuration);
-                BeginPosition(mUIObject.transform.localPosition + new Vector3(0f, mFadeOffset.y, 0f),
+                BeginPosition(mOriRootLocalPositon + new Vector3(0f, mFadeOffset.y, 0f),
                     mOriRootLocalPositon, mFadeInDuration);
             }
             else if (mFadeInFlag == EFade.F_AlphaScrollLeft)
             {
                 SetAlpha(0f);
                 BeginRestoreAlpha(mFadeInDuration);
-                BeginPosition(mUIObject.transform.localPosition + new Vector3(mFadeOffset.x, 0f, 0f),
+                BeginPosition(mOriRootLocalPositon + new Vector3(mFadeOffset.x, 0f, 0f),
                     mOriRootLocalPositon, mFadeInDuration);
             }
             else if (mFadeInFlag == EFade.F_AlphaScrollRight)
             {
                 SetAlpha(0f);
                 BeginRestoreAlpha(mFadeInDuration);
-                BeginPosition(mUIObject.transform.localPosition - new Vector3(mFadeOffset.x, 0f, 0f),
+                BeginPosition(mOriRootLocalPositon - new Vector3(mFadeOffset.x, 0f, 0f),
                     mOriRootLocalPositon, mFadeInDuration);
             }
         }
