@@ -269,7 +269,7 @@ namespace ly.ui
                     ItemManager.SetItemIconAt(Items[index], compoundInfo.elems[index].item_id);
                     info = ItemManager.GetInstance().GetItemInfoByID(compoundInfo.elems[index].item_id);
 
-                    SetItemLabeAt(index, Labels[index], info.type_idx, compoundInfo.elems[index].item_amount);
+                    SetItemLabeAt(index, Labels[index], (null != info) ? info.type_idx : 0, compoundInfo.elems[index].item_amount);
                     index++;
                 }
 
