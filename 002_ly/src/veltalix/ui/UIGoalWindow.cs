@@ -338,6 +338,7 @@ namespace ly.ui
                 {
                     //有效的奖励
                     kBtnReward.mOnClickBtnEx = _onRewardClick;
+                    kBtnReward.Param = null;
                     // Only type 2 stores item info for the popup. _onRewardClick returns when
                     // Param is null.
                     if (2 == item_type_xs[i])
