@@ -159,15 +159,14 @@ namespace zenvodor.app.quest
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)] public String say_text_b;    // 结束部分文本
         }
         /// <summary>
-        /// normal and say_text both start at offset 0, so writing one view overwrites the start of
-        /// the other.
+        /// normal starts at offset 0 and say_text at offset 8, so the two views do not overlap.
         /// </summary>
         [StructLayout(LayoutKind.Explicit)]
         public struct Union
         {
             [FieldOffset(0)]
             public Normal normal;
-            [FieldOffset(0)]
+            [FieldOffset(8)]
             public SayText say_text;
         }
     }
