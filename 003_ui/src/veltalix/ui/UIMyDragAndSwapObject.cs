@@ -30,6 +30,8 @@ namespace ly.ui
             {
                 target = mTarget;
             }
+
+            base.OnDrag(delta);
         }
 
         protected void OnClick()
