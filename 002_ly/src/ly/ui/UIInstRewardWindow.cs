@@ -339,7 +339,8 @@ namespace ly.ui
                                     DBInstance.Instance.Hard hard = ins.mHards[0];
                                     mNeedCost = hard.mAllLottryNeedGold;
                                     // The label shows the price for drawing all rewards with gold.
-                                    mGoldLotteryLabel.text = string.Format("{0}金币抽取所有", hard.mAllLottryNeedGold);
+                                    if (null != mGoldLotteryLabel)
+                                        mGoldLotteryLabel.text = string.Format("{0}金币抽取所有", hard.mAllLottryNeedGold);
                                 }
                             }
                         }
@@ -359,6 +360,9 @@ namespace ly.ui
                 int i = 0;
                 for (; i < drops.GetLength(0); i++)
                 {
+                    mItemButton[i].gameObject.SetActive(true);
+                    mItemTextures[i].gameObject.SetActive(true);
+                    mItemCount[i].gameObject.SetActive(true);
                     ItemTypeInfo info = ItemManager.GetInstance().GetItemInfoByID(drops[i].item_type_idx);
                     // An unknown item leaves its slot empty but still visible.
                     if (null == info)
