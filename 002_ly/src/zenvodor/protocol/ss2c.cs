@@ -462,7 +462,7 @@ namespace zenvodor.protocol
 
 			public NotifyOnlineCharList()
 			{
-				this.header = 19320;
+				this.header = kMSGIDX_NOTIFY_ONLINE_CHAR_LIST;
 			}
 
 			/// <summary>
@@ -503,7 +503,7 @@ namespace zenvodor.protocol
 			public NotifyOnlineCharAdd()
 			{
 				this.char_info = new ss2c.NotifyOnlineCharInfo();
-				this.header = 19321;
+				this.header = kMSGIDX_NOTIFY_ONLINE_CHAR_ADD;
 			}
 
 			public void FromBin(ByteArray bin)
@@ -523,7 +523,7 @@ namespace zenvodor.protocol
 
 			public NotifyOnlineCharDelete()
 			{
-				this.header = 19322;
+				this.header = kMSGIDX_NOTIFY_ONLINE_CHAR_DELETE;
 			}
 
 			public void FromBin(ByteArray bin)
@@ -546,7 +546,7 @@ namespace zenvodor.protocol
 
 			public NotifyMemberBidgeChanged()
 			{
-				this.header = 19567;
+				this.header = kMSGIDX_NOTIFY_MEMBER_BIDGE_CHANGED;
 			}
 
 			public void FromBin(ByteArray bin)
@@ -587,7 +587,7 @@ namespace zenvodor.protocol
 
 			public NotifyUpdateWeaponFaceLevel()
 			{
-				this.header = 19510;
+				this.header = kMSGIDX_NOTIFY_UPDATE_WEAPON_FACE_LEVEL;
 			}
 
 			public void FromBin(ByteArray bin)
@@ -611,7 +611,7 @@ namespace zenvodor.protocol
 		{
 			public RepPingTime()
 			{
-				this.header = 19009;
+				this.header = kMSGIDX_REP_PING_TIME;
 			}
 
 			public void FromBin(ByteArray bin)
@@ -633,7 +633,7 @@ namespace zenvodor.protocol
 			public RepPingTimeChangeNotify()
 			{
 				this.unit_idx = new UnitID();
-				this.header = 19010;
+				this.header = kMSGIDX_REP_PING_TIME_CHANGE_NOTIFY;
 			}
 
 			public void FromBin(ByteArray bin)

@@ -27,7 +27,7 @@ namespace zenvodor.protocol {
         /// </summary>
         public class NotifyInstanceRewardResult : PackBaseSTC {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            public NotifyInstanceRewardResult() : base(19127) {
+            public NotifyInstanceRewardResult() : base(kMSGIDX_NOTIFY_INSTANCE_REWARD_RESULT) {
             }
             /// <summary>
             /// The index is signed, so values above 127 read as negative.
@@ -209,7 +209,7 @@ namespace zenvodor.protocol {
             public RepItemQueryItemInfoByPosBase() {
                 // The id is set on the header field directly instead of through the base
                 // constructor.
-                header=19501;
+                header=kMSGIDX_REP_ITEM_QUERYITEMINFO_BY_POS;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public void FromBin( ByteArray bin ) {
@@ -362,7 +362,7 @@ namespace zenvodor.protocol {
                 mail_item = new List<MailItem>();
                 mail_mod_value = new List<MailModValue>();
                 body = "";
-                header = 19211;
+                header = kMSGIDX_NOTIFY_MAIL_INFO;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public void FromBin( ByteArray bin ) {
@@ -417,7 +417,7 @@ namespace zenvodor.protocol {
             public ulong message_idx;
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             public NotifyDeleteMail() {
-				header = 19212;
+				header = kMSGIDX_NOTIFY_DELETE_MAIL;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public void FromBin( ByteArray bin ) {
@@ -430,7 +430,7 @@ namespace zenvodor.protocol {
 	
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             public RepRoomGVEGroupListBase() {
-                header = 19051;
+                header = kMSGIDX_REP_ROOM_GVE_GROUP_LIST;
             }
         };
         public class RepRoomGVEGroupList : RepRoomGVEGroupListBase{
@@ -460,7 +460,7 @@ namespace zenvodor.protocol {
             public RoomGVEGroupInfoForClient gve_group;
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             public NotifyUpdateGVEGroup() {
-                header = 19052;
+                header = kMSGIDX_NOTIFY_UPDATE_GVE_GROUP;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public void FromBin( ByteArray bin ) {
@@ -475,7 +475,7 @@ namespace zenvodor.protocol {
         public class NotifyRemoveGveGroup : PackBaseSTC{
             public ushort table_number;
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            public NotifyRemoveGveGroup() : base(19053) {
+            public NotifyRemoveGveGroup() : base(kMSGIDX_NOTIFY_REMOVE_GVE_GROUP) {
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public void FromBin( ByteArray bin ) {
@@ -488,7 +488,7 @@ namespace zenvodor.protocol {
         public class NotifyGveGroupMemberUpdate : PackBaseSTC{
             public MemberInfo member_info;
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            public NotifyGveGroupMemberUpdate() : base(19054) {
+            public NotifyGveGroupMemberUpdate() : base(kMSGIDX_NOTIFY_GVE_GROUP_MEMBER_UPDATE) {
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public void FromBin( ByteArray bin ) {
@@ -504,7 +504,7 @@ namespace zenvodor.protocol {
             public ushort table_number;
             public uint group_leader_idx;
             public MemberInfo [] member_info;
-            public NotifyGveGroupMemberList() : base(19055) {
+            public NotifyGveGroupMemberList() : base(kMSGIDX_NOTIFY_GVE_GROUP_MEMBER_LIST) {
                 // Sized for the four fixed member records that FromBin fills.
                 member_info = new MemberInfo[4];
             }
@@ -525,7 +525,7 @@ namespace zenvodor.protocol {
 		
 		public class NotifyGveGroupMemberLeave : PackBaseSTC{
 			public uint obj_idx;			
-			public NotifyGveGroupMemberLeave() : base(19057){
+			public NotifyGveGroupMemberLeave() : base(kMSGIDX_NOTIFY_GVE_GROUP_MEMBER_LEAVE){
 			}
 			public void FromBin( ByteArray bin ) {
 				base.FromBin(bin);
@@ -536,7 +536,7 @@ namespace zenvodor.protocol {
 		public class NotifyGveSlotUpdate : PackBaseSTC{
 			public byte slot_index;///<目标槽位索引
 			public bool is_allow_sit;///<true为允许坐下，false为禁止坐下
-			public NotifyGveSlotUpdate() : base(19056){
+			public NotifyGveSlotUpdate() : base(kMSGIDX_NOTIFY_GVE_SLOT_UPDATE){
 			}
 			public void FromBin( ByteArray bin ) {
 				base.FromBin(bin);
@@ -550,7 +550,7 @@ namespace zenvodor.protocol {
 		public class NotifyPvpGroupMemberCount : PackBaseSTC{
 			public byte member_count;
 		    public byte max_member_count;
-		    public NotifyPvpGroupMemberCount() : base(19060) {
+		    public NotifyPvpGroupMemberCount() : base(kMSGIDX_NOTIFY_PVP_GROUP_MEMBER_COUNT) {
 		    }
 		    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public void FromBin( ByteArray bin ) {
@@ -564,7 +564,7 @@ namespace zenvodor.protocol {
             public CharacterInstanceTimes bin_instance_times; //原本为随身购买副本次数，可遗弃
          
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            public RepInstanceInfosNotify() : base(19071) {
+            public RepInstanceInfosNotify() : base(kMSGIDX_REP_INSTANCE_INFOS_NOTIFY) {
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public void FromBin(ByteArray bin) {
@@ -585,7 +585,7 @@ namespace zenvodor.protocol {
             /// </summary>
             public byte finish_flag;//true, false，是否通关
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            public RepInstanceCompletedUpdate() : base(19072) {
+            public RepInstanceCompletedUpdate() : base(kMSGIDX_REP_INSTANCE_COMPLETED_UPDATE) {
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public void FromBin( ByteArray bin ) {
@@ -603,7 +603,7 @@ namespace zenvodor.protocol {
 		    public byte finish_star;            
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            public RepInstanceStarUpdate() : base(19073) {
+            public RepInstanceStarUpdate() : base(kMSGIDX_REP_INSTANCE_STAR_UPDATE) {
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public void FromBin( ByteArray bin ) {
@@ -628,7 +628,7 @@ namespace zenvodor.protocol {
             public sbyte hard_times_value; ///更新的副本次数值
             public sbyte pay_hard_times_value;///可以购买的副本次数
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            public RepInstanceTimesUpdate() : base(19074) {
+            public RepInstanceTimesUpdate() : base(kMSGIDX_REP_INSTANCE_TIMES_UPDATE) {
             }      
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public void FromBin( ByteArray bin ) {
@@ -653,7 +653,7 @@ namespace zenvodor.protocol {
         public class CharacterArenaInfo : PackBaseSTC {
             public ArenaObjectInfo[] arena_objs;
 
-            public CharacterArenaInfo() : base(19081) {
+            public CharacterArenaInfo() : base(kMSGIDX_CHARACTER_ARENA_INFO) {
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public void FromBin( ByteArray bin ) {
@@ -679,7 +679,7 @@ namespace zenvodor.protocol {
             public uint rank_no;
             public int power_value;
 
-            public CharacterArenaInfoUpdate() : base(19082) {
+            public CharacterArenaInfoUpdate() : base(kMSGIDX_CHARACTER_ARENA_INFO_UPDATE) {
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public void FromBin( ByteArray bin ) {
@@ -708,7 +708,7 @@ namespace zenvodor.protocol {
             public byte count;
             public MemberRewardItemInfo[] reward_item_infos;
 
-            public ReqLotteryBoxUpdate() : base(19093) {
+            public ReqLotteryBoxUpdate() : base(kMSGIDX_NOTIFY_ARENA_LOTTERYBOX_UPDATE) {
             }
        
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -744,7 +744,7 @@ namespace zenvodor.protocol {
         };
 
         public class RepNoticePVPReportListBase : PackBaseSTC {
-            public RepNoticePVPReportListBase() : base(19101) {
+            public RepNoticePVPReportListBase() : base(kMSGIDX_REP_PVP_REPORT_NOTICE_LIST) {
             }
         }
         public partial class RepNoticePVPReportListElem {

@@ -586,7 +586,7 @@ namespace zenvodor.protocol
             {
                 // Each PVE packet sets its own header id in the constructor; these ids must stay
                 // distinct and match the sender.
-                header = 19111;
+                header = kMSGIDX_REP_PVE_GAME_START;
             }
 
             public void FromBin(ByteArray bin)
@@ -620,7 +620,7 @@ namespace zenvodor.protocol
                 : base()
             {
                 unit_idx = new UnitID();
-                header = 19112;
+                header = kMSGIDX_REP_PVE_GAME_SCENE_MAIN_AI;
             }
 
             public void FromBin(ByteArray bin)
@@ -640,7 +640,7 @@ namespace zenvodor.protocol
                 : base()
             {
                 unit_idx = new UnitID();
-                header = 19128;
+                header = kMSGIDX_NOTIFY_SYSTEM_CONTROLER_CHANGE;
             }
 
             public void FromBin(ByteArray bin)
@@ -664,7 +664,7 @@ namespace zenvodor.protocol
             public RepNotifySceneUnitInfoListBase()
                 : base()
             {
-                header = 19114;
+                header = kMSGIDX_REP_NOTIFY_SCENE_UNIT_INFO_LIST;
             }
 
             public void FromBin(ByteArray bin)
@@ -700,7 +700,7 @@ namespace zenvodor.protocol
             private RepPVEGameSceneLoaded()
                 : base()
             {
-                header = 19113;
+                header = kMSGIDX_REP_PVE_GAME_SCENE_LOADED;
             }
 
             public void FromBin(ByteArray bin)
@@ -716,7 +716,7 @@ namespace zenvodor.protocol
             public RepPVEGo()
                 : base()
             {
-                header = 19116;
+                header = kMSGIDX_REP_PVE_GO;
             }
 
             public void FromBin(ByteArray bin)
@@ -734,7 +734,7 @@ namespace zenvodor.protocol
             public RepPVEGameSceneOrder()
                 : base()
             {
-                header = 19117;
+                header = kMSGIDX_REP_PVE_GAME_SCENE_ORDER;
             }
 
             public void FromBin(ByteArray bin)
@@ -755,7 +755,7 @@ namespace zenvodor.protocol
             private RepPVETransferNextLevel()
                 : base()
             {
-                header = 19118;
+                header = kMSGIDX_REP_PVE_TRANSFER_NEXT_LEVEL;
             }
 
             public void FromBin(ByteArray bin)
@@ -790,7 +790,7 @@ namespace zenvodor.protocol
             /// afterward.
             /// </summary>
             public RepGameEnd()
-                : base((ushort)19119)
+                : base(kMSGIDX_REP_GAME_END)
             {
                 // Starting with an empty array means drop_items is never null before the first
                 // decode.
@@ -842,7 +842,7 @@ namespace zenvodor.protocol
             {
                 unit_id = new UnitID();
                 position = new Position();
-                header = 19121;
+                header = kMSGIDX_REP_PVE_ADD_MONSTER;
             }
 
             public void FromBin(ByteArray bin)
@@ -862,7 +862,7 @@ namespace zenvodor.protocol
             public uint cross_idx;
 
             public NotifyClearCross()
-                : base((ushort)19122)
+                : base(kMSGIDX_NOTIFY_CLEAR_CROSS)
             {
             }
 
@@ -878,7 +878,7 @@ namespace zenvodor.protocol
             public uint cross_idx;
 
             public NotifyCrossBroken()
-                : base((ushort)19123)
+                : base(kMSGIDX_NOTIFY_CROSS_BROKEN)
             {
             }
 
@@ -897,7 +897,7 @@ namespace zenvodor.protocol
             public Position pos;
 
             public RepPlayerRelive()
-                : base((ushort)19124)
+                : base(kMSGIDX_REP_PLAYER_RELIVE)
             {
             }
 
@@ -923,7 +923,7 @@ namespace zenvodor.protocol
             public uint add_time;
 
             public RepBuyTime()
-                : base((ushort)19125)
+                : base(kMSGIDX_REP_BUY_TIME)
             {
             }
 
@@ -944,7 +944,7 @@ namespace zenvodor.protocol
             /// This notice carries no fields beyond the header with id 19126.
             /// </summary>
             public NotifyTimeOver()
-                : base((ushort)19126)
+                : base(kMSGIDX_NOTIFY_TIME_OVER)
             {
             }
         }

@@ -232,7 +232,7 @@ namespace zenvodor.protocol
             /// Passes the packet ID to the base class; the same pattern is used by the other
             /// cross-server war packets with fixed IDs.
             /// </summary>
-            public NotifyCrossWarStateChange():base(19700){}
+            public NotifyCrossWarStateChange():base(kMSGIDX_NOTIFY_CROSS_WAR_STATE_CHANGE){}
             public byte	cross_war_state;//変化後の状態
 			public override void FromBin( ByteArray bin )
 			{
@@ -247,7 +247,7 @@ namespace zenvodor.protocol
             /// Shared base that fixes the ID for the strong player list; the subclass adds only the
             /// body fields.
             /// </summary>
-            public NotifyCrossWarStrongPlayerListBase() : base(19711) { }
+            public NotifyCrossWarStrongPlayerListBase() : base(kMSGIDX_NOTIFY_CROSS_WAR_STRONG_PLAYER_LIST) { }
         }
 
 		public partial class NotifyCrossWarStrongPlayerList : NotifyCrossWarStrongPlayerListBase
@@ -282,7 +282,7 @@ namespace zenvodor.protocol
 
 		public partial class NotifyCrossWarMatchResult : PackBaseSTC
 		{
-			public NotifyCrossWarMatchResult() : base(19712){ }
+			public NotifyCrossWarMatchResult() : base(KMSGIDX_NOTIFY_CROSS_WAR_MATCH_RESULT){ }
 
 			public byte count;
 			public CrossWarMatchResultInfo[] result;
@@ -303,7 +303,7 @@ namespace zenvodor.protocol
 
 		public partial class NotifyCrossWarGuessInfos : PackBaseSTC
 		{
-			public NotifyCrossWarGuessInfos() : base(19713) { }
+			public NotifyCrossWarGuessInfos() : base(KMSGIDX_NOTIFY_CROSS_WAR_GUESS_INFOS) { }
 
 			public byte count;
 			public uint[] result;
@@ -327,7 +327,7 @@ namespace zenvodor.protocol
 
 		public partial class NotifyRoomTime : PackBaseSTC
 		{
-			public NotifyRoomTime() : base(19715) { }
+			public NotifyRoomTime() : base(KMSGIDX_NOTIFY_ROOM_TIME) { }
 			public uint second;
 
 			public override void FromBin(ByteArray bin)
@@ -339,7 +339,7 @@ namespace zenvodor.protocol
 
 		public partial class UpdateRoomStatus : PackBaseSTC
 		{
-			public UpdateRoomStatus() : base(19716) { }
+			public UpdateRoomStatus() : base(KMSGIDX_UPDATE_ROOM_STATUS) { }
 			public byte status;
 
 			public override void FromBin(ByteArray bin)
@@ -351,7 +351,7 @@ namespace zenvodor.protocol
 
 		public partial class RepCrossWarPlayerDetailInfo : PackBaseSTC
 		{
-			public RepCrossWarPlayerDetailInfo() : base(19717) { }
+			public RepCrossWarPlayerDetailInfo() : base(KMSGIDX_REP_CROSS_WAR_PLAYER_DETAIL_INFO) { }
 			public int strength;//体力
 			public int intelligence;//智力
 			public int stunt;//筆技
@@ -385,7 +385,7 @@ namespace zenvodor.protocol
 			/// The constructor is private, so this packet cannot be created with new outside this
 			/// class.
 			/// </summary>
-			private NotifyCrossWarAutoJoinRoom() : base(19718) { }
+			private NotifyCrossWarAutoJoinRoom() : base(KMSGIDX_NOTIFY_AUTO_JOIN_ROOM) { }
 
 			public override void FromBin(ByteArray bin)
 			{
@@ -469,7 +469,7 @@ namespace zenvodor.protocol
 			{
 				elem = new RepTeamListElem[32];
 				// Sets the packet ID directly instead of passing it to the base constructor.
-				header = 19550;
+				header = kMSGIDX_REP_TEAM_LIST;
 			}
 
 			public override void FromBin(ByteArray bin)
@@ -500,7 +500,7 @@ namespace zenvodor.protocol
 			public RepTeamMemberList()
 			{
 				elem = new TeamMemberInfoForClient[16];
-				header = 19551;
+				header = kMSGIDX_REP_TEAM_MEMBER_LIST;
 			}
 
 			public override void FromBin(ByteArray bin)
@@ -529,7 +529,7 @@ namespace zenvodor.protocol
 			public RepTeamApplyMemberList()
 			{
 				elem = new MemberBaseInfo[16];
-				header = 19555;
+				header = kMSGIDX_REP_TEAM_APPLY_MEMBER_LIST;
 			}
 
 			public override void FromBin(ByteArray bin)
@@ -560,7 +560,7 @@ namespace zenvodor.protocol
 			{
 				team_info = new TeamInformation();
 				my_info = new TeamMemberInfoForClient();
-				header = 19552;
+				header = kMSGIDX_NOTIFY_CHAR_TEAM_DATA;
 			}
 
 			public override void FromBin(ByteArray bin)
@@ -580,7 +580,7 @@ namespace zenvodor.protocol
 
 			public NotifyCharBadgeInfo()
 			{
-				header = 19554;
+				header = kMSGIDX_NOTIFY_CHAR_BADGE_INFO;
 			}
 			public override void FromBin(ByteArray bin)
 			{
@@ -599,7 +599,7 @@ namespace zenvodor.protocol
 
 			public NotifyTeamUpdateMemberInfo()
 			{
-				header = 19556;
+				header = kMSGIDX_NOTIFY_TEAM_UPDATE_MEMBER_INFO;
 			}
 
 			public override void FromBin(ByteArray bin)
@@ -624,7 +624,7 @@ namespace zenvodor.protocol
 			public NotifyTeamBattleMemberList()
 			{
 				battle_member_infos = new MemberBaseInfo[3];
-				header = 19557;
+				header = kMSGIDX_NOTIFY_TEAM_BATTLE_MEMBER_LIST;
 			}
 
 			public override void FromBin(ByteArray bin)
@@ -656,7 +656,7 @@ namespace zenvodor.protocol
 			public NotifyTeamUpdateBattleMember()
 			{
 				battle_member_info = new MemberBaseInfo();
-				header = 19558;
+				header = kMSGIDX_NOTIFY_TEAM_UPDATE_BATTLE_MEMBER;
 			}
 
 			public override void FromBin(ByteArray bin)
@@ -674,7 +674,7 @@ namespace zenvodor.protocol
 
 			public NotifyTeamUpdateBattleMaster()
 			{
-				header = 19560;
+				header = kMSGIDX_NOTIFY_TEAM_UPDATE_BATTLE_MASTER;
 			}
 
 			public override void FromBin(ByteArray bin)
@@ -692,7 +692,7 @@ namespace zenvodor.protocol
 
 			public NotifyTeamDeleteBattleMember()
 			{
-				header = 19559;
+				header = kMSGIDX_NOTIFY_TEAM_DELETE_BATTLE_MEMBER;
 			}
 
 			public override void FromBin(ByteArray bin)
@@ -711,7 +711,7 @@ namespace zenvodor.protocol
 			public NotifyTeamSequenceProcessList()
 			{
 				instance_info = new TeamInstanceProcess[6];
-				header = 19561;
+				header = kMSGIDX_NOTIFY_TEAM_SEQUENCE_PROCESS_LIST;
 			}
 
 			public override void FromBin(ByteArray bin)

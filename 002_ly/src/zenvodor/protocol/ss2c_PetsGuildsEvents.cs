@@ -36,7 +36,7 @@ namespace zenvodor.protocol
             /// <summary>
             /// Passes 19517 as the header so every raffle list message carries that id.
             /// </summary>
-            public NotifyItemRaffleBase() :base((ushort)19517)
+            public NotifyItemRaffleBase() :base(kMSGIDX_NOTIFY_ITEM_RAFFLE_LIST)
             {
                 
             }
@@ -81,7 +81,7 @@ namespace zenvodor.protocol
 		//19519
 		public class NotifyItemRaffleResult : PackBaseSTC
 		{
-            public NotifyItemRaffleResult() : base((ushort)19519)
+            public NotifyItemRaffleResult() : base(kMSGIDX_NOTIFY_ITEM_RAFFLE_RESULT)
             {
                 
             }
@@ -225,7 +225,7 @@ namespace zenvodor.protocol
             /// base default was.
             /// </summary>
             public NotifyPetFeedChange() { feed_info = new zenvodor.app.unit.PetFeedObjectInfo();
-            header = 19256;
+            header = kMSGIDX_NOTIFY_FEED_CHANGE;
             }
 			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);
@@ -238,7 +238,7 @@ namespace zenvodor.protocol
 			public ushort count;
 			public zenvodor.app.unit.PetAvatarObjectInfo[] avatars;
             public NotifyPetAvatarsList() { 
-            header = 19257;
+            header = kMSGIDX_NOTIFY_PET_AVATARS_LIST;
             }
 			public void FromBin(Net.ByteArray bin){
 				base.FromBin(bin);

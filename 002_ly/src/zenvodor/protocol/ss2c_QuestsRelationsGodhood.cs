@@ -76,7 +76,7 @@ namespace zenvodor.protocol
 		public class RepNoticePVPReportUpdateBase : PackBaseSTC
 		{
 			public RepNoticePVPReportUpdateBase()
-				: base((ushort)19102)
+				: base(kMSGIDX_REP_PVP_REPORT_UPDATE)
 			{
 			}
 		}
@@ -106,7 +106,7 @@ namespace zenvodor.protocol
 		public class NotifyActiveQuestListBase : PackBaseSTC
 		{
 			public NotifyActiveQuestListBase()
-				: base((ushort)19331)
+				: base(kMSGIDX_NOTIFY_ACTIVE_QUEST_LIST)
 			{
 			}
 		}
@@ -170,7 +170,7 @@ namespace zenvodor.protocol
 			public ushort[] quest_list;
 
 			public NotifyCanAcceptQuestList()
-				: base((ushort)19332)
+				: base(kMSGIDX_NOTIFY_CAN_ACCEPT_QUEST_LIST)
 			{
 			}
 
@@ -198,7 +198,7 @@ namespace zenvodor.protocol
 			public ushort[] quest_list;
 
 			public NotifyFinishQuestList()
-				: base((ushort)19333)
+				: base(kMSGIDX_NOTIFY_FINISHED_QUEST_LIST)
 			{
 			}
 
@@ -233,7 +233,7 @@ namespace zenvodor.protocol
 			public ushort quest_idx;
 
 			public NotifyQuestRemove()
-				: base((ushort)19336)
+				: base(kMSGIDX_NOTIFY_QUEST_REMOVE_QUEST)
 			{
 			}
 
@@ -255,7 +255,7 @@ namespace zenvodor.protocol
 			public short[] complete_value;
 
 			public NotifyQuestUpdated()
-				: base((ushort)19334)
+				: base(kMSGIDX_NOTIFY_QUEST_UPDATED)
 			{
 				complete_value = new short[4];
 			}
@@ -281,7 +281,7 @@ namespace zenvodor.protocol
 			public ushort quest_idx;
 
 			public RepQuestAcceptFail()
-				: base((ushort)19337)
+				: base(kMSGIDX_REP_QUEST_ACCEPT_FAIL)
 			{
 			}
 
@@ -298,7 +298,7 @@ namespace zenvodor.protocol
 			public uint scenario_idx;
 
 			public NotifyBoardCastScenario()
-				: base((ushort)19342)
+				: base(KMSGIDX_BOARDCAST_QUEST_SCENARIO)
 			{
 			}
 		}
@@ -450,7 +450,7 @@ namespace zenvodor.protocol
 			{
 				// The header is set after the base constructor runs instead of being passed to it
 				// as the other packets do.
-				header = 19351;
+				header = kMSGIDX_REP_RANK_INFO;
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -99,7 +99,7 @@ namespace zenvodor.protocol
             public NotifyAddActivityMsg()
             {
                 this.msg = new zenvodor.app.activity.ActivityMsgForClient();
-                this.header = 14291;
+                this.header = kMSGIDX_NOTIFY_ADD_ACTIVITY_MSG;
             }
 
             /// <summary>
@@ -122,7 +122,7 @@ namespace zenvodor.protocol
 
             public NotifyActivityMsgList()
             {
-                this.header = 14293;
+                this.header = kMSGIDX_NOTIFY_ACTIVITY_MSG_LIST;
             }
 
             public new void FromBin(ByteArray bin)
@@ -152,7 +152,7 @@ namespace zenvodor.protocol
 
             public NotifyDeleteActivityMsg()
             {
-                this.header = 14292;
+                this.header = kMSGIDX_NOTIFY_DELETE_ACTIVITY_MSG;
             }
 
             public new void FromBin(ByteArray bin)
@@ -166,7 +166,7 @@ namespace zenvodor.protocol
         {
             public NotifyClientHotUpdate()
             {
-                this.header = 14010;
+                this.header = kMSGIDX_REP_CLIENT_HOT_UPDATE;
             }
 
             public new void FromBin(ByteArray bin)
@@ -409,7 +409,7 @@ namespace zenvodor.protocol
                 this.team_info = new zenvodor.app.team.TeamInformation();
                 // Setting header here ties this reader to kMSGIDX_NOTIFY_CHAR_TEAM_INFO; the team
                 // readers all repeat their code literally like this.
-                this.header = 14270;
+                this.header = kMSGIDX_NOTIFY_CHAR_TEAM_INFO;
             }
 
             public new void FromBin(ByteArray bin)
@@ -426,7 +426,7 @@ namespace zenvodor.protocol
             public NotifyTeamUpdateMember()
             {
                 this.member_info = new zenvodor.app.team.TeamMemberInfoForClient();
-                this.header = 14268;
+                this.header = kMSGIDX_NOTIFY_TEAM_UPDATE_MEMBER;
             }
 
             public new void FromBin(ByteArray bin)
@@ -447,7 +447,7 @@ namespace zenvodor.protocol
                 // Starts empty rather than null, so the notice can be read safely before FromBin
                 // runs.
                 this.notice = "";
-                this.header = 14266;
+                this.header = kMSGIDX_NOTIFY_TEAM_NOTICE_UPDATED;
             }
 
             public new void FromBin(ByteArray bin)
@@ -464,7 +464,7 @@ namespace zenvodor.protocol
 
             public NotifyApplyTeamResult()
             {
-                this.header = 14265;
+                this.header = kMSGIDX_NOTIFY_APPLY_TEAM_RESULT;
             }
 
             public new void FromBin(ByteArray bin)
@@ -480,7 +480,7 @@ namespace zenvodor.protocol
 
             public NotifyTeamRemoveMember()
             {
-                this.header = 14267;
+                this.header = kMSGIDX_NOTIFY_TEAM_REMOVE_MEMBER;
             }
 
             public new void FromBin(ByteArray bin)
@@ -498,7 +498,7 @@ namespace zenvodor.protocol
 
             public NotifyTeamRemoveApplyMember()
             {
-                this.header = 14271;
+                this.header = kMSGIDX_NOTIFY_TEAM_REMOVE_APPLY_MEMBER;
             }
 
             public new void FromBin(ByteArray bin)
@@ -517,7 +517,7 @@ namespace zenvodor.protocol
 
             public NotifyTeamDelete()
             {
-                this.header = 14269;
+                this.header = kMSGIDX_NOTIFY_TEAM_DELETE;
             }
 
             public new void FromBin(ByteArray bin)
