@@ -54,7 +54,7 @@ namespace GameServer
 		static void OnList(Session s, ByteArray bin)
 		{
 			List<HallRoom> all = Of(s.Server.Store);
-			ByteArray rep = Wire.Header(19051);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_REP_ROOM_GVE_GROUP_LIST);
 			rep.Put((ushort)all.Count);
 			foreach (HallRoom r in all)
 				PutRoom(rep, r);
@@ -77,7 +77,7 @@ namespace GameServer
 			r.Seats[0] = s.Character;
 			r.Status[0] = SlotStatus.SS_GAMING;   // the leader has no ready button: UIRoomWindow's start wants no seat sitting unready
 			all.Add(r);
-			ByteArray rep = Wire.Header(19052);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_UPDATE_GVE_GROUP);
 			PutRoom(rep, r);
 			s.Send(rep.GetData());
 			SendMembers(s, r);
@@ -116,7 +116,7 @@ namespace GameServer
 		// NotifyGveGroupMemberUpdate: a seat's change, to those of them online.
 		static void SendSeat(Session s, HallRoom r, byte seat, Character[] who)
 		{
-			ByteArray rep = Wire.Header(19054);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_GVE_GROUP_MEMBER_UPDATE);
 			PutMember(rep, r, seat);
 			Team.Tell(s, who, rep);
 		}
@@ -148,7 +148,7 @@ namespace GameServer
 			int seat = System.Array.IndexOf(r.Seats, s.Character);
 			r.Seats[seat] = null;
 			r.Status[seat] = 0;
-			ByteArray rep = Wire.Header(19057);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_GVE_GROUP_MEMBER_LEAVE);
 			rep.Put(s.Character.Id);
 			Team.Tell(s, r.Seats, rep);
 			if (System.Array.TrueForAll(r.Seats, c => c == null))
@@ -168,7 +168,7 @@ namespace GameServer
 		// NotifyGveGroupMemberList: the room's table, its leader and its four seats (an empty seat reads as zeros).
 		static void SendMembers(Session s, HallRoom r)
 		{
-			ByteArray rep = Wire.Header(19055);
+			ByteArray rep = Wire.Header(ss2c.kMSGIDX_NOTIFY_GVE_GROUP_MEMBER_LIST);
 			rep.Put(r.Table);
 			rep.Put(r.Leader.Id);
 			for (byte i = 0; i < r.Seats.Length; i++)

@@ -47,7 +47,7 @@ namespace GameServer
 			List<NewsItem> all = Of(s.Server.Store);
 			if (s.Character == null || all.Count == 0)
 				return;
-			ByteArray reply = Wire.Header(14293);
+			ByteArray reply = Wire.Header(ws2c.kMSGIDX_NOTIFY_ACTIVITY_MSG_LIST);
 			reply.Put((uint)all.Count);
 			foreach (NewsItem n in all)
 			{

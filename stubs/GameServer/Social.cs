@@ -294,7 +294,7 @@ namespace GameServer
 			List<Character> ranked = new List<Character>();
 			if (type == kRankLevel)
 				ranked = s.Server.Store.Accounts.SelectMany(a => a.Characters).OrderByDescending(c => c.Level).ToList();
-			ByteArray reply = Wire.Header(19351);
+			ByteArray reply = Wire.Header(ss2c.kMSGIDX_REP_RANK_INFO);
 			reply.Put(type);
 			reply.Put(ranked.Contains(s.Character) ? (uint)(ranked.IndexOf(s.Character) + 1) : uint.MaxValue);   // not ranked
 			reply.Put((uint)(type == kRankLevel ? s.Character.Level : 0));
