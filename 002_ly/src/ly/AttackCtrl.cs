@@ -67,9 +67,9 @@ namespace ly
 		static public void RegisterAllMessage()
 		{
             // All three notifications share one handler that dispatches by protocol id.
-            Game.GetInstance().SubscribeNetNotify(19034, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19035, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19036, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_SKILL_START_NOTIFY, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_SKILL_WALK_NOTIFY, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_SKILL_WALK_STOP_NOTIFY, HandleServerData);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -151,7 +151,7 @@ namespace ly
             Actor kActor;
             switch (protocol)
             {
-                case 19034:
+                case kMSGIDX_REP_SKILL_START_NOTIFY:
                     RepSkillStartNotify kMsg = new RepSkillStartNotify();
                     kMsg.FromBin(rkStream);
                     // Notifications for units that are not known locally are ignored.
@@ -161,7 +161,7 @@ namespace ly
                         kActor.AttackCtrl.HandleSkillStart(kMsg);
                     }
                     break;
-                case 19035:
+                case kMSGIDX_REP_SKILL_WALK_NOTIFY:
                     RepSkillWalkNotify kMsg1 = new RepSkillWalkNotify();
                     kMsg1.FromBin(rkStream);
                     kActor = Game.GetInstance().MainInterface.GetActor(kMsg1.unit_idx);
@@ -170,7 +170,7 @@ namespace ly
                         kActor.AttackCtrl.HandleSkillWalkStart(kMsg1);
                     }
                     break;
-                case 19036:
+                case kMSGIDX_REP_SKILL_WALK_STOP_NOTIFY:
                     RepSkillWalkStopNotify kMsg2 = new RepSkillWalkStopNotify();
                     kMsg2.FromBin(rkStream);
                     kActor = Game.GetInstance().MainInterface.GetActor(kMsg2.unit_idx);

@@ -180,10 +180,10 @@ namespace ly
         public static void RegisterAllMessage()
         {
             //称号包
-            Game.GetInstance().SubscribeNetNotify(19510,
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_UPDATE_WEAPON_FACE_LEVEL,
                                                   HandleNotifyUpdateWeaponFaceLevel);   //10. 《主界面协议》   3. 主界面基础协议  1. 切换称号系统
             //特效包
-            Game.GetInstance().SubscribeNetNotify(19567,
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_MEMBER_BIDGE_CHANGED,
                                                   HandleNotifyMemberBidgeChanged);  //10. 《主界面协议》   19. 组队系统
         }
 

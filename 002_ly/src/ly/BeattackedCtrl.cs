@@ -100,8 +100,8 @@ namespace ly
 		//函数
 		public static void RegisterAllMessage()
 		{
-			Game.GetInstance().SubscribeNetNotify( 19037, HandleServerData );
-			Game.GetInstance().SubscribeNetNotify( 19041, HandleServerData );
+			Game.GetInstance().SubscribeNetNotify( kMSGIDX_REP_UNDER_ATTACK_NOTIFY, HandleServerData );
+			Game.GetInstance().SubscribeNetNotify( kMSGIDX_REP_DEATH_NOTIFY, HandleServerData );
 		}
 		
 		public void Update()
@@ -119,7 +119,7 @@ namespace ly
 			Actor kAttacker;
 			switch( protocol )
 			{
-				case 19037:
+				case kMSGIDX_REP_UNDER_ATTACK_NOTIFY:
 					// A shared message instance is reused; FromBin overwrites it, so it must not
 					// be kept past this call.
 					msg = RepUnderAttackNotify.SInstance;
@@ -151,7 +151,7 @@ namespace ly
 					
 					break;
 					
-				case 19041 :
+				case kMSGIDX_REP_DEATH_NOTIFY :
 					RepDeathNotify msg2 = new RepDeathNotify();	
 					msg2.FromBin(ba);
 					owner = Game.GetInstance().MainInterface.GetActor(msg2.dst_attack);

@@ -184,7 +184,7 @@ namespace ly
                         Game.GetInstance().ProcessSpeedHackCheck(packet, false);
                         return true;
                     }
-                case 15001:
+                case kMSGIDX_REP_CHARACTER_LIST:
                     //Select Character Reply! 
                     {
                         RepCharacterList packet = new RepCharacterList();

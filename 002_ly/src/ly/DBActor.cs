@@ -250,10 +250,10 @@ namespace ly
                 return;
             }
             mbRegisterAllMessage = true;
-            Game.GetInstance().SubscribeNetNotify(19001, new Game.DataReplyDelegate(HandleServerData));
-            Game.GetInstance().SubscribeNetNotify(19004, new Game.DataReplyDelegate(HandleServerData));
-            Game.GetInstance().SubscribeNetNotify(19045, new Game.DataReplyDelegate(HandleServerData));
-            Game.GetInstance().SubscribeNetNotify(19400, new Game.DataReplyDelegate(HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_CHARACTER_INFO, new Game.DataReplyDelegate(HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_CHAR_MODIFICATION, new Game.DataReplyDelegate(HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_HPMP_CHANGED, new Game.DataReplyDelegate(HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_LEVEL_UP, new Game.DataReplyDelegate(HandleServerData));
         }
 
         public void UnRegisterAllMessage()
@@ -265,10 +265,10 @@ namespace ly
             mbRegisterAllMessage = false;
             // A new delegate around the same static method compares equal to the one subscribed,
             // so unsubscribing with a fresh instance removes the original.
-            Game.GetInstance().UnsubscribeNetNotify(19001, new Game.DataReplyDelegate(HandleServerData));
-            Game.GetInstance().UnsubscribeNetNotify(19004, new Game.DataReplyDelegate(HandleServerData));
-            Game.GetInstance().UnsubscribeNetNotify(19045, new Game.DataReplyDelegate(HandleServerData));
-            Game.GetInstance().UnsubscribeNetNotify(19400, new Game.DataReplyDelegate(HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_CHARACTER_INFO, new Game.DataReplyDelegate(HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_CHAR_MODIFICATION, new Game.DataReplyDelegate(HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_HPMP_CHANGED, new Game.DataReplyDelegate(HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_LEVEL_UP, new Game.DataReplyDelegate(HandleServerData));
         }
 
         /// <summary>
@@ -284,22 +284,22 @@ namespace ly
 
             switch (protocol)
             {
-                case 19001:
+                case kMSGIDX_CHARACTER_INFO:
                     db.ProcessCharacterInfo(bin);
                     break;
-                case 19004:
+                case kMSGIDX_NOTIFY_CHAR_MODIFICATION:
                     {
                         db.ProcessNotifyCharModification(bin);
                         break;
                     }
-                case 19045:
+                case kMSGIDX_NOTIFY_HPMP_CHANGED:
                     {
                         // HP/MP changes are not checked against a header here; the message is
                         // parsed and applied straight to whichever actor it names.
                         HandleHPMPChanged(new RepNotifyHpMpChanged(bin));
                         break;
                     }
-                case 19400:
+                case kMSGIDX_NOTIFY_LEVEL_UP:
                     {
                         db.ProcessLevelup(bin);
                         break;
@@ -351,9 +351,9 @@ namespace ly
 
             // A mismatched header means the payload is not a character info message, so nothing is
             // replaced.
-            if (19001 != kMsg.header)
+            if (kMSGIDX_CHARACTER_INFO != kMsg.header)
             {
-                Debug.LogError(string.Format("ProcessCharacterInfo Error header:[{0}] Need:[{1}]", kMsg.header, (ushort)19001));
+                Debug.LogError(string.Format("ProcessCharacterInfo Error header:[{0}] Need:[{1}]", kMsg.header, kMSGIDX_CHARACTER_INFO));
                 return;
             }
 
@@ -388,9 +388,9 @@ namespace ly
             zenvodor.protocol.ss2c.NotifyCharModification kMsg = new zenvodor.protocol.ss2c.NotifyCharModification();
             kMsg.FromBin(bin);
 
-            if (19004 != kMsg.header)
+            if (kMSGIDX_NOTIFY_CHAR_MODIFICATION != kMsg.header)
             {
-                Debug.LogError(string.Format("ProcessNotifyCharModification Error header:[{0}] Need:[{1}]", kMsg.header, (ushort)19004));
+                Debug.LogError(string.Format("ProcessNotifyCharModification Error header:[{0}] Need:[{1}]", kMsg.header, kMSGIDX_NOTIFY_CHAR_MODIFICATION));
                 return;
             }
 

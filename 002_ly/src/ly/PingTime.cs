@@ -91,8 +91,8 @@ namespace ly
 
 
 			// Both protocols go to one handler, which switches on the protocol id.
-			Game.GetInstance().SubscribeNetNotify(19009, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19010, HandleServerData);
+			Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_PING_TIME, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_PING_TIME_CHANGE_NOTIFY, HandleServerData);
 			Init();
 		}
 		#endregion
@@ -151,7 +151,7 @@ namespace ly
 
 			switch (protocol)
 			{
-			case 19009:
+			case kMSGIDX_REP_PING_TIME:
 				{
 					// Time since the last ping went out, halved to estimate one-way delay: sent at
 					// 10.0 s, reply at 10.12 s gives 0.06 s. A reply arriving after a newer ping
@@ -162,7 +162,7 @@ namespace ly
 					OnPingChanged(delay);
 				}
 				break;
-			case 19010:
+			case kMSGIDX_REP_PING_TIME_CHANGE_NOTIFY:
 				{
 					RepPingTimeChangeNotify rsp = new RepPingTimeChangeNotify ();
 					rsp.FromBin (buf);

@@ -53,7 +53,7 @@ namespace ly
         public static void RegisterAllMessage()
         {
             // The server uses this notify to tell the client to destroy a bullet effect.
-            Game.GetInstance().SubscribeNetNotify(19043,
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_BULLET_CLEAR_NOTIFY_NOTIFY,
                 HandleBulletClear);
         }
 
