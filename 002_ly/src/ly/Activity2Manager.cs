@@ -60,7 +60,7 @@ namespace ly
             var bytes = new ByteArray(data);
             switch(header)
             {
-                case 14293:
+                case zenvodor.protocol.ws2c.kMSGIDX_NOTIFY_ACTIVITY_MSG_LIST:
                 {
                     var notify = new zenvodor.protocol.ws2c.NotifyActivityMsgList();
                     notify.FromBin(bytes);
@@ -80,7 +80,7 @@ namespace ly
         public void RegisterAllNotifycations()
         {
             // 活动推送
-            Game.GetInstance().SubscribeNetNotify(14293, OnServerNotifycation);
+            Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ws2c.kMSGIDX_NOTIFY_ACTIVITY_MSG_LIST, OnServerNotifycation);
         }
 
         public void ShowActivityWindow()

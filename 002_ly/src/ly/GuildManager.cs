@@ -641,24 +641,24 @@ namespace ly
 
             mbRegisterAllMessage = true;
 
-            Game.GetInstance().SubscribeNetNotify(19391, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19392, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19393, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19394, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_GUILD_LIST, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_GUILD_MEMBER_LIST, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_GUILD_SKILL_LIST, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_CHAR_GUILD_DATA, HandleServerData);
 
-            Game.GetInstance().SubscribeNetNotify(14251, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(14252, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(14253, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(14254, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(14255, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(14256, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(14257, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(14258, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(14257, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(14259, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(14260, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(14261, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(14258, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_APPLY_GUILD_RESULT, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_REMOVE_APPLY_MEMBER, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_UPDATE_GUILD_INFO, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_NOTICE_UPDATED, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_REMOVE_MEMBER, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_UPDATE_MEMBER, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_DELETE, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_ADD_EVENT, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_DELETE, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_SKILL_UPDATE, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_UPDATE_GUILD_LIST_INFO, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_CHAR_GUILD_INFO, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_ADD_EVENT, HandleServerData);
 
             ClientEventMgr.GetInstance().SubscribeClientEvent(ClientEvent.CE_SKILL_LEVEL_UP, ProcessSkillUp);
         }
@@ -676,24 +676,24 @@ namespace ly
             mbRegisterAllMessage = false;
 
 
-            Game.GetInstance().UnsubscribeNetNotify(19391, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19392, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19393, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19394, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_GUILD_LIST, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_GUILD_MEMBER_LIST, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_GUILD_SKILL_LIST, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_CHAR_GUILD_DATA, HandleServerData);
 
-            Game.GetInstance().UnsubscribeNetNotify(14251, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(14252, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(14253, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(14254, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(14255, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(14256, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(14257, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(14258, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(14257, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(14259, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(14260, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(14261, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(14258, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_APPLY_GUILD_RESULT, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_REMOVE_APPLY_MEMBER, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_UPDATE_GUILD_INFO, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_NOTICE_UPDATED, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_REMOVE_MEMBER, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_UPDATE_MEMBER, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_DELETE, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_ADD_EVENT, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_DELETE, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_SKILL_UPDATE, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_UPDATE_GUILD_LIST_INFO, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_CHAR_GUILD_INFO, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_ADD_EVENT, HandleServerData);
 
             ClientEventMgr.GetInstance().UnsubscribeClientEvent(ClientEvent.CE_SKILL_LEVEL_UP, ProcessSkillUp);
         }
@@ -743,22 +743,22 @@ namespace ly
             Net.ByteArray bin = new Net.ByteArray(data);
             switch (protocol)
             {
-                case 19391: ProcessRepGuilList(bin); break;
-                case 19392: ProcessRepGuildMemberList(bin); break;
-                case 19393: ProcessRepGuildSkillList(bin); break;
-                case 19394: ProcessNotifyCharGuildData(bin); break;
+                case kMSGIDX_REP_GUILD_LIST: ProcessRepGuilList(bin); break;
+                case kMSGIDX_REP_GUILD_MEMBER_LIST: ProcessRepGuildMemberList(bin); break;
+                case kMSGIDX_REP_GUILD_SKILL_LIST: ProcessRepGuildSkillList(bin); break;
+                case kMSGIDX_NOTIFY_CHAR_GUILD_DATA: ProcessNotifyCharGuildData(bin); break;
 
-                case 14251: ProcessNotifyApplyGuildResult(bin); break;
-                case 14252: ProcessNotifyGuildRemoveApplyMember(bin); break;
-                case 14261: ProcessNotifyCharGuildInfo(bin); break;
-                case 14254: ProcessNotifyGuildNoticeUpdated(bin); break;
-                case 14255: ProcessNotifyGuildRemoveMember(bin); break;
-                case 14256: ProcessNotifyGuildUpdateMember(bin); break;
-                case 14257: ProcessNotifyGuildDelete(bin); break;
-                case 14259: ProcessNotifyGuildSkillUpdate(bin); break;
-                case 14253: ProcessUpdateGuildInfo(bin); break;
-                case 14260: ProcessUpdateGuildListInfo(bin); break;
-                case 14258: ProcessNotifyGuildAddEvent(bin); break;
+                case kMSGIDX_NOTIFY_APPLY_GUILD_RESULT: ProcessNotifyApplyGuildResult(bin); break;
+                case kMSGIDX_NOTIFY_GUILD_REMOVE_APPLY_MEMBER: ProcessNotifyGuildRemoveApplyMember(bin); break;
+                case kMSGIDX_NOTIFY_CHAR_GUILD_INFO: ProcessNotifyCharGuildInfo(bin); break;
+                case kMSGIDX_NOTIFY_GUILD_NOTICE_UPDATED: ProcessNotifyGuildNoticeUpdated(bin); break;
+                case kMSGIDX_NOTIFY_GUILD_REMOVE_MEMBER: ProcessNotifyGuildRemoveMember(bin); break;
+                case kMSGIDX_NOTIFY_GUILD_UPDATE_MEMBER: ProcessNotifyGuildUpdateMember(bin); break;
+                case kMSGIDX_NOTIFY_GUILD_DELETE: ProcessNotifyGuildDelete(bin); break;
+                case kMSGIDX_NOTIFY_GUILD_SKILL_UPDATE: ProcessNotifyGuildSkillUpdate(bin); break;
+                case kMSGIDX_UPDATE_GUILD_INFO: ProcessUpdateGuildInfo(bin); break;
+                case kMSGIDX_UPDATE_GUILD_LIST_INFO: ProcessUpdateGuildListInfo(bin); break;
+                case kMSGIDX_NOTIFY_GUILD_ADD_EVENT: ProcessNotifyGuildAddEvent(bin); break;
                 default: break;
             }
         }

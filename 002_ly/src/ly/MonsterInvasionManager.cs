@@ -168,9 +168,9 @@ namespace ly
         {
             // All three invasion notices go to one handler, which branches on the protocol id; the
             // ids must match the cases in HandlServerData.
-            Game.GetInstance().SubscribeNetNotify(19471, HandlServerData);
-            Game.GetInstance().SubscribeNetNotify(19472, HandlServerData);
-            Game.GetInstance().SubscribeNetNotify(19473, HandlServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_MONSTER_INVASION_TIMES, HandlServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_MONSTER_INVASION_ADD, HandlServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_MONSTER_INVASION_REMOVE, HandlServerData);
 
             ClientEventMgr.GetInstance().SubscribeClientEvent(ClientEvent.CE_TRANSFER, OnEnterPortal);
             }
@@ -181,9 +181,9 @@ namespace ly
         /// </summary>
         public void UnRigisterAllMessage()
         {
-            Game.GetInstance().UnsubscribeNetNotify(19471, HandlServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19472, HandlServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19473, HandlServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_MONSTER_INVASION_TIMES, HandlServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_MONSTER_INVASION_ADD, HandlServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_MONSTER_INVASION_REMOVE, HandlServerData);
 
             ClientEventMgr.GetInstance().UnsubscribeClientEvent(ClientEvent.CE_TRANSFER, OnEnterPortal);
         }
@@ -194,13 +194,13 @@ namespace ly
             ushort u = protocol;
             switch (u)
             {
-                case 19471:
+                case kMSGIDX_NOTIFY_MONSTER_INVASION_TIMES:
                     ProcessNotifyMonsterInvasionTimes(bin);
                     break;
-                case 19472:
+                case kMSGIDX_NOTIFY_MONSTER_INVASION_ADD:
                     ProcessNotifyMonsterInvasionAdd(bin);
                     break;
-                case 19473:
+                case kMSGIDX_NOTIFY_MONSTER_INVASION_REMOVE:
                     ProcessNotifyMonsterInvasionRemove(bin);
                     break;
             }

@@ -314,19 +314,19 @@ namespace ly
 
             // The handlers are keyed by numeric message ids, and each id must match the one the
             // server sends for its notify type.
-            Game.GetInstance().SubscribeNetNotify(19251, HandleNotifyPetBaseInfo); //NET.MSG_NOTIFY_PET_BASE_INFO
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_PET_INFO, HandleNotifyPetBaseInfo); //NET.MSG_NOTIFY_PET_BASE_INFO
 
-            Game.GetInstance().SubscribeNetNotify(19252, HandleNotifyPetAvatarChanged);//NET.MSG_NOTIFY_PET_AVATAR_CHANGED     
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_PET_AVATAR_CHANGED, HandleNotifyPetAvatarChanged);//NET.MSG_NOTIFY_PET_AVATAR_CHANGED     
 
-            Game.GetInstance().SubscribeNetNotify(19004, HandleModiFication); //NET.MSG_NOTIFY_CHAR_MODIFICATION
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_CHAR_MODIFICATION, HandleModiFication); //NET.MSG_NOTIFY_CHAR_MODIFICATION
 
-            Game.GetInstance().SubscribeNetNotify(19253, HandleNotifyPetBuyInfo); //NET.MSG_BUY_PET_NOTIFY
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_BUY_PET_INFO, HandleNotifyPetBuyInfo); //NET.MSG_BUY_PET_NOTIFY
 
-            Game.GetInstance().SubscribeNetNotify(19254, HandleNotifyFosterData);
-            Game.GetInstance().SubscribeNetNotify(19255, HandleNotifyStarLevelChange);
-            Game.GetInstance().SubscribeNetNotify(19257, HandleNotifyPetAvatarsList);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_FOSTER_DATA, HandleNotifyFosterData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_STAR_LEVEL_CHANGE, HandleNotifyStarLevelChange);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_PET_AVATARS_LIST, HandleNotifyPetAvatarsList);
 
-            Game.GetInstance().SubscribeNetNotify(19256, HandleNotifyPetFeedChange);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_FEED_CHANGE, HandleNotifyPetFeedChange);
 
             ClientEventMgr.GetInstance().SubscribeClientEvent(ClientEvent.CE_ENTER_GAME, OnActorEnterGame);
         }
@@ -651,9 +651,9 @@ namespace ly
 
             // The header is checked against 19004, the id this handler is subscribed with. Note
             // that the logged "Need" value prints 19001.
-            if (19004 != notify.header)
+            if (kMSGIDX_NOTIFY_CHAR_MODIFICATION != notify.header)
             {
-                UnityEngine.Debug.LogError(string.Format("ProcessNotifyCharModification Error header:[{0}] Need:[{1}]", notify.header, (ushort)19001));
+                UnityEngine.Debug.LogError(string.Format("ProcessNotifyCharModification Error header:[{0}] Need:[{1}]", notify.header, kMSGIDX_CHARACTER_INFO));
                 return;
             }
 

@@ -94,10 +94,10 @@ namespace ly
 
             mbRegisterAllMessage = true;
 
-            Game.GetInstance().SubscribeNetNotify(19371, HandlServerData);
-            Game.GetInstance().SubscribeNetNotify(19373, HandlServerData);
-            Game.GetInstance().SubscribeNetNotify(19372, HandlServerData);
-            Game.GetInstance().SubscribeNetNotify(19374, HandlServerData);
+            Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_REP_RELATION_LIST, HandlServerData);
+            Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_REP_RELATION_ADD, HandlServerData);
+            Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_REP_RELATION_REMOVE, HandlServerData);
+            Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_RELATION_UPDATE, HandlServerData);
         }
 
         /// <summary>
@@ -112,10 +112,10 @@ namespace ly
 
             mbRegisterAllMessage = false;
 
-            Game.GetInstance().UnsubscribeNetNotify(19371, HandlServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19373, HandlServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19372, HandlServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19374, HandlServerData);
+            Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_REP_RELATION_LIST, HandlServerData);
+            Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_REP_RELATION_ADD, HandlServerData);
+            Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_REP_RELATION_REMOVE, HandlServerData);
+            Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_RELATION_UPDATE, HandlServerData);
         }
 
         /// <summary>
@@ -262,16 +262,16 @@ namespace ly
 
             switch (protocol)
             {
-                case 19371:
+                case zenvodor.protocol.ss2c.kMSGIDX_REP_RELATION_LIST:
                     ProcessRelationList(bin);
                     break;
-                case 19373:
+                case zenvodor.protocol.ss2c.kMSGIDX_REP_RELATION_ADD:
                     ProcessRelatonAdd(bin);
                     break;
-                case 19372:
+                case zenvodor.protocol.ss2c.kMSGIDX_REP_RELATION_REMOVE:
                     ProcessRelationRemove(bin);
                     break;
-                case 19374:
+                case zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_RELATION_UPDATE:
                     ProcessRelationUpdate(bin);
                     break;
             }

@@ -107,16 +107,16 @@ namespace ly
         /// </summary>
         public void RegisterAllMessage()
         {
-            Game.GetInstance().SubscribeNetNotify(19402, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19403, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19404, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_GIFT_PACKAGE_LIST, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_ADD_GIFT_PACKAGE, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_DELETE_GIFT_PACKAGE, HandleServerData);
         }
 
         public void UnRegisterAllMessage()
         {
-            Game.GetInstance().UnsubscribeNetNotify(19402, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19403, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19404, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_GIFT_PACKAGE_LIST, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_ADD_GIFT_PACKAGE, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_DELETE_GIFT_PACKAGE, HandleServerData);
         }
 
         public void HandleServerData(ushort protocol, byte[] data)
@@ -125,13 +125,13 @@ namespace ly
 
             switch (protocol)
             {
-                case 19402:
+                case kMSGIDX_NOTIFY_GIFT_PACKAGE_LIST:
                     ProcessNotifyGiftPackageList(bin);
                     break;
-                case 19403:
+                case kMSGIDX_NOTIFY_ADD_GIFT_PACKAGE:
                     ProcessNotifyAddGiftPackage(bin);
                     break;
-                case 19404:
+                case kMSGIDX_NOTIFY_DELETE_GIFT_PACKAGE:
                     ProcessNotifyDelGiftPackage(bin);
                     break;
             }

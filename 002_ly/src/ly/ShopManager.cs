@@ -107,16 +107,16 @@ namespace ly
         {
 			// Both protocol ids go to HandleServerData, which switches on the protocol. Ids it
 			// does not handle are ignored.
-			Game.GetInstance().SubscribeNetNotify(19520, new Game.DataReplyDelegate(HandleServerData));
-			Game.GetInstance().SubscribeNetNotify(19521, new Game.DataReplyDelegate(HandleServerData));
+			Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_SHOP_LIMIT_LIST, new Game.DataReplyDelegate(HandleServerData));
+			Game.GetInstance().SubscribeNetNotify(kMSGIDX_UPDATE_SHOP_LIMIT_INFO, new Game.DataReplyDelegate(HandleServerData));
 		}
 
         public void UnRegisterAllMessage()
         {
 			// Unsubscribing passes a new delegate over the same method. This only matches the
 			// subscription if Game compares delegates by target and method.
-			Game.GetInstance().UnsubscribeNetNotify(19520, new Game.DataReplyDelegate(HandleServerData));
-			Game.GetInstance().UnsubscribeNetNotify(19521, new Game.DataReplyDelegate(HandleServerData));
+			Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_SHOP_LIMIT_LIST, new Game.DataReplyDelegate(HandleServerData));
+			Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_UPDATE_SHOP_LIMIT_INFO, new Game.DataReplyDelegate(HandleServerData));
 		}
 
         /// <summary>   
@@ -266,10 +266,10 @@ namespace ly
 			Net.ByteArray bin = new Net.ByteArray(data);
 			switch (protocol)
             {
-				case 19520:
+				case kMSGIDX_NOTIFY_SHOP_LIMIT_LIST:
 					this.OnNotifyShopLimitList(bin);
 					break;
-				case 19521:
+				case kMSGIDX_UPDATE_SHOP_LIMIT_INFO:
 					this.OnUpdateShopLimitInfo(bin);
 					break;
 			}

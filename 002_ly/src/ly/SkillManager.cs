@@ -567,14 +567,14 @@ namespace ly
                 mkShortCutList[i] = 0;
             }
             //订阅自身技能通知
-            Game.GetInstance().SubscribeNetNotify(19291, HandleSkillList);
-            Game.GetInstance().SubscribeNetNotify(19299, HandleSkillSlotData);
-            Game.GetInstance().SubscribeNetNotify(19301, HandleAddSkillToSlot);
-            Game.GetInstance().SubscribeNetNotify(19302, HandleRemoveSkillFromSlot);
-            Game.GetInstance().SubscribeNetNotify(19293, HandleSkillUp);
-            Game.GetInstance().SubscribeNetNotify(19300, HandleUnlockSkillSlot);
-            Game.GetInstance().SubscribeNetNotify(19292, HandleNotifyPetRefreshInhesionList);
-            Game.GetInstance().SubscribeNetNotify(19294, HandleNotifyPetInhesionList);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_SKILL_LIST, HandleSkillList);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_SKILL_SLOT_DATA, HandleSkillSlotData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_ADD_SKILL_TO_SLOT, HandleAddSkillToSlot);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_REMOVE_SKILL_FROM_SLOT, HandleRemoveSkillFromSlot);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_SKILL_UP, HandleSkillUp);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_UNLOCK_SKILL_SLOT, HandleUnlockSkillSlot);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_PET_REFRESH_INHESION_LIST, HandleNotifyPetRefreshInhesionList);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_PET_INHESION_LIST, HandleNotifyPetInhesionList);
             ClientEventMgr.GetInstance().SubscribeClientEvent(ClientEvent.CE_ENTER_GAME, OnActorEnterGame);
         }
         /// <summary>

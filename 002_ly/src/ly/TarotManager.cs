@@ -138,8 +138,8 @@ namespace ly
             {
                 mkCardIData[index] = new TarotInfo();
             }
-            Game.GetInstance().SubscribeNetNotify(19530, new Game.DataReplyDelegate(HandleShowCard));
-            Game.GetInstance().SubscribeNetNotify(19421, new Game.DataReplyDelegate(this.HandleTarotInfo));
+            Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_ITEM_TAROT_DATA, new Game.DataReplyDelegate(HandleShowCard));
+            Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_TAROT_INFO, new Game.DataReplyDelegate(this.HandleTarotInfo));
         }
 
 		/// <summary>   
