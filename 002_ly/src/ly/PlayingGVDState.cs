@@ -32,7 +32,7 @@ namespace ly
         public override void Enter()
         {
             base.Enter();
-            Game.GetInstance().SubscribeNetNotify(19112, HandleServerMsg);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_PVE_GAME_SCENE_MAIN_AI, HandleServerMsg);
             AI.SAllEnable = false;
         }
 
@@ -43,7 +43,7 @@ namespace ly
         public override void Exit()
         {
             base.Exit();
-            Game.GetInstance().UnsubscribeNetNotify(19112, HandleServerMsg);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_PVE_GAME_SCENE_MAIN_AI, HandleServerMsg);
             AI.SAllEnable = true;
         }
 

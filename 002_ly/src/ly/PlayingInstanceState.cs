@@ -853,25 +853,25 @@ namespace ly
             ClientEventMgr.GetInstance().SubscribeClientEvent(ClientEvent.CE_EXITINSTANCE, OnExitInstance);
 
             // IDX
-            Game.GetInstance().SubscribeNetNotify(19003, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19111, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19114, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19112, HandleServerData); // MainAI
-            Game.GetInstance().SubscribeNetNotify(19113, HandleServerData); // Loaded
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_RES_LOAD_FINISH, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_PVE_GAME_START, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_NOTIFY_SCENE_UNIT_INFO_LIST, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_PVE_GAME_SCENE_MAIN_AI, HandleServerData); // MainAI
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_PVE_GAME_SCENE_LOADED, HandleServerData); // Loaded
 
-            Game.GetInstance().SubscribeNetNotify(19116, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19117, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19118, HandleServerData); // Transfer
-            Game.GetInstance().SubscribeNetNotify(19119, HandleServerData); // GameEnd
-            Game.GetInstance().SubscribeNetNotify(19128, HandleServerData); // System_Change
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_PVE_GO, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_PVE_GAME_SCENE_ORDER, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_PVE_TRANSFER_NEXT_LEVEL, HandleServerData); // Transfer
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_GAME_END, HandleServerData); // GameEnd
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_SYSTEM_CONTROLER_CHANGE, HandleServerData); // System_Change
 
-            Game.GetInstance().SubscribeNetNotify(19127, HandleServerData); // Instance Chest
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_INSTANCE_REWARD_RESULT, HandleServerData); // Instance Chest
 
-            Game.GetInstance().SubscribeNetNotify(19124, HandleServerData); // relive
-            Game.GetInstance().SubscribeNetNotify(19125, HandleServerData); // buytime
-            Game.GetInstance().SubscribeNetNotify(19126, HandleServerData); // timeover
-            Game.GetInstance().SubscribeNetNotify(19122, HandleServerData); // destroy cross
-            Game.GetInstance().SubscribeNetNotify(19123, HandleServerData); // bucket break
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_PLAYER_RELIVE, HandleServerData); // relive
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_BUY_TIME, HandleServerData); // buytime
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_TIME_OVER, HandleServerData); // timeover
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_CLEAR_CROSS, HandleServerData); // destroy cross
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_CROSS_BROKEN, HandleServerData); // bucket break
 
             // The instance type and story table are read once per entry. Later code compares
             // against the cached mCurInstanceType.
@@ -910,25 +910,25 @@ namespace ly
             ClientEventMgr.GetInstance().UnsubscribeClientEvent(ClientEvent.CE_EXITINSTANCE, this.OnExitInstance);
 
             // IDX
-            Game.GetInstance().UnsubscribeNetNotify(19003, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19111, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19114, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19112, HandleServerData); // MainAI
-            Game.GetInstance().UnsubscribeNetNotify(19113, HandleServerData); // Loaded
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_RES_LOAD_FINISH, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_PVE_GAME_START, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_NOTIFY_SCENE_UNIT_INFO_LIST, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_PVE_GAME_SCENE_MAIN_AI, HandleServerData); // MainAI
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_PVE_GAME_SCENE_LOADED, HandleServerData); // Loaded
 
-            Game.GetInstance().UnsubscribeNetNotify(19116, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19117, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19118, HandleServerData); // Transfer
-            Game.GetInstance().UnsubscribeNetNotify(19119, HandleServerData); // GameEnd
-            Game.GetInstance().UnsubscribeNetNotify(19128, HandleServerData); // System_Change
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_PVE_GO, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_PVE_GAME_SCENE_ORDER, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_PVE_TRANSFER_NEXT_LEVEL, HandleServerData); // Transfer
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_GAME_END, HandleServerData); // GameEnd
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_SYSTEM_CONTROLER_CHANGE, HandleServerData); // System_Change
 
-            Game.GetInstance().UnsubscribeNetNotify(19127, HandleServerData); // Instance Chest
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_INSTANCE_REWARD_RESULT, HandleServerData); // Instance Chest
 
-            Game.GetInstance().UnsubscribeNetNotify(19124, HandleServerData); // relive
-            Game.GetInstance().UnsubscribeNetNotify(19125, HandleServerData); // buytime
-            Game.GetInstance().UnsubscribeNetNotify(19126, HandleServerData); // timeover
-            Game.GetInstance().UnsubscribeNetNotify(19122, HandleServerData); // destroy cross
-            Game.GetInstance().UnsubscribeNetNotify(19123, HandleServerData); // bucket break
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_PLAYER_RELIVE, HandleServerData); // relive
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_BUY_TIME, HandleServerData); // buytime
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_TIME_OVER, HandleServerData); // timeover
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_CLEAR_CROSS, HandleServerData); // destroy cross
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_CROSS_BROKEN, HandleServerData); // bucket break
 
             ReleaseVar();
 

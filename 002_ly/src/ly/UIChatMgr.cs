@@ -402,13 +402,13 @@ namespace ly
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RegisterAllMessage()
         {
-            Game.GetInstance().SubscribeNetNotify(19201, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().SubscribeNetNotify(14098, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().SubscribeNetNotify(19202, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().SubscribeNetNotify(14099, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().SubscribeNetNotify(19320, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().SubscribeNetNotify(19321, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().SubscribeNetNotify(19322, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_CHAT, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(ws2c.kMSGIDX_REP_CHAT, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_MESSAGE, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(ws2c.kMSGIDX_NOTIFY_MESSAGE, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_ONLINE_CHAR_LIST, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_ONLINE_CHAR_ADD, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_ONLINE_CHAR_DELETE, new Game.DataReplyDelegate(this.HandleServerData));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -431,13 +431,13 @@ namespace ly
         [MethodImpl(MethodImplOptions.NoInlining)]
         ~UIChatMgr()
         {
-            Game.GetInstance().UnsubscribeNetNotify(19201, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().UnsubscribeNetNotify(14098, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().UnsubscribeNetNotify(19202, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().UnsubscribeNetNotify(14099, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().UnsubscribeNetNotify(19320, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().UnsubscribeNetNotify(19321, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().UnsubscribeNetNotify(19322, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_CHAT, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(ws2c.kMSGIDX_REP_CHAT, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_MESSAGE, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(ws2c.kMSGIDX_NOTIFY_MESSAGE, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_ONLINE_CHAR_LIST, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_ONLINE_CHAR_ADD, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_ONLINE_CHAR_DELETE, new Game.DataReplyDelegate(this.HandleServerData));
         }
 
         public ChatType CurrentChannel
@@ -697,15 +697,15 @@ namespace ly
             ByteArray stream = new ByteArray(data);
             switch (protocol)
             {
-                case 14098:
-                case 19201:
+                case ws2c.kMSGIDX_REP_CHAT:
+                case kMSGIDX_REP_CHAT:
                 {
                     RepChat rep = new RepChat();
                     rep.FromBin(stream);
                     this.ProcessMsg(rep);
                     break;
                 }
-                case 19320:
+                case kMSGIDX_NOTIFY_ONLINE_CHAR_LIST:
                 {
                     this.dictOfOnlineChars.Clear();
                     NotifyOnlineCharList list = new NotifyOnlineCharList();

@@ -33,7 +33,7 @@ namespace ly
             ByteArray ar = new ByteArray(data);
             switch (protocol)
             {
-                case 19430:
+                case zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_GOAL_INFO_LIST:
                     {
                         zenvodor.protocol.ss2c.NotifyGoalInfoList notify = new zenvodor.protocol.ss2c.NotifyGoalInfoList();
                         notify.FromBin(ar);
@@ -50,7 +50,7 @@ namespace ly
                        
                     }
                     break;
-                case 19431:
+                case zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_GOAL_INFO_UPDATE:
                     {
                         zenvodor.protocol.ss2c.NotifyGoalInfoUpdate notify = new zenvodor.protocol.ss2c.NotifyGoalInfoUpdate();
                         GoalObjectInfo oldInfo = null;
@@ -79,8 +79,8 @@ namespace ly
             // notification twice.
             if (m_bRegisterAllMessage) return;
             m_bRegisterAllMessage = true;
-            Game.GetInstance().SubscribeNetNotify(19430, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19431, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_GOAL_INFO_LIST, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_GOAL_INFO_UPDATE, HandleServerData);
         }
 
         public void UnRegisterAllMessage()
@@ -90,8 +90,8 @@ namespace ly
 
             // Unsubscribes in reverse order of registration. The flag makes a second call do
             // nothing.
-            Game.GetInstance().UnsubscribeNetNotify(19431, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19430, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_GOAL_INFO_UPDATE, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_GOAL_INFO_LIST, HandleServerData);
         }
 
         /// <summary>

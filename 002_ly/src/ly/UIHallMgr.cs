@@ -78,13 +78,13 @@ namespace ly
 		public UIHallMgr()
 		{
 			// The handlers are registered once, when the singleton is first created.
-			Game.GetInstance().SubscribeNetNotify(19051, HandleServerData);
-			Game.GetInstance().SubscribeNetNotify(19052, HandleServerData);
-			Game.GetInstance().SubscribeNetNotify(19053, HandleServerData);
-			Game.GetInstance().SubscribeNetNotify(19054, HandleServerData);
-			Game.GetInstance().SubscribeNetNotify(19055, HandleServerData);
-			Game.GetInstance().SubscribeNetNotify(19057, HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19056, HandleServerData);
+			Game.GetInstance().SubscribeNetNotify(kMSGIDX_REP_ROOM_GVE_GROUP_LIST, HandleServerData);
+			Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_UPDATE_GVE_GROUP, HandleServerData);
+			Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_REMOVE_GVE_GROUP, HandleServerData);
+			Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_GVE_GROUP_MEMBER_UPDATE, HandleServerData);
+			Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_GVE_GROUP_MEMBER_LIST, HandleServerData);
+			Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_GVE_GROUP_MEMBER_LEAVE, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_GVE_SLOT_UPDATE, HandleServerData);
 
             mGVEGroup = new Dictionary<ushort, RoomGVEGroupInfoForClient>();
 			mHasRequested = false;
@@ -95,13 +95,13 @@ namespace ly
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		~UIHallMgr ()
 		{
-			Game.GetInstance().UnsubscribeNetNotify(19051, HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19052, HandleServerData);
-			Game.GetInstance().UnsubscribeNetNotify(19053, HandleServerData);
-			Game.GetInstance().UnsubscribeNetNotify(19054, HandleServerData);
-			Game.GetInstance().UnsubscribeNetNotify(19057, HandleServerData);
-			Game.GetInstance().UnsubscribeNetNotify(19055, HandleServerData);
-			Game.GetInstance().UnsubscribeNetNotify(19056, HandleServerData);
+			Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_REP_ROOM_GVE_GROUP_LIST, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_UPDATE_GVE_GROUP, HandleServerData);
+			Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_REMOVE_GVE_GROUP, HandleServerData);
+			Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_GVE_GROUP_MEMBER_UPDATE, HandleServerData);
+			Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_GVE_GROUP_MEMBER_LEAVE, HandleServerData);
+			Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_GVE_GROUP_MEMBER_LIST, HandleServerData);
+			Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_GVE_SLOT_UPDATE, HandleServerData);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -134,7 +134,7 @@ namespace ly
 			ByteArray ba = new ByteArray(data);
 			switch (protocol)
 			{
-            case 19051:
+            case kMSGIDX_REP_ROOM_GVE_GROUP_LIST:
 				{
 					RepRoomGVEGroupList msg = new RepRoomGVEGroupList();
 					msg.FromBin(ba);
@@ -149,7 +149,7 @@ namespace ly
 					ClientEventMgr.GetInstance().FireEvent(ClientEvent.CE_HALL_TEAMLIST_CHANGE, new CEventBaseArgs());
 				}
 				break;
-			case 19052:
+			case kMSGIDX_NOTIFY_UPDATE_GVE_GROUP:
 				{
 					NotifyUpdateGVEGroup msg = new NotifyUpdateGVEGroup();
 					msg.FromBin(ba);
@@ -162,7 +162,7 @@ namespace ly
 				}
 				break;
 
-			case 19053:
+			case kMSGIDX_NOTIFY_REMOVE_GVE_GROUP:
 				{
 					NotifyRemoveGveGroup msg = new NotifyRemoveGveGroup();
 					msg.FromBin(ba);
@@ -177,7 +177,7 @@ namespace ly
 					
 				}
 				break;
-            case 19055:
+            case kMSGIDX_NOTIFY_GVE_GROUP_MEMBER_LIST:
 				{
 					NotifyGveGroupMemberList msg = new NotifyGveGroupMemberList();
 					msg.FromBin(ba);
@@ -189,7 +189,7 @@ namespace ly
 					ClientEventMgr.GetInstance().FireEvent(ClientEvent.CE_GVE_TEAMINFO, new CEventBaseArgs());
 				}
 				break;
-			case 19054:
+			case kMSGIDX_NOTIFY_GVE_GROUP_MEMBER_UPDATE:
 				{
 					NotifyGveGroupMemberUpdate msg = new NotifyGveGroupMemberUpdate();
 					msg.FromBin(ba);
@@ -207,7 +207,7 @@ namespace ly
                     }
 				}
 				break;
-			case 19057:
+			case kMSGIDX_NOTIFY_GVE_GROUP_MEMBER_LEAVE:
 				{
 				    NotifyGveGroupMemberLeave msg = new NotifyGveGroupMemberLeave();
 					msg.FromBin(ba);
@@ -251,7 +251,7 @@ namespace ly
 				    }
 				}
 				break;
-			case 19056:
+			case kMSGIDX_NOTIFY_GVE_SLOT_UPDATE:
 				{
 					NotifyGveSlotUpdate msg = new NotifyGveSlotUpdate();
 					msg.FromBin(ba);

@@ -103,16 +103,16 @@ namespace ly
                 mInputCount = child.GetComponentInChildren<UIInput>();
                 // All three server messages go to one handler, which tells them apart by protocol
                 // number. They are removed again in UnInitUI.
-                Game.GetInstance().SubscribeNetNotify(19161, new Game.DataReplyDelegate(HanderServerData));
-                Game.GetInstance().SubscribeNetNotify(19162, new Game.DataReplyDelegate(HanderServerData));
-                Game.GetInstance().SubscribeNetNotify(19163, new Game.DataReplyDelegate(HanderServerData));
+                Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_REP_START_INSTANCE_HOOK, new Game.DataReplyDelegate(HanderServerData));
+                Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.KMSGIDX_NOTIFY_STOP_INSTANCE_HOOK, new Game.DataReplyDelegate(HanderServerData));
+                Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_INSTANCE_HOOK_RESULT, new Game.DataReplyDelegate(HanderServerData));
             }
 
             protected override void UnInitUI()
             {
-                Game.GetInstance().UnsubscribeNetNotify(19161, new Game.DataReplyDelegate(HanderServerData));
-                Game.GetInstance().UnsubscribeNetNotify(19162, new Game.DataReplyDelegate(HanderServerData));
-                Game.GetInstance().UnsubscribeNetNotify(19163, new Game.DataReplyDelegate(HanderServerData));
+                Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_REP_START_INSTANCE_HOOK, new Game.DataReplyDelegate(HanderServerData));
+                Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ss2c.KMSGIDX_NOTIFY_STOP_INSTANCE_HOOK, new Game.DataReplyDelegate(HanderServerData));
+                Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_INSTANCE_HOOK_RESULT, new Game.DataReplyDelegate(HanderServerData));
             }
 
             protected override void InitEvent()
@@ -360,7 +360,7 @@ namespace ly
             {
                 ByteArray byteArray = new ByteArray(data);
 
-                if (protocol == 19161)
+                if (protocol == zenvodor.protocol.ss2c.kMSGIDX_REP_START_INSTANCE_HOOK)
                 {
                     zenvodor.protocol.ss2c.RepStartInstanceHook rep = new zenvodor.protocol.ss2c.RepStartInstanceHook();
 
@@ -386,7 +386,7 @@ namespace ly
 
                     ResetUI();
                 }
-                else if (protocol == 19162)
+                else if (protocol == zenvodor.protocol.ss2c.KMSGIDX_NOTIFY_STOP_INSTANCE_HOOK)
                 {
                     // A stop reply puts the window back to its idle defaults: no time left, one
                     // run, not hooking.
@@ -396,7 +396,7 @@ namespace ly
                     mHooking = false;
                     ResetUI();
                 }
-                else if (protocol == 19163)
+                else if (protocol == zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_INSTANCE_HOOK_RESULT)
                 {
                     zenvodor.protocol.ss2c.NotifyInstanceHookResult notify = new zenvodor.protocol.ss2c.NotifyInstanceHookResult();
                     notify.FromBin(byteArray);
