@@ -267,7 +267,7 @@ namespace ly.ui
             mOKBtn.mOnClickBtn += this.OnOK;
             mBackBtn.mOnClickBtn += this.OnBack;
 
-            Game.GetInstance().SubscribeNetNotify(15002, this.HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ls2c.kMSGIDX_REP_CREATE_CHARACTER, this.HandleServerData);
         }
 
         //取消初始化游戏事件
@@ -282,7 +282,7 @@ namespace ly.ui
             mOKBtn.mOnClickBtn -= this.OnOK;
             mBackBtn.mOnClickBtn -= this.OnBack;
 
-            Game.GetInstance().UnsubscribeNetNotify(15002, this.HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ls2c.kMSGIDX_REP_CREATE_CHARACTER, this.HandleServerData);
         }
 
         //取消初始化所有控件
@@ -304,7 +304,7 @@ namespace ly.ui
 
             // UnInitEvent unsubscribes too. Both paths unsubscribe, so either teardown order
             // leaves no handler for 15002.
-            Game.GetInstance().UnsubscribeNetNotify(15002, this.HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ls2c.kMSGIDX_REP_CREATE_CHARACTER, this.HandleServerData);
         }        
 
         //对界面上所有控件的重置
@@ -705,7 +705,7 @@ namespace ly.ui
         //处理服务器端发送的数据
         private void HandleServerData(ushort protocol, byte[] data)
         {
-            if(protocol == 15002)
+            if(protocol == zenvodor.protocol.ls2c.kMSGIDX_REP_CREATE_CHARACTER)
             {
                 Net.ByteArray ba = new Net.ByteArray(data);
 

@@ -358,8 +358,8 @@ namespace ly.ui
             }
 
             // 事件/协议监听
-            Game.GetInstance().SubscribeNetNotify(19715, this.HandleServerData);
-            Game.GetInstance().SubscribeNetNotify(19704, this.HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.KMSGIDX_NOTIFY_ROOM_TIME, this.HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.KMSGIDX_NOTIFY_CROSS_WAR_ROOM_PLAYER_LIST, this.HandleServerData);
             ClientEventMgr.GetInstance().SubscribeClientEvent(ClientEvent.CE_CROSS_LOCAL_INFO_UPDATE, this.OnLocalInfoUpdate);
         }
 
@@ -375,8 +375,8 @@ namespace ly.ui
             this.mBtnReadme.mOnClickBtn -= this.OnClickReadme;
             this.mBtnCloseRule.mOnClickBtn -= this.OnClickReadmeContent;
 
-            Game.GetInstance().UnsubscribeNetNotify(19715, this.HandleServerData);
-            Game.GetInstance().UnsubscribeNetNotify(19704, this.HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ss2c.KMSGIDX_NOTIFY_ROOM_TIME, this.HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ss2c.KMSGIDX_NOTIFY_CROSS_WAR_ROOM_PLAYER_LIST, this.HandleServerData);
             ClientEventMgr.GetInstance().UnsubscribeClientEvent(ClientEvent.CE_CROSS_LOCAL_INFO_UPDATE, this.OnLocalInfoUpdate);
 
             if (mTimer != null)
@@ -490,7 +490,7 @@ namespace ly.ui
             Net.ByteArray ba = new Net.ByteArray(data);
             switch (protocol)
             {
-                case 19704:
+                case zenvodor.protocol.ss2c.KMSGIDX_NOTIFY_CROSS_WAR_ROOM_PLAYER_LIST:
                     {
                         zenvodor.protocol.ss2c.NotifyCrossWarRoomPlayerList packet = new zenvodor.protocol.ss2c.NotifyCrossWarRoomPlayerList();
                         packet.FromBin(ba);

@@ -63,7 +63,7 @@ namespace ly.ui
             mBtnWorship[2].mOnClickBtn += OnClickWorship2;
             mBtnClose.mOnClickBtn += OnClickExit;
             // The winner list arrives through this notification, and it is removed in UnInitEvent.
-            Game.GetInstance().SubscribeNetNotify(19701, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_CROSS_WAR_AREA_WINNER_LIST, HandleServerData);
         }
 
         protected override void UnInitEvent()
@@ -74,7 +74,7 @@ namespace ly.ui
             mBtnWorship[1].mOnClickBtn -= OnClickWorship1;
             mBtnWorship[2].mOnClickBtn -= OnClickWorship2;
             mBtnClose.mOnClickBtn -= OnClickExit;
-            Game.GetInstance().UnsubscribeNetNotify(19701, HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_CROSS_WAR_AREA_WINNER_LIST, HandleServerData);
         }
 
         protected override void ResetVar()
@@ -259,7 +259,7 @@ namespace ly.ui
 
             // Only protocol 19701 is subscribed, but this check keeps other data from being parsed
             // as a winner list.
-            if (protocol == 19701)
+            if (protocol == kMSGIDX_NOTIFY_CROSS_WAR_AREA_WINNER_LIST)
             {
                 NotifyCrossWarWinnerList msg = new NotifyCrossWarWinnerList();
 

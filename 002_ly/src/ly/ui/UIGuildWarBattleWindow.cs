@@ -120,8 +120,8 @@ namespace ly.ui
 		protected override void InitEvent()
 		{
 			Game kGame = Game.GetInstance();
-			kGame.SubscribeNetNotify(19479, HandleNotifyGuildWarMatchResult);
-			kGame.SubscribeNetNotify(19478, HandleNotifyGuildWarBattleInfo);
+			kGame.SubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_WAR_MATCH_RESULT, HandleNotifyGuildWarMatchResult);
+			kGame.SubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_WAR_BATTLE_INFO, HandleNotifyGuildWarBattleInfo);
 			
 			mkIBJoinInvasion.mOnClickBtn += OnJoinInvasionClick;
 		}
@@ -130,8 +130,8 @@ namespace ly.ui
 		protected override void UnInitEvent()
 		{
 			Game kGame = Game.GetInstance();
-			kGame.UnsubscribeNetNotify(19479, HandleNotifyGuildWarMatchResult);
-			kGame.UnsubscribeNetNotify(19478, HandleNotifyGuildWarBattleInfo);
+			kGame.UnsubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_WAR_MATCH_RESULT, HandleNotifyGuildWarMatchResult);
+			kGame.UnsubscribeNetNotify(kMSGIDX_NOTIFY_GUILD_WAR_BATTLE_INFO, HandleNotifyGuildWarBattleInfo);
 			
 			// The recover button's handler is swapped on every battle report, so it is cleared
 			// outright instead of being removed.

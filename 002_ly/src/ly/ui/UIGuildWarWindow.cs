@@ -143,8 +143,8 @@ namespace ly.ui
             Game instance = Game.GetInstance();
             // The same delegate targets are used for unsubscribe in UnInitEvent. Adding a handler
             // here without removing it there leaves it subscribed after teardown.
-            instance.SubscribeNetNotify((ushort)19477, new Game.DataReplyDelegate(this.HandleNotifyGuildWarFiefInfo));
-            instance.SubscribeNetNotify((ushort)19475, new Game.DataReplyDelegate(this.HandleNotifyGuildWarBidupRankingInfo));
+            instance.SubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_GUILD_WAR_FIEF_INFO, new Game.DataReplyDelegate(this.HandleNotifyGuildWarFiefInfo));
+            instance.SubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_GUILD_WAR_BIDUP_LIST, new Game.DataReplyDelegate(this.HandleNotifyGuildWarBidupRankingInfo));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -157,8 +157,8 @@ namespace ly.ui
             this.mkBTNHelp.mOnClickBtn -= new UIImageButton.OnClickBtn(this.OnBTNHelpClick);
             this.mkBTNHelpPanel.mOnClickBtn -= new UIButton.OnClickBtn(this.OnBTNHelpCloseClick);
             Game instance = Game.GetInstance();
-            instance.UnsubscribeNetNotify((ushort)19477, new Game.DataReplyDelegate(this.HandleNotifyGuildWarFiefInfo));
-            instance.UnsubscribeNetNotify((ushort)19475, new Game.DataReplyDelegate(this.HandleNotifyGuildWarBidupRankingInfo));
+            instance.UnsubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_GUILD_WAR_FIEF_INFO, new Game.DataReplyDelegate(this.HandleNotifyGuildWarFiefInfo));
+            instance.UnsubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_GUILD_WAR_BIDUP_LIST, new Game.DataReplyDelegate(this.HandleNotifyGuildWarBidupRankingInfo));
         }
         #endregion
 

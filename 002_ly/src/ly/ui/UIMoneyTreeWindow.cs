@@ -64,7 +64,7 @@ namespace ly.ui
             this.mCloseBtn.mOnClickBtn += OnClose;
             this.mOK.mOnClickBtn += OnOK;
 			this.mOpenEffect.OnPerFrameCallback += OnOpenEffectCB;
-            Game.GetInstance().SubscribeNetNotify(19415, HandleServerData);
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_MONEY_TREE_RESULT, HandleServerData);
             Update();
         }
         protected override void UnInitUI()
@@ -73,7 +73,7 @@ namespace ly.ui
             DBActor.OnPlayerInfoCallback -= new DBActor.deleOnPlayerInfo(Update);
             dbactor.OnPlayerInfoModifyCallback -= new DBActor.deleOnPlayerInfoModify(Update);
             mOpenEffect.OnPerFrameCallback -= OnOpenEffectCB;
-            Game.GetInstance().UnsubscribeNetNotify(19415,HandleServerData);
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_MONEY_TREE_RESULT,HandleServerData);
         }
         protected override void ResetUI()
         {
@@ -212,7 +212,7 @@ namespace ly.ui
             reply.FromBin(buf);            
 			
             // The box opens only on a successful reply; on failure it stays in its closed state.
-            if (reply.header == 19415 && reply.Success) {			
+            if (reply.header == kMSGIDX_NOTIFY_MONEY_TREE_RESULT && reply.Success) {			
 				OpenBox();
 			}			
         }

@@ -330,8 +330,8 @@ namespace ly.ui
 
         public void RegisterAllMessage()
         {
-            Game.GetInstance().SubscribeNetNotify(19202, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().SubscribeNetNotify(14099, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_MESSAGE, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ws2c.kMSGIDX_NOTIFY_MESSAGE, new Game.DataReplyDelegate(this.HandleServerData));
         }
 
         public void ShowMessage(uint messID)
@@ -367,8 +367,8 @@ namespace ly.ui
         /// </summary>
         public void UnRegisterAllMessage()
         {
-            Game.GetInstance().UnsubscribeNetNotify(19202, new Game.DataReplyDelegate(this.HandleServerData));
-            Game.GetInstance().UnsubscribeNetNotify(14099, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_MESSAGE, new Game.DataReplyDelegate(this.HandleServerData));
+            Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ws2c.kMSGIDX_NOTIFY_MESSAGE, new Game.DataReplyDelegate(this.HandleServerData));
         }
 
         public void HandleServerData(ushort protocol, byte[] data)
@@ -376,8 +376,8 @@ namespace ly.ui
             Net.ByteArray bytes = new Net.ByteArray(data);
             switch (protocol)
             {
-                case 14099:
-                case 19202:
+                case zenvodor.protocol.ws2c.kMSGIDX_NOTIFY_MESSAGE:
+                case kMSGIDX_NOTIFY_MESSAGE:
                 {
                     NotifyMessage message = new NotifyMessage();
                     message.FromBin(bytes);

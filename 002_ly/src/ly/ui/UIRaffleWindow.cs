@@ -174,8 +174,8 @@ namespace ly.ui
             mIncreaseBtn.mOnClickBtn = OnClickIncreaseBtn;
             mDecreaseBtn.mOnClickBtn = OnClickDecreaseBtn;
 
-            ly.Game.GetInstance().SubscribeNetNotify(19519, HandleServerData);
-            ly.Game.GetInstance().SubscribeNetNotify(19517, HandleServerData);
+            ly.Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_ITEM_RAFFLE_RESULT, HandleServerData);
+            ly.Game.GetInstance().SubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_ITEM_RAFFLE_LIST, HandleServerData);
             ClientEventMgr.GetInstance().SubscribeClientEvent(ClientEvent.CE_ACTOR_BASEINFO_UPDATE, OnPlayerInfoUpdate);
             ItemManager.GetInstance().OnPropChange += OnBagPropChange;
         }
@@ -186,8 +186,8 @@ namespace ly.ui
 
             ClientEventMgr.GetInstance().UnsubscribeClientEvent(ClientEvent.CE_ACTOR_BASEINFO_UPDATE, OnPlayerInfoUpdate);
             ItemManager.GetInstance().OnPropChange -= OnBagPropChange;
-            ly.Game.GetInstance().UnsubscribeNetNotify(19519, HandleServerData);
-            ly.Game.GetInstance().UnsubscribeNetNotify(19517, HandleServerData);
+            ly.Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_ITEM_RAFFLE_RESULT, HandleServerData);
+            ly.Game.GetInstance().UnsubscribeNetNotify(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_ITEM_RAFFLE_LIST, HandleServerData);
             mCloseBtn.mOnClickBtn = null;
 
             mRaffleBtn.mOnClickBtn = null;
@@ -733,13 +733,13 @@ namespace ly.ui
             Net.ByteArray ba = new Net.ByteArray(data);
             switch (protocol)
             {
-                case 19519:
+                case zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_ITEM_RAFFLE_RESULT:
                     {
                         // 19519 only unlocks the controls and needs nothing from the payload.
                         this.ReleaseUIControl();
                     }
                     break;
-				case 19517:
+				case zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_ITEM_RAFFLE_LIST:
 					{
                         zenvodor.protocol.ss2c.NotifyItemRaffleList raffle_list = new zenvodor.protocol.ss2c.NotifyItemRaffleList();
                         raffle_list.FromBin(ba);

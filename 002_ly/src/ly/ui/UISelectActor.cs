@@ -181,13 +181,13 @@ namespace ly.ui
 
 			// 15003 is the delete-character reply; UnInitUI unsubscribes the same handler so it
 			// stops once the window closes.
-			ly.Game.GetInstance().SubscribeNetNotify( 15003,HandleServerData );
+			ly.Game.GetInstance().SubscribeNetNotify( zenvodor.protocol.ls2c.kMSGIDX_REP_DELETE_CHARACTER,HandleServerData );
 		}
 
 		protected override void UnInitUI()
 		{
 			UICreateActor.StopActorLine();
-			ly.Game.GetInstance().UnsubscribeNetNotify( 15003,HandleServerData );
+			ly.Game.GetInstance().UnsubscribeNetNotify( zenvodor.protocol.ls2c.kMSGIDX_REP_DELETE_CHARACTER,HandleServerData );
 
 			// Preview actors belong to this window and are destroyed with it.
 			for( int i=0; i<4; ++i )
@@ -764,7 +764,7 @@ namespace ly.ui
 		{
 			switch( protocol )
 			{
-			case 15003:
+			case zenvodor.protocol.ls2c.kMSGIDX_REP_DELETE_CHARACTER:
 				{
 					zenvodor.protocol.ls2c.RepDeleteCharacter resp = new zenvodor.protocol.ls2c.RepDeleteCharacter();
 					ByteArray kBuffer = new ByteArray( data );
