@@ -61,7 +61,7 @@ public class IOSMain : MonoBehaviour
                 string user = str;
                 // A cache written for another user is ignored as a whole; nothing has been added
                 // to the lists when this returns.
-                if (user != ly.IxvoNo.GetInstance().User)
+                if (user != ly.PortalClient.GetInstance().User)
                 {
                     return;
                 }
@@ -108,7 +108,7 @@ public class IOSMain : MonoBehaviour
         // FileMode.Create truncates the file, so the whole cache is rewritten in the format
         // LoadCache reads.
         FileStream stream = new FileStream(filePath, FileMode.Create, FileAccess. ReadWrite);
-		string content = ly.IxvoNo.GetInstance().User + "\r\n";
+		string content = ly.PortalClient.GetInstance().User + "\r\n";
 		for(int i = 0; i < mCacheProductIds.Count; i++)
 		{
 			string productId = mCacheProductIds[i];
@@ -158,7 +158,7 @@ public class IOSMain : MonoBehaviour
 		// Cleared before the portal call, so a new Buy can start while the receipt is still being
 		// checked. mBuyCB is called later, from OnReceiptReply.
 		mBuyingProductId = "";
-        ly.IxvoNo.GetInstance().ProcessReceipt(receipt, productId, ly.Game.GetInstance().LocalPlayerID.obj_idx);
+        ly.PortalClient.GetInstance().ProcessReceipt(receipt, productId, ly.Game.GetInstance().LocalPlayerID.obj_idx);
     }
 
 	[MethodImpl(MethodImplOptions.NoInlining)]

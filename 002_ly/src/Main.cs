@@ -255,7 +255,7 @@ public class Main : MonoBehaviour
         ////////////////////////////////////////////
         // 执行 Notidication Hook
         Debug.Log("____Notifcation Init");
-        ly.IxvoNo.ClearAllNotification();
+        ly.PortalClient.ClearAllNotification();
         ////////////////////////////////
 
         Screen.orientation = ScreenOrientation.Landscape;
@@ -1790,16 +1790,16 @@ public class Main : MonoBehaviour
                 string arg = cmd.paramArray[0];
                 if (arg.ToLower() == "all")
                 {
-                    ly.IxvoNo.DeleteTmpKey();
-                    ly.IxvoNo.DeleteValue("HasActor");
+                    ly.PortalClient.DeleteTmpKey();
+                    ly.PortalClient.DeleteValue("HasActor");
                 }
                 else if (arg.ToLower() == "tmpkey")
                 {
-                    ly.IxvoNo.DeleteTmpKey();
+                    ly.PortalClient.DeleteTmpKey();
                 }
                 else
                 {
-                    ly.IxvoNo.DeleteValue(arg);
+                    ly.PortalClient.DeleteValue(arg);
                 }
             }
         }

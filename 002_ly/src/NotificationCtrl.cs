@@ -25,7 +25,7 @@ public class NotificationCtrl : MonoBehaviour
             if (deviceToken != null)
             {
                 // Sent as hyphen-separated hex pairs, the format of BitConverter.ToString.
-                veltalix.IxvoNo.GetInstance().RegisterNotificationToken(BitConverter.ToString(deviceToken));
+                veltalix.PortalClient.GetInstance().RegisterNotificationToken(BitConverter.ToString(deviceToken));
                 this.mTokenSent = true;
             }
         }

@@ -1,6 +1,6 @@
-// Stand-in of the sign-in portal (see Server.cs) that ly/IxvoNo talks to over HTTP: the server list
+// Stand-in of the sign-in portal (see Server.cs) that ly/PortalClient talks to over HTTP: the server list
 // (this server on 127.0.0.1), the cross server (this server too), sign-in, register, temp accounts, binding a temp account and changing
-// the password. Replies are the <belravel> XML that IxvoNo parses; state 0 is success, and a failure
+// the password. Replies are the <belravel> XML that PortalClient parses; state 0 is success, and a failure
 // answers the code that the client's windows name. Request signatures are not checked: not the real
 // portal's rules. Each request's last path segment (and req= for upgrade) picks its handler.
 using System;
@@ -146,7 +146,7 @@ namespace GameServer
 			}
 			s.Append("<servers><rec-server serverRealmID=\"").Append(kServerId).Append("\"/><pre-server serverRealmID=\"").Append(kServerId).Append("\"/>");
 			s.Append("<all-servers><server serverRealmID=\"").Append(kServerId).Append("\" serverName=\"127.0.0.1\" desc=\"stand-in\" type=\"")
-				.Append((int)(ly.IxvoNo.ServerInfo.EType.ET_Normal | ly.IxvoNo.ServerInfo.EType.ET_CanLogin | ly.IxvoNo.ServerInfo.EType.ET_CanPay))
+				.Append((int)(ly.PortalClient.ServerInfo.EType.ET_Normal | ly.PortalClient.ServerInfo.EType.ET_CanLogin | ly.PortalClient.ServerInfo.EType.ET_CanPay))
 				.Append("\"/></all-servers></servers>");
 			return Reply(s.ToString());
 		}

@@ -61,7 +61,7 @@ namespace ly
             // OnWorldInfoReply stores the address, and later calls connect straight away.
             if (mIP == "")
             {
-                IxvoNo.GetInstance().RequestWorldServerInfo(54000);
+                PortalClient.GetInstance().RequestWorldServerInfo(54000);
                 return;
             }
             else

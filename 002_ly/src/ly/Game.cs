@@ -651,10 +651,10 @@ namespace ly
 
 			mGameConfig = new Cfg(buffer);
 
-			string sDeviceHash = IxvoNo.GetDeviceHash();
+			string sDeviceHash = PortalClient.GetDeviceHash();
 			Debug.Log("Device hash : " + sDeviceHash);
 
-			IxvoNo.GetInstance().SendClientStatus(sDeviceHash, IxvoNo.ClientStatus.SCS_EnterGame, (int)Game.GetInstance().Platform);
+			PortalClient.GetInstance().SendClientStatus(sDeviceHash, PortalClient.ClientStatus.SCS_EnterGame, (int)Game.GetInstance().Platform);
 
 
 			string temp;
@@ -1743,8 +1743,8 @@ namespace ly
             string strOSVer = "";
             GetDeviceAndOSVersion( out reqLogin.device_type, out strOSVer);
 			reqLogin.OSVersion = strOSVer;
-			reqLogin.DeviceMac = IxvoNo.GetMacAddr();
-			reqLogin.DeviceUuid = IxvoNo.GetDeviceHash();
+			reqLogin.DeviceMac = PortalClient.GetMacAddr();
+			reqLogin.DeviceUuid = PortalClient.GetDeviceHash();
 			reqLogin.DeviceModel = SystemInfo.deviceModel;
             string AccountMD5 = "";
             if (Platform != EPlatform.EP_None && !NetClient.CrossToggle)
@@ -2016,7 +2016,7 @@ namespace ly
                                     newPassword = new byte[16 * 6];
                                     string account_md5 = AssetManager.GetMD5(this.Account);
                                     Debug.Log("Login continue. account_md5:" + account_md5);
-                                    string password_Md5 = AssetManager.GetMD5(account_md5 + this.GameCheck + IxvoNo.GetDeviceHash());
+                                    string password_Md5 = AssetManager.GetMD5(account_md5 + this.GameCheck + PortalClient.GetDeviceHash());
                                     byte[] passwordContent = System.Text.Encoding.Default.GetBytes((account_md5 + this.ServerToken + password_Md5).ToCharArray());
                                     Array.Copy(passwordContent, newPassword, passwordContent.Length);
                                 }
@@ -2030,8 +2030,8 @@ namespace ly
                             string strOSVer2 = "";
                             GetDeviceAndOSVersion( out reqLogin.device_type,out strOSVer2 );
 							reqLogin.OSVersion = strOSVer2;
-							reqLogin.DeviceMac = IxvoNo.GetMacAddr();
-							reqLogin.DeviceUuid = IxvoNo.GetDeviceHash();
+							reqLogin.DeviceMac = PortalClient.GetMacAddr();
+							reqLogin.DeviceUuid = PortalClient.GetDeviceHash();
 							reqLogin.DeviceModel = SystemInfo.deviceModel;
                             string strbufData = "";
                             if (NetClient.CrossToggle)

@@ -965,7 +965,7 @@ namespace ly
 
             Game.EPlatform platform = Game.GetInstance().Platform;
             PlatformSDKManager kSDKMgr = PlatformSDKManager.GetInstance();
-            IxvoNo.GetInstance().SendClientStatus(IxvoNo.GetDeviceHash(), IxvoNo.ClientStatus.SCS_PlatformLogin, (int)platform);
+            PortalClient.GetInstance().SendClientStatus(PortalClient.GetDeviceHash(), PortalClient.ClientStatus.SCS_PlatformLogin, (int)platform);
             Debug.Log("StateEnter_LoginPlatform");
             mEnterPortal = false;
             mbIsFirstLogin = true;
@@ -986,7 +986,7 @@ namespace ly
             }
             else if (platform == Game.EPlatform.EP_IOS)
             {
-                IxvoNo.GetInstance().Start();
+                PortalClient.GetInstance().Start();
                 UIManager.GetInstance().UIMain.SetLoadingTip("正在连接服务器，请稍后...");
                 return;
             }
@@ -1017,9 +1017,9 @@ namespace ly
                 System.Collections.Specialized.NameValueCollection QueryString = TextEncode.Convert.GetQueryString(line);
 
                 string responseIp = QueryString["ip"];
-                responseIp = IxvoNo.DecodeBase64(responseIp);
+                responseIp = PortalClient.DecodeBase64(responseIp);
                 string responsePort = QueryString["port"];
-                responsePort = IxvoNo.DecodeBase64(responsePort);
+                responsePort = PortalClient.DecodeBase64(responsePort);
                 int iPort = int.Parse(responsePort);
 
 
@@ -1027,7 +1027,7 @@ namespace ly
 
 
                 string userName = QueryString["userName"];
-                userName = IxvoNo.DecodeBase64(userName);
+                userName = PortalClient.DecodeBase64(userName);
 
                 string serverRealmID = QueryString["serverRealmID"];
                 uint uiServerRealmID = uint.Parse(serverRealmID);
@@ -1057,7 +1057,7 @@ namespace ly
                     bool bSDKLogined = kSDKMgr.IsLogined();
                     if (bSDKLogined)
                     {
-                        IxvoNo.GetInstance().Start();
+                        PortalClient.GetInstance().Start();
                         mEnterPortal = true;
                     }
                     else
@@ -1093,7 +1093,7 @@ namespace ly
                     if (strGatewayCode != null)
                     {
                         Debug.Log("360 SDK Logined, Portal start");
-                        IxvoNo.GetInstance().Start();
+                        PortalClient.GetInstance().Start();
                         mEnterPortal = true;
                     }
                     else
@@ -1125,7 +1125,7 @@ namespace ly
                     if (bSDKLogined)
                     {
                         Debug.Log("UC SDK Logined, Portal start");
-                        IxvoNo.GetInstance().Start();
+                        PortalClient.GetInstance().Start();
 
                         mEnterPortal = true;
                     }
@@ -1161,7 +1161,7 @@ namespace ly
                     if (bSDKLogined)
                     {
                         Debug.Log("baidu SDK Logined, Portal start");
-                        IxvoNo.GetInstance().Start();
+                        PortalClient.GetInstance().Start();
 
                         mEnterPortal = true;
                     }
@@ -1198,7 +1198,7 @@ namespace ly
                     if (bSDKLogined)
                     {
                         Debug.Log("360 SDK Logined, Portal start");
-                        IxvoNo.GetInstance().Start();
+                        PortalClient.GetInstance().Start();
                         mEnterPortal = true;
                     }
                     else
@@ -1223,7 +1223,7 @@ namespace ly
                 if (bResult == true)
                 {
                     Debug.Log("PP Logined, Portal start");
-                    IxvoNo.GetInstance().Start();
+                    PortalClient.GetInstance().Start();
                     mEnterPortal = true;
                 }
             }
@@ -1256,7 +1256,7 @@ namespace ly
                 if (Time.time - mfLastRequestTime > 5)
                 {
                     mbNeedRequestServerList = false;
-                    IxvoNo.GetInstance().Start();
+                    PortalClient.GetInstance().Start();
                 }
             }
         }
@@ -1275,7 +1275,7 @@ namespace ly
         private void OnServerListReply(CEventBaseArgs arg)
         {
             CAccessPortalInfoArgs _arg = arg as CAccessPortalInfoArgs;
-            IxvoNo kPortal = IxvoNo.GetInstance();
+            PortalClient kPortal = PortalClient.GetInstance();
             int result = (int)arg.arg;
             // A result of 0 means the server list arrived. Store platforms log in straight away to
             // the previously chosen server, and the default path opens the account input window.
@@ -1285,19 +1285,19 @@ namespace ly
                 Game.EPlatform ePlatform = Game.GetInstance().Platform;
                 if (ePlatform == Game.EPlatform.EP_360 || Game.GetInstance().IsYWPlatform())
                 {
-                    IxvoNo kPortal2 = IxvoNo.GetInstance();
+                    PortalClient kPortal2 = PortalClient.GetInstance();
                     UIManager.GetInstance().ShowNoticeDlgNoBtn("连接服务器...");
                     kPortal2.Login(kPortal2.PreServerID, 0);
                 }
                 else if (ePlatform == Game.EPlatform.EP_91_ANDROID)
                 {
-                    IxvoNo kPortal91 = IxvoNo.GetInstance();
+                    PortalClient kPortal91 = PortalClient.GetInstance();
                     UIManager.GetInstance().ShowNoticeDlgNoBtn("连接服务器...");
                     kPortal91.Login(kPortal91.PreServerID, 0);
                 }
                 else if (ePlatform == Game.EPlatform.EP_UC)
                 {
-                    IxvoNo kPortalUC = IxvoNo.GetInstance();
+                    PortalClient kPortalUC = PortalClient.GetInstance();
                     UIManager.GetInstance().ShowNoticeDlgNoBtn("连接服务器...");
                     kPortalUC.Login(kPortalUC.PreServerID, 0);
                 }
@@ -1374,7 +1374,7 @@ namespace ly
                         reason = "机器码错误，请联系客服";
                         // For a machine-code error, the portal's temporary key and hash are added
                         // to the message so the player can quote them to support.
-                        reason = string.Format("{0}Tmp:{1}  \nHash:{2}", reason, IxvoNo.GetInstance().TmpKey, IxvoNo.GetInstance().Hash);
+                        reason = string.Format("{0}Tmp:{1}  \nHash:{2}", reason, PortalClient.GetInstance().TmpKey, PortalClient.GetInstance().Hash);
                     }
                     else if (result == -12)
                     {

@@ -153,7 +153,7 @@ namespace ly
         {
             // The prompt is shown only for temporary accounts; the window is reused if it already
             // exists.
-            if (IxvoNo.IsTmpAccount(IxvoNo.GetInstance().User))
+            if (PortalClient.IsTmpAccount(PortalClient.GetInstance().User))
             {
                 UIManager uiMgr = UIManager.GetInstance();
                 UIBindAccountNoticeWindow wnd = uiMgr.GetWindow<UIBindAccountNoticeWindow>();

@@ -236,9 +236,9 @@ namespace Game.Tests.Console
 			Run("console ip 127.0.0.1 6101");
 			Assert.Equal("127.0.0.1", ly.Game.GetInstance().ServerIP);
 			Assert.Equal(6101, ly.Game.GetInstance().ServerPort);
-			IxvoNo.SaveTmpKey("key");
+			PortalClient.SaveTmpKey("key");
 			Run("console delkey tmpkey");
-			Assert.Equal("", IxvoNo.GetTmpKey());
+			Assert.Equal("", PortalClient.GetTmpKey());
 			GlobalSettings.GetInstance().Mute = false;
 		}
 

@@ -12,7 +12,7 @@ using Xunit;
 namespace Game.Tests.Platform
 {
 	/// <summary>
-	/// IxvoNo, the portal client, against a portal listening on 127.0.0.1 at the address that the
+	/// PortalClient against a portal listening on 127.0.0.1 at the address that the
 	/// config's PortalURL gives.
 	/// </summary>
 	[Collection("Engine")]
@@ -49,7 +49,7 @@ namespace Game.Tests.Platform
 			typeof(ly.Game).GetField("mGameConfig", BindingFlags.NonPublic | BindingFlags.Instance)
 				.SetValue(game, new cfg.Cfg("PortalURL=http://127.0.0.1:" + mPort + "/scportal"));
 			// The client reads the config when it is first created.
-			typeof(IxvoNo).GetField("msInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(PortalClient).GetField("msInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
 			GameObject inactive = new GameObject("Main");
 			inactive.SetActive(false);
@@ -64,7 +64,7 @@ namespace Game.Tests.Platform
 			mPortal.Close();
 			ly.Game.GetInstance().MainInterface = null;
 			ly.Game.GetInstance().Platform = ly.Game.EPlatform.EP_None;
-			typeof(IxvoNo).GetField("msInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(PortalClient).GetField("msInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			StandIn.Reset();
 		}
 
@@ -105,7 +105,7 @@ namespace Game.Tests.Platform
 		[Fact]
 		public void ServerListAndLoginGoToTheConfiguredPortalAndTheRepliesAreParsed()
 		{
-			IxvoNo portal = IxvoNo.GetInstance();
+			PortalClient portal = PortalClient.GetInstance();
 			mReply = "<belravel><id>1</id><state value=\"0\" logincheck=\"lc\" time=\"0\"/><tmpKey value=\"tk1\"/>" +
 				"<userInfo userName=\"tester\" password=\"pw\"/><servers><rec-server serverRealmID=\"2\"/>" +
 				"<pre-server serverRealmID=\"1\"/><all-servers><server serverRealmID=\"1\" serverName=\"One\" type=\"1\"/>" +
@@ -118,7 +118,7 @@ namespace Game.Tests.Platform
 			NameValueCollection query = System.Web.HttpUtility.ParseQueryString(mLastRequest.Query);
 			Assert.Equal("getServer", query["req"]);
 			Assert.Equal("1", query["platform"]);
-			Assert.Equal(IxvoNo.EStep.ES_GettedServerList, portal.CurStep);
+			Assert.Equal(PortalClient.EStep.ES_GettedServerList, portal.CurStep);
 			Assert.Equal(2, portal.ServerList.Count);
 			Assert.Equal("Two", portal.ServerList[2].name);
 			Assert.Equal(2u, portal.RecServerID);
@@ -142,7 +142,7 @@ namespace Game.Tests.Platform
 		[Fact]
 		public void AnErrorStateFromThePortalIsReportedAndNoServerIsKept()
 		{
-			IxvoNo portal = IxvoNo.GetInstance();
+			PortalClient portal = PortalClient.GetInstance();
 			mReply = "<belravel><id>1</id><state value=\"7\" logincheck=\"\" time=\"0\"/></belravel>";
 
 			portal.Start();
@@ -158,7 +158,7 @@ namespace Game.Tests.Platform
 		{
 			mReply = "<html>busy</html>";
 
-			IxvoNo.GetInstance().Start();
+			PortalClient.GetInstance().Start();
 			CAccessPortalInfoArgs reply = (CAccessPortalInfoArgs)Await(ClientEvent.CE_PORTAL_GET_SERVERLIST_REPLY);
 
 			Assert.Equal(-999, reply.arg);

@@ -59,7 +59,7 @@ namespace Game.Tests.Server
 			OpenAccountWindow();
 			Run("click IBLoginTempAccount");
 			Until(() => Shown("UICreateActor"), "character creation");
-			Assert.True(IxvoNo.IsTmpAccount(ly.Game.GetInstance().Account));
+			Assert.True(PortalClient.IsTmpAccount(ly.Game.GetInstance().Account));
 			Assert.True(Server.Store.FindByName(ly.Game.GetInstance().Account).Temp);
 		}
 

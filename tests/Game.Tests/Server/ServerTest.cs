@@ -78,7 +78,7 @@ namespace Game.Tests.Server
 		{
 			SetStatic(typeof(ly.Game), "msInstance");
 			SetStatic(typeof(UIManager), "mInstance");
-			SetStatic(typeof(IxvoNo), "msInstance");
+			SetStatic(typeof(PortalClient), "msInstance");
 			SetStatic(typeof(Net.NetClient), "msBase");
 			SetStatic(typeof(Net.NetClient), "msCross");
 			SetStatic(typeof(Net.NetClient), "msCrossToggle");
@@ -113,7 +113,7 @@ namespace Game.Tests.Server
 			options.CopyTo(all, 0);
 			new[] { "--server", "127.0.0.1", "--port", Server.Port.ToString() }.CopyTo(all, options.Length);
 			Start = new PlayerStart(all);
-			IxvoNo.GetInstance().mPortalURL = "http://127.0.0.1:" + Server.PortalPort + "/scportal";
+			PortalClient.GetInstance().mPortalURL = "http://127.0.0.1:" + Server.PortalPort + "/scportal";
 		}
 
 		/// <summary>Plays frames until done holds (the server answers on its own threads).</summary>

@@ -45,7 +45,7 @@ namespace Game.Tests.World
 
 		static void ResetSingletons()
 		{
-			foreach (var f in new[] { (typeof(ly.Game), "msInstance"), (typeof(ly.ui.UIManager), "mInstance"), (typeof(IxvoNo), "msInstance") })
+			foreach (var f in new[] { (typeof(ly.Game), "msInstance"), (typeof(ly.ui.UIManager), "mInstance"), (typeof(PortalClient), "msInstance") })
 			{
 				f.Item1.GetField(f.Item2, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			}

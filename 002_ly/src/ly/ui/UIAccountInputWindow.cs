@@ -88,11 +88,11 @@ namespace ly.ui
         protected override void ResetUI()
         {
             base.ResetUI();
-            IxvoNo portal = IxvoNo.GetInstance();
+            PortalClient portal = PortalClient.GetInstance();
             //设置
             mRegisterAccountRoot.SetActive(false);
             string user = portal.User;
-            if (!IxvoNo.IsTmpAccount(user))
+            if (!PortalClient.IsTmpAccount(user))
             {
                 mInputAccount.text = portal.User;
                 mInputPassword.text = portal.GetPasswordMD5(user);
@@ -121,8 +121,8 @@ namespace ly.ui
                 return;
             }
 
-            var hasTempAct = IxvoNo.GetValue("HasActor", "0");
-            if (hasTempAct.Equals("1") && IxvoNo.IsTmpAccount(IxvoNo.GetInstance().User))
+            var hasTempAct = PortalClient.GetValue("HasActor", "0");
+            if (hasTempAct.Equals("1") && PortalClient.IsTmpAccount(PortalClient.GetInstance().User))
             {
                 UIManager.GetInstance().ShowNoticeDlg(
                     "检测到本机存在尚未绑定帐号的角色，如果此时继续登录此帐号，这些角色的信息将会丢失！",
@@ -141,26 +141,26 @@ namespace ly.ui
 
         private void OnLoginOK(string account, string password)
         {
-            IxvoNo.GetInstance().User = account;
-            string md5pwd = IxvoNo.GetInstance().GetPasswordMD5((account));
+            PortalClient.GetInstance().User = account;
+            string md5pwd = PortalClient.GetInstance().GetPasswordMD5((account));
             if ((md5pwd == null) || (md5pwd == "") || (md5pwd != password))
-                IxvoNo.GetInstance().Password = AssetManager.GetMD5(password);
+                PortalClient.GetInstance().Password = AssetManager.GetMD5(password);
             else
             {
-                IxvoNo.GetInstance().Password = password;
+                PortalClient.GetInstance().Password = password;
             }
 
             if (mCheckboxSavePassword.isChecked)
             {
-                IxvoNo.GetInstance().SavePasswordMD5((account), IxvoNo.GetInstance().Password);
+                PortalClient.GetInstance().SavePasswordMD5((account), PortalClient.GetInstance().Password);
             }
             else
             {
-                IxvoNo.GetInstance().SavePasswordMD5((account), "");
+                PortalClient.GetInstance().SavePasswordMD5((account), "");
             }
 
             UIManager.GetInstance().ShowNoticeDlgNoBtn("连接服务器...");
-            IxvoNo.GetInstance().Login(Game.GetInstance().ServerID, 0);
+            PortalClient.GetInstance().Login(Game.GetInstance().ServerID, 0);
         }
 
         private void OnBtnRegister()
@@ -188,8 +188,8 @@ namespace ly.ui
                 return;
             }
 
-            var hasTempAct = IxvoNo.GetValue("HasActor", "0");
-            if (hasTempAct.Equals("1") && IxvoNo.IsTmpAccount(IxvoNo.GetInstance().User))
+            var hasTempAct = PortalClient.GetValue("HasActor", "0");
+            if (hasTempAct.Equals("1") && PortalClient.IsTmpAccount(PortalClient.GetInstance().User))
             {
                 ui.ShowNoticeDlg(
                     "检测到本机存在尚未绑定帐号的角色，如果此时注册新的帐号，这些角色的信息将会丢失！建议先为已经存在的角色绑定帐号！",
@@ -207,7 +207,7 @@ namespace ly.ui
 
         private void AccountLevelup(string strAccount, string strPsd)
         {
-            IxvoNo.GetInstance().AccountLevelup(strAccount, strPsd);
+            PortalClient.GetInstance().AccountLevelup(strAccount, strPsd);
             UIManager.GetInstance().ShowNoticeDlgNoBtn("连接服务器...");
         }
 
@@ -215,7 +215,7 @@ namespace ly.ui
         {
             var md5psd = AssetManager.GetMD5(strPsd);
             UIManager.GetInstance().ShowNoticeDlgNoBtn("连接服务器...");
-            IxvoNo.GetInstance().RegisterAccount(strAccount, md5psd);
+            PortalClient.GetInstance().RegisterAccount(strAccount, md5psd);
         }
 
         private void OnBtnRegisterCancel()
@@ -226,7 +226,7 @@ namespace ly.ui
 
         private void OnIBLoginTempAccount()
         {
-            var portal = IxvoNo.GetInstance();
+            var portal = PortalClient.GetInstance();
             portal.Login(portal.PreServerID, 0);
 
             UIManager.GetInstance().ShowNoticeDlgNoBtn("连接服务器...");
@@ -237,9 +237,9 @@ namespace ly.ui
             var success = (int) arg.arg;
             if (success == 0)
             {
-                IxvoNo.GetInstance().User = mInputNewAccount.text; //通过认证的帐号登录游戏，得把帐号的username,password记录下来
-                IxvoNo.GetInstance().Password = AssetManager.GetMD5(mInputNewPassword.text);
-                IxvoNo.GetInstance().Login(IxvoNo.GetInstance().RecServerID, 0);
+                PortalClient.GetInstance().User = mInputNewAccount.text; //通过认证的帐号登录游戏，得把帐号的username,password记录下来
+                PortalClient.GetInstance().Password = AssetManager.GetMD5(mInputNewPassword.text);
+                PortalClient.GetInstance().Login(PortalClient.GetInstance().RecServerID, 0);
             }
             else
             {
@@ -264,11 +264,11 @@ namespace ly.ui
         private void HandleAccountLevelup(CEventBaseArgs arg)
         {
             var success = (int) arg.arg;
-            IxvoNo portal;
+            PortalClient portal;
             string msg = "";
             if (success == 0)
             {
-                portal = IxvoNo.GetInstance();
+                portal = PortalClient.GetInstance();
                 portal.Login(portal.RecServerID, 0);
             }
             else

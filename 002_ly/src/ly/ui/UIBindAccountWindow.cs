@@ -87,7 +87,7 @@ namespace ly.ui
             // HandleAccountLevelup when the reply arrives.
             UIManager.GetInstance().ShowNoticeDlgNoBtn("连接服务器...");
 
-            IxvoNo.GetInstance().AccountLevelup(strAccount, strPassWord);
+            PortalClient.GetInstance().AccountLevelup(strAccount, strPassWord);
          }
 
         void OnBtnCloseBindAccound()

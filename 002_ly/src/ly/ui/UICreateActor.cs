@@ -745,7 +745,7 @@ namespace ly.ui
                 }
 
                 {
-                    IxvoNo.SetValue("HasActor", "1");
+                    PortalClient.SetValue("HasActor", "1");
 
                     zenvodor.app.unit.UnitID wow = new zenvodor.app.unit.UnitID();
                     wow.type = 0;

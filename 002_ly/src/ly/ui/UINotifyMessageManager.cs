@@ -420,7 +420,7 @@ namespace ly.ui
                     }
                     if ((message.flags & 32) != 0)
                     {
-                        IxvoNo.PushNotification("混沌之刃", text);
+                        PortalClient.PushNotification("混沌之刃", text);
                     }
                     return;
                 }

@@ -207,19 +207,19 @@ namespace ly.ui
 			
 			if (Game.GetInstance().Platform == Game.EPlatform.EP_PP)
             {
-                IxvoNo.GetInstance().CreateBillon(good.id, good.cash, Game.GetInstance().LocalPlayerID.obj_idx);
+                PortalClient.GetInstance().CreateBillon(good.id, good.cash, Game.GetInstance().LocalPlayerID.obj_idx);
 			}
 			else if (Game.GetInstance().IsYWPlatform())
 			{
-				IxvoNo.GetInstance().CreateBelraVelBillon(good.id, good.cash, Game.GetInstance().LocalPlayerID.obj_idx);
+				PortalClient.GetInstance().CreateBelraVelBillon(good.id, good.cash, Game.GetInstance().LocalPlayerID.obj_idx);
 			}
             else if (Game.GetInstance().Platform == Game.EPlatform.EP_360)
             {
-                IxvoNo.GetInstance().Create360Billon(good.id, good.cash, Game.GetInstance().LocalPlayerID.obj_idx);
+                PortalClient.GetInstance().Create360Billon(good.id, good.cash, Game.GetInstance().LocalPlayerID.obj_idx);
             }
             else if (Game.GetInstance().Platform == Game.EPlatform.EP_UC)
             {
-                IxvoNo.GetInstance().CreateUCBillon(good.id, good.cash, Game.GetInstance().LocalPlayerID.obj_idx);
+                PortalClient.GetInstance().CreateUCBillon(good.id, good.cash, Game.GetInstance().LocalPlayerID.obj_idx);
             }
 			else if (Game.GetInstance().Platform == Game.EPlatform.EP_IOS)
 			{
@@ -261,15 +261,15 @@ namespace ly.ui
                 }
 				else if (Game.GetInstance().IsYWPlatform())
 				{
-					IxvoNo.GetInstance().exchangeBelraVelGoods(mPendingBuyGood.cash, billNo);
+					PortalClient.GetInstance().exchangeBelraVelGoods(mPendingBuyGood.cash, billNo);
 				}
                 else if (Game.GetInstance().Platform == Game.EPlatform.EP_360)
                 {
-                    IxvoNo.GetInstance().exchange360Goods(mPendingBuyGood.cash, mPendingBuyGood.id, billNo);
+                    PortalClient.GetInstance().exchange360Goods(mPendingBuyGood.cash, mPendingBuyGood.id, billNo);
                 }
                 else if (Game.GetInstance().Platform == Game.EPlatform.EP_UC)
                 {
-                    IxvoNo.GetInstance().exchangeUCGoods(mPendingBuyGood.cash, mPendingBuyGood.id, billNo);
+                    PortalClient.GetInstance().exchangeUCGoods(mPendingBuyGood.cash, mPendingBuyGood.id, billNo);
                 }
 
                 LockAllBuyBtn(false);

@@ -290,10 +290,10 @@ namespace ly.ui
 				UIManager.GetInstance().ShowNoticeDlg( "密码不能为空" );
 				return;
 			}
-			IxvoNo.GetInstance().User = user;
+			PortalClient.GetInstance().User = user;
 			// Only the MD5 of the password is stored on the portal, not the typed text.
-			IxvoNo.GetInstance().Password = AssetManager.GetMD5( password );
-			IxvoNo.GetInstance().Login( Game.GetInstance().ServerID,0 );
+			PortalClient.GetInstance().Password = AssetManager.GetMD5( password );
+			PortalClient.GetInstance().Login( Game.GetInstance().ServerID,0 );
 			mLoginRoot.SetActive( false );
 		}
 
@@ -708,10 +708,10 @@ namespace ly.ui
 				info.roleName = kCBInfo.name;
 				info.roleLevel = kCBInfo.level.ToString();
 				
-				IxvoNo.ServerInfo _info = new IxvoNo.ServerInfo();
-				if( IxvoNo.GetInstance().ServerList.TryGetValue( IxvoNo.GetInstance().LoginServerId,out _info ) )
+				PortalClient.ServerInfo _info = new PortalClient.ServerInfo();
+				if( PortalClient.GetInstance().ServerList.TryGetValue( PortalClient.GetInstance().LoginServerId,out _info ) )
 				{
-					info.zoneId = IxvoNo.GetInstance().LoginServerId.ToString();
+					info.zoneId = PortalClient.GetInstance().LoginServerId.ToString();
 					info.zoneName = _info.name;
 				}
 				Debug.Log ("UC SubmitExtendData  roleId:" + info.roleId + "roleName:" + info.roleName + info.zoneId + info.zoneName);

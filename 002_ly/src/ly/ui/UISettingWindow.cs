@@ -285,18 +285,18 @@ namespace ly.ui
             ClearServerList();
             // TryGetValue overwrites svrInfo on every call, so each branch below reads only the
             // entry it just found.
-            IxvoNo.ServerInfo svrInfo = new IxvoNo.ServerInfo();
+            PortalClient.ServerInfo svrInfo = new PortalClient.ServerInfo();
             // The last and recommended slots are filled only when their IDs are in ServerList;
             // otherwise they keep whatever SetLastServer or SetRecServer last put there.
-            if (IxvoNo.GetInstance().ServerList.TryGetValue(IxvoNo.GetInstance().PreServerID, out svrInfo))
+            if (PortalClient.GetInstance().ServerList.TryGetValue(PortalClient.GetInstance().PreServerID, out svrInfo))
 		    {
 			    SetLastServer(svrInfo.id, svrInfo.name, svrInfo.type);
 		    }
-            if (IxvoNo.GetInstance().ServerList.TryGetValue(IxvoNo.GetInstance().RecServerID, out svrInfo))
+            if (PortalClient.GetInstance().ServerList.TryGetValue(PortalClient.GetInstance().RecServerID, out svrInfo))
             {
                 SetRecServer(svrInfo.id, svrInfo.name, svrInfo.type);
             }
-            if (IxvoNo.GetInstance().ServerList.TryGetValue(IxvoNo.GetInstance().LoginServerId, out svrInfo))
+            if (PortalClient.GetInstance().ServerList.TryGetValue(PortalClient.GetInstance().LoginServerId, out svrInfo))
             {
                 mCurServerName.text = svrInfo.name;
             }
@@ -307,7 +307,7 @@ namespace ly.ui
             mCurRoleName.text = (Game.GetInstance().GetLocalPlayer() != null)
                 ? Game.GetInstance().GetLocalPlayer().UserName
                 : "";
-            IxvoNo portal = IxvoNo.GetInstance();
+            PortalClient portal = PortalClient.GetInstance();
             string szAccount = portal.User;
             // The account label and bind button are set only on iOS or when the account is empty.
             // On the web platform both keep their previous state, and on other platforms only the
@@ -317,7 +317,7 @@ namespace ly.ui
                 if (Game.GetInstance().Platform == Game.EPlatform.EP_IOS)
                 {
                     mBtnDlgBindAccount.gameObject.SetActive(true);
-                    if (IxvoNo.IsTmpAccount(szAccount) == true)
+                    if (PortalClient.IsTmpAccount(szAccount) == true)
                     {
                         mCurAccount.text = "临时账号(使用绑定账号功能可自定义一个正式账号)";
                         mLabelChangePsd.text = "绑定账号";
@@ -339,7 +339,7 @@ namespace ly.ui
                 mBtnDlgBindAccount.gameObject.SetActive(false);
             }
 
-            foreach (IxvoNo.ServerInfo info in IxvoNo.GetInstance().ServerList.Values)
+            foreach (PortalClient.ServerInfo info in PortalClient.GetInstance().ServerList.Values)
             {
                 AddServer(info.id, info.name, info.type);
             }
@@ -651,7 +651,7 @@ namespace ly.ui
                 // dialog to be opened again.
                 bindAccountWindow.mkOnBindSuccessed -= OnAccountBindSuccess;
             }
-            mCurAccount.text = IxvoNo.GetInstance().User;
+            mCurAccount.text = PortalClient.GetInstance().User;
             mBtnDlgBindAccount.gameObject.SetActive(false);
             mBtnDlgChangePsd.gameObject.SetActive(true);
         }
@@ -676,13 +676,13 @@ namespace ly.ui
 
         private void OnBtnChangePsd()
         {
-            string szAccount = IxvoNo.GetInstance().User;
+            string szAccount = PortalClient.GetInstance().User;
             if (string.Empty.Equals(szAccount) == false)
             {
                 // For a temporary account the "OK" button opens the change-password panel instead
                 // of sending a request. A password change is requested only for a named account on
                 // iOS.
-                if (IxvoNo.IsTmpAccount(szAccount) == true)
+                if (PortalClient.IsTmpAccount(szAccount) == true)
                 {
                     GameObject obj = FindChild("ChangePasswordRoot");
                     obj.SetActive(true);
@@ -711,7 +711,7 @@ namespace ly.ui
                         UIManager.GetInstance().ShowNoticeDlg("密码输入不一致，请重新输入！");
                         return;
                     }
-                    IxvoNo.GetInstance().RequestChangePassword(szNewPsd);
+                    PortalClient.GetInstance().RequestChangePassword(szNewPsd);
                 }
             }            
         }
@@ -767,9 +767,9 @@ namespace ly.ui
             uint serverId = (uint)userData;
             // Picking the server already logged into shows a message instead of relogging.
             // Otherwise both the portal and Game get the new ID before Relogin.
-            if (IxvoNo.GetInstance().LoginServerId != serverId)
+            if (PortalClient.GetInstance().LoginServerId != serverId)
             {
-                IxvoNo.GetInstance().LoginServerId = serverId;
+                PortalClient.GetInstance().LoginServerId = serverId;
                 Game.GetInstance().ServerID = serverId;
                 Game.GetInstance().Relogin();
             }

@@ -6,7 +6,7 @@ using ly.ui;
 
 namespace ly
 {
-	public class IxvoNo
+	public class PortalClient
 	{
         public enum EStep
         {
@@ -18,13 +18,13 @@ namespace ly
             ES_Error,
         }
 	
-		private static IxvoNo	msInstance = null;
+		private static PortalClient	msInstance = null;
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public static IxvoNo GetInstance ()
+		public static PortalClient GetInstance ()
 		{
 			if (msInstance==null) {
-				msInstance = new IxvoNo();
+				msInstance = new PortalClient();
 			}
 			
 			return msInstance;
@@ -101,7 +101,7 @@ namespace ly
         }
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]        
-        private IxvoNo()
+        private PortalClient()
 		{
             mNotificationURL = "http://notify.portal.example/spportal";
             mPortalURL = "http://s1.portal.example:9090/scportal";
@@ -267,7 +267,7 @@ namespace ly
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string 	GetVerify(string auth,string password,string time)
 		{
-			string key = IxvoNo.GetTmpKey();
+			string key = PortalClient.GetTmpKey();
 			TmpKey = key;
             string md5key = "<LOGIN_VERIFY_KEY>";
             string verify = AssetManager.GetMD5(auth+time+AssetManager.GetMD5(password + key) + md5key);
@@ -534,7 +534,7 @@ namespace ly
 		{
 			string hash = GetDeviceHash();
 			Hash = hash;
-			string key = IxvoNo.GetTmpKey();
+			string key = PortalClient.GetTmpKey();
 			
 			if (key.Equals("") && Game.GetInstance().IsNeedTmpKey()) {
 				g_serverId = serverId;
@@ -608,7 +608,7 @@ namespace ly
             string platformString = ((int)Game.GetInstance().Platform).ToString();
             
 			string url 			= string.Format("{0}/upgrade?req=userInfo&gameName={1}&hash={2}&userName={3}&password={4}&verify={5}&time={6}&platform={7}",
-                                                mPortalURL, Game.GetInstance().GameName, IxvoNo.GetDeviceHash(), name_es, password, check, timeStamp,platformString);
+                                                mPortalURL, Game.GetInstance().GameName, PortalClient.GetDeviceHash(), name_es, password, check, timeStamp,platformString);
 						
 			HttpRequest http = Game.GetInstance().MainInterface.GetHttpRequest();
 			http.GET(url, _AccountLevelupCB, new object[] {userName,password});
