@@ -11,17 +11,14 @@ public partial class Actor : MonoBehaviour, IControlDelegate
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void _ModelAssetLoaded(UnityEngine.Object kPrefab, object[] paramLst)
     {
-        object obj1 = paramLst[0];
-        string text1 = paramLst[1] as string;
-        string text2 = text1;
-        string text3 = text2;
+        string strExceptBoneName = paramLst[1] as string;
         GameObject kActorRootGameObject = paramLst[2] as GameObject;
         // Checked because the actor or its root may be destroyed before the load finishes. Unity's
         // overloaded == makes this true for a destroyed object.
         if ((this != null) && (kActorRootGameObject != null))
         {
             GameObject model = UnityEngine.Object.Instantiate(kPrefab) as GameObject;
-            SwitchModel(base.gameObject, model, text3);
+            SwitchModel(base.gameObject, model, strExceptBoneName);
             // The list is emptied before the backup so that only the new model's shaders are
             // saved.
             this.mBackupShaders.Clear();
@@ -51,15 +48,12 @@ public partial class Actor : MonoBehaviour, IControlDelegate
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void _WeaponAssetLoaded(UnityEngine.Object kPrefab, object[] paramLst)
     {
-        object obj2 = paramLst[0];
-        string text2 = paramLst[1] as string;
-        string text3 = text2;
-        string text4 = text3;
+        string strBoneName = paramLst[1] as string;
         GameObject kRootGameObject = paramLst[2] as GameObject;
         if ((this != null) && (kRootGameObject != null))
         {
             GameObject model = UnityEngine.Object.Instantiate(kPrefab) as GameObject;
-            SwitchWeapon(kRootGameObject, model, text4);
+            SwitchWeapon(kRootGameObject, model, strBoneName);
             this.mBackupShaders.Clear();
             this.BackupShaders();
             // Applied after the weapon swap so that the new weapon follows the current graphic
