@@ -23,7 +23,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
             // saved.
             this.mBackupShaders.Clear();
             this.BackupShaders();
-            this.mkEventCtrl.FireEvent(3, new CEventActorArgs(this));
+            this.mkEventCtrl.FireEvent((uint)ActorEvent.AE_SwitchModel, new CEventActorArgs(this));
         }
     }
 
@@ -59,7 +59,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
             // Applied after the weapon swap so that the new weapon follows the current graphic
             // level.
             Game.SetGameObjectGL(base.gameObject, GlobalSettings.GetInstance().GraphicLevel);
-            this.mkEventCtrl.FireEvent(4, new CEventActorArgs(this));
+            this.mkEventCtrl.FireEvent((uint)ActorEvent.AE_SwitchWeapon, new CEventActorArgs(this));
         }
     }
 
@@ -838,7 +838,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
         // Frozen for an unlimited time; only ExitFreezeState ends it.
         this.Freeze(float.PositiveInfinity, Actor.FreezeFlag);
         this.mkFreezeEffect.CreateInstance();
-        this.mkEventCtrl.FireEvent(6, null);
+        this.mkEventCtrl.FireEvent((uint)ActorEvent.AE_EnterFreezeState, null);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -863,7 +863,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
             this.Stop();
         }
         this.mkStunEffect.CreateInstance();
-        this.mkEventCtrl.FireEvent(7, null);
+        this.mkEventCtrl.FireEvent((uint)ActorEvent.AE_EnterStunState, null);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -934,7 +934,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
                 UnityEngine.Object.Destroy(this.mkMainPet.gameObject);
             }
             this.mkMainPet = value;
-            this.mkEventCtrl.FireEvent(5, null);
+            this.mkEventCtrl.FireEvent((uint)ActorEvent.AE_PetChange, null);
         }
     }
 }
