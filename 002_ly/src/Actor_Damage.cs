@@ -51,7 +51,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
 		
 		Stop();
 		
-		return mMachine.React((uint)(int)StateInput.EIN_Dead);
+		return mMachine.React((uint)StateInput.EIN_Dead);
 	}
 	
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -99,7 +99,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
         EnableSimpleShadow = true;
         ActorAttribute.battle_state = 0;
 
-        if (mMachine.React((uint)(int)StateInput.EIN_Relive))
+        if (mMachine.React((uint)StateInput.EIN_Relive))
 		{
             mbIsDead = false;
             // A remote actor's base HP is zeroed before being copied into the dynamic attributes.
@@ -482,7 +482,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
 				UnFreeze();
 			}
 			
-			mMachine.React((uint)(int)StateInput.EIN_BeatBack);
+			mMachine.React((uint)StateInput.EIN_BeatBack);
             AddBeattackStateCount();
 			break;
 
@@ -508,12 +508,12 @@ public partial class Actor : MonoBehaviour, IControlDelegate
 				UnFreeze();
 			}
 			
-			mMachine.React((uint)(int)StateInput.EIN_Floatage);
+			mMachine.React((uint)StateInput.EIN_Floatage);
             AddBeattackStateCount();
 			break;
 
 		case Skill.Damage.EBeattackState.BS_Retrovert:
-			mMachine.React((uint)(int)StateInput.EIN_Retrovert);
+			mMachine.React((uint)StateInput.EIN_Retrovert);
 			break;
 
         case Skill.Damage.EBeattackState.BS_DefendBack:
@@ -525,7 +525,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
             mMoveSpeed = dam.BulletInfo.DefenceBackSpeed;
             mfBeattackBackTime = dam.BulletInfo.DefenceBackTime;
 
-            mMachine.React((uint)(int)StateInput.EIN_DefendBack);
+            mMachine.React((uint)StateInput.EIN_DefendBack);
             break;
 
 		default:

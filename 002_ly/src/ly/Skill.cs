@@ -526,7 +526,7 @@ namespace ly
                 this.DamageValue = (int)((((float)this.DamageValue + this.src.GetAuraModValue(zenvodor.app.unit.AuraMods.AURA_MOD_DAMAGE_STRONG, zenvodor.app.unit.AuraModType.TOTAL_VALUE)) - this.target.GetAuraModValue(zenvodor.app.unit.AuraMods.AURA_MOD_DAMAGE_DERATE, zenvodor.app.unit.AuraModType.TOTAL_VALUE)));
                 // Percent damage reduction is floored at 5% of the damage that gets through.
                 // Example: a derate of 120% gives 1 - 1.2 = -0.2, which the floor raises to 0.05.
-                float num = Mathf.Max((float)(1f - (this.target.GetAuraModValue(zenvodor.app.unit.AuraMods.AURA_MOD_DAMAGE_DERATE, zenvodor.app.unit.AuraModType.TOTAL_PCT) * 0.01f)), (float)0.05f);
+                float num = Mathf.Max(1f - (this.target.GetAuraModValue(zenvodor.app.unit.AuraMods.AURA_MOD_DAMAGE_DERATE, zenvodor.app.unit.AuraModType.TOTAL_PCT) * 0.01f), 0.05f);
                 // The percent bonus and the reduction are multiplied together. Example: 160 with
                 // +25% strong and a 0.8 multiplier gives 160 * 1.25 * 0.8 = 160.
                 this.DamageValue = (int)(((float)this.DamageValue * (1f + (this.src.GetAuraModValue(zenvodor.app.unit.AuraMods.AURA_MOD_DAMAGE_STRONG, zenvodor.app.unit.AuraModType.TOTAL_PCT) * 0.01f))) * num);

@@ -274,7 +274,7 @@ namespace ly.ui
 
                 LockAllBuyBtn(false);
 
-				AudioClip cilp = Resources.Load((string)"ui/sound/anniuzhangkai") as AudioClip;
+				AudioClip cilp = Resources.Load("ui/sound/anniuzhangkai") as AudioClip;
 				NGUITools.PlaySound(cilp, 1.0f, 1.0f);
 				
 			}
@@ -303,7 +303,7 @@ namespace ly.ui
 
             if (success)
             {
-                AudioClip cilp = Resources.Load((string)"ui/sound/anniuzhangkai") as AudioClip;
+                AudioClip cilp = Resources.Load("ui/sound/anniuzhangkai") as AudioClip;
                 NGUITools.PlaySound(cilp, 1.0f, 1.0f);
             }
             

@@ -436,7 +436,7 @@ namespace ly.ui
                     dbActor.OnPlayerInfoModifyCallback += OnPlayerInfoChange;
                 }
 
-                for (Int32 Idx = (int)1; Idx <= 10; ++Idx)
+                for (Int32 Idx = 1; Idx <= 10; ++Idx)
                 {
                     if (null != mBuildings[Idx])
                     {
@@ -533,7 +533,7 @@ namespace ly.ui
                 dbActor.OnPlayerInfoModifyCallback -= OnPlayerInfoChange;
             }
 
-            for (Int32 Idx = (int)1; Idx <= 10; ++Idx)
+            for (Int32 Idx = 1; Idx <= 10; ++Idx)
             {
                 if (null != mBuildings[Idx])
                 {
@@ -1258,7 +1258,7 @@ namespace ly.ui
                 }
             }
 
-            for (Int32 Idx = (int)1; Idx <= (int)10; ++Idx)
+            for (Int32 Idx = 1; Idx <= 10; ++Idx)
             {
                 UpdateBuilding(mBuildings[Idx]);
             }
