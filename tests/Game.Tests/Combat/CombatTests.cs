@@ -9,7 +9,7 @@ using zenvodor.protocol;
 
 namespace Game.Tests.Combat
 {
-	/// <summary>Jobs 16–23: moving (by taps on maps, by keys in instances) and attacking, other players entering and
+	/// <summary>Moving (by taps on maps, by keys in instances) and attacking, other players entering and
 	/// leaving the view, a portal's level limit and map change, the prologue's portal to the town, entering an instance, fighting it to its end (reward, exp, relive, bought time, exit; lost and left, the grow-up window), auto-clearing
 	/// it, the quest chase and NPC talk, another player's panel.</summary>
 	[Collection("Engine")]

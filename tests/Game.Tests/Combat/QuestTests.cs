@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.Combat
 {
-	/// <summary>The quests of the quest window (issue 17's quest part): a daily quest accepted, abandoned, finished
+	/// <summary>The quests of the quest window: a daily quest accepted, abandoned, finished
 	/// at a price (counted once among the dailies), committed for its reward, and offered again by a paid refresh.</summary>
 	[Collection("Engine")]
 	public class QuestTests : Server.ServerTest

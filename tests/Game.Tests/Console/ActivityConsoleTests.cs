@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.Console
 {
-	/// <summary>Job 83: the console's jumps into the activities that the server runs, typed on the main map against the stand-in.</summary>
+	/// <summary>The console's jumps into the activities that the server runs, typed on the main map against the stand-in.</summary>
 	[Collection("Engine")]
 	public class ActivityConsoleTests : Teams.ActivityTest
 	{

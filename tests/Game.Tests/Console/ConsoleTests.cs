@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests.Console
 {
 	/// <summary>
-	/// Jobs 73 and 76–82: lines typed into the developer console (the start's `console`), offline (GameMode Editor),
+	/// Lines typed into the developer console (the start's `console`), offline (GameMode Editor),
 	/// in the test instance that the login window's "Debug" box and `instance` lead to, through Main as the start builds it.
 	/// What the program prints (the console's lines, the game's log) is read from standard output.
 	/// </summary>

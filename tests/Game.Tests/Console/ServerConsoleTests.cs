@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests.Console
 {
-	/// <summary>Jobs 74 and 83: console lines that need the server (the GM command that the help names carried out by the stand-in), typed against the stand-in once logged in.</summary>
+	/// <summary>Console lines that need the server (the GM command that the help names carried out by the stand-in), typed against the stand-in once logged in.</summary>
 	[Collection("Engine")]
 	public class ServerConsoleTests : Game.Tests.Server.ServerTest
 	{

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests.Console
 {
-	/// <summary>Jobs 2 and 15: the version check in package mode against the stand-in's resource server, from the start,
+	/// <summary>The version check in package mode against the stand-in's resource server, from the start,
 	/// and the client update window.</summary>
 	[Collection("Engine")]
 	public class VersionTests : Game.Tests.Server.ServerTest

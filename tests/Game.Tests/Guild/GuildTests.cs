@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.Guild
 {
-	/// <summary>Jobs 43–47: the guild list, creation, management, donations, skills and the guild war (and the guild level gate).</summary>
+	/// <summary>The guild list, creation, management, donations, skills and the guild war (and the guild level gate).</summary>
 	[Collection("Engine")]
 	public class GuildTests : Pets.MainMapTest
 	{

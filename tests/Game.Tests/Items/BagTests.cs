@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests.Items
 {
-	/// <summary>Jobs 24–26: the bag (use, equip, sell, unlock a slot), its sort, and the character panel.</summary>
+	/// <summary>The bag (use, equip, sell, unlock a slot), its sort, and the character panel.</summary>
 	[Collection("Engine")]
 	public class BagTests : ItemsTest
 	{

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests.Items
 {
-	/// <summary>Jobs 27 and 28: strengthening and compounding worn gear, and setting a gem in it.</summary>
+	/// <summary>Strengthening and compounding worn gear, and setting a gem in it.</summary>
 	[Collection("Engine")]
 	public class ForgeTests : ItemsTest
 	{

@@ -5,7 +5,7 @@ using zenvodor.app.godhood;
 
 namespace Game.Tests.Items
 {
-	/// <summary>Job 35: praying (one god or quickly), summoning a god, and the godhood bag's sell, lock, combine, equip
+	/// <summary>Praying (one god or quickly), summoning a god, and the godhood bag's sell, lock, combine, equip
 	/// and chip fostering.</summary>
 	[Collection("Engine")]
 	public class GodhoodTests : ItemsTest

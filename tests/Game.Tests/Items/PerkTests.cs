@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests.Items
 {
-	/// <summary>Jobs 33 and 34: buying stamina and shaking the money tree for gold.</summary>
+	/// <summary>Buying stamina and shaking the money tree for gold.</summary>
 	[Collection("Engine")]
 	public class PerkTests : ItemsTest
 	{

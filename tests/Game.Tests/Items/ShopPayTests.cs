@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests.Items
 {
-	/// <summary>Jobs 29–32 and 36: the shop, the raffle, real-money top-up, the VIP gift, the gift code.</summary>
+	/// <summary>The shop, the raffle, real-money top-up, the VIP gift, the gift code.</summary>
 	[Collection("Engine")]
 	public class ShopPayTests : ItemsTest
 	{

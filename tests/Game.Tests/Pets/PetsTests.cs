@@ -42,7 +42,7 @@ namespace Game.Tests.Pets
 		}
 	}
 
-	/// <summary>Jobs 37–40 from a new character at the pet level (the operator's `level` line): getting a pet (and its
+	/// <summary>From a new character at the pet level (the operator's `level` line): getting a pet (and its
 	/// level gate), feeding it with the biscuits of an operator's mail, its star-up for the stuff of the shop and
 	/// training and advancing its inner skills.</summary>
 	[Collection("Engine")]

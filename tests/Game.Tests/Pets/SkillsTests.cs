@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests.Pets
 {
-	/// <summary>Jobs 41–42: a skill's level and the shortcut slots, from the skill window of the main map; a new character
+	/// <summary>A skill's level and the shortcut slots, from the skill window of the main map; a new character
 	/// has learnt its class's first skill.</summary>
 	[Collection("Engine")]
 	public class SkillsTests : MainMapTest

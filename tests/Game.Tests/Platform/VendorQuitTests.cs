@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests.Platform
 {
-	/// <summary>Job 14 on 360 and UC: Esc on the main map goes to the vendor SDK's quit, whose callback ends the game.</summary>
+	/// <summary>On 360 and UC, Esc on the main map goes to the vendor SDK's quit, whose callback ends the game.</summary>
 	public class VendorQuitTests : ServerTest
 	{
 		[Theory]

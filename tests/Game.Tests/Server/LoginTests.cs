@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests.Server
 {
-	/// <summary>Jobs 7–10 and 12: the login window, character creation, selection, deletion and a dropped connection.</summary>
+	/// <summary>The login window, character creation, selection, deletion and a dropped connection.</summary>
 	[Collection("Engine")]
 	public class LoginTests : ServerTest
 	{

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.Server
 {
-	/// <summary>Jobs 4, 5 and 13: sign-in through the portal stand-in, which lists this server, then the game login.</summary>
+	/// <summary>Sign-in through the portal stand-in, which lists this server, then the game login.</summary>
 	[Collection("Engine")]
 	public class PortalTests : ServerTest
 	{

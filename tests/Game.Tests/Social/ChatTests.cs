@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.Social
 {
-	/// <summary>Job 61: a chat line typed on the main map's chat window goes to the server and comes back on its channel.</summary>
+	/// <summary>A chat line typed on the main map's chat window goes to the server and comes back on its channel.</summary>
 	[Collection("Engine")]
 	public class ChatTests : SocialTest
 	{

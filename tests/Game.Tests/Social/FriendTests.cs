@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests.Social
 {
-	/// <summary>Job 62: a friend added by name in the friends window is kept by the server, listed, and removed from its pop-up;
+	/// <summary>A friend added by name in the friends window is kept by the server, listed, and removed from its pop-up;
 	/// another player's add is answered from its notice.</summary>
 	[Collection("Engine")]
 	public class FriendTests : SocialTest

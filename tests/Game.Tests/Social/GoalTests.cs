@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests.Social
 {
-	/// <summary>Job 67: the goal window, opened from the main map, shows the goals that the server counts (told as they change), and a done goal's reward is drawn.</summary>
+	/// <summary>The goal window, opened from the main map, shows the goals that the server counts (told as they change), and a done goal's reward is drawn.</summary>
 	[Collection("Engine")]
 	public class GoalTests : SocialTest
 	{

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests.Social
 {
-	/// <summary>Job 71: the tutorials. The village head shows a new character the quest hint, and (on a device: the
+	/// <summary>The tutorials. The village head shows a new character the quest hint, and (on a device: the
 	/// joystick is read only outside the editor) the first instance shows the control guide in the hint window; holding the
 	/// joystick finishes it, and the guide's progress is saved to the server. A window guide starts on low stamina.</summary>
 	[Collection("Engine")]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests.Social
 {
-	/// <summary>Job 70: the help encyclopedia lists a topic's entries from helper.csv and helper_item.csv; an entry opens its window once the level allows.</summary>
+	/// <summary>The help encyclopedia lists a topic's entries from helper.csv and helper_item.csv; an entry opens its window once the level allows.</summary>
 	[Collection("Engine")]
 	public class HelpTests : SocialTest
 	{

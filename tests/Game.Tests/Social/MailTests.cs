@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests.Social
 {
-	/// <summary>Job 63: a notice that arrives is read in the notice window, its attachment taken into the bag and the notice deleted.</summary>
+	/// <summary>A notice that arrives is read in the notice window, its attachment taken into the bag and the notice deleted.</summary>
 	[Collection("Engine")]
 	public class MailTests : SocialTest
 	{

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests.Social
 {
-	/// <summary>Job 68: a new item (here one bought in the shop) that is better than what the player wears is put on by the
+	/// <summary>A new item (here one bought in the shop) that is better than what the player wears is put on by the
 	/// main map as it arrives.</summary>
 	[Collection("Engine")]
 	public class NewItemTests : SocialTest

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests.Social
 {
-	/// <summary>Job 72: the event news that the server posted open on entering the main map, with their picture from the
+	/// <summary>The event news that the server posted open on entering the main map, with their picture from the
 	/// resource server, and the news button opens its link.</summary>
 	[Collection("Engine")]
 	public class NewsTests : SocialTest

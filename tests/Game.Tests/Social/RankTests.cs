@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests.Social
 {
-	/// <summary>Job 65: the rank window, opened from the main map, shows the level ranking that the server holds, and the
+	/// <summary>The rank window, opened from the main map, shows the level ranking that the server holds, and the
 	/// player as not ranked where it holds no scores.</summary>
 	[Collection("Engine")]
 	public class RankTests : SocialTest

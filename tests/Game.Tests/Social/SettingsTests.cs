@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests.Social
 {
-	/// <summary>Job 69: the settings window, opened from the main map, keeps mute, the graphics level and the volume in PlayerPrefs.</summary>
+	/// <summary>The settings window, opened from the main map, keeps mute, the graphics level and the volume in PlayerPrefs.</summary>
 	[Collection("Engine")]
 	public class SettingsTests : SocialTest
 	{

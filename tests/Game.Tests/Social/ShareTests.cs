@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests.Social
 {
-	/// <summary>Job 64: the share window, opened from the help entry, shares to WeChat; the share made, the gift is asked for.</summary>
+	/// <summary>The share window, opened from the help entry, shares to WeChat; the share made, the gift is asked for.</summary>
 	[Collection("Engine")]
 	public class ShareTests : SocialTest
 	{

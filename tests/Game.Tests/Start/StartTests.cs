@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests.Start
 {
 	/// <summary>
-	/// Jobs 1, 3, 14 and 75 offline, through Main as the start (PlayerStart) builds it with its default options
+	/// Offline, through Main as the start (PlayerStart) builds it with its default options
 	/// (GameMode Editor, Platform EP_PC). The game's singletons are made afresh for each test, as each run of the
 	/// program makes them.
 	/// </summary>

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.Teams
 {
-	/// <summary>Jobs 55–57: the activities that the server runs (camp war, monster invasion, the cross-server war, a drink
+	/// <summary>The activities that the server runs (camp war, monster invasion, the cross-server war, a drink
 	/// of stamina), entered from the calendar of the main map against the server stand-in.</summary>
 	/// <summary>Plays from the main map activities that an operator opens.</summary>
 	public abstract class ActivityTest : Pets.MainMapTest
@@ -31,7 +31,7 @@ namespace Game.Tests.Teams
 			Assert.False(Shown("UICampWarWindow"));
 		}
 
-		// Job 56: the camp war that an operator opened is joined from the calendar; the warrior leaves combat and, with
+		// The camp war that an operator opened is joined from the calendar; the warrior leaves combat and, with
 		// the hp that its battles (the operator's, here) left it, is cured.
 		[Fact]
 		public void ACampWarriorLeavesCombatAndIsCured()
@@ -90,7 +90,7 @@ namespace Game.Tests.Teams
 				Assert.Equal(1001u, Hero.Scene);
 		}
 
-		// Job 57: an invader that an operator placed comes while the player stands in the invasion; the player walks into
+		// An invader that an operator placed comes while the player stands in the invasion; the player walks into
 		// it by a tap and fights it.
 		[Fact]
 		public void AnInvaderIsFought()
@@ -108,7 +108,7 @@ namespace Game.Tests.Teams
 				Assert.Equal(1u, Activity.Battles(Hero).Value);
 		}
 
-		// Job 55: in the tournament that an operator opened, a challenge is bought and matched with a second player who
+		// In the tournament that an operator opened, a challenge is bought and matched with a second player who
 		// waits for one; the match takes both into its battle, which a leave ends, and its result leads back to the field
 		// with the challenge used. A second match, which the player waits for, keeps the camps of the first; a third player
 		// who comes to it for its first match takes the other camp, and one who asks while only its own camp waits, waits.

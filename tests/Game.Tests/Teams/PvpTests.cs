@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests.Teams
 {
-	/// <summary>Jobs 47–54: the battles that the team, arena and guild-war windows start, against the server stand-in.</summary>
+	/// <summary>The battles that the team, arena and guild-war windows start, against the server stand-in.</summary>
 	[Collection("Engine")]
 	public class PvpTests : Pets.MainMapTest
 	{
@@ -24,7 +24,7 @@ namespace Game.Tests.Teams
 			typeof(ly.ui.UIGuildWarBattleWindow).GetField("SIsWindowOpen", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		}
 
-		// Job 54: a 1v1 match with a second player who queued is played in the PvP state; leaving it gives it up, and its
+		// A 1v1 match with a second player who queued is played in the PvP state; leaving it gives it up, and its
 		// result leads back out.
 		[Fact]
 		public void A1v1MatchIsPlayedGivenUpAndLeft()
@@ -51,7 +51,7 @@ namespace Game.Tests.Teams
 				Assert.Equal(UIArenaMgr.GetInstance().FakeSceneID, Hero.Scene);
 		}
 
-		// Job 47: the invader's battle for a held fief is played against its defender in the PvP state.
+		// The invader's battle for a held fief is played against its defender in the PvP state.
 		[Fact]
 		public void AGuildWarInvasionIsPlayedAgainstTheDefender()
 		{

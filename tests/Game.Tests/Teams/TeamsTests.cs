@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests.Teams
 {
-	/// <summary>Jobs 48–60: teams, instances, arena and events from the main map, as the start builds it, against the server stand-in.</summary>
+	/// <summary>Teams, instances, arena and events from the main map, as the start builds it, against the server stand-in.</summary>
 	[Collection("Engine")]
 	public class TeamsTests : Pets.MainMapTest
 	{
@@ -125,7 +125,7 @@ namespace Game.Tests.Teams
 			Run("click " + UI + "UITeamWindow/Panel/PanelMember/PanelView/PanelTable/Item" + row + "/ButtonEnter");
 		}
 
-		// Job 48: the created team's window stays open; a second player's application reaches the leader as a notice,
+		// The created team's window stays open; a second player's application reaches the leader as a notice,
 		// whose Go opens the applicants, one of whom the leader takes; the leader writes the notice and disbands the team.
 		[Fact]
 		public void ALeaderTakesAnApplicantWritesTheNoticeAndDisbands()
@@ -164,7 +164,7 @@ namespace Game.Tests.Teams
 			Assert.Null(MyTeam());
 		}
 
-		// Job 50: a rank battle with a second player's team is played in the team PvP state; leaving it gives it up, and
+		// A rank battle with a second player's team is played in the team PvP state; leaving it gives it up, and
 		// back in the rank window its box is opened.
 		[Fact]
 		public void ARankBattleLeavesABoxInTheRankWindow()
@@ -217,7 +217,7 @@ namespace Game.Tests.Teams
 				Assert.Equal(20101u, Hero.Scene);
 		}
 
-		// Job 49: a badge of an operator's mail is worn from the badge window's bag; with the team at the operator's level 2
+		// A badge of an operator's mail is worn from the badge window's bag; with the team at the operator's level 2
 		// (no battle here gives a team experience) it levels up.
 		[Fact]
 		public void AWornBadgeIsLevelledUp()
@@ -247,7 +247,7 @@ namespace Game.Tests.Teams
 				Assert.Equal(70002u, MyTeam().BadgesOf(Hero)[0]);
 		}
 
-		// Job 49: a star is lit for the star stones that an operator gave (no battle's box here holds any).
+		// A star is lit for the star stones that an operator gave (no battle's box here holds any).
 		[Fact]
 		public void AStarIsLitForItsStarStones()
 		{
@@ -340,7 +340,7 @@ namespace Game.Tests.Teams
 			Assert.True(Shown("UIActivityWindow"));
 		}
 
-		// Job 52: a second player's room is joined from the calendar's hall; the ready seat is heard by its leader, who
+		// A second player's room is joined from the calendar's hall; the ready seat is heard by its leader, who
 		// starts the room into its instance.
 		[Fact]
 		public void AHallRoomIsJoinedFromTheCalendarAndStartedByItsLeader()
@@ -370,7 +370,7 @@ namespace Game.Tests.Teams
 			}
 		}
 
-		// Job 54 after job 52: a created room joined, readied and started into its instance, the instance left and the hall
+		// A created room joined, readied and started into its instance, the instance left and the hall
 		// closed: the room-mate's 1v1 queue and its cancel tell the creator nothing (the room is over). The other's room
 		// joined, the hall closed (its button leaves no room) and opened and closed again; the 1v1 queue's cancel leaves
 		// the room too, and the game goes on.
