@@ -11,22 +11,19 @@ public partial class Actor : MonoBehaviour, IControlDelegate
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void _ModelAssetLoaded(UnityEngine.Object kPrefab, object[] paramLst)
     {
-        object obj1 = paramLst[0];
-        string text1 = paramLst[1] as string;
-        string text2 = text1;
-        string text3 = text2;
+        string strExceptBoneName = paramLst[1] as string;
         GameObject kActorRootGameObject = paramLst[2] as GameObject;
         // Checked because the actor or its root may be destroyed before the load finishes. Unity's
         // overloaded == makes this true for a destroyed object.
         if ((this != null) && (kActorRootGameObject != null))
         {
             GameObject model = UnityEngine.Object.Instantiate(kPrefab) as GameObject;
-            SwitchModel(base.gameObject, model, text3);
+            SwitchModel(base.gameObject, model, strExceptBoneName);
             // The list is emptied before the backup so that only the new model's shaders are
             // saved.
             this.mBackupShaders.Clear();
             this.BackupShaders();
-            this.mkEventCtrl.FireEvent(3, new CEventActorArgs(this));
+            this.mkEventCtrl.FireEvent((uint)ActorEvent.AE_SwitchModel, new CEventActorArgs(this));
         }
     }
 
@@ -51,21 +48,18 @@ public partial class Actor : MonoBehaviour, IControlDelegate
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void _WeaponAssetLoaded(UnityEngine.Object kPrefab, object[] paramLst)
     {
-        object obj2 = paramLst[0];
-        string text2 = paramLst[1] as string;
-        string text3 = text2;
-        string text4 = text3;
+        string strBoneName = paramLst[1] as string;
         GameObject kRootGameObject = paramLst[2] as GameObject;
         if ((this != null) && (kRootGameObject != null))
         {
             GameObject model = UnityEngine.Object.Instantiate(kPrefab) as GameObject;
-            SwitchWeapon(kRootGameObject, model, text4);
+            SwitchWeapon(kRootGameObject, model, strBoneName);
             this.mBackupShaders.Clear();
             this.BackupShaders();
             // Applied after the weapon swap so that the new weapon follows the current graphic
             // level.
             Game.SetGameObjectGL(base.gameObject, GlobalSettings.GetInstance().GraphicLevel);
-            this.mkEventCtrl.FireEvent(4, new CEventActorArgs(this));
+            this.mkEventCtrl.FireEvent((uint)ActorEvent.AE_SwitchWeapon, new CEventActorArgs(this));
         }
     }
 
@@ -844,7 +838,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
         // Frozen for an unlimited time; only ExitFreezeState ends it.
         this.Freeze(float.PositiveInfinity, Actor.FreezeFlag);
         this.mkFreezeEffect.CreateInstance();
-        this.mkEventCtrl.FireEvent(6, null);
+        this.mkEventCtrl.FireEvent((uint)ActorEvent.AE_EnterFreezeState, null);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -869,7 +863,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
             this.Stop();
         }
         this.mkStunEffect.CreateInstance();
-        this.mkEventCtrl.FireEvent(7, null);
+        this.mkEventCtrl.FireEvent((uint)ActorEvent.AE_EnterStunState, null);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -940,7 +934,7 @@ public partial class Actor : MonoBehaviour, IControlDelegate
                 UnityEngine.Object.Destroy(this.mkMainPet.gameObject);
             }
             this.mkMainPet = value;
-            this.mkEventCtrl.FireEvent(5, null);
+            this.mkEventCtrl.FireEvent((uint)ActorEvent.AE_PetChange, null);
         }
     }
 }

@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests.Console
 {
 	/// <summary>
-	/// Jobs 73 and 76–82: lines typed into the developer console (the start's `console`), offline (GameMode Editor),
+	/// Lines typed into the developer console (the start's `console`), offline (GameMode Editor),
 	/// in the test instance that the login window's "Debug" box and `instance` lead to, through Main as the start builds it.
 	/// What the program prints (the console's lines, the game's log) is read from standard output.
 	/// </summary>
@@ -236,9 +236,9 @@ namespace Game.Tests.Console
 			Run("console ip 127.0.0.1 6101");
 			Assert.Equal("127.0.0.1", ly.Game.GetInstance().ServerIP);
 			Assert.Equal(6101, ly.Game.GetInstance().ServerPort);
-			IxvoNo.SaveTmpKey("key");
+			PortalClient.SaveTmpKey("key");
 			Run("console delkey tmpkey");
-			Assert.Equal("", IxvoNo.GetTmpKey());
+			Assert.Equal("", PortalClient.GetTmpKey());
 			GlobalSettings.GetInstance().Mute = false;
 		}
 

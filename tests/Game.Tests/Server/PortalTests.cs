@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.Server
 {
-	/// <summary>Jobs 4, 5 and 13: sign-in through the portal stand-in, which lists this server, then the game login.</summary>
+	/// <summary>Sign-in through the portal stand-in, which lists this server, then the game login.</summary>
 	[Collection("Engine")]
 	public class PortalTests : ServerTest
 	{
@@ -59,7 +59,7 @@ namespace Game.Tests.Server
 			OpenAccountWindow();
 			Run("click IBLoginTempAccount");
 			Until(() => Shown("UICreateActor"), "character creation");
-			Assert.True(IxvoNo.IsTmpAccount(ly.Game.GetInstance().Account));
+			Assert.True(PortalClient.IsTmpAccount(ly.Game.GetInstance().Account));
 			Assert.True(Server.Store.FindByName(ly.Game.GetInstance().Account).Temp);
 		}
 
