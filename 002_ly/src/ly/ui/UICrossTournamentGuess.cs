@@ -72,25 +72,25 @@ namespace ly.ui
             }
             for (int j = 0; j < 5; j++)
             {
-                string str2 = "LabelRightName" + j;
-                GameObject obj3 = this.FindChild(str2);
-                this.mCamp1_name[j] = obj3.GetComponent<UILabel>();
-                str2 = "LabelRightScore" + j;
-                obj3 = this.FindChild(str2);
-                this.mCamp1_score[j] = obj3.GetComponent<UILabel>();
+                string rightName = "LabelRightName" + j;
+                GameObject rightObject = this.FindChild(rightName);
+                this.mCamp1_name[j] = rightObject.GetComponent<UILabel>();
+                rightName = "LabelRightScore" + j;
+                rightObject = this.FindChild(rightName);
+                this.mCamp1_score[j] = rightObject.GetComponent<UILabel>();
             }
-            GameObject obj4 = this.FindChild("LabelLeftTotalScore");
-            this.mCamp0_total_score = obj4.GetComponent<UILabel>();
-            obj4 = this.FindChild("LabelRightTotalScore");
-            this.mCamp1_total_score = obj4.GetComponent<UILabel>();
-            obj4 = this.FindChild("ButtonClose");
-            this.mBtnClose = obj4.GetComponent<UIButton>();
-            obj4 = this.FindChild("ButtonSupport");
-            this.mBtnSupport = obj4.GetComponent<UIButton>();
-            obj4 = this.FindChild("LeftSupport");
-            this.mSpriteLeftSupport = obj4.GetComponent<UISprite>();
-            obj4 = this.FindChild("RightSupport");
-            this.mSpriteRightSupport = obj4.GetComponent<UISprite>();
+            GameObject child = this.FindChild("LabelLeftTotalScore");
+            this.mCamp0_total_score = child.GetComponent<UILabel>();
+            child = this.FindChild("LabelRightTotalScore");
+            this.mCamp1_total_score = child.GetComponent<UILabel>();
+            child = this.FindChild("ButtonClose");
+            this.mBtnClose = child.GetComponent<UIButton>();
+            child = this.FindChild("ButtonSupport");
+            this.mBtnSupport = child.GetComponent<UIButton>();
+            child = this.FindChild("LeftSupport");
+            this.mSpriteLeftSupport = child.GetComponent<UISprite>();
+            child = this.FindChild("RightSupport");
+            this.mSpriteRightSupport = child.GetComponent<UISprite>();
             // Assigned before mSupportDlg.Init runs from InitEvent, because Init searches its
             // children through this object.
             this.mSupportDlg.mGameObject = this.FindChild("PanelSupportDlg");
@@ -119,9 +119,9 @@ namespace ly.ui
         {
             // Any nonzero guess_silver counts as a bet already placed. The support button is then
             // hidden and the sprite of the chosen side is shown.
-            bool flag = CrossServerState.GetState().mCurScoreInfo.guess_silver != 0;
-            this.mBtnSupport.gameObject.SetActive(!flag);
-            if (flag)
+            bool betPlaced = CrossServerState.GetState().mCurScoreInfo.guess_silver != 0;
+            this.mBtnSupport.gameObject.SetActive(!betPlaced);
+            if (betPlaced)
             {
                 // Camp 1 lights the left sprite and camp 0 the right, matching how
                 // HandleServerData fills the left and right columns.
@@ -148,34 +148,34 @@ namespace ly.ui
                 case 0x4cf7:
                 {
                     list.FromBin(ba);
-                    int index = 0;
-                    int num2 = 0;
+                    int leftIndex = 0;
+                    int rightIndex = 0;
                     // Each side fills its rows in arrival order with its own counter. Players
                     // beyond the fifth on one side are dropped, and those rows keep the blank text
                     // set by ResetUI.
                     foreach (GuessInfo info in list.players)
                     {
-                        int num3 = 0;
-                        UILabel uLabel = null;
-                        UILabel label = null;
+                        int row = 0;
+                        UILabel nameLabel = null;
+                        UILabel scoreLabel = null;
                         if (info.camp == 1)
                         {
-                            num3 = index;
-                            if (num3 < this.mCamp0_name.Length)
+                            row = leftIndex;
+                            if (row < this.mCamp0_name.Length)
                             {
-                                uLabel = this.mCamp0_name[num3];
-                                label = this.mCamp0_score[num3];
-                                index++;
+                                nameLabel = this.mCamp0_name[row];
+                                scoreLabel = this.mCamp0_score[row];
+                                leftIndex++;
                             }
                         }
                         else if (info.camp == 0)
                         {
-                            num3 = num2;
-                            if (num3 < this.mCamp1_name.Length)
+                            row = rightIndex;
+                            if (row < this.mCamp1_name.Length)
                             {
-                                uLabel = this.mCamp1_name[num3];
-                                label = this.mCamp1_score[num3];
-                                num2++;
+                                nameLabel = this.mCamp1_name[row];
+                                scoreLabel = this.mCamp1_score[row];
+                                rightIndex++;
                             }
                         }
                         else
@@ -185,13 +185,13 @@ namespace ly.ui
                             Debug.LogError("Error camp:" + info.camp);
                             continue;
                         }
-                        if (uLabel != null)
+                        if (nameLabel != null)
                         {
-                            uLabel.text = TextEncode.Convert.Utf82Unicode(info.char_name);
+                            nameLabel.text = TextEncode.Convert.Utf82Unicode(info.char_name);
                         }
-                        if (label != null)
+                        if (scoreLabel != null)
                         {
-                            label.text = info.score.ToString();
+                            scoreLabel.text = info.score.ToString();
                         }
                     }
                     // camp_b_score goes to the left total and camp_a_score to the right, the same
@@ -358,16 +358,16 @@ namespace ly.ui
                 this.mBtnSupport = transform.GetComponent<UIButton>();
                 UICheckbox mCheckBoxCamp = this.mCheckBoxCamp0;
                 mCheckBoxCamp.onStateChange = (UICheckbox.OnStateChange) Delegate.Combine(mCheckBoxCamp.onStateChange, new UICheckbox.OnStateChange(this.OnStateChangeCamp0));
-                UICheckbox uCheckbox2 = this.mCheckBoxCamp1;
-                uCheckbox2.onStateChange = (UICheckbox.OnStateChange) Delegate.Combine(uCheckbox2.onStateChange, new UICheckbox.OnStateChange(this.OnStateChangeCamp1));
+                UICheckbox mCheckBoxCamp1 = this.mCheckBoxCamp1;
+                mCheckBoxCamp1.onStateChange = (UICheckbox.OnStateChange) Delegate.Combine(mCheckBoxCamp1.onStateChange, new UICheckbox.OnStateChange(this.OnStateChangeCamp1));
                 UIButton mBtnSub = this.mBtnSub;
                 mBtnSub.mOnClickBtn = (UIButton.OnClickBtn) Delegate.Combine(mBtnSub.mOnClickBtn, new UIButton.OnClickBtn(this.OnClickSub));
-                UIButton uButton2 = this.mBtnAdd;
-                uButton2.mOnClickBtn = (UIButton.OnClickBtn) Delegate.Combine(uButton2.mOnClickBtn, new UIButton.OnClickBtn(this.OnClickAdd));
-                UIButton uButton3 = this.mBtnClose;
-                uButton3.mOnClickBtn = (UIButton.OnClickBtn) Delegate.Combine(uButton3.mOnClickBtn, new UIButton.OnClickBtn(this.OnClickClose));
-                UIButton uButton4 = this.mBtnSupport;
-                uButton4.mOnClickBtn = (UIButton.OnClickBtn) Delegate.Combine(uButton4.mOnClickBtn, new UIButton.OnClickBtn(this.OnOK));
+                UIButton mBtnAdd = this.mBtnAdd;
+                mBtnAdd.mOnClickBtn = (UIButton.OnClickBtn) Delegate.Combine(mBtnAdd.mOnClickBtn, new UIButton.OnClickBtn(this.OnClickAdd));
+                UIButton mBtnClose = this.mBtnClose;
+                mBtnClose.mOnClickBtn = (UIButton.OnClickBtn) Delegate.Combine(mBtnClose.mOnClickBtn, new UIButton.OnClickBtn(this.OnClickClose));
+                UIButton mBtnSupport = this.mBtnSupport;
+                mBtnSupport.mOnClickBtn = (UIButton.OnClickBtn) Delegate.Combine(mBtnSupport.mOnClickBtn, new UIButton.OnClickBtn(this.OnOK));
                 // Each Init resets the bet to the 100-unit minimum and the label to match.
                 this.mSilver = 100;
                 this.mLabelMoney.text = this.mSilver.ToString() + "万银币";
@@ -378,16 +378,16 @@ namespace ly.ui
             {
                 UICheckbox mCheckBoxCamp = this.mCheckBoxCamp0;
                 mCheckBoxCamp.onStateChange = (UICheckbox.OnStateChange) Delegate.Remove(mCheckBoxCamp.onStateChange, new UICheckbox.OnStateChange(this.OnStateChangeCamp0));
-                UICheckbox uCheckbox2 = this.mCheckBoxCamp1;
-                uCheckbox2.onStateChange = (UICheckbox.OnStateChange) Delegate.Remove(uCheckbox2.onStateChange, new UICheckbox.OnStateChange(this.OnStateChangeCamp1));
+                UICheckbox mCheckBoxCamp1 = this.mCheckBoxCamp1;
+                mCheckBoxCamp1.onStateChange = (UICheckbox.OnStateChange) Delegate.Remove(mCheckBoxCamp1.onStateChange, new UICheckbox.OnStateChange(this.OnStateChangeCamp1));
                 UIButton mBtnSub = this.mBtnSub;
                 mBtnSub.mOnClickBtn = (UIButton.OnClickBtn) Delegate.Remove(mBtnSub.mOnClickBtn, new UIButton.OnClickBtn(this.OnClickSub));
-                UIButton uButton2 = this.mBtnAdd;
-                uButton2.mOnClickBtn = (UIButton.OnClickBtn) Delegate.Remove(uButton2.mOnClickBtn, new UIButton.OnClickBtn(this.OnClickAdd));
-                UIButton uButton3 = this.mBtnClose;
-                uButton3.mOnClickBtn = (UIButton.OnClickBtn) Delegate.Remove(uButton3.mOnClickBtn, new UIButton.OnClickBtn(this.OnClickClose));
-                UIButton uButton4 = this.mBtnSupport;
-                uButton4.mOnClickBtn = (UIButton.OnClickBtn) Delegate.Remove(uButton4.mOnClickBtn, new UIButton.OnClickBtn(this.OnOK));
+                UIButton mBtnAdd = this.mBtnAdd;
+                mBtnAdd.mOnClickBtn = (UIButton.OnClickBtn) Delegate.Remove(mBtnAdd.mOnClickBtn, new UIButton.OnClickBtn(this.OnClickAdd));
+                UIButton mBtnClose = this.mBtnClose;
+                mBtnClose.mOnClickBtn = (UIButton.OnClickBtn) Delegate.Remove(mBtnClose.mOnClickBtn, new UIButton.OnClickBtn(this.OnClickClose));
+                UIButton mBtnSupport = this.mBtnSupport;
+                mBtnSupport.mOnClickBtn = (UIButton.OnClickBtn) Delegate.Remove(mBtnSupport.mOnClickBtn, new UIButton.OnClickBtn(this.OnOK));
             }
         }
     }

@@ -45,25 +45,25 @@ namespace ly.ui
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void AddItem(RankingInfoItem item, int rank)
         {
-            GameObject obj2 = UnityEngine.Object.Instantiate(this.mItemPrefab) as GameObject;
-            obj2.transform.parent = this.mGridRankRoot.transform;
-            obj2.transform.localPosition = new Vector3(0f, 0f, 0f);
-            obj2.transform.localScale = new Vector3(1f, 1f, 1f);
-            UILabel component = obj2.transform.Find("LabelScore").GetComponent<UILabel>();
+            GameObject itemObject = UnityEngine.Object.Instantiate(this.mItemPrefab) as GameObject;
+            itemObject.transform.parent = this.mGridRankRoot.transform;
+            itemObject.transform.localPosition = new Vector3(0f, 0f, 0f);
+            itemObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            UILabel component = itemObject.transform.Find("LabelScore").GetComponent<UILabel>();
             component.text = item.score.ToString();
-            component = obj2.transform.Find("LabelName").GetComponent<UILabel>();
+            component = itemObject.transform.Find("LabelName").GetComponent<UILabel>();
             component.text = item.char_name;
-            component = obj2.transform.Find("LabelRank").GetComponent<UILabel>();
+            component = itemObject.transform.Find("LabelRank").GetComponent<UILabel>();
             // Ranks arrive zero-based. Example: mCount 0 shows as rank 1.
             component.text = (rank + 1).ToString();
             string icon_name = "苹果";
             // The server number is the integer quotient of char_idx by 1,000,000. Example:
             // 23000456 gives 23.
-            uint num = item.char_idx / 0xf4240;
-            icon_name = icon_name + num;
-            component = obj2.transform.Find("LabelServer").GetComponent<UILabel>();
+            uint serverNo = item.char_idx / 0xf4240;
+            icon_name = icon_name + serverNo;
+            component = itemObject.transform.Find("LabelServer").GetComponent<UILabel>();
             component.text = icon_name;
-            UITexture preview = obj2.transform.Find("TexturePreview").GetComponent<UITexture>();
+            UITexture preview = itemObject.transform.Find("TexturePreview").GetComponent<UITexture>();
             string shape_icon_name = UIManager.GetPlayerIcon(item.char_type_idx, 1);
             ly.ItemManager.GetInstance().GetItemIcon(preview, shape_icon_name);
         }
@@ -100,17 +100,17 @@ namespace ly.ui
         protected override void InitUI()
         {
             base.InitUI();
-            GameObject obj2 = this.FindChild("RankRoot");
-            this.mGridRankRoot = obj2.GetComponent<UIGrid>();
-            this.mDragBoundCheck = obj2.GetComponent<UIDragBoundCheck>();
-            obj2 = this.FindChild("LabelCurScore");
-            this.mLabelCurScore = obj2.GetComponent<UILabel>();
-            obj2 = this.FindChild("LabelCurRank");
-            this.mLabelCurRank = obj2.GetComponent<UILabel>();
-            obj2 = this.FindChild("ButtonClose");
-            this.mBtnClose = obj2.GetComponent<UIButton>();
-            obj2 = this.FindChild("ButtonGetReward");
-            this.mBtnGetReward = obj2.GetComponent<UIButton>();
+            GameObject child = this.FindChild("RankRoot");
+            this.mGridRankRoot = child.GetComponent<UIGrid>();
+            this.mDragBoundCheck = child.GetComponent<UIDragBoundCheck>();
+            child = this.FindChild("LabelCurScore");
+            this.mLabelCurScore = child.GetComponent<UILabel>();
+            child = this.FindChild("LabelCurRank");
+            this.mLabelCurRank = child.GetComponent<UILabel>();
+            child = this.FindChild("ButtonClose");
+            this.mBtnClose = child.GetComponent<UIButton>();
+            child = this.FindChild("ButtonGetReward");
+            this.mBtnGetReward = child.GetComponent<UIButton>();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -129,18 +129,18 @@ namespace ly.ui
             }
             else
             {
-                ReqCrossWarOpenBox list = new ReqCrossWarOpenBox();
-                Net.NetClient.GetInstance().SendData(list.ToBin());
+                ReqCrossWarOpenBox req = new ReqCrossWarOpenBox();
+                Net.NetClient.GetInstance().SendData(req.ToBin());
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnPanelReachBound(UIDragBoundCheck.EReachType flag)
+        private void OnPanelReachBound(UIDragBoundCheck.EReachType reachType)
         {
             // Only the top bound triggers loading. The bottom bound does nothing.
-            if (flag != UIDragBoundCheck.EReachType.ERT_BOTTOM)
+            if (reachType != UIDragBoundCheck.EReachType.ERT_BOTTOM)
             {
-                if (flag == UIDragBoundCheck.EReachType.ERT_TOP)
+                if (reachType == UIDragBoundCheck.EReachType.ERT_TOP)
                 {
                     if (!this.mRequesting)
                     {
@@ -206,24 +206,24 @@ namespace ly.ui
         private void HandleServerData(ushort protocol, byte[] data)
         {
             Net.ByteArray ba = new Net.ByteArray(data);
-            NotifyRankingInfoBase base2 = new NotifyRankingInfoBase();
+            NotifyRankingInfoBase rankInfo = new NotifyRankingInfoBase();
             if (protocol == 0x4b97)
             {
-                base2.FromBin(ba);
+                rankInfo.FromBin(ba);
                 // Cleared for any reply, including a stale page, so a later top drag can request
                 // again.
                 this.mRequesting = false;
                 // Replies for an older page are dropped without adding rows, so pages are never
                 // appended twice or out of order.
-                if (base2.cur_page == this.mCurPage)
+                if (rankInfo.cur_page == this.mCurPage)
                 {
-                    this.mLabelCurScore.text = "您当前的积分：" + base2.my_value;
-                    this.mLabelCurRank.text = "排名：" + ((base2.my_rank <= 500) ? base2.my_rank.ToString() : "未上榜");
+                    this.mLabelCurScore.text = "您当前的积分：" + rankInfo.my_value;
+                    this.mLabelCurRank.text = "排名：" + ((rankInfo.my_rank <= 500) ? rankInfo.my_rank.ToString() : "未上榜");
                     // Loops to count and reads items by index, so items must hold at least count
                     // entries.
-                    for (int i = 0; i < base2.count; i++)
+                    for (int i = 0; i < rankInfo.count; i++)
                     {
-                        RankingInfoItem item = base2.items[i];
+                        RankingInfoItem item = rankInfo.items[i];
                         this.AddItem(item, this.mCount++);
                     }
                     this.mGridRankRoot.Reposition();
