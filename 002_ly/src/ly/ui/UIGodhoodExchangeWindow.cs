@@ -61,7 +61,7 @@ namespace ly.ui
             // Fills mShopItems once; UpdateItems later walks this same list in the same order, so
             // rows and wares stay paired by index.
             ShopManager.GetInstance().GetAllWareTypeByShopType(ShopType.SHOPTYPE_GODHOOD, this.mShopItems);
-            int num = 0;
+            int rowIndex = 0;
             string name = "";
             // When the prefab fails to load, no rows are made and mItems stays empty while
             // mShopItems does not; UpdateItems then skips every ware through its Count check.
@@ -70,24 +70,24 @@ namespace ly.ui
             {
                 if (null != original)
                 {
-                    GameObject obj2 = (GameObject) UnityEngine.Object.Instantiate(original);
+                    GameObject itemObject = (GameObject) UnityEngine.Object.Instantiate(original);
                     // Row names run Item0, Item1 and so on, in ware order.
-                    name = "Item" + num;
-                    obj2.name = name;
-                    obj2.transform.parent = this.Page;
-                    obj2.transform.localScale = Vector3.one;
-                    Vector3 zero = Vector3.zero;
+                    name = "Item" + rowIndex;
+                    itemObject.name = name;
+                    itemObject.transform.parent = this.Page;
+                    itemObject.transform.localScale = Vector3.one;
+                    Vector3 position = Vector3.zero;
                     // A z of -1 places the row slightly in front of the page at the same x and y.
-                    zero.z = -1f;
-                    obj2.transform.localPosition = zero;
-                    obj2.layer = LayerMask.NameToLayer("UI");
+                    position.z = -1f;
+                    itemObject.transform.localPosition = position;
+                    itemObject.layer = LayerMask.NameToLayer("UI");
                     GodhoodExchangeItem item = new GodhoodExchangeItem {
-                        udo = obj2.GetComponent<UIMyDragObject>(),
-                        ButtonExchange = obj2.GetComponentInChildren<UIImageButton>()
+                        udo = itemObject.GetComponent<UIMyDragObject>(),
+                        ButtonExchange = itemObject.GetComponentInChildren<UIImageButton>()
                     };
                     // Labels are matched by exact child name; a label with any other name stays
                     // unassigned and its null check skips it later.
-                    UILabel[] componentsInChildren = obj2.GetComponentsInChildren<UILabel>();
+                    UILabel[] componentsInChildren = itemObject.GetComponentsInChildren<UILabel>();
                     foreach (UILabel label in componentsInChildren)
                     {
                         if (label.name == "LabelChip")
@@ -119,7 +119,7 @@ namespace ly.ui
                         item.udo.Target = this.ScrollPanel.transform;
                     }
                     this.mItems.Add(item);
-                    num++;
+                    rowIndex++;
                 }
             }
         }
@@ -184,29 +184,29 @@ namespace ly.ui
                 if ((index < this.mItems.Count) && (this.mItems[index] != null))
                 {
                     GodhoodExchangeItem item = this.mItems[index];
-                    string str = "";
+                    string text = "";
                     GodhoodTypeInfo godhoodTypeInfo = GodhoodManager.GetInstance().GetGodhoodTypeInfo(ware.ware_type_idx);
                     // Looks up the level-10 entry of the same group: integer division drops the
                     // last digit, then 10 is added. Type 23 becomes 20 + 10 = 30, and 30 becomes
                     // 40.
-                    GodhoodTypeInfo info2 = GodhoodManager.GetInstance().GetGodhoodTypeInfo(((ware.ware_type_idx / 10u) * 10u) + 10u);
+                    GodhoodTypeInfo fullLevelInfo = GodhoodManager.GetInstance().GetGodhoodTypeInfo(((ware.ware_type_idx / 10u) * 10u) + 10u);
                     if (godhoodTypeInfo != null)
                     {
-                        str = string.Format("{0}{1}[-]", ItemManager.GetInstance().GetItemNameColorByQuality(godhoodTypeInfo.quality), godhoodTypeInfo.name);
+                        text = string.Format("{0}{1}[-]", ItemManager.GetInstance().GetItemNameColorByQuality(godhoodTypeInfo.quality), godhoodTypeInfo.name);
                         if (null != item.LabelName)
                         {
-                            item.LabelName.text = str;
+                            item.LabelName.text = text;
                         }
                     }
-                    if ((info2 != null) && (null != item.LabelDes))
+                    if ((fullLevelInfo != null) && (null != item.LabelDes))
                     {
                         // The aura name comes from the current type and the value and unit from
-                        // the level-10 entry; if godhoodTypeInfo is null while info2 is not, this
-                        // line throws.
-                        item.LabelDes.text = string.Format("满级增加{1}{0}{2}", ItemManager.GetAuraName(godhoodTypeInfo.static_attribute[0].mod_idx), info2.static_attribute[0].value, ItemManager.GetAuraTypeName(info2.static_attribute[0].value_type));
+                        // the level-10 entry; if godhoodTypeInfo is null while fullLevelInfo is not,
+                        // this line throws.
+                        item.LabelDes.text = string.Format("满级增加{1}{0}{2}", ItemManager.GetAuraName(godhoodTypeInfo.static_attribute[0].mod_idx), fullLevelInfo.static_attribute[0].value, ItemManager.GetAuraTypeName(fullLevelInfo.static_attribute[0].value_type));
                     }
                     GodhoodBaseInfo godhoodBaseInfo = GodhoodManager.GetInstance().GetGodhoodBaseInfo();
-                    string str2 = "[ffffff]";
+                    string priceColor = "[ffffff]";
                     if (null != item.ButtonExchange)
                     {
                         // Every refresh enables the button first, so a row that was greyed out
@@ -218,17 +218,17 @@ namespace ly.ui
                     // price turns the row red and disables buying.
                     if (ware.price > godhoodBaseInfo.godhood_chip_count)
                     {
-                        str2 = "[ff0000]";
+                        priceColor = "[ff0000]";
                         if (null != item.ButtonExchange)
                         {
                             item.ButtonExchange.isEnabled = false;
                             item.ButtonExchange.enabled = false;
                         }
                     }
-                    str = string.Format("×{0}{1}[-]", str2, ware.price);
+                    text = string.Format("×{0}{1}[-]", priceColor, ware.price);
                     if (null != item.LabelChip)
                     {
-                        item.LabelChip.text = str;
+                        item.LabelChip.text = text;
                     }
                 }
                 index++;

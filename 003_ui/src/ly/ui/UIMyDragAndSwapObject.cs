@@ -45,9 +45,9 @@ namespace ly.ui
         /// </summary>
         protected void OnDrop(GameObject obj)
         {
-            var comp1 = obj.GetComponent<UIMyDragAndSwapObject>();
+            var other = obj.GetComponent<UIMyDragAndSwapObject>();
             // Drops on objects without this component are ignored.
-            if (null == comp1) { Debug.LogError(string.Format("OnDrop Error [{0}] need Component UIMyDragObject", obj.name)); return; }
+            if (null == other) { Debug.LogError(string.Format("OnDrop Error [{0}] need Component UIMyDragObject", obj.name)); return; }
 
             var sp = obj.GetComponent<SpringPosition>();
             if (null == sp)
@@ -62,14 +62,14 @@ namespace ly.ui
             var preLocal = transform.localPosition;
 
             transform.parent = obj.transform.parent;            
-            mSp.target = comp1.Pos;
+            mSp.target = other.Pos;
             mSp.enabled = true;
-            Pos = comp1.Pos;
+            Pos = other.Pos;
 
             obj.transform.parent = preParent;
             sp.target = preLocal;
             sp.enabled = true;
-            comp1.Pos = preLocal;
+            other.Pos = preLocal;
 
             Debug.LogError("OnDrop");
         }
