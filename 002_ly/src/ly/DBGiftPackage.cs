@@ -44,8 +44,8 @@ namespace ly
             FileStream fs = new FileStream(mDBBinaryFileName, FileMode.Create, FileAccess.Write, FileShare.None);            
             BinaryWriter binWriter = new BinaryWriter(fs, UTF8Encoding.UTF8);
 
-            int num = mItems.Count;
-            binWriter.Write(num);
+            int package_num = mItems.Count;
+            binWriter.Write(package_num);
             foreach (KeyValuePair<uint, GiftPackageInfoDB> kp in mItems)
             {
                 uint id = kp.Key;
@@ -98,8 +98,8 @@ namespace ly
             BinaryReader binReader = new BinaryReader(memStream, UTF8Encoding.UTF8);
 
             // A count of zero yields an empty table.
-            int num = binReader.ReadInt32();
-            for (int k = 0; k < num; k++)
+            int package_num = binReader.ReadInt32();
+            for (int k = 0; k < package_num; k++)
             {
                 uint id = binReader.ReadUInt32();
 
@@ -112,14 +112,14 @@ namespace ly
 
                 // With a count of zero or less, no triples follow and gift_item_info keeps
                 // whatever a new GiftPackageInfoDB holds.
-                int num2 = binReader.ReadInt32();
-                if (num2 > 0)
+                int choice_num = binReader.ReadInt32();
+                if (choice_num > 0)
                 {
                     if (data.gift_item_info == null)
                     {
-                        data.gift_item_info = new GiftItem[num2];
+                        data.gift_item_info = new GiftItem[choice_num];
                     }
-                    for (int j = 0; j < num2; j++)
+                    for (int j = 0; j < choice_num; j++)
                     {
                         if (data.gift_item_info[j] == null)
                         {

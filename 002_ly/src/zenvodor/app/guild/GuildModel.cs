@@ -236,8 +236,8 @@ public void FromBin(ByteArray bin)
         {
             // The hash keeps only the low 32 bits of obj_idx; guilds whose ids differ only in the
             // high bits share a hash, and Equals still tells them apart.
-            int num1 = (int)(this.obj_idx & 0xFFFFFFFF);
-            return num1;
+            int hash = (int)(this.obj_idx & 0xFFFFFFFF);
+            return hash;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]public override bool Equals(object obj)
