@@ -10,42 +10,42 @@ namespace zenvodor.protocol
 			public string GetReportDesc(uint localPlayerId)
 			{
 				string result = "";
-				string text;
+				string outcomeText;
 				// Only is_win == 1 counts as a win; every other value shows the loss text.
 				if (is_win == 1)
 				{
-					text = "[6bc812]胜利[-]";
+					outcomeText = "[6bc812]胜利[-]";
 				}
 				else
 				{
-					text = "[f00000]失败[-]";
+					outcomeText = "[f00000]失败[-]";
 				}
-				string text2;
+				string rankText;
 				// A lower rank number is a better place, so src_rank < dst_rank means the player
 				// dropped. For example, going from 3 to 5 shows "dropped to 5th", while going from
 				// 5 to 3 shows "rose to 3rd" in green.
 				if (src_rank == dst_rank)
 				{
-					text2 = "排名不变!";
+					rankText = "排名不变!";
 				}
 				else if (src_rank < dst_rank)
 				{
-					text2 = $"排名下降到第{dst_rank}位!";
+					rankText = $"排名下降到第{dst_rank}位!";
 				}
 				else
 				{
-					text2 = $"[6dcc13]排名上升到第{dst_rank}位![-]";
+					rankText = $"[6dcc13]排名上升到第{dst_rank}位![-]";
 				}
 				// The text is written from the viewpoint of whichever side the local player was.
 				// If the id matches neither src_obj_idx nor dst_obj_idx, the empty string is
 				// returned.
 				if (localPlayerId == src_obj_idx)
 				{
-					result = $"[0191c9]你对[c8c800]{dst_name}[-]发起挑战,你{text}了!{text2}[-]";
+					result = $"[0191c9]你对[c8c800]{dst_name}[-]发起挑战,你{outcomeText}了!{rankText}[-]";
 				}
 				else if (localPlayerId == dst_obj_idx)
 				{
-					result = $"[0191c9][c8c800]{src_name}[-]对你发起挑战,你{text}了!{text2}[-]";
+					result = $"[0191c9][c8c800]{src_name}[-]对你发起挑战,你{outcomeText}了!{rankText}[-]";
 				}
 				return result;
 			}
@@ -337,11 +337,11 @@ namespace zenvodor.protocol
 				}
 				// Only the first amount slots are replaced; slots past amount keep entries from an
 				// earlier packet, so readers must stop at amount rather than at elems.Length.
-				for (ushort num = 0; num < amount; num++)
+				for (ushort i = 0; i < amount; i++)
 				{
 					zenvodor.app.relation.RelationInfoForClient relationInfoForClient = new zenvodor.app.relation.RelationInfoForClient();
 					relationInfoForClient.FromBin(bin);
-					elems[num] = relationInfoForClient;
+					elems[i] = relationInfoForClient;
 				}
 			}
 		}
@@ -716,10 +716,10 @@ namespace zenvodor.protocol
 				bin.Get_(out amount);
 				// Caps at the 16 slots allocated in the constructor. When amount is larger, only
 				// 16 elements are decoded and the rest of the packet is left unread.
-				for (ushort num = 0; num < amount && num < 16; num++)
+				for (ushort i = 0; i < amount && i < 16; i++)
 				{
-					elems[num] = new ss2c.RepQueryGodhoodInfoElem();
-					elems[num].FromBin(bin);
+					elems[i] = new ss2c.RepQueryGodhoodInfoElem();
+					elems[i].FromBin(bin);
 				}
 			}
 
