@@ -145,144 +145,144 @@ namespace ly.ui
 			string text = "";
 			// The item prefab is loaded once and instantiated twelve times: six player slots and
 			// six pet slots.
-			UnityEngine.Object @object = Resources.Load(UIStrengthenWindow.ItemPrefabName);
+			UnityEngine.Object prefab = Resources.Load(UIStrengthenWindow.ItemPrefabName);
 			for (int i = 0; i < 6; i++)
 			{
-				// num is the equipment slot index. The GameObject name "Item"+i uses display
+				// slot is the equipment slot index. The GameObject name "Item"+i uses display
 				// position i, so the two numbers differ for most slots.
-				int num = this.refe[i];
-				this.PlayerItems[num] = new ItemManager.ItemElem();
-				this.PlayerLabels[num] = new ItemManager.ItemLabel();
-				if (null != @object)
+				int slot = this.refe[i];
+				this.PlayerItems[slot] = new ItemManager.ItemElem();
+				this.PlayerLabels[slot] = new ItemManager.ItemLabel();
+				if (null != prefab)
 				{
-					GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(@object);
-					if (null != gameObject)
+					GameObject itemObject = (GameObject)UnityEngine.Object.Instantiate(prefab);
+					if (null != itemObject)
 					{
 						text = "Item" + i;
-						Transform transform2 = gameObject.transform;
-						if (null != transform2)
+						Transform itemTransform = itemObject.transform;
+						if (null != itemTransform)
 						{
-							transform2.name = text;
-							transform = transform2.Find("LabelLevel");
+							itemTransform.name = text;
+							transform = itemTransform.Find("LabelLevel");
 							if (null != transform)
 							{
-								this.PlayerLabels[num].level = transform.GetComponent<UILabel>();
+								this.PlayerLabels[slot].level = transform.GetComponent<UILabel>();
 							}
-							transform = transform2.Find("LabelName");
+							transform = itemTransform.Find("LabelName");
 							if (null != transform)
 							{
-								this.PlayerLabels[num].name = transform.GetComponent<UILabel>();
+								this.PlayerLabels[slot].name = transform.GetComponent<UILabel>();
 							}
-							transform = transform2.Find("UIBagItem");
+							transform = itemTransform.Find("UIBagItem");
 							if (null != transform)
 							{
-								this.PlayerItems[num].udo = transform.GetComponent<UIMyDragObject>();
+								this.PlayerItems[slot].udo = transform.GetComponent<UIMyDragObject>();
 							}
-							transform = transform2.Find("UIBagItem/Label");
+							transform = itemTransform.Find("UIBagItem/Label");
 							if (null != transform)
 							{
-								this.PlayerItems[num].label = transform.GetComponent<UILabel>();
+								this.PlayerItems[slot].label = transform.GetComponent<UILabel>();
 							}
-							transform = transform2.Find("UIBagItem/Effect");
+							transform = itemTransform.Find("UIBagItem/Effect");
 							if (null != transform)
 							{
-								this.Checkbox[num] = transform.GetComponent<UISprite>();
+								this.Checkbox[slot] = transform.GetComponent<UISprite>();
 							}
 							// Checkbox entries 0..5 belong to player slots. Pet slots use 6..11,
 							// set in the second loop.
-							this.Checkbox[num].gameObject.SetActive(false);
-							transform = transform2.Find("UIBagItem/Texture");
+							this.Checkbox[slot].gameObject.SetActive(false);
+							transform = itemTransform.Find("UIBagItem/Texture");
 							if (null != transform)
 							{
-								this.PlayerItems[num].tex = transform.GetComponent<UITexture>();
+								this.PlayerItems[slot].tex = transform.GetComponent<UITexture>();
 							}
 							if (null != this.TransformPage0)
 							{
-								transform2.parent = this.TransformPage0;
+								itemTransform.parent = this.TransformPage0;
 							}
-							if (null != this.PlayerItems[num].udo)
+							if (null != this.PlayerItems[slot].udo)
 							{
-								this.PlayerItems[num].udo.Target = this.TransformTable;
-								this.PlayerItems[num].udo.OnClickCallBack += this.OnClickItem;
-								this.PlayerItems[num].udo.Param.group = 1;
+								this.PlayerItems[slot].udo.Target = this.TransformTable;
+								this.PlayerItems[slot].udo.OnClickCallBack += this.OnClickItem;
+								this.PlayerItems[slot].udo.Param.group = 1;
 								// Param.index carries the slot index, so
 								// ItemManager.GetItemAt(group, index) finds the matching item.
 								// Group 1 is the player page.
-								this.PlayerItems[num].udo.Param.index = (ushort)num;
+								this.PlayerItems[slot].udo.Param.index = (ushort)slot;
 							}
-							transform2.localScale = Vector3.one;
-							Vector3 localPosition = transform2.localPosition;
+							itemTransform.localScale = Vector3.one;
+							Vector3 localPosition = itemTransform.localPosition;
 							// Player items are placed at z -2 and pet items at z -1, so the two
 							// pages sit on different depths inside the same table.
 							localPosition.z = -2f;
-							transform2.localPosition = localPosition;
+							itemTransform.localPosition = localPosition;
 						}
 					}
 				}
 			}
 			for (int j = 0; j < 6; j++)
 			{
-				int num2 = this.refe[j];
-				this.PetItems[num2] = new ItemManager.ItemElem();
-				this.PetLabels[num2] = new ItemManager.ItemLabel();
-				if (null != @object)
+				int slot = this.refe[j];
+				this.PetItems[slot] = new ItemManager.ItemElem();
+				this.PetLabels[slot] = new ItemManager.ItemLabel();
+				if (null != prefab)
 				{
-					GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(@object);
-					if (null != gameObject2)
+					GameObject itemObject = (GameObject)UnityEngine.Object.Instantiate(prefab);
+					if (null != itemObject)
 					{
 						text = "Item" + j;
-						Transform transform3 = gameObject2.transform;
-						if (null != transform3)
+						Transform itemTransform = itemObject.transform;
+						if (null != itemTransform)
 						{
-							transform3.name = text;
-							transform = transform3.Find("LabelLevel");
+							itemTransform.name = text;
+							transform = itemTransform.Find("LabelLevel");
 							if (null != transform)
 							{
-								this.PetLabels[num2].level = transform.GetComponent<UILabel>();
+								this.PetLabels[slot].level = transform.GetComponent<UILabel>();
 							}
-							transform = transform3.Find("LabelName");
+							transform = itemTransform.Find("LabelName");
 							if (null != transform)
 							{
-								this.PetLabels[num2].name = transform.GetComponent<UILabel>();
+								this.PetLabels[slot].name = transform.GetComponent<UILabel>();
 							}
-							transform = transform3.Find("UIBagItem");
+							transform = itemTransform.Find("UIBagItem");
 							if (null != transform)
 							{
-								this.PetItems[num2].udo = transform.GetComponent<UIMyDragObject>();
+								this.PetItems[slot].udo = transform.GetComponent<UIMyDragObject>();
 							}
-							transform = transform3.Find("UIBagItem/Label");
+							transform = itemTransform.Find("UIBagItem/Label");
 							if (null != transform)
 							{
-								this.PetItems[num2].label = transform.GetComponent<UILabel>();
+								this.PetItems[slot].label = transform.GetComponent<UILabel>();
 							}
-							transform = transform3.Find("UIBagItem/Effect");
+							transform = itemTransform.Find("UIBagItem/Effect");
 							if (null != transform)
 							{
-								this.Checkbox[6 + num2] = transform.GetComponent<UISprite>();
+								this.Checkbox[6 + slot] = transform.GetComponent<UISprite>();
 							}
-							this.Checkbox[6 + num2].gameObject.SetActive(false);
-							transform = transform3.Find("UIBagItem/Texture");
+							this.Checkbox[6 + slot].gameObject.SetActive(false);
+							transform = itemTransform.Find("UIBagItem/Texture");
 							if (null != transform)
 							{
-								this.PetItems[num2].tex = transform.GetComponent<UITexture>();
+								this.PetItems[slot].tex = transform.GetComponent<UITexture>();
 							}
 							if (null != this.TransformPage1)
 							{
-								transform3.parent = this.TransformPage1;
+								itemTransform.parent = this.TransformPage1;
 							}
-							if (null != this.PetItems[num2].udo)
+							if (null != this.PetItems[slot].udo)
 							{
-								this.PetItems[num2].udo.Target = this.TransformTable;
-								this.PetItems[num2].udo.OnClickCallBack += this.OnClickItem;
+								this.PetItems[slot].udo.Target = this.TransformTable;
+								this.PetItems[slot].udo.OnClickCallBack += this.OnClickItem;
 								// Group 2 marks pet equipment. UpdateEffect and
 								// UpdateSelectedItemInfo branch on this value.
-								this.PetItems[num2].udo.Param.group = 2;
-								this.PetItems[num2].udo.Param.index = (ushort)num2;
+								this.PetItems[slot].udo.Param.group = 2;
+								this.PetItems[slot].udo.Param.index = (ushort)slot;
 							}
-							transform3.localScale = Vector3.one;
-							Vector3 localPosition2 = transform3.localPosition;
-							localPosition2.z = -1f;
-							transform3.localPosition = localPosition2;
+							itemTransform.localScale = Vector3.one;
+							Vector3 localPosition = itemTransform.localPosition;
+							localPosition.z = -1f;
+							itemTransform.localPosition = localPosition;
 						}
 					}
 				}
@@ -316,11 +316,11 @@ namespace ly.ui
 			{
 				this.ComLabelActor = transform.GetComponent<UILabel>();
 			}
-			string text2 = string.Empty;
-			string text3 = string.Empty;
-			string text4 = string.Empty;
-			string text5 = string.Empty;
-			string text6 = string.Empty;
+			string iconPath = string.Empty;
+			string flagPath = string.Empty;
+			string effectPath = string.Empty;
+			string spritePath = string.Empty;
+			string labelPath = string.Empty;
 			int k = 0;
 			while (k < 6)
 			{
@@ -333,46 +333,46 @@ namespace ly.ui
 				{
 					this.ComPlayerItems[k].udo = transform.GetComponent<UIMyDragObject>();
 					this.ComPlayerItems[k].label = transform.GetComponentInChildren<UILabel>();
-					text2 = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage0/PanelItem";
-					text3 = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage0/PanelItem";
-					text6 = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage0/PanelItem";
-					text5 = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage0/PanelItem";
-					text4 = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage0/PanelItem";
-					text2 += string.Format("{0}", k);
-					text2 += "/TextureIcon";
-					text3 += string.Format("{0}", k);
-					text3 += "/TextureFlag";
-					text6 += string.Format("{0}", k);
-					text6 += "/Label";
-					text5 += string.Format("{0}", k);
-					text5 += "/Sprite";
-					text4 += string.Format("{0}", k);
-					text4 += "/Effect";
-					transform = this.mUIObject.transform.Find(text2);
+					iconPath = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage0/PanelItem";
+					flagPath = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage0/PanelItem";
+					labelPath = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage0/PanelItem";
+					spritePath = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage0/PanelItem";
+					effectPath = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage0/PanelItem";
+					iconPath += string.Format("{0}", k);
+					iconPath += "/TextureIcon";
+					flagPath += string.Format("{0}", k);
+					flagPath += "/TextureFlag";
+					labelPath += string.Format("{0}", k);
+					labelPath += "/Label";
+					spritePath += string.Format("{0}", k);
+					spritePath += "/Sprite";
+					effectPath += string.Format("{0}", k);
+					effectPath += "/Effect";
+					transform = this.mUIObject.transform.Find(iconPath);
 					if (null == transform)
 					{
 						return;
 					}
 					this.ComPlayerItems[k].tex = transform.GetComponent<UITexture>();
-					transform = this.mUIObject.transform.Find(text3);
+					transform = this.mUIObject.transform.Find(flagPath);
 					if (null == transform)
 					{
 						return;
 					}
 					this.ComWeapenTexFlag[k] = transform.GetComponent<UITexture>();
-					transform = this.mUIObject.transform.Find(text6);
+					transform = this.mUIObject.transform.Find(labelPath);
 					if (null == transform)
 					{
 						return;
 					}
 					this.ComWeapenLevelFlag[k] = transform.GetComponent<UILabel>();
-					transform = this.mUIObject.transform.Find(text5);
+					transform = this.mUIObject.transform.Find(spritePath);
 					if (null == transform)
 					{
 						return;
 					}
 					this.ComPlayerItems[k].us = transform.GetComponent<UISprite>();
-					transform = this.mUIObject.transform.Find(text4);
+					transform = this.mUIObject.transform.Find(effectPath);
 					if (null == transform)
 					{
 						return;
@@ -400,46 +400,46 @@ namespace ly.ui
 				{
 					this.ComPlayerItems[k].udo = transform.GetComponent<UIMyDragObject>();
 					this.ComPlayerItems[k].label = transform.GetComponentInChildren<UILabel>();
-					text2 = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage1/PanelItem";
-					text3 = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage1/PanelItem";
-					text6 = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage1/PanelItem";
-					text5 = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage1/PanelItem";
-					text4 = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage1/PanelItem";
-					text2 += string.Format("{0}", k);
-					text2 += "/TextureIcon";
-					text3 += string.Format("{0}", k);
-					text3 += "/TextureFlag";
-					text6 += string.Format("{0}", k);
-					text6 += "/Label";
-					text5 += string.Format("{0}", k);
-					text5 += "/Sprite";
-					text4 += string.Format("{0}", k);
-					text4 += "/Effect";
-					transform = this.mUIObject.transform.Find(text2);
+					iconPath = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage1/PanelItem";
+					flagPath = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage1/PanelItem";
+					labelPath = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage1/PanelItem";
+					spritePath = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage1/PanelItem";
+					effectPath = "Panel/PanelCompound/PanelLeft/PanelView/PanelTable/PanelPage1/PanelItem";
+					iconPath += string.Format("{0}", k);
+					iconPath += "/TextureIcon";
+					flagPath += string.Format("{0}", k);
+					flagPath += "/TextureFlag";
+					labelPath += string.Format("{0}", k);
+					labelPath += "/Label";
+					spritePath += string.Format("{0}", k);
+					spritePath += "/Sprite";
+					effectPath += string.Format("{0}", k);
+					effectPath += "/Effect";
+					transform = this.mUIObject.transform.Find(iconPath);
 					if (null == transform)
 					{
 						return;
 					}
 					this.ComPlayerItems[k].tex = transform.GetComponent<UITexture>();
-					transform = this.mUIObject.transform.Find(text3);
+					transform = this.mUIObject.transform.Find(flagPath);
 					if (null == transform)
 					{
 						return;
 					}
 					this.ComWeapenTexFlag[k] = transform.GetComponent<UITexture>();
-					transform = this.mUIObject.transform.Find(text6);
+					transform = this.mUIObject.transform.Find(labelPath);
 					if (null == transform)
 					{
 						return;
 					}
 					this.ComWeapenLevelFlag[k] = transform.GetComponent<UILabel>();
-					transform = this.mUIObject.transform.Find(text5);
+					transform = this.mUIObject.transform.Find(spritePath);
 					if (null == transform)
 					{
 						return;
 					}
 					this.ComPlayerItems[k].us = transform.GetComponent<UISprite>();
-					transform = this.mUIObject.transform.Find(text4);
+					transform = this.mUIObject.transform.Find(effectPath);
 					if (null == transform)
 					{
 						return;
@@ -456,46 +456,46 @@ namespace ly.ui
 				k++;
 			}
 			text = "";
-			string text7 = "";
-			string text8 = "";
+			string materialNumPath = "";
+			string materialIconPath = "";
 			for (int l = 0; l < 6; l++)
 			{
 				this.ComMaterialItemInfo[l] = new UIStrengthenWindow.ComMaterialItem();
-				Transform transform4 = this.mUIObject.transform.Find("Panel/PanelCompound/PanelRight/PanelView/PanelComRightItem" + l);
-				if (null != transform4)
+				Transform rowTransform = this.mUIObject.transform.Find("Panel/PanelCompound/PanelRight/PanelView/PanelComRightItem" + l);
+				if (null != rowTransform)
 				{
-					this.ComMaterialItemInfo[l].movebtn = transform4.GetComponent<UIButton>();
+					this.ComMaterialItemInfo[l].movebtn = rowTransform.GetComponent<UIButton>();
 					UIButton movebtn = this.ComMaterialItemInfo[l].movebtn;
 					// Each material row button sends its Param (an item instance id, set in
 					// UpdateComPlayerMaterial) to OnClickGoButton.
 					movebtn.mOnClickBtnEx = (UIButton.OnClickBtnEx)Delegate.Combine(movebtn.mOnClickBtnEx, new UIButton.OnClickBtnEx(this.OnClickGoButton));
 					text = "Panel/PanelCompound/PanelRight/PanelView/PanelComRightItem";
-					text7 = "Panel/PanelCompound/PanelRight/PanelView/PanelComRightItem";
-					text8 = "Panel/PanelCompound/PanelRight/PanelView/PanelComRightItem";
+					materialNumPath = "Panel/PanelCompound/PanelRight/PanelView/PanelComRightItem";
+					materialIconPath = "Panel/PanelCompound/PanelRight/PanelView/PanelComRightItem";
 					text += string.Format("{0}", l);
 					text += "/LabelName";
-					transform4 = this.mUIObject.transform.Find(text);
-					if (null == transform4)
+					rowTransform = this.mUIObject.transform.Find(text);
+					if (null == rowTransform)
 					{
 						return;
 					}
-					this.ComMaterialItemInfo[l].name = transform4.GetComponent<UILabel>();
-					text7 += string.Format("{0}", l);
-					text7 += "/LabelNum";
-					transform4 = this.mUIObject.transform.Find(text7);
-					if (null == transform4)
+					this.ComMaterialItemInfo[l].name = rowTransform.GetComponent<UILabel>();
+					materialNumPath += string.Format("{0}", l);
+					materialNumPath += "/LabelNum";
+					rowTransform = this.mUIObject.transform.Find(materialNumPath);
+					if (null == rowTransform)
 					{
 						return;
 					}
-					this.ComMaterialItemInfo[l].count = transform4.GetComponent<UILabel>();
-					text8 += string.Format("{0}", l);
-					text8 += "/TextureIcon";
-					transform4 = this.mUIObject.transform.Find(text8);
-					if (null == transform4)
+					this.ComMaterialItemInfo[l].count = rowTransform.GetComponent<UILabel>();
+					materialIconPath += string.Format("{0}", l);
+					materialIconPath += "/TextureIcon";
+					rowTransform = this.mUIObject.transform.Find(materialIconPath);
+					if (null == rowTransform)
 					{
 						return;
 					}
-					this.ComMaterialItemInfo[l].icon = transform4.GetComponent<UITexture>();
+					this.ComMaterialItemInfo[l].icon = rowTransform.GetComponent<UITexture>();
 				}
 			}
 			transform = this.mUIObject.transform.Find("Panel/PanelCompound/PanelRight/LabelName");
@@ -535,16 +535,16 @@ namespace ly.ui
 			}
 			if (null != this.mScrollPanel)
 			{
-				UIMyScrollPanel uimyScrollPanel = this.mScrollPanel;
-				uimyScrollPanel.OnPageChangeCallBack = (UIMyScrollPanel.DelegateOnPageChange)Delegate.Combine(uimyScrollPanel.OnPageChangeCallBack, new UIMyScrollPanel.DelegateOnPageChange(this.OnPropPageChange));
+				UIMyScrollPanel scrollPanel = this.mScrollPanel;
+				scrollPanel.OnPageChangeCallBack = (UIMyScrollPanel.DelegateOnPageChange)Delegate.Combine(scrollPanel.OnPageChangeCallBack, new UIMyScrollPanel.DelegateOnPageChange(this.OnPropPageChange));
 				// Called once right after subscribing, so the labels and selection match the
 				// panel's starting page without waiting for a scroll.
 				this.OnPropPageChange(this.mScrollPanel.Page);
 			}
 			if (null != UIStrengthenWindow.mComScrollPanel)
 			{
-				UIMyScrollPanel uimyScrollPanel2 = UIStrengthenWindow.mComScrollPanel;
-				uimyScrollPanel2.OnPageChangeCallBack = (UIMyScrollPanel.DelegateOnPageChange)Delegate.Combine(uimyScrollPanel2.OnPageChangeCallBack, new UIMyScrollPanel.DelegateOnPageChange(this.OnComPropPageChange));
+				UIMyScrollPanel comScrollPanel = UIStrengthenWindow.mComScrollPanel;
+				comScrollPanel.OnPageChangeCallBack = (UIMyScrollPanel.DelegateOnPageChange)Delegate.Combine(comScrollPanel.OnPageChangeCallBack, new UIMyScrollPanel.DelegateOnPageChange(this.OnComPropPageChange));
 				this.OnComPropPageChange(UIStrengthenWindow.mComScrollPanel.Page);
 			}
 
@@ -642,13 +642,13 @@ namespace ly.ui
 			}
 			if (null != this.mScrollPanel)
 			{
-				UIMyScrollPanel uimyScrollPanel = this.mScrollPanel;
-				uimyScrollPanel.OnPageChangeCallBack = (UIMyScrollPanel.DelegateOnPageChange)Delegate.Remove(uimyScrollPanel.OnPageChangeCallBack, new UIMyScrollPanel.DelegateOnPageChange(this.OnPropPageChange));
+				UIMyScrollPanel scrollPanel = this.mScrollPanel;
+				scrollPanel.OnPageChangeCallBack = (UIMyScrollPanel.DelegateOnPageChange)Delegate.Remove(scrollPanel.OnPageChangeCallBack, new UIMyScrollPanel.DelegateOnPageChange(this.OnPropPageChange));
 			}
 			if (null != UIStrengthenWindow.mComScrollPanel)
 			{
-				UIMyScrollPanel uimyScrollPanel2 = UIStrengthenWindow.mComScrollPanel;
-				uimyScrollPanel2.OnPageChangeCallBack = (UIMyScrollPanel.DelegateOnPageChange)Delegate.Remove(uimyScrollPanel2.OnPageChangeCallBack, new UIMyScrollPanel.DelegateOnPageChange(this.OnComPropPageChange));
+				UIMyScrollPanel comScrollPanel = UIStrengthenWindow.mComScrollPanel;
+				comScrollPanel.OnPageChangeCallBack = (UIMyScrollPanel.DelegateOnPageChange)Delegate.Remove(comScrollPanel.OnPageChangeCallBack, new UIMyScrollPanel.DelegateOnPageChange(this.OnComPropPageChange));
 			}
 			if (null != this.ButtonStrengthPage)
 			{
@@ -742,16 +742,14 @@ namespace ly.ui
 		protected void PlayEffect(GameObject obj)
 		{
 			obj.SetActive(true);
-			Animation[] componentsInChildren3 = obj.GetComponentsInChildren<Animation>();
-			ParticleSystem[] componentsInChildren4 = obj.GetComponentsInChildren<ParticleSystem>();
-			Animation[] array = componentsInChildren3;
-			foreach (Animation animation in array)
+			Animation[] animations = obj.GetComponentsInChildren<Animation>();
+			ParticleSystem[] particleSystems = obj.GetComponentsInChildren<ParticleSystem>();
+			foreach (Animation animation in animations)
 			{
 				animation.Stop();
 				animation.Play();
 			}
-			ParticleSystem[] array2 = componentsInChildren4;
-			foreach (ParticleSystem particleSystem in array2)
+			foreach (ParticleSystem particleSystem in particleSystems)
 			{
 				particleSystem.Stop();
 				particleSystem.Play();
@@ -771,7 +769,7 @@ namespace ly.ui
 				this.Checkbox[(int)this.preIndex].gameObject.SetActive(false);
 				return;
 			}
-			uint num = this.preIndex;
+			uint oldIndex = this.preIndex;
 			if (1 == this.mParam.group)
 			{
 				this.preIndex = (uint)this.mParam.index;
@@ -782,9 +780,9 @@ namespace ly.ui
 			}
 			// The old marker is hidden only when the selection moved, so reselecting the same slot
 			// does not flicker.
-			if (num != this.preIndex)
+			if (oldIndex != this.preIndex)
 			{
-				this.Checkbox[(int)num].gameObject.SetActive(false);
+				this.Checkbox[(int)oldIndex].gameObject.SetActive(false);
 			}
 			this.Checkbox[(int)this.preIndex].gameObject.SetActive(true);
 		}
@@ -826,47 +824,47 @@ namespace ly.ui
 				ItemManager.SetItemLabelAt(this.ThisItemLabel, itemObjInfo);
 				if (null != this.LabelInfo && null != itemInfo)
 				{
-					string text = "";
-					string text2 = "";
+					string costText = "";
+					string attrText = "";
 					// Level 50 is the cap. At the cap no cost line is shown and mCost keeps its
 					// previous value.
 					if (itemObjInfo.strengthen_up_level >= 50)
 					{
-						text = "已经强化到最高等级";
+						costText = "已经强化到最高等级";
 					}
 					else if (null != strengthenNextInfo)
 					{
 						// mCost is also read by OnClickStrengthenButton, so it must be refreshed
 						// whenever the selection changes.
 						this.mCost = strengthenNextInfo.elems[(int)itemInfo.sub_type].cost_silver;
-						text = string.Format("强化消耗:  [c8c800]{0}银币[-]", this.mCost);
+						costText = string.Format("强化消耗:  [c8c800]{0}银币[-]", this.mCost);
 					}
 					for (int i = 0; i < 3; i++)
 					{
 						if (0 != itemInfo.static_attribute[i].value)
 						{
-							int num = itemInfo.static_attribute[i].value;
+							int attrValue = itemInfo.static_attribute[i].value;
 							if (null != strengthenCurInfo)
 							{
 								// Shows base plus strengthen bonus. For example, a base value of
 								// 120 with a bonus of 30 at the current level shows "+150".
-								num += strengthenCurInfo.elems[(int)itemInfo.sub_type].bonus_value;
+								attrValue += strengthenCurInfo.elems[(int)itemInfo.sub_type].bonus_value;
 							}
-							string text3 = string.Format("{0}      [c8c800]+{1}[-]", ItemManager.GetAuraName(itemInfo.static_attribute[i].item_mod_idx), num);
+							string attrLine = string.Format("{0}      [c8c800]+{1}[-]", ItemManager.GetAuraName(itemInfo.static_attribute[i].item_mod_idx), attrValue);
 							// Joins the non-zero attributes, up to three, one per line. The cost
 							// line comes after them.
-							if ("" != text2)
+							if ("" != attrText)
 							{
-								text2 = string.Format("{0}\n{1}", text2, text3);
+								attrText = string.Format("{0}\n{1}", attrText, attrLine);
 							}
 							else
 							{
-								text2 = text3;
+								attrText = attrLine;
 							}
 						}
 					}
-					string text4 = string.Format("{0}\n{1}", text2, text);
-					this.LabelInfo.text = text4;
+					string infoText = string.Format("{0}\n{1}", attrText, costText);
+					this.LabelInfo.text = infoText;
 				}
 			}
 			else
@@ -958,56 +956,56 @@ namespace ly.ui
 			}
 			if (UIStrengthenWindow.preComIndex != -1)
 			{
-				int num = 0;
-				int num2 = 0;
+				int slotIndex = 0;
+				int groupIndex = 0;
 				// end is 6 for the player and 12 for the pet. Pet slots 6..11 read group entries
-				// 0..5 through num2 = num - 6.
+				// 0..5 through groupIndex = slotIndex - 6.
 				int end = 6 * UIStrengthenWindow.ComWeapenState;
 				if (UIStrengthenWindow.ComWeapenState == 1)
 				{
-					num = 0;
+					slotIndex = 0;
 				}
 				else if (UIStrengthenWindow.ComWeapenState == 2)
 				{
-					num = 6;
+					slotIndex = 6;
 				}
-				while (num < end)
+				while (slotIndex < end)
 				{
 					if (UIStrengthenWindow.ComWeapenState == 2)
 					{
-						num2 = num - 6;
+						groupIndex = slotIndex - 6;
 					}
 					else
 					{
-						num2 = num;
+						groupIndex = slotIndex;
 					}
 					// The flag texture is cleared first and set again only when at least one of
 					// the first compound material is owned.
-					this.ComWeapenTexFlag[num].mainTexture = null;
-					ItemManager.SetItemAt(this.ComPlayerItems[num], group[num2]);
-					if (null != group[num2])
+					this.ComWeapenTexFlag[slotIndex].mainTexture = null;
+					ItemManager.SetItemAt(this.ComPlayerItems[slotIndex], group[groupIndex]);
+					if (null != group[groupIndex])
 					{
-						ItemTypeInfo itemInfoByID = ItemManager.GetInstance().GetItemInfoByID(group[num2].type_idx);
-						string text = string.Format("{0}{1}[-]", ItemManager.GetInstance().GetItemNameColorByQuality(itemInfoByID.quality), itemInfoByID.need_level);
-						this.ComWeapenLevelFlag[num].text = text;
-						ItemCompoundInfo compoundInfoBySrcWeaponID = ItemManager.GetInstance().GetCompoundInfoBySrcWeaponID(group[num2].type_idx);
+						ItemTypeInfo itemInfoByID = ItemManager.GetInstance().GetItemInfoByID(group[groupIndex].type_idx);
+						string levelText = string.Format("{0}{1}[-]", ItemManager.GetInstance().GetItemNameColorByQuality(itemInfoByID.quality), itemInfoByID.need_level);
+						this.ComWeapenLevelFlag[slotIndex].text = levelText;
+						ItemCompoundInfo compoundInfoBySrcWeaponID = ItemManager.GetInstance().GetCompoundInfoBySrcWeaponID(group[groupIndex].type_idx);
 						if (compoundInfoBySrcWeaponID != null)
 						{
 							// Only elems[0] of the compound recipe decides whether the "havenreel"
 							// flag is shown.
-							ItemTypeInfo itemInfoByID2 = ItemManager.GetInstance().GetItemInfoByID(compoundInfoBySrcWeaponID.elems[0].item_id);
-							if (null == itemInfoByID2)
+							ItemTypeInfo materialInfo = ItemManager.GetInstance().GetItemInfoByID(compoundInfoBySrcWeaponID.elems[0].item_id);
+							if (null == materialInfo)
 							{
 								return;
 							}
-							int itemCount = ItemManager.GetInstance().GetItemCount(itemInfoByID2.type_idx);
+							int itemCount = ItemManager.GetInstance().GetItemCount(materialInfo.type_idx);
 							if (itemCount > 0)
 							{
-								ItemManager.GetInstance().GetItemIcon(this.ComWeapenTexFlag[num], "havenreel");
+								ItemManager.GetInstance().GetItemIcon(this.ComWeapenTexFlag[slotIndex], "havenreel");
 							}
 						}
 					}
-					num++;
+					slotIndex++;
 				}
 			}
 			else
@@ -1037,63 +1035,63 @@ namespace ly.ui
 						}
 					}
 				}
-				int num3 = 0;
-				int num4 = 0;
+				int groupIndex = 0;
+				int slotIndex = 0;
 				int end = 6 * UIStrengthenWindow.ComWeapenState;
 				if (UIStrengthenWindow.ComWeapenState == 1)
 				{
-					num4 = 0;
+					slotIndex = 0;
 				}
 				else if (UIStrengthenWindow.ComWeapenState == 2)
 				{
-					num4 = 6;
+					slotIndex = 6;
 				}
-				while (num4 < end)
+				while (slotIndex < end)
 				{
 					if (UIStrengthenWindow.ComWeapenState == 2)
 					{
-						num3 = num4 - 6;
+						groupIndex = slotIndex - 6;
 					}
 					else
 					{
-						num3 = num4;
+						groupIndex = slotIndex;
 					}
-					this.ComWeapenTexFlag[num4].mainTexture = null;
-					ItemManager.SetItemAt(this.ComPlayerItems[num4], group[num3]);
-					if (null != group[num3])
+					this.ComWeapenTexFlag[slotIndex].mainTexture = null;
+					ItemManager.SetItemAt(this.ComPlayerItems[slotIndex], group[groupIndex]);
+					if (null != group[groupIndex])
 					{
-						ItemTypeInfo itemInfoByID = ItemManager.GetInstance().GetItemInfoByID(group[num3].type_idx);
+						ItemTypeInfo itemInfoByID = ItemManager.GetInstance().GetItemInfoByID(group[groupIndex].type_idx);
 						// This branch labels slots with item_level. The branch above uses
 						// need_level.
-						string text2 = string.Format("{0}{1}[-]", ItemManager.GetInstance().GetItemNameColorByQuality(itemInfoByID.quality), itemInfoByID.item_level);
-						this.ComWeapenLevelFlag[num4].text = text2;
-						ItemCompoundInfo compoundInfoBySrcWeaponID = ItemManager.GetInstance().GetCompoundInfoBySrcWeaponID(group[num3].type_idx);
+						string levelText = string.Format("{0}{1}[-]", ItemManager.GetInstance().GetItemNameColorByQuality(itemInfoByID.quality), itemInfoByID.item_level);
+						this.ComWeapenLevelFlag[slotIndex].text = levelText;
+						ItemCompoundInfo compoundInfoBySrcWeaponID = ItemManager.GetInstance().GetCompoundInfoBySrcWeaponID(group[groupIndex].type_idx);
 						if (compoundInfoBySrcWeaponID != null)
 						{
-							ItemTypeInfo itemInfoByID2 = ItemManager.GetInstance().GetItemInfoByID(compoundInfoBySrcWeaponID.elems[0].item_id);
-							if (null == itemInfoByID2)
+							ItemTypeInfo materialInfo = ItemManager.GetInstance().GetItemInfoByID(compoundInfoBySrcWeaponID.elems[0].item_id);
+							if (null == materialInfo)
 							{
 								return;
 							}
-							int itemCount2 = ItemManager.GetInstance().GetItemCount(itemInfoByID2.type_idx);
-							if (itemCount2 > 0)
+							int itemCount = ItemManager.GetInstance().GetItemCount(materialInfo.type_idx);
+							if (itemCount > 0)
 							{
-								ItemManager.GetInstance().GetItemIcon(this.ComWeapenTexFlag[num4], "havenreel");
+								ItemManager.GetInstance().GetItemIcon(this.ComWeapenTexFlag[slotIndex], "havenreel");
 								if (UIStrengthenWindow.preComIndex == 0)
 								{
 									if (UIStrengthenWindow.ComWeapenState == 1)
 									{
-										UIStrengthenWindow.preComIndex = num3;
+										UIStrengthenWindow.preComIndex = groupIndex;
 									}
 									else if (UIStrengthenWindow.ComWeapenState == 2)
 									{
-										UIStrengthenWindow.preComIndex = num3 + 6;
+										UIStrengthenWindow.preComIndex = groupIndex + 6;
 									}
 								}
 							}
 						}
 					}
-					num4++;
+					slotIndex++;
 				}
 			}
 			// Shows the marker only for a real selection. -1 means none.
@@ -1178,29 +1176,29 @@ namespace ly.ui
 				{
 					// All six recipe rows are required. If one item type is unknown the method
 					// stops, and the result name stays empty.
-					ItemTypeInfo itemInfoByID = ItemManager.GetInstance().GetItemInfoByID(compoundInfoBySrcWeaponID.elems[i].item_id);
-					if (itemInfoByID == null)
+					ItemTypeInfo materialInfo = ItemManager.GetInstance().GetItemInfoByID(compoundInfoBySrcWeaponID.elems[i].item_id);
+					if (materialInfo == null)
 					{
 						return;
 					}
-					ItemManager.GetInstance().GetItemIcon(this.ComMaterialItemInfo[i].icon, itemInfoByID.icon);
-					string text = string.Format("{0}{1}[-]", ItemManager.GetInstance().GetItemNameColorByQuality(itemInfoByID.quality), itemInfoByID.name);
-					this.ComMaterialItemInfo[i].name.text = text;
+					ItemManager.GetInstance().GetItemIcon(this.ComMaterialItemInfo[i].icon, materialInfo.icon);
+					string nameText = string.Format("{0}{1}[-]", ItemManager.GetInstance().GetItemNameColorByQuality(materialInfo.quality), materialInfo.name);
+					this.ComMaterialItemInfo[i].name.text = nameText;
 					int item_amount = (int)compoundInfoBySrcWeaponID.elems[i].item_amount;
-					int itemCount = ItemManager.GetInstance().GetItemCount(itemInfoByID.type_idx);
-					string text2 = "";
+					int itemCount = ItemManager.GetInstance().GetItemCount(materialInfo.type_idx);
+					string countColor = "";
 					if (itemCount < item_amount)
 					{
-						text2 = "[ff0000]";
+						countColor = "[ff0000]";
 						this.mbEnoughMaterial = false;
 					}
 					// Shows owned/required. For example, owning 3 of 5 displays "3/5" with the
 					// owned count in red.
-					this.ComMaterialItemInfo[i].count.text = string.Format("{0}{1}[-]/{2}", text2, itemCount, item_amount);
-					ItemTypeInfo itemInfoByID2 = ItemManager.GetInstance().GetItemInfoByID(group[_selectParam].type_idx);
-					if (itemInfoByID2 != null && null != this.ComMaterialItemInfo[i].movebtn)
+					this.ComMaterialItemInfo[i].count.text = string.Format("{0}{1}[-]/{2}", countColor, itemCount, item_amount);
+					ItemTypeInfo srcWeaponInfo = ItemManager.GetInstance().GetItemInfoByID(group[_selectParam].type_idx);
+					if (srcWeaponInfo != null && null != this.ComMaterialItemInfo[i].movebtn)
 					{
-						this.ComMaterialItemInfo[i].movebtn.Param = itemInfoByID.instanceid;
+						this.ComMaterialItemInfo[i].movebtn.Param = materialInfo.instanceid;
 					}
 				}
 				// The result is looked up from the first material and the local actor's vocation.
@@ -1211,26 +1209,26 @@ namespace ly.ui
 					return;
 				}
 				this.mDstID = compoundInfoBySrcID.compound_id;
-				ItemTypeInfo itemInfoByID3 = ItemManager.GetInstance().GetItemInfoByID(compoundInfoBySrcID.compound_id);
-				if (itemInfoByID3 == null)
+				ItemTypeInfo dstWeaponInfo = ItemManager.GetInstance().GetItemInfoByID(compoundInfoBySrcID.compound_id);
+				if (dstWeaponInfo == null)
 				{
 					return;
 				}
-				string text3 = string.Format("{0}{1}[-]", ItemManager.GetInstance().GetItemNameColorByQuality(itemInfoByID3.quality), itemInfoByID3.name);
-				this.ComDstWeapenName.text = text3;
+				string dstName = string.Format("{0}{1}[-]", ItemManager.GetInstance().GetItemNameColorByQuality(dstWeaponInfo.quality), dstWeaponInfo.name);
+				this.ComDstWeapenName.text = dstName;
 				ItemObjectInfo item = ItemManager.GetInstance().GetItem(compoundInfoBySrcID.elems[1].item_id);
 				if (item != null)
 				{
 					// The result keeps the strengthen level of the source minus 5, floored at 0.
 					// Level 7 gives 2, and level 3 gives 0.
-					byte id = (byte)Mathf.Max((int)item.strengthen_up_level - 5, 0);
-					this.ComDstWeapenLevel.text = ItemManager.GetInstance().GetStrengthenNickNameByLevel(id);
+					byte dstLevel = (byte)Mathf.Max((int)item.strengthen_up_level - 5, 0);
+					this.ComDstWeapenLevel.text = ItemManager.GetInstance().GetStrengthenNickNameByLevel(dstLevel);
 				}
 				else
 				{
 					this.ComDstWeapenLevel.text = ItemManager.GetInstance().GetStrengthenNickNameByLevel(0);
 				}
-				ItemManager.GetInstance().GetItemIcon(this.ComDstWeapenTex, itemInfoByID3.icon);
+				ItemManager.GetInstance().GetItemIcon(this.ComDstWeapenTex, dstWeaponInfo.icon);
 			}
 		}
 
@@ -1543,44 +1541,43 @@ namespace ly.ui
 				return;
 			}
 			Actor localPlayer = Game.GetInstance().GetLocalPlayer();
-			uint num = 0U;
-			bool flag = true;
-			bool flag2 = true;
-			ItemObjectInfo[] array = group;
+			uint totalCost = 0U;
+			bool pageEmpty = true;
+			bool allMaxed = true;
 			ItemTypeInfo itemInfoByID;
 			ItemStrengthenInfo itemStrenthenInfo;
-			foreach (ItemObjectInfo itemObjectInfo in array)
+			foreach (ItemObjectInfo itemObjectInfo in group)
 			{
 				if (null != itemObjectInfo)
 				{
-					// flag stays true only if the page has no items. flag2 stays true only if
-					// every item is at level 50.
-					flag = false;
+					// pageEmpty stays true only if the page has no items. allMaxed stays true
+					// only if every item is at level 50.
+					pageEmpty = false;
 					if (itemObjectInfo.strengthen_up_level < 50)
 					{
-						flag2 = false;
+						allMaxed = false;
 						itemInfoByID = ItemManager.GetInstance().GetItemInfoByID(itemObjectInfo.type_idx);
 						itemStrenthenInfo = ItemManager.GetInstance().GetItemStrenthenInfo((int)localPlayer.ActorAttribute.vocation_type, (byte)(itemObjectInfo.strengthen_up_level + 1));
 						if (null != itemInfoByID && null != itemStrenthenInfo)
 						{
 							// Items whose type or table row is missing add nothing to the total.
-							num += itemStrenthenInfo.elems[(int)itemInfoByID.sub_type].cost_silver;
+							totalCost += itemStrenthenInfo.elems[(int)itemInfoByID.sub_type].cost_silver;
 						}
 					}
 				}
 			}
-			if (flag)
+			if (pageEmpty)
 			{
 				UINotifyMessageManager.GetInstance().ShowMessage(4U);
 				return;
 			}
-			if (flag2)
+			if (allMaxed)
 			{
 				UINotifyMessageManager.GetInstance().ShowMessage(5U);
 				return;
 			}
 			int silver = (int)localPlayer.ActorAttribute.silver;
-			if ((long)((ulong)num) > (long)silver)
+			if ((long)((ulong)totalCost) > (long)silver)
 			{
 				UINotifyMessageManager.GetInstance().ShowMessage(1U);
 				return;
@@ -1706,45 +1703,45 @@ namespace ly.ui
 			else
 			{
 				this.mPrePage = page;
-				ItemObjectInfo[] array = null;
+				ItemObjectInfo[] group = null;
 				// Cleared first, so an empty page leaves nothing selected and the panel is
 				// blanked.
 				this.mParam = null;
 				switch (page)
 				{
 				case 0:
-					array = ItemManager.GetInstance().GetGroup(ItemStorageType.ITEM_STORAGE_TYPE_CHAR_EQUIPMENT);
-					if (null != array)
+					group = ItemManager.GetInstance().GetGroup(ItemStorageType.ITEM_STORAGE_TYPE_CHAR_EQUIPMENT);
+					if (null != group)
 					{
 						for (int i = 0; i < this.refe.Length; i++)
 						{
-							int num = this.refe[i];
-							if (null != array[num])
+							int slot = this.refe[i];
+							if (null != group[slot])
 							{
-								if (!(null != this.PlayerItems[num].udo))
+								if (!(null != this.PlayerItems[slot].udo))
 								{
 									break;
 								}
-								this.mParam = this.PlayerItems[num].udo.Param;
+								this.mParam = this.PlayerItems[slot].udo.Param;
 								break;
 							}
 						}
 					}
 					break;
 				case 1:
-					array = ItemManager.GetInstance().GetGroup(ItemStorageType.ITEM_STORAGE_TYPE_PET_EQUIPMENT);
-					if (null != array)
+					group = ItemManager.GetInstance().GetGroup(ItemStorageType.ITEM_STORAGE_TYPE_PET_EQUIPMENT);
+					if (null != group)
 					{
 						for (int j = 0; j < 6; j++)
 						{
-							int num2 = this.refe[j];
-							if (null != array[num2])
+							int slot = this.refe[j];
+							if (null != group[slot])
 							{
-								if (!(null != this.PetItems[num2].udo))
+								if (!(null != this.PetItems[slot].udo))
 								{
 									break;
 								}
-								this.mParam = this.PetItems[num2].udo.Param;
+								this.mParam = this.PetItems[slot].udo.Param;
 								break;
 							}
 						}
@@ -1916,12 +1913,12 @@ namespace ly.ui
 			int count = this.mReelItems.Count;
 			// Rounds up. For example, 17 scrolls give 2 pages, 32 give 2, and 0 gives 1 after the
 			// check below.
-			int num = (count % 16 == 0) ? (count / 16) : (count / 16 + 1);
-			if (num == 0)
+			int pageCount = (count % 16 == 0) ? (count / 16) : (count / 16 + 1);
+			if (pageCount == 0)
 			{
-				num = 1;
+				pageCount = 1;
 			}
-			return num;
+			return pageCount;
 		}
 
 		/// <summary>
@@ -1936,9 +1933,9 @@ namespace ly.ui
 			}
 				// 16 slots per page, 12 for example at... no: 2 pages give 32 slots. Slot index is
 				// page * 16 + position.
-				int num = 16 * maxPage;
-				this.mReelItemSlots = new ItemManager.ItemElem[num];
-			for (int i = 0; i < num; i++)
+				int slotCount = 16 * maxPage;
+				this.mReelItemSlots = new ItemManager.ItemElem[slotCount];
+			for (int i = 0; i < slotCount; i++)
 			{
 				this.mReelItemSlots[i] = new ItemManager.ItemElem();
 			}
@@ -1950,32 +1947,32 @@ namespace ly.ui
 					{
 						if (null != this.mItemPrefab)
 						{
-							GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(this.mItemPrefab);
-							gameObject.name = "Item" + k;
-							gameObject.transform.parent = this.mBagPageObjs[j].transform;
-							gameObject.transform.localScale = Vector3.one;
-							Vector3 localPosition = gameObject.transform.localPosition;
+							GameObject itemObject = (GameObject)UnityEngine.Object.Instantiate(this.mItemPrefab);
+							itemObject.name = "Item" + k;
+							itemObject.transform.parent = this.mBagPageObjs[j].transform;
+							itemObject.transform.localScale = Vector3.one;
+							Vector3 localPosition = itemObject.transform.localPosition;
 							localPosition.z = 0f;
-							gameObject.transform.localPosition = localPosition;
-							int num2 = j * 16 + k;
-							this.mReelItemSlots[num2].udo = gameObject.GetComponent<UIMyDragObject>();
-							if (null != this.mReelItemSlots[num2].udo)
+							itemObject.transform.localPosition = localPosition;
+							int slotIndex = j * 16 + k;
+							this.mReelItemSlots[slotIndex].udo = itemObject.GetComponent<UIMyDragObject>();
+							if (null != this.mReelItemSlots[slotIndex].udo)
 							{
-								this.mReelItemSlots[num2].udo.Target = this.mBagPropObj.transform;
-								this.mReelItemSlots[num2].udo.Param.index = (ushort)num2;
-								this.mReelItemSlots[num2].udo.OnClickCallBack = new UIMyDragObject.deleOnClick(this.OnClickReelBagItem);
+								this.mReelItemSlots[slotIndex].udo.Target = this.mBagPropObj.transform;
+								this.mReelItemSlots[slotIndex].udo.Param.index = (ushort)slotIndex;
+								this.mReelItemSlots[slotIndex].udo.OnClickCallBack = new UIMyDragObject.deleOnClick(this.OnClickReelBagItem);
 							}
-							this.mReelItemSlots[num2].us = gameObject.GetComponentInChildren<UISprite>();
-							if (null != this.mReelItemSlots[num2].us)
+							this.mReelItemSlots[slotIndex].us = itemObject.GetComponentInChildren<UISprite>();
+							if (null != this.mReelItemSlots[slotIndex].us)
 							{
-								this.mReelItemSlots[num2].us.spriteName = ItemManager.ItemUnLockName;
+								this.mReelItemSlots[slotIndex].us.spriteName = ItemManager.ItemUnLockName;
 							}
-							this.mReelItemSlots[num2].tex = gameObject.GetComponentInChildren<UITexture>();
-							if (null != this.mReelItemSlots[num2].tex)
+							this.mReelItemSlots[slotIndex].tex = itemObject.GetComponentInChildren<UITexture>();
+							if (null != this.mReelItemSlots[slotIndex].tex)
 							{
-								this.mReelItemSlots[num2].tex.gameObject.SetActive(false);
+								this.mReelItemSlots[slotIndex].tex.gameObject.SetActive(false);
 							}
-							this.mReelItemSlots[num2].label = gameObject.GetComponentInChildren<UILabel>();
+							this.mReelItemSlots[slotIndex].label = itemObject.GetComponentInChildren<UILabel>();
 						}
 					}
 					// Lays the page out again after its children were added.
@@ -2023,9 +2020,9 @@ namespace ly.ui
 				return;
 			}
 			List<ItemTypeInfo> reelItemsByLevelAndSubType = dbItem.GetReelItemsByLevelAndSubType(this.mCurReelPlayerOrPet, this.mCurReelLevel);
-			for (ushort num = 0; num < reelItemsByLevelAndSubType.Count; num += 1)
+			for (ushort i = 0; i < reelItemsByLevelAndSubType.Count; i += 1)
 			{
-				ItemManager.GetInstance().GetItemIcon(this.mReelEquipItems[(int)num].icon, reelItemsByLevelAndSubType[(int)num].icon);
+				ItemManager.GetInstance().GetItemIcon(this.mReelEquipItems[(int)i].icon, reelItemsByLevelAndSubType[(int)i].icon);
 			}
 		}
 
@@ -2036,15 +2033,15 @@ namespace ly.ui
 		{
 			int count = this.mReelItems.Count;
 			int length = this.mReelItemSlots.GetLength(0);
-			for (ushort num = 0; num < length; num += 1)
+			for (ushort i = 0; i < length; i += 1)
 			{
-				if ((int)num < count)
+				if ((int)i < count)
 				{
-					ItemManager.SetItemAt(this.mReelItemSlots[(int)num], this.mReelItems[(int)num]);
+					ItemManager.SetItemAt(this.mReelItemSlots[(int)i], this.mReelItems[(int)i]);
 				}
 				else
 				{
-					ItemManager.SetItemAt(this.mReelItemSlots[(int)num], null);
+					ItemManager.SetItemAt(this.mReelItemSlots[(int)i], null);
 				}
 			}
 		}
@@ -2095,17 +2092,17 @@ namespace ly.ui
 			{
 				return;
 			}
-			byte b = 0;
+			byte freeEntry = 0;
 			// Looks for the first free entry among four. A free entry holds id 0.
-			for (byte b2 = 0; b2 < 4; b2 += 1)
+			for (byte entry = 0; entry < 4; entry += 1)
 			{
-				if (this.mSelectedReelIdList[(int)b2] == 0U)
+				if (this.mSelectedReelIdList[(int)entry] == 0U)
 				{
-					b = b2;
+					freeEntry = entry;
 					break;
 				}
 			}
-			if (b > 3)
+			if (freeEntry > 3)
 			{
 				UINotifyMessageManager.GetInstance().ShowMessage("已经选择了4 个");
 				return;
@@ -2117,23 +2114,23 @@ namespace ly.ui
 			{
 				return;
 			}
-			this.mSelectedReelIdList[(int)b] = itemObjectInfo.type_idx;
-			ItemManager.GetInstance().GetItemIcon(this.ReelHavenSelectInfo[(int)b].icon, itemInfoByID.icon);
+			this.mSelectedReelIdList[(int)freeEntry] = itemObjectInfo.type_idx;
+			ItemManager.GetInstance().GetItemIcon(this.ReelHavenSelectInfo[(int)freeEntry].icon, itemInfoByID.icon);
 			// Empties the bag slot of the scroll just placed in a selection entry.
 			ItemManager.SetItemAt(this.mReelItemSlots[(int)this.ReelPropPopUpDlg.Param.callbackVar1], null);
 		}
 
 		protected void OnClickHavenSelectReel(UIButton caller)
 		{
-			byte b = (byte)caller.Param;
-			uint num = this.mSelectedReelIdList[(int)b];
+			byte entry = (byte)caller.Param;
+			uint reelId = this.mSelectedReelIdList[(int)entry];
 			ItemManager instance = ItemManager.GetInstance();
-			ItemTypeInfo itemInfoByID = instance.GetItemInfoByID(num);
+			ItemTypeInfo itemInfoByID = instance.GetItemInfoByID(reelId);
 			if (null == itemInfoByID)
 			{
 				return;
 			}
-			if (this.mSelectedReelIdList[(int)b] != 0U)
+			if (this.mSelectedReelIdList[(int)entry] != 0U)
 			{
 				if (null == this.SelectedReelPropPopUpDlg)
 				{
@@ -2142,9 +2139,9 @@ namespace ly.ui
 				if (null != this.SelectedReelPropPopUpDlg)
 				{
 					this.SelectedReelPropPopUpDlg.Param.group = 3;
-					this.SelectedReelPropPopUpDlg.Param.id = (uint)b;
+					this.SelectedReelPropPopUpDlg.Param.id = (uint)entry;
 					this.SelectedReelPropPopUpDlg.Param.index = ushort.MaxValue;
-					this.SelectedReelPropPopUpDlg.Param.callbackVar1 = b;
+					this.SelectedReelPropPopUpDlg.Param.callbackVar1 = entry;
 					this.SelectedReelPropPopUpDlg.CallerPos = caller.transform.position;
 					BoxCollider component = caller.GetComponent<BoxCollider>();
 					if (null != component)
@@ -2168,26 +2165,26 @@ namespace ly.ui
 			{
 				this.ReelPropPopUpDlg.Hide();
 			}
-			byte b = (byte)param;
-			uint num = this.mSelectedReelIdList[(int)b];
+			byte entry = (byte)param;
+			uint reelId = this.mSelectedReelIdList[(int)entry];
 			ItemManager instance = ItemManager.GetInstance();
-			ItemTypeInfo itemInfoByID = instance.GetItemInfoByID(num);
+			ItemTypeInfo itemInfoByID = instance.GetItemInfoByID(reelId);
 			if (null == itemInfoByID)
 			{
 				return;
 			}
 			// Frees the entry, then puts back every bag slot whose scroll type matches the removed
 			// id.
-			this.mSelectedReelIdList[(int)b] = 0U;
-			ItemManager.GetInstance().GetItemIcon(this.ReelHavenSelectInfo[(int)b].icon, (string)null);
+			this.mSelectedReelIdList[(int)entry] = 0U;
+			ItemManager.GetInstance().GetItemIcon(this.ReelHavenSelectInfo[(int)entry].icon, (string)null);
 			for (int i = 0; i < this.mReelItems.Count; i++)
 			{
 				if (null == this.mReelItems[i])
 				{
 					break;
 				}
-				ItemTypeInfo itemInfoByID2 = instance.GetItemInfoByID(this.mReelItems[i].type_idx);
-				if (itemInfoByID2.type_idx == num)
+				ItemTypeInfo bagReelInfo = instance.GetItemInfoByID(this.mReelItems[i].type_idx);
+				if (bagReelInfo.type_idx == reelId)
 				{
 					ItemManager.SetItemAt(this.mReelItemSlots[i], this.mReelItems[i]);
 				}
@@ -2263,22 +2260,22 @@ namespace ly.ui
 			{
 				return;
 			}
-			byte b = (byte)caller.Param;
+			byte index = (byte)caller.Param;
 			DBItem dbItem = DBManager.GetInstance().GetDB<DBItem>();
 			if (null == dbItem)
 			{
 				return;
 			}
 			List<ItemTypeInfo> reelItemsByLevelAndSubType = dbItem.GetReelItemsByLevelAndSubType(this.mCurReelPlayerOrPet, this.mCurReelLevel);
-			this.mDstReelID = reelItemsByLevelAndSubType[(int)b].type_idx;
+			this.mDstReelID = reelItemsByLevelAndSubType[(int)index].type_idx;
 		}
 
 		protected void OnClickReelReelChangeButton()
 		{
 			ReqDrawingExchange reqDrawingExchange = new ReqDrawingExchange();
-			for (byte b = 0; b < 4; b += 1)
+			for (byte entry = 0; entry < 4; entry += 1)
 			{
-				uint reelId = this.mSelectedReelIdList[(int)b];
+				uint reelId = this.mSelectedReelIdList[(int)entry];
 			}
 			reqDrawingExchange.dst_type_idx = this.mDstReelID;
 			Net.NetClient.GetInstance().SendData(reqDrawingExchange.ToBin());
