@@ -82,9 +82,9 @@ namespace ly
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SendReqOnlineCharList(uint page_index)
         {
-            ReqOnlineCharList list = new ReqOnlineCharList();
-            list.page_index = page_index;
-            NetClient.GetInstance().SendData(list.ToBin());
+            ReqOnlineCharList req = new ReqOnlineCharList();
+            req.page_index = page_index;
+            NetClient.GetInstance().SendData(req.ToBin());
         }
 
         public List<NotifyOnlineCharInfo> PrivatePlayers
@@ -124,16 +124,16 @@ namespace ly
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddPrivateMsg(RepChat msg)
         {
-            List<RepChat> item;
+            List<RepChat> msgList;
             ulong key = SessionIdOfPrivateChat(msg);
-            if (!this.dictWithPrivateMsg.TryGetValue(key, out item))
+            if (!this.dictWithPrivateMsg.TryGetValue(key, out msgList))
             {
-                item = new List<RepChat>();
-                this.dictWithPrivateMsg.Add(key, item);
+                msgList = new List<RepChat>();
+                this.dictWithPrivateMsg.Add(key, msgList);
             }
-            if (!item.Contains(msg))
+            if (!msgList.Contains(msg))
             {
-                item.Add(msg);
+                msgList.Add(msg);
             }
         }
 
@@ -183,8 +183,8 @@ namespace ly
         public static string WrapText2VoiceFormat(string text, double timeinterval)
         {
             DateTime now = DateTime.Now;
-            string str = string.Format("{0:D4}{1:D2}{2:D2}{3:D2}{4:D2}{5:D2}", new object[] { now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second });
-            string filename = voice_root_name + "/" + Game.GetInstance().LocalPlayerID.obj_idx + "_" + str + ".spx";
+            string timestamp = string.Format("{0:D4}{1:D2}{2:D2}{3:D2}{4:D2}{5:D2}", new object[] { now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second });
+            string filename = voice_root_name + "/" + Game.GetInstance().LocalPlayerID.obj_idx + "_" + timestamp + ".spx";
             StringBuilder builder = new StringBuilder();
             builder.AppendFormat("#v<{0},{1},{2:f1}''>", text, filename, timeinterval);
             return builder.ToString();
@@ -216,8 +216,8 @@ namespace ly
                     }
                     else if (((startIndex + 7) < length) && (text[startIndex + 7] == ']') && (NGUITools.EncodeColor(NGUITools.ParseColor(text, startIndex + 1)) == text.Substring(startIndex + 1, 6).ToUpper()))
                     {
-                        string str = "<font color=#" + text.Substring(startIndex + 1, 6).ToUpper() + ">";
-                        builder.Append(str);
+                        string fontTag = "<font color=#" + text.Substring(startIndex + 1, 6).ToUpper() + ">";
+                        builder.Append(fontTag);
                         startIndex += 7;
                     }
                     else
@@ -230,17 +230,17 @@ namespace ly
                     bool found = false;
                     if ((startIndex + 4) < length)
                     {
-                        string str4 = text.Substring(startIndex + 1, 4);
+                        string browCode = text.Substring(startIndex + 1, 4);
                         for (int j = 0; j < 30; j++)
                         {
-                            string str5 = string.Format("br{0:D2}", j);
-                            if (!str4.Equals(str5))
+                            string browName = string.Format("br{0:D2}", j);
+                            if (!browCode.Equals(browName))
                             {
                                 continue;
                             }
-                            string str6 = "chat_brows/" + str4;
-                            string str7 = "<img src='" + str6 + "'>";
-                            builder.Append(str7);
+                            string browPath = "chat_brows/" + browCode;
+                            string imgTag = "<img src='" + browPath + "'>";
+                            builder.Append(imgTag);
                             startIndex += 4;
                             found = true;
                             break;
@@ -253,24 +253,24 @@ namespace ly
                 }
                 else if (ch == '#')
                 {
-                    int num5 = startIndex + 1;
-                    if (num5 < length)
+                    int codeIndex = startIndex + 1;
+                    if (codeIndex < length)
                     {
-                        switch (text[num5])
+                        switch (text[codeIndex])
                         {
                             case 'l':
-                                if (((num5 + 1) < length) && (text[num5 + 1] == '<'))
+                                if (((codeIndex + 1) < length) && (text[codeIndex + 1] == '<'))
                                 {
-                                    for (int i = num5 + 2; i < length; i++)
+                                    for (int i = codeIndex + 2; i < length; i++)
                                     {
                                         if (text[i] == '>')
                                         {
-                                            int num8 = (i - num5) + 1;
-                                            string str9 = text.Substring(num5 + 2, i - (num5 + 2));
+                                            int linkLength = (i - codeIndex) + 1;
+                                            string href = text.Substring(codeIndex + 2, i - (codeIndex + 2));
                                             builder.Append("<a href='");
-                                            AppendHtmlEscaped(builder, str9, true);
+                                            AppendHtmlEscaped(builder, href, true);
                                             builder.Append("'>");
-                                            startIndex += num8;
+                                            startIndex += linkLength;
                                             break;
                                         }
                                     }
@@ -294,43 +294,43 @@ namespace ly
 
                             case 'v':
                             {
-                                int num9 = text.IndexOf('>', startIndex + 1);
-                                if (num9 < startIndex + 3)
+                                int closeIndex = text.IndexOf('>', startIndex + 1);
+                                if (closeIndex < startIndex + 3)
                                 {
                                     break;
                                 }
-                                string s = text.Substring(startIndex + 3, (num9 - startIndex) - 3);
-                                string[] strArray2 = s.Split(new char[] { ',' });
-                                if (strArray2.Length < 3)
+                                string voice = text.Substring(startIndex + 3, (closeIndex - startIndex) - 3);
+                                string[] voiceFields = voice.Split(new char[] { ',' });
+                                if (voiceFields.Length < 3)
                                 {
                                     break;
                                 }
-                                startIndex += num9 - startIndex;
-                                string str11 = strArray2[1];
-                                int index = str11.IndexOf('/');
-                                int num12 = str11.IndexOf('_');
-                                if (num12 <= index)
+                                startIndex += closeIndex - startIndex;
+                                string filename = voiceFields[1];
+                                int slashIndex = filename.IndexOf('/');
+                                int underscoreIndex = filename.IndexOf('_');
+                                if (underscoreIndex <= slashIndex)
                                 {
                                     break;
                                 }
-                                string str13 = str11.Substring(index + 1, (num12 - index) - 1);
+                                string senderText = filename.Substring(slashIndex + 1, (underscoreIndex - slashIndex) - 1);
                                 uint senderIdx;
-                                if (!uint.TryParse(str13, out senderIdx))
+                                if (!uint.TryParse(senderText, out senderIdx))
                                 {
                                     break;
                                 }
                                 builder.Append("<a href='");
                                 builder.Append("3,");
-                                AppendHtmlEscaped(builder, s, true);
+                                AppendHtmlEscaped(builder, voice, true);
                                 builder.Append("'>");
                                 uint obj_idx = Game.GetInstance().LocalPlayerID.obj_idx;
-                                int num14 = (senderIdx != obj_idx) ? 1 : 0;
-                                builder.Append(string.Format("<img src='chat_brows/gantan'>", num14));
+                                int fromOther = (senderIdx != obj_idx) ? 1 : 0;
+                                builder.Append(string.Format("<img src='chat_brows/gantan'>", fromOther));
                                 builder.Append("<a>");
                                 builder.Append("<font color=#FFFFFF>");
-                                AppendHtmlEscaped(builder, strArray2[2], false);
+                                AppendHtmlEscaped(builder, voiceFields[2], false);
                                 builder.Append("</font>");
-                                startIndex += num9 - startIndex;
+                                startIndex += closeIndex - startIndex;
                                 break;
                             }
                         }
@@ -508,8 +508,8 @@ namespace ly
             {
                 while (enumerator.MoveNext())
                 {
-                    RepChat current = enumerator.Current;
-                    this.HandleMessage(current);
+                    RepChat record = enumerator.Current;
+                    this.HandleMessage(record);
                 }
             }
         }
@@ -590,20 +590,20 @@ namespace ly
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SendMsg(string text)
         {
-            Vector2 vector;
+            Vector2 limit;
             text = text.Trim();
             if (text.Length < 1)
             {
                 return;
             }
-            if (this.mChannelTimeLimit.TryGetValue(this.mChatchannel, out vector))
+            if (this.mChannelTimeLimit.TryGetValue(this.mChatchannel, out limit))
             {
-                float x = vector.x;
-                float y = vector.y;
+                float interval = limit.x;
+                float lastTime = limit.y;
                 float time = Time.time;
-                if ((time - y) >= x)
+                if ((time - lastTime) >= interval)
                 {
-                    this.mChannelTimeLimit[this.mChatchannel] = new Vector2(x, time);
+                    this.mChannelTimeLimit[this.mChatchannel] = new Vector2(interval, time);
                 }
                 else
                 {
@@ -634,12 +634,12 @@ namespace ly
                 byte[] bytes = Encoding.UTF8.GetBytes(this.mWhisperName);
                 if (bytes.Length != 0x19)
                 {
-                    byte[] buffer2 = new byte[0x19];
-                    for (int i = 0; (i < buffer2.Length) && (i < bytes.Length); i++)
+                    byte[] paddedName = new byte[0x19];
+                    for (int i = 0; (i < paddedName.Length) && (i < bytes.Length); i++)
                     {
-                        buffer2[i] = bytes[i];
+                        paddedName[i] = bytes[i];
                     }
-                    bytes = buffer2;
+                    bytes = paddedName;
                 }
                 chat.receiver_name = bytes;
                 RepChat rep = new RepChat();
@@ -660,9 +660,9 @@ namespace ly
                 UINotifyMessageManager.GetInstance().ShowMessage("系统频道下不能发言");
                 return;
             }
-            byte[] buffer = Encoding.UTF8.GetBytes(text);
-            chat.txt_size = (ushort) buffer.Length;
-            chat.chat_txt = buffer;
+            byte[] txtBytes = Encoding.UTF8.GetBytes(text);
+            chat.txt_size = (ushort) txtBytes.Length;
+            chat.chat_txt = txtBytes;
             NetClient.GetInstance().SendData(chat.ToBin());
         }
 
