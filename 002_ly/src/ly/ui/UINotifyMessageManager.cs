@@ -128,10 +128,10 @@ namespace ly.ui
                     }
                     // Uses the platform byte order of BitConverter, so the server must write
                     // integers in that order.
-                    int num5 = BitConverter.ToInt32(param, srcOffset);
+                    int intValue = BitConverter.ToInt32(param, srcOffset);
                     srcOffset += 4;
                     textByID = textByID.Remove(index, 2);
-                    textByID = textByID.Insert(index, num5.ToString());
+                    textByID = textByID.Insert(index, intValue.ToString());
                     continue;
                 }
                 if (param[srcOffset] != 2)
@@ -145,20 +145,20 @@ namespace ly.ui
                     Debug.LogError(string.Format("UINotifyMessageManager Error String Length at [{0}] is out of range[{1}]", srcOffset, length));
                     return textByID;
                 }
-                ushort dstOffset = BitConverter.ToUInt16(param, srcOffset);
+                ushort strLength = BitConverter.ToUInt16(param, srcOffset);
                 srcOffset += 2;
                 // A zero length is rejected, and so is any string whose last byte would fall past
                 // the end. With srcOffset 3, length 2 and a buffer of 5, the last byte is at index
                 // 4, which is accepted.
-                if ((dstOffset <= 0) || (((srcOffset + dstOffset) - 1) >= length))
+                if ((strLength <= 0) || (((srcOffset + strLength) - 1) >= length))
                 {
-                    Debug.LogError(string.Format("UINotifyMessageManager Error String Length val[{0}] is out of range[{1}]", dstOffset, length));
+                    Debug.LogError(string.Format("UINotifyMessageManager Error String Length val[{0}] is out of range[{1}]", strLength, length));
                     return textByID;
                 }
-                string str2 = Encoding.UTF8.GetString(param, srcOffset, dstOffset);
+                string strValue = Encoding.UTF8.GetString(param, srcOffset, strLength);
                 textByID = textByID.Remove(index, 2);
-                textByID = textByID.Insert(index, str2);
-                srcOffset += dstOffset;
+                textByID = textByID.Insert(index, strValue);
+                srcOffset += strLength;
             }
             return textByID;
         }
@@ -234,14 +234,14 @@ namespace ly.ui
             UnityEngine.Object original = Resources.Load("UI/UIMessageNotify");
             if (original != null)
             {
-                GameObject obj2 = UnityEngine.Object.Instantiate(original) as GameObject;
-                if (obj2 != null)
+                GameObject messageObj = UnityEngine.Object.Instantiate(original) as GameObject;
+                if (messageObj != null)
                 {
-                    UINotifyMessage me = obj2.GetComponentInChildren<UINotifyMessage>();
-                    obj2.transform.parent = UIManager.GetInstance().UIMain.Root.transform;
-                    obj2.transform.localPosition = new Vector3(0f, 0f, -300f);
-                    obj2.transform.localScale = new Vector3(1f, 1f, 1f);
-                    obj2.layer = UIManager.GetInstance().UIMain.Root.gameObject.layer;
+                    UINotifyMessage me = messageObj.GetComponentInChildren<UINotifyMessage>();
+                    messageObj.transform.parent = UIManager.GetInstance().UIMain.Root.transform;
+                    messageObj.transform.localPosition = new Vector3(0f, 0f, -300f);
+                    messageObj.transform.localScale = new Vector3(1f, 1f, 1f);
+                    messageObj.layer = UIManager.GetInstance().UIMain.Root.gameObject.layer;
                     // The spacing used by AdjustMessagePosition is taken from the child's local y
                     // in the prefab, and the latest spawn overwrites it.
                     this.mMessageHeight = me.transform.localPosition.y;
@@ -266,20 +266,20 @@ namespace ly.ui
                 UnityEngine.Object original = Resources.Load("UI/UIMessageScrollNotify");
                 if (original != null)
                 {
-                    GameObject obj2 = UnityEngine.Object.Instantiate(original) as GameObject;
-                    if (obj2 != null)
+                    GameObject scrollObj = UnityEngine.Object.Instantiate(original) as GameObject;
+                    if (scrollObj != null)
                     {
-                        this.ScrollMessage = obj2.GetComponentInChildren<UINotifyScrollMessage>();
-                        obj2.transform.parent = UIManager.GetInstance().UIMain.Root.transform;
+                        this.ScrollMessage = scrollObj.GetComponentInChildren<UINotifyScrollMessage>();
+                        scrollObj.transform.parent = UIManager.GetInstance().UIMain.Root.transform;
                         // For screens wider than 4:3 the inner "Root" is enlarged by 1.25.
                         if ((Screen.width * 3) > (Screen.height * 4))
                         {
-                            Transform transform = obj2.transform.Find("Root");
+                            Transform transform = scrollObj.transform.Find("Root");
                             transform.localScale = new Vector3(1.25f, 1.25f, 1f);
                         }
-                        obj2.transform.localPosition = new Vector3(0f, 250f, -30f);
-                        obj2.transform.localScale = new Vector3(1f, 1f, 1f);
-                        obj2.layer = UIManager.GetInstance().UIMain.Root.gameObject.layer;
+                        scrollObj.transform.localPosition = new Vector3(0f, 250f, -30f);
+                        scrollObj.transform.localScale = new Vector3(1f, 1f, 1f);
+                        scrollObj.layer = UIManager.GetInstance().UIMain.Root.gameObject.layer;
                         this.ScrollMessage.FinishDisplayCallback += new UINotifyScrollMessage.deleFinishDisplay(this.FinishScrollMessageCallback);
                     }
                 }

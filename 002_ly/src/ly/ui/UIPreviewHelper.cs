@@ -18,22 +18,21 @@ namespace ly.ui
         /// <summary>
         /// Load callback; userData carries the asset name passed in LoadPrefab.
         /// </summary>
-        private void _Loaded(string name, AssetBundle bundle, UnityEngine.Object obj, object userData)
+        private void _Loaded(string name, AssetBundle bundle, UnityEngine.Object asset, object userData)
         {
-            UnityEngine.Object obj2 = obj;
-            if (obj2 == null)
+            if (asset == null)
             {
                 Debug.LogError("加载文件失败:" + name);
                 return;
             }
             // The instance is given to the preview, and a failed cast to GameObject would fail
             // later on the GetComponent call.
-            GameObject obj3 = Object.Instantiate(obj2) as GameObject;
+            GameObject instance = Object.Instantiate(asset) as GameObject;
 
-            AnimationController ani = obj3.GetComponent<AnimationController>();
+            AnimationController ani = instance.GetComponent<AnimationController>();
             if (ani == null)
             {
-                ani = obj3.AddComponent<AnimationController>();
+                ani = instance.AddComponent<AnimationController>();
             }
 
             // The AnimationController always ends up destroyed here, whether it was found or just
@@ -43,10 +42,10 @@ namespace ly.ui
                 Object.Destroy(ani);
             }
             
-            PreviewTexture.SetGameObject(obj3);
+            PreviewTexture.SetGameObject(instance);
             // A preview copy of the player keeps no LocalPlayer, and its text meshes are cleared
             // before that component goes.
-            LocalPlayer player = obj3.GetComponent<LocalPlayer>();
+            LocalPlayer player = instance.GetComponent<LocalPlayer>();
             if (null != player)
             {
                 player.ClearTextMesh();
