@@ -87,84 +87,84 @@ namespace ly.ui
                 }
                 if (null != this.ActivityRewardObject)
                 {
-                    GameObject obj2 = (GameObject) UnityEngine.Object.Instantiate(this.ActivityRewardObject);
-                    obj2.name = "Item";
-                    obj2.transform.parent = this.mPageItems[page].Root;
-                    obj2.transform.localScale = Vector3.one;
-                    Vector3 zero = Vector3.zero;
-                    zero.z = -1f;
-                    obj2.transform.localPosition = zero;
-                    obj2.layer = LayerMask.NameToLayer("UI");
+                    GameObject itemObj = (GameObject) UnityEngine.Object.Instantiate(this.ActivityRewardObject);
+                    itemObj.name = "Item";
+                    itemObj.transform.parent = this.mPageItems[page].Root;
+                    itemObj.transform.localScale = Vector3.one;
+                    Vector3 localPos = Vector3.zero;
+                    localPos.z = -1f;
+                    itemObj.transform.localPosition = localPos;
+                    itemObj.layer = LayerMask.NameToLayer("UI");
                     // This check comes after the object has already been used, so it never guards
                     // the code above.
-                    if (null != obj2)
+                    if (null != itemObj)
                     {
-                        ActivityItemElem elem = new ActivityItemElem();
-                        elem.Root = obj2.transform;
-                        Transform transform = null;
-                        RewardItemElem elem2 = new RewardItemElem();
-                        elem2.Root = obj2.transform.Find("UIRewardItem");
-                        elem2.udo = elem2.Root.GetComponent<UIMyDragObject>();
-                        transform = elem2.Root.Find("ButtonDraw");
-                        elem2.ButtonDraw = transform.gameObject.GetComponent<UIImageButton>();
-                        elem2.LabelButton = transform.gameObject.GetComponentInChildren<UILabel>();
-                        transform = elem2.Root.Find("Label");
-                        elem2.Label = transform.gameObject.GetComponent<UILabel>();
-                        transform = elem2.Root.Find("Texture");
-                        elem2.Tex = transform.gameObject.GetComponent<UITexture>();
-                        transform = elem.Root.Find("LabelDes");
-                        elem.LabelDes = transform.gameObject.GetComponent<UILabel>();
-                        elem2.ButtonDraw.mOnClickBtnEx = (UIImageButton.OnClickBtnEx) Delegate.Combine(elem2.ButtonDraw.mOnClickBtnEx, new UIImageButton.OnClickBtnEx(this.OnClickDrawGiftButton));
-                        elem2.ButtonDraw.Param = gift.type_idx;
-                        elem2.udo.OnClickCallBack = (UIMyDragObject.deleOnClick) Delegate.Combine(elem2.udo.OnClickCallBack, new UIMyDragObject.deleOnClick(this.OnClickGiftItem));
-                        elem2.udo.CommonParam = gift.type_idx;
-                        elem.RewardItem = elem2;
-                        elem.RewardItem.Label.text = gift.name;
-                        elem.LabelDes.text = gift.description;
+                        ActivityItemElem activityElem = new ActivityItemElem();
+                        activityElem.Root = itemObj.transform;
+                        Transform child = null;
+                        RewardItemElem rewardElem = new RewardItemElem();
+                        rewardElem.Root = itemObj.transform.Find("UIRewardItem");
+                        rewardElem.udo = rewardElem.Root.GetComponent<UIMyDragObject>();
+                        child = rewardElem.Root.Find("ButtonDraw");
+                        rewardElem.ButtonDraw = child.gameObject.GetComponent<UIImageButton>();
+                        rewardElem.LabelButton = child.gameObject.GetComponentInChildren<UILabel>();
+                        child = rewardElem.Root.Find("Label");
+                        rewardElem.Label = child.gameObject.GetComponent<UILabel>();
+                        child = rewardElem.Root.Find("Texture");
+                        rewardElem.Tex = child.gameObject.GetComponent<UITexture>();
+                        child = activityElem.Root.Find("LabelDes");
+                        activityElem.LabelDes = child.gameObject.GetComponent<UILabel>();
+                        rewardElem.ButtonDraw.mOnClickBtnEx = (UIImageButton.OnClickBtnEx) Delegate.Combine(rewardElem.ButtonDraw.mOnClickBtnEx, new UIImageButton.OnClickBtnEx(this.OnClickDrawGiftButton));
+                        rewardElem.ButtonDraw.Param = gift.type_idx;
+                        rewardElem.udo.OnClickCallBack = (UIMyDragObject.deleOnClick) Delegate.Combine(rewardElem.udo.OnClickCallBack, new UIMyDragObject.deleOnClick(this.OnClickGiftItem));
+                        rewardElem.udo.CommonParam = gift.type_idx;
+                        activityElem.RewardItem = rewardElem;
+                        activityElem.RewardItem.Label.text = gift.name;
+                        activityElem.LabelDes.text = gift.description;
                         List<GiftItem> itemsByType = gift.GetItemsByType(2);
                         // Each item prefab has five fixed icon slots (UIBagItem0..4). Contents
                         // past the fifth of type 2 are never shown, and unused slots are hidden.
                         for (int i = 0; i < 5; i++)
                         {
-                            ItemElem elem3 = new ItemElem();
-                            elem3.Root = obj2.transform.Find("UIBagItem" + i);
-                            elem3.udo = elem3.Root.GetComponent<UIMyDragObject>();
-                            elem3.udo.Target = this.PageRoot;
+                            ItemElem itemElem = new ItemElem();
+                            itemElem.Root = itemObj.transform.Find("UIBagItem" + i);
+                            itemElem.udo = itemElem.Root.GetComponent<UIMyDragObject>();
+                            itemElem.udo.Target = this.PageRoot;
                             // Page 2 is the activity page that hosts these items.
-                            elem3.udo.Target2 = this.mPageItems[2].Root;
-                            elem3.Tex = elem3.Root.GetComponentInChildren<UITexture>();
-                            elem3.Label = elem3.Root.GetComponentInChildren<UILabel>();
-                            elem.Items[i] = elem3;
+                            itemElem.udo.Target2 = this.mPageItems[2].Root;
+                            itemElem.Tex = itemElem.Root.GetComponentInChildren<UITexture>();
+                            itemElem.Label = itemElem.Root.GetComponentInChildren<UILabel>();
+                            activityElem.Items[i] = itemElem;
                             if (i >= itemsByType.Count)
                             {
-                                elem3.Root.gameObject.SetActive(false);
+                                itemElem.Root.gameObject.SetActive(false);
                             }
                             else
                             {
                                 GiftItem item = itemsByType[i];
-                                elem3.udo.Param.id = item.gift_item_idx;
-                                elem3.udo.OnClickCallBack = (UIMyDragObject.deleOnClick) Delegate.Combine(elem3.udo.OnClickCallBack, new UIMyDragObject.deleOnClick(this.OnClickItem));
-                                ItemTypeInfo info2 = ItemManager.GetInstance().GetItemInfoByID(item.gift_item_idx);
-                                if (info2 != null)
+                                itemElem.udo.Param.id = item.gift_item_idx;
+                                itemElem.udo.OnClickCallBack = (UIMyDragObject.deleOnClick) Delegate.Combine(itemElem.udo.OnClickCallBack, new UIMyDragObject.deleOnClick(this.OnClickItem));
+                                ItemTypeInfo itemInfo = ItemManager.GetInstance().GetItemInfoByID(item.gift_item_idx);
+                                if (itemInfo != null)
                                 {
-                                    if (null != elem3.Label)
+                                    if (null != itemElem.Label)
                                     {
                                         // An amount of 1 or less shows no number, so a single item
                                         // displays only its icon.
                                         if (item.amount_value > 1)
                                         {
-                                            elem3.Label.text = item.amount_value.ToString();
+                                            itemElem.Label.text = item.amount_value.ToString();
                                         }
                                         else
                                         {
-                                            elem3.Label.text = "";
+                                            itemElem.Label.text = "";
                                         }
                                     }
-                                    ItemManager.GetInstance().GetItemIcon(elem3.Tex, info2.icon);
+                                    ItemManager.GetInstance().GetItemIcon(itemElem.Tex, itemInfo.icon);
                                 }
                             }
                         }
-                        this.mActivityRewardItems.Add(gift.type_idx, elem);
+                        this.mActivityRewardItems.Add(gift.type_idx, activityElem);
                     }
                 }
             }
@@ -214,21 +214,21 @@ namespace ly.ui
             for (int i = 0; i < 4; i++)
             {
                 p = base.FindChild("Btn_tab" + i);
-                TitleItemElem elem = new TitleItemElem();
-                elem.Root = p.transform;
-                elem.Checkbox = p.GetComponent<UICheckbox>();
-                elem.Checkbox.SetChecked = false;
-                elem.Checkbox.onStateChange = (UICheckbox.OnStateChange) Delegate.Combine(elem.Checkbox.onStateChange, new UICheckbox.OnStateChange(this.OnTitlesStateChange));
-                elem.udo = p.GetComponent<UIMyDragObject>();
-                this.mTitleItems[i] = elem;
+                TitleItemElem titleElem = new TitleItemElem();
+                titleElem.Root = p.transform;
+                titleElem.Checkbox = p.GetComponent<UICheckbox>();
+                titleElem.Checkbox.SetChecked = false;
+                titleElem.Checkbox.onStateChange = (UICheckbox.OnStateChange) Delegate.Combine(titleElem.Checkbox.onStateChange, new UICheckbox.OnStateChange(this.OnTitlesStateChange));
+                titleElem.udo = p.GetComponent<UIMyDragObject>();
+                this.mTitleItems[i] = titleElem;
             }
             for (int j = 0; j < 4; j++)
             {
                 p = base.FindChild("Page" + j);
-                PageItemElem elem2 = new PageItemElem();
-                elem2.Root = p.transform;
-                elem2.Table = p.GetComponent<UITable>();
-                this.mPageItems[j] = elem2;
+                PageItemElem pageElem = new PageItemElem();
+                pageElem.Root = p.transform;
+                pageElem.Table = p.GetComponent<UITable>();
+                this.mPageItems[j] = pageElem;
             }
             // The code input and its draw button live inside page 2's static "Item" child. These
             // paths must match the prefab hierarchy, or Find returns null and .gameObject throws.
@@ -257,15 +257,15 @@ namespace ly.ui
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected void InitActivity(byte page)
         {
-            TitleItemElem elem = this.mTitleItems[page];
-            int callbackVar = elem.udo.Param.callbackVar1;
+            TitleItemElem titleElem = this.mTitleItems[page];
+            int callbackVar = titleElem.udo.Param.callbackVar1;
             this.mActivityRewardsInfo = this.mDBGift.GetAllGiftsByTarget((byte) callbackVar);
-            foreach (GiftPackageInfoDB nfodb in this.mActivityRewardsInfo.Values)
+            foreach (GiftPackageInfoDB gift in this.mActivityRewardsInfo.Values)
             {
-                GiftPackageInfo packageInfo = RewardManager.GetInstance().GetPackageInfo(nfodb.type_idx);
+                GiftPackageInfo packageInfo = RewardManager.GetInstance().GetPackageInfo(gift.type_idx);
                 if (packageInfo != null)
                 {
-                    this.AddOneRewardsActivity(page, nfodb);
+                    this.AddOneRewardsActivity(page, gift);
                 }
             }
         }
@@ -273,17 +273,17 @@ namespace ly.ui
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected void InitRewardsDay(byte page)
         {
-            Transform transform = this.mUIObject.transform.Find("Root/ContentRoot/PageRoot/Page" + page);
-            Transform transform2 = null;
+            Transform pageTransform = this.mUIObject.transform.Find("Root/ContentRoot/PageRoot/Page" + page);
+            Transform slot = null;
             for (int i = 0; i < 1; i++)
             {
                 for (int j = 0; j < 5; j++)
                 {
-                    transform2 = transform.Find("Item" + i + "/UIRewardItem" + j);
-                    if ((null != transform2) && transform2.gameObject.activeSelf)
+                    slot = pageTransform.Find("Item" + i + "/UIRewardItem" + j);
+                    if ((null != slot) && slot.gameObject.activeSelf)
                     {
                         RewardItemElem elem = new RewardItemElem();
-                        elem.Root = transform2;
+                        elem.Root = slot;
                         elem.udo = elem.Root.GetComponent<UIMyDragObject>();
                         elem.udo.Target = this.PageRoot;
                         elem.udo.Target2 = this.mPageItems[page].Root;
@@ -295,13 +295,13 @@ namespace ly.ui
                             elem.ButtonDraw = elem.Root.GetComponentInChildren<UIImageButton>();
                             elem.LabelButton = elem.ButtonDraw.transform.GetComponentInChildren<UILabel>();
                             elem.Label = elem.Root.Find("Label").GetComponent<UILabel>();
-                            GiftPackageInfo info = RewardManager.GetInstance().GetPackageInfo((uint) callbackVar1);
-                            GiftPackageInfoDB nfodb = this.mDBGift.GetGiftPackageInfo((uint) callbackVar1);
-                            if (nfodb != null)
+                            GiftPackageInfo packageInfo = RewardManager.GetInstance().GetPackageInfo((uint) callbackVar1);
+                            GiftPackageInfoDB gift = this.mDBGift.GetGiftPackageInfo((uint) callbackVar1);
+                            if (gift != null)
                             {
-                                elem.Label.text = nfodb.name;
+                                elem.Label.text = gift.name;
                             }
-                            if (info == null)
+                            if (packageInfo == null)
                             {
                                 elem.ButtonDraw.enabled = false;
                                 elem.ButtonDraw.isEnabled = false;
@@ -336,52 +336,52 @@ namespace ly.ui
             // Number of rows of five slots, rounded up. For example, 12 gifts give (11/5)+1 = 3
             // rows and 15 slots, and the last 3 slots are hidden. With 0 gifts, C# integer
             // division gives (-1/5) = 0, so one row of five hidden slots is still built.
-            int num3 = ((count - 1) / 5) + 1;
+            int rowCount = ((count - 1) / 5) + 1;
             // The array is always a multiple of five long. Callers index it by position in
             // dic.Values, which stays below count, so the hidden tail slots are never bound to a
             // gift.
-            RewardItemElem[] items = new RewardItemElem[5 * num3];
+            RewardItemElem[] items = new RewardItemElem[5 * rowCount];
             int index = 0;
             // If the prefab fails to load, no rows are made and the array stays full of nulls.
             // InitRewardsLogin would then dereference null for the first gift.
             UnityEngine.Object original = UnityEngine.Resources.Load(LoginRewardPrefabName);
-            for (int i = 0; i < num3; i++)
+            for (int i = 0; i < rowCount; i++)
             {
                 if (null != original)
                 {
-                    GameObject obj3 = (GameObject) UnityEngine.Object.Instantiate(original);
-                    string str = "Item" + i;
-                    obj3.name = str;
-                    obj3.transform.parent = this.mPageItems[page].Root;
-                    obj3.transform.localScale = Vector3.one;
-                    Vector3 zero = Vector3.zero;
-                    zero.z = -1f;
-                    obj3.transform.localPosition = zero;
-                    obj3.layer = LayerMask.NameToLayer("UI");
-                    if (null != obj3)
+                    GameObject rowObj = (GameObject) UnityEngine.Object.Instantiate(original);
+                    string rowName = "Item" + i;
+                    rowObj.name = rowName;
+                    rowObj.transform.parent = this.mPageItems[page].Root;
+                    rowObj.transform.localScale = Vector3.one;
+                    Vector3 localPos = Vector3.zero;
+                    localPos.z = -1f;
+                    rowObj.transform.localPosition = localPos;
+                    rowObj.layer = LayerMask.NameToLayer("UI");
+                    if (null != rowObj)
                     {
-                        RewardLoginItemElem elem = new RewardLoginItemElem();
-                        elem.Root = obj3.transform;
+                        RewardLoginItemElem loginElem = new RewardLoginItemElem();
+                        loginElem.Root = rowObj.transform;
                         for (int j = 0; j < 5; j++)
                         {
-                            RewardItemElem elem2 = new RewardItemElem();
-                            elem2.Root = obj3.transform.Find("UIRewardItem" + j);
-                            elem2.udo = elem2.Root.gameObject.GetComponent<UIMyDragObject>();
-                            elem2.Tex = elem2.Root.gameObject.GetComponentInChildren<UITexture>();
-                            Transform transform2 = elem2.Root.Find("ButtonDraw");
-                            elem2.ButtonDraw = transform2.gameObject.GetComponent<UIImageButton>();
-                            elem2.LabelButton = transform2.gameObject.GetComponentInChildren<UILabel>();
-                            transform2 = elem2.Root.Find("Label");
-                            elem2.Label = transform2.gameObject.GetComponent<UILabel>();
+                            RewardItemElem rewardElem = new RewardItemElem();
+                            rewardElem.Root = rowObj.transform.Find("UIRewardItem" + j);
+                            rewardElem.udo = rewardElem.Root.gameObject.GetComponent<UIMyDragObject>();
+                            rewardElem.Tex = rewardElem.Root.gameObject.GetComponentInChildren<UITexture>();
+                            Transform child = rewardElem.Root.Find("ButtonDraw");
+                            rewardElem.ButtonDraw = child.gameObject.GetComponent<UIImageButton>();
+                            rewardElem.LabelButton = child.gameObject.GetComponentInChildren<UILabel>();
+                            child = rewardElem.Root.Find("Label");
+                            rewardElem.Label = child.gameObject.GetComponent<UILabel>();
                             // Slots past the gift count are still wired with click handlers but
                             // deactivated. They keep Param 0 and are never shown.
                             if (index >= count)
                             {
-                                elem2.Root.gameObject.SetActive(false);
+                                rewardElem.Root.gameObject.SetActive(false);
                             }
-                            items[index] = elem2;
-                            elem2.ButtonDraw.mOnClickBtnEx = (UIImageButton.OnClickBtnEx) Delegate.Combine(elem2.ButtonDraw.mOnClickBtnEx, new UIImageButton.OnClickBtnEx(this.OnClickDrawGiftButton));
-                            elem2.udo.OnClickCallBack = (UIMyDragObject.deleOnClick) Delegate.Combine(elem2.udo.OnClickCallBack, new UIMyDragObject.deleOnClick(this.OnClickGiftItem));
+                            items[index] = rewardElem;
+                            rewardElem.ButtonDraw.mOnClickBtnEx = (UIImageButton.OnClickBtnEx) Delegate.Combine(rewardElem.ButtonDraw.mOnClickBtnEx, new UIImageButton.OnClickBtnEx(this.OnClickDrawGiftButton));
+                            rewardElem.udo.OnClickCallBack = (UIMyDragObject.deleOnClick) Delegate.Combine(rewardElem.udo.OnClickCallBack, new UIMyDragObject.deleOnClick(this.OnClickGiftItem));
                             index++;
                         }
                     }
@@ -395,35 +395,35 @@ namespace ly.ui
         {
             RewardItemElem[] itemArray = this.InitRewards(page, out this.mLoginRewardsInfo);
             int index = 0;
-            foreach (GiftPackageInfoDB nfodb in this.mLoginRewardsInfo.Values)
+            foreach (GiftPackageInfoDB gift in this.mLoginRewardsInfo.Values)
             {
-                this.mLoginRewardItems.Add(nfodb.type_idx, itemArray[index]);
+                this.mLoginRewardItems.Add(gift.type_idx, itemArray[index]);
                 RewardItemElem elem = itemArray[index];
-                elem.ButtonDraw.Param = nfodb.type_idx;
-                elem.udo.CommonParam = nfodb.type_idx;
+                elem.ButtonDraw.Param = gift.type_idx;
+                elem.udo.CommonParam = gift.type_idx;
                 elem.udo.Target = this.PageRoot;
                 elem.udo.Target2 = this.mPageItems[page].Root;
-                elem.Label.text = nfodb.name;
+                elem.Label.text = gift.name;
                 // The same type_idx can be registered by several pages. Only the first
                 // registration gets add/delete updates through mAll.
-                if (!this.mAll.ContainsKey(nfodb.type_idx))
+                if (!this.mAll.ContainsKey(gift.type_idx))
                 {
-                    this.mAll.Add(nfodb.type_idx, elem);
+                    this.mAll.Add(gift.type_idx, elem);
                 }
-                GiftPackageInfo packageInfo = RewardManager.GetInstance().GetPackageInfo(nfodb.type_idx);
+                GiftPackageInfo packageInfo = RewardManager.GetInstance().GetPackageInfo(gift.type_idx);
                 if (packageInfo == null)
                 {
                     // The last two decimal digits of type_idx are compared with the login day. For
                     // example, 1005 % 100 = 5 matches day 5. For a package the player no longer
                     // holds, a match means it was taken today, so the label reads "已领取". Otherwise
                     // it keeps "领 取" but stays disabled.
-                    uint num3 = nfodb.type_idx % 100;
+                    uint packageDay = gift.type_idx % 100;
                     elem.ButtonDraw.enabled = false;
                     elem.ButtonDraw.isEnabled = false;
                     elem.LabelButton.text = DrawString;
                     // VIP-type (12) packages are excluded here because their state is set below
                     // from the whole type-12 list, not from the day number.
-                    if ((12 != nfodb.type) && (num3 == RewardManager.GetInstance().GetLoginDay()))
+                    if ((12 != gift.type) && (packageDay == RewardManager.GetInstance().GetLoginDay()))
                     {
                         elem.LabelButton.text = DrawedString;
                     }
@@ -431,24 +431,24 @@ namespace ly.ui
                 // The single login slot of type 12 stands for every VIP-type package. It is
                 // rebound to the first one the player currently holds, and Param and CommonParam
                 // point at that package, so clicks draw and describe the held one.
-                if (12 == nfodb.type)
+                if (12 == gift.type)
                 {
                     this.LoginVipItemElem = elem;
                     Dictionary<uint, GiftPackageInfoDB> db = this.mDBGift.GetAllGiftsByTypeID(12);
-                    using (Dictionary<uint, GiftPackageInfoDB>.Enumerator enumerator2 = db.GetEnumerator())
+                    using (Dictionary<uint, GiftPackageInfoDB>.Enumerator enumerator = db.GetEnumerator())
                     {
-                        while (enumerator2.MoveNext())
+                        while (enumerator.MoveNext())
                         {
-                            GiftPackageInfoDB nfodb2 = enumerator2.Current.Value;
-                            if (RewardManager.GetInstance().GetPackageInfo(nfodb2.type_idx) != null)
+                            GiftPackageInfoDB vipGift = enumerator.Current.Value;
+                            if (RewardManager.GetInstance().GetPackageInfo(vipGift.type_idx) != null)
                             {
                                 this.LoginVipItemElem = elem;
                                 this.LoginVipItemElem.ButtonDraw.isEnabled = true;
                                 this.LoginVipItemElem.ButtonDraw.enabled = true;
                                 this.LoginVipItemElem.LabelButton.text = DrawString;
-                                this.LoginVipItemElem.Label.text = nfodb2.name;
-                                this.LoginVipItemElem.ButtonDraw.Param = nfodb2.type_idx;
-                                this.LoginVipItemElem.udo.CommonParam = nfodb2.type_idx;
+                                this.LoginVipItemElem.Label.text = vipGift.name;
+                                this.LoginVipItemElem.ButtonDraw.Param = vipGift.type_idx;
+                                this.LoginVipItemElem.udo.CommonParam = vipGift.type_idx;
                                 // The loop stops at the first held package. The label text set for
                                 // earlier, unheld packages is overwritten by this branch.
                                 break;
@@ -475,109 +475,109 @@ namespace ly.ui
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected void InitRewardsVip(byte page)
         {
-            TitleItemElem elem = this.mTitleItems[page];
-            int callbackVar1 = elem.udo.Param.callbackVar1;
+            TitleItemElem titleElem = this.mTitleItems[page];
+            int callbackVar1 = titleElem.udo.Param.callbackVar1;
             this.mVipRewardsInfo = this.mDBGift.GetAllGiftsByTarget((byte) callbackVar1);
             int index = 0;
             UnityEngine.Object original = UnityEngine.Resources.Load(VipRewardPrefabName);
-            foreach (GiftPackageInfoDB nfodb in this.mVipRewardsInfo.Values)
+            foreach (GiftPackageInfoDB gift in this.mVipRewardsInfo.Values)
             {
                 if (null != original)
                 {
-                    GameObject obj3 = (GameObject) UnityEngine.Object.Instantiate(original);
-                    string str = "Item" + index;
-                    obj3.name = str;
-                    obj3.transform.parent = this.mPageItems[page].Root;
-                    obj3.transform.localScale = Vector3.one;
-                    Vector3 zero = Vector3.zero;
-                    zero.z = -1f;
-                    obj3.transform.localPosition = zero;
-                    obj3.layer = LayerMask.NameToLayer("UI");
-                    if (null != obj3)
+                    GameObject rowObj = (GameObject) UnityEngine.Object.Instantiate(original);
+                    string rowName = "Item" + index;
+                    rowObj.name = rowName;
+                    rowObj.transform.parent = this.mPageItems[page].Root;
+                    rowObj.transform.localScale = Vector3.one;
+                    Vector3 localPos = Vector3.zero;
+                    localPos.z = -1f;
+                    rowObj.transform.localPosition = localPos;
+                    rowObj.layer = LayerMask.NameToLayer("UI");
+                    if (null != rowObj)
                     {
-                        VipItemElem elem2 = new VipItemElem();
-                        elem2.Root = obj3.transform;
-                        Transform transform = null;
-                        RewardItemElem elem3 = new RewardItemElem();
-                        elem3.Root = obj3.transform.Find("UIRewardItem");
-                        elem3.udo = elem3.Root.gameObject.GetComponent<UIMyDragObject>();
-                        transform = elem3.Root.Find("ButtonDraw");
-                        elem3.ButtonDraw = transform.gameObject.GetComponent<UIImageButton>();
-                        elem3.LabelButton = transform.gameObject.GetComponentInChildren<UILabel>();
-                        transform = elem3.Root.Find("Label");
-                        elem3.Label = transform.gameObject.GetComponent<UILabel>();
-                        transform = elem3.Root.Find("Texture");
-                        elem3.Tex = transform.gameObject.GetComponent<UITexture>();
-                        elem3.ButtonDraw.mOnClickBtnEx = (UIImageButton.OnClickBtnEx) Delegate.Combine(elem3.ButtonDraw.mOnClickBtnEx, new UIImageButton.OnClickBtnEx(this.OnClickDrawGiftButton));
-                        elem3.ButtonDraw.Param = nfodb.type_idx;
-                        elem3.udo.OnClickCallBack = (UIMyDragObject.deleOnClick) Delegate.Combine(elem3.udo.OnClickCallBack, new UIMyDragObject.deleOnClick(this.OnClickGiftItem));
-                        elem3.udo.CommonParam = nfodb.type_idx;
-                        if (!this.mAll.ContainsKey(nfodb.type_idx))
+                        VipItemElem vipElem = new VipItemElem();
+                        vipElem.Root = rowObj.transform;
+                        Transform child = null;
+                        RewardItemElem rewardElem = new RewardItemElem();
+                        rewardElem.Root = rowObj.transform.Find("UIRewardItem");
+                        rewardElem.udo = rewardElem.Root.gameObject.GetComponent<UIMyDragObject>();
+                        child = rewardElem.Root.Find("ButtonDraw");
+                        rewardElem.ButtonDraw = child.gameObject.GetComponent<UIImageButton>();
+                        rewardElem.LabelButton = child.gameObject.GetComponentInChildren<UILabel>();
+                        child = rewardElem.Root.Find("Label");
+                        rewardElem.Label = child.gameObject.GetComponent<UILabel>();
+                        child = rewardElem.Root.Find("Texture");
+                        rewardElem.Tex = child.gameObject.GetComponent<UITexture>();
+                        rewardElem.ButtonDraw.mOnClickBtnEx = (UIImageButton.OnClickBtnEx) Delegate.Combine(rewardElem.ButtonDraw.mOnClickBtnEx, new UIImageButton.OnClickBtnEx(this.OnClickDrawGiftButton));
+                        rewardElem.ButtonDraw.Param = gift.type_idx;
+                        rewardElem.udo.OnClickCallBack = (UIMyDragObject.deleOnClick) Delegate.Combine(rewardElem.udo.OnClickCallBack, new UIMyDragObject.deleOnClick(this.OnClickGiftItem));
+                        rewardElem.udo.CommonParam = gift.type_idx;
+                        if (!this.mAll.ContainsKey(gift.type_idx))
                         {
-                            this.mAll.Add(nfodb.type_idx, elem3);
+                            this.mAll.Add(gift.type_idx, rewardElem);
                         }
-                        GiftPackageInfo packageInfo = RewardManager.GetInstance().GetPackageInfo(nfodb.type_idx);
+                        GiftPackageInfo packageInfo = RewardManager.GetInstance().GetPackageInfo(gift.type_idx);
                         // The last two digits of type_idx are the VIP level of the package. For
                         // example, 1203 % 100 = 3. The byte cast is safe because the remainder is
                         // always below 100.
-                        byte num2 = (byte) (nfodb.type_idx % 100);
+                        byte packageVipLevel = (byte) (gift.type_idx % 100);
                         byte vip_level = DBActor.LocalActorInfo.vip_level;
                         if (packageInfo == null)
                         {
-                            elem3.ButtonDraw.enabled = false;
-                            elem3.ButtonDraw.isEnabled = false;
+                            rewardElem.ButtonDraw.enabled = false;
+                            rewardElem.ButtonDraw.isEnabled = false;
                             // A package the player does not hold reads "已领取" once their VIP level
                             // has reached its level, and "领 取" if not yet reached. Either way the
                             // button stays disabled.
-                            if (vip_level >= num2)
+                            if (vip_level >= packageVipLevel)
                             {
-                                elem3.LabelButton.text = DrawedString;
+                                rewardElem.LabelButton.text = DrawedString;
                             }
                             else
                             {
-                                elem3.LabelButton.text = DrawString;
+                                rewardElem.LabelButton.text = DrawString;
                             }
                         }
-                        elem2.RewardItem = elem3;
-                        elem2.RewardItem.Label.text = nfodb.name;
-                        List<GiftItem> itemsByType = nfodb.GetItemsByType(2);
+                        vipElem.RewardItem = rewardElem;
+                        vipElem.RewardItem.Label.text = gift.name;
+                        List<GiftItem> itemsByType = gift.GetItemsByType(2);
                         for (int i = 0; i < 5; i++)
                         {
-                            ItemElem elem4 = new ItemElem();
-                            elem4.Root = obj3.transform.Find("UIBagItem" + i);
-                            elem4.udo = elem4.Root.GetComponent<UIMyDragObject>();
-                            elem4.udo.Target = this.PageRoot;
+                            ItemElem itemElem = new ItemElem();
+                            itemElem.Root = rowObj.transform.Find("UIBagItem" + i);
+                            itemElem.udo = itemElem.Root.GetComponent<UIMyDragObject>();
+                            itemElem.udo.Target = this.PageRoot;
                             // Page 3 is the VIP page, and drag targets let item icons scroll that
                             // page.
-                            elem4.udo.Target2 = this.mPageItems[3].Root;
-                            elem4.Tex = elem4.Root.GetComponentInChildren<UITexture>();
-                            elem4.Label = elem4.Root.GetComponentInChildren<UILabel>();
-                            elem2.Items[i] = elem4;
+                            itemElem.udo.Target2 = this.mPageItems[3].Root;
+                            itemElem.Tex = itemElem.Root.GetComponentInChildren<UITexture>();
+                            itemElem.Label = itemElem.Root.GetComponentInChildren<UILabel>();
+                            vipElem.Items[i] = itemElem;
                             if (i >= itemsByType.Count)
                             {
-                                elem4.Root.gameObject.SetActive(false);
+                                itemElem.Root.gameObject.SetActive(false);
                             }
                             else
                             {
                                 GiftItem item = itemsByType[i];
-                                elem4.udo.Param.id = item.gift_item_idx;
-                                elem4.udo.OnClickCallBack = (UIMyDragObject.deleOnClick) Delegate.Combine(elem4.udo.OnClickCallBack, new UIMyDragObject.deleOnClick(this.OnClickItem));
-                                ItemTypeInfo info2 = ItemManager.GetInstance().GetItemInfoByID(item.gift_item_idx);
-                                if (info2 != null)
+                                itemElem.udo.Param.id = item.gift_item_idx;
+                                itemElem.udo.OnClickCallBack = (UIMyDragObject.deleOnClick) Delegate.Combine(itemElem.udo.OnClickCallBack, new UIMyDragObject.deleOnClick(this.OnClickItem));
+                                ItemTypeInfo itemInfo = ItemManager.GetInstance().GetItemInfoByID(item.gift_item_idx);
+                                if (itemInfo != null)
                                 {
                                     if (item.amount_value > 1)
                                     {
-                                        elem4.Label.text = item.amount_value.ToString();
+                                        itemElem.Label.text = item.amount_value.ToString();
                                     }
                                     else
                                     {
-                                        elem4.Label.text = "";
+                                        itemElem.Label.text = "";
                                     }
-                                    ItemManager.GetInstance().GetItemIcon(elem4.Tex, info2.icon);
+                                    ItemManager.GetInstance().GetItemIcon(itemElem.Tex, itemInfo.icon);
                                 }
                             }
                         }
-                        this.mVipRewardItems.Add(nfodb.type_idx, elem2);
+                        this.mVipRewardItems.Add(gift.type_idx, vipElem);
                         index++;
                     }
                 }
@@ -599,10 +599,10 @@ namespace ly.ui
         {
             if (this.mActivityRewardsInfo.ContainsKey(id))
             {
-                GiftPackageInfoDB nfodb = this.mActivityRewardsInfo[id];
-                if (nfodb != null)
+                GiftPackageInfoDB gift = this.mActivityRewardsInfo[id];
+                if (gift != null)
                 {
-                    this.AddOneRewardsActivity(2, nfodb);
+                    this.AddOneRewardsActivity(2, gift);
                 }
             }
         }
@@ -612,10 +612,10 @@ namespace ly.ui
         {
             if (this.mAll.ContainsKey(id))
             {
-                BaseItemElem elem2 = this.mAll[id];
-                elem2.ButtonDraw.isEnabled = true;
-                elem2.ButtonDraw.enabled = true;
-                elem2.LabelButton.text = DrawString;
+                BaseItemElem elem = this.mAll[id];
+                elem.ButtonDraw.isEnabled = true;
+                elem.ButtonDraw.enabled = true;
+                elem.LabelButton.text = DrawString;
             }
             GiftPackageInfoDB giftPackageInfo = this.mDBGift.GetGiftPackageInfo(id);
             if ((giftPackageInfo != null) && (12 == giftPackageInfo.type))
@@ -638,10 +638,10 @@ namespace ly.ui
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected void OnClickDrawCodeButton()
         {
-            string text = this.LabelCode.text;
+            string code = this.LabelCode.text;
             // Gift codes must be exactly 16 characters (0x10). Any other length shows message 0x34
             // and sends nothing.
-            if (text.Length != 0x10)
+            if (code.Length != 0x10)
             {
                 UINotifyMessageManager.GetInstance().ShowMessage(0x34);
             }
@@ -650,15 +650,15 @@ namespace ly.ui
                 // ASCII encoding turns any non-ASCII character into '?', which fails the range
                 // test below. So full-width or accented input is rejected rather than slipping
                 // through.
-                byte[] bytes = Encoding.ASCII.GetBytes(text);
-                foreach (byte num in bytes)
+                byte[] bytes = Encoding.ASCII.GetBytes(code);
+                foreach (byte ch in bytes)
                 {
                     // A byte is accepted only if it is a digit 0-9, a-z or A-Z. The first test
                     // lets digits and lowercase through, and the inner test rejects everything
                     // that is not uppercase. The first bad byte shows message 0x34 and aborts.
-                    if (((num < 0x30) || (num > 0x39)) && ((num < 0x61) || (num > 0x7a)))
+                    if (((ch < 0x30) || (ch > 0x39)) && ((ch < 0x61) || (ch > 0x7a)))
                     {
-                        if ((num < 0x41) || (num > 90))
+                        if ((ch < 0x41) || (ch > 90))
                         {
                             UINotifyMessageManager.GetInstance().ShowMessage(0x34);
                             return;
@@ -681,13 +681,13 @@ namespace ly.ui
             if (((uint) caller.Param) == 0x7d01)
             {
                 ReqJoinActivity activity = new ReqJoinActivity();
-                GiftPackageInfo info2 = null;
-                if (RewardManager.GetInstance().mItems.TryGetValue(0x7d01, out info2))
+                GiftPackageInfo packageInfo = null;
+                if (RewardManager.GetInstance().mItems.TryGetValue(0x7d01, out packageInfo))
                 {
                     // The value sent here is gift_amount, not the package id. OnVPActivityCallback
                     // also stamps the activity id onto the button Param, but this branch only
                     // reads the entry in mItems.
-                    activity.activity_type = info2.gift_amount;
+                    activity.activity_type = packageInfo.gift_amount;
                     Net.NetClient.GetInstance().SendData(activity.ToBin());
                     this.mFreeVpBtn.isEnabled = false;
                     this.mFreeVpBtn.enabled = false;
@@ -744,52 +744,52 @@ namespace ly.ui
                     GiftPackageInfoDB giftPackageInfo = this.mDBGift.GetGiftPackageInfo(commonParam);
                     if (giftPackageInfo != null)
                     {
-                        GiftPackageInfo info2 = RewardManager.GetInstance().GetPackageInfo(commonParam);
+                        GiftPackageInfo packageInfo = RewardManager.GetInstance().GetPackageInfo(commonParam);
                         // When the player holds the package, amounts are scaled by its
                         // gift_amount. For example, 50 of something with gift_amount 3 shows 150.
                         // Otherwise the DB amounts are shown once.
-                        int num2 = 1;
-                        if (info2 != null)
+                        int amountScale = 1;
+                        if (packageInfo != null)
                         {
-                            num2 = info2.gift_amount;
+                            amountScale = packageInfo.gift_amount;
                         }
                         List<GiftItem> itemsByType = giftPackageInfo.GetItemsByType(1);
-                        string str = "";
+                        string tip = "";
                         foreach (GiftItem item in itemsByType)
                         {
-                            string str2 = "";
+                            string line = "";
                             // Type 1 entries are unit attributes whose idx is truncated to a byte
                             // for the name lookup. Type 2 entries below are items.
-                            str2 = ItemManager.GetUnitModTypeName((byte) item.gift_item_idx) + " × " + (item.amount_value * num2);
-                            if (str == "")
+                            line = ItemManager.GetUnitModTypeName((byte) item.gift_item_idx) + " × " + (item.amount_value * amountScale);
+                            if (tip == "")
                             {
-                                str = str2;
+                                tip = line;
                             }
                             else
                             {
-                                str = str + '\n' + str2;
+                                tip = tip + '\n' + line;
                             }
                         }
                         itemsByType = giftPackageInfo.GetItemsByType(2);
-                        foreach (GiftItem item2 in itemsByType)
+                        foreach (GiftItem item in itemsByType)
                         {
-                            ItemTypeInfo itemByID = ItemManager.GetInstance().GetItemInfoByID(item2.gift_item_idx);
+                            ItemTypeInfo itemByID = ItemManager.GetInstance().GetItemInfoByID(item.gift_item_idx);
                             if (itemByID != null)
                             {
-                                string str3 = string.Format("{0}{1}[-] × {2}", ItemManager.GetInstance().GetItemNameColorByQuality(itemByID.quality), itemByID.name, item2.amount_value * num2);
-                                if (str == "")
+                                string line = string.Format("{0}{1}[-] × {2}", ItemManager.GetInstance().GetItemNameColorByQuality(itemByID.quality), itemByID.name, item.amount_value * amountScale);
+                                if (tip == "")
                                 {
-                                    str = str3;
+                                    tip = line;
                                 }
                                 else
                                 {
-                                    str = str + '\n' + str3;
+                                    tip = tip + '\n' + line;
                                 }
                             }
                         }
                         // Nothing is shown if every entry was skipped, for example when all items
                         // are unknown to ItemManager.
-                        if (str != "")
+                        if (tip != "")
                         {
                             if (this.mPropPopUpDlg == null)
                             {
@@ -800,7 +800,7 @@ namespace ly.ui
                             this.mPropPopUpDlg.Param = caller.Param;
                             this.mPropPopUpDlg.baseParam = caller.Param;
                             this.mPropPopUpDlg.SetLabelMaxLength(0);
-                            this.mPropPopUpDlg.ShowCommon(str);
+                            this.mPropPopUpDlg.ShowCommon(tip);
                         }
                     }
                 }
@@ -813,38 +813,38 @@ namespace ly.ui
             ulong key = (ulong) caller.CommonParam;
             if (MailManager.GetInstance().MailSet.ContainsKey(key))
             {
-                NotifyMailInfo info = MailManager.GetInstance().MailSet[key];
-                string str = "";
-                foreach (MailModValue value2 in info.mail_mod_value)
+                NotifyMailInfo mail = MailManager.GetInstance().MailSet[key];
+                string tip = "";
+                foreach (MailModValue modValue in mail.mail_mod_value)
                 {
-                    string str2 = "";
-                    str2 = ItemManager.GetUnitModTypeName(value2.mod_idx) + " × " + value2.mod_value;
-                    if (str == "")
+                    string line = "";
+                    line = ItemManager.GetUnitModTypeName(modValue.mod_idx) + " × " + modValue.mod_value;
+                    if (tip == "")
                     {
-                        str = str2;
+                        tip = line;
                     }
                     else
                     {
-                        str = str + '\n' + str2;
+                        tip = tip + '\n' + line;
                     }
                 }
-                foreach (MailItem item in info.mail_item)
+                foreach (MailItem item in mail.mail_item)
                 {
                     ItemTypeInfo itemByID = ItemManager.GetInstance().GetItemInfoByID(item.item_idx);
                     if (itemByID != null)
                     {
-                        string str3 = string.Format("{0}{1}[-] × {2}", ItemManager.GetInstance().GetItemNameColorByQuality(itemByID.quality), itemByID.name, item.item_amount);
-                        if (str == "")
+                        string line = string.Format("{0}{1}[-] × {2}", ItemManager.GetInstance().GetItemNameColorByQuality(itemByID.quality), itemByID.name, item.item_amount);
+                        if (tip == "")
                         {
-                            str = str3;
+                            tip = line;
                         }
                         else
                         {
-                            str = str + '\n' + str3;
+                            tip = tip + '\n' + line;
                         }
                     }
                 }
-                if (str != "")
+                if (tip != "")
                 {
                     if (this.mPropPopUpDlg == null)
                     {
@@ -855,7 +855,7 @@ namespace ly.ui
                     this.mPropPopUpDlg.Param = caller.Param;
                     this.mPropPopUpDlg.baseParam = caller.Param;
                     this.mPropPopUpDlg.SetLabelMaxLength(0);
-                    this.mPropPopUpDlg.ShowCommon(str);
+                    this.mPropPopUpDlg.ShowCommon(tip);
                 }
             }
         }
@@ -931,10 +931,10 @@ namespace ly.ui
         {
             if (this.mAll.ContainsKey(id))
             {
-                BaseItemElem elem2 = this.mAll[id];
-                elem2.ButtonDraw.isEnabled = false;
-                elem2.ButtonDraw.enabled = false;
-                elem2.LabelButton.text = DrawedString;
+                BaseItemElem elem = this.mAll[id];
+                elem.ButtonDraw.isEnabled = false;
+                elem.ButtonDraw.enabled = false;
+                elem.LabelButton.text = DrawedString;
             }
             GiftPackageInfoDB giftPackageInfo = this.mDBGift.GetGiftPackageInfo(id);
             if ((giftPackageInfo != null) && (12 == giftPackageInfo.type))

@@ -121,8 +121,8 @@ namespace ly.ui
             mRecServer = FindChild("RecServer");
 
             // page1
-            GameObject obj1 = FindChild("LabelLog");
-            mLabelLog = obj1.GetComponent<UILabel>();
+            GameObject objLabelLog = FindChild("LabelLog");
+            mLabelLog = objLabelLog.GetComponent<UILabel>();
 
             // page2
             GameObject objButton = FindChild("Button_ChangePassword");
