@@ -1931,7 +1931,7 @@ namespace ly.ui
 			{
 				return;
 			}
-				// 16 slots per page, 12 for example at... no: 2 pages give 32 slots. Slot index is
+				// 16 slots per page, so 2 pages give 32 slots. Slot index is
 				// page * 16 + position.
 				int slotCount = 16 * maxPage;
 				this.mReelItemSlots = new ItemManager.ItemElem[slotCount];
