@@ -17,7 +17,6 @@ public class ColorFade:MonoBehaviour
     /// Checked in order. Each renderer uses the first property its material has.
     /// </summary>
     string[] mColorProps = { "_Emission", "_Color", "_TintColor" };
-    string mColorUseProp = "";
     List<Color> mColorBK = new List<Color>();
     List<Renderer> mRenderBK = new List<Renderer>();
     List<string> mPropBK = new List<string>();
@@ -99,7 +98,6 @@ public class ColorFade:MonoBehaviour
                     mRenderBK.Add(render);
                     mPropBK.Add(mColorProps[i]);
                     render.material.SetColor(mColorProps[i], Color);
-                    mColorUseProp = mColorProps[i];
                     break;
                 }
             }
