@@ -16,6 +16,18 @@ namespace Game.Tests.Server
 			Until(() => Shown("UIAccountInputWindow"), "the account window");
 		}
 
+		// a named account through the account window, up to character creation
+		GameServer.Account SignIn()
+		{
+			GameServer.Account account = Server.Store.AddAccount("a@b.c", null, AssetManager.GetMD5("pw"));
+			OpenAccountWindow();
+			Run("type InputAccount a@b.c");
+			Run("type InputPassword pw");
+			Run("click BtnLoginOK");
+			Until(() => Shown("UICreateActor"), "character creation");
+			return account;
+		}
+
 		[Fact]
 		public void APortalAccountSignsInAndLogsIn()
 		{
@@ -86,12 +98,7 @@ namespace Game.Tests.Server
 		[Fact]
 		public void AChangedPasswordIsKeptByThePortal()
 		{
-			GameServer.Account account = Server.Store.AddAccount("a@b.c", null, AssetManager.GetMD5("pw"));
-			OpenAccountWindow();
-			Run("type InputAccount a@b.c");
-			Run("type InputPassword pw");
-			Run("click BtnLoginOK");
-			Until(() => Shown("UICreateActor"), "character creation");
+			GameServer.Account account = SignIn();
 
 			UIManager.GetInstance().CreateWindow("UISettingWindow").Show();
 			Run("type Input_OldPassword pw");
@@ -99,6 +106,21 @@ namespace Game.Tests.Server
 			Run("type Input_ConfirmNewPassword pw2");
 			Run("click BtnChangePsdOK");
 			Until(() => account.PasswordMD5 == AssetManager.GetMD5("pw2"), "the new password");
+		}
+
+		[Fact]
+		public void APasswordChangeWithAWrongOldPasswordIsRefused()
+		{
+			GameServer.Account account = SignIn();
+
+			UIManager.GetInstance().CreateWindow("UISettingWindow").Show();
+			Run("type Input_OldPassword nope");
+			Run("type Input_NewPassword pw2");
+			Run("type Input_ConfirmNewPassword pw2");
+			Run("click BtnChangePsdOK");
+			Until(() => Notice() != null, "the answer");
+			Assert.Equal("密码错误", Notice());
+			Assert.Equal(AssetManager.GetMD5("pw"), account.PasswordMD5);
 		}
 
 		[Theory]

@@ -694,11 +694,16 @@ namespace ly.ui
                     string szConfirmPsd = mInputChangePsdConfirmPsd.text;
 
                     // The checks run in order and stop at the first failure: old password empty,
-                    // new password empty, then new and confirmation differ. Only the new password
-                    // is sent in the request.
+                    // old password not the session's (held as its MD5), new password empty, then
+                    // new and confirmation differ. Only the new password is sent in the request.
                     if (szOldPsd.Length == 0)
                     {
                         UIManager.GetInstance().ShowNoticeDlg("密码不能为空");
+                        return;
+                    }
+                    else if (AssetManager.GetMD5(szOldPsd) != PortalClient.GetInstance().Password)
+                    {
+                        UIManager.GetInstance().ShowNoticeDlg("密码错误");
                         return;
                     }
                     else if (szNewPsd.Length == 0)
