@@ -62,6 +62,17 @@ public class DBMonsterAITemplate : DBTextResource
 		for (int i = 0; i < mkCvsTable.Count; i++)
 		{
             temp = new AIInfo();
+            temp.ai_idx = ParseUI(mkCvsTable.Select(i, "ai_idx"));
+            temp.stand_rate = ParseUI(mkCvsTable.Select(i, "stand_rate"));
+            temp.walk_rate = ParseUI(mkCvsTable.Select(i, "walk_rate"));
+            temp.chase_rate = ParseUI(mkCvsTable.Select(i, "chase_rate"));
+            temp.walk_pos_radius = ParseUI(mkCvsTable.Select(i, "walk_pos_radius"));
+            temp.chase_pos_radius = ParseUI(mkCvsTable.Select(i, "chase_pos_radius"));
+            temp.flee_pos_radius = ParseUI(mkCvsTable.Select(i, "flee_pos_radius"));
+            temp.walk_attack_rate = ParseUI(mkCvsTable.Select(i, "walk_attack_rate"));
+            temp.chase_attack_rate = ParseUI(mkCvsTable.Select(i, "chase_attack_rate"));
+            temp.underattack_wait_rate = ParseUI(mkCvsTable.Select(i, "underattack_wait_rate"));
+            temp.underattack_flee_rate = ParseUI(mkCvsTable.Select(i, "underattack_flee_rate"));
             mkAllAIInfo.Add(temp.ai_idx, temp);
 		}
 	}
