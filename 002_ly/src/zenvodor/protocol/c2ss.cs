@@ -615,6 +615,7 @@ namespace zenvodor.protocol
             public new byte[] ToBin()
             {
                 ByteArray arrayResult = new ByteArray();
+                arrayResult.Put(base.ToBin());
                 arrayResult.Put(unit_idx.ToBin());
                 arrayResult.Put(time);
                 return arrayResult.GetData();
@@ -1894,6 +1895,7 @@ namespace zenvodor.protocol
             {
                 ByteArray arrayResult = new ByteArray();
                 arrayResult.Put(base.ToBin());
+                arrayResult.Put(this.scenario_idx);
                 return arrayResult.GetData();
             }
         }
