@@ -105,10 +105,11 @@ namespace ly
 
 		public void RegisterAllMessage()
         {
-			// Both protocol ids go to HandleServerData, which switches on the protocol. Ids it
-			// does not handle are ignored.
+			// Both limit ids go to HandleServerData, which switches on the protocol; the expire
+			// notice has its own handler.
 			Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_SHOP_LIMIT_LIST, new Game.DataReplyDelegate(HandleServerData));
 			Game.GetInstance().SubscribeNetNotify(kMSGIDX_UPDATE_SHOP_LIMIT_INFO, new Game.DataReplyDelegate(HandleServerData));
+			Game.GetInstance().SubscribeNetNotify(kMSGIDX_NOTIFY_SHOP_EXPIRE, new Game.DataReplyDelegate(HandleNotifyShopExpire));
 		}
 
         public void UnRegisterAllMessage()
@@ -117,6 +118,7 @@ namespace ly
 			// subscription if Game compares delegates by target and method.
 			Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_SHOP_LIMIT_LIST, new Game.DataReplyDelegate(HandleServerData));
 			Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_UPDATE_SHOP_LIMIT_INFO, new Game.DataReplyDelegate(HandleServerData));
+			Game.GetInstance().UnsubscribeNetNotify(kMSGIDX_NOTIFY_SHOP_EXPIRE, new Game.DataReplyDelegate(HandleNotifyShopExpire));
 		}
 
         /// <summary>   

@@ -28,6 +28,23 @@ namespace Game.Tests.Items
 			Assert.Null(Goods.Bag[6]);
 		}
 
+		[Fact]
+		public void AShopThatTheServerExpiresOffersItsWaresWithoutABuyButton()
+		{
+			EnterWorld(25);
+			Run("click MallBtn");
+			bool expired = false;
+			ly.ShopManager.GetInstance().OnShopExpireCallback += id => expired = true;   // after the window's
+			Net.ByteArray expire = GameServer.Wire.Header(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_SHOP_EXPIRE);
+			expire.Put((ushort)1);   // the mall's first shop, open in the window
+			lock (Server.Store)
+				Server.Online(Hero).Send(expire.GetData());
+			Until(() => expired, "the shop's expiry");
+			Run("click " + Shop + "Item2");
+			Assert.True(Shown("UIPropPopUpDlg"));
+			Assert.False(Says("购 买"));
+		}
+
 		// The raffle opens on using a star chart, bought in the mall; more are bought in the raffle's own panel.
 		[Fact]
 		public void AStarChartIsBoughtAndDrawnForAPrizeOfTheRaffle()
