@@ -482,6 +482,20 @@ namespace GameServer
 			}
 		}
 
+		// Operator: the shop's sale time is over; the character's client, while it plays, is told.
+		public static void ExpireShop(Server server, Character c, ushort shop)
+		{
+			lock (server.Store)
+			{
+				Session s = server.Online(c);
+				if (s == null)
+					return;
+				ByteArray notice = Wire.Header(ss2c.kMSGIDX_NOTIFY_SHOP_EXPIRE);
+				notice.Put(shop);
+				s.Send(notice.GetData());
+			}
+		}
+
 		// Stamina at the price UIBuyVpWindow shows: 40 for (times bought + 1) * 20 gold each.
 		static void OnBuyVp(Session s, ByteArray bin)
 		{

@@ -15,6 +15,7 @@
 //   bet SECONDS                        the tournament's betting time left
 //   strong NAME NAME...                the players of the elimination
 //   winner NAME                        a winner of the hall of fame
+//   expire NAME SHOP                   the shop's sale time is over (its client is told while it plays)
 // Also the GM command that the client's console sends (`.mail send SUBJECT BODY`, DebugCommand): a mail to the sender.
 using System;
 using System.Collections.Generic;
@@ -100,9 +101,13 @@ namespace GameServer
 						return c.Name + " is a winner";
 					case "war":
 						return Guild.EndBidding(server, uint.Parse(w[1]));
+					case "expire":
+						if (c == null) break;
+						Items.ExpireShop(server, c, ushort.Parse(w[2]));
+						return "shop " + w[2] + " is over for " + c.Name;
 					default:
 						return "? level NAME N | vip NAME N | code CODE PACKAGE | news CAPTION IMAGE EVENT TEXT | mail NAME SUBJECT BODY [ITEM N] | war FIEF"
-							+ " | open TYPE | invader TYPE X Y | camphp NAME HP | team TEAM LEVEL | stones NAME N | bet SECONDS | strong NAME... | winner NAME | quit";
+							+ " | open TYPE | invader TYPE X Y | camphp NAME HP | team TEAM LEVEL | stones NAME N | bet SECONDS | strong NAME... | winner NAME | expire NAME SHOP | quit";
 				}
 				return "? no character " + (w.Length > 1 ? w[1] : "");
 			}

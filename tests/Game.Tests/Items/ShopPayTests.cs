@@ -35,10 +35,7 @@ namespace Game.Tests.Items
 			Run("click MallBtn");
 			bool expired = false;
 			ly.ShopManager.GetInstance().OnShopExpireCallback += id => expired = true;   // after the window's
-			Net.ByteArray expire = GameServer.Wire.Header(zenvodor.protocol.ss2c.kMSGIDX_NOTIFY_SHOP_EXPIRE);
-			expire.Put((ushort)1);   // the mall's first shop, open in the window
-			lock (Server.Store)
-				Server.Online(Hero).Send(expire.GetData());
+			GameServer.Operator.Run(Server, "expire Hero 1");   // the mall's first shop, open in the window
 			Until(() => expired, "the shop's expiry");
 			Run("click " + Shop + "Item2");
 			Assert.True(Shown("UIPropPopUpDlg"));
