@@ -169,13 +169,9 @@ namespace ly.ui
 					unit_info.AOIPlayer.type_idx	= info.type_idx;
 				}
 
-				// Only the first selection is kept until the battle-start reply arrives; a second
-				// click before that still sends a request but does not replace the cached
-				// opponent.
-				if (mSelectedUnitInfo == null)
-				{
-					mSelectedUnitInfo = unit_info;
-				}
+				// The latest selection is kept until the battle-start reply arrives, as its request
+				// was the last one sent.
+				mSelectedUnitInfo = unit_info;
 			}
 		}
 
