@@ -4212,6 +4212,7 @@ namespace ly
             DBStory.Story pStory = (DBStory.Story)data.arg;
             switch (pStory.dialog_type)
             { 
+                case (byte)DBStory.DialogType.INSTANCE_START:
                 case (byte)DBStory.DialogType.OPEN_INSTANCE_GUIDE:
                     DBGuide pGuide = DBManager.GetInstance().GetDB<DBGuide>();
                     DBGuide.Guide kGuide = pGuide.GetGuideByTriger((byte)DBGuide.TrigeType.TT_INSTANCE, pStory.id);
