@@ -167,8 +167,8 @@ namespace ly.ui
                 {
                     mLeftTalk.transform.FindChild("BLAnchor/TalkerName").GetComponent<UILabel>().text = localplayer.name;
                     UITexture tex = mLeftTalk.transform.FindChild("BLAnchor/TalkerImg").GetComponent<UITexture>();
-                    // The player portrait is looked up with the monster type flag, using the
-                    // actor's type_id.
+                    // The player's half-length portrait: TYPE_MONSTER is icon type 1, which the
+                    // other windows pass for a player's picture.
                     string icon = UIManager.GetPlayerIcon(localplayer.type_id, (byte)ActorInfo.TYPE.TYPE_MONSTER);
                     ItemManager.GetInstance().GetItemIcon(tex, icon);
                 }

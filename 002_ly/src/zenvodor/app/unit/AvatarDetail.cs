@@ -6,7 +6,7 @@ namespace zenvodor.app.unit
     /// 角色详细属性
     public class ActorInfo : CharacterBase
     {
-		// The kind of unit an icon is drawn for (UIManager.GetPlayerIcon); 0 is a player.
+		// An icon type of UIManager.GetPlayerIcon (0 head, 1 half-length, 3 number).
 		public enum TYPE
 		{
 			TYPE_MONSTER = 1,
