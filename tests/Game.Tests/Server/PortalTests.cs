@@ -28,6 +28,16 @@ namespace Game.Tests.Server
 			return account;
 		}
 
+		// the settings window's change to pw2, given the old password
+		void ChangePassword(string oldPassword)
+		{
+			UIManager.GetInstance().CreateWindow("UISettingWindow").Show();
+			Run("type Input_OldPassword " + oldPassword);
+			Run("type Input_NewPassword pw2");
+			Run("type Input_ConfirmNewPassword pw2");
+			Run("click BtnChangePsdOK");
+		}
+
 		[Fact]
 		public void APortalAccountSignsInAndLogsIn()
 		{
@@ -99,12 +109,7 @@ namespace Game.Tests.Server
 		public void AChangedPasswordIsKeptByThePortal()
 		{
 			GameServer.Account account = SignIn();
-
-			UIManager.GetInstance().CreateWindow("UISettingWindow").Show();
-			Run("type Input_OldPassword pw");
-			Run("type Input_NewPassword pw2");
-			Run("type Input_ConfirmNewPassword pw2");
-			Run("click BtnChangePsdOK");
+			ChangePassword("pw");
 			Until(() => account.PasswordMD5 == AssetManager.GetMD5("pw2"), "the new password");
 		}
 
@@ -112,12 +117,7 @@ namespace Game.Tests.Server
 		public void APasswordChangeWithAWrongOldPasswordIsRefused()
 		{
 			GameServer.Account account = SignIn();
-
-			UIManager.GetInstance().CreateWindow("UISettingWindow").Show();
-			Run("type Input_OldPassword nope");
-			Run("type Input_NewPassword pw2");
-			Run("type Input_ConfirmNewPassword pw2");
-			Run("click BtnChangePsdOK");
+			ChangePassword("nope");
 			Until(() => Notice() != null, "the answer");
 			Assert.Equal("密码错误", Notice());
 			Assert.Equal(AssetManager.GetMD5("pw"), account.PasswordMD5);
